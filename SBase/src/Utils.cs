@@ -1,0 +1,6 @@
+namespace SBase
+{
+    public static partial class Utils
+    {
+    }
+}
