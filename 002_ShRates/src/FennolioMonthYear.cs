@@ -4,8 +4,8 @@ namespace ShRates
 	using System.ComponentModel;
 	using System.Windows.Forms;
 	using JalvaVel;
-	using JalvaVel.LordaliaWCF.Enums;
-	using JalvaVel.LordaliaWCF.Structs;
+	using static JalvaVel.LordaliaWCF.Enums;
+	using static JalvaVel.LordaliaWCF.Structs;
 
 	/// <summary>
 	/// Month and year picker. Read SelectedDate after the dialog closes; mIsValid is true only when

@@ -5,8 +5,8 @@ namespace ShRates
 	using System.ComponentModel;
 	using System.Windows.Forms;
 	using JalvaVel;
-	using JalvaVel.LordaliaWCF.Enums;
-	using JalvaVel.LordaliaWCF.Structs;
+	using static JalvaVel.LordaliaWCF.Enums;
+	using static JalvaVel.LordaliaWCF.Structs;
 
 	/// <summary>
 	/// Asks for a new rate's name, description and package flag. Read RateDetails after the dialog

@@ -1,7 +1,7 @@
 using JalvaVel;
 using JalvaVel.LordaliaWCF;
-using JalvaVel.LordaliaWCF.Enums;
-using JalvaVel.LordaliaWCF.Structs;
+using static JalvaVel.LordaliaWCF.Enums;
+using static JalvaVel.LordaliaWCF.Structs;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -12,6 +12,13 @@ namespace ShMSOffice
 {
     public partial class BookmarkClass
     {
+        private SdlVenueInfo mActiveVenue;
+
+        public BookmarkClass()
+        {
+            mActiveVenue = SdlDB.DBServer.GetActiveVenue();
+        }
+
         private void addHyperlinks(Microsoft.Office.Interop.Word.Application pWordApp, SdhReservation pRes, decimal pSelectedBalance, bool pIsCompany, bool pCheckAccounts, int pAccID, int pCntID)
         {
             object matchCase = "";

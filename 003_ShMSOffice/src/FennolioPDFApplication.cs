@@ -11,9 +11,8 @@ using sharpPDF.Tables;
 using sharpPDF.Enumerators;
 using sharpPDF.Fonts;
 using JalvaVel.LordaliaWCF;
-using JalvaVel.LordaliaWCF.Enums;
+using static JalvaVel.LordaliaWCF.Enums;
 using System.Windows.Forms;
-using sharpPDF.Exceptions;
 using System.Drawing.Imaging;
 using System.Globalization;
 

@@ -5,10 +5,7 @@ using System.Linq;
 using System.Net.Mail;
 using System.Text;
 using System.Web.Services;
-using BaseClasses;
-using Base;
 using SBase;
-using SBase.QR;
 using BelraBex;
 using System.Net;
 using System.IO;
@@ -300,7 +297,7 @@ namespace BelraBex
       if (!SdlCache.ActiveVenue.AllowSMSWebservice)
         return mResult;
 
-      Base.SdlSMSService.SMSMessage mSMSMessage = new Base.SdlSMSService.SMSMessage()
+      LANREVO.SMSService.SMSMessage mSMSMessage = new LANREVO.SMSService.SMSMessage()
       {
         CustomerID = "<SMS_CUSTOMER_ID>",
         SenderEMail = "sms-sender@lordalia.example",
@@ -320,7 +317,7 @@ namespace BelraBex
 
       System.TimeSpan mHours = new System.TimeSpan();
       mSMSMessage.ToSendDate.Add(mHours);
-      Base.SdlSMSService.SMSRecipient[] mRecipients = getSMSRecipients(pRes.ReservationID);
+      LANREVO.SMSService.SMSRecipient[] mRecipients = getSMSRecipients(pRes.ReservationID);
       mSMSMessage.Recipient = mRecipients;
 
       // Subject and body are joined into one SMS text. replaceVariables also turns line breaks
@@ -380,9 +377,9 @@ namespace BelraBex
     /// number, the booking contact or the account cell for an account booking, and the payment
     /// contact or the agent account cell for an agent booking. The same number can appear twice.
     /// </summary>
-    private static Base.SdlSMSService.SMSRecipient[] getSMSRecipients(int pResID)
+    private static LANREVO.SMSService.SMSRecipient[] getSMSRecipients(int pResID)
     {
-      List<Base.SdlSMSService.SMSRecipient> mRecipients = new List<Base.SdlSMSService.SMSRecipient>();
+      List<LANREVO.SMSService.SMSRecipient> mRecipients = new List<LANREVO.SMSService.SMSRecipient>();
 
       SdhReservation mReservation = new SdhReservation();
       mReservation.Load((int)pResID);
@@ -394,7 +391,7 @@ namespace BelraBex
         {
           if (mContact.HaveAccount && !string.IsNullOrEmpty(mContact.TelNumberCell))
           {
-            Base.SdlSMSService.SMSRecipient mRecipient = new Base.SdlSMSService.SMSRecipient()
+            LANREVO.SMSService.SMSRecipient mRecipient = new LANREVO.SMSService.SMSRecipient()
             {
               Name = mContact.Firstname + " " + mContact.Lastname,
               Mobile = mContact.TelNumberCell,
@@ -413,7 +410,7 @@ namespace BelraBex
         SdlContact mContact = SdlContact.getContact(mReservation.BookedByContactID);
         if (!string.IsNullOrEmpty(mContact.TelNumberCell))
         {
-          Base.SdlSMSService.SMSRecipient mRecipient = new Base.SdlSMSService.SMSRecipient()
+          LANREVO.SMSService.SMSRecipient mRecipient = new LANREVO.SMSService.SMSRecipient()
           {
             Name = mContact.Firstname + " " + mContact.Lastname,
             Mobile = mContact.TelNumberCell,
@@ -423,7 +420,7 @@ namespace BelraBex
         }
         else if (SdlAccount.GetAccountEmailCell(mReservation.OtherAccID, out mSMSTypeName, out mAccCell))
         {
-          Base.SdlSMSService.SMSRecipient mRecipient = new Base.SdlSMSService.SMSRecipient()
+          LANREVO.SMSService.SMSRecipient mRecipient = new LANREVO.SMSService.SMSRecipient()
           {
             Name = "",
             Mobile = mAccCell,
@@ -442,7 +439,7 @@ namespace BelraBex
         SdlContact mContact = SdlContact.getContact(mReservation.PaymentContactID);
         if (!string.IsNullOrEmpty(mContact.TelNumberCell))
         {
-          Base.SdlSMSService.SMSRecipient mRecipient = new Base.SdlSMSService.SMSRecipient()
+          LANREVO.SMSService.SMSRecipient mRecipient = new LANREVO.SMSService.SMSRecipient()
           {
             Name = mContact.Firstname + " " + mContact.Lastname,
             Mobile = mContact.TelNumberCell,
@@ -452,7 +449,7 @@ namespace BelraBex
         }
         else if (SdlAccount.GetAccountEmailCell(mReservation.AgentID, out mSMSTypeName, out mAccCell))
         {
-          Base.SdlSMSService.SMSRecipient mRecipient = new Base.SdlSMSService.SMSRecipient()
+          LANREVO.SMSService.SMSRecipient mRecipient = new LANREVO.SMSService.SMSRecipient()
           {
             Name = "",
             Mobile = mAccCell,

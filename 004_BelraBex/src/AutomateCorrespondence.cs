@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using SBase;
-using Base;
 
 namespace BelraBex
 {

@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlTypes;
 using SBase;
-using SBase.Common;
 
 namespace BelraBex
 {
-    public partial class BrameviaDebtor
+    public partial class SdhDebtor
     {
         /// <summary>
         /// Loads, for one account, every deposit tied to a reservation that is not cancelled, is

@@ -9,7 +9,7 @@ namespace BelraBex
     /// Settings for one till. A new instance leaves its lists null until Initialise is called, and
     /// Load returns such an instance when the terminal is not found.
     /// </summary>
-    public class BrameviaTerminal
+    public class SdhTerminal
     {
         public List<Structs.CategoryStoragePrinter> CategoryStoragePrinterList { get; set; }
 
@@ -75,16 +75,16 @@ namespace BelraBex
     /// <summary>
     /// Static load and save for till settings; Save refreshes the shared terminal cache.
     /// </summary>
-    public class BrameviaTerminals
+    public class SdhTerminals
     {
-        public static List<BrameviaTerminal> LoadAll()
+        public static List<SdhTerminal> LoadAll()
         {
-            BrameviaTerminal posTerminal;
+            SdhTerminal posTerminal;
             SqlCommand cmd;
             SqlConnection conn;
             SqlDataReader reader;
             string sql;
-            List<BrameviaTerminal> loadedlist = new List<BrameviaTerminal>();
+            List<SdhTerminal> loadedlist = new List<SdhTerminal>();
 
             conn = Utils.newConnection();
             try
@@ -103,7 +103,7 @@ namespace BelraBex
                 reader = cmd.ExecuteReader();
                 while (reader.Read())
                 {
-                    posTerminal = new BrameviaTerminal();
+                    posTerminal = new SdhTerminal();
                     posTerminal.PosTerminalID = Utils.SQLGetId(reader, 0);
                     posTerminal.VenueID = Utils.SQLGetId(reader, 1);
 
@@ -213,13 +213,13 @@ namespace BelraBex
 
         //---------
 
-        public static BrameviaTerminal Load(int pTerminalID)
+        public static SdhTerminal Load(int pTerminalID)
         {
             // IDs of zero or less are never looked up; the caller gets a fresh instance with null
             // lists.
             if (pTerminalID <= 0)
             {
-                return new BrameviaTerminal();
+                return new SdhTerminal();
             }
 
             return load(" WHERE PosTerminalID = " + Utils.SQLSetIdStr(pTerminalID));
@@ -227,11 +227,11 @@ namespace BelraBex
 
         //---------
 
-        public static BrameviaTerminal Load(string pTerminalNo)
+        public static SdhTerminal Load(string pTerminalNo)
         {
             if (String.IsNullOrEmpty(pTerminalNo))
             {
-                return new BrameviaTerminal();
+                return new SdhTerminal();
             }
             // The terminal number is matched after SQLString quoting; only the first matching row
             // is used.
@@ -240,9 +240,9 @@ namespace BelraBex
 
         //---------
 
-        static BrameviaTerminal load(string pWhere)
+        static SdhTerminal load(string pWhere)
         {
-            BrameviaTerminal posTerminal;
+            SdhTerminal posTerminal;
             SqlCommand cmd;
             SqlConnection conn;
             SqlDataReader reader;
@@ -250,7 +250,7 @@ namespace BelraBex
             string[] SalesDepartments;
 
             conn = Utils.newConnection();
-            posTerminal = new BrameviaTerminal();
+            posTerminal = new SdhTerminal();
 
             sql = "SELECT PosTerminalID" +
                 ",VenueID,TerminalName,TerminalNo,RevGroup" +
@@ -316,7 +316,7 @@ namespace BelraBex
 
         //---------
 
-        public static bool Save(ref BrameviaTerminal pTerminal)
+        public static bool Save(ref SdhTerminal pTerminal)
         {
             SqlConnection conn = Utils.newConnection();
 

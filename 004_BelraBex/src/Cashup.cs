@@ -380,10 +380,10 @@ namespace BelraBex
                             SQL += " GROUP BY SdTransactions.ExpenseTypeID, SdlExpenseTypes.Name, SdlExpenseTypes.Description";
                         }
 
-                        using (SqlConnection conn = SBase.Utils.newConnection())
+                        using (SqlConnection expConn = SBase.Utils.newConnection())
                         {
-                            conn.Open();
-                            using (SqlCommand cmd = new SqlCommand(SQL, conn))
+                            expConn.Open();
+                            using (SqlCommand cmd = new SqlCommand(SQL, expConn))
                             {
                                 using (SqlDataReader rdr = cmd.ExecuteReader())
                                 {
@@ -1232,14 +1232,14 @@ namespace BelraBex
                         SQL += " AND PosTabID IS NULL AND ReservationID IS NOT NULL AND Conf_ReservationID IS NULL";
                         if (!pUser.CommInclResExtras)
                         {
-                            SQL += " AND SdTransactions.ProductID IN (SELECT ProductID FROM SdlProducts WHERE ProductTypeID IN (SELECT ProductTypeID FROM SdlProductTypes WHERE SdlProductTypes.ProductTypeType=" + ((int)(Enums.ProductTypeTypes.Accommodation)) + "))";
+                            SQL += " AND SdTransactions.ProductID IN (SELECT ProductID FROM SdlProducts WHERE ProductTypeID IN (SELECT ProductTypeID FROM SdlProductTypes WHERE SdlProductTypes.ProductTypeType=" + ((int)(Enums.ProductTypeTypes.IsAccommodation)) + "))";
                         }
                         break;
                     case Enums.ExpenseTypeConsts.EmployeeCommissionConf:
                         SQL += " AND PosTabID IS NULL AND Conf_ReservationID IS NOT NULL";
                         if (!pUser.CommInclConfExtras)
                         {
-                            SQL += " AND SdTransactions.ProductID IN (SELECT ProductID FROM SdlProducts WHERE ProductTypeID IN (SELECT ProductTypeID FROM SdlProductTypes WHERE SdlProductTypes.ProductTypeType=" + ((int)(Enums.ProductTypeTypes.Conference)) + "))";
+                            SQL += " AND SdTransactions.ProductID IN (SELECT ProductID FROM SdlProducts WHERE ProductTypeID IN (SELECT ProductTypeID FROM SdlProductTypes WHERE SdlProductTypes.ProductTypeType=" + ((int)(Enums.ProductTypeTypes.IsConference)) + "))";
                         }
                         break;
                 }
@@ -1324,8 +1324,8 @@ namespace BelraBex
                 List<SdlCashDenominations> NotesModel = new List<SdlCashDenominations>();
                 if (models != null)
                 {
-                    CoinsModel = models.Where(D => D.CashDenominationType == (int)Enums.CashDenominationType.Coins).OrderBy(D => D.Value).ToList();
-                    NotesModel = models.Where(D => D.CashDenominationType == (int)Enums.CashDenominationType.Notes).OrderBy(D => D.Value).ToList();
+                    CoinsModel = models.Where(D => D.CashDenominationType == (int)Enums.CashDenominationType.Coin).OrderBy(D => D.Value).ToList();
+                    NotesModel = models.Where(D => D.CashDenominationType == (int)Enums.CashDenominationType.Note).OrderBy(D => D.Value).ToList();
                 }
                 int max = NotesModel != null ? NotesModel.Count : 0;
                 if (CoinsModel != null && CoinsModel.Count > max)

@@ -7,7 +7,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using SBase;
 using LANREVO;
-using Structs;
+using static BelraBex.Structs;
 
 namespace BelraBex
 {
@@ -35,8 +35,8 @@ namespace BelraBex
             public double FloorSize;
             public bool Smoking;
             public int BookingComRoomTypeID;
-            public List<LANREVO.GarletorRoomType.RoomTypeBedSetup> BedSetups;
-            public List<LANREVO.GarletorRoomType.RoomTypeFacility> Facilities;
+            public List<LANREVO.SdlRoomType.RoomTypeBedSetup> BedSetups;
+            public List<LANREVO.SdlRoomType.RoomTypeFacility> Facilities;
 
         }
 
@@ -135,14 +135,14 @@ namespace BelraBex
 
                     var xGetData = new byte[] { };
                     GarletorImage xImage;
-                    var xVenue = new LANREVO.GarletorVenue();
+                    var xVenue = new LANREVO.SdlVenue();
 
                     if (GarletorCache.PMS2WEB.DownloadVenue(pVenue.VenueID, out xGetData))
                     {
                         using (xStream = new MemoryStream(xGetData))
                         {
                             var xBinaryFormatter = new BinaryFormatter();
-                            xVenue = (LANREVO.GarletorVenue)xBinaryFormatter.Deserialize(xStream);
+                            xVenue = (LANREVO.SdlVenue)xBinaryFormatter.Deserialize(xStream);
                         }
                     }
 
@@ -442,8 +442,8 @@ namespace BelraBex
             private LANREVO.VenueChannelInfo mVenueChannelInfo;
             private int mVenueID;
             private int mChannelID;
-            private List<LANREVO.GarletorRoom> mWebRooms;
-            private List<LANREVO.GarletorRoomType> mWebRoomTypes;
+            private List<LANREVO.SdlRoom> mWebRooms;
+            private List<LANREVO.SdlRoomType> mWebRoomTypes;
 
             public ChannelManagementRooms(int pVenueID, int pChannelID)
             {
@@ -466,11 +466,11 @@ namespace BelraBex
                         {
                             foreach (SdhProductType xPMSProdType in GarletorCache.ProductTypes)
                             {
-                                if (xPMSProdType.IsActive && xPMSProdType.ProductTypeType == Enums.ProductTypeType.Accommodation)
+                                if (xPMSProdType.IsActive && xPMSProdType.ProductTypeType == Enums.ProductTypeTypes.IsAccommodation)
                                 {
                                     if ((!xPMSProdType.Is24Hours) && (mVenueChannelInfo.mChannel.OwnWebsiteChannel) || xPMSProdType.Is24Hours)
                                     {
-                                        if (mVenueChannelInfo.mChannel.ChannelID != (int)Enums.ChannelID.BookingDotCom || (!isRoomOnOtherProperty(xPMSProdType.ProductTypeID)))
+                                        if (mVenueChannelInfo.mChannel.ChannelID != (int)Enums.ChannelID.BookingCom || (!isRoomOnOtherProperty(xPMSProdType.ProductTypeID)))
                                         {
                                             if (GarletorCache.Products != null)
                                             {
@@ -513,7 +513,7 @@ namespace BelraBex
                 try
                 {
                     int xRoomID = -1;
-                    LANREVO.GarletorRoom xRoom;
+                    LANREVO.SdlRoom xRoom;
                     List<int> xRoomTypesUploaded = new List<int>();
                     mWebRooms = GetRoomsFromWeb(mVenueID);
                     mWebRoomTypes = GetRoomTypesFromWeb(mVenueID);
@@ -554,7 +554,7 @@ namespace BelraBex
 
                                 if (item.ProductID == xProduct.ProductID)
                                 {
-                                    if (!mVenueChannelInfo.mChannel.OwnWebsiteChannel && (mVenueChannelInfo.mChannel.ChannelID != (int)Enums.ChannelID.BookingDotCom) && !xRoomTypesUploaded.Contains(xProduct.ProductTypeID))
+                                    if (!mVenueChannelInfo.mChannel.OwnWebsiteChannel && (mVenueChannelInfo.mChannel.ChannelID != (int)Enums.ChannelID.BookingCom) && !xRoomTypesUploaded.Contains(xProduct.ProductTypeID))
                                     {
                                         if (mWebRoomTypes.Any(R => R.ProductTypeID == xProduct.ProductTypeID))
                                         {
@@ -574,7 +574,7 @@ namespace BelraBex
 
                                     if (xOK)
                                     {
-                                        xRoom = new LANREVO.GarletorRoom();
+                                        xRoom = new LANREVO.SdlRoom();
                                         var xTempRoom = mWebRooms.FirstOrDefault(R => R.ProductID == xProduct.ProductID);
                                         if (xTempRoom != null && xTempRoom.ProductID > 0)
                                         {
@@ -697,7 +697,7 @@ namespace BelraBex
                     {
                         GarletorActivityLog.AddActivity("User successfully uploaded Venue Room details (Internet)", Enums.ActivityCategory.System, -1, pActiveUserID);
 
-                        if ((!mVenueChannelInfo.mChannel.OwnWebsiteChannel) && (mVenueChannelInfo.mChannel.ChannelID != (int)Enums.ChannelID.BookingDotCom))
+                        if ((!mVenueChannelInfo.mChannel.OwnWebsiteChannel) && (mVenueChannelInfo.mChannel.ChannelID != (int)Enums.ChannelID.BookingCom))
                             xRetVal = new ResponseStruct { Result = true, MessageText = "Details uploaded successfully !" };
                     }
 
@@ -711,9 +711,9 @@ namespace BelraBex
                 return xRetVal;
             }
             
-            public static List<LANREVO.GarletorRoom> GetRoomsFromWeb(int pVenueID)
+            public static List<LANREVO.SdlRoom> GetRoomsFromWeb(int pVenueID)
             {
-                LANREVO.GarletorRoom[] xWebRooms = null;
+                LANREVO.SdlRoom[] xWebRooms = null;
                 try
                 {
                     byte[] xGetData = null;
@@ -722,7 +722,7 @@ namespace BelraBex
                         using (var xStream = new MemoryStream(xGetData))
                         {
                             var xBinaryFormatter = new BinaryFormatter();
-                            xWebRooms = (LANREVO.GarletorRoom[])xBinaryFormatter.Deserialize(xStream);
+                            xWebRooms = (LANREVO.SdlRoom[])xBinaryFormatter.Deserialize(xStream);
                         }
                     }
                 }
@@ -735,12 +735,12 @@ namespace BelraBex
                 if (xWebRooms != null)
                     return xWebRooms.ToList();
 
-                return new List<LANREVO.GarletorRoom>();
+                return new List<LANREVO.SdlRoom>();
             }
 
-            public static List<LANREVO.GarletorRoomType> GetRoomTypesFromWeb(int pVenueID)
+            public static List<LANREVO.SdlRoomType> GetRoomTypesFromWeb(int pVenueID)
             {
-                LANREVO.GarletorRoomType[] xWebRoomTypes = null;
+                LANREVO.SdlRoomType[] xWebRoomTypes = null;
                 try
                 {
                     try
@@ -751,7 +751,7 @@ namespace BelraBex
                             using (var xStream = new MemoryStream(xGetData))
                             {
                                 var xBinaryFormatter = new BinaryFormatter();
-                                xWebRoomTypes = (LANREVO.GarletorRoomType[])xBinaryFormatter.Deserialize(xStream);
+                                xWebRoomTypes = (LANREVO.SdlRoomType[])xBinaryFormatter.Deserialize(xStream);
                             }
                         }
                     }
@@ -768,7 +768,7 @@ namespace BelraBex
                 if (xWebRoomTypes != null)
                     return xWebRoomTypes.ToList();
 
-                return new List<LANREVO.GarletorRoomType>();
+                return new List<LANREVO.SdlRoomType>();
             }
 
             public static List<WebRoomType> GetWebRoomTypes(int pVenueID)
@@ -789,7 +789,7 @@ namespace BelraBex
             public static bool UploadPolicySetups(List<WebRoomType.PolicySetup> pPolicies, bool pToBookingCom, int pVenueID, int pChannelPropertyID, out string pMessage)
             {
                 pMessage = string.Empty;
-                var xPolicies = new List<LANREVO.GarletorRoomType.PolicySetup>();
+                var xPolicies = new List<LANREVO.SdlRoomType.PolicySetup>();
                 if (!GarletorCache.ListIsNullOrEmpty(pPolicies))
                 {
                     for (int i = 0; i < pPolicies.Count; i++)
@@ -798,7 +798,7 @@ namespace BelraBex
                     }
                 }
                 
-                var xStruct = new LANREVO.GarletorDB.BDCUploadStruct
+                var xStruct = new LANREVO.SdlDB.BDCUploadStruct
                 {
                     VenueID = pVenueID,
                     UploadInfoToBookingCom = pToBookingCom,
@@ -825,7 +825,7 @@ namespace BelraBex
                     {
                         foreach (var xPMSProdType in GarletorCache.ProductTypes)
                         {
-                            if (xPMSProdType.IsActive && xPMSProdType.ProductTypeType == Enums.ProductTypeType.Accommodation)
+                            if (xPMSProdType.IsActive && xPMSProdType.ProductTypeType == Enums.ProductTypeTypes.IsAccommodation)
                             {
                                 GarletorImage xImage1 = (xPMSProdType.Image1ID > 0) ? new GarletorImage(xPMSProdType.Image1ID) : null;
                                 GarletorImage xImage2 = (xPMSProdType.Image2ID > 0) ? new GarletorImage(xPMSProdType.Image2ID) : null;
@@ -855,9 +855,9 @@ namespace BelraBex
                 return xRetVal;
             }
 
-            public static List<LANREVO.GarletorRoomType.RoomTypeFacility> GetAllRoomTypeFacilities()
+            public static List<LANREVO.SdlRoomType.RoomTypeFacility> GetAllRoomTypeFacilities()
             {
-                var xRetVal = new List<LANREVO.GarletorRoomType.RoomTypeFacility>();
+                var xRetVal = new List<LANREVO.SdlRoomType.RoomTypeFacility>();
                 try
                 {
                     var xGetData = new byte[] { };
@@ -866,7 +866,7 @@ namespace BelraBex
                         var xStream = new MemoryStream(xGetData);
                         var xBinaryFormatter = new BinaryFormatter();
 
-                        xRetVal = (List<LANREVO.GarletorRoomType.RoomTypeFacility>)xBinaryFormatter.Deserialize(xStream);
+                        xRetVal = (List<LANREVO.SdlRoomType.RoomTypeFacility>)xBinaryFormatter.Deserialize(xStream);
                         xStream.Close();
 
                         if (xRetVal != null && xRetVal.Count > 0)
@@ -887,7 +887,7 @@ namespace BelraBex
             public static InternetRoomTypeDetails GetInternetRoomTypeDetails(int pVenueID, int pProductTypeID)
             {
                 var xRetval = new InternetRoomTypeDetails();
-                var xRoomType = new LANREVO.GarletorRoomType();
+                var xRoomType = new LANREVO.SdlRoomType();
                 try
                 {
                     xRoomType = GetRoomTypesFromWeb(pVenueID).First(RT => RT.ProductTypeID == pProductTypeID);
@@ -917,16 +917,16 @@ namespace BelraBex
             private bool isRoomOnOtherProperty(int pProdTypeID)
             {
                 string xBookingHotelIDLocal = "";
-                if (mVenueChannelInfo.mChannel.ChannelID != (int)Enums.ChannelID.BookingDotCom)
+                if (mVenueChannelInfo.mChannel.ChannelID != (int)Enums.ChannelID.BookingCom)
                     return false;
 
                 if (mWebRoomTypes != null)
                 {
-                    foreach (LANREVO.GarletorRoomType xWebRoomType in mWebRoomTypes)
+                    foreach (LANREVO.SdlRoomType xWebRoomType in mWebRoomTypes)
                     {
                         if (xWebRoomType.ProductTypeID == pProdTypeID)
                         {
-                            if (mVenueChannelInfo.mChannel.ChannelID == (int)Enums.ChannelID.BookingDotCom)
+                            if (mVenueChannelInfo.mChannel.ChannelID == (int)Enums.ChannelID.BookingCom)
                             {
                                 if (!string.IsNullOrEmpty(xWebRoomType.BookingComHotelCode) && xWebRoomType.BookingComHotelCode != xBookingHotelIDLocal)
                                     return true;
@@ -966,7 +966,7 @@ namespace BelraBex
             private ResponseStruct uploadRoomType(bool pUpdate, int pProductTypeID)
             {
                 var xRetVal = new ResponseStruct { Result = true };
-                var xRoomType = new LANREVO.GarletorRoomType();
+                var xRoomType = new LANREVO.SdlRoomType();
                 xRoomType.VenueID = mVenueID;
                 xRoomType.ProductTypeID = pProductTypeID;
                 xRoomType.ProductTypeName = SdhProductTypes.getName(pProductTypeID);
@@ -1086,7 +1086,7 @@ namespace BelraBex
                             CompanyIncludedPriceText = string.IsNullOrEmpty(xVenueChannel.CompanyIncludedPriceText4) ? string.Empty : xVenueChannel.CompanyIncludedPriceText4
                         });
                     }
-                    else if (xChannel != null && xVenueChannel != null && !GarletorCache.ListIsNullOrEmpty(xVenueChannel.Rates) && xChannel.ChannelID != (int)Enums.ChannelID.BookingDotCom)
+                    else if (xChannel != null && xVenueChannel != null && !GarletorCache.ListIsNullOrEmpty(xVenueChannel.Rates) && xChannel.ChannelID != (int)Enums.ChannelID.BookingCom)
                     {
                         foreach (var xRate in xVenueChannel.Rates)
                         {
@@ -1235,7 +1235,7 @@ namespace BelraBex
                     }
                     else if (xOK && pRatesSetup.Count > 0)
                     {
-                        var xVenueChannel = new LANREVO.GarletorVenueChannel();
+                        var xVenueChannel = new LANREVO.SdlVenueChannel();
                         xVenueChannel.CurrencySymbol = mVenueChannelInfo.mVenueChannel.CurrencySymbol.ToString();
                         mChannelID = Convert.ToInt32(mVenueChannelInfo.mChannel.ChannelID);
                         xVenueChannel.ChannelID = mChannelID;
@@ -1578,7 +1578,7 @@ namespace BelraBex
                             xRule.ProductTypeID = pData.ProductTypeID;
                             xRule.PublicRateID = xRuleValue.PublicRateID;
                             xRule.CompanyRateID = xRuleValue.CompanyRateID;
-                            xRule.Type = (LANREVO.GarletorDB.RateRuleType)xRuleValue.RuleType;
+                            xRule.Type = (LANREVO.SdlDB.RateRuleType)xRuleValue.RuleType;
                             xRule.OffsetType = xRuleValue.Advance;
                             xRule.Value = xRuleValue.Value != 0;
                             xRule.FromDate = xRuleValue.FromDate;
@@ -1812,7 +1812,7 @@ namespace BelraBex
             private int createCRSProdPackageCategory(int pChannelID, bool pTaxed)
             {
                 int xRetVal = -1;
-                var xProductType = new LANREVO.GarletorProductType();
+                var xProductType = new LANREVO.SdlProductType();
                 xProductType.ChannelID = pChannelID;
                 xProductType.VenueID = mVenueID;
                 xProductType.Type = pTaxed ? "Package Extras (Taxed)" : "Package Extras";
@@ -1835,7 +1835,7 @@ namespace BelraBex
 
             private bool uploadProductToCRSPackageCatrgory(SdhProduct pPMSProd, int pChannelID, int pCRSProductTypeID, bool pTaxed)
             {
-                var xProduct = new LANREVO.GarletorProduct();
+                var xProduct = new LANREVO.SdlProduct();
                 xProduct.ProductID = -1;
                 xProduct.VenueID = mVenueID;
                 xProduct.ChannelID = pChannelID;
@@ -1937,9 +1937,9 @@ namespace BelraBex
                 return xRetVal;
             }
 
-            public LANREVO.GarletorProduct[] loadProductsFromWeb()
+            public LANREVO.SdlProduct[] loadProductsFromWeb()
             {
-                LANREVO.GarletorProduct[] xRetVal = null;
+                LANREVO.SdlProduct[] xRetVal = null;
                 try
                 {
                     byte[] xGetData = null;
@@ -1948,7 +1948,7 @@ namespace BelraBex
                         using (var xStream = new MemoryStream(xGetData))
                         {
                             var xBinaryFormatter = new BinaryFormatter();
-                            xRetVal = (LANREVO.GarletorProduct[])xBinaryFormatter.Deserialize(xStream);
+                            xRetVal = (LANREVO.SdlProduct[])xBinaryFormatter.Deserialize(xStream);
                         }
                     }
                 }
@@ -2252,7 +2252,7 @@ namespace BelraBex
                 {
                     foreach (var xTemp in xRetVal.Channels)
                     {
-                        if (xTemp.mChannel.ChannelID == (int)Enums.ChannelID.BookingDotCom)
+                        if (xTemp.mChannel.ChannelID == (int)Enums.ChannelID.BookingCom)
                         {
                             xChannel = true;
                         }
@@ -2262,7 +2262,7 @@ namespace BelraBex
                 if (xChannel)
                 {
                     var xGetData = new byte[] { };
-                    if (GarletorCache.PMS2WEB.DownloadChannelPropertyInfo(pVenueID, (int)Enums.ChannelID.BookingDotCom, out xGetData))
+                    if (GarletorCache.PMS2WEB.DownloadChannelPropertyInfo(pVenueID, (int)Enums.ChannelID.BookingCom, out xGetData))
                     {
                         var xTempRetVal = new LANREVO.ChannelProperty[] { };
                         using (var xStream = new MemoryStream(xGetData))
@@ -2382,12 +2382,12 @@ namespace BelraBex
             return xHelper.GetVenueChannelRooms();
         }
 
-        public static List<LANREVO.GarletorRoom> GetRoomsFromWeb(int pVenueID)
+        public static List<LANREVO.SdlRoom> GetRoomsFromWeb(int pVenueID)
         {
             return ChannelManagementRooms.GetRoomsFromWeb(pVenueID);
         }
 
-        public static List<LANREVO.GarletorRoomType> GetRoomTypesFromWeb(int pVenueID)
+        public static List<LANREVO.SdlRoomType> GetRoomTypesFromWeb(int pVenueID)
         {
             return ChannelManagementRooms.GetRoomTypesFromWeb(pVenueID);
         }
@@ -2494,18 +2494,18 @@ namespace BelraBex
                 byte[] xSerializedObject;
                 if (GarletorCache.PMS2WEB.PullBookingComHotel(pVenueID, pHotelCode, out xSerializedObject, out pMessage))
                 {
-                    var xTemp = new LANREVO.GarletorDB.PropertyInfoStruct();
+                    var xTemp = new LANREVO.SdlDB.PropertyInfoStruct();
                     using (var xStream = new MemoryStream(xSerializedObject))
                     {
                         var xBinaryFormatter = new BinaryFormatter();
-                        xTemp = (LANREVO.GarletorDB.PropertyInfoStruct)xBinaryFormatter.Deserialize(xStream);
+                        xTemp = (LANREVO.SdlDB.PropertyInfoStruct)xBinaryFormatter.Deserialize(xStream);
                     }
 
                     xRetVal.ChannelProperty = ChannelProperty.Map(xTemp.ChannelProperty);
                     xRetVal.ChannelProperty.ChannelPropertyID = pChannelPropertyID;
                     xRetVal.ChannelProperty.HotelCode = pHotelCode;
                     xRetVal.HotelCode = pHotelCode;
-                    xRetVal.Channel = GetVenueChannel(pVenueID, (int)Enums.ChannelID.BookingDotCom);
+                    xRetVal.Channel = GetVenueChannel(pVenueID, (int)Enums.ChannelID.BookingCom);
                     xRetVal.VenueInfo = new GarletorVenueInfo(pVenueID);
                     xRetVal.CancelPolicies = new List<WebRoomType.PolicySetup>();
                     for (int i = 0; i < xTemp.RoomRateSetups.Count; i++)
@@ -2572,7 +2572,7 @@ namespace BelraBex
         {
             pMessage = string.Empty;
 
-            var xStruct = new LANREVO.GarletorDB.BDCUploadStruct
+            var xStruct = new LANREVO.SdlDB.BDCUploadStruct
             {
                 VenueID = pChannelProperty.VenueID,
                 GeneralFirstname = pGeneralFirstname,
@@ -2597,7 +2597,7 @@ namespace BelraBex
                 using (var xStream = new MemoryStream(xSerializedObject))
                 {
                     var xBinaryFormatter = new BinaryFormatter();
-                    xStruct = (LANREVO.GarletorDB.BDCUploadStruct)xBinaryFormatter.Deserialize(xStream);
+                    xStruct = (LANREVO.SdlDB.BDCUploadStruct)xBinaryFormatter.Deserialize(xStream);
                 }
 
                 pChannelProperty = ChannelProperty.Map(xStruct.ChannelProperty);
@@ -2612,10 +2612,10 @@ namespace BelraBex
 
         public static bool UploadGalleryImages(List<GarletorImage> pImages, int pVenueID, int pChannelPropertyID)
         {
-            var xImages = new List<LANREVO.GarletorImage.ImageStruct>();
+            var xImages = new List<LANREVO.SdlImage.ImageStruct>();
             for (int i = 0; i < pImages.Count; i++)
             {
-                xImages.Add(new LANREVO.GarletorImage.ImageStruct
+                xImages.Add(new LANREVO.SdlImage.ImageStruct
                 {
                     Image = pImages[i].Image,
                     Tag2ID = pImages[i].BDCTagID,
@@ -2652,7 +2652,7 @@ namespace BelraBex
 
         public static bool UploadGalleryImage(GarletorImage pImage, int pVenueID, int pChannelPropertyID)
         {
-            LANREVO.GarletorImage.ImageStruct xImage = new LANREVO.GarletorImage.ImageStruct
+            LANREVO.SdlImage.ImageStruct xImage = new LANREVO.SdlImage.ImageStruct
             {
                 Image = pImage.Image,
                 Tag2ID = pImage.BDCTagID,
@@ -2675,14 +2675,14 @@ namespace BelraBex
         public static List<GarletorImage> LoadGalleryImages(int pVenueID, int pChannelPropertyID)
         {
             var xRetVal = new List<GarletorImage>();
-            var xList = new List<LANREVO.GarletorImage.ImageStruct>();
+            var xList = new List<LANREVO.SdlImage.ImageStruct>();
             byte[] xSerializedObject = null;
             if (GarletorCache.PMS2WEB.GetGalleryImages(pVenueID, pChannelPropertyID, out xSerializedObject))
             {
                 using (var xStram = new MemoryStream(xSerializedObject))
                 {
                     var xBinaryFormatter = new BinaryFormatter();
-                    xList = ((LANREVO.GarletorImage.ImageStruct[])xBinaryFormatter.Deserialize(xStram)).ToList();
+                    xList = ((LANREVO.SdlImage.ImageStruct[])xBinaryFormatter.Deserialize(xStram)).ToList();
                 }
 
                 if (!GarletorCache.ListIsNullOrEmpty(xList))
@@ -2705,7 +2705,7 @@ namespace BelraBex
         {
             pChannelPropertyID = -1;
             pMessage = string.Empty;
-            var xStruct = new LANREVO.GarletorDB.PropertyInfoStruct
+            var xStruct = new LANREVO.SdlDB.PropertyInfoStruct
             {
                 ChannelProperty = ChannelProperty.Map(pChannelProperty)
             };
@@ -2730,7 +2730,7 @@ namespace BelraBex
             {
                 if (!GarletorCache.ListIsNullOrEmpty(pAttractions))
                 {
-                    var xTemp = new List<LANREVO.GarletorAttractions>();
+                    var xTemp = new List<LANREVO.SdlAttractions>();
                     for (int i = 0; i < pAttractions.Count; i++)
                     {
                         xTemp.Add(GarletorAttractions.Map(pAttractions[i]));
@@ -2806,13 +2806,13 @@ namespace BelraBex
             pMessage = string.Empty;
             try
             {
-                var xImages = new List<LANREVO.GarletorImage.ImageStruct>();
+                var xImages = new List<LANREVO.SdlImage.ImageStruct>();
                 var xPMSProdType = GarletorCache.GetProductType(pWebRoomType.ProductTypeID);
                 if (pImages.Image1 != null && pImages.Image1.Image != null)
                 {
                     pImages.Image1.Save();
                     xPMSProdType.Image1ID = pImages.Image1.ImageID;
-                    xImages.Add(new LANREVO.GarletorImage.ImageStruct
+                    xImages.Add(new LANREVO.SdlImage.ImageStruct
                     {
                         Image = pImages.Image1.Image,
                         TableName = "SdRoomTypes",
@@ -2838,7 +2838,7 @@ namespace BelraBex
                 {
                     pImages.Image2.Save();
                     xPMSProdType.Image2ID = pImages.Image2.ImageID;
-                    xImages.Add(new LANREVO.GarletorImage.ImageStruct
+                    xImages.Add(new LANREVO.SdlImage.ImageStruct
                     {
                         Image = pImages.Image2.Image,
                         TableName = "SdRoomTypes",
@@ -2864,7 +2864,7 @@ namespace BelraBex
                 {
                     pImages.Image3.Save();
                     xPMSProdType.Image3ID = pImages.Image3.ImageID;
-                    xImages.Add(new LANREVO.GarletorImage.ImageStruct
+                    xImages.Add(new LANREVO.SdlImage.ImageStruct
                     {
                         Image = pImages.Image3.Image,
                         TableName = "SdRoomTypes",
@@ -2890,7 +2890,7 @@ namespace BelraBex
                 {
                     pImages.Image4.Save();
                     xPMSProdType.Image4ID = pImages.Image4.ImageID;
-                    xImages.Add(new LANREVO.GarletorImage.ImageStruct
+                    xImages.Add(new LANREVO.SdlImage.ImageStruct
                     {
                         Image = pImages.Image4.Image,
                         TableName = "SdRoomTypes",
@@ -3043,7 +3043,7 @@ namespace BelraBex
                 public bool AlwaysVisible;
                 public bool Smoking;
                 public double FloorSize;
-                public List<LANREVO.GarletorRoomType.RoomTypeFacility> Facilities;
+                public List<LANREVO.SdlRoomType.RoomTypeFacility> Facilities;
             }
 
             public struct LordaliaChannelImages
@@ -3095,11 +3095,11 @@ namespace BelraBex
                 try
                 {
                     string xNotUploadedDescription = string.Empty;
-                    var xTempList = new List<LANREVO.GarletorChannelVenueSpecial>();
+                    var xTempList = new List<LANREVO.SdlChannelVenueSpecial>();
                     var xHelper = new ChannelManagementRates(pVenueID, pChannelID);
                     foreach (var xSpecial in pSpecials)
                     {
-                        var xChannelVenueSpecial = new LANREVO.GarletorChannelVenueSpecial();
+                        var xChannelVenueSpecial = new LANREVO.SdlChannelVenueSpecial();
                         xChannelVenueSpecial.VenueID = pVenueID;
                         xChannelVenueSpecial.ChannelID = -1;
                         xChannelVenueSpecial.ChannelVenueSpecialID = -1;
@@ -3193,7 +3193,7 @@ namespace BelraBex
                             var xProduct = pExtraProducts[i];
                             if (xProduct.ProductID > 0)
                             {
-                                var xTempProd = new LANREVO.GarletorProduct();
+                                var xTempProd = new LANREVO.SdlProduct();
                                 xTempProd.VenueID = pVenueID;
                                 xTempProd.Code = SdhProducts.GetProductName(xProduct.ProductID);
                                 xTempProd.Type = SdhProducts.GetProductTypeName(xProduct.ProductID);
@@ -3727,7 +3727,7 @@ namespace BelraBex
                     xVenueInfo.Save();
 
                     byte[] xGetData = null;
-                    var xVenue = new LANREVO.GarletorVenue();
+                    var xVenue = new LANREVO.SdlVenue();
 
                     byte[] xSerializedObject = null;
                     if (GarletorCache.PMS2WEB.DownloadVenue(pVenueID, out xGetData))
@@ -3735,7 +3735,7 @@ namespace BelraBex
                         using (var xStream = new MemoryStream(xGetData))
                         {
                             var xBinaryFormatter = new BinaryFormatter();
-                            xVenue = (LANREVO.GarletorVenue)xBinaryFormatter.Deserialize(xStream);
+                            xVenue = (LANREVO.SdlVenue)xBinaryFormatter.Deserialize(xStream);
                         }
                     }
 
@@ -3788,11 +3788,11 @@ namespace BelraBex
                     {
                         foreach (SdhProductType xPMSProdType in GarletorCache.ProductTypes)
                         {
-                            if (xPMSProdType.IsActive && xPMSProdType.ProductTypeType == Enums.ProductTypeType.Accommodation)
+                            if (xPMSProdType.IsActive && xPMSProdType.ProductTypeType == Enums.ProductTypeTypes.IsAccommodation)
                             {
                                 Structs.RoomTypeImageStruct xRoomTypeImage = xRoomTypeImages.Find(R => R.ProductTypeID == xPMSProdType.ProductTypeID);
 
-                                LANREVO.GarletorRoomType xWebRoomType = xwebRoomTypes.Find(R => R.ProductTypeID == xPMSProdType.ProductTypeID);
+                                LANREVO.SdlRoomType xWebRoomType = xwebRoomTypes.Find(R => R.ProductTypeID == xPMSProdType.ProductTypeID);
                                 if (xWebRoomType != null)
                                 {
                                     xRetVal.Add(new RoomTypeDetails
@@ -3848,7 +3848,7 @@ namespace BelraBex
                             {
                                 var xWebProd = xList.FirstOrDefault(e => e.Code == xPMSProd.Name);
                                 if (xWebProd == null)
-                                    xWebProd = new LANREVO.GarletorProduct();
+                                    xWebProd = new LANREVO.SdlProduct();
                                 xRetVal.Add(new ExtraProductDetails
                                 {
                                     ProductID = xPMSProd.ProductID,
@@ -3875,9 +3875,9 @@ namespace BelraBex
                 return xRetVal;
             }
 
-            public static List<LANREVO.GarletorProduct> GetExtraProductsWeb(int pVenueID)
+            public static List<LANREVO.SdlProduct> GetExtraProductsWeb(int pVenueID)
             {
-                List<LANREVO.GarletorProduct> xRetVal = new List<LANREVO.GarletorProduct>();
+                List<LANREVO.SdlProduct> xRetVal = new List<LANREVO.SdlProduct>();
                 try
                 {
                     byte[] xGetData;
@@ -3886,7 +3886,7 @@ namespace BelraBex
                         using (var xStream = new MemoryStream(xGetData))
                         {
                             var xBinaryFormatter = new BinaryFormatter();
-                            xRetVal = ((LANREVO.GarletorProduct[])xBinaryFormatter.Deserialize(xStream)).ToList();
+                            xRetVal = ((LANREVO.SdlProduct[])xBinaryFormatter.Deserialize(xStream)).ToList();
                         }
                     }
                 }
@@ -3936,14 +3936,14 @@ namespace BelraBex
                 try
                 {
 
-                    var xWebSpecials = new List<LANREVO.GarletorSpecial>();
+                    var xWebSpecials = new List<LANREVO.SdlSpecial>();
                     var xGetData = new byte[] { };
                     if (GarletorCache.PMS2WEB.DownloadSpecials(out xGetData))
                     {
                         using (var xStream = new MemoryStream(xGetData))
                         {
                             var xBinaryFormatter = new BinaryFormatter();
-                            xWebSpecials = ((LANREVO.GarletorSpecial[])xBinaryFormatter.Deserialize(xStream)).ToList();
+                            xWebSpecials = ((LANREVO.SdlSpecial[])xBinaryFormatter.Deserialize(xStream)).ToList();
                         }
 
                         if (xWebSpecials != null && xWebSpecials.Count > 0)
@@ -3964,9 +3964,9 @@ namespace BelraBex
                 return xRetVal;
             }
 
-            public static List<LANREVO.GarletorChannelVenueSpecial> GetGarletorChannelVenueSpecials(int pVenueID)
+            public static List<LANREVO.SdlChannelVenueSpecial> GetGarletorChannelVenueSpecials(int pVenueID)
             {
-                var xRetVal = new List<LANREVO.GarletorChannelVenueSpecial>();
+                var xRetVal = new List<LANREVO.SdlChannelVenueSpecial>();
                 var xGetData = new byte[] { };
                 if (GarletorCache.PMS2WEB.DownloadVenueSpecials(pVenueID, out xGetData))
                 {
@@ -3975,7 +3975,7 @@ namespace BelraBex
                         using (var xStream = new MemoryStream(xGetData))
                         {
                             var xBinaryFormatter = new BinaryFormatter();
-                            xRetVal = ((LANREVO.GarletorChannelVenueSpecial[])xBinaryFormatter.Deserialize(xStream)).OrderByDescending(S => S.SpecialID).ToList();
+                            xRetVal = ((LANREVO.SdlChannelVenueSpecial[])xBinaryFormatter.Deserialize(xStream)).OrderByDescending(S => S.SpecialID).ToList();
                         }
                     }
                 }
@@ -4004,14 +4004,14 @@ namespace BelraBex
                 var xRetVal = new List<WebRoomType.RoomTypeFacility>();
                 try
                 {
-                    var xTemp = new List<LANREVO.GarletorRoomType.RoomTypeFacility>();
+                    var xTemp = new List<LANREVO.SdlRoomType.RoomTypeFacility>();
                     var xGetData = new byte[] { };
                     if (GarletorCache.PMS2WEB.GetAllRoomTypeFacilities(out xGetData))
                     {
                         using (var xStream = new MemoryStream(xGetData))
                         {
                             var xBinaryFormatter = new BinaryFormatter();
-                            xTemp = (List<LANREVO.GarletorRoomType.RoomTypeFacility>)xBinaryFormatter.Deserialize(xStream);
+                            xTemp = (List<LANREVO.SdlRoomType.RoomTypeFacility>)xBinaryFormatter.Deserialize(xStream);
                         }
                     }
 
@@ -4078,11 +4078,11 @@ namespace BelraBex
                     byte[] xSerializedObject;
                     if (GarletorCache.PMS2WEB.GetPolicySetups1(pVenueID, pChannelPropertyID, out xSerializedObject))
                     {
-                        List<LANREVO.GarletorRoomType.PolicySetup> xTemp = null;
+                        List<LANREVO.SdlRoomType.PolicySetup> xTemp = null;
                         using (var xStream = new MemoryStream(xSerializedObject))
                         {
                             var xBinaryFormatter = new BinaryFormatter();
-                            xTemp = (List<LANREVO.GarletorRoomType.PolicySetup>)xBinaryFormatter.Deserialize(xStream);
+                            xTemp = (List<LANREVO.SdlRoomType.PolicySetup>)xBinaryFormatter.Deserialize(xStream);
                         }
 
                         if (!GarletorCache.ListIsNullOrEmpty(xTemp))
@@ -4272,7 +4272,7 @@ namespace BelraBex
                             xTempStrings.Add(pType.Name);
                     }
 
-                    var xStruct = new LANREVO.GarletorDB.BDCUploadStruct
+                    var xStruct = new LANREVO.SdlDB.BDCUploadStruct
                     {
                         VenueID = pChannelProperty.VenueID,
                         GeneralFirstname = xInterfaceUser.Firstname,

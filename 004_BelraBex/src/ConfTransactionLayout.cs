@@ -2221,9 +2221,9 @@ namespace BelraBex
                 // For each document type, HTML output always uses the new display. Word output
                 // uses it only with the one Word invoice template checked here.
                 case Enums.HTMLDocType.DepositInvoice:
-                    if (SdlCache.ActiveVenue.DepositFormat == (int)Enums.DocumentFormat.HTML)
+                    if (SdlCache.ActiveVenue.DepositFormat == (int)Enums.InvoiceFormat.HTML)
                         return true;
-                    else if (SdlCache.ActiveVenue.DepositFormat == (int)Enums.DocumentFormat.Word)
+                    else if (SdlCache.ActiveVenue.DepositFormat == (int)Enums.InvoiceFormat.NewTemplates)
                     {
                         if (SdlCache.ActiveVenue.WordInvoiceTemplate == (int)Enums.WordInvoiceTemplateConstants.HotelBoutiqueSysarel)
                         {
@@ -2234,9 +2234,9 @@ namespace BelraBex
 
                 case Enums.HTMLDocType.ProFormaInvoice:
                 case Enums.HTMLDocType.CasualProFormaInvoice:
-                    if (SdlCache.ActiveVenue.ProformaFormat == (int)Enums.DocumentFormat.HTML)
+                    if (SdlCache.ActiveVenue.ProformaFormat == (int)Enums.InvoiceFormat.HTML)
                         return true;
-                    else if (SdlCache.ActiveVenue.ProformaFormat == (int)Enums.DocumentFormat.Word)
+                    else if (SdlCache.ActiveVenue.ProformaFormat == (int)Enums.InvoiceFormat.NewTemplates)
                     {
                         if (SdlCache.ActiveVenue.WordInvoiceTemplate == (int)Enums.WordInvoiceTemplateConstants.HotelBoutiqueSysarel)
                         {
@@ -2249,9 +2249,9 @@ namespace BelraBex
                     return true;
 
                 case Enums.HTMLDocType.Quotation:
-                    if (SdlCache.ActiveVenue.QuotationFormat == (int)Enums.DocumentFormat.HTML)
+                    if (SdlCache.ActiveVenue.QuotationFormat == (int)Enums.InvoiceFormat.HTML)
                         return true;
-                    else if (SdlCache.ActiveVenue.QuotationFormat == (int)Enums.DocumentFormat.Word)
+                    else if (SdlCache.ActiveVenue.QuotationFormat == (int)Enums.InvoiceFormat.NewTemplates)
                     {
                         if (SdlCache.ActiveVenue.WordInvoiceTemplate == (int)Enums.WordInvoiceTemplateConstants.HotelBoutiqueSysarel)
                         {
@@ -2262,9 +2262,9 @@ namespace BelraBex
 
                 case Enums.HTMLDocType.TaxInvoice:
                 case Enums.HTMLDocType.CasualTaxInvoice:
-                    if (SdlCache.ActiveVenue.InvoiceFormat == (int)Enums.DocumentFormat.HTML)
+                    if (SdlCache.ActiveVenue.InvoiceFormat == (int)Enums.InvoiceFormat.HTML)
                         return true;
-                    else if (SdlCache.ActiveVenue.InvoiceFormat == (int)Enums.DocumentFormat.Word)
+                    else if (SdlCache.ActiveVenue.InvoiceFormat == (int)Enums.InvoiceFormat.NewTemplates)
                     {
                         if (SdlCache.ActiveVenue.WordInvoiceTemplate == (int)Enums.WordInvoiceTemplateConstants.HotelBoutiqueSysarel)
                         {
@@ -2273,9 +2273,9 @@ namespace BelraBex
                     }
                     break;
                 case Enums.HTMLDocType.Waitlist:
-                    if (SdlCache.ActiveVenue.WaitlistFormat == (int)Enums.DocumentFormat.HTML)
+                    if (SdlCache.ActiveVenue.WaitlistFormat == (int)Enums.InvoiceFormat.HTML)
                         return true;
-                    else if (SdlCache.ActiveVenue.WaitlistFormat == (int)Enums.DocumentFormat.Word)
+                    else if (SdlCache.ActiveVenue.WaitlistFormat == (int)Enums.InvoiceFormat.NewTemplates)
                     {
                         if (SdlCache.ActiveVenue.WordInvoiceTemplate == (int)Enums.WordInvoiceTemplateConstants.HotelBoutiqueSysarel)
                         {

@@ -145,7 +145,7 @@ namespace BelraBex {
                 string where = " R.IsActive=" + SBase.Utils.SQLBoolean(true) +
                                " AND R.NoShow = " + SBase.Utils.SQLBoolean(false) +
                                " AND R.TempStorage=" + SBase.Utils.SQLBoolean(false) +
-                               " AND (SELECT PT.ProductTypeType FROM SdlProductTypes PT WHERE PT.ProductTypeID = (SELECT P.ProductTypeID FROM SdlProducts P WHERE P.ProductID = R.ProductID))=" + ((int)Enums.ProductTypeTypes.Room).ToString() +
+                               " AND (SELECT PT.ProductTypeType FROM SdlProductTypes PT WHERE PT.ProductTypeID = (SELECT P.ProductTypeID FROM SdlProducts P WHERE P.ProductID = R.ProductID))=" + ((int)Enums.ProductTypeTypes.IsAccommodation).ToString() +
                                " AND R.DateArrival <= @EndDate" + " AND R.DateDepart >= @StartDate" +
                                " AND R.ReservationStatusID = ";
                 // Six statements, one per status. The status is fixed in each WHERE, so every
@@ -243,7 +243,7 @@ namespace BelraBex {
                     string where = " SdReservations.IsActive= " + SBase.Utils.SQLBoolean(true) +
                                    " AND SdReservations.NoShow= " + SBase.Utils.SQLBoolean(false) +
                                    " AND SdReservations.TempStorage=" + SBase.Utils.SQLBoolean(false) +
-                                   " AND (SELECT PT.ProductTypeType FROM SdlProductTypes PT WHERE PT.ProductTypeID = (SELECT P.ProductTypeID FROM SdlProducts P WHERE P.ProductID = SdReservations.ProductID))=" + ((int)Enums.ProductTypeTypes.Room).ToString() +
+                                   " AND (SELECT PT.ProductTypeType FROM SdlProductTypes PT WHERE PT.ProductTypeID = (SELECT P.ProductTypeID FROM SdlProducts P WHERE P.ProductID = SdReservations.ProductID))=" + ((int)Enums.ProductTypeTypes.IsAccommodation).ToString() +
                                    " AND SdReservations.ReservationStatusID<>" + ((int)Enums.ReservationStatus.Blocked).ToString();
                     string sql = " SELECT" +
                                  " (SELECT COUNT(*) FROM SdReservations WHERE" + where + " AND SdReservations.DateArrival>=@StartDate AND SdReservations.DateArrival<=@EndDate) AS Arrivals" +
@@ -526,7 +526,7 @@ namespace BelraBex {
             pTotalMaxPax = 0;
             if (SdlCache.Products != null && SdlCache.ProductTypes != null) {
                 foreach (SdhProductType o_PT in SdlCache.ProductTypes) {
-                    if (o_PT.IsActive && o_PT.Is24Hours && o_PT.ProductTypeType == Enums.ProductTypeTypes.Room) {
+                    if (o_PT.IsActive && o_PT.Is24Hours && o_PT.ProductTypeType == Enums.ProductTypeTypes.IsAccommodation) {
                         foreach (SdhProduct o_Prod in SdlCache.Products) {
                             if (o_PT.ProductTypeID == o_Prod.ProductTypeID && o_Prod.IsActive && o_Prod.IsHidden == false) {
                                 pTotalRooms += 1;
@@ -558,7 +558,7 @@ namespace BelraBex {
                                 if (o_PT.ProductTypeID == SdlCache.Products[c].ProductTypeID) {
                                     // Only room products of the active venue count. Products of
                                     // other venues share the cached list.
-                                    if (o_PT.IsActive && o_PT.Is24Hours && o_PT.ProductTypeType == Enums.ProductTypeTypes.Room && o_PT.VenueID == SdlCache.ActiveVenue.VenueID) {
+                                    if (o_PT.IsActive && o_PT.Is24Hours && o_PT.ProductTypeType == Enums.ProductTypeTypes.IsAccommodation && o_PT.VenueID == SdlCache.ActiveVenue.VenueID) {
                                         pRooms += 1;
                                     }
                                     // Stops at the first matching type whether or not it
@@ -599,7 +599,7 @@ namespace BelraBex {
             }
             if (!pIncludeCompTypes) {
                 // Without complimentary types, non-chargeable reservations are excluded.
-                sql = sql + " AND " + pTableAlias + "ReservationTypeID <>" + ((int)Enums.ReservationTypes.NonChargeable).ToString();
+                sql = sql + " AND " + pTableAlias + "ReservationTypeID <>" + ((int)Enums.ReservationTypes.Complimentary).ToString();
             }
             return sql;
         }
@@ -735,7 +735,7 @@ namespace BelraBex {
                     // those 11 characters, which turns the value back into a date at midnight.
                     sql += " AND CONVERT(DATETIME,SUBSTRING(CONVERT(VARCHAR,SdTransactions.DateEffective),0,12)) = @DateSelected AND SdTransactions.Cancel_TransactionID IS NULL";
                 }
-                sql += " AND SdlProductTypes.ProductTypeType=" + ((int)Enums.ProductTypeTypes.Room).ToString() + "),0.00)";
+                sql += " AND SdlProductTypes.ProductTypeType=" + ((int)Enums.ProductTypeTypes.IsAccommodation).ToString() + "),0.00)";
                 sql += ",(SELECT isnull(SUM(SdTransactions.Amount), 0) " +
                    " FROM SdTransactions AS SdTransactions " +
                    " INNER JOIN SdlProducts ON SdTransactions.ProductID=SdlProducts.ProductID" +
@@ -746,7 +746,7 @@ namespace BelraBex {
                 } else {
                     sql += " AND CONVERT(DATETIME,SUBSTRING(CONVERT(VARCHAR,SdTransactions.DateEffective),0,12)) = @DateSelected AND SdTransactions.Cancel_TransactionID IS NULL";
                 }
-                sql += " AND SdlProductTypes.ProductTypeType=" + ((int)Enums.ProductTypeTypes.Other).ToString() + ")";
+                sql += " AND SdlProductTypes.ProductTypeType=" + ((int)Enums.ProductTypeTypes.NonAccommodation).ToString() + ")";
                 sql += ",(SELECT isnull(SUM(SdTransactions.Amount), 0) " +
                    " FROM SdTransactions AS SdTransactions " +
                    " INNER JOIN SdlProducts ON SdTransactions.ProductID=SdlProducts.ProductID" +
@@ -757,7 +757,7 @@ namespace BelraBex {
                 } else {
                     sql += " AND CONVERT(DATETIME,SUBSTRING(CONVERT(VARCHAR,SdTransactions.DateEffective),0,12)) = @DateSelected AND SdTransactions.Cancel_TransactionID IS NULL";
                 }
-                sql += " AND SdlProductTypes.ProductTypeType=" + ((int)Enums.ProductTypeTypes.Conference).ToString() + ")";
+                sql += " AND SdlProductTypes.ProductTypeType=" + ((int)Enums.ProductTypeTypes.IsConference).ToString() + ")";
                 sql += ",(SELECT isnull(SUM(SdTransactions.Amount), 0) " +
                     " FROM SdTransactions AS SdTransactions " +
                     " WHERE SdTransactions.VenueID = " + SdlCache.ActiveVenue.VenueID.ToString() + " AND SdTransactions.ExpenseTypeID IS NOT NULL";
@@ -935,7 +935,7 @@ namespace BelraBex {
                     strSQL += " AND R.IsActive=" + SBase.Utils.SQLBoolean(true) +
                               " AND R.NoShow = " + SBase.Utils.SQLBoolean(false) +
                               " AND R.TempStorage=" + SBase.Utils.SQLBoolean(false) +
-                              " AND (SELECT PT.ProductTypeType FROM SdlProductTypes PT WHERE PT.ProductTypeID = (SELECT P.ProductTypeID FROM SdlProducts P WHERE P.ProductID = R.ProductID))=" + ((int)Enums.ProductTypeTypes.Room).ToString();
+                              " AND (SELECT PT.ProductTypeType FROM SdlProductTypes PT WHERE PT.ProductTypeID = (SELECT P.ProductTypeID FROM SdlProducts P WHERE P.ProductID = R.ProductID))=" + ((int)Enums.ProductTypeTypes.IsAccommodation).ToString();
 
                     conn.Open();
                     using (SqlCommand cmd = new SqlCommand(strSQL,conn)) {
@@ -1183,7 +1183,7 @@ namespace BelraBex {
                     // Table 0: the number of visible products whose type is an active room type,
                     // optionally limited to one type.
                     sql.Append("SELECT COUNT(*) FROM SdlProducts P WHERE ");
-                    sql.Append("P.ProductTypeID IN (SELECT PT.ProductTypeID FROM SdlProductTypes PT WHERE PT.ProductTypeType = " + ((int)Enums.ProductTypeTypes.Room).ToString() +
+                    sql.Append("P.ProductTypeID IN (SELECT PT.ProductTypeID FROM SdlProductTypes PT WHERE PT.ProductTypeType = " + ((int)Enums.ProductTypeTypes.IsAccommodation).ToString() +
                                " AND PT.IsActive=" + SBase.Utils.SQLBoolean(true) + ") AND P.IsHidden=" + SBase.Utils.SQLBoolean(false) +
                                (pProductTypeID > 0 ? " AND P.ProductTypeID = @ProductTypeID" : ""));
                     sql.Append(";");
@@ -1215,7 +1215,7 @@ namespace BelraBex {
                     if (pProductTypeID > 0) {
                         sql.Append(" AND (SELECT P.ProductTypeID FROM SdlProducts P WHERE P.ProductID = T.ProductID) = @ProductTypeID");
                     } else {
-                        sql.Append(" AND (SELECT P.ProductTypeID FROM SdlProducts P WHERE P.ProductID = T.ProductID) IN (SELECT PT.ProductTypeID FROM SdlProductTypes PT WHERE PT.ProductTypeType <> " + ((int)Enums.ProductTypeTypes.Conference).ToString() + ")");
+                        sql.Append(" AND (SELECT P.ProductTypeID FROM SdlProducts P WHERE P.ProductID = T.ProductID) IN (SELECT PT.ProductTypeID FROM SdlProductTypes PT WHERE PT.ProductTypeType <> " + ((int)Enums.ProductTypeTypes.IsConference).ToString() + ")");
                     }
                     if (!pIncludeCommission) {
                         sql.Append(")");
@@ -1239,7 +1239,7 @@ namespace BelraBex {
                     sql.Append("SELECT SUM(T.Amount) FROM SdTransactions T WHERE");
                     sql.Append(" (T.DateEffective >= @StartDate AND  T.DateEffective <= @EndDate)");
                     sql.Append(" AND T.Cancel_TransactionID IS NULL");
-                    sql.Append(" AND (SELECT P.ProductTypeID FROM SdlProducts P WHERE P.ProductID = T.ProductID) IN (SELECT PT.ProductTypeID FROM SdlProductTypes PT WHERE PT.ProductTypeType = " + ((int)Enums.ProductTypeTypes.Conference).ToString() + ")");
+                    sql.Append(" AND (SELECT P.ProductTypeID FROM SdlProducts P WHERE P.ProductID = T.ProductID) IN (SELECT PT.ProductTypeID FROM SdlProductTypes PT WHERE PT.ProductTypeType = " + ((int)Enums.ProductTypeTypes.IsConference).ToString() + ")");
                     sql.Append(";");
                     // Table 5: Expense and Refund transactions. Their absolute value is taken when
                     // the rows are read below.
@@ -2143,7 +2143,7 @@ namespace BelraBex {
             List<Structs.ComboStruct> o_List = new List<Structs.ComboStruct>();
             Structs.ComboStruct o_Data;
             foreach (SdhProductType o_PT in SdlCache.ProductTypes) {
-                if (o_PT.ProductTypeType == Enums.ProductTypeTypes.Room) {
+                if (o_PT.ProductTypeType == Enums.ProductTypeTypes.IsAccommodation) {
                     if (!pOnlyActive || o_PT.IsActive) {
                         o_Data = new Structs.ComboStruct();
                         o_Data.ID = o_PT.ProductTypeID;
@@ -2241,7 +2241,7 @@ namespace BelraBex {
                         string sql = "WHILE(@DateArrival <= @DateDepart)" +
                                      " BEGIN" +
                                      " SELECT @DateArrival, COUNT(R.ReservationID) FROM SdReservations AS R (NOLOCK) WHERE" +
-                                     " (SELECT PT.ProductTypeType FROM SdlProductTypes PT WHERE PT.ProductTypeID=(SELECT P.ProductTypeID FROM SdlProducts P WHERE P.ProductID=R.ProductID))=" + ((int)Enums.ProductTypeTypes.Room).ToString() + " AND R.IsActive = " + SBase.Utils.SQLBoolean(true) +
+                                     " (SELECT PT.ProductTypeType FROM SdlProductTypes PT WHERE PT.ProductTypeID=(SELECT P.ProductTypeID FROM SdlProducts P WHERE P.ProductID=R.ProductID))=" + ((int)Enums.ProductTypeTypes.IsAccommodation).ToString() + " AND R.IsActive = " + SBase.Utils.SQLBoolean(true) +
                                      " AND R.NoShow = " + SBase.Utils.SQLBoolean(false) +
                                      " AND R.TempStorage = " + SBase.Utils.SQLBoolean(false) +
                                      " AND R.ReservationStatusID<>" + ((int)Enums.ReservationStatus.Blocked).ToString() +
@@ -2307,14 +2307,14 @@ namespace BelraBex {
                                      "(SELECT ISNULL(SUM(T.Amount), 0)" +
                                      " FROM SdTransactions AS T (NOLOCK) INNER JOIN SdlProducts (NOLOCK) ON T.ProductID=SdlProducts.ProductID INNER JOIN SdlProductTypes (NOLOCK) ON SdlProducts.ProductTypeID=SdlProductTypes.ProductTypeID AND T.Cancel_TransactionID IS NULL AND T.ProductID IS NOT NULL" +
                                      " AND T.DateEffective >= @DateArrival AND T.DateEffective <= @DateDepart" +
-                                     " AND SdlProductTypes.ProductTypeType <> " + ((int)Enums.ProductTypeTypes.Conference).ToString() +
+                                     " AND SdlProductTypes.ProductTypeType <> " + ((int)Enums.ProductTypeTypes.IsConference).ToString() +
                                      " AND ((R." + pOnResColumn + " IS NOT NULL AND T.ReservationID IN (SELECT ReservationID FROM SdReservations RES (NOLOCK) WHERE RES." + pOnResColumn + "=R." + pOnResColumn + "))" +
                                      " OR (R." + pOnResColumn + " IS NULL AND T.ReservationID IN (SELECT ReservationID FROM SdReservations RES (NOLOCK) WHERE RES." + pOnResColumn + " IS NULL)))" +
                                      ") AS Accom," +
                                      "(SELECT ISNULL(SUM(T.Amount), 0)" +
                                      " FROM SdTransactions AS T (NOLOCK) INNER JOIN SdlProducts (NOLOCK) ON T.ProductID=SdlProducts.ProductID INNER JOIN SdlProductTypes (NOLOCK) ON SdlProducts.ProductTypeID=SdlProductTypes.ProductTypeID AND T.Cancel_TransactionID IS NULL AND T.ProductID IS NOT NULL" +
                                      " AND T.DateEffective >= @DateArrival AND T.DateEffective <= @DateDepart" +
-                                     " AND SdlProductTypes.ProductTypeType = " + ((int)Enums.ProductTypeTypes.Conference).ToString() +
+                                     " AND SdlProductTypes.ProductTypeType = " + ((int)Enums.ProductTypeTypes.IsConference).ToString() +
                                      " AND ((R." + pOnResColumn + " IS NOT NULL AND T.ReservationID IN (SELECT ReservationID FROM SdReservations RES (NOLOCK) WHERE RES." + pOnResColumn + "=R." + pOnResColumn + "))" +
                                      " OR (R." + pOnResColumn + " IS NULL AND T.ReservationID IN (SELECT ReservationID FROM SdReservations RES (NOLOCK) WHERE RES." + pOnResColumn + " IS NULL)))" +
                                      ") AS Other," +
@@ -2382,11 +2382,11 @@ namespace BelraBex {
                     using (SqlConnection conn = SBase.Utils.newConnection()) {
                         sql = "SELECT R.ReservationID,R.ProductID,R.DateArrival,R.DateDepart,(ISNULL(C.Firstname, '') + ' ' + ISNULL(C.Lastname, '')),(SELECT Name FROM SdAccounts WHERE AccountID = R.Other_AccountID)";
                         sql += " ,(SELECT ISNULL(SUM(T.Amount), 0)" +
-                               " FROM SdTransactions AS T (NOLOCK) INNER JOIN SdlProducts (NOLOCK) ON T.ProductID=SdlProducts.ProductID INNER JOIN SdlProductTypes (NOLOCK) ON SdlProducts.ProductTypeID=SdlProductTypes.ProductTypeID AND SdlProductTypes.ProductTypeType <> " + ((int)Enums.ProductTypeTypes.Conference).ToString() +
+                               " FROM SdTransactions AS T (NOLOCK) INNER JOIN SdlProducts (NOLOCK) ON T.ProductID=SdlProducts.ProductID INNER JOIN SdlProductTypes (NOLOCK) ON SdlProducts.ProductTypeID=SdlProductTypes.ProductTypeID AND SdlProductTypes.ProductTypeType <> " + ((int)Enums.ProductTypeTypes.IsConference).ToString() +
                                " AND T.Cancel_TransactionID IS NULL AND T.ProductID IS NOT NULL" +
                                " AND T.DateEffective >= @DateArrival AND T.DateEffective <= @DateDepart AND T.ReservationID=R.ReservationID)";
                         sql += " ,(SELECT ISNULL(SUM(T.Amount), 0)" +
-                               " FROM SdTransactions AS T (NOLOCK) INNER JOIN SdlProducts (NOLOCK) ON T.ProductID=SdlProducts.ProductID INNER JOIN SdlProductTypes (NOLOCK) ON SdlProducts.ProductTypeID=SdlProductTypes.ProductTypeID AND SdlProductTypes.ProductTypeType = " + ((int)Enums.ProductTypeTypes.Conference).ToString() +
+                               " FROM SdTransactions AS T (NOLOCK) INNER JOIN SdlProducts (NOLOCK) ON T.ProductID=SdlProducts.ProductID INNER JOIN SdlProductTypes (NOLOCK) ON SdlProducts.ProductTypeID=SdlProductTypes.ProductTypeID AND SdlProductTypes.ProductTypeType = " + ((int)Enums.ProductTypeTypes.IsConference).ToString() +
                                " AND T.Cancel_TransactionID IS NULL AND T.ProductID IS NOT NULL" +
                                " AND T.DateEffective >= @DateArrival AND T.DateEffective <= @DateDepart AND T.ReservationID=R.ReservationID)";
                         sql += " FROM SdReservations R INNER JOIN SdContacts C ON C.ContactID = R.ContactID WHERE " + getResWhereStr("R") +
@@ -2786,7 +2786,7 @@ namespace BelraBex {
                 string where = " SdReservations.IsActive= " + SBase.Utils.SQLBoolean(true) +
                                " AND SdReservations.NoShow= " + SBase.Utils.SQLBoolean(false) +
                                " AND SdReservations.TempStorage=" + SBase.Utils.SQLBoolean(false) +
-                               " AND (SELECT PT.ProductTypeType FROM SdlProductTypes PT WHERE PT.ProductTypeID = (SELECT P.ProductTypeID FROM SdlProducts P WHERE P.ProductID = SdReservations.ProductID))=" + ((int)Enums.ProductTypeTypes.Room).ToString() +
+                               " AND (SELECT PT.ProductTypeType FROM SdlProductTypes PT WHERE PT.ProductTypeID = (SELECT P.ProductTypeID FROM SdlProducts P WHERE P.ProductID = SdReservations.ProductID))=" + ((int)Enums.ProductTypeTypes.IsAccommodation).ToString() +
                                " AND SdReservations.ReservationStatusID<>" + ((int)Enums.ReservationStatus.Blocked).ToString();
                 sql = "SELECT (SELECT COUNT(ReservationID) FROM SdReservations WHERE " + where + " AND SdReservations.DateArrival >= @StartDate" +
                                                                                                  " AND SdReservations.DateArrival <  @EndDate) AS First" +

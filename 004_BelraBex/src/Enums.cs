@@ -5,7 +5,7 @@ using System.Runtime.Serialization;
 namespace BelraBex
 {
     [Serializable]
-    public class Enums
+    public partial class Enums
     {
         public Enums()
         {
@@ -911,7 +911,8 @@ namespace BelraBex
             Second,
             Third,
             Forth,
-            Last
+            Last,
+            None
         }
 
         /// <summary>
@@ -984,7 +985,7 @@ namespace BelraBex
             Tenth = 10
         }
 
-        public enum GarletorDBName
+        public enum SdlDBName
         {
             MSSQL,
             Access,
@@ -1270,6 +1271,89 @@ namespace BelraBex
             Demo = 2,
             Debug = 3,
             Live = 4
+        }
+
+        /// <summary>
+        /// How a kind of invoice line (conference, accommodation, extras, payments) is summarised:
+        /// the Conf/Accom/NonAccom/PayExp SummariseBy settings of ConfInvoiceSetupClass. A
+        /// negative value summarises by package, as BookmarkClass tests it.
+        /// </summary>
+        public enum InvoiceSummariseConsts
+        {
+            SummariseByPackage = -1,
+            NoSummary = 0,
+            Detailed = 1,
+            DescriptionOnly = 2,
+            PeriodOnly = 3,
+            Total = 4,
+            CustomText = 5
+        }
+
+        /// <summary>
+        /// The text an invoice line shows (the DisplayInvoiceLineAs settings of
+        /// ConfInvoiceSetupClass); Original keeps the transaction's own text.
+        /// </summary>
+        public enum InvoiceLineTextConsts
+        {
+            Original = 0,
+            Detailed = 1,
+            ProdType = 2,
+            PayType = 3,
+            CustomText = 4
+        }
+
+        /// <summary>
+        /// Numbers of the Word invoice templates (SdlVenueInfo.WordInvoiceTemplate, 1 to 6).
+        /// Template 2 is the one laid out with the new invoice display.
+        /// </summary>
+        public enum WordInvoiceTemplateConstants
+        {
+            HotelBoutiqueSysarel = 2
+        }
+
+        /// <summary>
+        /// Kinds of the specials a venue offers on its booking channels (SpecialID of the web
+        /// service's SdChannelVenueSpecials). A package is special 18, the one that carries a rate
+        /// name; the meal plan changes follow it.
+        /// </summary>
+        public enum SpecialID
+        {
+            Package = 18,
+            MealPlanModPrice = 19,
+            MealPlanModPercentage = 20
+        }
+
+        /// <summary>
+        /// Cash-up postings that the accounting mapping stores under an ExpenseTypeID of their own.
+        /// No expense type of ExpenseTypeConsts stands for them, so they take codes above that range.
+        /// </summary>
+        public enum PastelExpenseMapping
+        {
+            OpeningBalance = 101,
+            CashMismatch = 102,
+            ChangeIssued = 103,
+            CashBack = 104,
+            CashPickup = 105
+        }
+
+        /// <summary>
+        /// The "LineType" of an accounting invoice line: 1 is a plain (non-inventory) item, as the
+        /// other exports write it.
+        /// </summary>
+        public enum PastelAccountingLineType
+        {
+            Item = 1
+        }
+
+        /// <summary>
+        /// Image indexes of the product tree. An index of 0 (none set) and the old beverage index 2
+        /// are moved to these.
+        /// </summary>
+        public enum ImageIndex
+        {
+            Folder = 1,
+            StandardProduct = 3,
+            Beverage = 4
         }
     }
 }

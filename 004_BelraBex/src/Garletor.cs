@@ -13,7 +13,7 @@ using System.Windows.Forms;
 
 namespace BelraBex
 {
-    public class GarletorImage
+    public class SdlImage
     {
         private int mImageID = -1;
         private Bitmap mImage = null;
@@ -55,12 +55,12 @@ namespace BelraBex
 
         public bool IsMain { get; set; }
 
-        public GarletorImage()
+        public SdlImage()
         {
             Initialise();
         }
 
-        public GarletorImage(int pImgID)
+        public SdlImage(int pImgID)
         {
             if (pImgID > 0)
                 Load(pImgID);
@@ -152,7 +152,7 @@ namespace BelraBex
         /// supplied image is inserted. Any failure rolls back to the previous gallery and returns
         /// false. Errors are logged, not thrown.
         /// </summary>
-        public static bool SaveGalleryImages(List<GarletorImage> pImages)
+        public static bool SaveGalleryImages(List<SdlImage> pImages)
         {
             try
             {
@@ -212,18 +212,18 @@ namespace BelraBex
         }
 
 
-        public static GarletorImage Map(LANREVO.GarletorImage.ImageStruct pImage)
+        public static SdlImage Map(LANREVO.SdlImage.ImageStruct pImage)
         {
             // Mapped images are always flagged as gallery images. The source Tag2ID goes to
             // BDCTagID and TagID goes to ImageID.
-            return new GarletorImage() { Image = pImage.Image, BDCTagID = pImage.Tag2ID, ImageID = pImage.TagID, IsMain = pImage.IsMain,IsGalleryImage = true};
+            return new SdlImage() { Image = pImage.Image, BDCTagID = pImage.Tag2ID, ImageID = pImage.TagID, IsMain = pImage.IsMain,IsGalleryImage = true};
         }
 
-        public static List<GarletorImage> LoadGalleryImages()
+        public static List<SdlImage> LoadGalleryImages()
         {
             SqlDataReader r;
             SqlConnection conn = Utils.newConnection();
-            List<GarletorImage> result = new List<GarletorImage>();
+            List<SdlImage> result = new List<SdlImage>();
             try
             {
                 // NOLOCK lets this read run alongside SaveGalleryImages, but it can see
@@ -234,7 +234,7 @@ namespace BelraBex
                 r = login.ExecuteReader();
                 while (r.Read())
                 {
-                    GarletorImage i = new GarletorImage();
+                    SdlImage i = new SdlImage();
 
                     i.ImageID = Utils.SQLGetId(r, 0);
 
@@ -338,7 +338,7 @@ namespace BelraBex
             // returns null, because Load leaves Image null.
             if (pImgID <= 0) return null;
 
-            GarletorImage image = new GarletorImage();
+            SdlImage image = new SdlImage();
             image.Load(pImgID);
             return image.Image;
 
@@ -357,20 +357,20 @@ namespace BelraBex
         }
     }
 
-    public class GarletorLookupElement
+    public class SdlLookupElement
     {
         private string mName;
         private int mID;
         private bool mIsActive;
 
-        public GarletorLookupElement(int ID, string Name, bool IsActive = false)
+        public SdlLookupElement(int ID, string Name, bool IsActive = false)
         {
             mName = Name;
             mID = ID;
             mIsActive = IsActive;
         }
 
-        public GarletorLookupElement()
+        public SdlLookupElement()
         {
 
         }
@@ -406,20 +406,20 @@ namespace BelraBex
 
     }
 
-    public class GarletorLookupList
+    public class SdlLookupList
     {
-        private List<GarletorLookupElement> mList;
+        private List<SdlLookupElement> mList;
         private string mTableName;
         private string mIDColumn;
         private string mNameColumn;
         private string mOrderClause;
         private string mWhereClause;
 
-        public GarletorLookupList()
+        public SdlLookupList()
         {
         }
 
-        public GarletorLookupList(string tableName, string idColumn, string nameColumn, string whereClause, string orderClause)
+        public SdlLookupList(string tableName, string idColumn, string nameColumn, string whereClause, string orderClause)
         {
             mTableName = tableName;
             mIDColumn = idColumn;
@@ -431,14 +431,14 @@ namespace BelraBex
 
         public bool initialize(Type listType)
         {
-            mList = new List<GarletorLookupElement>();
+            mList = new List<SdlLookupElement>();
             return true;
         }
 
         public void insertTopValue(ComboBox cb, int ID, string name, bool IsActive)
         {
-            GarletorLookupElement element = new GarletorLookupElement(ID, name, IsActive);
-            // Contains uses reference equality here, since GarletorLookupElement does not override
+            SdlLookupElement element = new SdlLookupElement(ID, name, IsActive);
+            // Contains uses reference equality here, since SdlLookupElement does not override
             // Equals. A freshly created element never matches, so this check never stops a
             // duplicate insert.
             if (mList.Contains(element)) return;
@@ -448,7 +448,7 @@ namespace BelraBex
 
         /// <summary>
         /// The ComboBox binds "val" as its value and "name" as its text. These strings must match
-        /// the property names on GarletorLookupElement.
+        /// the property names on SdlLookupElement.
         /// </summary>
         private void dataBind(ComboBox cb)
         {
@@ -458,7 +458,7 @@ namespace BelraBex
             cb.DataBindings.Clear();
         }
 
-        public List<GarletorLookupElement> list
+        public List<SdlLookupElement> list
         {
             get { return mList; }
             set { mList = value; }
@@ -470,11 +470,11 @@ namespace BelraBex
             string pconString;
             SqlDataReader linesDR;
             SqlConnection cidConn = Utils.newConnection();
-            initialize(typeof(GarletorLookupElement));
-            // Only GarletorTitles is read with an IsActive column; every other table gets IsActive
+            initialize(typeof(SdlLookupElement));
+            // Only SdlTitles is read with an IsActive column; every other table gets IsActive
             // false. The where and order clauses are passed in as complete SQL text, including
             // their keywords.
-            if (mTableName == "GarletorTitles")
+            if (mTableName == "SdlTitles")
                 pconString = "SELECT " + mIDColumn + "," + mNameColumn + ", IsActive FROM " + mTableName + " " + mWhereClause + " " + mOrderClause;
             else
                 pconString = "SELECT " + mIDColumn + "," + mNameColumn + " FROM " + mTableName + " " + mWhereClause + " " + mOrderClause;
@@ -485,10 +485,10 @@ namespace BelraBex
 
             while (linesDR.Read())
             {
-                if (mTableName == "GarletorTitles")
-                    mList.Add(new GarletorLookupElement(linesDR.GetInt32(0), linesDR.GetString(1), linesDR.GetBoolean(2)));
+                if (mTableName == "SdlTitles")
+                    mList.Add(new SdlLookupElement(linesDR.GetInt32(0), linesDR.GetString(1), linesDR.GetBoolean(2)));
                 else
-                    mList.Add(new GarletorLookupElement(linesDR.GetInt32(0), linesDR.GetString(1), false));
+                    mList.Add(new SdlLookupElement(linesDR.GetInt32(0), linesDR.GetString(1), false));
             }
 
             linesDR.Close(); cidConn.Close();
@@ -881,12 +881,12 @@ namespace BelraBex
                     VC.mName = DReader.GetString(4);
                     VC.mDataType = DReader.GetString(5);
 
-                    // Only the first column by column_id is marked as a key: KeyIdentity if it is
-                    // an identity column, otherwise Key. Every later column is Data.
+                    // Only the first column by column_id is marked as a key: AutoInc if it is
+                    // an identity column, otherwise Sequence. Every later column is Data.
                     if (isFirst == true)
                     {
                         isFirst = false;
-                        VC.mKeyType = (DReader.GetBoolean(6) == true ? BelraBex.Enums.KeyType.KeyIdentity : BelraBex.Enums.KeyType.Key);
+                        VC.mKeyType = (DReader.GetBoolean(6) == true ? BelraBex.Enums.KeyType.AutoInc : BelraBex.Enums.KeyType.Sequence);
                     }
                     else
                         VC.mKeyType = Enums.KeyType.Data;

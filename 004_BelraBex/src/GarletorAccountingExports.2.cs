@@ -9,7 +9,7 @@ using Utils = SBase.Utils;
 
 namespace BelraBex
 {
-    public partial class GarletorAccountingExports
+    public partial class SdlAccountingExports
     {
         /// <summary>
         /// Loads every GL-to-item mapping and then appends a catch-all "Undefined" entry for the

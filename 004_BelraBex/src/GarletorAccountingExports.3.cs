@@ -9,16 +9,13 @@ using System.Net;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SBase;
-using GarletorSharedClasses;
 
 #endregion
 
 namespace BelraBex
 {
-    public partial class GarletorAccountingExports
+    public partial class SdlAccountingExports
     {
-        static bool mIsPost { get; set; }
-        static bool mRePost { get; set; }
 
         /// <summary>
         /// Looks up the remote ID mapped to the venue's supplier tax type. It returns 0 when there
@@ -81,8 +78,8 @@ namespace BelraBex
         /// Shorthand for the non-tax overload that writes the remote ID into Pastel_InternalID.
         /// </summary>
         static bool addLink(int pPastel_InternalID, int pTaxID, int pInvoiceID, int pAccountID, int pContactID,
-            int pReservationID, int pTransactionID, string pGLAccount, string pOrderNumber, int pLink_TransactionID,
-            Guid pInternalGuid, int pPost_InvoiceID,string pInternalCode="")
+            int pReservationID, int pTransactionID, string pGLAccount, string pOrderNumber, int pLink_TransactionID = -1,
+            Guid pInternalGuid = default(Guid), int pPost_InvoiceID = -1, string pInternalCode="")
         {
             return addLink(false, "Pastel_InternalID", pPastel_InternalID, pTaxID, pInvoiceID, pAccountID, pContactID,
                 pReservationID, pTransactionID,

@@ -10,7 +10,7 @@ using System.Linq;
 
 namespace BelraBex
 {
-    public partial class GarletorAccountingExports
+    public partial class SdlAccountingExports
     {
         /// <summary>
         /// Posts one record to the active accounting back-end and returns true when it is accepted.
@@ -19,7 +19,7 @@ namespace BelraBex
         /// reply body, the error text from a failed call, or the record itself when nothing is
         /// sent. Only WebException is caught here; any other exception reaches the caller.
         /// </summary>
-        private static Boolean getWebResponse(string pRequestUrl, JObject pOriginalData, ref String pResponse, int pExportID, Boolean pCheckDuplicate = false)
+        private static Boolean getWebResponse(string pRequestUrl, JObject pOriginalData, ref String pResponse, int pExportID = 0, Boolean pCheckDuplicate = false)
         {
             // Starts true and is inverted after the catch. It ends false after a WebException and
             // true only when a reply body was read. Early returns skip the inversion and return

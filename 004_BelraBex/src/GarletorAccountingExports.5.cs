@@ -1,11 +1,11 @@
 using SBase;
-using Structs;
+using static BelraBex.Structs;
 using System;
 using System.Collections.Generic;
 
 namespace BelraBex
 {
-    public partial class GarletorAccountingExports
+    public partial class SdlAccountingExports
     {
         /// <summary>
         /// Builds the journal lines in a fixed order of passes: sales, levies, expenses, credit

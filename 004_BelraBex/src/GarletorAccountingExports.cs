@@ -10,7 +10,7 @@ using BelraBex;
 
 namespace BelraBex
 {
-    public partial class GarletorAccountingExports
+    public partial class SdlAccountingExports
     {
         #region Items methods
 
@@ -64,7 +64,7 @@ namespace BelraBex
                 reader.Close();
                 conn.Close();
                 //POST
-                if (GarletorCache.ActiveVenue.AccountingSystem == (int)Enums.AccountingSystemType.Xero)
+                if (GarletorCache.ActiveVenue.AccountingSystem == (int)AccountingSystems.Xero)
                 {
                     foreach (JObject obj2 in objList)
                         pObjList.Add(obj2);
@@ -178,7 +178,7 @@ namespace BelraBex
                 reader.Close();
                 conn.Close();
                 //POST
-                if (GarletorCache.ActiveVenue.AccountingSystem == (int)Enums.AccountingSystemType.Xero)
+                if (GarletorCache.ActiveVenue.AccountingSystem == (int)AccountingSystems.Xero)
                 {
                     foreach (JObject item in objList)
                         pObjList.Add(item);
@@ -339,7 +339,7 @@ namespace BelraBex
         {
             SqlTransaction trans = null;
             SqlConnection conn = Utils.newConnection();
-            if (GarletorCache.ActiveVenue.AccountingSystem != (int)Enums.AccountingSystemType.PastelPartner)
+            if (GarletorCache.ActiveVenue.AccountingSystem != (int)AccountingSystems.PastelPartner)
             {
                 try
                 {
@@ -380,7 +380,7 @@ namespace BelraBex
                 mRePost = pExportID > 1 && Utils.CountRows("GarletorAccountingExports", "WHERE DateExported IS NOT NULL AND AccountingExportID=" + pExportID) > 0;
                 // For Pastel Partner a repost does nothing and reports success, because no debtors
                 // or invoices are sent again.
-                if (mRePost && GarletorCache.ActiveVenue.AccountingSystem == (int)Enums.AccountingSystemType.PastelPartner)
+                if (mRePost && GarletorCache.ActiveVenue.AccountingSystem == (int)AccountingSystems.PastelPartner)
                     return true;
                 List<JObject> objList = new List<JObject>();
                 List<JObject> objList2 = new List<JObject>();
@@ -467,7 +467,7 @@ namespace BelraBex
 
             // When the venue has no guest customer category yet, one is created first and its ID
             // is saved on the venue. Xero skips this step.
-            if ((GarletorCache.ActiveVenue.PastelCustomerCatGuest <= 0) && (GarletorCache.ActiveVenue.AccountingSystem != (int)Enums.AccountingSystemType.Xero))
+            if ((GarletorCache.ActiveVenue.PastelCustomerCatGuest <= 0) && (GarletorCache.ActiveVenue.AccountingSystem != (int)AccountingSystems.Xero))
             {
                 resp = "";
                 tmpObj = new JObject();
@@ -516,7 +516,7 @@ namespace BelraBex
 
             // This Xero object is built but never added to pObjList, so for Xero the list holds
             // only the general control customer.
-            if (GarletorCache.ActiveVenue.AccountingSystem == (int)Enums.AccountingSystemType.Xero)
+            if (GarletorCache.ActiveVenue.AccountingSystem == (int)AccountingSystems.Xero)
             {
                 tmpObj = new JObject();
                 tmpObj["GuestControl"] = true;
@@ -526,7 +526,7 @@ namespace BelraBex
                 tmpObj["Active"] = true;
             }
 
-            if (GarletorCache.ActiveVenue.AccountingSystem != (int)Enums.AccountingSystemType.Xero)
+            if (GarletorCache.ActiveVenue.AccountingSystem != (int)AccountingSystems.Xero)
             {
                 foreach (JObject obj2 in pObjList)
                 {

@@ -10,7 +10,7 @@ using System.Drawing.Imaging;
 
 namespace BelraBex
 {
-	public class GarletorAttachment
+	public class SdlAttachment
 	{
 		private string mStringData = "";
         public bool Saved { get; set; }
@@ -166,7 +166,7 @@ namespace BelraBex
 			}
 		}
 
-		public GarletorAttachment()
+		public SdlAttachment()
 		{
 			Initialise();
 		}
@@ -174,7 +174,7 @@ namespace BelraBex
 		/// <summary>
 		/// Ids of 0 or below give an empty attachment without a database call.
 		/// </summary>
-		public GarletorAttachment(int pAttachmentID)
+		public SdlAttachment(int pAttachmentID)
 		{
 			if (pAttachmentID > 0)
 			{
@@ -199,12 +199,12 @@ namespace BelraBex
 			mDateCreated = DateTime.Now;
 		}
 
-		public static List<GarletorAttachment> LoadAttachments(int pResID, int pAccountID, int pContactID)
+		public static List<SdlAttachment> LoadAttachments(int pResID, int pAccountID, int pContactID)
 		{
 			
 			List<int> attids = new List<int>();
 
-			List<GarletorAttachment> attachments = new List<GarletorAttachment>();
+			List<SdlAttachment> attachments = new List<SdlAttachment>();
 			// Only one filter applies, in order reservation, account, contact. Passing -1 for the
 			// others selects the one wanted; if all are negative the list is empty.
 			if (pResID >= 0)
@@ -234,7 +234,7 @@ namespace BelraBex
 
 				foreach (int id in attids)
 				{
-					attachments.Add(new GarletorAttachment(id));
+					attachments.Add(new SdlAttachment(id));
 				}
 			}
 			else if (pAccountID >= 0)
@@ -262,7 +262,7 @@ namespace BelraBex
 
 				foreach (int id in attids)
 				{
-					attachments.Add(new GarletorAttachment(id));
+					attachments.Add(new SdlAttachment(id));
 				}
 			}
             else if (pContactID >= 0)
@@ -290,7 +290,7 @@ namespace BelraBex
 
                 foreach (int id in attids)
                 {
-                    attachments.Add(new GarletorAttachment(id));
+                    attachments.Add(new SdlAttachment(id));
                 }
             }
 
@@ -430,7 +430,7 @@ namespace BelraBex
 							// A row whose file is missing is deleted here, and the object is reset
 							// so FileDataLength is 0. User id -2 is not above 0, so this deletion
 							// is never written to the activity log.
-							GarletorAttachment.Delete(mAttachmentID, mReservationID, mFileName, -2);
+							SdlAttachment.Delete(mAttachmentID, mReservationID, mFileName, -2);
 							// Reset after the delete so callers see an empty attachment, not the
 							// stale row values.
 							this.Initialise();
@@ -449,7 +449,7 @@ namespace BelraBex
 		/// Text data is taken as a base64 image and re-encoded as PNG before saving, replacing any
 		/// FileData already set. Bad base64 or image data throws and is logged before rethrowing.
 		/// </summary>
-		public static bool Save(GarletorAttachment pAttachment)
+		public static bool Save(SdlAttachment pAttachment)
 		{
 			try
 			{

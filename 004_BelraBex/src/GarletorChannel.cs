@@ -6,13 +6,13 @@ namespace BelraBex
     using LANREVO;
 
     /// <summary>
-    /// Local mirror of the remote service's LANREVO.GarletorChannel, holding one booking channel's
+    /// Local mirror of the remote service's LANREVO.SdlChannel, holding one booking channel's
     /// invoicing, banking, levy, commission, contact and website colour settings. Each property has
     /// a same-named counterpart on the remote type, and both Map overloads copy every one of them.
     /// A property added here and left out of either Map is silently dropped on that side of the
     /// round trip.
     /// </summary>
-    public class GarletorChannel
+    public class SdlChannel
     {
         public string ReservationText1 { get; set; }
         public string ReservationText2 { get; set; }
@@ -157,18 +157,18 @@ namespace BelraBex
         public string PayGatePassword { get; set; }
 
         /// <summary>
-        /// Builds a local channel from the remote service's object. Unqualified GarletorChannel
+        /// Builds a local channel from the remote service's object. Unqualified SdlChannel
         /// means this class, because types declared in the enclosing namespace take precedence over
         /// the LANREVO using directive. The remote type therefore has to be written with its
         /// namespace. A null pChannel throws NullReferenceException on the first property read, and
         /// nothing is checked or defaulted beforehand.
         /// </summary>
-        public static GarletorChannel Map(LANREVO.GarletorChannel pChannel)
+        public static SdlChannel Map(LANREVO.SdlChannel pChannel)
         {
             // This is a shallow field-for-field copy. Strings and values are assigned directly,
             // with no trimming, validation or range checks on percentages, IDs or colours.
             // Whatever the service sends, including null strings, arrives here unchanged.
-            GarletorChannel channel = new GarletorChannel
+            SdlChannel channel = new SdlChannel
             {
                 AdminCell = pChannel.AdminCell,
                 AdminEmail = pChannel.AdminEmail,
@@ -301,11 +301,11 @@ namespace BelraBex
         /// It must assign the same set of fields as the overload above, or a value edited locally
         /// would not survive a save and reload. A null pChannel throws NullReferenceException.
         /// </summary>
-        public static LANREVO.GarletorChannel Map(GarletorChannel pChannel)
+        public static LANREVO.SdlChannel Map(SdlChannel pChannel)
         {
             // The credential and banking fields are carried over exactly like every other field.
             // Any filtering of what gets sent has to happen before this call.
-            LANREVO.GarletorChannel channel = new LANREVO.GarletorChannel
+            LANREVO.SdlChannel channel = new LANREVO.SdlChannel
             {
                 AdminCell = pChannel.AdminCell,
                 AdminEmail = pChannel.AdminEmail,

@@ -8,7 +8,7 @@ namespace BelraBex
     /// One entry in the first list of contact labels, stored in the shared table named through
     /// GarletorCache.
     /// </summary>
-    public class GarletorContactText1
+    public class SdlContactText1
     {
         // class variables
         private Int32 mContacText1ID;
@@ -43,7 +43,7 @@ namespace BelraBex
         /// <summary>
         /// Constructor
         /// </summary>
-        public GarletorContactText1()
+        public SdlContactText1()
         {
             // -1 marks an unsaved entry; Save inserts only on exactly -1.
             mContacText1ID = -1;

@@ -10,12 +10,12 @@ namespace BelraBex
     /// <summary>
     /// Loaders and lookups for the first contact label list.
     /// </summary>
-    public class GarletorContactText1s
+    public class SdlContactText1s
     {
         /// <summary>
         /// Constructor
         /// </summary>
-        public GarletorContactText1s()
+        public SdlContactText1s()
         {
         }
         /// <summary>

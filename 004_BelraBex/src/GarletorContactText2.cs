@@ -8,7 +8,7 @@ namespace BelraBex
     /// One entry in the second list of contact labels, stored in the shared table named through
     /// GarletorCache.
     /// </summary>
-    public class GarletorContactText2
+    public class SdlContactText2
     {
         // class variables
         private Int32 mContacText2ID;
@@ -43,7 +43,7 @@ namespace BelraBex
         /// <summary>
         /// Constructor
         /// </summary>
-        public GarletorContactText2()
+        public SdlContactText2()
         {
             // -1 marks an unsaved entry; Save inserts only on exactly -1.
             mContacText2ID = -1;

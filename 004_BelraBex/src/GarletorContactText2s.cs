@@ -10,12 +10,12 @@ namespace BelraBex
     /// <summary>
     /// Loaders and lookups for the second contact label list.
     /// </summary>
-    public class GarletorContactText2s
+    public class SdlContactText2s
     {
         /// <summary>
         /// Constructor
         /// </summary>
-        public GarletorContactText2s()
+        public SdlContactText2s()
         {
         }
 

@@ -11,7 +11,7 @@ namespace BelraBex {
     /// One row of GarletorGLCodes: a general-ledger account tied to one venue and to at most one
     /// product, payment type, expense type or levy, with -1 meaning unset.
     /// </summary>
-    public class GarletorGLCode {
+    public class SdlGLCode {
 
         private int mGLCodeID;
         private string mGLAccount = "";
@@ -180,7 +180,7 @@ namespace BelraBex {
         /// Sets every id to -1, then Initialise replaces the venue with the active venue, so
         /// constructing one requires GarletorCache.ActiveVenue to be set.
         /// </summary>
-        public GarletorGLCode() : base() {
+        public SdlGLCode() : base() {
 
             mGLCodeID = -1;
             mGLAccount = "";
@@ -267,7 +267,7 @@ namespace BelraBex {
                 }
                 // loadall leaves this instance holding the last row read, so on success the object
                 // itself carries the loaded values; errors are logged and reported as false.
-                loaded = !GarletorCache.ListIsNullOrEmpty<GarletorGLCode>(loadall(sql));
+                loaded = !GarletorCache.ListIsNullOrEmpty<SdlGLCode>(loadall(sql));
 
             } catch (Exception ex) {
                 Utils.WriteLog(ex, Utils.LogType.Debug);
@@ -281,9 +281,9 @@ namespace BelraBex {
         /// this object equals the last row, or the reset state when there are none. pWhere is
         /// appended to the SQL as is and must start with WHERE or be empty.
         /// </summary>
-        public List<GarletorGLCode> loadall(string pWhere) {
+        public List<SdlGLCode> loadall(string pWhere) {
 
-            List<GarletorGLCode> theList = new List<GarletorGLCode>();
+            List<SdlGLCode> theList = new List<SdlGLCode>();
 
             Initialise();
             // Zero rather than -1 marks that a load ran, until a row overwrites it.
@@ -336,7 +336,7 @@ namespace BelraBex {
 
                                 // MemberwiseClone copies the fields, so each list entry stays
                                 // fixed while this instance goes on to the next row.
-                                theList.Add((GarletorGLCode)this.MemberwiseClone());
+                                theList.Add((SdlGLCode)this.MemberwiseClone());
                             }
                         }
                     }
@@ -623,7 +623,7 @@ namespace BelraBex {
         /// in the list are lost. Each saved item gets a new GLCodeID from the sequence, written
         /// back into the list.
         /// </summary>
-        public static void SaveAll(ref List<GarletorGLCode> pGLCodes) {
+        public static void SaveAll(ref List<SdlGLCode> pGLCodes) {
 
             string strSQL;
 

@@ -4,9 +4,9 @@ using SBase;
 
 namespace BelraBex
 {
-    public class GarletorMealCategories
+    public class SdlMealCategories
     {
-        public GarletorMealCategories()
+        public SdlMealCategories()
         {
         }
         /// <summary>

@@ -6,7 +6,7 @@ namespace BelraBex
     /// <summary>
     /// A meal category row. A category ID of -1 means it has not been saved yet.
     /// </summary>
-    public class GarletorMealCategory
+    public class SdlMealCategory
     {
         int mMealCategoryID;
         bool mIsActive;
@@ -71,7 +71,7 @@ namespace BelraBex
         #endregion
 
         #endregion
-        public GarletorMealCategory()
+        public SdlMealCategory()
         {
             this.mMealCategoryID = -1;
             this.mIsActive = true;

@@ -10,7 +10,7 @@ namespace BelraBex
     /// Receipts, and, unless suppliers are excluded for the venue, Suppliers and SupplierInvoices.
     /// One instance serves one export ID, and the cursor structs are reused for every row written.
     /// </summary>
-    public class GarletorPastelSageExport
+    public class SdlPastelSageExport
     {
         //general..
         private int mExportID;
@@ -26,7 +26,7 @@ namespace BelraBex
         GarletorContact mCustomer = new GarletorContact(-1);
         GarletorAccount mAccount = new GarletorAccount();
         #region CONSTRUCTORS
-        public GarletorPastelSageExport(int pExportID)
+        public SdlPastelSageExport(int pExportID)
         {
             mExportID = pExportID;
             // The closed date of this export sets the file name stamp and the period number

@@ -11,7 +11,7 @@ namespace BelraBex
     /// compute the first run date on or after a given date and each run after that. Every result is
     /// also checked against EndDate.
     /// </summary>
-    public class GarletorRecurrence 
+    public class SdlRecurrence 
     {
         #region Public Members
 
@@ -94,18 +94,18 @@ namespace BelraBex
         #endregion        
 
         #region Constructors
-        public GarletorRecurrence(int taskID)
+        public SdlRecurrence(int taskID)
         {
             mTaskID = taskID;
         }
 
-        public GarletorRecurrence(int taskID, int recurrenceID)
+        public SdlRecurrence(int taskID, int recurrenceID)
         {
             mTaskID = taskID;
             mRecurrenceID = recurrenceID;
         }
 
-        public GarletorRecurrence()
+        public SdlRecurrence()
         {
         }
 

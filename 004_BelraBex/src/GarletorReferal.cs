@@ -3,13 +3,12 @@ namespace BelraBex
     using System;
     using System.Data.SqlClient;
     using SBase;
-    using BaseClasses;
 
     /// <summary>
     /// One customer referral source offered at sign-up. Saving it also reloads the shared referral
     /// list.
     /// </summary>
-    public class GarletorReferal
+    public class SdlReferal
     {
         int mReferalID;
         bool mIsActive;

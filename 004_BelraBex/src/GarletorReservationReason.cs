@@ -8,7 +8,7 @@ namespace BelraBex
     /// <summary>
     /// One free-text reason for a reservation, shared by all venues.
     /// </summary>
-    public class GarletorReservationReason
+    public class SdlReservationReason
     {
         // class variables
         private Int32 mResReasonID;
@@ -43,7 +43,7 @@ namespace BelraBex
         /// <summary>
         /// Constructor
         /// </summary>
-        public GarletorReservationReason()
+        public SdlReservationReason()
         {
             // -1 marks an unsaved reason; Save inserts only on exactly -1.
             mResReasonID = -1;

@@ -10,12 +10,12 @@ namespace BelraBex
     /// <summary>
     /// Database helpers for reservation reasons, matched by their description text.
     /// </summary>
-    public class GarletorReservationReasons
+    public class SdlReservationReasons
     {
         /// <summary>
         /// Constructor
         /// </summary>
-        public GarletorReservationReasons()
+        public SdlReservationReasons()
         {
         }
 

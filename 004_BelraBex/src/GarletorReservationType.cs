@@ -9,7 +9,7 @@ namespace BelraBex
     /// One reservation type row; all rows are written with VenueID 0, so types are shared across
     /// venues.
     /// </summary>
-    public class GarletorReservationType
+    public class SdlReservationType
     {
         // class variables
         private Int32 mResTypeID;
@@ -62,7 +62,7 @@ namespace BelraBex
         /// <summary>
         /// Constructor
         /// </summary>
-        public GarletorReservationType()
+        public SdlReservationType()
         {
             // -1 marks an unsaved type; Save inserts only on exactly -1.
             mResTypeID = -1;

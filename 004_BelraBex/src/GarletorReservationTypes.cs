@@ -10,12 +10,12 @@ namespace BelraBex
     /// <summary>
     /// Database loaders for reservation types.
     /// </summary>
-    public class GarletorReservationTypes
+    public class SdlReservationTypes
     {
         /// <summary>
         /// Constructor
         /// </summary>
-        public GarletorReservationTypes()
+        public SdlReservationTypes()
         {
         }
         /// <summary>

@@ -8,7 +8,7 @@ using System.Collections;
 
 namespace BelraBex
 {
-    public class GarletorRestaurant
+    public class SdlRestaurant
     {
         private bool mOffersBreakfast = false;
         private bool mOffersDinner = false;
@@ -126,7 +126,7 @@ namespace BelraBex
         private String mSunHoursFrom = "";
         private String mSunHoursTo = "";
 
-        public GarletorRestaurant()
+        public SdlRestaurant()
         {
             Load();
         }
@@ -290,9 +290,9 @@ namespace BelraBex
             return lSuccess;
         }
 
-        public static GarletorRestaurant Map(LANREVO.GarletorRestaurant pRestaurant)
+        public static SdlRestaurant Map(LANREVO.SdlRestaurant pRestaurant)
         {
-            GarletorRestaurant lRestaurant = new GarletorRestaurant 
+            SdlRestaurant lRestaurant = new SdlRestaurant 
             { 
                 FriHoursFrom = pRestaurant.FriHoursFrom,
                 FriHoursTo = pRestaurant.FriHoursTo,
@@ -325,9 +325,9 @@ namespace BelraBex
             return lRestaurant;
         }
 
-        public static LANREVO.GarletorRestaurant Map(GarletorRestaurant pRestaurant,int pVenueID)
+        public static LANREVO.SdlRestaurant Map(SdlRestaurant pRestaurant,int pVenueID)
         {
-            LANREVO.GarletorRestaurant lRestaurant = new LANREVO.GarletorRestaurant
+            LANREVO.SdlRestaurant lRestaurant = new LANREVO.SdlRestaurant
             {
                 FriHoursFrom = pRestaurant.FriHoursFrom,
                 FriHoursTo = pRestaurant.FriHoursTo,
@@ -361,9 +361,9 @@ namespace BelraBex
             return lRestaurant;
         }
 
-        public static GarletorRestaurant GetVenueRestaurant(int pVenueID,int pChannelPropertyID)
+        public static SdlRestaurant GetVenueRestaurant(int pVenueID,int pChannelPropertyID)
         {
-            LANREVO.GarletorRestaurant lRestaurant = null;
+            LANREVO.SdlRestaurant lRestaurant = null;
             byte[] lRestaurantString = null;
             if (GarletorCache.PMS2WEB.GetVenueRestaurant1(pVenueID, pChannelPropertyID, out lRestaurantString))
             {
@@ -372,15 +372,15 @@ namespace BelraBex
                     System.Runtime.Serialization.Formatters.Binary.BinaryFormatter binaryFormatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
                     binaryFormatter.Binder = new RestaurantBinder();
 
-                    lRestaurant = (LANREVO.GarletorRestaurant)binaryFormatter.Deserialize(memStream);
+                    lRestaurant = (LANREVO.SdlRestaurant)binaryFormatter.Deserialize(memStream);
                 }
 
                 if (lRestaurant != null)
                 {
-                    return GarletorRestaurant.Map(lRestaurant);
+                    return SdlRestaurant.Map(lRestaurant);
                 }
             }
-            return new GarletorRestaurant();
+            return new SdlRestaurant();
         }
 
         private sealed class RestaurantBinder : System.Runtime.Serialization.SerializationBinder
@@ -415,9 +415,9 @@ namespace BelraBex
                         }
                     }
                 }
-                if (pType.Assembly == typeof(LANREVO.GarletorRestaurant).Assembly)
+                if (pType.Assembly == typeof(LANREVO.SdlRestaurant).Assembly)
                 {
-                    return pType.Namespace == typeof(LANREVO.GarletorRestaurant).Namespace;
+                    return pType.Namespace == typeof(LANREVO.SdlRestaurant).Namespace;
                 }
                 if (pType.Assembly != typeof(object).Assembly)
                 {

@@ -12,7 +12,7 @@ namespace BelraBex
     /// parallel slots and not an array. Each Map copies them individually, so adding a fifth slot
     /// means touching both the properties and both Map methods.
     /// </summary>
-    public class GarletorVenueChannel
+    public class SdlVenueChannel
     {
         /// <summary>
         /// Value type holding one per-rate row. Because it is a struct, items read out of Rates are
@@ -50,7 +50,7 @@ namespace BelraBex
             /// in parameter type, and the call sites in the outer Map methods depend on that type
             /// to pick the direction.
             /// </summary>
-            public static LANREVO.VenueChannelRatesStruct Map(GarletorVenueChannel.VenueChannelRatesStruct pVenueChannelRatesStruct)
+            public static LANREVO.VenueChannelRatesStruct Map(SdlVenueChannel.VenueChannelRatesStruct pVenueChannelRatesStruct)
             {
                 LANREVO.VenueChannelRatesStruct structChannel = new LANREVO.VenueChannelRatesStruct()
                 {
@@ -119,9 +119,9 @@ namespace BelraBex
         /// copied first in the initializer, and the Rates list is rebuilt element by element
         /// afterwards. A null pVenueChannel throws NullReferenceException.
         /// </summary>
-        public static GarletorVenueChannel Map(LANREVO.GarletorVenueChannel pVenueChannel)
+        public static SdlVenueChannel Map(LANREVO.SdlVenueChannel pVenueChannel)
         {
-            GarletorVenueChannel channel = new GarletorVenueChannel
+            SdlVenueChannel channel = new SdlVenueChannel
             {
                 AcceptedContract = pVenueChannel.AcceptedContract,
                 ChannelID = pVenueChannel.ChannelID,
@@ -185,9 +185,9 @@ namespace BelraBex
         /// fields and rebuild Rates in the same way as the overload above, so that a round trip
         /// keeps every rate row.
         /// </summary>
-        public static LANREVO.GarletorVenueChannel Map(GarletorVenueChannel pVenueChannel)
+        public static LANREVO.SdlVenueChannel Map(SdlVenueChannel pVenueChannel)
         {
-            LANREVO.GarletorVenueChannel channel = new LANREVO.GarletorVenueChannel
+            LANREVO.SdlVenueChannel channel = new LANREVO.SdlVenueChannel
             {
                 AcceptedContract = pVenueChannel.AcceptedContract,
                 ChannelID = pVenueChannel.ChannelID,

@@ -5,9 +5,8 @@ using System.Drawing;
 using System.Net;
 using System.Text;
 using SBase;
-using BelraBex.CRS;
 namespace BelraBex {
-	public partial class GarletorVenueInfo {
+	public partial class SdlVenueInfo {
 
 		/// <summary>
 		/// Loads one venue row into this object's fields. Returns false when the ID is below 1 or

@@ -7,7 +7,7 @@ using Zapper;
 
 namespace BelraBex {
 
-    public partial class GarletorVenueInfo {
+    public partial class SdlVenueInfo {
 
         private bool doSave(int venueID, bool isNew)
         {

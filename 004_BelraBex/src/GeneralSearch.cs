@@ -5,7 +5,7 @@ using System.Linq;
 
 using SBase;
 
-using Structs;
+using static BelraBex.Structs;
 
 namespace BelraBex
 {
@@ -242,7 +242,7 @@ namespace BelraBex
 			+ " INNER JOIN SdContacts AS C ON R.ContactID=C.ContactID "
 			+ " LEFT OUTER JOIN SdlTitles AS T ON T.TitleID=C.TitleID"
 			+ " WHERE R.VenueID=" + SdlCache.ActiveVenue.VenueID.ToString()
-			+ " AND ReservationStatusID != " + ((int)ReservationStatus.Void).ToString()
+			+ " AND ReservationStatusID != " + ((int)Enums.ReservationStatus.Void).ToString()
 			+ " AND R.IsConfRoom = " + Utils.SQLBoolean(false);
 
             if (this.mIsSearchByID)

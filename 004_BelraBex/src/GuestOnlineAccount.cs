@@ -1,6 +1,5 @@
 using System;
 using System.Data.SqlClient;
-using Base;
 using SBase;
 
 namespace BelraBex
@@ -35,15 +34,15 @@ namespace BelraBex
 
         private GuestOnlineAccount() { }       
 
-        public static bool SendSMS(Base.SdlSMSService.SMSMessage pMessage, int pActiveUserID, string pName, string pNumber)
+        public static bool SendSMS(LANREVO.SMSService.SMSMessage pMessage, int pActiveUserID, string pName, string pNumber)
         {
             // remove excess spaces from cell numbers
             for (int i = 0; i < pMessage.Recipient.Length; i++)
             {
                 pMessage.Recipient[i].Mobile = pMessage.Recipient[i].Mobile.Replace(" ", "");
             }
-            Base.SdlSMSService.NuxSMSWebService lSMSService = new Base.SdlSMSService.NuxSMSWebService();
-            Base.SdlSMSService.SMSMessageResult[] lResult = lSMSService.SendSMS(pMessage).ResultList;
+            LANREVO.SMSService.NuxSMSWebService lSMSService = new LANREVO.SMSService.NuxSMSWebService();
+            LANREVO.SMSService.SMSMessageResult[] lResult = lSMSService.SendSMS(pMessage).ResultList;
             if (lResult[0].OK)
             {
                 SHD.SdlSMS.Save(pMessage.Data, pActiveUserID, pName, pNumber);
@@ -81,7 +80,7 @@ namespace BelraBex
                     return false;
                 }
 
-                Base.SdlSMSService.SMSMessage lSMSMessage = new Base.SdlSMSService.SMSMessage()
+                LANREVO.SMSService.SMSMessage lSMSMessage = new LANREVO.SMSService.SMSMessage()
                 {
                     CustomerID = "SMS_CUSTOMER_ID",
                     SenderEMail = "sms-sender@mail.example",
@@ -100,14 +99,14 @@ namespace BelraBex
                 };
                 lSMSMessage.ToSendDate.Add(new TimeSpan(0));
 
-                Base.SdlSMSService.SMSRecipient lSMSRecipient = new Base.SdlSMSService.SMSRecipient()
+                LANREVO.SMSService.SMSRecipient lSMSRecipient = new LANREVO.SMSService.SMSRecipient()
                 {
                     Name = "",
                     Mobile = pGuestStruct.Cell.Replace(" ",""),
                     Seq_No = 1
                 };
 
-                Base.SdlSMSService.SMSRecipient[] Recipients = { lSMSRecipient };
+                LANREVO.SMSService.SMSRecipient[] Recipients = { lSMSRecipient };
                 lSMSMessage.Recipient = Recipients;
                 lSMSMessage.Data = lVenueActivationText + "\n" + lWebLink;
                 SdlContact lContact = SdlContact.getContact(pGuestStruct.ContactID);

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
-using Enums;
+using static BelraBex.Enums;
 using SBase;
 
 namespace BelraBex
@@ -63,7 +63,7 @@ namespace BelraBex
                 return pAmountPrice;
 
             objAccount = new SdlAccount(accountID);
-            if(objAccount.accountTypeID != (int)Enums.AccountType.Staff)
+            if(objAccount.accountTypeID != (int)Enums.AccountTypeConsts.Staff)
                 return pAmountPrice;
 
             if(!objAccount.StaffPosAccount.IsActive)

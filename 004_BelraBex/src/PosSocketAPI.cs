@@ -570,7 +570,7 @@ namespace BelraBex
                         // table totals zero. Levies are included here even though they are never
                         // sent.
                         TransLst.ForEach(t => pBalance += t.Amount);
-                        if (!SBase.SdlCache.IsZero(pBalance))
+                        if (!SdlCache.IsZero(pBalance))
                         {
                             pErrMessage = tableIDName + " - Casual Sale Balances must be Zero!";
                             mSocketClient.WriteLog(pErrMessage);
@@ -614,7 +614,7 @@ namespace BelraBex
                     else if (T.ExpenseTypeID > 0)
                     {
                         // Expense 
-                        bool isTip = T.ExpenseTypeID == (int)Enums.eventExpenseTypes.POSTipPayment;
+                        bool isTip = T.ExpenseTypeID == (int)Enums.ExpenseTypes.Tips;
                         string expName = SdlCache.ExpenseTypes.First(e => e.ExpenseTypeID == T.ExpenseTypeID).Name;
 
                         var e = new SocketDataConverter.SocketTranDetails()

@@ -8,7 +8,6 @@ namespace BelraBex
     using System.Windows.Forms;
     using System.Data;
     using LanteLio;
-    using BaseClasses;
 
     /// <summary>
     /// Static helpers that write supplier purchase-order lines to GarletorPurchaseOrderDetail. Each

@@ -198,14 +198,14 @@ namespace BelraBex
         {
             if (string.IsNullOrEmpty(Name))
             {
-                response.MessageText = SBase.GarletorResources.getValue("strErrSpecName");
+                response.MessageText = SBase.SdlResources.getValue("strErrSpecName");
                 response.Result = false;
                 return false;
             }
 
             if (string.IsNullOrEmpty(Description))
             {
-                response.MessageText = SBase.GarletorResources.getValue("strErrSpecDesc");
+                response.MessageText = SBase.SdlResources.getValue("strErrSpecDesc");
                 response.Result = false;
                 return false;
             }

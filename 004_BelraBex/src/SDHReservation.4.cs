@@ -597,7 +597,7 @@ namespace BelraBex
                 // since the fallback below is an else branch and is not reached.
                 if (pRes.PaymentContactID > 0)
                 {
-                    Structs.AccountContactDetails[] contactDetails = SdlAccount.GetContactDetails(pDocVariables.AccountID);
+                    List<Structs.AccountContactDetails> contactDetails = SdlAccount.GetContactDetails(pDocVariables.AccountID);
 
                     foreach (Structs.AccountContactDetails d in contactDetails)
                     {

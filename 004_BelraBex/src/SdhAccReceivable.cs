@@ -530,7 +530,7 @@ namespace BelraBex
             {
                 // Only debtor accounts whose type value is at least Corporates are listed. The
                 // lower account types are excluded by number.
-                string SQLString = "SELECT AccountID,Name FROM " + SdlCache.GetSharedTableName("SdAccounts") + " WHERE AccountTypeID>=" + (int)Enums.AccountType.Corporates + " AND IsDebtor=" + SBase.Utils.SQLBoolean(true);
+                string SQLString = "SELECT AccountID,Name FROM " + SdlCache.GetSharedTableName("SdAccounts") + " WHERE AccountTypeID>=" + (int)Enums.AccountType.CorporateCompany + " AND IsDebtor=" + SBase.Utils.SQLBoolean(true);
                 Connection.Open();
                 SqlCommand Command = new SqlCommand(SQLString, Connection);
                 Reader = Command.ExecuteReader();

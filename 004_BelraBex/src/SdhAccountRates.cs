@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using SBase;
-using Structs;
+using static BelraBex.Structs;
 using LANREVO;
 using System.Data.SqlClient;
 
@@ -544,7 +544,7 @@ namespace BelraBex
                       " FROM SdAccounts A " +
                       " LEFT JOIN SdlAgentRates AR ON AR.AccountID=A.AccountID AND AR.RateNameID=@RateNameID" +
                       " WHERE IsActive=" + SBase.Utils.SQLBoolean(true) +
-                      " AND AccountTypeID >= " + ((int)RootAccountType.Agent).ToString() +
+                      " AND AccountTypeID >= " + ((int)Enums.AccountTypeConsts.TravelAgent).ToString() +
                       " ORDER BY A.Name";
 
                 using (SqlConnection lConn = SBase.Utils.newConnection())

@@ -162,7 +162,7 @@ namespace BelraBex
                                                  Utils.SQLSetIdStr(mVenueID) + "," +
                                                  "@PaymentDate" + "," +
                                                  Utils.SQLSetIdStr(mTransactionID) + "," +
-                                                 ((int)Enums.SdhPaymentTypesEnum.VCS).ToString() + "," +
+                                                 ((int)Enums.PaymentTypeConsts.VCSPayment).ToString() + "," +
                                                  mAmount.ToString("0.00") +
                                                  ")", loConn);
 
@@ -202,7 +202,7 @@ namespace BelraBex
             {
                 SqlCommand oCmd = new SqlCommand("UPDATE SdBankPayments " +
                                                  " SET PaymentTypeID=" +
-                                                 ((int)Enums.SdhPaymentTypesEnum.VCS).ToString() +
+                                                 ((int)Enums.PaymentTypeConsts.VCSPayment).ToString() +
                                                  ",Payment_TransactionID=" +
                                                  Utils.SQLSetIdStr(pTransactionID) +
                                                  " WHERE BankPaymentID=" + pBankpaymentID.ToString(), loConn);

@@ -32,7 +32,7 @@ namespace BelraBex
                 SdhTransaction Trans = new SdhTransaction(Enums.TransactionTypes.Expense);
                 Trans.Load(comm.mTransactionID);
 
-                List<TaxInfo> ExpenseTaxInfos = SdhTaxes.GetExpenseTaxInfos((int)TransactionType.Expense);
+                List<TaxInfo> ExpenseTaxInfos = SdhTaxes.GetExpenseTaxInfos((int)Enums.TransactionTypes.Expense);
                 if (ExpenseTaxInfos != null)
                 {
                     for (int Num = 0; Num < ExpenseTaxInfos.Count; Num++)
@@ -399,7 +399,7 @@ namespace BelraBex
                     if (InternetCCExist(pTranArray, pRes.ReservationID, pRes.OtherAccID) == false)
                     {
                         SdhTransaction CCTrans = new SdhTransaction(Enums.TransactionTypes.Income);
-                        CCTrans.PaymentTypeID = (int)Enums.PaymentType.Online_CC;
+                        CCTrans.PaymentTypeID = (int)Enums.PaymentTypeConsts.InternetCC;
                         CCTrans.ReservationID = pRes.ReservationID;
                         CCTrans.AccountID = pRes.OtherAccID;
                         CCTrans.Comments = SdlPaymentTypes.GetPaymentTypeDescription(CCTrans.PaymentTypeID) + " on Folio: " + pRes.ReservationID.ToString();
@@ -448,7 +448,7 @@ namespace BelraBex
             {
                 for (int i = 0; i < pTranArray.Count; i++)
                 {
-                    if (pTranArray[i].PaymentTypeID == (int)Enums.PaymentType.Online_CC
+                    if (pTranArray[i].PaymentTypeID == (int)Enums.PaymentTypeConsts.InternetCC
                         && pTranArray[i].ReservationID == pResID && pTranArray[i].AccountID == pAccID)
                     {
                         return true;
@@ -662,7 +662,7 @@ namespace BelraBex
                 {
                     if ((IsTaxTran) && (ExpType.IsTaxable))
                     {
-                        List<TaxInfo> ExpenseTaxInfos = SdhTaxes.GetExpenseTaxInfos((int)TransactionType.Expense);
+                        List<TaxInfo> ExpenseTaxInfos = SdhTaxes.GetExpenseTaxInfos((int)Enums.TransactionTypes.Expense);
                         if (ExpenseTaxInfos != null)
                         {
                             for (int Num = 0; Num < ExpenseTaxInfos.Count; Num++)
@@ -718,8 +718,8 @@ namespace BelraBex
                     {
                         if (LevylIDArr.Contains(rli.mLevyInfo.mLevyID)) continue;
 
-                        if (rli.mLevyRateType == (int)Enums.LevyRateType.RateValueCommission
-                            || rli.mLevyRateType == (int)Enums.LevyRateType.CustomRateCommission)
+                        if (rli.mLevyRateType == (int)Enums.LevyRateTypes.RateValueCommission
+                            || rli.mLevyRateType == (int)Enums.LevyRateTypes.CustomRateCommission)
                         {
                             LevylIDArr.Add(rli.mLevyInfo.mLevyID);
                         }

@@ -8,7 +8,6 @@ using System.Data.SqlClient;
 
 
 using SBase;
-using Base;
 
 namespace BelraBex {
 

@@ -340,7 +340,7 @@ namespace BelraBex
                 if (pAgeing != Enums.totAgeing.balance && pAgeing != Enums.totAgeing.days120)
                     strQuery += " AND (SELECT DateDepart FROM SdReservations WHERE ReservationID = SdTransactions_1.ReservationID)>=@Date2";
 
-                strQuery += ") OR (((SELECT ReservationStatusID FROM SdReservations WHERE ReservationID = SdTransactions_1.ReservationID)=" + (int)Enums.ResarvationStatus.Inhouse + ") OR ((SELECT ReservationStatusID FROM SdReservations WHERE ReservationID = SdTransactions_1.ReservationID)=" + (int)Enums.ResarvationStatus.CheckedOut + "))))";
+                strQuery += ") OR (((SELECT ReservationStatusID FROM SdReservations WHERE ReservationID = SdTransactions_1.ReservationID)=" + (int)Enums.ReservationStatus.InHouse + ") OR ((SELECT ReservationStatusID FROM SdReservations WHERE ReservationID = SdTransactions_1.ReservationID)=" + (int)Enums.ReservationStatus.CheckedOut + "))))";
             }
 
             strQuery += " GROUP BY SdTransactions_1.AccountID, SdTransactions_1.ReservationID, SdTransactions_1.ContactID" +

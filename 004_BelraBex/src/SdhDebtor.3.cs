@@ -6,9 +6,7 @@ using SBase;
 namespace BelraBex {
 
     // read only
-    public class SdhDebtor {
-        public int AccountID { get; set; }
-        public int ReservationID { get; set; }
+    public partial class SdhDebtor {
 
         // pLastCloseToInclude is used for debtor statements to only include up till last pastel import
         public static List<Structs.DebtorAgeing> GetDebtorBalances (bool pIncludeGuests, DateTime pDate, int pLastCloseToInclude) {

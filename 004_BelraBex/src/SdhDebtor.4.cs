@@ -4,7 +4,7 @@ using System.Data.SqlClient;
 using SBase;
 using System.Linq;
 using System.Collections.Generic;
-using Structs;
+using static BelraBex.Structs;
 
 namespace BelraBex
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using SBase;
-using Structs;
+using static BelraBex.Structs;
 using System.Data;
 using System.Data.SqlClient;
 using System.Web;

@@ -6,7 +6,7 @@ using System.Data.SqlTypes;
 using System.Linq;
 using System.Text;
 using SBase;
-using Structs;
+using static BelraBex.Structs;
 
 namespace BelraBex
 {

@@ -22,15 +22,15 @@ namespace BelraBex
             if (pDoCount)
                 l_Sql += "SELECT COUNT (NoShow)";
             else
-                l_Sql += "SELECT DISTINCT (NoShow),case when NoShow = 1 then " + (int)AppEnums.Status.NOSHOW + 
+                l_Sql += "SELECT DISTINCT (NoShow),case when NoShow = 1 then " + (int)Enums.ReservationStatus.NoShow + 
                     " else SdlReservationStatuses.ReservationStatusID end,case when NoShow = 1 then 'No Show' else SdlReservationStatuses.Description end,COUNT(ReservationID),SUM(BalanceCompany) + SUM(BalanceGuest)";
 
             // Inactive and deleted reservations never appear in either mode.
-            String l_Where = " WHERE R.IsActive=" + Utils.SQLBoolean(true) + " AND R.ReservationStatusID <> " + (int)AppEnums.Status.DELETED;
+            String l_Where = " WHERE R.IsActive=" + Utils.SQLBoolean(true) + " AND R.ReservationStatusID <> " + (int)Enums.ReservationStatus.Cancel_Deleted;
             // DASH reservations are left out of the all-status summary only. The unbilled-nights
             // branch applies its own filters instead.
             if (pAllReservationsByStatus)
-                l_Where += " AND R.ReservationStatusID<>" + (int)AppEnums.Status.DASH;
+                l_Where += " AND R.ReservationStatusID<>" + (int)Enums.ReservationStatus.Blocked;
             else
             {
 
@@ -45,7 +45,7 @@ namespace BelraBex
                                           " AND (DATEDIFF(dd, R.DateArrival, R.DateDepart)" +
                                                   " > (SELECT COUNT(*) FROM SdTransactions INNER JOIN SdlProducts ON SdTransactions.ProductID=SdlProducts.ProductID" +
                                                                               " INNER JOIN SdlProductTypes ON SdlProducts.ProductTypeID=SdlProductTypes.ProductTypeID" +
-                                                                              " WHERE SdlProductTypes.ProductTypeType=" + (int)AppEnums.ProductType.AccomodationProduct + 
+                                                                              " WHERE SdlProductTypes.ProductTypeType=" + (int)Enums.ProductTypeTypes.IsAccommodation + 
                                                                               " AND SdTransactions.Amount<>0 AND SdTransactions.Cancel_TransactionID IS NULL" +
                                                                               " AND SdTransactions.TransferedFrom_ReservationID=R.ReservationID))";
                 // Historic mode keeps stays that departed before @DateArrival. Otherwise it keeps
@@ -181,8 +181,8 @@ namespace BelraBex
                 // No-shows are selected by their NoShow flag rather than by status id, matching
                 // the NOSHOW mapping in the summary query. Every other status excludes no-shows,
                 // so a booking is never listed twice.
-                if (pReservationStatusID == (int)AppEnums.Status.NOSHOW)
-                    l_Result2.Append(" AND SdReservations.NoShow=" + Utils.SQLBoolean(true) + " AND SdlReservationStatuses.ReservationStatusID <>" + (int)AppEnums.Status.DASH);
+                if (pReservationStatusID == (int)Enums.ReservationStatus.NoShow)
+                    l_Result2.Append(" AND SdReservations.NoShow=" + Utils.SQLBoolean(true) + " AND SdlReservationStatuses.ReservationStatusID <>" + (int)Enums.ReservationStatus.Blocked);
                 else
                     l_Result2.Append(" AND SdReservations.ReservationStatusID=" + pReservationStatusID + " AND " + "SdReservations.NoShow=" + Utils.SQLBoolean(false));
 
@@ -204,7 +204,7 @@ namespace BelraBex
                     l_Result2.Append(" (SELECT COUNT(*) FROM SdTransactions");
                     l_Result2.Append(" INNER JOIN SdlProducts ON SdTransactions.ProductID=SdlProducts.ProductID");
                     l_Result2.Append(" INNER JOIN SdlProductTypes ON SdlProducts.ProductTypeID=SdlProductTypes.ProductTypeID");
-                    l_Result2.Append(" WHERE SdlProductTypes.ProductTypeType=" + (int)AppEnums.ProductType.AccomodationProduct);
+                    l_Result2.Append(" WHERE SdlProductTypes.ProductTypeType=" + (int)Enums.ProductTypeTypes.IsAccommodation);
                     l_Result2.Append(" AND SdTransactions.Amount<>0 AND SdTransactions.Cancel_TransactionID IS NULL");
                     l_Result2.Append(" AND SdTransactions.TransferedFrom_ReservationID=SdReservations.ReservationID))");
 
@@ -313,8 +313,8 @@ namespace BelraBex
                     " WHERE " + "SdReservations.IsActive=" + Utils.SQLBoolean(true));
 
                 // No-shows are matched by flag, and every other status excludes them.
-                if (pReservationStatusID == (int)AppEnums.Status.NOSHOW)
-                    l_Sql.Append(" AND SdReservations.NoShow=" + Utils.SQLBoolean(true) + " AND SdlReservationStatuses.ReservationStatusID <>" + (int)AppEnums.Status.DASH);
+                if (pReservationStatusID == (int)Enums.ReservationStatus.NoShow)
+                    l_Sql.Append(" AND SdReservations.NoShow=" + Utils.SQLBoolean(true) + " AND SdlReservationStatuses.ReservationStatusID <>" + (int)Enums.ReservationStatus.Blocked);
                 else
                     l_Sql.Append(" AND SdReservations.ReservationStatusID=" + pReservationStatusID + " AND " + "SdReservations.NoShow=" + Utils.SQLBoolean(false));
 
@@ -332,7 +332,7 @@ namespace BelraBex
                     l_Sql.Append(" (SELECT COUNT(*) FROM SdTransactions");
                     l_Sql.Append(" INNER JOIN SdlProducts ON SdTransactions.ProductID=SdlProducts.ProductID");
                     l_Sql.Append(" INNER JOIN SdlProductTypes ON SdlProducts.ProductTypeID=SdlProductTypes.ProductTypeID");
-                    l_Sql.Append(" WHERE SdlProductTypes.ProductTypeType=" + (int)AppEnums.ProductType.AccomodationProduct);
+                    l_Sql.Append(" WHERE SdlProductTypes.ProductTypeType=" + (int)Enums.ProductTypeTypes.IsAccommodation);
                     l_Sql.Append(" AND SdTransactions.Amount<>0 AND SdTransactions.Cancel_TransactionID IS NULL");
                     l_Sql.Append(" AND SdTransactions.TransferedFrom_ReservationID=SdReservations.ReservationID))");
 

@@ -234,7 +234,7 @@ namespace BelraBex
                     sql =
                         "SELECT COUNT(DISTINCT SdReservations.ReservationID) " +
                         "FROM SdReservations " +
-                        "WHERE SdReservations.ReservationStatusID=" + ((int)Enums.reservationStatus.Inhouse).ToString() + " " +
+                        "WHERE SdReservations.ReservationStatusID=" + ((int)Enums.ReservationStatus.InHouse).ToString() + " " +
                         "AND SdReservations.IsActive=" + SBase.Utils.SQLBoolean(true) + " " +
                         "AND SdReservations.Agent_AccountID=" + accountID.ToString();
                     break;
@@ -242,7 +242,7 @@ namespace BelraBex
                     sql =
                         "SELECT COUNT(DISTINCT SdReservations.ReservationID) " +
                         "FROM SdReservations " +
-                        "WHERE SdReservations.ReservationStatusID=" + ((int)Enums.reservationStatus.Provisional).ToString() + " " +
+                        "WHERE SdReservations.ReservationStatusID=" + ((int)Enums.ReservationStatus.Provisional).ToString() + " " +
                         "AND SdReservations.IsActive=" + SBase.Utils.SQLBoolean(true) + " " +
                         "AND SdReservations.Agent_AccountID=" + accountID.ToString();
                     break;
@@ -250,7 +250,7 @@ namespace BelraBex
                     sql =
                         "SELECT COUNT(DISTINCT SdReservations.ReservationID) " +
                         "FROM SdReservations " +
-                        "WHERE SdReservations.ReservationStatusID=" + ((int)Enums.reservationStatus.Confirmed).ToString() + " " +
+                        "WHERE SdReservations.ReservationStatusID=" + ((int)Enums.ReservationStatus.Confirmed).ToString() + " " +
                         "AND SdReservations.IsActive=" + SBase.Utils.SQLBoolean(true) + " " +
                         "AND SdReservations.Agent_AccountID=" + accountID.ToString();
                     break;
@@ -258,7 +258,7 @@ namespace BelraBex
                     sql =
                         "SELECT COUNT(DISTINCT SdReservations.ReservationID) " +
                         "FROM SdReservations " +
-                        "WHERE SdReservations.ReservationStatusID=" + ((int)Enums.reservationStatus.Activeout).ToString() + " " +
+                        "WHERE SdReservations.ReservationStatusID=" + ((int)Enums.ReservationStatus.ActiveOut).ToString() + " " +
                         "AND SdReservations.IsActive=" + SBase.Utils.SQLBoolean(true) + " " +
                         "AND SdReservations.Agent_AccountID=" + accountID.ToString();
                     break;
@@ -315,7 +315,7 @@ namespace BelraBex
                         "SELECT SUM(SdTransactions.Amount) " +
                         "FROM SdTransactions " +
                         "INNER JOIN SdReservations ON SdTransactions.ReservationID=SdReservations.ReservationID " +
-                        "WHERE SdReservations.ReservationStatusID=" + ((int)Enums.reservationStatus.Inhouse).ToString() + " " +
+                        "WHERE SdReservations.ReservationStatusID=" + ((int)Enums.ReservationStatus.InHouse).ToString() + " " +
                         "AND SdReservations.IsActive=" + SBase.Utils.SQLBoolean(true) + " " +
                         "AND SdTransactions.Cancel_TransactionID IS NULL " +
                         "AND SdReservations.Agent_AccountID=" + accountID.ToString() + " " +
@@ -326,7 +326,7 @@ namespace BelraBex
                         "SELECT SUM(SdTransactions.Amount) " +
                         "FROM SdTransactions " +
                         "INNER JOIN SdReservations ON SdTransactions.ReservationID=SdReservations.ReservationID " +
-                        "WHERE SdReservations.ReservationStatusID=" + ((int)Enums.reservationStatus.Provisional).ToString() + " " +
+                        "WHERE SdReservations.ReservationStatusID=" + ((int)Enums.ReservationStatus.Provisional).ToString() + " " +
                         "AND SdReservations.IsActive=" + SBase.Utils.SQLBoolean(true) + " " +
                         "AND SdTransactions.Cancel_TransactionID IS NULL " +
                         "AND SdReservations.Agent_AccountID=" + accountID.ToString() + " " +
@@ -337,7 +337,7 @@ namespace BelraBex
                         "SELECT SUM(SdTransactions.Amount) " +
                         "FROM SdTransactions " +
                         "INNER JOIN SdReservations ON SdTransactions.ReservationID=SdReservations.ReservationID " +
-                        "WHERE SdReservations.ReservationStatusID=" + ((int)Enums.reservationStatus.Confirmed).ToString() + " " +
+                        "WHERE SdReservations.ReservationStatusID=" + ((int)Enums.ReservationStatus.Confirmed).ToString() + " " +
                         "AND SdReservations.IsActive=" + SBase.Utils.SQLBoolean(true) + " " +
                         "AND SdTransactions.Cancel_TransactionID IS NULL " +
                         "AND SdReservations.Agent_AccountID=" + accountID.ToString() + " " +
@@ -348,7 +348,7 @@ namespace BelraBex
                         "SELECT SUM(SdTransactions.Amount) " +
                         "FROM SdTransactions " +
                         "INNER JOIN SdReservations ON SdTransactions.ReservationID=SdReservations.ReservationID " +
-                        "WHERE SdReservations.ReservationStatusID=" + ((int)Enums.reservationStatus.Activeout).ToString() + " " +
+                        "WHERE SdReservations.ReservationStatusID=" + ((int)Enums.ReservationStatus.ActiveOut).ToString() + " " +
                         "AND SdReservations.IsActive=" + SBase.Utils.SQLBoolean(true) + " " +
                         "AND SdTransactions.Cancel_TransactionID IS NULL " +
                         "AND SdReservations.Agent_AccountID=" + accountID.ToString() + " " +

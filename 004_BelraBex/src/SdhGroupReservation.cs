@@ -8,8 +8,6 @@ using System.Data.SqlClient;
 using System.Drawing;
 using System.Threading.Tasks;
 
-using Calterex;
-using SharedBase;
 
 namespace BelraBex
 {
@@ -2445,7 +2443,7 @@ namespace BelraBex
                             {
                                 if (pType.ProductTypeID == SdlCache.Products[roomcount].ProductTypeID)
                                 {
-                                    if (pType.ProductTypeType == Enums.ProductTypeTypes.Other && pType.VenueID == SdlCache.ActiveVenue.VenueID)
+                                    if (pType.ProductTypeType == Enums.ProductTypeTypes.NonAccommodation && pType.VenueID == SdlCache.ActiveVenue.VenueID)
                                     {
                                         mDetails.ProductDisplayName = SdhProducts.GetProductName(curProdID) + " - " + SdhProducts.GetProductDescription(curProdID);
                                         mDetails.prodID = curProdID;

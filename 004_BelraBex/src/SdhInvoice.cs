@@ -353,12 +353,12 @@ namespace BelraBex
             {
                 if (lTrans.ExpenseTypeID > 0)
                 {
-                    if (lTrans.ExpenseTypeID == (int)SdlConstants.ExpenseType.CreditNoteSales)
+                    if (lTrans.ExpenseTypeID == (int)Enums.ExpenseType.CreditNoteSales)
                     {
                         pMessage = "Credit Note Sales may not be invoiced !";
                         return false;
                     }
-                    if (lTrans.ExpenseTypeID == (int)SdlConstants.ExpenseType.WriteOffs)
+                    if (lTrans.ExpenseTypeID == (int)Enums.ExpenseType.WriteOffs)
                     {
                         pMessage = "Write off may not be invoiced.\n\nPlease allocate the write off to an invoice !";
                         return false;
@@ -661,7 +661,7 @@ namespace BelraBex
                         {
                             // details (products)
                             case 0:
-                                if ((lt.ProductID > 0 && lt.ProductID != (int)Enums.Products.PosTipProductID) || lt.PackageID > 0)
+                                if ((lt.ProductID > 0 && lt.ProductID != (int)Enums.ProductConsts.GratuityDebit) || lt.PackageID > 0)
                                 {
                                     newTranList.Add(lt);
                                 }
@@ -689,7 +689,7 @@ namespace BelraBex
 
                             // estimated tip
                             case 3:
-                                if (lt.ProductID == (int)Enums.Products.PosTipProductID)
+                                if (lt.ProductID == (int)Enums.ProductConsts.GratuityDebit)
                                 {
                                     newTranList.Add(lt);
                                 }
@@ -805,12 +805,12 @@ namespace BelraBex
 
                         // Payments and expenses count as paid, except tip expenses. Tips are
                         // totalled separately below.
-                        if (lPost.PaymentTypeID > 0 || (lPost.ExpenseTypeID > 0 && lPost.ProductID != (int)Enums.Products.PosTipProductID && lPost.ExpenseTypeID != (int)Enums.ExpenseTypes.PosTipAccountsOnly))
+                        if (lPost.PaymentTypeID > 0 || (lPost.ExpenseTypeID > 0 && lPost.ProductID != (int)Enums.ProductConsts.GratuityDebit && lPost.ExpenseTypeID != (int)Enums.ExpenseTypes.PosTipAccountsOnly))
                         {
                             lTotalPaidAmt = lTotalPaidAmt + lAmt;
                         }
 
-                        if (lPost.ProductID == (int)Enums.Products.PosTipProductID || lPost.ExpenseTypeID == (int)Enums.ExpenseTypes.PosTipAccountsOnly)
+                        if (lPost.ProductID == (int)Enums.ProductConsts.GratuityDebit || lPost.ExpenseTypeID == (int)Enums.ExpenseTypes.PosTipAccountsOnly)
                         {
                             lEstimatedTipAmt = lEstimatedTipAmt + lAmt;
                         }
@@ -1424,7 +1424,7 @@ namespace BelraBex
 
                     // Credit note sales and write-offs are never linked here. They are tied to an
                     // invoice through allocation instead.
-                    if (Tran.ExpenseTypeID != (int)SdlConstants.ExpenseType.CreditNoteSales && Tran.ExpenseTypeID != (int)SdlConstants.ExpenseType.WriteOffs)
+                    if (Tran.ExpenseTypeID != (int)Enums.ExpenseType.CreditNoteSales && Tran.ExpenseTypeID != (int)Enums.ExpenseType.WriteOffs)
                     {
                         #region Get transactions for this invoice
 
@@ -1548,8 +1548,8 @@ namespace BelraBex
                 {
                     strSQL = strSQL +
                         " AND SdTransactions.PaymentTypeID IS NULL AND (SdTransactions.ExpenseTypeID IS NULL OR (SdTransactions.ExpenseTypeID<>" + 
-                        (int)SdlConstants.ExpenseType.CreditNoteSales + " AND SdTransactions.ExpenseTypeID<>" + 
-                        (int)SdlConstants.ExpenseType.WriteOffs + " AND SdTransactions.ExpenseTypeID<>" + 
+                        (int)Enums.ExpenseType.CreditNoteSales + " AND SdTransactions.ExpenseTypeID<>" + 
+                        (int)Enums.ExpenseType.WriteOffs + " AND SdTransactions.ExpenseTypeID<>" + 
                         "17" + " AND SdTransactions.ExpenseTypeID<>" + 
                         "18" + " AND SdTransactions.ExpenseTypeID<>" + 
                         "19" + " AND SdTransactions.ExpenseTypeID<>" + 
@@ -1598,8 +1598,8 @@ namespace BelraBex
                 {
                     strSQL = strSQL +
                         " AND SdTransactions.PaymentTypeID IS NULL AND (SdTransactions.ExpenseTypeID IS NULL OR (SdTransactions.ExpenseTypeID<>" +
-                        ((int)SdlConstants.ExpenseType.CreditNoteSales).ToString() + " AND SdTransactions.ExpenseTypeID<>" +
-                        ((int)SdlConstants.ExpenseType.WriteOffs).ToString() + " AND SdTransactions.ExpenseTypeID<>" +
+                        ((int)Enums.ExpenseType.CreditNoteSales).ToString() + " AND SdTransactions.ExpenseTypeID<>" +
+                        ((int)Enums.ExpenseType.WriteOffs).ToString() + " AND SdTransactions.ExpenseTypeID<>" +
                         "17" + " AND SdTransactions.ExpenseTypeID<>" +
                         "18" + " AND SdTransactions.ExpenseTypeID<>" +
                         "19" + " AND SdTransactions.ExpenseTypeID<>" +
@@ -1831,7 +1831,7 @@ namespace BelraBex
             var conn = Utils.newConnection();
             try
             {
-                SqlCommand objCommand = new SqlCommand("SELECT TransactionID FROM SdTransactions WHERE ExpenseTypeID = " + ((int)SdlConstants.ExpenseType.WriteOffs).ToString() + " AND Cancel_TransactionID IS NULL AND WriteOff_InvoiceID =" + pInvoiceID.ToString(), conn);
+                SqlCommand objCommand = new SqlCommand("SELECT TransactionID FROM SdTransactions WHERE ExpenseTypeID = " + ((int)Enums.ExpenseType.WriteOffs).ToString() + " AND Cancel_TransactionID IS NULL AND WriteOff_InvoiceID =" + pInvoiceID.ToString(), conn);
                 conn.Open();
 
                 SqlDataReader SQLReader = objCommand.ExecuteReader();
@@ -1995,7 +1995,7 @@ namespace BelraBex
 
         private bool allowedToCancelResInvoice(int pInvoiceID, int pResID, int pActiveUserID)
         {
-            if (!SdhUserSecurity.UserMayExecute(pActiveUserID, (int)SdlConstants.Functions.CancelInvoice))
+            if (!SdhUserSecurity.UserMayExecute(pActiveUserID, (int)Enums.Functions.CancelInvoice))
                 return false;
 
             // if using ESD
@@ -2283,7 +2283,7 @@ namespace BelraBex
                 amount = SdhInvoice.GetInvoiceAmount(lInvoice.InvoiceID, true, out taxAmount);
 
                 lCreditNote.VenueID = lInvoice.VenueID;
-                lCreditNote.ExpenseTypeID = (int)SdlConstants.ExpenseType.CreditNoteSales;
+                lCreditNote.ExpenseTypeID = (int)Enums.ExpenseType.CreditNoteSales;
                 lCreditNote.Comments = "Credit Note (" + lInvoice.InvoiceID + ")";
                 lCreditNote.Amount = amount * -1;
                 lCreditNote.Tax1 = taxAmount * -1;
@@ -2352,7 +2352,7 @@ namespace BelraBex
 
                 // The appended SELECT @@ROWCOUNT returns the number of allocation links cancelled.
                 // Write-offs and credit notes are excluded and stay allocated.
-                DataTable lDts = SdlCache.GetDataTable(SdlCache.GetDataSet("UPDATE SxInvoiceTransaction SET IsCancelled=" + Utils.SQLBoolean(true) + " WHERE InvoiceID=" + pInvoiceID.ToString() + " AND IsAllocated=" + Utils.SQLBoolean(true) + " AND TransactionID IN (SELECT TransactionID FROM SdTransactions WHERE ExpenseTypeID IS NULL OR ExpenseTypeID NOT IN (" + ((int)SdlConstants.ExpenseType.WriteOffs).ToString() + "," + ((int)SdlConstants.ExpenseType.CreditNoteSales).ToString() + ")) SELECT @@ROWCOUNT"));
+                DataTable lDts = SdlCache.GetDataTable(SdlCache.GetDataSet("UPDATE SxInvoiceTransaction SET IsCancelled=" + Utils.SQLBoolean(true) + " WHERE InvoiceID=" + pInvoiceID.ToString() + " AND IsAllocated=" + Utils.SQLBoolean(true) + " AND TransactionID IN (SELECT TransactionID FROM SdTransactions WHERE ExpenseTypeID IS NULL OR ExpenseTypeID NOT IN (" + ((int)Enums.ExpenseType.WriteOffs).ToString() + "," + ((int)Enums.ExpenseType.CreditNoteSales).ToString() + ")) SELECT @@ROWCOUNT"));
                 if (lDts != null && lDts.Rows != null && lDts.Rows.Count > 0 && lDts.Rows[0] != null && lDts.Rows[0].ItemArray != null && lDts.Rows[0].ItemArray.Length > 0 && Convert.ToInt32(lDts.Rows[0].ItemArray[0]) > 0)
                 {
                     lResponse.MessageText = "All allocations have been removed from invoice #" + pInvoiceID.ToString() + ".";
@@ -2694,7 +2694,7 @@ namespace BelraBex
                     // Reversing the allocation of a credit note also cancels the credit note
                     // itself, under the venue's interface user.
                     if (Utils.CountRows("SdTransactions", "WHERE ExpenseTypeID = " + 
-                        ((int)SdlConstants.ExpenseType.CreditNoteSales).ToString() + " AND TransactionID=" + 
+                        ((int)Enums.ExpenseType.CreditNoteSales).ToString() + " AND TransactionID=" + 
                         pTransactionID.ToString()) > 0)
                     {
                         SdhTransaction lCreditNoteTrans = new SdhTransaction();

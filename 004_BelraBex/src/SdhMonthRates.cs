@@ -1385,7 +1385,7 @@ namespace BelraBex
                                 out decimal pChild1Price, out decimal pChild2Price, out decimal pChild3Price, out decimal pUnitPrice, out int pRateType)
         {
             pSinglePrice = pSharingPrice = pExtraAdultPrice = pPerAdultPrice = pChild1Price = pChild2Price = pChild3Price = pUnitPrice = 0;
-            pRateType = SdlCache.RATE_SLIDING;
+            pRateType = (int)Enums.RateTypeConsts.Sliding;
             // Only products with a room type are priced. Everything else returns zeros and the
             // sliding rate type.
             if (pProductID <= 0)
@@ -1418,7 +1418,7 @@ namespace BelraBex
                                     out decimal pChild1Price, out decimal pChild2Price, out decimal pChild3Price, out decimal pUnitPrice)
         {
             pSinglePrice = pSharingPrice = pExtraAdultPrice = pPerAdultPrice = pChild1Price = pChild2Price = pChild3Price = pUnitPrice = 0;
-            if (rateInfo.mRateType == SdlCache.RATE_SLIDING)
+            if (rateInfo.mRateType == (int)Enums.RateTypeConsts.Sliding)
             {
                 // Days index from zero, so day 31 reads position 30. Each rate type fills only its
                 // own outputs and leaves the rest at 0.
@@ -1429,14 +1429,14 @@ namespace BelraBex
                 pChild2Price = rateInfo.mChild2[effectiveDate.Day - 1];
                 pChild3Price = rateInfo.mChild3[effectiveDate.Day - 1];
             }
-            else if (rateInfo.mRateType == SdlCache.RATE_PP)
+            else if (rateInfo.mRateType == (int)Enums.RateTypeConsts.perPerson)
             {
                 pPerAdultPrice = rateInfo.mAdultpp[effectiveDate.Day - 1];
                 pChild1Price = rateInfo.mChild1pp[effectiveDate.Day - 1];
                 pChild2Price = rateInfo.mChild2pp[effectiveDate.Day - 1];
                 pChild3Price = rateInfo.mChild3pp[effectiveDate.Day - 1];
             }
-            else if (rateInfo.mRateType == SdlCache.RATE_UNIT)
+            else if (rateInfo.mRateType == (int)Enums.RateTypeConsts.perUnit)
                 pUnitPrice = rateInfo.mUnit[effectiveDate.Day - 1];
         }
         public bool RemoveMonthRates(int pProductID, int pProductTypeID, int pRateNameID, int pActiveUserID = -1)
@@ -1623,7 +1623,7 @@ namespace BelraBex
                         if(zRates.mRateVals[j].mProductTypeID == pProductTypeID)
                         {
                             SdhMonthRates.kRateVals zloadedRates = zRates.mRateVals[j];
-                            if (zloadedRates.mRateType == SdlCache.RATE_SLIDING)
+                            if (zloadedRates.mRateType == (int)Enums.RateTypeConsts.Sliding)
                             {
                                 zValues.RateType = Enums.RateTypeConsts.Sliding;
                                 zValues.Adult1 = zloadedRates.mAdult1[zRelativeStartDate];
@@ -1640,7 +1640,7 @@ namespace BelraBex
                                 zValues.Child3 = zloadedRates.mChild3[zRelativeStartDate];
                                 break;
                             }
-                            else if (zloadedRates.mRateType == SdlCache.RATE_PP)
+                            else if (zloadedRates.mRateType == (int)Enums.RateTypeConsts.perPerson)
                             {
                                 zValues.RateType = Enums.RateTypeConsts.perPerson;
                                 zValues.Adultpp = zloadedRates.mAdultpp[zRelativeStartDate];
@@ -1649,7 +1649,7 @@ namespace BelraBex
                                 zValues.Child3pp = zloadedRates.mChild3pp[zRelativeStartDate];
                                 break;
                             }
-                            else if (zloadedRates.mRateType == SdlCache.RATE_UNIT)
+                            else if (zloadedRates.mRateType == (int)Enums.RateTypeConsts.perUnit)
                             {
                                 zValues.RateType = Enums.RateTypeConsts.perUnit;
                                 zValues.Unit = zloadedRates.mUnit[zRelativeStartDate];
@@ -1949,9 +1949,9 @@ namespace BelraBex
             {
                 zRateName = SdhRateNames.LoadRateName(pRateNameID);
                 for (int j = 0; j < zRateName.ProductTypeIDs.Count; j++)
-                    SdlCache.AddProductTypeMonthRates(ref pMonthRate, zRateName.ProductTypeIDs[j], SdlCache.RATE_SLIDING);
+                    SdlCache.AddProductTypeMonthRates(ref pMonthRate, zRateName.ProductTypeIDs[j], (int)Enums.RateTypeConsts.Sliding);
                 for (int j = 0; j < zRateName.ProductIDs.Count; j++)
-                    SdlCache.AddProductMonthRates(ref pMonthRate, zRateName.ProductIDs[j], SdlCache.RATE_UNIT);
+                    SdlCache.AddProductMonthRates(ref pMonthRate, zRateName.ProductIDs[j], (int)Enums.RateTypeConsts.perUnit);
                 foreach (var item in pMonthRate.mRateVals)
                 {
                     item.mRateNameID = pRateNameID;
@@ -1974,7 +1974,7 @@ namespace BelraBex
                 bool zIsEmpty = !(HasEntry(pRateNameID, pYear, zMonth));
                 string zMonthTitle = (new DateTime(pYear, zMonth, 1)).ToString("MMMM");
                 // Each of the 12 months pairs its name with true when that month has no rows.
-                retval.Add(new c<string, bool>(zMonthTitle, zIsEmpty));
+                retval.Add(new Tuple<string, bool>(zMonthTitle, zIsEmpty));
             }
             return retval;
         }

@@ -334,13 +334,13 @@ namespace BelraBex
                     // include it.
                     mPosTabID = GarletorSequence.GetNextValue("SdPosTabs");
                     results[1] = mPosTabID;
-                    if (TableTypeID == (int)TableTypeEnum.Sale)
+                    if (TableTypeID == (int)Enums.PosTableType.CasualSale)
                     {
                         // A Sale tab gets its own ID appended: a name "Sale" with ID 57 becomes
                         // "Sale 57".
                         mName = mName + " " + mPosTabID.ToString();
                     }
-                    else if (TableTypeID == (int)Enums.TableTypeEnum.TakeOut)
+                    else if (TableTypeID == (int)Enums.PosTableType.TakeOut)
                     {
                         // The take-out number counts tabs named "Take Out..." created since
                         // 00:00:01 today, plus one. With 3 earlier tabs and details "Jo" the name
@@ -351,7 +351,7 @@ namespace BelraBex
 
                         mName = mName + " " + count.ToString() + contactDetails;
                     }
-                    else if(TableTypeID == (int)TableTypeEnum.Delivery)
+                    else if(TableTypeID == (int)Enums.PosTableType.Delivery)
                     {
                         // Delivery tabs are numbered the same way from today's "Delivery..."
                         // names, without contact details.
@@ -818,7 +818,7 @@ namespace BelraBex
 
             // Hard wrap: a line break (Environment.NewLine) goes after every 40 characters,
             // regardless of words. A 90-character string becomes 40 + 40 + 10.
-            return Regex.Replace(pStr, "(.{" + pCharLength.ToString() + "})", "$1" + Environment.NewLine);
+            return Regex.Replace(pStr, "(.{" + pCharLength.ToString() + "})", "$1" + System.Environment.NewLine);
         }
 
         /// <summary>
@@ -1002,7 +1002,7 @@ namespace BelraBex
                 // The tab is reloaded from the first line's PosTabID, and its type steers the
                 // layout below.
                 posTab.Load(pTrans[0].PosTabID);
-                if(posTab.TableTypeID == (int)TableTypeEnum.Delivery)
+                if(posTab.TableTypeID == (int)Enums.PosTableType.Delivery)
                 {
                     posDelivery = PosDelivery.Load(posTab.PosTabID, posTab.ContactID);
                 }
@@ -1066,19 +1066,19 @@ namespace BelraBex
                 strText += "\n\n";
                 // "Table :" is removed and the type word gains a colon. Everything from "Covers"
                 // on is cut, e.g. "Take Out 4 Covers 2" becomes "Take Out : 4 ".
-                if (posTab.TableTypeID == (int)TableTypeEnum.TakeOut)
+                if (posTab.TableTypeID == (int)Enums.PosTableType.TakeOut)
                 {
                     tableName = tableName.Replace("Table :", "").Replace("Take Out", "Take Out :").Trim();
                     if (tableName.Contains("Covers"))
                         tableName = tableName.Substring(0, tableName.LastIndexOf("Covers"));
                 }
-                else if (posTab.TableTypeID == (int)TableTypeEnum.Sale)
+                else if (posTab.TableTypeID == (int)Enums.PosTableType.CasualSale)
                 {
                     tableName = tableName.Replace("Table :", "").Replace("Sale", "Sale :").Trim();
                     if (tableName.Contains("Covers"))
                         tableName = tableName.Substring(0, tableName.LastIndexOf("Covers"));
                 }
-                else if (posTab.TableTypeID == (int)TableTypeEnum.Delivery)
+                else if (posTab.TableTypeID == (int)Enums.PosTableType.Delivery)
                 {
                     tableName = tableName.Replace("Table :", "").Replace("Delivery", "Delivery :").Trim();
                     // For deliveries, text after the first comma is dropped before any Covers cut
@@ -1121,7 +1121,7 @@ namespace BelraBex
                 if (!closedDate.Equals(DateTime.MinValue))
                     strText += "Closed On : " + closedDate.ToString("ddd dd/MM/yyyy HH:mm:ss") + "\n";
 
-                if (posTab.TableTypeID == (int)TableTypeEnum.Delivery)
+                if (posTab.TableTypeID == (int)Enums.PosTableType.Delivery)
                 {
                     if (posDelivery != null)
                     {
@@ -1272,8 +1272,8 @@ namespace BelraBex
                     }
                     // Void, levy expense and payment lines are left out of the item list but still
                     // feed the totals below.
-                    regularSale = (rdr.ExpenseTypeID > 0 && (rdr.ExpenseTypeID == (int)ExpenseTypeEnum.VoidTransaction
-                                                             || rdr.ExpenseTypeID == (int)ExpenseTypeEnum.Levy)
+                    regularSale = (rdr.ExpenseTypeID > 0 && (rdr.ExpenseTypeID == (int)Enums.ExpenseType.VoidTransaction
+                                                             || rdr.ExpenseTypeID == (int)Enums.ExpenseType.Levy)
                                    || rdr.PaymentTypeID > 0);
                     if (!regularSale)
                     {
@@ -1284,9 +1284,9 @@ namespace BelraBex
                             strText += "\n" + q.ToString().Trim().PadRight(3, ' ');
                         strText += " ";
 
-                        if (rdr.ExpenseTypeID == (int)ExpenseTypeEnum.VoidTransaction)
+                        if (rdr.ExpenseTypeID == (int)Enums.ExpenseType.VoidTransaction)
                         {
-                            rdr.Comments = GarletorExpenseTypes.GetExpenseTypeName((int)ExpenseTypeEnum.VoidTransaction);
+                            rdr.Comments = GarletorExpenseTypes.GetExpenseTypeName((int)Enums.ExpenseType.VoidTransaction);
                         }
 
                         string desc = rdr.Comments.Trim();
@@ -1339,9 +1339,9 @@ namespace BelraBex
                     totalTax += partialTax;
 
                     // Running total of payments
-                    if ((rdr.PaymentTypeID > 0 || (rdr.ExpenseTypeID > 0 && rdr.ProductID != (int)ProductEnum.Gratuity
-                                                   && rdr.ExpenseTypeID != (int)ExpenseTypeEnum.VoidTransaction
-                                                   && rdr.ExpenseTypeID != (int)ExpenseTypeEnum.Levy)))
+                    if ((rdr.PaymentTypeID > 0 || (rdr.ExpenseTypeID > 0 && rdr.ProductID != (int)Enums.ProductConsts.GratuityDebit
+                                                   && rdr.ExpenseTypeID != (int)Enums.ExpenseType.VoidTransaction
+                                                   && rdr.ExpenseTypeID != (int)Enums.ExpenseType.Levy)))
                     {
                         // Payment type 20 is totalled as a payout instead of a payment.
                         if (rdr.PaymentTypeID == 20)
@@ -1366,14 +1366,14 @@ namespace BelraBex
                     }
 
                     // Void expense amounts collect as discounts. They print only when negative.
-                    if (rdr.ExpenseTypeID == (int)ExpenseTypeEnum.VoidTransaction)
+                    if (rdr.ExpenseTypeID == (int)Enums.ExpenseType.VoidTransaction)
                     {
                         totalDiscounts += totalAmount;
                     }
 
                     // Product 2 and levy expenses are totalled as gratuity.
                     if (rdr.ProductID == 2
-                        || rdr.ExpenseTypeID == (int)ExpenseTypeEnum.Levy)
+                        || rdr.ExpenseTypeID == (int)Enums.ExpenseType.Levy)
                     {
                         totalGratuity += totalAmount;
                     }
@@ -1482,7 +1482,7 @@ namespace BelraBex
                     {
                         strText += "\n\n" + wordWrap(posTerminal.FooterProForma, 40);
                     }
-                    if (posTab.TableTypeID == (int)TableTypeEnum.Delivery && posDelivery != null)
+                    if (posTab.TableTypeID == (int)Enums.PosTableType.Delivery && posDelivery != null)
                     {
                         strText += "\n\n\n" + wordWrap(posDelivery.SpecialRequirements, 40);
                     }
@@ -3196,7 +3196,7 @@ namespace BelraBex
             // or excluded and not cancelled. They must be dated after the last stock take for the
             // product (or the product whose small unit it is) in the same area, up to the end of
             // today, and not on a POS tab. Without a stock take, 2000/01/01 is the cut-off.
-            string whereClause = " FROM SdTransactions WHERE (SdTransactions.ProductID > 0) AND (SdTransactions.Quantity > 0) AND (SdTransactions.StockUpdated=" + SQLBoolean(false) + ") AND (SdTransactions.StockExcluded=" + SQLBoolean(false) + ") AND (SdTransactions.DateEffective>(SELECT ISNULL(MAX(GarletorStockTake.StockTakeDateTime),'2000/01/01') FROM GarletorStockTake WHERE ((GarletorStockTake.ProductID=SdTransactions.ProductID) OR (GarletorStockTake.ProductID=(SELECT ISNULL(ProductID,-1) FROM GarletorProducts (NOLOCK) WHERE SmallUnitProductID=SdTransactions.ProductID))) AND GarletorStockTake.StorageAreaID=SdTransactions.StorageAreaID)) AND (SdTransactions.Cancel_TransactionID IS NULL) AND (SdTransactions.DateEffective<DATEADD(ms, -3, DATEDIFF(dd, 0, getdate()) + 1)) AND PosTabID IS NULL AND (SdTransactions.ProductId IN (SELECT P.ProductId FROM GarletorProducts P WHERE P.ProductTypeId IN (SELECT PT.ProductTypeId FROM GarletorProductTypes PT WHERE PT.ProductTypeType=" + ((int)Enums.ProductTypeTypes.Food).ToString() + ")))";
+            string whereClause = " FROM SdTransactions WHERE (SdTransactions.ProductID > 0) AND (SdTransactions.Quantity > 0) AND (SdTransactions.StockUpdated=" + SQLBoolean(false) + ") AND (SdTransactions.StockExcluded=" + SQLBoolean(false) + ") AND (SdTransactions.DateEffective>(SELECT ISNULL(MAX(GarletorStockTake.StockTakeDateTime),'2000/01/01') FROM GarletorStockTake WHERE ((GarletorStockTake.ProductID=SdTransactions.ProductID) OR (GarletorStockTake.ProductID=(SELECT ISNULL(ProductID,-1) FROM GarletorProducts (NOLOCK) WHERE SmallUnitProductID=SdTransactions.ProductID))) AND GarletorStockTake.StorageAreaID=SdTransactions.StorageAreaID)) AND (SdTransactions.Cancel_TransactionID IS NULL) AND (SdTransactions.DateEffective<DATEADD(ms, -3, DATEDIFF(dd, 0, getdate()) + 1)) AND PosTabID IS NULL AND (SdTransactions.ProductId IN (SELECT P.ProductId FROM GarletorProducts P WHERE P.ProductTypeId IN (SELECT PT.ProductTypeId FROM GarletorProductTypes PT WHERE PT.ProductTypeType=" + ((int)Enums.ProdTypeTypes.Food).ToString() + ")))";
             // Four quantity columns per reservation: guest contact, agent, other and agent 2
             // accounts, in that order.
             return ",(SELECT SUM(Quantity)" + whereClause + " AND SdTransactions.ReservationID=SdReservations.ReservationID AND SdTransactions.ContactID=SxReservationContacts.ContactID),(SELECT SUM(Quantity)" + whereClause + " AND SdTransactions.ReservationID=SdReservations.ReservationID AND SdTransactions.AccountID=SdReservations.Agent_AccountID),(SELECT SUM(Quantity)" + whereClause + " AND SdTransactions.ReservationID=SdReservations.ReservationID AND SdTransactions.AccountID=SdReservations.Other_AccountID),(SELECT SUM(Quantity)" + whereClause + " AND SdTransactions.ReservationID=SdReservations.ReservationID AND SdTransactions.AccountID=SdReservations.Agent2_AccountID)";
@@ -3213,12 +3213,12 @@ namespace BelraBex
             select = "SELECT SdReservations.ReservationID,SdReservations.IsConference,GarletorProducts.Name,GarletorProducts.Description,SdReservations.DateArrival,SdReservations.DateDepart,SxReservationContacts.ContactID,SdReservations.Other_AccountID,SdReservations.Agent_AccountID,SdReservations.Agent2_AccountID,SdReservations.GroupName,(SELECT " + GarletorCache.GetSharedTableName("SdContacts") + ".Firstname FROM " + GarletorCache.GetSharedTableName("SdContacts") + " WHERE " + GarletorCache.GetSharedTableName("SdContacts") + ".ContactID=SxReservationContacts.ContactID),(SELECT " + GarletorCache.GetSharedTableName("SdContacts") + ".Lastname FROM " + GarletorCache.GetSharedTableName("SdContacts") + " WHERE " + GarletorCache.GetSharedTableName("SdContacts") + ".ContactID=SxReservationContacts.ContactID),isnull((SELECT BlockPOS FROM SdAccounts WHERE AccountID = SdReservations.Other_AccountID),0) AS BlockOtherFromPOS,isnull((SELECT BlockPOS FROM SdAccounts WHERE AccountID = SdReservations.Agent_AccountID),0) AS BlockAgentFromPOS,isnull((SELECT BlockPOS FROM SdAccounts WHERE AccountID = SdReservations.Agent2_AccountID),0) AS BlockAgent2FromPOS,isnull((SELECT BlockFromPOS FROM SdContacts WHERE ContactID = SdReservations.ContactID),0) AS BlockContactFromPOS,SdReservations.Account_ContactID FROM SdReservations INNER JOIN SxReservationContacts ON SxReservationContacts.ReservationID=SdReservations.ReservationID FULL OUTER JOIN GarletorProducts ON GarletorProducts.ProductID=SdReservations.ProductID WHERE SdReservations.IsActive=" + SQLBoolean(true) + " AND SdReservations.IsConfRoom=" + SQLBoolean(false) + " AND SdReservations.POSBlock=" + SQLBoolean(false) + " AND SdReservations.IsTentative=" + SQLBoolean(false) + " AND (SdReservations.IsConference=" + SQLBoolean(true) + " OR (SdReservations.IsConference=" + SQLBoolean(false) + " AND SxReservationContacts.HaveAccount=" + SQLBoolean(true) + "))";
             if (GarletorCache.ActiveVenue.ActiveOutsInPOS)
             {
-                select = select + " AND (SdReservations.ReservationStatusID=" + ((long)ResStatusEnum.CheckedIn).ToString() + " OR SdReservations.ReservationStatusID=" + ((long)ResStatusEnum.CheckOut).ToString() + ")";
+                select = select + " AND (SdReservations.ReservationStatusID=" + ((long)Enums.ReservationStatus.CheckedIn).ToString() + " OR SdReservations.ReservationStatusID=" + ((long)Enums.ReservationStatus.CheckedOut).ToString() + ")";
             }
             else
             {
                 // Only checked-in guests, unless the venue also lists check-outs in POS.
-                select = select + " AND SdReservations.ReservationStatusID=" + ((long)ResStatusEnum.CheckedIn).ToString();
+                select = select + " AND SdReservations.ReservationStatusID=" + ((long)Enums.ReservationStatus.CheckedIn).ToString();
             }
 
             // Numeric room names are zero-padded to 21 characters so "9" sorts before "10".
@@ -3469,7 +3469,7 @@ namespace BelraBex
             List<ReservationProductDetails> retVal = new List<ReservationProductDetails>();
             if (pResID <= 0)
                 return retVal;
-            string select = "SELECT ProductID,Quantity,TransactionID,UnitPrice,Amount,DateEffective ,(SELECT Name FROM GarletorProducts P WHERE P.ProductId=SdTransactions.ProductId)  ,(SELECT BlockPOS FROM GarletorProducts P, GarletorProductTypes PT WHERE (P.ProductTypeID=PT.ProductTypeID AND P.ProductId=SdTransactions.ProductId)) AS BlockedPOS  ,(SELECT PT.Name FROM GarletorProducts P, GarletorProductTypes PT WHERE (P.ProductTypeID=PT.ProductTypeID AND P.ProductId=SdTransactions.ProductId)) AS ProductTypeName  ,ConsumedIndicator ,(SELECT MaySwopInPOS FROM GarletorProducts P WHERE P.ProductId=SdTransactions.ProductId) AS MaySwopInPOS ,(SELECT (ISNULL(P.Name,'') + ' - ' + ISNULL(P.Description,'')) FROM GarletorProducts P WHERE P.ProductId = (SELECT R.ProductId FROM SdReservations R WHERE R.ReservationId=" + SQLSetIdStr(pResID) + ")) AS RoomName FROM SdTransactions WHERE (SdTransactions.ProductID > 0) AND (SdTransactions.Quantity > 0) AND (SdTransactions.StockUpdated=" + SQLBoolean(false) + ") AND (SdTransactions.StockExcluded=" + SQLBoolean(false) + ") AND (SdTransactions.DateEffective>(SELECT ISNULL(MAX(GarletorStockTake.StockTakeDateTime),'2000/01/01') FROM GarletorStockTake WHERE ((GarletorStockTake.ProductID=SdTransactions.ProductID) OR (GarletorStockTake.ProductID=(SELECT ISNULL(ProductID,-1) FROM GarletorProducts (NOLOCK) WHERE SmallUnitProductID=SdTransactions.ProductID))) AND GarletorStockTake.StorageAreaID=SdTransactions.StorageAreaID)) AND (SdTransactions.Cancel_TransactionID IS NULL) AND (SdTransactions.DateEffective<DATEADD(ms, -3, DATEDIFF(dd, 0, getdate()) + 1)) AND PosTabID IS NULL AND (SdTransactions.ProductId IN (SELECT P.ProductId FROM GarletorProducts P WHERE P.ProductTypeId IN (SELECT PT.ProductTypeId FROM GarletorProductTypes PT WHERE PT.ProductTypeType=" + ((int)Enums.ProductTypeTypes.Food).ToString() + "))) AND (SELECT Max(InvoiceID) FROM SxInvoiceTransaction WHERE TransactionID=SdTransactions.TransactionID) IS NULL AND ReservationID=" + SQLSetIdStr(pResID) + (pAccID > 0 ? (" AND AccountID=" + pAccID.ToString()) : "") + (pAccID <= 0 && pContactID > 0 ? " AND ContactID=" + pContactID.ToString() : "");
+            string select = "SELECT ProductID,Quantity,TransactionID,UnitPrice,Amount,DateEffective ,(SELECT Name FROM GarletorProducts P WHERE P.ProductId=SdTransactions.ProductId)  ,(SELECT BlockPOS FROM GarletorProducts P, GarletorProductTypes PT WHERE (P.ProductTypeID=PT.ProductTypeID AND P.ProductId=SdTransactions.ProductId)) AS BlockedPOS  ,(SELECT PT.Name FROM GarletorProducts P, GarletorProductTypes PT WHERE (P.ProductTypeID=PT.ProductTypeID AND P.ProductId=SdTransactions.ProductId)) AS ProductTypeName  ,ConsumedIndicator ,(SELECT MaySwopInPOS FROM GarletorProducts P WHERE P.ProductId=SdTransactions.ProductId) AS MaySwopInPOS ,(SELECT (ISNULL(P.Name,'') + ' - ' + ISNULL(P.Description,'')) FROM GarletorProducts P WHERE P.ProductId = (SELECT R.ProductId FROM SdReservations R WHERE R.ReservationId=" + SQLSetIdStr(pResID) + ")) AS RoomName FROM SdTransactions WHERE (SdTransactions.ProductID > 0) AND (SdTransactions.Quantity > 0) AND (SdTransactions.StockUpdated=" + SQLBoolean(false) + ") AND (SdTransactions.StockExcluded=" + SQLBoolean(false) + ") AND (SdTransactions.DateEffective>(SELECT ISNULL(MAX(GarletorStockTake.StockTakeDateTime),'2000/01/01') FROM GarletorStockTake WHERE ((GarletorStockTake.ProductID=SdTransactions.ProductID) OR (GarletorStockTake.ProductID=(SELECT ISNULL(ProductID,-1) FROM GarletorProducts (NOLOCK) WHERE SmallUnitProductID=SdTransactions.ProductID))) AND GarletorStockTake.StorageAreaID=SdTransactions.StorageAreaID)) AND (SdTransactions.Cancel_TransactionID IS NULL) AND (SdTransactions.DateEffective<DATEADD(ms, -3, DATEDIFF(dd, 0, getdate()) + 1)) AND PosTabID IS NULL AND (SdTransactions.ProductId IN (SELECT P.ProductId FROM GarletorProducts P WHERE P.ProductTypeId IN (SELECT PT.ProductTypeId FROM GarletorProductTypes PT WHERE PT.ProductTypeType=" + ((int)Enums.ProdTypeTypes.Food).ToString() + "))) AND (SELECT Max(InvoiceID) FROM SxInvoiceTransaction WHERE TransactionID=SdTransactions.TransactionID) IS NULL AND ReservationID=" + SQLSetIdStr(pResID) + (pAccID > 0 ? (" AND AccountID=" + pAccID.ToString()) : "") + (pAccID <= 0 && pContactID > 0 ? " AND ContactID=" + pContactID.ToString() : "");
             try
             {
                 using (SqlConnection conn = newConnection())

@@ -17,16 +17,11 @@ using System.Timers;
 using System.Web.Services.Description;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using BaseUtils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
-using Printer;
-using MelvaDex;
+using MelvaDex = SBase;
 using LANREVO;
-using Terminal;
-using WebAppGUI;
-using Zip7;
 using Timer = System.Timers.Timer;
 
 namespace BelraBex
@@ -663,7 +658,7 @@ namespace BelraBex
 
                     if (product.IsActive && product.VenueID == SdlCache.ActiveVenue.VenueID)
                     {
-                        if (productType.ProductTypeType == Enums.ProductTypeTypes.Normal || productType.ProductTypeType == Enums.ProductTypeTypes.IsConference)
+                        if (productType.ProductTypeType == Enums.ProductTypeTypes.NonAccommodation || productType.ProductTypeType == Enums.ProductTypeTypes.IsConference)
                         {
                             ds.ProductID = product.ProductID;
                             ds.Name = product.Name;
@@ -985,7 +980,7 @@ namespace BelraBex
         /// <param name="pCostPrice"></param>
         /// <param name="pOrderNumber"></param>
         /// <returns></returns>
-        public static decimal UpdateStockOnHand(int pProductID, int pStorageAreaID, decimal pQuantity, bool pCreateVenueTrans, int pActiveUserID, decimal pCostPrice, string pOrderNumber, String pBarcode = "", int pTransactionID = -1)
+        public static decimal UpdateStockOnHand(int pProductID, int pStorageAreaID, decimal pQuantity, bool pCreateVenueTrans, int pActiveUserID, decimal pCostPrice = 0, string pOrderNumber = "", String pBarcode = "", int pTransactionID = -1)
         {
             // Zero quantity, missing IDs and products that are not small units, stock items or
             // recipes all return a cost of 0 and touch no stock.
@@ -1156,10 +1151,10 @@ namespace BelraBex
                                     tax = SdhTaxes.GetTaxInfo(taxIds[0]);
                                 }
 
-                                string records = "INSERT INTO SdlGoodsOnHand (GoodsID, ProductID, StorageAreaID, NumUnitsReceived, UnitPrice, TaxPerc, DateTimeReceived, ReceivingUserID, BalanceAvail" + (!string.IsNullOrEmpty(pOrderNumber) ? ",OrderNumber" : "") + ") VALUES (" + gid.ToString() + ", " + MelvaDex.Utils.SQLSetIdStr(gProductId) + ", " + MelvaDex.Utils.SQLSetIdStr(pStorageAreaID) + ", " + quantity + ", @UnitPrice, " + tax.mPercentage.ToString() + ", GETDATE(), " + pActiveUserID.ToString() + ",@BalanceAvail" + (!string.IsNullOrEmpty(pOrderNumber) ? "," + MelvaDex.Utils.SQLString(pOrderNumber, true) : "") + ")";
+                                string insertRecords = "INSERT INTO SdlGoodsOnHand (GoodsID, ProductID, StorageAreaID, NumUnitsReceived, UnitPrice, TaxPerc, DateTimeReceived, ReceivingUserID, BalanceAvail" + (!string.IsNullOrEmpty(pOrderNumber) ? ",OrderNumber" : "") + ") VALUES (" + gid.ToString() + ", " + MelvaDex.Utils.SQLSetIdStr(gProductId) + ", " + MelvaDex.Utils.SQLSetIdStr(pStorageAreaID) + ", " + quantity + ", @UnitPrice, " + tax.mPercentage.ToString() + ", GETDATE(), " + pActiveUserID.ToString() + ",@BalanceAvail" + (!string.IsNullOrEmpty(pOrderNumber) ? "," + MelvaDex.Utils.SQLString(pOrderNumber, true) : "") + ")";
                                 costPrice = pCostPrice > 0 ? pCostPrice : GetProductLastPrice(product.IsSmallProduct && product.MasterProductID > 0 ? product.MasterProductID : product.ProductID, MelvaDex.Utils.newConnection(), null);
 
-                                SqlCommand setCmd = new SqlCommand(records, con);
+                                SqlCommand setCmd = new SqlCommand(insertRecords, con);
                                 setCmd.Parameters.Add("@NumUnitsReceived", SqlDbType.Decimal).Value = quantity;
                                 setCmd.Parameters.Add("@UnitPrice", SqlDbType.Money).Value = costPrice;
                                 setCmd.Parameters.Add("@BalanceAvail", SqlDbType.Decimal).Value = quantity;
@@ -1568,7 +1563,7 @@ namespace BelraBex
 
             sql = "SELECT MAX(Scale_ProductID) FROM SdlProducts (NOLOCK) WHERE ProductTypeID IN " +
                  "(SELECT ProductTypeID FROM SdlProductTypes (NOLOCK) WHERE ProductTypeType = " +
-                 System.Convert.ToInt32(Enums.ProductTypeTypes.IsScaleProduct).ToString() + ")";
+                 System.Convert.ToInt32(Enums.ProdTypeTypes.IsScaleProduct).ToString() + ")";
 
             try
             {

@@ -1,9 +1,7 @@
 using System;
 using System.Data.SqlClient;
-using RC_Common;
 using SBase;
-using Structs;
-using SBase.Cache;
+using static BelraBex.Structs;
 using LanteLio;
 
 namespace BelraBex

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
-using Structs;
+using static BelraBex.Structs;
 using SBase;
 
 namespace BelraBex

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
-using Structs;
+using static BelraBex.Structs;
 
 namespace BelraBex
 {

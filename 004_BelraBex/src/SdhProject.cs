@@ -1,6 +1,3 @@
-using BaseClasses.Cache;
-using BaseClasses.Data;
-using GarletorResourceSpace;
 
 namespace BelraBex
 {
@@ -9,13 +6,13 @@ namespace BelraBex
     /// </summary>
     public class SdhProject
     {
-        private static SBase.GarletorResources mResources;
+        private static SBase.SdlResources mResources;
         private static GarletorRefresh mRefreshes;
 
 
         public SdhProject()
         {
-            mResources = new SBase.GarletorResources();
+            mResources = new SBase.SdlResources();
             // Without an active venue only resources are created and refreshList stays null.
             if (GarletorCache.ActiveVenue == null) 
                 return;

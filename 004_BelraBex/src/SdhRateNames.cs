@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using SBase;
-using Structs;
+using static BelraBex.Structs;
 
 namespace BelraBex
 {
@@ -410,7 +410,7 @@ namespace BelraBex
                 SQL += " AND SdlRateNames.RateNameID IN (" + "SELECT RateNameID FROM SdMonthRates (NOLOCK) " + 
                         "WHERE " + "ProductTypeID IS NOT NULL " + 
                         "AND IsActive=" + Utils.SQLBoolean(true) +
-                        " AND " + "ProductTypeID IN (SELECT ProductTypeID FROM SdlProductTypes (NOLOCK) WHERE ProductTypeType = " + (pForConference ? ((int)Enums.SxProductTypeTypes.conference).ToString() : ((int)Enums.SxProductTypeTypes.accommodation).ToString()) + " AND IsActive=" + Utils.SQLBoolean(true) + ")";
+                        " AND " + "ProductTypeID IN (SELECT ProductTypeID FROM SdlProductTypes (NOLOCK) WHERE ProductTypeType = " + (pForConference ? ((int)Enums.ProductTypeTypes.IsConference).ToString() : ((int)Enums.ProductTypeTypes.IsAccommodation).ToString()) + " AND IsActive=" + Utils.SQLBoolean(true) + ")";
 
                 // The SdMonthRates qualifier here binds to the subquery's table. Only the start
                 // month and end month are matched, so for a stay from January to March, February
@@ -731,7 +731,7 @@ namespace BelraBex
             if (pRateNameID > 0)
             {
                 string sql = string.Empty;
-                sql = "WHERE RateNameID = " + pRateNameID.ToString() + " AND ProductTypeID NOT IN (SELECT ProductTypeID FROM SdlProductTypes (NOLOCK) WHERE ProductTypeType = " + ((int)Enums.SxProductTypeTypes.conference).ToString() + ")";
+                sql = "WHERE RateNameID = " + pRateNameID.ToString() + " AND ProductTypeID NOT IN (SELECT ProductTypeID FROM SdlProductTypes (NOLOCK) WHERE ProductTypeType = " + ((int)Enums.ProductTypeTypes.IsConference).ToString() + ")";
 
                 return (Utils.CountRows("SdMonthRates", sql, Utils.newConnection()) > 0 ? false : true);
             }

@@ -423,7 +423,7 @@ namespace BelraBex
                                         }
                                         else
                                         {
-                                            if(T.ProductTypeType != Enums.ProductTypeTypes.Accommodation) { continue; }
+                                            if(T.ProductTypeType != Enums.ProductTypeTypes.IsAccommodation) { continue; }
                                         }
                                         // A product whose type belongs to another venue is
                                         // skipped, so only the active venue's rooms are listed.
@@ -603,7 +603,7 @@ namespace BelraBex
                 if(res.Save(pActiveUserID))
                 {
                     result.Result = true;
-                    if(SdlCache.ActiveVenue.AutomateTransactions(res) != Enums.MessageBoxReturn.No)
+                    if(SdlCache.ActiveVenue.AutomateTransactions(res) != Enums.AutomateTransConsts.None)
                     {
                         // A negative group folio means the reservation is charged on its own;
                         // otherwise the whole group is charged again through its charge master

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Web;
 using SBase;
-using LANREVO.BDCReportingAPI;
 
 namespace BelraBex {
     public partial class SdhReservation {
@@ -52,7 +51,7 @@ namespace BelraBex {
                     }
                 }
             }
-            return new h<decimal, DateTime>(depositAmount, lOutMostDate);
+            return new Tuple<decimal, DateTime>(depositAmount, lOutMostDate);
         }
 
         public struct ReserTagInfo {
@@ -120,7 +119,7 @@ namespace BelraBex {
                         lRep = new BComReports {
                             WebResNumber = WebResNumber
                             , VenueID = VenueID
-                            , ReportType = BookingComReportType.NoShow
+                            , ReportType = Enums.BookingComReportType.NoShow
                             , WaiveNoShowFees = pWaiveNoShowFees
                         };
                         break;
@@ -133,7 +132,7 @@ namespace BelraBex {
                             , WebResNumber = WebResNumber
                             , ReservationID = ReservationID
                             , VenueID = VenueID
-                            , ReportType = BookingComReportType.StayChanged
+                            , ReportType = Enums.BookingComReportType.StayChanged
                         };
                         break;
 
@@ -142,7 +141,7 @@ namespace BelraBex {
                             WebResNumber = WebResNumber
                             , ReservationID = ReservationID
                             , VenueID = VenueID
-                            , ReportType = BookingComReportType.CCInvalid
+                            , ReportType = Enums.BookingComReportType.CCInvalid
                         };
                         break;
 
@@ -151,7 +150,7 @@ namespace BelraBex {
                             WebResNumber = WebResNumber
                             , ReservationID = ReservationID
                             , VenueID = VenueID
-                            , ReportType = BookingComReportType.CancelDueToInvalidCC
+                            , ReportType = Enums.BookingComReportType.CancelDueToInvalidCC
                         };
                         break;
                 }
@@ -397,7 +396,7 @@ namespace BelraBex {
             SqlConnection conEconet = SBase.Utils.newConnection();
 
             if (mReservationStatusID == -1) {
-                mReservationStatusID = SBase.SdlSequence.GetNextValue("SdlReservationStatuses");
+                mReservationStatusID = SdlSequence.GetNextValue("SdlReservationStatuses");
                 strSQL = "INSERT INTO SdlReservationStatuses     (ReservationStatusID,VenueID,IsActive,Code,Description,ColFontR,ColFontG,ColFontB,ColFillR,ColFillG,ColFillB) VALUES ("
                     + SBase.Utils.SQLSetIdStr(mReservationStatusID) + ",0,"
                     + SBase.Utils.SQLBoolean(true) + ","
@@ -527,7 +526,7 @@ namespace BelraBex {
             SqlConnection conEconet = SBase.Utils.newConnection();
 
             if (mMarketCategoryID == -1) {
-                mMarketCategoryID = SBase.SdlSequence.GetNextValue("SdlMarketCategories");
+                mMarketCategoryID = SdlSequence.GetNextValue("SdlMarketCategories");
                 strSQL = "INSERT INTO SdlMarketCategories (MarketCategoryID,IsActive,Name) VALUES ("
                     + SBase.Utils.SQLSetIdStr(mMarketCategoryID) + ","
                     + SBase.Utils.SQLBoolean(true) + ",@Name)";
@@ -634,7 +633,7 @@ namespace BelraBex {
             SqlConnection conEconet = SBase.Utils.newConnection();
 
             if (mReservationText3ID == -1) {
-                mReservationText3ID = SBase.SdlSequence.GetNextValue("SdlReservationText3s");
+                mReservationText3ID = SdlSequence.GetNextValue("SdlReservationText3s");
                 strSQL = "INSERT INTO SdlReservationText3s(ReservationText3ID,IsActive,Name) VALUES ("
                     + SBase.Utils.SQLSetIdStr(mReservationText3ID) + ","
                     + SBase.Utils.SQLBoolean(true) + ",@Name)";
@@ -736,7 +735,7 @@ namespace BelraBex {
                 SqlCommand lComm = new SqlCommand("INSERT INTO SdlStockWarnings " +
                     "(StockWarningID,ProductID,ProductTypeID,WarningMessage) " +
                     "VALUES (@StockWarningID,@ProductID,@ProductTypeID,@WarningMessage)", lConn);
-                this.StockWarningID = SBase.SdlSequence.GetNextValue("SdlStockWarnings");
+                this.StockWarningID = SdlSequence.GetNextValue("SdlStockWarnings");
                 lComm.Parameters.Add("@StockWarningID", System.Data.SqlDbType.Int).Value = SBase.Utils.SQLSetIdParm(this.StockWarningID);
                 lComm.Parameters.Add("@ProductID", System.Data.SqlDbType.Int).Value = SBase.Utils.SQLSetIdParm(this.ProductID);
                 lComm.Parameters.Add("@ProductTypeID", System.Data.SqlDbType.Int).Value = SBase.Utils.SQLSetIdParm(this.ProductTypeID);

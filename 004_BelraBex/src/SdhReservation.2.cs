@@ -7,16 +7,6 @@ using System.Text;
 using System.Threading;
 using System.Xml.Serialization;
 using SBase;
-using BelraBex.Classes.Helpers;
-using BelraBex.Classes.Log;
-using BelraBex.Classes.Logic.Communications;
-using SBaseClasses;
-using BelraBex.Classes.Logic.Venues;
-using BelraBex.Classes.Logic.Venues.RateCodes;
-using BelraBex.Classes.Logic.Other;
-using BelraBex.Classes.Logic.RoomStatus;
-using BelraBex.Classes.Logic.Scripting;
-using BelraBex.Classes.Logic.Security;
 
 namespace BelraBex
 {

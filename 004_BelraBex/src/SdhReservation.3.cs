@@ -4,6 +4,7 @@ using System.Linq;
 using System.Data;
 using System.Data.SqlClient;
 using System.Windows;
+using MelvaDex = SBase;
 
 namespace BelraBex
 {

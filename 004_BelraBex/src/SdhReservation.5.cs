@@ -728,7 +728,7 @@ namespace BelraBex
         {
             string dateparms = " INNER JOIN SdlProducts ON SdTransactions.ProductID=SdlProducts.ProductID INNER JOIN " +
                                "SdlProductTypes ON SdlProducts.ProductTypeID=SdlProductTypes.ProductTypeID " +
-                               "WHERE SdlProductTypes.ProductTypeType=" + ((int)Enums.ProductTypes.Accommodation).ToString() +
+                               "WHERE SdlProductTypes.ProductTypeType=" + ((int)Enums.ProductTypeTypes.IsAccommodation).ToString() +
                                " AND SdTransactions.ReservationID=" + pResID.ToString() +
                                " AND SdTransactions.ProductID IS NOT NULL" +
                                " AND SdTransactions.VenueID=" + SdlCache.ActiveVenue.VenueID.ToString() +

@@ -1,5 +1,6 @@
 using SBase;
-using Structs;
+using static BelraBex.Structs;
+using static BelraBex.Enums;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;

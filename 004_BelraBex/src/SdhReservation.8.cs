@@ -68,7 +68,7 @@ namespace BelraBex
             string wherestr =
                 " INNER JOIN SdlProducts ON SdTransactions.ProductID=SdlProducts.ProductID "
                 + "INNER JOIN SdlProductTypes ON SdlProducts.ProductTypeID=SdlProductTypes.ProductTypeID "
-                + "WHERE SdlProductTypes.ProductTypeType=" + ((int)Enums.ProductTypes.Accommodation).ToString()
+                + "WHERE SdlProductTypes.ProductTypeType=" + ((int)Enums.ProductTypeTypes.IsAccommodation).ToString()
                 + " AND SdTransactions.ProductID<>" + pProductID.ToString()
                 + " AND (SdTransactions.ReservationID=" + pResID.ToString()
                 + " OR TransferedFrom_ReservationID=" + pResID.ToString()
@@ -524,7 +524,7 @@ namespace BelraBex
                                         // A zero-amount charge means no rate was found for that
                                         // night and room. This returns false even though the move
                                         // itself was already saved and logged.
-                                        if ((moveRes.ResTypeID != (int)Enums.ReservationTypes.Blocked) && chargedTransaction != null)
+                                        if ((moveRes.ResTypeID != (int)Enums.ResTypes.ROOMBLOCK) && chargedTransaction != null)
                                         {
                                             bool failed = false;
                                             pMessage = "No rate has been defined for the following:\n";
@@ -902,7 +902,7 @@ namespace BelraBex
             // Check deposit payment requirement
             if (pChangeToStatus == (int)Enums.ReservationStatus.Confirmed
                     && SdlCache.ActiveVenue.ForceDepositPayment
-                    && pRes.ResTypeID != (int)Enums.ReservationTypes.Blocked
+                    && pRes.ResTypeID != (int)Enums.ResTypes.ROOMBLOCK
                     && (pRes.OtherAccID <= 0 || SdlCache.GetAccountDepositPercentage(pRes.OtherAccID) > 0))
             {
                 // A deposit means a live payment with an effective date after its bank date,
@@ -982,7 +982,7 @@ namespace BelraBex
                 {
                     pChangeToStatus = (int)Enums.ReservationStatus.NoShow;
                 }
-                else if (pAllowedStatus == Enums.StatusChangeAllowed.Denied)
+                else if (pAllowedStatus == Enums.StatusChangeAllowed.None)
                 {
                     return false;
                 }

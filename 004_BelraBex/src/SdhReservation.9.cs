@@ -7,8 +7,9 @@ using System.Linq;
 
 namespace BelraBex
 {
-    using static SdlEnums;
-    using static SDHClasses.Structs;
+    using static BelraBex.Enums;
+    using SdlEnums = BelraBex.Enums;
+    using static BelraBex.Structs;
 
     public partial class SdhReservation
     {

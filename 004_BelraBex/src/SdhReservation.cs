@@ -10,7 +10,6 @@ using System.Security.Cryptography.X509Certificates;
 using Newtonsoft.Json;
 
 using System.Windows.Forms;
-using GarletorThreading;
 
 namespace BelraBex
 {

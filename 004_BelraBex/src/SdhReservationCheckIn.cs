@@ -134,7 +134,7 @@ namespace BelraBex {
                                 // Group reservations are recharged as a whole folio through the
                                 // charge master; a folio of zero or less marks a single
                                 // reservation.
-                                if (SdlCache.ActiveVenue.AutomateTransactions(tempReservation) != Enums.TransactionSplitMethod.None) {
+                                if (SdlCache.ActiveVenue.AutomateTransactions(tempReservation) != Enums.AutomateTransConsts.None) {
 
                                     SdhTransactionGenerate tg = new SdhTransactionGenerate();
 

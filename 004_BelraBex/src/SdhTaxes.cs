@@ -1,5 +1,5 @@
 using SBase;
-using BelraBex.Structs;
+using static BelraBex.Structs;
 using System;
 using System.Collections.Generic;
 using System.Data;

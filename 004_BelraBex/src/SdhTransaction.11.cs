@@ -114,7 +114,7 @@ namespace BelraBex
             if (pTran.PaymentDeviceID > 0 && pTran.PaymentTypeID > 0) // Pay Bay Transaction 
             {
                 int pd_type = SdlCache.GetPaymentDeviceType(pTran.PaymentDeviceID);
-                if (pd_type == (int)Enums.PaymentDeviceType.Super)
+                if (pd_type == (int)Enums.PaymentDeviceTypes.Super)
                 {
                     return pTran.SaveResTran(ref pTran, pActiveUserID);
                 }

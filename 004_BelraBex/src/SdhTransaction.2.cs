@@ -29,13 +29,13 @@ namespace BelraBex
             // breakfast at 10:00, breakfast runs from 22:00 yesterday to 10:00 today. Lunch then
             // runs until dinner starts, and each lower bound is exclusive.
             if (dtNow > dinnerEnd.AddDays(-1) && dtNow <= breakFastEnd)
-                return (int)Enums.MealCategoryTypes.Breakfast;
+                return (int)Enums.MealCategoryTimes.Breakfast;
 
             else if (dtNow > breakFastEnd && dtNow  <= dinnerStart)
-                return (int)Enums.MealCategoryTypes.Lunch;
+                return (int)Enums.MealCategoryTimes.Lunch;
 
             else if (dtNow > dinnerStart && dtNow <= dinnerEnd)
-                return (int)Enums.MealCategoryTypes.Dinner;
+                return (int)Enums.MealCategoryTimes.Dinner;
 
             return -1;
         }
@@ -453,7 +453,7 @@ namespace BelraBex
                 // The second column carries the new product's description, which becomes each
                 // charge's comment.
                 SqlCommand cmd = new SqlCommand("SELECT TransactionID,(SELECT SdlProducts.Description FROM SdlProducts (NOLOCK) WHERE SdlProducts.ProductID=" + pProductID + ") FROM SdTransactions (NOLOCK) WHERE Cancel_TransactionID IS NULL AND ((ReservationID=" + pReservationID +
-                                                    " AND TransferedFrom_ReservationID IS NULL) OR TransferedFrom_ReservationID=" + pReservationID + ") AND ProductID=" + (int)Enums.Products.Acc, conn);
+                                                    " AND TransferedFrom_ReservationID IS NULL) OR TransferedFrom_ReservationID=" + pReservationID + ") AND ProductID=" + (int)Enums.ProductConsts.Unallocated, conn);
 
                 rs = cmd.ExecuteReader();
                 while (rs.Read())

@@ -49,7 +49,7 @@ namespace BelraBex
                                                  " INNER JOIN SdlProductTypes ON SdlProducts.ProductTypeID=SdlProductTypes.ProductTypeID " +
                                                  " WHERE SdTransactions.Cancel_TransactionID IS NULL " +
                                                  "AND ((ReservationID=" + pRreservationID.ToString() + " AND TransferedFrom_ReservationID IS NULL) OR TransferedFrom_ReservationID=" + pRreservationID.ToString() + ") " +
-                                                 " AND SdlProductTypes.ProductTypeType=" + (int)Enums.ProductTypeTypes.Accommodation, lConnection3);
+                                                 " AND SdlProductTypes.ProductTypeType=" + (int)Enums.ProductTypeTypes.IsAccommodation, lConnection3);
                 lReader3 = lCmd.ExecuteReader();
                 while (lReader3.Read())
                 {
@@ -428,7 +428,7 @@ namespace BelraBex
                 {
 
                     CancelAllTransactions(pData.Res.ReservationID, false, pData.CancelReason,
-                                            pData.Res.ChannelID > 0 ? SdlCache.ActiveVenue.InterfaceUserID : pData.ActiveUserID);
+                                            pData.Res.ChannelID > 0 ? SdlCache.ActiveVenue.InterfaceUserID : pData.ActiveUserID, true);
                 }
                 // Refunds and fees carry the conference ID only when the booking is a conference.
                 int lConfResID = pData.Res.IsConference ? pData.Res.ConfResID : -1;
@@ -498,10 +498,10 @@ namespace BelraBex
                 lTransaction.AccountID = pAccID;
                 lTransaction.OriginalAccountID = pAccID;
                 lTransaction.ReservationID = pResID;
-                lTransaction.ProductID = (int)Enums.FixedProducts.Cancellation;
+                lTransaction.ProductID = (int)Enums.ProductConsts.CancellationFee;
                 lTransaction.TerminalID = pTerminalID;
                 lTransaction.DateEffective = DateTime.Now;
-                lTransaction.Comments = SdhProducts.GetProductDescription((int)Enums.FixedProducts.Cancellation);
+                lTransaction.Comments = SdhProducts.GetProductDescription((int)Enums.ProductConsts.CancellationFee);
                 lTransaction.ConfResID = pConfID;
 
                 // Only the first tax entry is used, and only when it is active. Any later entries

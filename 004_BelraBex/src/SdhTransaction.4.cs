@@ -395,7 +395,7 @@ namespace BelraBex
                     if (!pIsQuote && !IsCancelled && !isRefund && (mPaymentTypeID > 0))
                     {  // New receipt
 						var comment = "Payment Receipt on Folio " + mReservationID.ToString();
-                        var aReceipts = new global::LanteLio.SdhReceipts();
+                        var aReceipts = new SdhReceipts();
                         aReceipts.Comments = comment;
 						aReceipts.ReceiptID = mReceiptID;
                         aReceipts.TransactionID = mTransactionID;
@@ -604,7 +604,7 @@ namespace BelraBex
 					{
 						// With accommodation enabled, a Conf line stays on Conf only for
 						// conference products and moves to Acc otherwise.
-						if (getProductTypeTypeID() == (int)Enums.ProductTypes.ConferenceProduct)
+						if (getProductTypeTypeID() == (int)Enums.ProductTypeTypes.IsConference)
 						{
 							TerminalID = Enums.DefaultTerminalNo.Conf.ToString();
 						}

@@ -3,7 +3,6 @@ using System.Data;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using SBase;
-using SqlDBHelper;
 using System.Threading;
 using System.Linq;
 
@@ -779,7 +778,7 @@ namespace BelraBex
                      "((Package_RateNameID IS NOT NULL)" +
 
                  " OR" +
-                   " (((SELECT SdlProductTypes.ProductTypeType FROM SdlProducts WITH (NOLOCK) INNER JOIN SdlProductTypes WITH (NOLOCK) ON SdlProducts.ProductTypeID = SdlProductTypes.ProductTypeID WHERE SdlProducts.ProductID = SdTransactions.ProductID) = " + ((int)SdlProductTypeInfo.ProductTypeTypes.Accommodation).ToString() + ")))" +
+                   " (((SELECT SdlProductTypes.ProductTypeType FROM SdlProducts WITH (NOLOCK) INNER JOIN SdlProductTypes WITH (NOLOCK) ON SdlProducts.ProductTypeID = SdlProductTypes.ProductTypeID WHERE SdlProducts.ProductID = SdTransactions.ProductID) = " + ((int)Enums.ProductTypeTypes.IsAccommodation).ToString() + ")))" +
 
                 " OR LevyID IS NOT NULL)";
                 myConn.Open();
@@ -812,7 +811,7 @@ namespace BelraBex
                 myConn.Open();
                 // Holds for internet cards are left out of payment sums, except refunds of them
                 // (negative amounts). With pInternetCCOnly, only those refunds are counted.
-                mySQL = "SELECT SUM(Amount) FROM SdTransactions WHERE ReservationID=" + reservationID.ToString() + " AND VenueID=" + SdlCache.ActiveVenue.VenueID.ToString() + " AND Cancel_TransactionID IS NULL AND (" + (!pInternetCCOnly ? "(PaymentTypeID<>" + ((int)SdlPaymentTypeInfo.PaymentTypes.NewToInternetHold).ToString() + ") OR " : "") + "((PaymentTypeID=" + ((int)SdlPaymentTypeInfo.PaymentTypes.NewToInternetHold).ToString() + ") AND (Amount < 0))) AND PaymentTypeID IS NOT NULL";
+                mySQL = "SELECT SUM(Amount) FROM SdTransactions WHERE ReservationID=" + reservationID.ToString() + " AND VenueID=" + SdlCache.ActiveVenue.VenueID.ToString() + " AND Cancel_TransactionID IS NULL AND (" + (!pInternetCCOnly ? "(PaymentTypeID<>" + ((int)Enums.PaymentTypes.NewToInternetHold).ToString() + ") OR " : "") + "((PaymentTypeID=" + ((int)Enums.PaymentTypes.NewToInternetHold).ToString() + ") AND (Amount < 0))) AND PaymentTypeID IS NOT NULL";
                 if (!all)
                     mySQL += " AND AccountID IS NULL";
                 myScalar = new SqlCommand(mySQL, myConn).ExecuteScalar();

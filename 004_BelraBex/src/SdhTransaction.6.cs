@@ -4,7 +4,6 @@ using System.Linq;
 using System.Data;
 using System.Data.SqlClient;
 using LANREVO;
-using LANREVO.XML;
 
 namespace BelraBex
 {

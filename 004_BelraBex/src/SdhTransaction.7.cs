@@ -8,7 +8,6 @@ using Newtonsoft;
 using Newtonsoft.Json;
 using System.Data.SqlTypes;
 using System.Xml.Serialization;
-using JsonConverters;
 using Newtonsoft.Json.Linq;
 using System.Data.Sql;
 using System.Management;
@@ -211,7 +210,7 @@ namespace BelraBex
                 SdTransactions.Amount,SdTransactions.TransactionID,SdTransactions.TipPaid,SdTransactions.TipPaid_TransactionID,
                 SdTransactions.ReservationID
                 FROM SdTransactions
-                WHERE (SdTransactions.ProductID=" + Enums.Products.Tip.ToString() + " OR SdTransactions.ExpenseTypeID=" +
+                WHERE (SdTransactions.ProductID=" + ((int)Enums.ProductConsts.GratuityDebit).ToString() + " OR SdTransactions.ExpenseTypeID=" +
                   Enums.ExpenseTypes.Tips.ToString() + ") AND SdTransactions.Cancel_TransactionID IS NULL";
                 // Paid and unpaid tips are never mixed in one call; the flag filters to one state
                 // only.
@@ -369,7 +368,7 @@ namespace BelraBex
                                 (
                                 SELECT SUM(T.Amount) FROM SdQuoteTransactions T WHERE T.LevyID in 
                                 (SELECT X.LevyID FROM SxRateNameLevy X WHERE X.LevyRateType <> " +
-                        Enums.LevyRateTypes.SingleRateNoCount.ToString() + @" AND X.RateNameID = SdQuoteTransactions.RateNameID)
+                        ((int)Enums.LevyRateTypes.SingleRateNoCount).ToString() + @" AND X.RateNameID = SdQuoteTransactions.RateNameID)
                                 AND T.LevySource_TransactionID = SdQuoteTransactions.QuoteTransactionID) + SdQuoteTransactions.Amount,CategoryID,Tip_UserID
                                 FROM SdQuoteTransactions " + vWhere +
                                     @" ORDER BY ProductID DESC,LevyID DESC,PaymentTypeID DESC,ExpenseTypeID DESC,DateEffective,LevySource_TransactionID,RateNameID";
@@ -592,7 +591,7 @@ namespace BelraBex
         }
 
 
-        public static List<SdhTransaction> GetResGroupTrans(int pResID, bool pIsGroup)
+        public static List<SdhTransaction> GetResGroupTrans(int pResID, bool pIsGroup = false)
         {            
             return getResGroupTrans(pResID, pIsGroup,false);
         }

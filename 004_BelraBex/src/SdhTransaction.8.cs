@@ -268,7 +268,7 @@ namespace BelraBex
                     // Otherwise a charge of the NoShow product on that day also counts as
                     // existing, which stops a normal charge being added alongside a no-show
                     // charge.
-                    m_SQL += " AND Cancel_TransactionID IS NULL AND ReservationID IS NOT NULL AND (ProductID=" + pProductID.ToString() + " OR ProductID=" + ((int)SdhProducts.Products.NoShow).ToString() + ")";
+                    m_SQL += " AND Cancel_TransactionID IS NULL AND ReservationID IS NOT NULL AND (ProductID=" + pProductID.ToString() + " OR ProductID=" + ((int)Enums.Products.NoShow).ToString() + ")";
                     m_SQL += " AND ReservationID=" + pQuoteResID.ToString() + " AND (SELECT NoShow FROM SdReservations WHERE ReservationID=SdTransactions.ReservationID)=" + Utils.SQLBoolean(false);
                     // Conference charges and group-booking charges are only matched when they were
                     // transferred from the given original reservation.
@@ -362,7 +362,7 @@ namespace BelraBex
         public static bool CheckExtraTransactionsExist(int pResID, int pAccountID, int pContactID, int pProductID)
         {
             string m_SQL = " WHERE ReservationID=" + pResID.ToString() + " AND Cancel_TransactionID IS NULL AND ProductID IN (SELECT ProductID FROM SdlProducts WHERE SdTransactions.ProductID = SdlProducts.ProductID AND SdlProducts.ProductTypeID IN";
-            m_SQL += " (SELECT SdlProductTypes.ProductTypeID FROM SdlProductTypes WHERE ProductTypeType =" + ((int)SdhProduct.ProductTypeType.Foods).ToString() + "))";
+            m_SQL += " (SELECT SdlProductTypes.ProductTypeID FROM SdlProductTypes WHERE ProductTypeType =" + ((int)Enums.ProdTypeTypes.Food).ToString() + "))";
             if (pAccountID > 0)
                 m_SQL += " AND AccountID=" + pAccountID.ToString();
             else if (pContactID > 0)
@@ -382,7 +382,7 @@ namespace BelraBex
                 m_SQL += " INNER JOIN SdlProducts ON SdTransactions.ProductID=SdlProducts.ProductID";
                 m_SQL += " INNER JOIN SdlProductTypes ON SdlProducts.ProductTypeID=SdlProductTypes.ProductTypeID WHERE SdTransactions.Cancel_TransactionID IS NULL";
                 m_SQL += " AND (SdReservations.Group_ReservationID=" + pRes.GroupReservationFolio.ToString() + ")";
-                m_SQL += " AND (SdlProductTypes.ProductTypeType=" + ((int)SdhProduct.ProductTypeType.Accommodation).ToString() + " OR SdlProductTypes.ProductTypeType=" + ((int)SdhProduct.ProductTypeType.Package).ToString() + ")";
+                m_SQL += " AND (SdlProductTypes.ProductTypeType=" + ((int)Enums.ProductTypeTypes.IsAccommodation).ToString() + " OR SdlProductTypes.ProductTypeType=" + ((int)Enums.ProdTypeTypes.Package).ToString() + ")";
                 return (Utils.CountRows("SdTransactions", m_SQL) > 0);
             }
             else if (AccomChargeExist(pRes.ReservationID))
@@ -453,7 +453,7 @@ namespace BelraBex
                             {
                                 // Cash commission charges are never moved to a contact. They go to
                                 // the new account, or are cancelled when there is none.
-                                if (pNewContactID > 0 && m_TranArr[x].mExpenseTypeID != (int)SdhCreditors.ExpenseType.CommissionCash)
+                                if (pNewContactID > 0 && m_TranArr[x].mExpenseTypeID != (int)Enums.ExpenseType.CommissionCash)
                                     TransferTrans(m_TranArr[x].TransactionID, pNewContactID, -1, pActiveUserID);
                                 else
                                 {
@@ -518,7 +518,7 @@ namespace BelraBex
                                 {
                                     if (m_TranArr[x].AccountID == pOldAccountID)
                                     {
-                                        if (pNewContactID > 0 && m_TranArr[x].mExpenseTypeID != (int)SdhCreditors.ExpenseType.CommissionCash)
+                                        if (pNewContactID > 0 && m_TranArr[x].mExpenseTypeID != (int)Enums.ExpenseType.CommissionCash)
                                             TransferTrans(m_TranArr[x].TransactionID, pNewContactID, -1, pActiveUserID);
                                         else
                                         {
@@ -582,7 +582,7 @@ namespace BelraBex
             object ret = -1;
             try
             {
-                m_SQL = "SELECT TOP 1 SdTransactions.TransactionID FROM SdTransactions INNER JOIN SdlProducts ON SdTransactions.ProductID=SdlProducts.ProductID INNER JOIN SdlProductTypes ON SdlProducts.ProductTypeID=SdlProductTypes.ProductTypeID WHERE SdTransactions.Cancel_TransactionID IS NULL AND (SdlProductTypes.ProductTypeType=" + ((int)SdhProduct.ProductTypeType.Accommodation).ToString() + " OR SdlProductTypes.ProductTypeType=" + ((int)SdhProduct.ProductTypeType.Package).ToString() + ")";
+                m_SQL = "SELECT TOP 1 SdTransactions.TransactionID FROM SdTransactions INNER JOIN SdlProducts ON SdTransactions.ProductID=SdlProducts.ProductID INNER JOIN SdlProductTypes ON SdlProducts.ProductTypeID=SdlProductTypes.ProductTypeID WHERE SdTransactions.Cancel_TransactionID IS NULL AND (SdlProductTypes.ProductTypeType=" + ((int)Enums.ProductTypeTypes.IsAccommodation).ToString() + " OR SdlProductTypes.ProductTypeType=" + ((int)Enums.ProdTypeTypes.Package).ToString() + ")";
                 if (pUseOriginal)
                 {
                     m_SQL += " AND (SdTransactions.TransferedFrom_ReservationID=" + pResID.ToString() + " OR SdTransactions.ReservationID=" + pResID.ToString() + ")";
@@ -624,7 +624,7 @@ namespace BelraBex
             SqlConnection Conn = Utils.newConnection();
             try
             {
-                string m_SQL = "SELECT COUNT(*) FROM SdQuoteTransactions INNER JOIN SdlProducts ON SdQuoteTransactions.ProductID=SdlProducts.ProductID INNER JOIN SdlProductTypes ON SdlProducts.ProductTypeID=SdlProductTypes.ProductTypeID WHERE SdQuoteTransactions.DateEffective=@DateEffective AND SdQuoteTransactions.Cancel_TransactionID IS NULL AND SdQuoteTransactions.QuoteID=" + pQuoteID.ToString() + " AND SdlProductTypes.ProductTypeType=" + ((int)SdhProduct.ProductTypeType.Accommodation).ToString();
+                string m_SQL = "SELECT COUNT(*) FROM SdQuoteTransactions INNER JOIN SdlProducts ON SdQuoteTransactions.ProductID=SdlProducts.ProductID INNER JOIN SdlProductTypes ON SdlProducts.ProductTypeID=SdlProductTypes.ProductTypeID WHERE SdQuoteTransactions.DateEffective=@DateEffective AND SdQuoteTransactions.Cancel_TransactionID IS NULL AND SdQuoteTransactions.QuoteID=" + pQuoteID.ToString() + " AND SdlProductTypes.ProductTypeType=" + ((int)Enums.ProductTypeTypes.IsAccommodation).ToString();
                 SqlCommand cmd = new SqlCommand(m_SQL, Conn);
                 cmd.Parameters.Add("@DateEffective", System.Data.SqlDbType.DateTime).Value = pEffectiveDate.Date;
                 Conn.Open();

@@ -597,7 +597,7 @@ namespace BelraBex
                         }
                         else
                         {
-                            int commtranid = this.checkForCommission(this.TransactionID);
+                            int commtranid = checkForCommission(this.TransactionID);
                             if (commtranid > 0)
                             {
                                 if (mCommTrans.Load(commtranid))

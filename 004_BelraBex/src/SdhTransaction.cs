@@ -3,9 +3,6 @@ using System.Data.SqlTypes;
 using System.Collections.Generic;
 using System.Data.Sql;
 using System.Data.SqlClient;
-using BaseClasses;
-using BaseClasses.Data;
-using BaseClasses.Utils;
 using BelraBex;
 
 namespace BelraBex 

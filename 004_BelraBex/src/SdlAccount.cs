@@ -3,7 +3,7 @@ using System.Data.SqlClient;
 using System.Linq;
 using SBase;
 using System.Collections.Generic;
-using Structs;
+using static BelraBex.Structs;
 
 namespace BelraBex
 {

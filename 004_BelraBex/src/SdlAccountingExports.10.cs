@@ -4,20 +4,11 @@ using System.Data;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Windows.Forms;
-using Structs;
+using static BelraBex.Structs;
 using SBase;
-using SBase.Caching;
-using SBase.Communication;
-using SBase.Data;
-using SBase.Comm;
-using SBase.Interfaces;
-using DataAccess = SBase.Data.DataAccess;
-using TSetting = Structs.TSetting;
-using JalvaVel = SBase.Comm.JalvaVel;
 
 using Microsoft.Win32;
 using System.Diagnostics.Contracts;
-using EFSAcknowledgement = Structs.EFSAcknowledgement;
 using System.Web.Services;
 using Path = System.IO.Path;
 using System.Web.Services.Description;
@@ -27,7 +18,6 @@ using System.IO.Compression;
 using System.IO;
 using System.Net.Mime;
 using System.Web.UI.HtmlControls;
-using OpenHtmlToPdf;
 
 namespace BelraBex
 {
@@ -63,9 +53,9 @@ namespace BelraBex
                 List<AccountingLineItem> commissions = pData.LineItems.Where(L => pMappings.Any(M => (M.GLAccount == L.GLCode && M.ExpenseTypeID > 0) && M.ExpenseTypeID == 6)).ToList();
                 // Only the first entry of each of these lists is used below. When a list is empty,
                 // the records that depend on it get -1 and Guid.Empty as their bank account.
-                List<PastelMapping> CashMappings = pMappings.Where(M => M.PaymentTypeID == (int)SdlCache.SEllipsePaymentMethods.Cash).ToList(); 
-                List<PastelMapping> CardMappings = pMappings.Where(M => M.PaymentTypeID == (int)SdlCache.SEllipsePaymentMethods.CreditCard).ToList(); 
-                List<PastelMapping> EFTMappings = pMappings.Where(M => M.PaymentTypeID == (int)SdlCache.SEllipsePaymentMethods.EFT).ToList(); 
+                List<PastelMapping> CashMappings = pMappings.Where(M => M.PaymentTypeID == (int)Enums.PaymentTypeConsts.Cash).ToList(); 
+                List<PastelMapping> CardMappings = pMappings.Where(M => M.PaymentTypeID == (int)Enums.PaymentTypeConsts.CreditCard).ToList(); 
+                List<PastelMapping> EFTMappings = pMappings.Where(M => M.PaymentTypeID == (int)Enums.PaymentTypeConsts.BankTransfer).ToList(); 
                 List<PastelMapping> CommissionMappings = pMappings.Where(M => M.ExpenseTypeID == 6).ToList(); 
 
                 
@@ -115,13 +105,13 @@ namespace BelraBex
 
                         var PaymentMethod = PaymentMethods.Cash;
                         // Payment types not listed below fall back to Cash.
-                        if (paymentType == (int)SdlCache.SEllipsePaymentMethods.EFT)
+                        if (paymentType == (int)Enums.PaymentTypeConsts.BankTransfer)
                             PaymentMethod = PaymentMethods.EFT;
-                        else if (paymentType == (int)SdlCache.SEllipsePaymentMethods.Cash)
+                        else if (paymentType == (int)Enums.PaymentTypeConsts.Cash)
                             PaymentMethod = PaymentMethods.Cash;
-                        else if (paymentType == (int)SdlCache.SEllipsePaymentMethods.Cheque)
+                        else if (paymentType == (int)Enums.PaymentTypeConsts.Cheque)
                             PaymentMethod = PaymentMethods.Cheque;
-                        else if (paymentType == (int)SdlCache.SEllipsePaymentMethods.CreditCard)
+                        else if (paymentType == (int)Enums.PaymentTypeConsts.CreditCard)
                             PaymentMethod = PaymentMethods.CreditCard;
                         else if (paymentType == 7)
                             PaymentMethod = PaymentMethods.CreditCard;

@@ -5,9 +5,8 @@ using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SBase;
-using Structs;
-using Base;
-using Enums;
+using static BelraBex.Structs;
+using static BelraBex.Enums;
 
 namespace BelraBex {
     public partial class SdlAccountingExports {
@@ -266,7 +265,7 @@ namespace BelraBex {
                 }
                 // Invoices are posted one by one only for non-Sage systems. For Sage, the built
                 // list is only returned to the caller.
-                if (SdlCache.ActiveVenue.AccountingSystem != (int)Enums.AccountingSystem.Sage) { //Not Sage
+                if (SdlCache.ActiveVenue.AccountingSystem != (int)Enums.AccountingSystem.SageOneAccounting) { //Not Sage
                     foreach (JObject jO in pObjList) {
                         string sID = "";
                         jo = fixSageQTYBug(jO);
@@ -281,7 +280,7 @@ namespace BelraBex {
                         jo2 = JObject.Parse(sID);
                         // The returned ID is linked to the order number so that this order is
                         // recorded as uploaded.
-                        if (!addLink((int)jo2["ID"], -1, -1, -1, -1, -1, -1, "", ((object)jO["OrderNumber"]).ToString())) {
+                        if (!addLink((int)jo2["ID"], -1, -1, -1, -1, -1, -1, "", ((object)jO["OrderNumber"]).ToString(), -1, Guid.Empty, -1)) {
                             pMessage = "Could not map object";
                             return false;
                         }

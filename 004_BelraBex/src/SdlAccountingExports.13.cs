@@ -67,7 +67,7 @@ namespace BelraBex
                 if (SdlCache.ActiveVenue.AccountingSystem == 3)
                 {
                     lines = new System.Collections.Generic.List<string>();
-                    status = "SELECT Name FROM " + SdlCache.GetSharedTableName("SdAccounts") + " WHERE AccountNumber IS NULL AND AccountID > 0 AND AccountTypeID<>" + ((int)Enums.AccountType.Members).ToString() + " AND "
+                    status = "SELECT Name FROM " + SdlCache.GetSharedTableName("SdAccounts") + " WHERE AccountNumber IS NULL AND AccountID > 0 AND AccountTypeID<>" + ((int)Enums.AccountTypeConsts.Patron).ToString() + " AND "
                         + "((AccountID IN (SELECT AccountID FROM SdInvoices WHERE AccountID IS NOT NULL AND " + getIDString(1, intLast) + ")) OR (AccountID IN (SELECT AccountID FROM SdTransactions WHERE AccountID IS NOT NULL AND " + getIDString(1, intLast) + ")) OR (AccountID=" + SdlCache.ActiveVenue.AccountID.ToString() + ")) ORDER BY Name";
 
                     sqldata = new System.Data.SqlClient.SqlCommand(status, con) { CommandTimeout = 0 }.ExecuteReader();
@@ -95,7 +95,7 @@ namespace BelraBex
                     status = "SELECT Name "
                         + "FROM SdAccounts "
                         + "WHERE AccountNumber IN "
-                        + "(SELECT AccountNumber FROM " + SdlCache.GetSharedTableName("SdAccounts") + " WHERE AccountNumber IS NOT NULL AND AccountID > 0 AND AccountTypeID<>" + ((int)Enums.AccountType.Members).ToString() + " AND "
+                        + "(SELECT AccountNumber FROM " + SdlCache.GetSharedTableName("SdAccounts") + " WHERE AccountNumber IS NOT NULL AND AccountID > 0 AND AccountTypeID<>" + ((int)Enums.AccountTypeConsts.Patron).ToString() + " AND "
                         + "((AccountID IN (SELECT AccountID FROM SdInvoices WHERE AccountID IS NOT NULL AND " + getIDString(1, intLast) + ")) OR (AccountID IN (SELECT AccountID FROM SdTransactions WHERE AccountID IS NOT NULL AND " + getIDString(1, intLast) + ")) OR (AccountID=" + SdlCache.ActiveVenue.AccountID.ToString() + ")) "
                         + " GROUP BY AccountNumber HAVING COUNT(*) > 1) ORDER BY Name";
                     sqldata = new System.Data.SqlClient.SqlCommand(status, con) { CommandTimeout = 0 }.ExecuteReader();
@@ -564,7 +564,7 @@ namespace BelraBex
 
             // Only Xero fills jExport and scTotals here. Other accounting types start from an
             // empty JObject and a default struct.
-            if (pAccountingType == (int)Enums.Accounting.Xero)
+            if (pAccountingType == (int)Enums.ReportAccountingType.CloseAndPost)
             {
                 scTotals = getAccountingExportData(intExportID, out jExport);
             }
@@ -576,10 +576,10 @@ namespace BelraBex
             {
                 switch (pAccountingType)
                 {
-                    case (int)Enums.Accounting.BlueWhaleAudit:
+                    case (int)Enums.ReportAccountingType.MonthEnd:
                         scTotals = SdlMonthEnds.GetAcountingSummaryData(Enums.ReportAccountingType.MonthEnd, intExportID);
                         break;
-                    case (int)Enums.Accounting.BlueWhaleShift:
+                    case (int)Enums.ReportAccountingType.DayEnd:
                         scTotals = SdlMonthEnds.GetAcountingSummaryData(Enums.ReportAccountingType.DayEnd, intExportID);
                         break;
                 }

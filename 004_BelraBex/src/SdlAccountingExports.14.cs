@@ -508,10 +508,10 @@ namespace BelraBex
                             // export still in progress can be counted as exported.
                             _SQL += @"SELECT TOP 1 AccountingExportID FROM SdlAccountingExports (NOLOCK) WHERE DateExported IS NOT NULL ORDER BY AccountingExportID ASC";
                             break;
-                        case (int)Enums.ReportAccountingType.Shift:
+                        case (int)Enums.ReportAccountingType.DayEnd:
                             _SQL += @"SELECT TOP 1 MonthEndID FROM SdlMonthEnds (NOLOCK) WHERE DateExported IS NOT NULL ORDER BY MonthEndID ASC";
                             break;
-                        case (int)Enums.ReportAccountingType.Sales:
+                        case (int)Enums.ReportAccountingType.CloseAndPost:
                             _SQL += @"SELECT TOP 1 SalesReconID FROM SdSalesRecon (NOLOCK) WHERE DateExported IS NOT NULL ORDER BY SalesReconID ASC";
                             break;
                         // For an unknown type the SQL stays empty. The command then throws when

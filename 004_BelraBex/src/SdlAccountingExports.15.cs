@@ -347,7 +347,7 @@ namespace BelraBex {
                 // period and the accounting type.
                 pAccountingData["SetExportDate"] = false;
                 pAccountingData["ExportID"] = pExportID;
-                pAccountingData["AccountingType"] = (int)Enums.AccountingType.CaseAndInvoices;
+                pAccountingData["AccountingType"] = (int)Enums.ReportAccountingType.CloseAndPost;
             } catch (Exception excep) { WriteLog(excep, LogType.FILE); }
             return accountingExportData;
         }

@@ -3,7 +3,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Collections.Generic;
 using SBase;
-using Structs;
+using static BelraBex.Structs;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -13,7 +13,7 @@ namespace BelraBex
     /// Helpers for accounting close dates and export numbers. Each call opens its own connection
     /// and closes it before returning or rethrowing.
     /// </summary>
-    public class SdlAccountingExports
+    public partial class SdlAccountingExports
     {
         private static string mEvolutionPassword = "EVOLUTION_PASSWORD";
         private static string mEvolutionUserName = "EvolutionUser";

@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SBase;
 
-using SChurch;
 
 namespace BelraBex
 {
@@ -457,7 +456,7 @@ namespace BelraBex
 
                             // Ordinary and long-stay taxes are linked by their TaxID, including
                             // negative long-stay IDs, which the setTaxTypeID lookups depend on.
-                            if (!addLink(true, "Pastel_InternalID", (int)lObj["ID"], (int)lTax["TaxID"]))
+                            if (!addLink(true, "Pastel_InternalID", (int)lObj["ID"], (int)lTax["TaxID"], -1, -1, -1, -1, -1, "", "", -1, Guid.Empty, -1))
                                 lResult = false;
                         }
                     }
@@ -581,7 +580,7 @@ namespace BelraBex
                             }
                             // Accounts are linked by GL account name together with the ID the save
                             // returned.
-                            if (!addLink((int)lResponseObj["ID"],-1,-1,-1,-1,-1,-1,lProduct["Name"].ToString()))
+                            if (!addLink((int)lResponseObj["ID"],-1,-1,-1,-1,-1,-1,lProduct["Name"].ToString(), "", -1, Guid.Empty, -1))
                                 lResult = false;
                         }
                     }

@@ -1,14 +1,10 @@
-using Base.Data;
-using BaseClasses.Data;
 using Newtonsoft.Json.Linq;
 using SBase;
-using SBase.PastelEvolutionAPI;
 using LANREVO;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Diagnostics.CodeAnalysis;
-using TCPClient;
 using Newtonsoft.Json;
 using JsonConverters;
 

@@ -134,7 +134,7 @@ namespace BelraBex
 
 
                 //SEND
-                if (pDoPost && SdlCache.ActiveVenue.AccountingSystem != (int)Enums.AccountingSystemType.Xero)
+                if (pDoPost && SdlCache.ActiveVenue.AccountingSystem != (int)Enums.AccountingSystem.Xero)
                 {
                     foreach (JObject lSupp in pObjList)
                     {

@@ -199,7 +199,7 @@ namespace BelraBex
                 {
                     // Posting is not done for Sage50; those invoices are still built and returned,
                     // but no links are recorded.
-                    if (SdlCache.ActiveVenue.AccountingSystem != (int)VenueBridgeOption.Sage50)//Not Supported
+                    if (SdlCache.ActiveVenue.AccountingSystem != (int)AccountingSystems.PastelPartner)//Not Supported
                     {
                         foreach (var pObj in pObjList)
                         {
@@ -215,7 +215,7 @@ namespace BelraBex
                             // the order number so the order is excluded from later posts.
                             recordObj = JObject.Parse(webResponse);
 
-                            if (!addLink((int)recordObj["ID"], -1, -1, -1, -1, -1, -1, "", pObj["OrderNumber"].ToString()))
+                            if (!addLink((int)recordObj["ID"], -1, -1, -1, -1, -1, -1, "", pObj["OrderNumber"].ToString(), -1, Guid.Empty, -1))
                             {
                                 pMessage = "Could not map object";
                                 return false;

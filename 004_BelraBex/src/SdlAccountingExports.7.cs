@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using System.Data;
-using BelraBex.Properties;
 using System.Web.Services;
 using LanteLio;
 using Zapper;
@@ -60,7 +59,7 @@ namespace BelraBex
                     "isnull((SELECT TOP 1 SdlPastelMappings.InternalGuid FROM SdlPastelMappings WHERE SdlPastelMappings.InternalGuid IS NOT NULL AND SdlPastelMappings.AccountID=SdTransactions.AccountID), (SELECT TOP 1 SdlPastelMappings.InternalGuid FROM SdlPastelMappings WHERE SdlPastelMappings.ReservationID=SdTransactions.ReservationID and SdlPastelMappings.contactid=SdTransactions.contactid))" +
                     " FROM SdTransactions LEFT OUTER JOIN SdlGLCodes ON SdTransactions.PaymentTypeID=SdlGLCodes.PaymentTypeID WHERE SdTransactions.PaymentTypeID IS NOT NULL AND " + getIDString(pStartExportID, pExportID) +
                     (pAccountID > 0 ? " AND SdTransactions.AccountID=" + pAccountID.ToString() : "") +
-                    " AND ((SdTransactions.PaymentTypeID<>" + (int)PaymentType.CashOut + ") OR SdTransactions.ReservationID IS NOT NULL OR SdTransactions.AccountID IS NOT NULL OR SdTransactions.ContactID IS NOT NULL OR SdTransactions.PosTabID IS NOT NULL)" + exludeUploaded("TransactionID", "SdTransactions.TransactionID"), conn) { CommandTimeout = 0 }.ExecuteReader();
+                    " AND ((SdTransactions.PaymentTypeID<>" + (int)Enums.PaymentType.CashOut + ") OR SdTransactions.ReservationID IS NOT NULL OR SdTransactions.AccountID IS NOT NULL OR SdTransactions.ContactID IS NOT NULL OR SdTransactions.PosTabID IS NOT NULL)" + exludeUploaded("TransactionID", "SdTransactions.TransactionID"), conn) { CommandTimeout = 0 }.ExecuteReader();
                 // A row whose Quantity is NULL or not a smallint makes GetInt16 throw. That aborts
                 // the whole export through the catch below, not just the row.
                 while (reader.Read())
@@ -203,7 +202,7 @@ namespace BelraBex
                     "isnull((SELECT TOP 1 SdlPastelMappings.InternalGuid FROM SdlPastelMappings WHERE SdlPastelMappings.InternalGuid IS NOT NULL AND SdlPastelMappings.AccountID=SdTransactions.AccountID), (SELECT TOP 1 SdlPastelMappings.InternalGuid FROM SdlPastelMappings WHERE SdlPastelMappings.ReservationID=SdTransactions.ReservationID and SdlPastelMappings.contactid=SdTransactions.contactid))" +
                     " FROM SdTransactions LEFT OUTER JOIN SdlGLCodes ON SdTransactions.PaymentTypeID=SdlGLCodes.PaymentTypeID WHERE SdTransactions.PaymentTypeID IS NOT NULL AND " + getIDString(pStartExportID, pExportID) +
                     (pAccountID > 0 ? " AND SdTransactions.AccountID=" + pAccountID.ToString() : "") +
-                    " AND ((SdTransactions.PaymentTypeID=" + (int)PaymentType.CashOut + ") AND SdTransactions.ReservationID IS NULL AND SdTransactions.AccountID IS NULL AND SdTransactions.ContactID IS NULL AND SdTransactions.PosTabID IS NULL)" + exludeUploaded("TransactionID", "SdTransactions.TransactionID"), conn) { CommandTimeout = 0 }.ExecuteReader();
+                    " AND ((SdTransactions.PaymentTypeID=" + (int)Enums.PaymentType.CashOut + ") AND SdTransactions.ReservationID IS NULL AND SdTransactions.AccountID IS NULL AND SdTransactions.ContactID IS NULL AND SdTransactions.PosTabID IS NULL)" + exludeUploaded("TransactionID", "SdTransactions.TransactionID"), conn) { CommandTimeout = 0 }.ExecuteReader();
                 // Stays as an empty object when there are no cash-out rows, so no supplier is
                 // attached to any record in that case.
                 JObject bankAccountObj = new JObject();
@@ -318,12 +317,12 @@ namespace BelraBex
                     " FROM SdTransactions LEFT OUTER JOIN SdlGLCodes ON SdTransactions.ExpenseTypeID=SdlGLCodes.ExpenseTypeID WHERE " +
                     "SdTransactions.ExpenseTypeID IN (SELECT SdlExpenseTypes.ExpenseTypeID FROM SdlExpenseTypes WHERE SdlExpenseTypes.ShowRefund=" + Utils.SQLBoolean(true) + ") AND " + getIDString(pStartExportID, pExportID) +
                     (pAccountID > 0 ? " AND SdTransactions.AccountID=" + pAccountID.ToString() : "") +
-                    " AND SdTransactions.ExpenseTypeID<>" + (int)ExpenseType.Float +
-                    " AND SdTransactions.ExpenseTypeID<>" + (int)ExpenseType.Petty +
-                    " AND SdTransactions.ExpenseTypeID<>" + (int)ExpenseType.EscanExpense +
-                    " AND SdTransactions.ExpenseTypeID<>" + (int)ExpenseType.InternalCreditCardPayment +
-                    " AND SdTransactions.ExpenseTypeID<>" + (int)ExpenseType.InternalEftPayment +
-                    " AND SdTransactions.ExpenseTypeID<>" + (int)ExpenseType.Voucher+exludeUploaded("TransactionID", "SdTransactions.TransactionID"), conn) { CommandTimeout=0}.ExecuteReader();
+                    " AND SdTransactions.ExpenseTypeID<>" + (int)Structs.ExpenseTypes.Float +
+                    " AND SdTransactions.ExpenseTypeID<>" + (int)Structs.ExpenseTypes.Petty +
+                    " AND SdTransactions.ExpenseTypeID<>" + (int)Structs.ExpenseTypes.EscanExpense +
+                    " AND SdTransactions.ExpenseTypeID<>" + (int)Structs.ExpenseTypes.InternalCreditCardPayment +
+                    " AND SdTransactions.ExpenseTypeID<>" + (int)Structs.ExpenseTypes.InternalEftPayment +
+                    " AND SdTransactions.ExpenseTypeID<>" + (int)Structs.ExpenseTypes.Voucher+exludeUploaded("TransactionID", "SdTransactions.TransactionID"), conn) { CommandTimeout=0}.ExecuteReader();
                 while (reader.Read())
                 {
                     objJ = new JObject();
@@ -361,13 +360,13 @@ namespace BelraBex
                     PaymentMethods meth = PaymentMethods.Cash;
                     // Only these two expense types change the bank account. Every other refund
                     // expense posts from the cash account as Cash.
-                    if (expId == (int)ExpenseType.CreditCardPayment)
+                    if (expId == (int)Structs.ExpenseTypes.CreditCardPayment)
                     {
                         objJ["BankAccountId"] = Utils.SQLGetId(reader, 6);
                         objJ["BankAccountGuid"] = Utils.SQLGetGuid(reader, 21);
                         meth = PaymentMethods.CreditCard;
                     }
-                    else if (expId == (int)ExpenseType.EftPayment)
+                    else if (expId == (int)Structs.ExpenseTypes.EftPayment)
                     {
                         objJ["BankAccountId"] = Utils.SQLGetId(reader, 7);
                         objJ["BankAccountGuid"] = Utils.SQLGetGuid(reader, 22);
@@ -425,9 +424,9 @@ namespace BelraBex
                     "(SELECT TOP 1 SdlPastelMappings.InternalGuid FROM SdlPastelMappings WHERE SdlPastelMappings.TransactionID=SdTransactions.TransactionID)," +
                     "isnull((SELECT TOP 1 SdlPastelMappings.InternalGuid FROM SdlPastelMappings WHERE SdlPastelMappings.InternalGuid IS NOT NULL AND SdlPastelMappings.AccountID=SdTransactions.AccountID), (SELECT TOP 1 SdlPastelMappings.InternalGuid FROM SdlPastelMappings WHERE SdlPastelMappings.ReservationID=SdTransactions.ReservationID and SdlPastelMappings.contactid=SdTransactions.contactid))" +
                     " FROM SdTransactions LEFT OUTER JOIN SdlGLCodes ON SdTransactions.ExpenseTypeID=SdlGLCodes.ExpenseTypeID WHERE " +
-                    "(SdTransactions.ExpenseTypeID =" + (int)ExpenseType.EscanExpense +
-                    " OR SdTransactions.ExpenseTypeID =" + (int)ExpenseType.InternalCreditCardPayment +
-                    " OR SdTransactions.ExpenseTypeID = " + (int)ExpenseType.InternalEftPayment + ") AND " + getIDString(pStartExportID, pExportID) +
+                    "(SdTransactions.ExpenseTypeID =" + (int)Structs.ExpenseTypes.EscanExpense +
+                    " OR SdTransactions.ExpenseTypeID =" + (int)Structs.ExpenseTypes.InternalCreditCardPayment +
+                    " OR SdTransactions.ExpenseTypeID = " + (int)Structs.ExpenseTypes.InternalEftPayment + ") AND " + getIDString(pStartExportID, pExportID) +
                     (pAccountID > 0 ? " AND SdTransactions.AccountID=" + pAccountID.ToString() : "") + exludeUploaded("TransactionID", "SdTransactions.TransactionID"), conn) { CommandTimeout=0}.ExecuteReader();
                 // The same column layout as the normal expense query, so the ordinals match index
                 // for index.
@@ -465,13 +464,13 @@ namespace BelraBex
                     PaymentMethods meth = PaymentMethods.Cash;
                     // eScan expenses match neither branch and keep the cash bank account and the
                     // Cash method.
-                    if (expId == (int)ExpenseType.InternalCreditCardPayment)
+                    if (expId == (int)Structs.ExpenseTypes.InternalCreditCardPayment)
                     {
                         objJ["BankAccountId"] = Utils.SQLGetId(reader, 6);
                         objJ["BankAccountGuid"] = Utils.SQLGetGuid(reader, 21);
                         meth = PaymentMethods.CreditCard;
                     }
-                    else if (expId == (int)ExpenseType.InternalEftPayment)
+                    else if (expId == (int)Structs.ExpenseTypes.InternalEftPayment)
                     {
                         objJ["BankAccountId"] = Utils.SQLGetId(reader, 7);
                         objJ["BankAccountGuid"] = Utils.SQLGetGuid(reader, 22);
@@ -496,7 +495,7 @@ namespace BelraBex
                 // Other Expenses Vouchers and refunds
                 reader = new SqlCommand("SELECT TransactionID,Comments,Amount,DateEffective,SdTransactions.ExpenseTypeID," +
                     "(SELECT TOP 1 SdlPastelMappings.Pastel_InternalID FROM SdlPastelMappings WHERE SdlPastelMappings.GLAccount=" +
-                    "(select SdlGLCodes.GLAccount from SdlGLCodes where SdlGLCodes.ExpenseTypeID=" + (int)ExpenseType.Voucher + "))," +
+                    "(select SdlGLCodes.GLAccount from SdlGLCodes where SdlGLCodes.ExpenseTypeID=" + (int)Structs.ExpenseTypes.Voucher + "))," +
                     "isnull((SELECT TOP 1 SdlPastelMappings.Pastel_InternalID FROM SdlPastelMappings WHERE SdlPastelMappings.Pastel_InternalID IS NOT NULL AND SdlPastelMappings.AccountID=SdTransactions.AccountID), (SELECT TOP 1 SdlPastelMappings.Pastel_InternalID FROM SdlPastelMappings WHERE SdlPastelMappings.ReservationID=SdTransactions.ReservationID and SdlPastelMappings.contactid=SdTransactions.contactid))," +
                     "(SELECT TOP 1 SdlPastelMappings.Pastel_InternalID FROM SdlPastelMappings WHERE SdlPastelMappings.TransactionID=SdTransactions.TransactionID)," +
                     "DateCreated,DateEffective,ReservationID,Quantity," +
@@ -505,11 +504,11 @@ namespace BelraBex
                     "SdTransactions.contactid,SdTransactions.AccountID," +
                     "(SELECT AccountNumber FROM "+SdlCache.GetSharedTableName("SdAccounts")+" WHERE "+SdlCache.GetSharedTableName("SdAccounts")+".AccountID=SdTransactions.AccountID)," +
                     "GLAccount,GLAccountDescription," +
-                    "(SELECT TOP 1 SdlPastelMappings.InternalGuid FROM SdlPastelMappings WHERE SdlPastelMappings.GLAccount=(select SdlGLCodes.GLAccount from SdlGLCodes where SdlGLCodes.ExpenseTypeID=" + (int)ExpenseType.Voucher + "))," +
+                    "(SELECT TOP 1 SdlPastelMappings.InternalGuid FROM SdlPastelMappings WHERE SdlPastelMappings.GLAccount=(select SdlGLCodes.GLAccount from SdlGLCodes where SdlGLCodes.ExpenseTypeID=" + (int)Structs.ExpenseTypes.Voucher + "))," +
                     "(SELECT TOP 1 SdlPastelMappings.InternalGuid FROM SdlPastelMappings WHERE SdlPastelMappings.InvoiceID = (SELECT TOP 1 InvoiceID FROM SxInvoiceTransaction WHERE SxInvoiceTransaction.TransactionID = SdTransactions.TransactionID AND SxInvoiceTransaction.IsCancelled = " + Utils.SQLBoolean(false) + "))," +
                     "(SELECT TOP 1 SdlPastelMappings.InternalGuid FROM SdlPastelMappings WHERE SdlPastelMappings.TransactionID=SdTransactions.TransactionID)," +
                     "isnull((SELECT TOP 1 SdlPastelMappings.InternalGuid FROM SdlPastelMappings WHERE SdlPastelMappings.InternalGuid IS NOT NULL AND SdlPastelMappings.AccountID=SdTransactions.AccountID), (SELECT TOP 1 SdlPastelMappings.InternalGuid FROM SdlPastelMappings WHERE SdlPastelMappings.ReservationID=SdTransactions.ReservationID and SdlPastelMappings.contactid=SdTransactions.contactid))" +
-                    " FROM SdTransactions LEFT OUTER JOIN SdlGLCodes ON SdTransactions.ExpenseTypeID=SdlGLCodes.ExpenseTypeID WHERE SdTransactions.ExpenseTypeID =" + (int)ExpenseType.Voucher +
+                    " FROM SdTransactions LEFT OUTER JOIN SdlGLCodes ON SdTransactions.ExpenseTypeID=SdlGLCodes.ExpenseTypeID WHERE SdTransactions.ExpenseTypeID =" + (int)Structs.ExpenseTypes.Voucher +
                     (pAccountID > 0 ? " AND SdTransactions.AccountID=" + pAccountID.ToString() : "") +
                     " AND " + getIDString(pStartExportID, pExportID) + exludeUploaded("TransactionID", "SdTransactions.TransactionID"), conn) { CommandTimeout = 0 }.ExecuteReader();
                 while (reader.Read())
@@ -577,7 +576,7 @@ namespace BelraBex
                 conn.Close();
                 // With Xero the records are only collected and returned. Posting them is left to
                 // the caller.
-                if(pDoPost && SdlCache.ActiveVenue.AccountingSystem != (int)AccountingSystem.Xero)
+                if(pDoPost && SdlCache.ActiveVenue.AccountingSystem != (int)Enums.AccountingSystem.Xero)
                 {
                     // Records are posted in the order they were built. A failure stops the loop,
                     // so earlier records stay posted and linked and later ones are not sent.

@@ -5,7 +5,6 @@ using System.Data.SqlClient;
 using System.Data;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using BaseSDL;
 using LANREVO;
 
 namespace BelraBex
@@ -93,7 +92,7 @@ namespace BelraBex
                             // TransactionID as Link_TransactionID, which is the column the
                             // exludeUploaded filter in the query checks. Without it the same
                             // payment would be uploaded again next time.
-                            if (!addLink((int)jAllocation["ID"], -1, -1, -1, -1, -1, -1, "", "", (int)lObj["TransactionID"], Guid.Empty))
+                            if (!addLink((int)jAllocation["ID"], -1, -1, -1, -1, -1, -1, "", "", (int)lObj["TransactionID"], Guid.Empty, -1))
                             {
                                 pMessage = "Could not map object";
                                 // Returning here leaves the allocations already posted in this
@@ -162,7 +161,7 @@ namespace BelraBex
                 " AND IsAllocated=" + SBase.Utils.SQLBoolean(true) +
                 " AND SxInvoiceTransaction.TransactionID IN (SELECT SdTransactions.TransactionID FROM SdTransactions WHERE (SdTransactions.Pastel_ExportID > 0) AND SdTransactions.ExpenseTypeID IS NOT NULL AND SdTransactions.Cancel_transactionID IS NULL AND SdTransactions.ExpenseTypeID IN " +
                 "(SELECT SdlExpenseTypes.ExpenseTypeID FROM SdlExpenseTypes WHERE SdlExpenseTypes.ShowRefund=" + SBase.Utils.SQLBoolean(false) + ") AND " +
-                "SdTransactions.ExpenseTypeID<>" + ((int)ExpenseTypes.Bad_debts).ToString() + " AND SdTransactions.ExpenseTypeID<>" + ((int)ExpenseTypes.KLAIM_FEE).ToString() + " AND SdTransactions.ExpenseTypeID<>" + ((int)ExpenseTypes.ADMIN_FEE).ToString() + " AND SdTransactions.ExpenseTypeID<>" + ((int)ExpenseTypes.CHANGE_FEE).ToString() + " AND SdTransactions.ExpenseTypeID<>" + ((int)ExpenseTypes.RESERVATION_FEE).ToString() + ") AND SxInvoiceTransaction.InvoiceID IN (SELECT SdInvoices.InvoiceID FROM SdInvoices WHERE SdInvoices.Pastel_ExportID > 0 AND SdInvoices.Pastel_ExportID < SxInvoiceTransaction.Pastel_ExportID)" + exludeUploaded("Link_TransactionID", "SxInvoiceTransaction.TransactionID");
+                "SdTransactions.ExpenseTypeID<>" + ((int)Structs.ExpenseTypes.Bad_debts).ToString() + " AND SdTransactions.ExpenseTypeID<>" + ((int)Structs.ExpenseTypes.KLAIM_FEE).ToString() + " AND SdTransactions.ExpenseTypeID<>" + ((int)Structs.ExpenseTypes.ADMIN_FEE).ToString() + " AND SdTransactions.ExpenseTypeID<>" + ((int)Structs.ExpenseTypes.CHANGE_FEE).ToString() + " AND SdTransactions.ExpenseTypeID<>" + ((int)Structs.ExpenseTypes.RESERVATION_FEE).ToString() + ") AND SxInvoiceTransaction.InvoiceID IN (SELECT SdInvoices.InvoiceID FROM SdInvoices WHERE SdInvoices.Pastel_ExportID > 0 AND SdInvoices.Pastel_ExportID < SxInvoiceTransaction.Pastel_ExportID)" + exludeUploaded("Link_TransactionID", "SxInvoiceTransaction.TransactionID");
 
                 // The closed accounting date is read before the connection opens. It bounds
                 // DateCreated through @Date and is copied into every object as CloseDate.
@@ -269,7 +268,7 @@ namespace BelraBex
                         jObj = JObject.Parse(lResponse);
                         // Recording the returned ID as Link_TransactionID for this transaction is
                         // what keeps it out of the next query through exludeUploaded.
-                        if (!addLink((int)jObj["ID"], -1, -1, -1, -1, -1, -1, "", "", (int)lObj["TransactionID"], Guid.Empty))
+                        if (!addLink((int)jObj["ID"], -1, -1, -1, -1, -1, -1, "", "", (int)lObj["TransactionID"], Guid.Empty, -1))
                         {
                             pMessage = "Could not map object";
                             return false;

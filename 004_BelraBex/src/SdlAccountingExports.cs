@@ -18,6 +18,20 @@ namespace BelraBex
         private static int mOldAccTaxTypeID { get; set; }
         private static int mOldTaxTypeID { get; set; }
         private static int mOldLongTaxTypeID { get; set; }
+
+        /// <summary>
+        /// The venue's AccountingSystem values as the export code names them: Pastel Partner (and
+        /// its plain Pastel mapping) is 0, Sage One 1, Xero 2 and Pastel's XML (Evolution) link 3,
+        /// the same numbers as Enums.AccountingSystem.
+        /// </summary>
+        private enum AccountingSystems
+        {
+            Pastel = (int)Enums.AccountingSystem.Other,
+            PastelPartner = (int)Enums.AccountingSystem.Other,
+            Sage = (int)Enums.AccountingSystem.SageOneAccounting,
+            Xero = (int)Enums.AccountingSystem.Xero,
+            PastelXML = (int)Enums.AccountingSystem.Evolution
+        }
         /// <summary>
         /// Caps a name at 100 characters. Shorter names come back unchanged. A null name throws.
         /// </summary>

@@ -3,7 +3,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Collections.Generic;
 using SBase;
-using Structs;
+using static BelraBex.Structs;
 using Newtonsoft.Json.Linq;
 
 namespace BelraBex
@@ -68,7 +68,7 @@ namespace BelraBex
                 if (pResID > 0)
                 {
                     vCmd.Parameters.Add("@Category", SqlDbType.Int).Value = (int)Enums.ActivityCategory.Reservation;
-                    vCmd.Parameters.Add("@CategoryConf", SqlDbType.Int).Value = (int)Enums.ActivityCategory.Conferences;
+                    vCmd.Parameters.Add("@CategoryConf", SqlDbType.Int).Value = (int)Enums.ActivityCategory.Conference;
                     vCmd.Parameters.Add("@ResID", SqlDbType.Int).Value = pResID;
                 }
                 else if (!String.IsNullOrEmpty(pTableName))
@@ -203,7 +203,7 @@ namespace BelraBex
                 if (pCurrentApp != Enums.ShAppTypes.POSAdmin)
                 {
                     Cat = new Categories();
-                    Cat.CategoryID = (int)Enums.ActivityCategory.Conferences;
+                    Cat.CategoryID = (int)Enums.ActivityCategory.Conference;
                     Cat.CategoryName = "Conference";
                     lstCategories.Add(Cat);
 
@@ -308,7 +308,7 @@ namespace BelraBex
                         {
                             InvRow.CategoryName = "Invoice";
                         }
-                        else if (act.Category == (int)Enums.ActivityCategory.Conferences)
+                        else if (act.Category == (int)Enums.ActivityCategory.Conference)
                         {
                             InvRow.CategoryName = "Conference";
                         }

@@ -6,7 +6,6 @@ using System.Data.SqlTypes;
 using System.Data;
 using System.Text;
 using System.Linq;
-using BelraBex.StructsAndEnums;
 using LANREVO;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -1677,10 +1676,10 @@ namespace BelraBex
             {
                 string strsql = "SELECT " +
                         "C.ContactID,C.Firstname,C.Lastname,(SELECT T.Name FROM " + SdlCache.GetSharedTableName("SdlTitles") + " T (NOLOCK) WHERE T.TitleID = C.TitleID),C.TelNumberCell,C.EmailAddress," +
-                        "(SELECT TOP 1 (R.DateArrival) FROM SdReservations R (NOLOCK) WHERE R.ReservationID IN (SELECT X.ReservationID FROM SxReservationContacts X (NOLOCK) WHERE X.ContactID = C.ContactID) AND R.IsActive = 1 AND R.ReservationStatusID = " + ((int)SdlResaStatus.RESERVED).ToString() + ")," +
-                        "(SELECT TOP 1 (R.DateDepart) FROM SdReservations R (NOLOCK) WHERE R.ReservationID IN (SELECT X.ReservationID FROM SxReservationContacts X (NOLOCK) WHERE X.ContactID = C.ContactID) AND R.IsActive = 1 AND R.ReservationStatusID = " + ((int)SdlResaStatus.RESERVED).ToString() + ")," +
-                        "(SELECT P.Name FROM SdlProducts P (NOLOCK) WHERE P.ProductID = (SELECT TOP 1 (R.ProductID) FROM SdReservations R (NOLOCK) WHERE R.ReservationID IN (SELECT X.ReservationID FROM SxReservationContacts X (NOLOCK) WHERE X.ContactID = C.ContactID) AND R.IsActive = 1 AND R.ReservationStatusID = " + ((int)SdlResaStatus.RESERVED).ToString() + "))," +
-                        "(SELECT TOP 1 (R.ReservationID) FROM SdReservations R (NOLOCK) WHERE R.ReservationID IN (SELECT X.ReservationID FROM SxReservationContacts X (NOLOCK) WHERE X.ContactID = C.ContactID) AND R.IsActive = 1 AND R.ReservationStatusID = " + ((int)SdlResaStatus.RESERVED).ToString() + ")," +
+                        "(SELECT TOP 1 (R.DateArrival) FROM SdReservations R (NOLOCK) WHERE R.ReservationID IN (SELECT X.ReservationID FROM SxReservationContacts X (NOLOCK) WHERE X.ContactID = C.ContactID) AND R.IsActive = 1 AND R.ReservationStatusID = " + ((int)Enums.ReservationStatus.Reservation).ToString() + ")," +
+                        "(SELECT TOP 1 (R.DateDepart) FROM SdReservations R (NOLOCK) WHERE R.ReservationID IN (SELECT X.ReservationID FROM SxReservationContacts X (NOLOCK) WHERE X.ContactID = C.ContactID) AND R.IsActive = 1 AND R.ReservationStatusID = " + ((int)Enums.ReservationStatus.Reservation).ToString() + ")," +
+                        "(SELECT P.Name FROM SdlProducts P (NOLOCK) WHERE P.ProductID = (SELECT TOP 1 (R.ProductID) FROM SdReservations R (NOLOCK) WHERE R.ReservationID IN (SELECT X.ReservationID FROM SxReservationContacts X (NOLOCK) WHERE X.ContactID = C.ContactID) AND R.IsActive = 1 AND R.ReservationStatusID = " + ((int)Enums.ReservationStatus.Reservation).ToString() + "))," +
+                        "(SELECT TOP 1 (R.ReservationID) FROM SdReservations R (NOLOCK) WHERE R.ReservationID IN (SELECT X.ReservationID FROM SxReservationContacts X (NOLOCK) WHERE X.ContactID = C.ContactID) AND R.IsActive = 1 AND R.ReservationStatusID = " + ((int)Enums.ReservationStatus.Reservation).ToString() + ")," +
                         "(SELECT SdlContactText1s.Name FROM SdlContactText1s (NOLOCK) WHERE SdlContactText1s.ContactText1ID = C.ContactText1ID)," +
                         "(SELECT SdlContactText2s.Name FROM SdlContactText2s (NOLOCK) WHERE SdlContactText2s.ContactText2ID = C.ContactText2ID) " +
                         "FROM " + SdlCache.GetSharedTableName("SdContacts") + " C (NOLOCK) ";

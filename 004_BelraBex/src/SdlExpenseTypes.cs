@@ -3,12 +3,27 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using SBase;
-using Structs;
+using static BelraBex.Structs;
 
 namespace BelraBex
 {
     public class SdlExpenseTypes
     {
+        /// <summary>
+        /// Expense types the system creates itself, by ExpenseTypeID. The accounting export keeps
+        /// them off invoice lines. Refund and 19 (the automatic gratuity type) are the IDs that
+        /// Enums.ExpenseTypeConsts holds, Voucher is Structs.ExpenseTypes.Voucher, and the two
+        /// rebate types come after those lists.
+        /// </summary>
+        public enum PreDefined : long
+        {
+            Refund = (long)Enums.ExpenseTypeConsts.Refund,
+            Auto19 = (long)Enums.ExpenseTypeConsts.GratuityPaidBankTransfer,
+            Rebate = 130,
+            RebatePerc = 131,
+            Voucher = (long)Structs.ExpenseTypes.Voucher
+        }
+
         public SdlExpenseTypes()
         {
         }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using SBase;
-using BelraBex.Structs;
+using static BelraBex.Structs;
 using System.Text;
 using System.Web.UI.WebControls;
 
@@ -739,7 +739,7 @@ namespace BelraBex
                                         "AND Cancel_TransactionID IS NULL " +
                                         "AND DateEffective<=@DateEffective " + 
                                         "AND ProductID IN (SELECT SdlProducts.ProductID FROM SdlProducts WHERE SdlProducts.ProductTypeID " + 
-                                        "IN (SELECT SdlProductTypes.ProductTypeID FROM SdlProductTypes WHERE SdlProductTypes.ProductTypeType<>" + ((int)Enums.ProductTypeTypes.Charge).ToString() + "))";
+                                        "IN (SELECT SdlProductTypes.ProductTypeID FROM SdlProductTypes WHERE SdlProductTypes.ProductTypeType<>" + ((int)Enums.ProductTypeTypes.NonAccommodation).ToString() + "))";
 
                 // Charge product types are always stamped up to pReconDate.
                 lCommand9.CommandText = "UPDATE SdTransactions " +
@@ -748,7 +748,7 @@ namespace BelraBex
                                         "AND Cancel_TransactionID IS NULL " +
                                         "AND DateEffective<=@DateEffective " +
                                         "AND ProductID IN (SELECT SdlProducts.ProductID FROM SdlProducts WHERE SdlProducts.ProductTypeID " +
-                                        "IN (SELECT SdlProductTypes.ProductTypeID FROM SdlProductTypes WHERE SdlProductTypes.ProductTypeType=" + ((int)Enums.ProductTypeTypes.Charge).ToString() + "))";
+                                        "IN (SELECT SdlProductTypes.ProductTypeID FROM SdlProductTypes WHERE SdlProductTypes.ProductTypeType=" + ((int)Enums.ProductTypeTypes.NonAccommodation).ToString() + "))";
 
                 lCommand10.CommandText = "UPDATE SdTransactions " +
                                         "SET SalesReconID=" + pReconID.ToString() +

@@ -2,7 +2,7 @@
 using System.Data.SqlClient;
 using System;
 using System.Collections.Generic;
-using Structs;
+using static BelraBex.Structs;
 
 namespace BelraBex
 {

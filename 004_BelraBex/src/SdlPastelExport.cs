@@ -1947,7 +1947,7 @@ namespace BelraBex
 
                         // Negative-adjusted amounts are flipped, except for refunds and the refund
                         // expense type, which keep their own sign.
-                        if (pTrans[i].AdjustNegativeAmount && !pTrans[i].IsReFund && pTrans[i].ExpenseTypeID != (int)Enums.expenseTypes.Refund)
+                        if (pTrans[i].AdjustNegativeAmount && !pTrans[i].IsReFund && pTrans[i].ExpenseTypeID != (int)Enums.ExpenseTypes.Refund)
                         {
                             tAmount *= -1;
                             tTaxAmount *= -1;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using SBase;
-using BelraBex.Structs;
+using static BelraBex.Structs;
 
 namespace BelraBex
 {

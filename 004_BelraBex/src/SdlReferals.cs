@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Data.SqlClient;
-using Structs;
+using static BelraBex.Structs;
 using SBase;
 using BelraBex;
 

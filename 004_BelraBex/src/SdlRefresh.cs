@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Structs;
+using static BelraBex.Structs;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.Collections;

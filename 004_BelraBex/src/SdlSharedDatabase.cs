@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using System.Data;
 using System.Text;
 using SBase;
-using SdlData;
 
 namespace BelraBex
 {
@@ -305,10 +304,10 @@ namespace BelraBex
             SqlCommand lSqlCmd = new SqlCommand(lContactSyncSQLString, mMasterSQLCon);
             // All four parameters are added even when their conditions were left out of the WHERE
             // clause. SQL Server ignores parameters the statement does not reference.
-            lSqlCmd.Parameters.Add("@Lastname", SqlDbType.VarChar).Value = SdlData.Tables.SQLStringParm("SdContacts", "Lastname", pContactInfo.LastName, false);
-            lSqlCmd.Parameters.Add("@Firstname", SqlDbType.VarChar).Value = SdlData.Tables.SQLStringParm("SdContacts", "Firstname", pContactInfo.FirstName, true);
-            lSqlCmd.Parameters.Add("@EmailAddress", SqlDbType.VarChar).Value = SdlData.Tables.SQLStringParm("SdContacts", "EmailAddress", pContactInfo.Email, true);
-            lSqlCmd.Parameters.Add("@TelNumberCell", SqlDbType.VarChar).Value = SdlData.Tables.SQLStringParm("SdContacts", "TelNumberCell", pContactInfo.CellNumber, true);
+            lSqlCmd.Parameters.Add("@Lastname", SqlDbType.VarChar).Value = Tables.SQLStringParm("SdContacts", "Lastname", pContactInfo.LastName, false);
+            lSqlCmd.Parameters.Add("@Firstname", SqlDbType.VarChar).Value = Tables.SQLStringParm("SdContacts", "Firstname", pContactInfo.FirstName, true);
+            lSqlCmd.Parameters.Add("@EmailAddress", SqlDbType.VarChar).Value = Tables.SQLStringParm("SdContacts", "EmailAddress", pContactInfo.Email, true);
+            lSqlCmd.Parameters.Add("@TelNumberCell", SqlDbType.VarChar).Value = Tables.SQLStringParm("SdContacts", "TelNumberCell", pContactInfo.CellNumber, true);
 
             SqlDataReader lReader = lSqlCmd.ExecuteReader();
             if (lReader.Read())
@@ -388,7 +387,7 @@ namespace BelraBex
                 if (lTable.mName != "SdContacts")
                     continue; //Only Get the Contact Table
 
-                foreach (Column lColumn in SdlData.Tables.TableColumns(lTable.mName))
+                foreach (Column lColumn in Tables.TableColumns(lTable.mName))
                 {
                     //Exlude the ContactID primary Key
                     if (lColumn.mName == "ContactID")
@@ -414,7 +413,7 @@ namespace BelraBex
 
             // A new master ID is drawn from the sequence every time an insert string is built,
             // whether or not the insert then copies a row.
-            lNewID = SdlData.SdlSequence.GetNextValue("SdContacts", mMasterSQLCon);
+            lNewID = SdlSequence.GetNextValue("SdContacts", mMasterSQLCon);
 
             //Build the Insert SQL strings 
             lInsertSQLBuilder.Append("INSERT INTO " + mSharedDBName.ToString().Trim() + ".dbo.SdContacts (");
@@ -658,7 +657,7 @@ namespace BelraBex
                     continue;//Don't Get Data from SV Tables
 
                 //Get the table's Column Names
-                foreach (Column lColumn in SdlData.Tables.TableColumns(lTable.mName))
+                foreach (Column lColumn in Tables.TableColumns(lTable.mName))
                 {
                     if (lColumn.mName != "ContactID" && lColumn.mName.IndexOf("_ContactID") < 0)
                         continue;//No ContactForeignKey
@@ -862,7 +861,7 @@ namespace BelraBex
                 if (lTable.mName != "SdAccounts")
                     continue; //Only Get the Account Table
 
-                foreach (Column lColumn in SdlData.Tables.TableColumns(lTable.mName))
+                foreach (Column lColumn in Tables.TableColumns(lTable.mName))
                 {
                     //Exlude the AccountID primary Key
                     if (lColumn.mName == "AccountID")
@@ -880,7 +879,7 @@ namespace BelraBex
                 }
             }
 
-            lNewID = SdlData.SdlSequence.GetNextValue("SdAccounts", mMasterSQLCon);
+            lNewID = SdlSequence.GetNextValue("SdAccounts", mMasterSQLCon);
 
             //Build the Insert SQL strings 
             lInsertSQLBuilder.Append("INSERT INTO " + mSharedDBName.ToString().Trim() + ".dbo.SdAccounts (");
@@ -1018,7 +1017,7 @@ namespace BelraBex
                     continue;//Don't Get Data from SV Tables
 
                 //Get the table's Column Names
-                foreach (Column lColumn in SdlData.Tables.TableColumns(lTable.mName))
+                foreach (Column lColumn in Tables.TableColumns(lTable.mName))
                 {
                     if (lColumn.mName != "AccountID" && lColumn.mName.IndexOf("_AccountID") < 0)
                         continue;//No AccountForeignKey
@@ -1128,7 +1127,7 @@ namespace BelraBex
                 // Substring(0, 2) throws for a table name shorter than two characters.
                 if (lTable.mName.Trim().ToUpper().Substring(0, 2) == "SV")
                     continue;//Don't Get Data from SV Tables
-                foreach (Column lColumn in SdlData.Tables.TableColumns(lTable.mName))
+                foreach (Column lColumn in Tables.TableColumns(lTable.mName))
                 {
                     if (lColumn.mName == "AccountID" || lColumn.mName.IndexOf("_AccountID") >= 0 || lColumn.mName == "ContactID" || lColumn.mName.IndexOf("_ContactID") >= 0)
                     {
@@ -2184,7 +2183,7 @@ namespace BelraBex
                 if (lTable.mName != pTableName)
                     continue; //Only Get the given Table
 
-                foreach (Column lColumn in SdlData.Tables.TableColumns(lTable.mName))
+                foreach (Column lColumn in Tables.TableColumns(lTable.mName))
                 {
                     //Exlude the Primary Key
                     if (lColumn.mName == pFieldName)
@@ -2204,7 +2203,7 @@ namespace BelraBex
 
             // The master key is drawn from the sequence, never copied from the slave. Copying it
             // could collide with rows created by other servers.
-            lNewID = SdlData.SdlSequence.GetNextValue(pTableName, mMasterSQLCon);
+            lNewID = SdlSequence.GetNextValue(pTableName, mMasterSQLCon);
 
             //Build the Insert SQL strings 
             lInsertSQLBuilder.Append("INSERT INTO " + SdlCache.GetSharedTableName(pTableName) + " (");

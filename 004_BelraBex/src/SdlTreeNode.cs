@@ -8,7 +8,6 @@ using System.Web.UI.WebControls;
 
 
 using SBase;
-using Base;
 
 namespace BelraBex {
 

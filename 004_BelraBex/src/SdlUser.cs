@@ -1005,7 +1005,7 @@ namespace BelraBex
                         ",PrefRoomsVisibleSimultaneously" +
                         ") VALUES (" +
                         SBase.Utils.SQLSetIdStr(mUserID) + "," +
-                        Tables.SQLString("SdUsers", "Username", Username) + "," +
+                        Tables.SQLString("SdUsers", "Username", Username, false) + "," +
                         "EncryptByPassPhrase(" + Tables.SQLString("SdUsers", "Username", Username, false) + ", " +
                         "CONVERT(nvarchar" + ", " + Tables.SQLString("SdUsers", "Password", Password, false) + "))," +
                         "18,160," +
@@ -1022,7 +1022,7 @@ namespace BelraBex
                         ThemeSelection.ToString() + "," +
                         "@LastLogin," +
                         Tables.SQLString("SdUsers", "Lastname", Lastname, false) + "," +
-                        Tables.SQLString("SdUsers", "Firstname", Firstname) + "," +
+                        Tables.SQLString("SdUsers", "Firstname", Firstname, false) + "," +
                         SBase.Utils.SQLSetIdStr((int)mAuthApps) + "," +
                         SBase.Utils.SQLSetIdStr(mRefreshSpeed);
 
@@ -1067,10 +1067,10 @@ namespace BelraBex
                     // The password is re-encrypted with the current username as passphrase on
                     // every update, so a renamed user still decrypts correctly on the next Load.
                     SQLStr = "UPDATE SdUsers SET " +
-                        "Username=" + Tables.SQLString("SdUsers", "Username", Username) + "," +
+                        "Username=" + Tables.SQLString("SdUsers", "Username", Username, false) + "," +
                         "Password=EncryptByPassPhrase(" + Tables.SQLString("SdUsers", "Username", Username, false) + ", " +
                         "CONVERT(nvarchar" + ", " + Tables.SQLString("SdUsers", "Password", Password, false) + "))," +
-                        "PrefTreeView=" + Tables.SQLString("SdUsers", "PrefTreeView", TreeLayout) + "," +
+                        "PrefTreeView=" + Tables.SQLString("SdUsers", "PrefTreeView", TreeLayout, false) + "," +
                         "PrefCellSize=" + CellSize.ToString() + "," +
                         "PrefRoomDescSize=" + RoomDescSize.ToString() + "," +
                         "IsActive=" + SBase.Utils.SQLBoolean(IsActive) + "," +
@@ -1085,7 +1085,7 @@ namespace BelraBex
                         "MaySwitchVenues=" + SBase.Utils.SQLBoolean(MaySwitchVenues) + "," +
                         "ThemeSelection=" + ThemeSelection.ToString() + "," +
                         "LastLogin=@LastLogin," +
-                        "Firstname=" + Tables.SQLString("SdUsers", "Firstname", Firstname) + "," +
+                        "Firstname=" + Tables.SQLString("SdUsers", "Firstname", Firstname, false) + "," +
                         "Lastname=" + Tables.SQLString("SdUsers", "Lastname", Lastname, false) + "," +
                         "AuthApps=" + SBase.Utils.SQLSetIdStr((int)mAuthApps) + "," +
                         "RefreshSpeed=" + SBase.Utils.SQLSetIdStr(mRefreshSpeed) + "," +

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using BaseClasses;
 using LanteLio;
 using Newtonsoft.Json;
 using System.Linq.Expressions;

@@ -187,7 +187,7 @@ namespace BelraBex
             mRecordInternetPayments = true;
             mCMSStartMonday = true;
             mShowSummary = true;
-            mInvoiceFormat = (int)Enums.InvoiceFormat.BlackWhite;
+            mInvoiceFormat = (int)Enums.InvoiceFormat.Version5Docs;
             mKeyCardHostName = "";
             mKeyCardPortNumber = 3015;
             mKeyCardUserGroup = "GUEST";
@@ -284,16 +284,16 @@ namespace BelraBex
             mGOSMsgCellNo = string.Empty;
             mLordalia_eGuestText = string.Empty;
             mReportServers = "";
-            mDefaultCMSCalenderView = (int)Enums.CMSCalenderView.RoomView;
+            mDefaultCMSCalenderView = (int)Enums.CMSCalendarViews.Week;
             mWordProformaTemplate = 1;
             mWordInvoiceTemplate = 1;
             mWordQuotationTemplate = 1;
             mWordDepositTemplate = 1;
             mWordWaitlistTemplate = 1;
-            mProformaFormat = (int)Enums.InvoiceFormat.BlackWhite;
-            mDepositFormat = (int)Enums.InvoiceFormat.BlackWhite;
-            mQuotationFormat = (int)Enums.InvoiceFormat.BlackWhite;
-            mWaitlistFormat = (int)Enums.InvoiceFormat.BlackWhite;
+            mProformaFormat = (int)Enums.InvoiceFormat.Version5Docs;
+            mDepositFormat = (int)Enums.InvoiceFormat.Version5Docs;
+            mQuotationFormat = (int)Enums.InvoiceFormat.Version5Docs;
+            mWaitlistFormat = (int)Enums.InvoiceFormat.Version5Docs;
             mPastelDebtorControlGuid = Guid.Empty;
             mPastelCashSaleGuid = Guid.Empty;
             mPastelAccommodationTaxItemCode = string.Empty;
@@ -333,7 +333,7 @@ namespace BelraBex
                 // Checked-out and cancelled bookings get None before the existing-charge test
                 // runs. Without this early return, a closed booking with charges on it would
                 // return Always and could be charged again.
-                if (pRes.ReservationStatusID == (int)Enums.ReservationStatuses.CheckedOut || pRes.ReservationStatusID == (int)Enums.ReservationStatuses.Cancelled)
+                if (pRes.ReservationStatusID == (int)Enums.ReservationStatus.CheckedOut || pRes.ReservationStatusID == (int)Enums.ReservationStatus.Cancelled)
                     return Enums.AutomateTransConsts.None;
 
                 // A charge master is charged through the group folio, so the group folio is
@@ -587,7 +587,7 @@ namespace BelraBex
             mAllowCheckOutWithBalance = false;
             mManageByInvoiceControl = false;
             mCMSStartMonday = true;
-            mInvoiceFormat = (int)Enums.InvoiceFormat.BlackWhite;
+            mInvoiceFormat = (int)Enums.InvoiceFormat.Version5Docs;
             mForceTaxSelection = false;
             mShowSubTotals = false;
             mShowCustomHeader = false;
@@ -768,7 +768,7 @@ namespace BelraBex
 
             mGOSMsgCellNo = "";
 
-            mDefaultCMSCalenderView = (int)Enums.CMSCalenderView.RoomView;
+            mDefaultCMSCalenderView = (int)Enums.CMSCalendarViews.Week;
             // A new setup object is created, so any conference invoice setup held before the reset
             // is discarded rather than merged.
             mConfInvoiceSetup = new ConfInvoiceSetupClass();

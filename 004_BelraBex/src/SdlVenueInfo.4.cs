@@ -126,9 +126,9 @@ namespace BelraBex
                 ,
                 AllowSMSWebservice = svi.AllowSMSWebservice
                 ,
-                AllowGOAWebservice = Devices.MayExecuteApp((int)Security.Applications.WEBSERVICES_GOA)
+                AllowGOAWebservice = Devices.MayExecuteApp((int)Enums.ShAppTypes.GOA)
                 ,
-                AllowEGuest = Devices.MayExecuteApp((int)Security.Applications.EGUESTSERVICE_MESSAGE)
+                AllowEGuest = Devices.MayExecuteApp((int)Enums.ShAppTypes.eGuest)
                 ,
                 ShareContactDatabase = svi.ShareContactDatabase()
                 ,

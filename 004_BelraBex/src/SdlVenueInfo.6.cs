@@ -9,7 +9,7 @@ namespace BelraBex
     /// Holds the active venue's identity, labels and payment gateway credentials, and reads
     /// venue-level settings and lookups straight from the database.
     /// </summary>
-    public class SdlVenueInfo
+    public partial class SdlVenueInfo
     {
 
         /// <summary>
@@ -104,20 +104,6 @@ namespace BelraBex
             public string Child3Text;
         }
 
-        public string VenueType { get; set; }
-        public int VenueID { get; set; }
-        public string Name { get; set; }
-
-        public string Child1Text { get; set; }
-        public string Child2Text { get; set; }
-        public string Child3Text { get; set; }
-        public bool PromptReason { get; set; }
-
-        // ProtX
-        public long PayGateCompanyID { get; set; }
-        // ProtX
-        public string PayGatePassword { get; set; }
-
         /// <summary>
         /// Lists the rooms free for a stay, grouped by product type. A room is excluded when any
         /// active, non-conference, non-no-show, permanent 24-hour reservation overlaps the stay.
@@ -155,7 +141,7 @@ namespace BelraBex
                                                 "AND SdReservations.Is24Hours=" + SBase.Utils.SQLBoolean(true) + " AND TempStorage = " + SBase.Utils.SQLBoolean(false) + " " +
                                                 "AND NoShow = " + SBase.Utils.SQLBoolean(false) + " AND IsActive = " + SBase.Utils.SQLBoolean(true) +
                                                 " AND IsConference = " + SBase.Utils.SQLBoolean(false) + ") AND " +
-                                                "ProductTypeID IN (SELECT ProductTypeID FROM SdlProductTypes WHERE SdlProductTypes.ProductTypeType = " + ((int)Enums.ProductTypeType.Accommodation).ToString() +
+                                                "ProductTypeID IN (SELECT ProductTypeID FROM SdlProductTypes WHERE SdlProductTypes.ProductTypeType = " + ((int)Enums.ProductTypeTypes.IsAccommodation).ToString() +
                                                 " AND VenueID = " + VenueID.ToString() + " AND Is24Hours=" + SBase.Utils.SQLBoolean(true) + " AND IsActive = " + SBase.Utils.SQLBoolean(true) + ") ORDER BY Description", cn);
                 // Only the date part is compared, so times of day on the arguments are ignored.
                 cmd.Parameters.Add("@DateDepart", System.Data.SqlDbType.DateTime).Value = pStartDate.Date;
@@ -247,7 +233,7 @@ namespace BelraBex
                                                 "AND SdReservations.Is24Hours=" + SBase.Utils.SQLBoolean(true) + " AND TempStorage = " + SBase.Utils.SQLBoolean(false) + " " +
                                                 "AND NoShow = " + SBase.Utils.SQLBoolean(false) + " AND IsActive = " + SBase.Utils.SQLBoolean(true) +
                                                 " AND IsConference = " + SBase.Utils.SQLBoolean(false) + ") AND " +
-                                                "ProductTypeID IN (SELECT ProductTypeID FROM SdlProductTypes WHERE SdlProductTypes.ProductTypeType = " + ((int)Enums.ProductTypeType.Accommodation).ToString() +
+                                                "ProductTypeID IN (SELECT ProductTypeID FROM SdlProductTypes WHERE SdlProductTypes.ProductTypeType = " + ((int)Enums.ProductTypeTypes.IsAccommodation).ToString() +
                                                 " AND VenueID = " + VenueID.ToString() + " AND Is24Hours=" + SBase.Utils.SQLBoolean(true) + " AND IsActive = " + SBase.Utils.SQLBoolean(true) + ") ORDER BY Description", cn);
                 cmd.Parameters.Add("@DateDepart", System.Data.SqlDbType.DateTime).Value = pStartDate.Date;
                 cmd.Parameters.Add("@DateArrival", System.Data.SqlDbType.DateTime).Value = pEndDate.AddDays(-1).Date;

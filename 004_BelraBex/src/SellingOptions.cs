@@ -158,7 +158,7 @@ namespace BelraBex
             // from the table's sequence before the insert, so the object keeps that id afterwards.
             if (mCommentID <= 0)
             {
-                mCommentID = GarletorSequence.GetNextValue("GarletorPOSComments");
+                mCommentID = SdlSequence.GetNextValue("GarletorPOSComments");
                 s = "INSERT INTO GarletorPOSComments (POSCommentID,POSComment,IsActive,Price,Quantity,GroupID,ProductID) " +
                     "VALUES (" + Utils.SQLSetIdStr(mCommentID) + ",@Comment," + Utils.SQLBoolean(mIsActive) + ",@Price,@Quantity," + Utils.SQLSetIdStr(mGroupID)
                     + "," + Utils.SQLSetIdStr(mProductID) + ")";
@@ -192,7 +192,7 @@ namespace BelraBex
             }
             // The shared cache is reloaded with the whole table only after a save that did not
             // throw. A failed save leaves the cached list as it was.
-            GarletorCache.SellingOptions = SellingOptions.LoadAll();
+            SdlCache.SellingOptions = SellingOptions.LoadAll();
             return result;
         }
         #endregion

@@ -43,7 +43,7 @@ namespace BelraBex
                         {
                             // The break stops at the first matching type, so each product is
                             // listed at most once.
-                            if (prodt.ProductTypeID == prod.ProductTypeID && prodt.ProductTypeType == Enums.ProductTypeType.Accommodation && pProductID != prod.ProductID)
+                            if (prodt.ProductTypeID == prod.ProductTypeID && prodt.ProductTypeType == Enums.ProductTypeTypes.IsAccommodation && pProductID != prod.ProductID)
                             {
                                 newItem = new ResSplitRoomItem();
                                 newItem.Selected = false;
@@ -290,7 +290,7 @@ namespace BelraBex
                     list = tg.ChargeGroupReservations(pRes.GroupReservationFolio, pRes.ChargeMaster, pActiveUserID, pRes.DateArrival);
                 }
 
-                if (pRes.ResTypeID != (int)Enums.ResType.NoResAvail && list != null)
+                if (pRes.ResTypeID != (int)Enums.ReservationTypes.Complimentary && list != null)
                 {
                     bool noRate = false;
                     string tMsg = "No rate has been defined for the following:\n";

@@ -17,7 +17,7 @@ namespace BelraBex
     /// </summary>
     [System.Serializable]
     [System.Runtime.InteropServices.Guid("78355736-A3CB-4088-86B1-E5DA8D59F94D")]
-    public class Structs
+    public partial class Structs
     {
         #region struct
 
@@ -105,11 +105,14 @@ namespace BelraBex
                 {
                     return true;						//nothing to remove... so it will tell not to retrieve it
                 }
-                // With exactly one entry, the list is set to null without comparing the ID.
-                // Removing an ID that is not present still clears the list. Example: [4] with 8
-                // removed gives null, not [4].
+                // With exactly one entry that is the ID, the list is set to null. Example: [4]
+                // with 4 removed gives null, and [4] with 8 removed stays [4].
                 if (mReports.Count == 1)
                 {
+                    if (mReports[0] != pReportID)
+                    {
+                        return true;
+                    }
                     // After this, mReports is null rather than empty. Readers must check for null
                     // before using Count or foreach.
                     mReports = null;
@@ -436,6 +439,34 @@ namespace BelraBex
         }
 
         /// <summary>
+        /// Expense types that the accounting export treats on their own, by ExpenseTypeID: tax
+        /// and VAT, credit-note claims, fees, floats, petty cash, vouchers and the internal card
+        /// and EFT payments. They come after the IDs that Enums.ExpenseTypeConsts holds.
+        /// </summary>
+        public enum ExpenseTypes
+        {
+            taxpayment = 110,
+            taxrefund,
+            vatpayment,
+            vatrefund,
+            creditnoteclaims,
+            shrinkage,
+            Bad_debts,
+            KLAIM_FEE,
+            ADMIN_FEE,
+            CHANGE_FEE,
+            RESERVATION_FEE,
+            Float,
+            Petty,
+            EscanExpense,
+            InternalCreditCardPayment,
+            InternalEftPayment,
+            CreditCardPayment,
+            EftPayment,
+            Voucher
+        }
+
+        /// <summary>
         /// One posted accounting line. AmountExl, TaxAmount and Amount are stored separately rather
         /// than derived from each other, so they must be set together to stay consistent. TaxPerc
         /// is a double while the amounts are decimal.
@@ -471,6 +502,7 @@ namespace BelraBex
             public bool IsSupplierPayment;
             public bool IsDepositPayment;
             public bool IsPaymentMade;
+            public bool IsBatchLine;
 
         }
 
@@ -777,17 +809,17 @@ namespace BelraBex
             public VenueChannelInfo Channel;
             public List<WebRoomType.PolicySetup> Policies;
             public List<WebRoomType.PolicySetup> CancelPolicies;
-            public List<GarletorFeePolicies> FeePolicies;
-            public List<GarletorAttractions> Attractions;
-            public GarletorRestaurant Restaurant;
-            public GarletorVenueInfo VenueInfo;
+            public List<SdlFeePolicies> FeePolicies;
+            public List<SdlAttractions> Attractions;
+            public SdlRestaurant Restaurant;
+            public SdlVenueInfo VenueInfo;
             public List<int> SelectedRoomIDs;
             public List<RatesSetup> SelectedRates;
             public List<WebRoomType> WebRoomTypes;
-            public List<GarletorImage> GalleryImages;
+            public List<SdlImage> GalleryImages;
             public List<BDCPromotion> Promotions;
-            public List<GarletorChannelVenueSpecial> VenueSpecials;
-            public GarletorImage WebsiteLogo;
+            public List<SdlChannelVenueSpecial> VenueSpecials;
+            public SdlImage WebsiteLogo;
             public List<RoomTypeImageStruct> RoomTypeImages;
             public List<BDCOpportunity> Opportunities;
             public ChannelProperty ChannelProperty;
@@ -1596,7 +1628,7 @@ namespace BelraBex
         public struct PayGateStruct
         {
             public int VenueID;
-            public GarletorContact Contact;
+            public SdlContact Contact;
             public string Email;
             public decimal Amount;
             public string Currency;
@@ -1654,7 +1686,7 @@ namespace BelraBex
             public int ReservationID;
             public bool IsCashSale;
             public int ActiveUserID;
-            public List<GarletorPOSRateRules> PosRateRules;
+            public List<SdlPOSRateRules> PosRateRules;
         }
 
         public struct PosRulesTabDetails
@@ -2155,10 +2187,10 @@ namespace BelraBex
         public struct RoomTypeImageStruct
         {
             public int ProductTypeID;
-            public GarletorImage Image1;
-            public GarletorImage Image2;
-            public GarletorImage Image3;
-            public GarletorImage Image4;
+            public SdlImage Image1;
+            public SdlImage Image2;
+            public SdlImage Image3;
+            public SdlImage Image4;
         }
 
         public struct RoomTypeMaxPax
@@ -2203,13 +2235,13 @@ namespace BelraBex
             public int ActiveUserID;
         }
 
-        public struct GarletorOneRefresh
+        public struct SdlOneRefresh
         {
             public DateTime refreshStamp;
             public Int32 refreshID;
         }
 
-        public struct GarletorRevenueStruct
+        public struct SdlRevenueStruct
         {
             public DateTime RevenueDate;
             /// <summary>
@@ -2521,8 +2553,8 @@ namespace BelraBex
 
         public struct VenueChannelInfo
         {
-            public GarletorChannel mChannel;
-            public GarletorVenueChannel mVenueChannel;
+            public SdlChannel mChannel;
+            public SdlVenueChannel mVenueChannel;
             public List<int> ProductIDs;
         }
 

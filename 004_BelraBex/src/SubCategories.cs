@@ -96,7 +96,7 @@ namespace BelraBex
                 // sub-categories twice.
                 foreach (var typeId in TerminalProductTypes)
                 {
-                    var filteredSubCat = GarletorCache.SubCategories.Where(a => a.ProductTypeID == typeId && a.IsActive).ToList();
+                    var filteredSubCat = SdlCache.SubCategories.Where(a => a.ProductTypeID == typeId && a.IsActive).ToList();
                     foreach (var item in filteredSubCat)
                     {
                         loadedlist.Add(item);

@@ -64,7 +64,7 @@ namespace BelraBex
             // object carries the stored ID even if the insert fails.
             if (mSubCategoryID <= 0)
             {
-                mSubCategoryID = GarletorSequence.GetNextValue("GarletorSubCategories");
+                mSubCategoryID = SdlSequence.GetNextValue("GarletorSubCategories");
 
                 sql = "INSERT INTO GarletorSubCategories "
                     + " (SubCategoryID,Name,Description,ProductTypeID,IsActive)"
@@ -106,7 +106,7 @@ namespace BelraBex
             
 			// The shared cache is reloaded after every save, including one that changed no row, so
 			// readers of the cache see the new values.
-			GarletorCache.SubCategories = SubCategories.LoadAll();
+			SdlCache.SubCategories = SubCategories.LoadAll();
             return rc;
         }
     }

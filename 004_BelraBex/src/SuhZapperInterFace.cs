@@ -14,7 +14,6 @@ using Newtonsoft.Json.Linq;
 
 using SBase;
 using LanteLio;
-using BaseClasses;
 using Zapper.QRCode;
 using Zapper.Payments;
 
@@ -409,7 +408,7 @@ namespace BelraBex
             pPosTab.IsDeleted = pIsDeleted;
             pPosTab.HeldByUserID = -1;
 
-            Object[] vSaveResult = pPosTab.Save();
+            List<Object> vSaveResult = pPosTab.Save();
 
             // Transaction originators are rewritten only when the tab itself saved as closed.
             if ((Boolean)vSaveResult[0])

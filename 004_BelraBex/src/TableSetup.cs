@@ -6,8 +6,7 @@ namespace BelraBex
     using System.Linq;
     using System.Windows.Forms;
     using SBase;
-    using Enums;
-    using KernelClasses;
+    using static BelraBex.Enums;
 
     public class TableSetup
     {
@@ -742,7 +741,7 @@ namespace BelraBex
         {
             List<Structs.TypeStruct> typesList = new List<Structs.TypeStruct>();
 
-            if (type == Enums.typeType.Room || type == Enums.typeType.NonAccommodation)
+            if (type == Enums.typeType.Accommodation || type == Enums.typeType.NonAccommodation)
             {
                 if (SdlCache.ProductTypes != null)
                 {
@@ -751,7 +750,7 @@ namespace BelraBex
                         Structs.TypeStruct typeStruct = new Structs.TypeStruct();
                         if (productType.IsActive)
                         {
-                            if (type == Enums.typeType.Room)
+                            if (type == Enums.typeType.Accommodation)
                             {
                                 if (!(productType.IsAccommodation || productType.IsConference))
                                 {

@@ -33,7 +33,7 @@ namespace BelraBex
         /// The parameter must not be null. ImagesLoaded is shared with the source product rather
         /// than copied.
         /// </summary>
-        public static WebProduct Map(GarletorProduct pProduct)
+        public static WebProduct Map(SdlProduct pProduct)
         {
             return new WebProduct
             {
@@ -57,7 +57,7 @@ namespace BelraBex
             // The -1 third argument is passed for every call made here.
             ChannelManagement.ChannelManagementRates myChannel = new ChannelManagement.ChannelManagementRates(pVenueID, pChannelID, -1);
 
-            GarletorProduct[] products = myChannel.loadProductsFromWeb();
+            SdlProduct[] products = myChannel.loadProductsFromWeb();
             
             var retVal = new List<WebProduct>();
 

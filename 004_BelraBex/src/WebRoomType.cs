@@ -300,7 +300,7 @@ namespace BelraBex
         /// Builds the web and integration view of a room type from the booking system's record. The
         /// parameter must not be null, since its members are read directly.
         /// </summary>
-        public static WebRoomType Map(GarletorRoomType pRoomType)
+        public static WebRoomType Map(SdlRoomType pRoomType)
         {
             // Every scalar and code field is copied one to one with no conversion or defaulting,
             // so a null code on the source stays null here. When a field is added to either type,
@@ -381,7 +381,7 @@ namespace BelraBex
             retVal.BedSetups = new List<RoomTypeBedSetup>();
             // A null or empty source list leaves the new list empty rather than null, which keeps
             // the web object consistent for serialization and display.
-            if (!GarletorCache.ListIsNullOrEmpty<GarletorRoomType.RoomTypeBedSetup>(pRoomType.BedSetups))
+            if (!SdlCache.ListIsNullOrEmpty<SdlRoomType.RoomTypeBedSetup>(pRoomType.BedSetups))
             {
                 for (int i = 0; i < pRoomType.BedSetups.Count; i++)
                 {
@@ -395,7 +395,7 @@ namespace BelraBex
             // Facilities follows the same rule as BedSetups: always a new list, empty when the
             // source list is null or empty.
             retVal.Facilities = new List<RoomTypeFacility>();
-            if (!GarletorCache.ListIsNullOrEmpty<GarletorRoomType.RoomTypeFacility>(pRoomType.Facilities))
+            if (!SdlCache.ListIsNullOrEmpty<SdlRoomType.RoomTypeFacility>(pRoomType.Facilities))
             {
                 for (int i = 0; i < pRoomType.Facilities.Count; i++)
                 {
@@ -411,9 +411,9 @@ namespace BelraBex
         /// It must stay field for field in step with the other Map so that a round trip keeps every
         /// value.
         /// </summary>
-        public static GarletorRoomType Map(WebRoomType pRoomType)
+        public static SdlRoomType Map(WebRoomType pRoomType)
         {
-            GarletorRoomType retVal = new GarletorRoomType
+            SdlRoomType retVal = new SdlRoomType
             {
                 AgodaHotelCode = pRoomType.AgodaHotelCode,
                 AgodaRate1Code = pRoomType.AgodaRate1Code,
@@ -485,8 +485,8 @@ namespace BelraBex
             };
             // The booking system record always gets a fresh bed setup list, empty when the web
             // object has none, so a null list from a web or partner caller becomes an empty one.
-            retVal.BedSetups = new List<GarletorRoomType.RoomTypeBedSetup>();
-            if (!GarletorCache.ListIsNullOrEmpty<RoomTypeBedSetup>(pRoomType.BedSetups))
+            retVal.BedSetups = new List<SdlRoomType.RoomTypeBedSetup>();
+            if (!SdlCache.ListIsNullOrEmpty<RoomTypeBedSetup>(pRoomType.BedSetups))
             {
                 for (int i = 0; i < pRoomType.BedSetups.Count; i++)
                 {
@@ -496,8 +496,8 @@ namespace BelraBex
 
             // Facilities likewise always comes back as a new list, empty when the web object's
             // list is null or empty.
-            retVal.Facilities = new List<GarletorRoomType.RoomTypeFacility>();
-            if (!GarletorCache.ListIsNullOrEmpty<RoomTypeFacility>(pRoomType.Facilities))
+            retVal.Facilities = new List<SdlRoomType.RoomTypeFacility>();
+            if (!SdlCache.ListIsNullOrEmpty<RoomTypeFacility>(pRoomType.Facilities))
             {
                 for (int i = 0; i < pRoomType.Facilities.Count; i++)
                 {
@@ -525,7 +525,7 @@ namespace BelraBex
             /// Maps one facility from the booking system's form; both partner facility IDs and the
             /// description pass through unchanged.
             /// </summary>
-            public static RoomTypeFacility Map(GarletorRoomType.RoomTypeFacility pRoomTypeFacility)
+            public static RoomTypeFacility Map(SdlRoomType.RoomTypeFacility pRoomTypeFacility)
             {
                 return new RoomTypeFacility
                 {
@@ -538,9 +538,9 @@ namespace BelraBex
             /// <summary>
             /// Reverse of the facility mapping; both Map overloads must list the same fields.
             /// </summary>
-            public static GarletorRoomType.RoomTypeFacility Map(RoomTypeFacility pRoomTypeFacility)
+            public static SdlRoomType.RoomTypeFacility Map(RoomTypeFacility pRoomTypeFacility)
             {
-                return new GarletorRoomType.RoomTypeFacility
+                return new SdlRoomType.RoomTypeFacility
                 {
                     BookingComFacilityID = pRoomTypeFacility.BookingComFacilityID,
                     Description = pRoomTypeFacility.Description,
@@ -570,7 +570,7 @@ namespace BelraBex
             /// Copies all nine fields from the booking system's bed setup; SubRoomNo and
             /// SubRoomType stay strings and may be null.
             /// </summary>
-            public static RoomTypeBedSetup Map(GarletorRoomType.RoomTypeBedSetup pRoomTypeBedSetup)
+            public static RoomTypeBedSetup Map(SdlRoomType.RoomTypeBedSetup pRoomTypeBedSetup)
             {
                 return new RoomTypeBedSetup
                 {
@@ -589,9 +589,9 @@ namespace BelraBex
             /// <summary>
             /// Reverse of the bed setup mapping; keep its field list the same as the one above.
             /// </summary>
-            public static GarletorRoomType.RoomTypeBedSetup Map(RoomTypeBedSetup pRoomTypeBedSetup)
+            public static SdlRoomType.RoomTypeBedSetup Map(RoomTypeBedSetup pRoomTypeBedSetup)
             {
-                return new GarletorRoomType.RoomTypeBedSetup
+                return new SdlRoomType.RoomTypeBedSetup
                 {
                     BedSetupID = pRoomTypeBedSetup.BedSetupID,
                     Description = pRoomTypeBedSetup.Description,
@@ -625,7 +625,7 @@ namespace BelraBex
             /// <summary>
             /// Copies a policy from the booking system's form with no change to its strings.
             /// </summary>
-            public static PolicySetup Map(GarletorRoomType.PolicySetup pPolicySetup)
+            public static PolicySetup Map(SdlRoomType.PolicySetup pPolicySetup)
             {
                 return new PolicySetup
                 {
@@ -643,9 +643,9 @@ namespace BelraBex
             /// <summary>
             /// Reverse of the policy mapping; a new field must be added to both overloads.
             /// </summary>
-            public static GarletorRoomType.PolicySetup Map(PolicySetup pPolicySetup)
+            public static SdlRoomType.PolicySetup Map(PolicySetup pPolicySetup)
             {
-                return new GarletorRoomType.PolicySetup
+                return new SdlRoomType.PolicySetup
                 {
                     CancelChargeAfter = pPolicySetup.CancelChargeAfter,
                     CancelChargeBefore = pPolicySetup.CancelChargeBefore,

@@ -2,8 +2,8 @@ using System;
 using System.Data.SqlTypes;
 using System.Windows.Forms;
 using JalvaVel;
-using JalvaVel.SdlDB;
-using JalvaVel.LordaliaWCF.Structs;
+using static JalvaVel.SdlDB;
+using static JalvaVel.LordaliaWCF.Structs;
 
 namespace WelroVex
 {

@@ -9,8 +9,8 @@ using System.Windows.Forms;
 using JalvaVel;
 using SharedUtils;
 using JalvaVel.LordaliaWCF;     //SWCF ws
-using JalvaVel.LordaliaWCF.Structs;
-using JalvaVel.LordaliaWCF.Enums;
+using static JalvaVel.LordaliaWCF.Structs;
+using static JalvaVel.LordaliaWCF.Enums;
 using ShMSOffice;
 using System.Xml.Serialization;
 using System.Linq;

@@ -4,16 +4,11 @@ using System.Data;
 using System.Data.SqlClient;
 
 using SharedUtils;
-using SDKSampleCSharp;
 using SdImages;
 using JalvaVel;
-using LANREVO;
-using SuhVingCardInterface;
-using ZenviDex;
-using DPUruNet;
 using ShMSOffice;
 using JalvaVel.LordaliaWCF;
-using JalvaVel.LordaliaWCF.Enums;
+using static JalvaVel.LordaliaWCF.Enums;
 
 namespace WelroVex
 {

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using JalvaVel;
 using JalvaVel.LordaliaWCF;
-using JalvaVel.LordaliaWCF.Structs;
+using static JalvaVel.LordaliaWCF.Structs;
 using SharedUtils;
 using static SharedUtils.FennolioXeroInterface;
 

@@ -1,6 +1,6 @@
 using JalvaVel;
-using JalvaVel.LordaliaWCF.Enums;
-using JalvaVel.LordaliaWCF.Structs;
+using static JalvaVel.LordaliaWCF.Enums;
+using static JalvaVel.LordaliaWCF.Structs;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,13 +1,12 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using System.Data;
 using System.Data.SqlTypes;
 using System.Drawing;
 using System.Windows.Forms;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
-using LANREVO.RateRule;
+using static LANREVO.RateRule;
 
 namespace WelroVex
 {

@@ -11,7 +11,7 @@ using System.Security.Cryptography;
 using System.Net;
 using JalvaVel;
 using JalvaVel.LordaliaWCF;
-using JalvaVel.SdlDB;
+using static JalvaVel.SdlDB;
 using static JalvaVel.SdlBankTerminals;
 using System.Linq;
 using static JalvaVel.WebRequests;

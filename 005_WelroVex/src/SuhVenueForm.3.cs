@@ -7,10 +7,10 @@ using System.Net;
 using System.Windows.Forms;
 using JalvaVel;
 using JalvaVel.LordaliaWCF;
-using JalvaVel.LordaliaWCF.Enums;
+using static JalvaVel.LordaliaWCF.Enums;
 using SharedUtils;
 
-using JalvaVel.LordaliaWCF.Structs;
+using static JalvaVel.LordaliaWCF.Structs;
 
 namespace WelroVex
 {

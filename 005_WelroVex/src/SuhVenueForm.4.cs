@@ -8,10 +8,10 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 
 using JalvaVel;
-using JalvaVel.SdlDB;
+using static JalvaVel.SdlDB;
 using JalvaVel.LordaliaWCF;
-using JalvaVel.LordaliaWCF.Structs;
-using JalvaVel.LordaliaWCF.Enums;
+using static JalvaVel.LordaliaWCF.Structs;
+using static JalvaVel.LordaliaWCF.Enums;
 
 
 

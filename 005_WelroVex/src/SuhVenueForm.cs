@@ -11,7 +11,6 @@ using System.Net.Mime;
 using System.Net.NetworkInformation;
 // ReSharper disable once RedundantUsingDirective
 using ShMSOffice;
-using SDKSampleCSharp;
 // ReSharper disable once RedundantUsingDirective
 using JalvaVel;
 using SharedUtils;

@@ -784,7 +784,7 @@ namespace LANREVO
 
                 List<Rule> lRules = RateRule.load(lWhereStatement, lParms);
 
-                if (SdlDB.ListIsNullOrEmpty<Rule>(lRules))
+                if (!SdlDB.ListIsNullOrEmpty<Rule>(lRules))
                 {
                     albSaved = true;
                     for (int i = 0; i < lRules.Count; i++)
@@ -818,7 +818,7 @@ namespace LANREVO
                 }
                 lRules = RateRule.load(lWhereStatement, lParms);
 
-                if (SdlDB.ListIsNullOrEmpty<Rule>(lRules))
+                if (!SdlDB.ListIsNullOrEmpty<Rule>(lRules))
                 {
                     albSaved = true;
                     for (int i = 0; i < lRules.Count; i++)

@@ -7,6 +7,8 @@ using System.Data.SqlTypes;
 using System.Transactions;
 using System.Data;
 using static LANREVO.SdlDB;
+using ChID = LANREVO.SdlDB.ChannelID;
+using ReservationStatus = LANREVO.SdlDB.SdReservationStatus;
 
 
 namespace LANREVO

@@ -45,6 +45,10 @@ namespace SharedUtils
 
 		private void populateDataGrid()
 		{
+			// Filling the grid raises CellValueChanged on Mono; the totals are only counted once
+			// it is filled.
+			mIgnoreEvents = true;
+
 			dataGridViewCashOnHand.Rows.Clear();
 
 			List<SdlCashDenominations> lCashDenominations = SdlDB.DBServer.LoadAllCashDemoninations(false);
@@ -79,6 +83,8 @@ namespace SharedUtils
 
 			// Add Total row
 			dataGridViewCashOnHand.Rows.Add(new object[] { "Total", string.Empty, "Total", string.Empty });
+
+			mIgnoreEvents = false;
 
 			int lRowCount = dataGridViewCashOnHand.Rows.Count - 1;
 

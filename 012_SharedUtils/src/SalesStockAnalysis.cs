@@ -10,7 +10,8 @@ using JalvaVel;
 using ShMSOffice;
 
 using JalvaVel.LordaliaWCF;
-using JalvaVel.LordaliaWCF.Structs;
+using LordaliaWCF = JalvaVel.LordaliaWCF;
+using static JalvaVel.LordaliaWCF.Structs;
 
 
 namespace SharedUtils
@@ -238,6 +239,16 @@ namespace SharedUtils
             ProductsComboBox.Sorted = true;
             ProductsComboBox.SelectedIndex = 0;
         } 
+
+        /// <summary>
+        /// The ID of a copied combo selection: 0 storage area, 1 first close, 2 last close, 3
+        /// product; -1 when that list had no selection.
+        /// </summary>
+        private int getSelectedComboBoxItem(int pIndex)
+        {
+            object[] lItems = { mComboboxSelectedStorageArea, mComboboxFromSelectedItem, mComboboxToSelectedItem, mComboboxSelectedProduct };
+            return lItems[pIndex] is SdlCache.ComboStruct lItem ? lItem.mID : -1;
+        }
 
         private void loadStockCloses(int pSelectedStockCloseID)
         {

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using JalvaVel;
 using JalvaVel.LordaliaWCF;
-using JalvaVel.LordaliaWCF.Enums;
+using static JalvaVel.LordaliaWCF.Enums;
 using LordaliaWCF = JalvaVel.LordaliaWCF;
 
 namespace SharedUtils

@@ -7,7 +7,7 @@ using System.Globalization;
 using System.Windows.Forms;
 using System.Resources;
 using JalvaVel;
-using JalvaVel.LordaliaWCF.Enums;
+using static JalvaVel.LordaliaWCF.Enums;
 using ShMSOffice;
 using LordaliaWCF = JalvaVel.LordaliaWCF;
 

@@ -33,7 +33,7 @@ namespace JalvaVel
 			InitializeComponent();
 
 			// With no active database the dialog opens empty and Restore stays disabled.
-			if (!GarletorDB.Active) return;
+			if (!SdlDB.Active) return;
 
 			mVenueID					= venueID;
 			FromWebCheckBox.Enabled		= (mVenueID > 0);
@@ -193,12 +193,12 @@ namespace JalvaVel
 			{
 				if (this.FromWebCheckBox.Checked)
 				{
-					// The ShRESTORE application downloads through GarletorDB itself; every other
+					// The ShRESTORE application downloads through SdlDB itself; every other
 					// application goes through DBServer.
-					if (GarletorDB.CurrentApp != JalvaVel.LordaliaWCF.Enums.ShAppTypes.ShRESTORE)
-						GarletorDB.DBServer.DownloadBackupFile(mBackupName);
+					if (SdlDB.CurrentApp != JalvaVel.LordaliaWCF.Enums.ShAppTypes.ShRESTORE)
+						SdlDB.DBServer.DownloadBackupFile(mBackupName);
 					else
-						GarletorDB.DownloadBackupFile(mBackupName);
+						SdlDB.DownloadBackupFile(mBackupName);
 				}
 				Close();
 			}
@@ -219,7 +219,7 @@ namespace JalvaVel
 			// Disables the dialog and shows the wait cursor for the blocking server call; there is
 			// no try/finally, so an exception leaves it disabled.
 			setState(false);
-            String aRetStr = GarletorDB.DBServer.GetWebBackups(mVenueID);
+            String aRetStr = SdlDB.DBServer.GetWebBackups(mVenueID);
 
 			BackupListView.BeginUpdate();
 			BackupListView.Items.Clear();
@@ -261,7 +261,7 @@ namespace JalvaVel
 			if (FromWebCheckBox.Checked)
 				getWebFiles();
 			else
-				loadBackups(GarletorCache.GetBackups(mVenueID));
+				loadBackups(SdlCache.GetBackups(mVenueID));
 		}
 	}
 }

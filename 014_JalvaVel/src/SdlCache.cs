@@ -18,12 +18,11 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using Newtonsoft.Json;
-using Lordalia;
 using JalvaVel.PMS2WEB;
 using JalvaVel.LordaliaWCF;
-using JalvaVel.LordaliaWCF.Enums;
-using JalvaVel.LordaliaWCF.Filters;
-using JalvaVel.LordaliaWCF.Structs;
+using static JalvaVel.LordaliaWCF.Enums;
+using static JalvaVel.LordaliaWCF.Filters;
+using static JalvaVel.LordaliaWCF.Structs;
 using SdImages;
 using System.Security.Principal;
 
@@ -212,6 +211,14 @@ namespace JalvaVel
                     return -1;
             }
             set { mUsers[mActiveUserRow].UserID = value; }
+        }
+
+        /// <summary>
+        /// The stock reports' name for the product types of sale items (non-accommodation).
+        /// </summary>
+        public enum ProductTypeType
+        {
+            eSerItem = ProductTypeTypes.NonAccommodation
         }
 
         public struct ComboStruct
@@ -4390,7 +4397,7 @@ namespace JalvaVel
         {
             if (string.IsNullOrEmpty(pStr))
                 return string.Empty;
-            return Regex.Replace(pStr, "(.{" + pCharLength.ToString() + "})", "$1" + Environment.NewLine);
+            return Regex.Replace(pStr, "(.{" + pCharLength.ToString() + "})", "$1" + System.Environment.NewLine);
         }
 
         public static decimal GetAvgPrice(SdhProduct pProduct, decimal pQty = 0)

@@ -17,7 +17,7 @@ namespace JalvaVel
 			public bool AuthorizeHeader;
 			public string Method;
 			public string ContentType;
-			public GarletorDB.LogType LogType;
+			public SdlDB.LogType LogType;
             public List<ExtraHeader> ExtraHeaders;
 		}
 
@@ -75,11 +75,11 @@ namespace JalvaVel
 				request.ContentLength		= 0;
 				request.ContentType			= pRequestStruct.ContentType;
 
-				GarletorDB.WriteLog("RequestUrl: " + pRequestStruct.URL, pRequestStruct.LogType);
+				SdlDB.WriteLog("RequestUrl: " + pRequestStruct.URL, pRequestStruct.LogType);
 
 				if (!string.IsNullOrEmpty(pRequestStruct.Data))
 				{
-					GarletorDB.WriteLog("RequestData: " + pRequestStruct.Data, pRequestStruct.LogType);
+					SdlDB.WriteLog("RequestData: " + pRequestStruct.Data, pRequestStruct.LogType);
 					// Bodies are ASCII-encoded, so characters outside ASCII are sent as '?'.
 					// ContentLength must equal the byte count.
 					byte[] lByteArray		= Encoding.ASCII.GetBytes(pRequestStruct.Data);
@@ -104,11 +104,11 @@ namespace JalvaVel
 					}
 				}
 
-				GarletorDB.WriteLog("ResponseData: " + Output, pRequestStruct.LogType);
+				SdlDB.WriteLog("ResponseData: " + Output, pRequestStruct.LogType);
 			}
 			catch (WebException webex)
 			{
-                GarletorDB.WriteLog(webex, pRequestStruct.LogType);
+                SdlDB.WriteLog(webex, pRequestStruct.LogType);
 
 				// Reads the body of an HTTP error response so that body is returned instead of
 				// nothing.
@@ -133,7 +133,7 @@ namespace JalvaVel
 			}
 			catch (Exception ex)
 			{
-				GarletorDB.WriteLog(ex, pRequestStruct.LogType);
+				SdlDB.WriteLog(ex, pRequestStruct.LogType);
 				return ex.Message;
 			}
 

@@ -104,8 +104,8 @@ namespace LANREVO.BookingEngine
                     using (SqlCommand cmd = new SqlCommand(vSql, con))
                     {
                         // RoomID is bound on both paths, even though the INSERT text has no
-                        // @RoomID placeholder.
-                        cmd.Parameters.Add("@RoomID", System.Data.SqlDbType.Int).Value = SdlDB.SQLSetIdStr(RoomID);
+                        // @RoomID placeholder; a new room's unset ID is bound as NULL.
+                        cmd.Parameters.Add("@RoomID", System.Data.SqlDbType.Int).Value = SdlDB.SQLSetIdParm(RoomID);
                         cmd.Parameters.Add("@BookingID", System.Data.SqlDbType.Int).Value = SdlDB.SQLSetIdStr(BookingID);
                         cmd.Parameters.Add("@ProductID", System.Data.SqlDbType.Int).Value = SdlDB.SQLSetIdStr(ProductID);
                         cmd.Parameters.Add("@VenueID", System.Data.SqlDbType.Int).Value = SdlDB.SQLSetIdStr(VenueID);

@@ -9,7 +9,7 @@ namespace JalvaVel.LordaliaWCF {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Runtime.Serialization.DataContractAttribute(Name="GarletorContactType", Namespace="http://schemas.datacontract.org/2004/07/BelraBex")]
-    public partial class GarletorContactType : JalvaVel.LordaliaWCF.GarletorLookupElement {
+    public partial class GarletorContactType : JalvaVel.LordaliaWCF.SdlLookupElement {
         
         [System.Runtime.Serialization.OptionalFieldAttribute()]
         private int ContactTypeIDField;

@@ -1,0 +1,39 @@
+// The files of this part name one class both "SdlX" and "GarletorX" (the Garletor*.cs files hold parts
+// and members of the Sdl* classes). The Garletor names stay usable through these aliases, all
+// pointing at the one Sdl class. Table names in the SQL text are left as written.
+global using GarletorCache = BelraBex.SdlCache;
+global using GarletorImage = BelraBex.SdlImage;
+global using GarletorSequence = BelraBex.SdlSequence;
+global using GarletorActivityLog = BelraBex.SdlActivityLog;
+global using GarletorAccountingExports = BelraBex.SdlAccountingExports;
+global using GarletorVenueInfo = BelraBex.SdlVenueInfo;
+global using GarletorRestaurant = BelraBex.SdlRestaurant;
+global using GarletorLookupElement = BelraBex.SdlLookupElement;
+global using GarletorGLCode = BelraBex.SdlGLCode;
+global using GarletorContact = BelraBex.SdlContact;
+global using GarletorAccount = BelraBex.SdlAccount;
+global using GarletorReservationType = BelraBex.SdlReservationType;
+global using GarletorVenueChannel = BelraBex.SdlVenueChannel;
+global using GarletorMealCategory = BelraBex.SdlMealCategory;
+global using GarletorChannel = BelraBex.SdlChannel;
+global using GarletorContactText1 = BelraBex.SdlContactText1;
+global using GarletorContactText2 = BelraBex.SdlContactText2;
+global using GarletorUsers = BelraBex.SdlUsers;
+global using GarletorReservationReason = BelraBex.SdlReservationReason;
+global using GarletorContactText1s = BelraBex.SdlContactText1s;
+global using GarletorContactText2s = BelraBex.SdlContactText2s;
+global using GarletorMealCategories = BelraBex.SdlMealCategories;
+global using GarletorReservationReasons = BelraBex.SdlReservationReasons;
+global using GarletorReservationTypes = BelraBex.SdlReservationTypes;
+global using GarletorRefresh = BelraBex.SdlRefresh;
+global using GarletorFeePolicies = BelraBex.SdlFeePolicies;
+global using GarletorUser = BelraBex.SdlUser;
+global using GarletorPaymentType = BelraBex.SdlPaymentType;
+global using GarletorExpenseTypes = BelraBex.SdlExpenseTypes;
+global using GarletorTreeNode = BelraBex.SdlTreeNode;
+global using GarletorExpenseType = BelraBex.SdlExpenseType;
+global using GarletorPaymentTypes = BelraBex.SdlPaymentTypes;
+global using GarletorReferals = BelraBex.SdlReferals;
+global using GarletorAttractions = BelraBex.SdlAttractions;
+global using GarletorResources = SBase.SdlResources;
+global using GarletorChannelVenueSpecial = BelraBex.SdlChannelVenueSpecial;

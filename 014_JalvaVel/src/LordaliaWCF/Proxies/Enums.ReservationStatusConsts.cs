@@ -1,0 +1,28 @@
+namespace JalvaVel.LordaliaWCF {
+    
+    public partial class Enums {
+        
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+        [System.Runtime.Serialization.DataContractAttribute(Name="Enums.ReservationStatusConsts", Namespace="http://schemas.datacontract.org/2004/07/BelraBex")]
+        public enum ReservationStatusConsts : int {
+            
+            [System.Runtime.Serialization.EnumMemberAttribute()]
+            Provisional = 0,
+            
+            [System.Runtime.Serialization.EnumMemberAttribute()]
+            Confirmed = 1,
+            
+            [System.Runtime.Serialization.EnumMemberAttribute()]
+            InHouse = 2,
+            
+            [System.Runtime.Serialization.EnumMemberAttribute()]
+            CheckedOut = 3,
+            
+            [System.Runtime.Serialization.EnumMemberAttribute()]
+            ActiveOut = 4,
+            
+            [System.Runtime.Serialization.EnumMemberAttribute()]
+            Blocked = 5,
+        }
+    }
+}

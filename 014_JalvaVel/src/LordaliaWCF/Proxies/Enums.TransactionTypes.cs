@@ -1,0 +1,19 @@
+namespace JalvaVel.LordaliaWCF {
+    
+    public partial class Enums {
+        
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+        [System.Runtime.Serialization.DataContractAttribute(Name="Enums.TransactionTypes", Namespace="http://schemas.datacontract.org/2004/07/BelraBex")]
+        public enum TransactionTypes : int {
+            
+            [System.Runtime.Serialization.EnumMemberAttribute()]
+            Income,
+            
+            [System.Runtime.Serialization.EnumMemberAttribute()]
+            Expense,
+            
+            [System.Runtime.Serialization.EnumMemberAttribute()]
+            OpenBalance,
+        }
+    }
+}

@@ -1,0 +1,5 @@
+namespace JalvaVel.LordaliaWCF {
+    
+    public partial class Filters {
+    }
+}

@@ -1,0 +1,47 @@
+namespace JalvaVel.LordaliaWCF {
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Runtime.Serialization.DataContractAttribute(Name="SdhAccountRates", Namespace="http://schemas.datacontract.org/2004/07/BelraBex")]
+    public partial class SdhAccountRates : System.Runtime.Serialization.IExtensibleDataObject {
+        
+        [System.NonSerializedAttribute()]
+        private System.Runtime.Serialization.ExtensionDataObject extensionDataField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private System.Collections.Generic.List<Structs.AccountRatesInfo> AgentRatesField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private int AccountIDField;
+        
+        public System.Runtime.Serialization.ExtensionDataObject ExtensionData {
+            get {
+                return this.extensionDataField;
+            }
+            set {
+                this.extensionDataField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public int AccountID {
+            get {
+                return this.AccountIDField;
+            }
+            set {
+                this.AccountIDField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public System.Collections.Generic.List<Structs.AccountRatesInfo> AgentRates {
+            get {
+                return this.AgentRatesField;
+            }
+            set {
+                this.AgentRatesField = value;
+            }
+        }
+    }
+}

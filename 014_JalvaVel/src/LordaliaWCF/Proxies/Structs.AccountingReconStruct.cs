@@ -1,0 +1,24 @@
+namespace JalvaVel.LordaliaWCF {
+    
+    public partial class Structs {
+        
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+        [System.SerializableAttribute()]
+        [System.Diagnostics.DebuggerStepThroughAttribute()]
+        [System.Runtime.Serialization.DataContractAttribute(Name="Structs.AccountingReconStruct", Namespace="http://schemas.datacontract.org/2004/07/BelraBex")]
+        public partial struct AccountingReconStruct : System.Runtime.Serialization.IExtensibleDataObject {
+            
+            [System.NonSerializedAttribute()]
+            private System.Runtime.Serialization.ExtensionDataObject extensionDataField;
+            
+            public System.Runtime.Serialization.ExtensionDataObject ExtensionData {
+                get {
+                    return this.extensionDataField;
+                }
+                set {
+                    this.extensionDataField = value;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BelraBex;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Rules of the BelraBex Sdh* classes that are computed without the database.
+    /// </summary>
+    public class BelraBexSdhTests
+    {
+        private static List<decimal> Days(decimal pValue)
+        {
+            return Enumerable.Repeat(0m, 31).ToList().Select((v, i) => i == 4 ? pValue : v).ToList();
+        }
+
+        private static SdhMonthRates.kRateVals MonthRate(int pRateType)
+        {
+            return new SdhMonthRates.kRateVals
+            {
+                mRateType = pRateType,
+                mAdult1 = Days(110), mAdult2 = Days(120), mAdult3 = Days(130), mAdult4 = Days(140),
+                mAdult5 = Days(150), mAdult6 = Days(160), mAdult7 = Days(170), mAdult8 = Days(180),
+                mAdult9p = Days(190),
+                mChild1 = Days(11), mChild2 = Days(12), mChild3 = Days(13),
+                mUnit = Days(500),
+                mAdultpp = Days(60), mChild1pp = Days(21), mChild2pp = Days(22), mChild3pp = Days(23)
+            };
+        }
+
+        // Month rates: the price of a night is read from the day-of-month slot of the rate type.
+        [Fact]
+        public void SlidingRateTakesTheBandOfTheAdultCountForThatDay()
+        {
+            var amount = SdhTransactionGenerate.getRateAmount(2, new DateTime(2024, 3, 5), MonthRate(2));
+
+            Assert.Equal(120m, amount.Adult);
+            Assert.Equal(11m, amount.Child1);
+            Assert.Equal(13m, amount.Child3);
+        }
+
+        [Fact]
+        public void SlidingRateBranchesOnTheAdultCount()
+        {
+            var day = new DateTime(2024, 3, 5);
+            Assert.Equal(190m, SdhTransactionGenerate.getRateAmount(12, day, MonthRate(2)).Adult);
+            Assert.Equal(0m, SdhTransactionGenerate.getRateAmount(0, day, MonthRate(2)).Adult);
+            Assert.Equal(0m, SdhTransactionGenerate.getRateAmount(2, day.AddDays(1), MonthRate(2)).Adult);
+        }
+
+        [Fact]
+        public void PerPersonAndUnitRatesUseTheirOwnColumns()
+        {
+            var day = new DateTime(2024, 3, 5);
+            var perPerson = SdhTransactionGenerate.getRateAmount(3, day, MonthRate(1));
+            var unit = SdhTransactionGenerate.getRateAmount(3, day, MonthRate(0));
+
+            Assert.Equal(60m, perPerson.Adult);
+            Assert.Equal(22m, perPerson.Child2);
+            Assert.Equal(500m, unit.Adult);
+            Assert.Equal(0m, unit.Child1);
+        }
+
+        // Tax: the rate is worked back from a tax-inclusive amount.
+        [Fact]
+        public void TaxPercentageIsWorkedBackFromTheInclusiveAmount()
+        {
+            Assert.Equal(15.0, SdhTransaction.calcTaxPercentage(15m, 115m));
+            Assert.Equal(15.9, SdhTransaction.calcTaxPercentage(10m, 73m));
+        }
+
+        [Fact]
+        public void TaxPercentageIsZeroWhereItCannotBeWorkedOut()
+        {
+            Assert.Equal(0, SdhTransaction.calcTaxPercentage(15m, 0m));
+            Assert.Equal(0, SdhTransaction.calcTaxPercentage(0m, 115m));
+            Assert.Equal(0, SdhTransaction.calcTaxPercentage(50m, 50m));
+        }
+
+        // POS slips: text is printed on one line.
+        [Fact]
+        public void SlipTextLosesItsLineBreaks()
+        {
+            Assert.Equal("Table 4 no ice", SdhPosTab.CleanString(" Table 4\r\nno\rice\n"));
+            Assert.Equal(string.Empty, SdhPosTab.CleanString(null));
+        }
+
+        // Documents: the viewer link depends on the environment the document is made for.
+        [Fact]
+        public void DocumentViewerAddressFollowsTheEnvironment()
+        {
+            Assert.Equal("http://localhost:4300", SdhHTMLDoc.GetDocumentViewerURL(Enums.Environment.Local));
+            Assert.Equal(SdhHTMLDoc.GetDocumentViewerURL(Enums.Environment.Live), SdhHTMLDoc.GetDocumentViewerURL((Enums.Environment)99));
+        }
+
+        // Debtors: allocated payments of a reservation, with an optional bank-date window.
+        [Fact]
+        public void DebtorAllocationQueryAddsTheDateWindowOnlyWhenAsked()
+        {
+            string withDates = SdhDebtor.GetDebtorAlloctionSQL(true, "@Date1", "@Date2", "R.ReservationID");
+            string withoutDates = SdhDebtor.GetDebtorAlloctionSQL(false, "@Date1", "@Date2", "R.ReservationID");
+
+            Assert.Contains("BankDate >= @Date1 AND BankDate <= @Date2", withDates);
+            Assert.DoesNotContain("BankDate", withoutDates);
+            Assert.Contains("SdInvoices.ReservationID=R.ReservationID", withoutDates);
+        }
+
+        // Custom packages: the extras a package carries and the price each adds.
+        [Fact]
+        public void CustomPackageExtraPriceIsThatOfTheFirstMatchingExtra()
+        {
+            var rate = new SdhCustomRate
+            {
+                ExtraProducts = new List<Structs.ExtraProduct>
+                {
+                    new Structs.ExtraProduct { ProductID = 7, Unit = 35m },
+                    new Structs.ExtraProduct { ProductID = 7, Unit = 99m }
+                }
+            };
+
+            Assert.True(rate.ProductExist(7));
+            Assert.Equal(35m, rate.GetExtraProductRate(7));
+            Assert.False(rate.ProductExist(8));
+            Assert.Equal(0m, rate.GetExtraProductRate(8));
+            Assert.Equal(0m, new SdhCustomRate().GetExtraProductRate(7));
+        }
+    }
+}

@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using BelraBex;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Rules of the 004_BelraBex Sdl*/S*-Z* files that run without SQL Server.
+    /// </summary>
+    public class BelraBexSdlTests
+    {
+        [Fact]
+        public void Syntax_GivesTheSqlServerFormOfAName()
+        {
+            SdlSyntax syntax = new SdlSyntax();
+            syntax.Add("Upper", "UPPER", "UCASE");
+
+            Assert.Equal("GETDATE()", syntax["Today"]);
+            Assert.Equal("UPPER", syntax["Upper"]);
+            Assert.Throws<ArgumentException>(() => syntax.Add("Today", "X", "Y"));
+        }
+
+        [Fact]
+        public void ReportFavorites_AddKeepsOneCopyAndRemoveTakesOnlyThatReport()
+        {
+            Structs.ReportStruct favorites = new Structs.ReportStruct();
+            favorites.AddReport(3);
+            favorites.AddReport(7);
+            favorites.AddReport(3);
+            Assert.Equal(new List<int> { 3, 7 }, favorites.mReports);
+
+            favorites.RemoveReport(3);
+            Assert.Equal(new List<int> { 7 }, favorites.mReports);
+
+            favorites.RemoveReport(8);
+            Assert.Equal(new List<int> { 7 }, favorites.mReports);
+
+            favorites.RemoveReport(7);
+            Assert.Null(favorites.mReports);
+        }
+
+        [Fact]
+        public void RoundToNearest_TenthRoundsHalfAwayWholeRoundsToEven()
+        {
+            Assert.Equal(12.4m, SdlCache.RoundToNearest(12.35m, Enums.RoundOption.Tenth));
+            Assert.Equal(2m, SdlCache.RoundToNearest(2.5m, Enums.RoundOption.Whole));
+            Assert.Equal(4m, SdlCache.RoundToNearest(3.5m, Enums.RoundOption.Whole));
+            Assert.Equal(12.35m, SdlCache.RoundToNearest(12.35m, Enums.RoundOption.None));
+        }
+
+        [Fact]
+        public void GetDates_ListsTheNightsOfAStay()
+        {
+            DateTime arrive = new DateTime(2026, 3, 1, 14, 0, 0);
+            DateTime depart = new DateTime(2026, 3, 4, 10, 0, 0);
+
+            List<DateTime> nights = SdlCache.GetDates(arrive, depart, false);
+
+            Assert.Equal(new[] { arrive, arrive.AddDays(1), arrive.AddDays(2) }, nights);
+        }
+
+        [Fact]
+        public void GetDates_ConferenceRoomCountsTheLastDayAndAShortStayGivesTheArrival()
+        {
+            DateTime arrive = new DateTime(2026, 3, 1);
+
+            Assert.Equal(2, SdlCache.GetDates(arrive, arrive.AddDays(1), true).Count);
+            Assert.Equal(new[] { arrive }, SdlCache.GetDates(arrive, arrive, false));
+            Assert.Equal(new[] { arrive }, SdlCache.GetDates(arrive, arrive.AddDays(-2), false));
+        }
+
+        [Fact]
+        public void GetAltCurr_ConvertsOnlyWithAPositiveRate()
+        {
+            Assert.Equal("$ 1,234.50", SdlCache.GetAltCurr(2469m, 0.5m, true, "$"));
+            Assert.Equal("$ 10.00", SdlCache.GetAltCurr(10m, 0m, true, "$"));
+        }
+
+        [Fact]
+        public void SharedTables_AreTheContactDatabaseTables()
+        {
+            Assert.True(SdlCache.IsSharedTable("SdContacts"));
+            Assert.True(SdlCache.IsSharedTable("[Contacts].[dbo].[SlCountries]"));
+            Assert.False(SdlCache.IsSharedTable("SdReservations"));
+        }
+
+        [Fact]
+        public void IsDepositString_PrefixesEveryColumn()
+        {
+            Assert.Equal("T.PaymentTypeID IS NOT NULL AND DATEADD(dd, DATEDIFF(dd, 0, T.DateEffective), 0)>DATEADD(dd, DATEDIFF(dd, 0, T.DateCreated), 0)",
+                SdlCache.GetIsDepositString("T"));
+            Assert.StartsWith("PaymentTypeID IS NOT NULL", SdlCache.GetIsDepositString());
+        }
+
+        [Fact]
+        public void Attractions_MapToTheWebServiceFormAndBack()
+        {
+            SdlAttractions attraction = new SdlAttractions
+            {
+                AttractionID = 4, Name = "Falls", Type = "Nature", Distance = 2.5m, DistanceUnit = "miles", IsActive = false, VenueID = 9
+            };
+
+            SdlAttractions back = SdlAttractions.Map(SdlAttractions.Map(attraction));
+
+            Assert.Equal(new object[] { 4, "Falls", "Nature", 2.5m, "miles", false, 9 },
+                new object[] { back.AttractionID, back.Name, back.Type, back.Distance, back.DistanceUnit, back.IsActive, back.VenueID });
+        }
+
+        [Fact]
+        public void FeePolicies_MapToTheWebServiceFormAndBack()
+        {
+            SdlFeePolicies policy = new SdlFeePolicies
+            {
+                VenueID = 2, ChannelPropertyID = 5, Code = 11, Name = "City tax", ChargeFrequency = "PerNight", Type = "Tax",
+                Condition = "Adults", Amount = 12.5m, PolicyType = "Fee", Coverage = "All", Reserve = "No"
+            };
+
+            SdlFeePolicies back = SdlFeePolicies.Map(SdlFeePolicies.Map(policy));
+
+            Assert.Equal(new object[] { 2, 5, 11, "City tax", "PerNight", "Tax", "Adults", 12.5m, "Fee", "All", "No" },
+                new object[] { back.VenueID, back.ChannelPropertyID, back.Code, back.Name, back.ChargeFrequency, back.Type,
+                    back.Condition, back.Amount, back.PolicyType, back.Coverage, back.Reserve });
+        }
+        [Fact]
+        public void AutomateTransactions_WithoutABookingFollowsTheVenueSetting()
+        {
+            SdlVenueInfo venue = new SdlVenueInfo();
+
+            venue.AutomateTrans = Enums.AutomateTransConsts.DayEnd;
+            Assert.Equal(Enums.AutomateTransConsts.DayEnd, venue.AutomateTransactions(null));
+            venue.AutomateTrans = Enums.AutomateTransConsts.None;
+            Assert.Equal(Enums.AutomateTransConsts.None, venue.AutomateTransactions(null));
+            venue.AutomateTrans = Enums.AutomateTransConsts.Always;
+            Assert.Equal(Enums.AutomateTransConsts.Always, venue.AutomateTransactions(null));
+        }
+
+        [Fact]
+        public void WebRoomType_MapsTheRoomTypeWithItsListsBothWays()
+        {
+            LANREVO.SdlRoomType roomType = new LANREVO.SdlRoomType { RoomTypeID = 6, VenueID = 2, BookingComRoomCode = "DBL", MaxPax = 3 };
+            roomType.BedSetups = null;
+            roomType.Facilities = new List<LANREVO.SdlRoomType.RoomTypeFacility>
+            {
+                new LANREVO.SdlRoomType.RoomTypeFacility { RoomTypeFacilityID = 1, BookingComFacilityID = 11, Description = "Balcony" }
+            };
+
+            WebRoomType web = WebRoomType.Map(roomType);
+
+            Assert.Empty(web.BedSetups);
+            Assert.Equal("Balcony", Assert.Single(web.Facilities).Description);
+            Assert.Equal(new object[] { 6, 2, "DBL", 3 }, new object[] { web.RoomTypeID, web.VenueID, web.BookingComRoomCode, web.MaxPax });
+
+            web.BedSetups.Add(new WebRoomType.RoomTypeBedSetup { BedSetupID = 4, Pax = 2, Description = "Queen" });
+            LANREVO.SdlRoomType back = WebRoomType.Map(web);
+
+            Assert.Equal(4, Assert.Single(back.BedSetups).BedSetupID);
+            Assert.Equal(11, Assert.Single(back.Facilities).BookingComFacilityID);
+            Assert.Equal("DBL", back.BookingComRoomCode);
+        }
+    }
+}

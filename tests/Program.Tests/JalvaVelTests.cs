@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+using JalvaVel;
+using JalvaVel.LordaliaWCF;
+using Xunit;
+using static JalvaVel.LordaliaWCF.Enums;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Client-side rules of 014_JalvaVel that run without the server: the user cache log-in
+    /// checks, look-ups over loaded lists, text validation, and the date and money helpers.
+    /// </summary>
+    public class JalvaVelTests
+    {
+        private static SdlUser User(int pID, string pLogin, string pLastname, string pPassword, bool pActive, ShAppTypes pApps)
+        {
+            return new SdlUser { UserID = pID, LoginName = pLogin, Lastname = pLastname, LoginPassword = pPassword, IsActive = pActive, AuthApps = pApps };
+        }
+
+        [Fact]
+        public void UserExist_ReturnsTheUserIdOfTheMatchingLogin()
+        {
+            SdlCache.Users = new List<SdlUser> { User(3, "ann", "Smith", "pw1", true, ShAppTypes.CMS), User(7, "bob", "Jones", "pw2", true, ShAppTypes.CMS) };
+
+            Assert.Equal(7, SdlCache.UserExist(" bob ", " pw2 ", false));
+        }
+
+        [Fact]
+        public void UserExist_RefusesAWrongPasswordAnInactiveUserAndAnUnknownName()
+        {
+            SdlCache.Users = new List<SdlUser> { User(3, "ann", "Smith", "pw1", true, ShAppTypes.CMS), User(4, "cid", "Brown", "pw3", false, ShAppTypes.CMS) };
+
+            Assert.Equal(0, SdlCache.UserExist("ann", "PW1", false));
+            Assert.Equal(0, SdlCache.UserExist("cid", "pw3", false));
+            Assert.Equal(0, SdlCache.UserExist("zed", "pw1", false));
+        }
+
+        [Fact]
+        public void UserExist_ForACRSUserMatchesTheLastnameAndTheCRSPassword()
+        {
+            SdlCache.Users = new List<SdlUser> { User(3, "ann", "Smith", "pw1", true, ShAppTypes.CMS), User(9, "web", "Online", "CRS", false, ShAppTypes.CRS) };
+
+            Assert.Equal(9, SdlCache.UserExist("Online", "anything", true));
+            Assert.Equal(0, SdlCache.UserExist("Smith", "pw1", true));
+        }
+
+        [Fact]
+        public void UserExist_ThrowsWhileTheUserCacheIsNotLoaded()
+        {
+            SdlCache.Users = null;
+
+            Assert.Throws<Exception>(() => SdlCache.UserExist("ann", "pw1", false));
+        }
+
+        [Fact]
+        public void POSUserExist_AcceptsOnlyActiveUsersAuthorisedForPOS()
+        {
+            SdlCache.Users = new List<SdlUser>
+            {
+                User(3, "ann", "Smith", "1111", true, ShAppTypes.CMS),
+                User(5, "pos", "Till", "2222", true, ShAppTypes.POS | ShAppTypes.CMS),
+                User(6, "old", "Gone", "3333", false, ShAppTypes.POS),
+                User(8, "crs", "Online", "CRS", true, ShAppTypes.POS)
+            };
+
+            Assert.Equal(5, SdlCache.POSUserExist("2222"));
+            Assert.Equal(0, SdlCache.POSUserExist("1111"));
+            Assert.Equal(0, SdlCache.POSUserExist("3333"));
+            Assert.Equal(0, SdlCache.POSUserExist("CRS"));
+        }
+
+        [Fact]
+        public void Search_ReturnsTheNameOfTheLookupElementOrEmpty()
+        {
+            List<SdlLookupElement> lTitles = new List<SdlLookupElement> { new SdlLookupElement { ID = 1, name = "Mr" }, new SdlLookupElement { ID = 2, name = "Mrs" } };
+
+            Assert.Equal("Mrs", SdlCache.Search(2, lTitles));
+            Assert.Equal("", SdlCache.Search(5, lTitles));
+            Assert.Equal("", SdlCache.Search(1, null));
+            Assert.Null(SdlCache.GetValue(5, lTitles));
+        }
+
+        [Fact]
+        public void GetPaymentTypeName_LooksUpTheLoadedPaymentTypes()
+        {
+            SdlCache.Payments = new List<SdlPaymentType> { new SdlPaymentType { PaymentTypeID = 4, Name = "Cash" } };
+
+            Assert.Equal("Cash", SdlCache.GetPaymentTypeName(4));
+            Assert.Equal("", SdlCache.GetPaymentTypeName(0));
+            Assert.Equal("", SdlCache.GetPaymentTypeName(9));
+        }
+
+        [Fact]
+        public void ValidateText_AllowsOnlyTheListedCharacters()
+        {
+            Assert.True(FennolioValidateText.validateText("Abc_129", FennolioValidateText.allPasswordsStr));
+            Assert.False(FennolioValidateText.validateText("abc def", FennolioValidateText.allPasswordsStr));
+            Assert.True(FennolioValidateText.validateText("O'Neil", FennolioValidateText.allNamesStr));
+        }
+
+        [Fact]
+        public void VerifyEmail_KeepsAValidAddressAndEmptiesAnInvalidOne()
+        {
+            Assert.Equal("guest@hotel.example", FennolioValidateText.VerifyEmail("guest@hotel.example"));
+            Assert.Equal("", FennolioValidateText.VerifyEmail("guest@hotel"));
+            Assert.Equal("", FennolioValidateText.VerifyEmail(null));
+        }
+
+        [Fact]
+        public void GetDates_GivesOneDatePerNight()
+        {
+            List<DateTime> lDates = SdlCache.GetDates(new DateTime(2026, 3, 1), new DateTime(2026, 3, 4), false);
+
+            Assert.Equal(new[] { new DateTime(2026, 3, 1), new DateTime(2026, 3, 2), new DateTime(2026, 3, 3) }, lDates);
+        }
+
+        [Fact]
+        public void GetDates_CountsTheLastDayOfAConferenceAndGivesADayVisitItsOwnDate()
+        {
+            Assert.Equal(4, SdlCache.GetDates(new DateTime(2026, 3, 1), new DateTime(2026, 3, 4), true).Count);
+            Assert.Equal(new[] { new DateTime(2026, 3, 1, 9, 0, 0) }, SdlCache.GetDates(new DateTime(2026, 3, 1, 9, 0, 0), new DateTime(2026, 3, 1, 17, 0, 0), false));
+        }
+
+        [Fact]
+        public void CalculateAmountsFromPriceExcl_AddsTaxAndWorksOutTheGrossProfit()
+        {
+            SdlCache.CalculationType lTaxed = SdlCache.CalculateAmountsFromPriceExcl(100m, 60m, 15m, true);
+            SdlCache.CalculationType lUntaxed = SdlCache.CalculateAmountsFromPriceExcl(100m, 60m, 15m, false);
+
+            Assert.Equal(115m, lTaxed.mPriceIncl);
+            Assert.Equal(40m, lTaxed.mGpAmount);
+            Assert.Equal(40m, lTaxed.mGpPercentage);
+            Assert.Equal(100m, lUntaxed.mPriceIncl);
+        }
+
+        [Fact]
+        public void CalculateAmountsFromPriceExcl_GivesZerosForAZeroPrice()
+        {
+            SdlCache.CalculationType lRec = SdlCache.CalculateAmountsFromPriceExcl(0m, 60m, 15m, true);
+
+            Assert.Equal(0m, lRec.mPriceIncl);
+            Assert.Equal(0m, lRec.mGpAmount);
+            Assert.Equal(0m, lRec.mGpPercentage);
+        }
+
+        [Fact]
+        public void RoundToNearest_RoundsToTheOptionAndLeavesNoneUnchanged()
+        {
+            Assert.Equal(120m, SdlCache.RoundToNearest(118.4m, RoundOption.Tenth));
+            Assert.Equal(118.4m, SdlCache.RoundToNearest(118.4m, RoundOption.None));
+        }
+
+        [Fact]
+        public void IsZero_IgnoresFractionsBelowOneCent()
+        {
+            Assert.True(SdlCache.IsZero(0.009m));
+            Assert.False(SdlCache.IsZero(0.01m));
+        }
+    }
+}
