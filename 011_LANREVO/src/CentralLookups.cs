@@ -70,6 +70,33 @@ namespace LANREVO
         public decimal Amount;
         public short Quantity;
         public decimal Tax;
+
+        // The rest of a central transaction, as the property's CRS sync reads it.
+        public int TransactionID;
+        public DateTime DateCreated;
+        public int Original_Row_ReservationID;
+        public int ProductID;
+        public int PaymentTypeID;
+        public int ExpenseTypeID;
+        public int RateNameID;
+        public string CreditCardReference;
+        public string Comments;
+        public DateTime BankDate;
+        public bool OnAccount;
+        public short Adults;
+        public short Child1;
+        public short Child2;
+        public short Child3;
+        public decimal UnitPrice;
+        public int Nights;
+        public bool IsAccommodation;
+        public bool IsProduct;
+        public string ExtraProductTypeName;
+        public string ExtraProductName;
+        public string ExtraProductDescription;
+        public int LevyRule;
+        public decimal LevyTotal;
+        public double TaxPerc;
     }
 
     /// <summary>A rate name of a venue in the central database (SdRateNames).</summary>

@@ -37,6 +37,13 @@ namespace LANREVO
         public int CCardExpYear { get; set; }
         public bool IsBlackListed { get; set; }
         public bool IsCRSContact { get; set; }
+
+        // The rest of a central guest, as the property's CRS sync reads it.
+        public int Row_ContactID { get; set; }
+        public string FaxHome { get; set; }
+        public string IdentityNumber { get; set; }
+        public string PassPortNumber { get; set; }
+        public string AddressProvince { get; set; }
     }
 
     /// <summary>The central system's companies.</summary>
@@ -70,6 +77,7 @@ namespace LANREVO
         public List<rateInfo> RateDetails { get; set; } = new List<rateInfo>();
         public int FromVenueID { get; set; }
         public int PMSContactID { get; set; }
+        public int CRSContactID { get; set; }
         public int CRS_GroupID { get; set; }
         public int CRS_GlobalGroupID { get; set; }
         public bool CRS_MustBeCanceled { get; set; }

@@ -28,6 +28,7 @@ namespace JalvaVel
 
         private static readonly object mLogLock = new object();
         private static readonly Dictionary<int, Form> mResForms = new Dictionary<int, Form>();
+        private static JalvaVel.PMS2WEB.PMS2WEB mPMS2WEB;
 
         /// <summary>The SelreDor service; the endpoint is the program's App.config entry for LordaliaWCF.ISelreDor.</summary>
         public static SelreDorClient DBServer { get; set; }
@@ -38,7 +39,15 @@ namespace JalvaVel
         public static ShAppTypes CurrentApp { get; set; }
 
         /// <summary>The central reservation web service; SdlCache points its Url at the venue's CRSAddress.</summary>
-        public static JalvaVel.PMS2WEB.PMS2WEB PMS2WEB { get; } = new JalvaVel.PMS2WEB.PMS2WEB();
+        public static JalvaVel.PMS2WEB.PMS2WEB PMS2WEB
+        {
+            get
+            {
+                if (mPMS2WEB == null)
+                    mPMS2WEB = new JalvaVel.PMS2WEB.PMS2WEB();
+                return mPMS2WEB;
+            }
+        }
 
         /// <summary>Set while the program shuts down on purpose, so a lost server is not reported.</summary>
         public static bool IgnoreException { get; set; }

@@ -9,14 +9,17 @@ namespace JalvaVel
         AllowEGuest = ShAppTypes.EGUESS
     }
 
-    /// <summary>The expense types that give a commission or a refund.</summary>
+    /// <summary>The expense types of a commission and of a refund (the server counts commission as type 2).</summary>
     public enum ShLDefaults
     {
-        ExpenseGiveComm = ExpenseTypeConsts.CommissionsPaid,
+        ExpenseGiveComm = ExpenseTypeConsts.Commissions,
         ExpenseGiveRefund = ExpenseTypeConsts.Refund
     }
 
-    /// <summary>Security IDs (SxUserAppSecurity.AppSecuretyID) of the maintenance functions.</summary>
+    /// <summary>
+    /// Security IDs (SxUserAppSecurity.AppSecuretyID) of the maintenance functions. No file names
+    /// the number of the Active Out function; it takes the number of the Active Out status.
+    /// </summary>
     public enum ShMaintenance
     {
         ActiveOut = ReservationStatusConsts.ActiveOut

@@ -39,6 +39,9 @@ namespace JalvaVel.LordaliaWCF {
             [System.Runtime.Serialization.EnumMemberAttribute()]
             Reviews = 11,
             
+            // The name the CRS sync gives its administrative entries (not sent on the wire).
+            Admin = System,
+            
             // The rate dialogs' name for System; not a member of the data contract.
             AC_SYSTEM_USER = System,
             

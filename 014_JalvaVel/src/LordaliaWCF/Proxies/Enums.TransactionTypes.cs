@@ -14,6 +14,9 @@ namespace JalvaVel.LordaliaWCF {
             
             [System.Runtime.Serialization.EnumMemberAttribute()]
             OpenBalance,
+            
+            // The name the client gives a normal (income) transaction (not sent on the wire).
+            Account = Income,
         }
     }
 }
