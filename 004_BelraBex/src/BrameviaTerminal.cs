@@ -75,7 +75,7 @@ namespace BelraBex
     /// <summary>
     /// Static load and save for till settings; Save refreshes the shared terminal cache.
     /// </summary>
-    public class SdhTerminals
+    public partial class SdhTerminals
     {
         public static List<SdhTerminal> LoadAll()
         {

@@ -526,6 +526,8 @@ namespace BelraBex
             Income,
             Expense,
             OpenBalance,
+            // Set before Load, which replaces it (009_WEBHOST)
+            Unknown,
         }
 
         /// <summary>
@@ -675,7 +677,11 @@ namespace BelraBex
             Stock = 8,
             Rates = 9,
             Account = 10,
-            Reviews = 11
+            Reviews = 11,
+            // The Web API's names (009_WEBHOST)
+            Reservations = Reservation,
+            ChangeReservation = Reservation,
+            ReverseTransaction = Transaction
         }
 
         /// <summary>
@@ -1068,7 +1074,11 @@ namespace BelraBex
             Custom,
             GuestStatement,
             CompanyStatement,
-            PaymentReceipt
+            PaymentReceipt,
+            // The Web API's names (009_WEBHOST)
+            AccountStatement = CompanyStatement,
+            ContactStatement = GuestStatement,
+            Payment = PaymentReceipt
         }
 
         public enum GroupSkinInvoiceType
@@ -1115,7 +1125,9 @@ namespace BelraBex
         {
             Summary = 0,
             Detailed = 1,
-            Invoice = 2
+            Invoice = 2,
+            // The Web API's name for the on-screen view (009_WEBHOST)
+            DISPLAY = Detailed
         }
 
         public enum TransactionStatus
@@ -1132,7 +1144,8 @@ namespace BelraBex
             None = 0,
             CheckOut = 1,
             ActiveOut = 2,
-            Allowed = 3
+            Allowed = 3,
+            Yes = Allowed // the Web API's name (009_WEBHOST)
         }
 
         public enum TypeSelectionConsts
@@ -1165,7 +1178,8 @@ namespace BelraBex
             Sabre = 493,
             MyAllocator = 492,
             TravelBook = 495,
-            HostelWorld = 512
+            HostelWorld = 512,
+            BookingDotComBasicExtranet = BookingCom // the Web API's name (009_WEBHOST)
         }
         public enum BookingComReportType
         {

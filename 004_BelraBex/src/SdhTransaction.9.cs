@@ -331,7 +331,7 @@ namespace BelraBex
             return ReverseAccom(pReser, out myMessages, pReason, pActiveUserID, false);
         }
 
-        public static bool ReverseAccom(SdhReservation pReser, out List<string> pMessages, string pReason, int pActiveUserID, bool pForceSingleRes)
+        public static bool ReverseAccom(SdhReservation pReser, out List<string> pMessages, string pReason, int pActiveUserID, bool pForceSingleRes = false)
         {
             List<SdhTransaction> myTranList;
             if (pForceSingleRes)

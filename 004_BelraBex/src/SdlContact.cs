@@ -14,6 +14,12 @@ namespace BelraBex
 {
     public class SdlContact
     {
+        /// <summary>Contacts the program keeps under fixed IDs (SdlCache.DefaultContactID).</summary>
+        public enum SpecialContactIDs
+        {
+            GeneralContact = SdlCache.DefaultContactID
+        }
+
         #region Glabals
         private int mContactID = -1;
         private int mCRSContactID = -1;

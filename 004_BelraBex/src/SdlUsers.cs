@@ -6,7 +6,7 @@ using SBase;
 
 namespace BelraBex
 {
-    public class SdlUsers
+    public partial class SdlUsers
     {
         public SdlUsers()
         {

@@ -6,8 +6,8 @@ using System.Drawing;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 using JalvaVel;
-using JalvaVel.LordaliaWCF.Enums;
-using JalvaVel.LordaliaWCF.Structs;
+using static JalvaVel.LordaliaWCF.Enums;
+using static JalvaVel.LordaliaWCF.Structs;
 using ShMSOffice;
 
 namespace ZenviDex
@@ -337,7 +337,7 @@ namespace ZenviDex
                         Name2 = "Deposits On Hand (All)";
                         break;
                 }
-                ClosedXML closedXML = new ClosedXML(fileName.Trim() + Name2 + systemT.Trim());
+                ShMSOffice.ClosedXML closedXML = new ShMSOffice.ClosedXML(fileName.Trim() + Name2 + systemT.Trim());
                 int _col = 1;
                 int rowIndex = 1;
 

@@ -6,8 +6,7 @@ using System.Drawing;
 using System.Data;
 using JalvaVel;
 using JalvaVel.LordaliaWCF;
-using JalvaVel.LordaliaWCF.Structs;
-using LANREVO;
+using static JalvaVel.LordaliaWCF.Structs;
 using ShMSOffice;
 using Control = System.Windows.Forms.Control;
 using DateTimePicker = System.Windows.Forms.DateTimePicker;
@@ -296,7 +295,7 @@ namespace ZenviDex
                 // Sorts data rows by the total column so groups appear by amount; the Total row is
                 // excluded by ending at mRow - 1.
                 mExcelView.Sort(7, 1, mRow - 1, 27, total_column, false);
-                mExcelView.setBordersThin(7, 1, mRow, total_column + 1, Color.Black, ClosedXML.BorderSide.xlEdgeBottom);
+                mExcelView.setBordersThin(7, 1, mRow, total_column + 1, Color.Black, ShMSOffice.ClosedXML.BorderSide.xlEdgeBottom);
                 mExcelView.FitToPage();
             }
             catch (Exception ex)

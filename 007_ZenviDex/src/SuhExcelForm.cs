@@ -5,8 +5,8 @@ using System.Linq;
 using System.Windows.Forms;
 using JalvaVel;
 using JalvaVel.LordaliaWCF;
-using JalvaVel.LordaliaWCF.Structs;
-using JalvaVel.LordaliaWCF.Enums;
+using static JalvaVel.LordaliaWCF.Structs;
+using static JalvaVel.LordaliaWCF.Enums;
 using System.Data.SqlClient;
 using System.Data.SqlTypes;
 

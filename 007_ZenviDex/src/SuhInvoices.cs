@@ -45,7 +45,7 @@ namespace ZenviDex
 
 			//Headings.
 			mCol			= 1;
-			mExcelView.setRowFontBold(mRow: mRow);
+			mExcelView.setRowFontBold(mRow);
             mExcelView.setColFontSize(mCol, 8 );
             mExcelView.setColAlignment(mCol, HorizontalAlignment.Left);
 			mExcelView.setCellValue(mRow, mCol++, "Invoice No.");
@@ -88,14 +88,14 @@ namespace ZenviDex
 				    mExcelView.setColAlignment(mCol, HorizontalAlignment.Right);
 				    mExcelView.setColWidth(mCol, 12);
 				    mExcelView.setColFormat(mCol, mExcelView.getCurrencyFormat());
-                    mExcelView.setCellValue(mRow, col: mCol++, cellData: lProduct[i].mName);
+                    mExcelView.setCellValue(mRow, mCol++, lProduct[i].mName);
 				}
                 mExcelView.setColFontBold(mCol);
                 mExcelView.setColFontSize(mCol, 8);
                 mExcelView.setColAlignment(mCol, HorizontalAlignment.Right);
                 mExcelView.setColWidth(mCol, 12);
                 mExcelView.setColFormat(mCol, mExcelView.getCurrencyFormat());
-				mExcelView.setCellValue(mRow, col: mCol++, cellData: "Total");
+				mExcelView.setCellValue(mRow, mCol++, "Total");
                 // Each group takes one column per item plus its own Total column. For example, 3
                 // levies give 4 columns. This count sizes the totals array and the read loop in
                 // printInvoices.
@@ -109,14 +109,14 @@ namespace ZenviDex
 				    mExcelView.setColAlignment(mCol, HorizontalAlignment.Right);
 				    mExcelView.setColWidth(mCol, 12);
 				    mExcelView.setColFormat(mCol, mExcelView.getCurrencyFormat());
-				    mExcelView.setCellValue(mRow, col: mCol++, cellData: lProductType[i].mName);
+				    mExcelView.setCellValue(mRow, mCol++, lProductType[i].mName);
 				}
 				mExcelView.setColFontBold(mCol);
                 mExcelView.setColFontSize(mCol, 8);
                 mExcelView.setColAlignment(mCol, HorizontalAlignment.Right);
                 mExcelView.setColWidth(mCol, 12);
                 mExcelView.setColFormat(mCol, mExcelView.getCurrencyFormat());
-				mExcelView.setCellValue(mRow, col: mCol++, cellData: "Total");
+				mExcelView.setCellValue(mRow, mCol++, "Total");
 				lArraySize += lProductType.Length + 1;
 			}
 			if (lLevy != null)
@@ -127,14 +127,14 @@ namespace ZenviDex
 				    mExcelView.setColAlignment(mCol, HorizontalAlignment.Right);
 				    mExcelView.setColWidth(mCol, 12);
 				    mExcelView.setColFormat(mCol, mExcelView.getCurrencyFormat());
-                    mExcelView.setCellValue(mRow, col: mCol++, cellData: lLevy[i].mName);
+                    mExcelView.setCellValue(mRow, mCol++, lLevy[i].mName);
 				}
                 mExcelView.setColFontBold(mCol);
 				mExcelView.setColFontSize(mCol, 8);
 				mExcelView.setColAlignment(mCol, HorizontalAlignment.Right);
 				mExcelView.setColWidth(mCol, 12);
 				mExcelView.setColFormat(mCol, mExcelView.getCurrencyFormat());
-                mExcelView.setCellValue(mRow, col: mCol++, cellData: "Total");
+                mExcelView.setCellValue(mRow, mCol++, "Total");
 				lArraySize += lLevy.Length + 1;
 			}
 			
@@ -146,14 +146,14 @@ namespace ZenviDex
 				    mExcelView.setColAlignment(mCol, HorizontalAlignment.Right);
 				    mExcelView.setColWidth(mCol, 12);
 				    mExcelView.setColFormat(mCol, mExcelView.getCurrencyFormat());
-                    mExcelView.setCellValue(mRow, col: mCol++, cellData: lExpenseType[i].mName);
+                    mExcelView.setCellValue(mRow, mCol++, lExpenseType[i].mName);
 				}
 				mExcelView.setColFontBold(mCol);
 				mExcelView.setColFontSize(mCol, 8);
 				mExcelView.setColAlignment(mCol, HorizontalAlignment.Right);
 				mExcelView.setColWidth(mCol, 12);
 				mExcelView.setColFormat(mCol, mExcelView.getCurrencyFormat());
-                mExcelView.setCellValue(mRow, col: mCol++, cellData: "Total");
+                mExcelView.setCellValue(mRow, mCol++, "Total");
 				lArraySize += lExpenseType.Length + 1;
 			}
 			
@@ -165,14 +165,14 @@ namespace ZenviDex
 				    mExcelView.setColAlignment(mCol, HorizontalAlignment.Right);
 				    mExcelView.setColWidth(mCol, 12);
 				    mExcelView.setColFormat(mCol, mExcelView.getCurrencyFormat());
-                    mExcelView.setCellValue(mRow, col: mCol++, cellData: lPayment[i].mName);
+                    mExcelView.setCellValue(mRow, mCol++, lPayment[i].mName);
 				}
 				mExcelView.setColFontBold(mCol);
 				mExcelView.setColFontSize(mCol, 8);
 				mExcelView.setColAlignment(mCol, HorizontalAlignment.Right);
 				mExcelView.setColWidth(mCol, 12);
 				mExcelView.setColFormat(mCol, mExcelView.getCurrencyFormat());
-				mExcelView.setCellValue(mRow, col: mCol++, cellData: "Total");
+				mExcelView.setCellValue(mRow, mCol++, "Total");
 				lArraySize += lPayment.Length + 1;
 			}
 			
@@ -347,7 +347,7 @@ namespace ZenviDex
 				// empty range gives just the headings.
 				if ( lrecordExists == true )
 				{
-					mExcelView.setRowFontBold(mRow: mRow) ;
+					mExcelView.setRowFontBold(mRow) ;
 					// The six fixed sheet columns fill columns 1 to 6, so amounts start at sheet
 					// column 7. That is why the same index 7 serves both the data row and the
 					// totals row.

@@ -7,8 +7,8 @@ using System.Windows.Forms;
 
 using JalvaVel;
 using JalvaVel.LordaliaWCF;
-using JalvaVel.LordaliaWCF.Enums;
-using JalvaVel.LordaliaWCF.Structs;
+using static JalvaVel.LordaliaWCF.Enums;
+using static JalvaVel.LordaliaWCF.Structs;
 
 using SharedUtils;
 using ShMSOffice;
@@ -2729,7 +2729,7 @@ namespace ZenviDex
                             return;
                         }
 
-                        SalesStockAnalysis salesStockByArea = new SalesStockAnalysis(SalesStockAnalysis.reportType.ByStorageArea, -1);
+                        SalesStockAnalysis salesStockByArea = new SalesStockAnalysis(SalesStockAnalysis.reportType.StorageArea, -1);
                         salesStockByArea.ShowDialog(this);
                         break;
                     case 236:

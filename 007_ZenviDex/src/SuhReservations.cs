@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using ShMSOffice;
 using JalvaVel;
 using LanteLio;
-using LANREVO;
 using SharedUtils;
 //This module is specialized due to the complexity that it has to combine reservations with cancelled reservations
 namespace ZenviDex

@@ -7,6 +7,7 @@ using System.ServiceModel.Activation;
 using System.ServiceModel.Web;
 using System.Runtime.InteropServices;
 using BelraBex;
+using SHD = BelraBex.SHD;
 using SBase;
 
 namespace SelreDor {

@@ -1,7 +1,7 @@
 using JalvaVel;
 using JalvaVel.LordaliaWCF;
-using JalvaVel.LordaliaWCF.Enums;
-using JalvaVel.LordaliaWCF.Structs;
+using static JalvaVel.LordaliaWCF.Enums;
+using static JalvaVel.LordaliaWCF.Structs;
 using LANREVO;
 using System;
 using System.Collections.Generic;
@@ -13,6 +13,9 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using SdlAccount = JalvaVel.LordaliaWCF.SdlAccount;
 using SdlContact = JalvaVel.LordaliaWCF.SdlContact;
+using SdlDB = JalvaVel.SdlDB;
+using SdhRateName = JalvaVel.LordaliaWCF.SdhRateName;
+using SdlUser = JalvaVel.LordaliaWCF.SdlUser;
 
 namespace ShCRSInterface
 {

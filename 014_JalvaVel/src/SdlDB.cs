@@ -23,7 +23,7 @@ namespace JalvaVel
     {
         public enum LogType
         {
-            System, Inteface, Error, ERROR, ErrorLog, Exception, exclaim, Database, Debug, ENTERPRISE_APP, PayNow, Pos
+            System, Inteface, Error, ERROR, ErrorLog, Exception, exclaim, Database, Debug, ENTERPRISE_APP, PayNow, Pos, ConsoleLog
         }
 
         private static readonly object mLogLock = new object();
@@ -49,7 +49,7 @@ namespace JalvaVel
             }
         }
 
-        /// <summary>Set while the program shuts down on purpose, so a lost server is not reported.</summary>
+        /// <summary>When set, a lost connection to the server is not reported to the user.</summary>
         public static bool IgnoreException { get; set; }
 
         public SdlDB(ShAppTypes pApp)

@@ -75,6 +75,11 @@ namespace sharpPDF
                         XFont font = element.Font.getFont(element.FontSize);
                         baseLine += element.FontSize;
 
+                        if (string.IsNullOrEmpty(element.Text))
+                        {
+                            continue;
+                        }
+
                         double textX = left + table.cellpadding;
                         double textWidth = mGfx.MeasureString(element.Text, font).Width;
 
@@ -90,10 +95,7 @@ namespace sharpPDF
                         pdfColor color = element.Color ?? (table.rowStyle ?? table.tableHeader.rowStyle)?.fontColor;
                         XBrush brush = color == null ? XBrushes.Black : new XSolidBrush(color.Color);
 
-                        if (!string.IsNullOrEmpty(element.Text))
-                        {
-                            mGfx.DrawString(element.Text, font, brush, textX, baseLine, XStringFormats.BaseLineLeft);
-                        }
+                        mGfx.DrawString(element.Text, font, brush, textX, baseLine, XStringFormats.BaseLineLeft);
                     }
 
                     left += colWidth;

@@ -158,5 +158,11 @@ namespace Program.Tests
             Assert.Equal(11, Assert.Single(back.Facilities).BookingComFacilityID);
             Assert.Equal("DBL", back.BookingComRoomCode);
         }
+
+        [Fact]
+        public void ConvertJsonToString_WritesCompactJsonWithoutNulls()
+        {
+            Assert.Equal("{\"amount\":25.5}", SdlCache.ConvertJsonToString(new { amount = 25.5m, reference = (string)null }));
+        }
     }
 }

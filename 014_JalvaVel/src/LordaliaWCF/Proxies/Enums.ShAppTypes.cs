@@ -156,6 +156,10 @@ namespace JalvaVel.LordaliaWCF {
             // The CMS program (006_ShCMS) runs as CorporateSkin: the Conference Management System
             // in its corporate skin; not a member of the data contract.
             CorporateSkin = CMS,
+            
+            // The Web API host (009_WEBHOST) starts the client core as PMS, the PMS.dll of ShINT;
+            // not a member of the data contract.
+            PMS = ShINT,
         }
     }
 }

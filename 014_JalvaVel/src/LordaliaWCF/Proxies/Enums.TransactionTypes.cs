@@ -15,6 +15,10 @@ namespace JalvaVel.LordaliaWCF {
             [System.Runtime.Serialization.EnumMemberAttribute()]
             OpenBalance,
             
+            // The server program's transaction of no type yet (the server's Unknown).
+            [System.Runtime.Serialization.EnumMemberAttribute(Value="Unknown")]
+            NONE,
+            
             // The name the client gives a normal (income) transaction (not sent on the wire).
             Account = Income,
         }

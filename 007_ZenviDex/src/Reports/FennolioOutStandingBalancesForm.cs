@@ -1,0 +1,34 @@
+using JalvaVel.LordaliaWCF;
+
+namespace ZenviDex
+{
+    /// <summary>
+    /// Reservations whose active transactions do not balance: all of them, those arriving in the
+    /// chosen period, or, as group forecast, the groups arriving in the period.
+    /// </summary>
+    public class FennolioOutStandingBalancesForm : ReportGridForm
+    {
+        private Enums.ReportType mReportType;
+
+        public FennolioOutStandingBalancesForm(Enums.ReportType pReportType) : base("Outstanding Balances")
+        {
+            mReportType = pReportType;
+            if (mReportType == Enums.ReportType.GroupForecast)
+                Text = "Group Forecast";
+        }
+
+        protected override string GetSql()
+        {
+            string where = "R.IsActive=@Yes";
+            if (mReportType != Enums.ReportType.AllOutstandingBalances)
+                where += " AND R.DateArrival >= @StartDate AND R.DateArrival <= @EndDate";
+
+            if (mReportType == Enums.ReportType.GroupForecast)
+                return "SELECT R.GroupName,MIN(R.DateArrival) AS Arrival,MAX(R.DateDepart) AS Departure,COUNT(*) AS Rooms,SUM(R.Adults+R.Child1+R.Child2+R.Child3) AS Pax," +
+                    "SUM(" + ReservationTotal + ") AS Balance FROM SdReservations R (NOLOCK) WHERE " + where + " AND ISNULL(R.GroupName,'') <> '' GROUP BY R.GroupName ORDER BY Arrival";
+
+            return "SELECT " + ReservationColumns + "," + ReservationTotal + " AS Balance FROM SdReservations R (NOLOCK) WHERE " + where +
+                " AND " + ReservationTotal + " <> 0 ORDER BY R.DateArrival";
+        }
+    }
+}

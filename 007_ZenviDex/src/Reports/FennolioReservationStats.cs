@@ -1,0 +1,40 @@
+using JalvaVel.LordaliaWCF;
+
+namespace ZenviDex
+{
+    /// <summary>
+    /// Reservation statistics for the chosen range: by company booked by, by nationality, income
+    /// projected from provisional and confirmed bookings, or income per nationality.
+    /// </summary>
+    public class FennolioReservationStats : ReportGridForm
+    {
+        private Enums.ReservationStatsReportType mReportType;
+
+        public FennolioReservationStats(Enums.ReservationStatsReportType pReportType) : base("Reservation Statistics")
+        {
+            mReportType = pReportType;
+        }
+
+        protected override string GetSql()
+        {
+            string nationality = "(SELECT C.CountryID FROM " + Contacts + " C (NOLOCK) WHERE C.ContactID=R.ContactID)";
+            string from = " FROM SdReservations R (NOLOCK) WHERE R.IsActive=@Yes AND R.DateArrival >= @StartDate AND R.DateArrival <= @EndDate";
+
+            switch (mReportType)
+            {
+                case Enums.ReservationStatsReportType.ReservationsPerNationality:
+                    return "SELECT N.CountryID,COUNT(*) AS Reservations,SUM(N.Pax) AS Pax FROM (SELECT " + nationality + " AS CountryID,(R.Adults+R.Child1+R.Child2+R.Child3) AS Pax" +
+                        from + ") N GROUP BY N.CountryID ORDER BY Reservations DESC";
+                case Enums.ReservationStatsReportType.IncomeNationalityYearly:
+                    return "SELECT N.CountryID,YEAR(N.DateArrival) AS Year,SUM(N.Total) AS Income FROM (SELECT " + nationality + " AS CountryID,R.DateArrival," + ReservationTotal + " AS Total" +
+                        from + ") N GROUP BY N.CountryID,YEAR(N.DateArrival) ORDER BY Year,Income DESC";
+                case Enums.ReservationStatsReportType.IncomeProjectionsForProvisionalAndConfirmedBookings:
+                    return "SELECT R.ReservationStatusID,(SELECT S.Description FROM SdlReservationStatuses S (NOLOCK) WHERE S.ReservationStatusID=R.ReservationStatusID) AS Status," +
+                        "COUNT(*) AS Reservations,SUM(" + ReservationTotal + ") AS Income" + from + " GROUP BY R.ReservationStatusID ORDER BY R.ReservationStatusID";
+                default:
+                    return "SELECT " + AccountName("R.Other_AccountID") + " AS Company," + GuestName("R.Account_ContactID") + " AS BookedBy,COUNT(*) AS Reservations," +
+                        "SUM(" + ReservationTotal + ") AS Income" + from + " GROUP BY R.Other_AccountID,R.Account_ContactID ORDER BY Reservations DESC";
+            }
+        }
+    }
+}

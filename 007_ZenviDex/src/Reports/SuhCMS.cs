@@ -1,0 +1,39 @@
+namespace ZenviDex
+{
+    /// <summary>
+    /// Conference reports for the chosen range: daily and function sheets, status, forecast and
+    /// co-ordinator lists of the active conferences, or the cancelled ones.
+    /// </summary>
+    public class SuhCMS : ReportGridForm
+    {
+        public enum ReportName { Daily, Status, Forecast, CoOrdinator, Cancelled, FuncSheet }
+
+        private ReportName mReportName;
+
+        public SuhCMS(ReportName pReportName) : base("Conference Reports")
+        {
+            mReportName = pReportName;
+        }
+
+        protected override string GetSql()
+        {
+            string select = "SELECT R.ReservationID AS Folio,R.GroupName,R.DateArrival AS Starts,R.DateDepart AS Ends," + ProductName("R.ProductID") + " AS Venue," +
+                GuestName("R.ContactID") + " AS Contact," + AccountName("R.Other_AccountID") + " AS Account,R.Adults AS Delegates," +
+                "(SELECT S.Description FROM SdlReservationStatuses S (NOLOCK) WHERE S.ReservationStatusID=R.ReservationStatusID) AS Status," +
+                UserName("R.UserID") + " AS CoOrdinator," + ReservationTotal + " AS Total";
+            string where = " FROM SdReservations R (NOLOCK) WHERE (R.IsConference=@Yes OR R.IsConfRoom=@Yes) AND R.DateArrival <= @EndDate AND R.DateDepart >= @StartDate";
+
+            switch (mReportName)
+            {
+                case ReportName.Cancelled:
+                    return select + ",R.CancelDate,R.CancelReason" + where + " AND R.IsActive=@No ORDER BY R.CancelDate";
+                case ReportName.Status:
+                    return select + where + " AND R.IsActive=@Yes ORDER BY Status,R.DateArrival";
+                case ReportName.CoOrdinator:
+                    return select + where + " AND R.IsActive=@Yes ORDER BY CoOrdinator,R.DateArrival";
+                default:
+                    return select + where + " AND R.IsActive=@Yes ORDER BY R.DateArrival";
+            }
+        }
+    }
+}

@@ -1,0 +1,386 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.ServiceModel;
+using System.Windows.Forms;
+using JalvaVel;
+using JalvaVel.LordaliaWCF;
+using WelroVex;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// The SelreDor operations the setup forms of WelroVex call, answered on this machine under
+    /// the client contract's name, so SdlDB.DBServer reaches them as it reaches the server.
+    /// </summary>
+    [ServiceContract(Name = "ISelreDor", Namespace = "http://tempuri.org/")]
+    public interface IWelroVexServer
+    {
+        [OperationContract]
+        SdlVenueInfo GetActiveVenue();
+
+        [OperationContract]
+        List<SdlVenueInfo> LoadAllVenues();
+
+        [OperationContract]
+        bool MayExecuteApp(int pAppEnumID);
+
+        [OperationContract]
+        bool ShareContactDataBase();
+
+        [OperationContract]
+        bool SaveVenueInfo(ref SdlVenueInfo pVenueInfo);
+
+        [OperationContract]
+        List<SdlVenueInfo.CheckInAppFieldsData> GetCheckInAppFieldsData();
+
+        [OperationContract]
+        void SaveCheckInAppFieldsData(List<SdlVenueInfo.CheckInAppFieldsData> pFieldsData);
+
+        [OperationContract]
+        Structs.Survey GetSurvey(string pBDCReviewID);
+
+        [OperationContract]
+        DataSet GetDataSetStoredProcedure2(string pName, List<Structs.DBParam> pParameters);
+
+        [OperationContract]
+        void AddActivity(string pDescription, Enums.ActivityCategory pCategory, int pTag, int pUserID);
+    }
+
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, UseSynchronizationContext = false)]
+    public class WelroVexServer : IWelroVexServer
+    {
+        public SdlVenueInfo Venue;
+        public List<SdlVenueInfo> Venues = new List<SdlVenueInfo>();
+        public SdlVenueInfo SavedVenue;
+        public List<SdlVenueInfo.CheckInAppFieldsData> Fields = new List<SdlVenueInfo.CheckInAppFieldsData>();
+        public List<SdlVenueInfo.CheckInAppFieldsData> SavedFields;
+        public Structs.Survey Survey;
+        public string ProcedureName;
+        public List<Structs.DBParam> ProcedureParameters;
+        public string ProcedureResult = "Success";
+        public readonly List<string> Activities = new List<string>();
+
+        public SdlVenueInfo GetActiveVenue() { return Venue; }
+        public List<SdlVenueInfo> LoadAllVenues() { return Venues; }
+        public bool MayExecuteApp(int pAppEnumID) { return false; }
+        public bool ShareContactDataBase() { return false; }
+
+        public bool SaveVenueInfo(ref SdlVenueInfo pVenueInfo)
+        {
+            SavedVenue = pVenueInfo;
+            return true;
+        }
+
+        public List<SdlVenueInfo.CheckInAppFieldsData> GetCheckInAppFieldsData() { return Fields; }
+        public void SaveCheckInAppFieldsData(List<SdlVenueInfo.CheckInAppFieldsData> pFieldsData) { SavedFields = pFieldsData; }
+        public Structs.Survey GetSurvey(string pBDCReviewID) { return Survey; }
+
+        public DataSet GetDataSetStoredProcedure2(string pName, List<Structs.DBParam> pParameters)
+        {
+            ProcedureName = pName;
+            ProcedureParameters = pParameters;
+            DataTable table = new DataTable("Result");
+            table.Columns.Add("ReturnValue", typeof(string));
+            table.Rows.Add(ProcedureResult);
+            DataSet set = new DataSet();
+            set.Tables.Add(table);
+            return set;
+        }
+
+        public void AddActivity(string pDescription, Enums.ActivityCategory pCategory, int pTag, int pUserID)
+        {
+            Activities.Add(pDescription);
+        }
+    }
+
+    public class WelroVexServerFixture : IDisposable
+    {
+        public readonly WelroVexServer Server = new WelroVexServer();
+        public readonly string Address;
+        public readonly SelreDorClient Client;
+        private readonly ServiceHost mHost;
+
+        public WelroVexServerFixture()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            Address = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/SelreDor";
+            probe.Stop();
+
+            mHost = new ServiceHost(Server, new Uri(Address));
+            mHost.AddServiceEndpoint(typeof(IWelroVexServer), new BasicHttpBinding(), "");
+            mHost.Open();
+            Client = new SelreDorClient(new BasicHttpBinding(), new EndpointAddress(Address));
+        }
+
+        public void Dispose()
+        {
+            Client.Abort();
+            mHost.Close();
+        }
+    }
+
+    public class WelroVexTests : IClassFixture<WelroVexServerFixture>
+    {
+        private readonly WelroVexServer mServer;
+        private readonly string mAddress;
+
+        public WelroVexTests(WelroVexServerFixture pFixture)
+        {
+            mServer = pFixture.Server;
+            mAddress = pFixture.Address;
+            mServer.Activities.Clear();
+            SdlDB.DBServer = pFixture.Client;
+            SdlDB.Active = true;
+        }
+
+        private static T find<T>(Control pParent, string pName) where T : Control
+        {
+            return (T)pParent.Controls.Find(pName, true).Single();
+        }
+
+        private static object call(object pTarget, string pMethod, params object[] pArgs)
+        {
+            return pTarget.GetType().GetMethod(pMethod, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(pTarget, pArgs);
+        }
+
+        private static T field<T>(object pTarget, string pField)
+        {
+            return (T)pTarget.GetType().GetField(pField, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pTarget);
+        }
+
+        /// <summary>
+        /// Runs pAction while any message box it opens is answered with pAnswer; returns how many
+        /// were answered.
+        /// </summary>
+        private static int answerMessageBoxes(DialogResult pAnswer, Action pAction)
+        {
+            int count = 0;
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    count++;
+                    box.DialogResult = pAnswer;
+                }
+            };
+            timer.Start();
+            try
+            {
+                pAction();
+            }
+            finally
+            {
+                timer.Stop();
+                timer.Dispose();
+            }
+            return count;
+        }
+
+        /// <summary>A venue as the server keeps one: its skin is always set.</summary>
+        private static SdlVenueInfo venue()
+        {
+            return new SdlVenueInfo { SkinType = Enums.SkinTypes.Skin1 };
+        }
+
+        private static SdlVenueInfo.CheckInAppFieldsData checkInField(int pID, string pDescription, int pOrder, bool pVisible, bool pEnforced)
+        {
+            return new SdlVenueInfo.CheckInAppFieldsData { CheckInFieldID = pID, Description = pDescription, DisplayOrder = pOrder, Visible = pVisible, Enforced = pEnforced };
+        }
+
+        [Fact]
+        public void EachFormOpens()
+        {
+            mServer.Survey = new Structs.Survey { Source = "Booking.com", Reviewer = "A Guest", Positive = "Clean" };
+            List<Form> forms = new List<Form> { new DorveDex("R1") };
+
+            SdlDB.Active = false;
+            forms.Add(new CheckInAppSetup());
+            forms.Add(new InternetRoomSetupForm(null));
+            forms.Add(new SuhForeignExchange());
+            forms.Add(new SuhSetForeignExchangeReminder(DateTime.Today));
+            forms.Add(new SuhUpdateVat());
+
+            foreach (Form form in forms)
+            {
+                form.Show();
+                Assert.True(form.Visible, form.Name);
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void CheckInAppSetup_ShowsTheFieldsInDisplayOrderAndSavesTheTicks()
+        {
+            mServer.Venue = venue();
+            mServer.Venue.IndemnityText = "Indemnity";
+            mServer.Fields = new List<SdlVenueInfo.CheckInAppFieldsData>
+            {
+                checkInField(7, "Email", 3, true, true),
+                checkInField(3, "Surname", 1, false, false),
+                checkInField(5, "Passport", 2, false, false)
+            };
+            mServer.Venues = new List<SdlVenueInfo>();
+
+            CheckInAppSetup form = new CheckInAppSetup();
+            form.Show();
+            DataGridView grid = find<DataGridView>(form, "guestRegFormDataGridView");
+
+            Assert.Equal(new[] { "Surname", "Passport", "Email" }, grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[2].Value.ToString()));
+            // Field 3 is always shown and enforced, whatever the server holds.
+            Assert.Equal(true, grid.Rows[0].Cells[0].Value);
+            Assert.True(grid.Rows[0].Cells[1].ReadOnly);
+            Assert.Equal(false, grid.Rows[1].Cells[0].Value);
+            Assert.Equal(true, grid.Rows[2].Cells[1].Value);
+            Assert.Equal("Indemnity", find<RichTextBox>(form, "IndemnityRichTextBox").Text);
+
+            grid.Rows[1].Cells[0].Value = true;
+            find<CheckBox>(form, "checkBoxIgnoreDates").Checked = true;
+            find<Button>(form, "OKButton").PerformClick();
+
+            Assert.True(mServer.SavedVenue.IgnoreDatesOnCheckInAppSearch);
+            Assert.Equal(new[] { 3, 5, 7 }, mServer.SavedFields.Select(f => f.CheckInFieldID));
+            Assert.Equal(new[] { true, true, true }, mServer.SavedFields.Select(f => f.Visible));
+            Assert.Equal(new[] { true, false, true }, mServer.SavedFields.Select(f => f.Enforced));
+            Assert.False(form.Visible);
+        }
+
+        [Fact]
+        public void DorveDex_ShowsTheReviewAndLocksAReplyAlreadySent()
+        {
+            mServer.Survey = new Structs.Survey
+            {
+                Source = "Booking.com", Reviewer = "A Guest", ReviewerIsGenius = true, CompletedDate = new DateTime(2024, 3, 5),
+                ReviewHeader = "Lovely", Positive = "Clean rooms", ReviewScore = 7, CleanScore = 8.5f,
+                Reply = "Thank you", DateReplied = new DateTime(2024, 3, 6)
+            };
+
+            DorveDex form = new DorveDex("R1");
+            form.Show();
+
+            Assert.Equal("A Guest", find<RichTextBox>(form, "richTextBoxReviewer").Text);
+            Assert.Equal("Yes", find<RichTextBox>(form, "richTBRevrIsGenius").Text);
+            Assert.Equal("05/03/2024", find<RichTextBox>(form, "richTextBoxReceived").Text);
+            Assert.Equal("7.0", find<RichTextBox>(form, "richTextBoxReview").Text);
+            Assert.Equal(8.5f.ToString("0.0"), find<RichTextBox>(form, "richTextBoxClean").Text);
+            Assert.Equal("Thank you", find<RichTextBox>(form, "richTextBoxReply").Text);
+            Assert.True(find<RichTextBox>(form, "richTextBoxReply").ReadOnly);
+            form.Close();
+        }
+
+        [Fact]
+        public void DorveDex_OpensAnUnansweredReviewForAReply()
+        {
+            mServer.Survey = new Structs.Survey { Source = "Booking.com", Negative = "Noisy" };
+
+            DorveDex form = new DorveDex("R2");
+            form.Show();
+            RichTextBox reply = find<RichTextBox>(form, "richTextBoxReply");
+            Button send = find<Button>(form, "buttonReply");
+
+            Assert.False(reply.ReadOnly);
+            Assert.Equal("Enter reply here...", reply.Text);
+            Assert.False(send.Enabled);
+            reply.Text = "Sorry about the noise";
+            Assert.True(send.Enabled);
+            form.Close();
+        }
+
+        [Fact]
+        public void ForeignExchange_RejectsARowWithoutSymbolOrWithARateOfZero()
+        {
+            SdlDB.Active = false;
+            SuhForeignExchange form = new SuhForeignExchange();
+            call(form, "createCurrenciesGridColumns");
+            DataTable currencies = field<DataTable>(form, "mCurrenciesDataTable");
+
+            currencies.Rows.Add(1, "US Dollar", "$", 0.072m);
+            Assert.True((bool)call(form, "doAllChecks"));
+
+            currencies.Rows.Add(DBNull.Value, "Euro", "", 0.05m);
+            Assert.False((bool)call(form, "doAllChecks"));
+
+            currencies.Rows[1][2] = "€";
+            currencies.Rows[1][3] = 0m;
+            Assert.False((bool)call(form, "doAllChecks"));
+            form.Close();
+        }
+
+        [Fact]
+        public void ForeignExchange_MarksARowThatRepeatsTheAlternativeCurrency()
+        {
+            SdlVenueInfo active = venue();
+            active.VenueID = 1;
+            active.ActivateForeignCurrency = true;
+            active.AlternativeCurrencyName = "Dollar";
+            active.CRSAddress = mAddress;
+            mServer.Venues = new List<SdlVenueInfo> { active };
+            SdlCache.ResetVenue();
+            SdlCache.Currencies = new List<SdhCurrency>
+            {
+                new SdhCurrency { CurrencyID = 4, Name = "Dollar", Symbol = "$", ExchangeRate = 0.07m },
+                new SdhCurrency { CurrencyID = 5, Name = "Pound", Symbol = "£", ExchangeRate = 0.05m }
+            };
+
+            try
+            {
+                SdlDB.Active = false;
+                SuhForeignExchange form = new SuhForeignExchange();
+                call(form, "createCurrenciesGridColumns");
+                call(form, "loadCurrencies");
+                DataTable currencies = field<DataTable>(form, "mCurrenciesDataTable");
+                Assert.True((bool)call(form, "checkDuplicates"));
+
+                currencies.Rows[1][2] = "$";
+                Assert.False((bool)call(form, "checkDuplicates"));
+                Assert.Equal("Duplicate Symbol !", currencies.Rows[1].RowError);
+
+                currencies.Rows[1][2] = "£";
+                currencies.Rows.Add(DBNull.Value, "Dollar", "D", 1m);
+                Assert.False((bool)call(form, "checkDuplicates"));
+                Assert.Equal("", currencies.Rows[1].RowError);
+                Assert.Equal("Duplicate Name !", currencies.Rows[2].RowError);
+                form.Close();
+            }
+            finally
+            {
+                // The venue cache is shared by every test: the alternative currency goes again.
+                SdlCache.mActiveVenueAltCurrencyActivated = false;
+                SdlCache.Currencies = null;
+            }
+        }
+
+        [Fact]
+        public void UpdateVat_SendsTheOldAndNewPercentagesToChangeVat()
+        {
+            SuhUpdateVat form = new SuhUpdateVat();
+            form.Show();
+            Assert.Equal(new DateTime(2018, 4, 1), find<DateTimePicker>(form, "datePickerEffectiveDate").Value);
+            Assert.Equal("14", find<TextBox>(form, "textBoxOldTaxPercentage").Text);
+            Assert.Equal("15", find<TextBox>(form, "textBoxNewTaxPercentage").Text);
+            Assert.Equal("8.4", find<TextBox>(form, "textBoxOldLongTaxPercentage").Text);
+            Assert.Equal("9", find<TextBox>(form, "textBoxNewLongTaxPercentage").Text);
+            find<TextBox>(form, "textBoxNewLongTaxPercentage").Text = "";
+
+            int answered = answerMessageBoxes(DialogResult.OK, () => find<Button>(form, "buttonUpdateTaxPercentages").PerformClick());
+
+            Assert.Equal(2, answered);
+            Assert.Equal("ChangeVat", mServer.ProcedureName);
+            Dictionary<string, object> values = mServer.ProcedureParameters.ToDictionary(p => p.Name, p => p.Value);
+            Assert.Equal(new DateTime(2018, 4, 1), values["@Date"]);
+            Assert.Equal(14d, values["@OldTaxPerc"]);
+            Assert.Equal(15d, values["@TaxPerc"]);
+            Assert.Equal(8.4d, values["@OldLongTaxPerc"]);
+            Assert.Equal(0d, values["@LongTaxPerc"]);
+            Assert.Single(mServer.Activities);
+            form.Close();
+        }
+    }
+}
