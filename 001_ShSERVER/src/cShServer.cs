@@ -13,19 +13,20 @@ using System.Net.NetworkInformation;
 using System.IO;
 using JalvaVel;
 using JalvaVel.LordaliaWCF;
-using JalvaVel.LordaliaWCF.Enums;
-using JalvaVel.LordaliaWCF.Structs;
-using JalvaVel.LordaliaWCF.Constants;
+using static JalvaVel.LordaliaWCF.Enums;
+using static JalvaVel.LordaliaWCF.Structs;
+using static JalvaVel.LordaliaWCF.Constants;
 using ShInterface;
 using ShCRSInterface;
-using ShCRSInterface.GuestOnline;
 using SlRemoting;
 using LANREVO;
-using LANREVO.SPMSInformation;
 using ShSrv2Web;
 using System.ServiceModel;
 using ShMSOffice;
 using Timer = System.Windows.Forms.Timer;
+using SdlDB = JalvaVel.SdlDB;
+using Environment = System.Environment;
+using Config = SBase.Config;
 
 namespace ShSERVER
 {
@@ -198,6 +199,10 @@ namespace ShSERVER
             mServerInfo.mStartedDate = DateTime.Now;
             mServerInfo.mPollInterval = 1500;
             mServerInfo.mVersion = tempFile.Version;
+
+            // Without a database (getVenueDetails has said so in the window) start-up ends here,
+            // as it does for an old SQL Server: the window stays up hosting the data service.
+            if (!SdlDB.Active) return;
 
             String sql="";
             // Versions below 9 are refused: the server offers to fetch the SQL Server 2005

@@ -16,7 +16,7 @@ using System.ServiceModel;
 using System.Threading;
 using ShMSOffice;
 using JalvaVel.LordaliaWCF;
-using JalvaVel.LordaliaWCF.Enums;
+using static JalvaVel.LordaliaWCF.Enums;
 using SuAccounting;
 using ZenviDex;
 using SlRemoting;
@@ -392,7 +392,7 @@ namespace ShCMS
                     {
                         string upgradeFileName = "";
                         byte[] fileContents = null;
-                        SdlDB.DBServer.GetUpgradeInfo(ref upgradeFileName, ref fileContents);
+                        SdlDB.DBServer.GetUpgradeInfo(ref upgradeFileName, out fileContents);
                         if (fileContents != null && upgradeFileName.Length > 0)
                         {
                             FileStream fs = new FileStream(upgradeFileName, FileMode.OpenOrCreate, FileAccess.Write);

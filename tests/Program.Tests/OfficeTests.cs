@@ -130,11 +130,14 @@ namespace Program.Tests
             mHost.AddServiceEndpoint(typeof(IOfficeServer), new BasicHttpBinding(), "");
             mHost.Open();
 
-            // Mono's WCF client keeps a connection for each reply it does not read to the end.
-            ServicePointManager.DefaultConnectionLimit = 100;
-            SdlDB.DBServer = new SelreDorClient(new BasicHttpBinding(), new EndpointAddress(address));
-            SdlDB.Active = true;
+            // Each call on its own connection: under Mono a kept-alive connection to the host can
+            // stop answering after a while.
+            System.ServiceModel.Channels.CustomBinding binding = new System.ServiceModel.Channels.CustomBinding(new BasicHttpBinding());
+            binding.Elements.Find<System.ServiceModel.Channels.HttpTransportBindingElement>().KeepAliveEnabled = false;
+            Client = new SelreDorClient(binding, new EndpointAddress(address));
         }
+
+        public SelreDorClient Client { get; }
 
         public void Dispose()
         {
@@ -150,6 +153,8 @@ namespace Program.Tests
         {
             mServer = pFixture.Server;
             mServer.Activities.Clear();
+            SdlDB.DBServer = pFixture.Client;
+            SdlDB.Active = true;
         }
 
         private static T find<T>(Control pParent, string pName) where T : Control

@@ -22,10 +22,14 @@ using static JalvaVel.LordaliaWCF.Structs;
 namespace Program.Tests
 {
     /// <summary>
-    /// Jobs of 007_ZenviDex and 013_ShCRSInterface that run without a server: the report centre's
+    /// Jobs of 007_ZenviDex and 013_ShCRSInterface that run without the data server (the CRS tests
+    /// answer its calls in-process): the report centre's
     /// tree and favourites built from given data, the deposits export to a sheet, and a downloaded
     /// central reservation turned into the property's reservation and transactions.
+    /// Test classes that set the client's statics (SdlDB.Active, SdlDB.DBServer, the SdlCache
+    /// lists) must not run side by side; this collection is for them.
     /// </summary>
+    [Collection("Client statics")]
     public class ZenviDexCrsTests
     {
         private static T Field<T>(object pObject, string pName)
@@ -47,6 +51,8 @@ namespace Program.Tests
         private static SuhReportForm ReportCentre(ReportFilter pFilter)
         {
             // No product has its own report folder.
+            // Without a connection the form opens with empty trees; the test fills them itself.
+            JalvaVel.SdlDB.Active = false;
             JalvaVel.SdlCache.Products = new List<SdhProduct>();
             JalvaVel.SdlCache.ProductTypes = new List<SdhProductType>();
             SuhReportForm form = new SuhReportForm(pFilter);

@@ -1,0 +1,90 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using JalvaVel;
+using JalvaVel.LordaliaWCF;
+using ShCMS;
+using SuAccounting;
+
+namespace ShUISkins
+{
+    /// <summary>
+    /// The ribbon along the top of the main window. Its buttons that act on the calendar or the
+    /// session raise the static events the main window hooks; the others open their windows.
+    /// </summary>
+    public class CustomRibbonControl : UserControl
+    {
+        public delegate void SuhResize(int height);
+        public static event SuhResize callerResize;
+        public delegate void CMSChangeVeiw();
+        public static event CMSChangeVeiw callerCMSChangeView;
+        public delegate void SuhLogOffFunc();
+        public static event SuhLogOffFunc callerLogOffFunc;
+        public delegate void SuhSearchForm();
+        public static event SuhSearchForm SearchDiag;
+        public delegate void SuhConferenceForm();
+        public static event SuhConferenceForm ConferenceForm;
+        public delegate void SuhCalndrRefreshFunc();
+        public static event SuhCalndrRefreshFunc callerRefreshFunc;
+
+        private readonly FlowLayoutPanel mButtonPanel = new FlowLayoutPanel();
+        private readonly Label mUserLabel = new Label();
+
+        public CustomRibbonControl()
+        {
+            mButtonPanel.Dock = DockStyle.Fill;
+            mButtonPanel.Name = "RibbonButtons";
+            mUserLabel.Dock = DockStyle.Right;
+            mUserLabel.AutoSize = true;
+            mUserLabel.ForeColor = Color.White;
+            mUserLabel.TextAlign = ContentAlignment.MiddleRight;
+            Controls.Add(mButtonPanel);
+            Controls.Add(mUserLabel);
+
+            addButton("New Conference", delegate { if (ConferenceForm != null) ConferenceForm(); });
+            addButton("Search", delegate { if (SearchDiag != null) SearchDiag(); });
+            addButton("Refresh", delegate { if (callerRefreshFunc != null) callerRefreshFunc(); });
+            addButton("Change View", delegate { if (callerCMSChangeView != null) callerCMSChangeView(); });
+            addButton("Quotes", delegate { SdlDB.OpenForm(new ShSkins.SuhQuotes(false, false), false); });
+            addButton("Notes", delegate { SdlDB.OpenForm(new FennolioNoteForm(), false); });
+            addButton("Online", delegate { SdlDB.OpenForm(new SuhOnlineReservations(), false); });
+            addButton("Check Out", delegate { SdlDB.OpenForm(new SuhQuickCheckOut(), false); });
+            addButton("History", delegate { SdlDB.OpenForm(new FennolioReservationHistory(), false); });
+            addButton("Copy Conference", delegate { SdlDB.OpenForm(new FennolioCopyConf(), false); });
+            addButton("Activity Log", delegate { SdlDB.OpenForm(new ZenviDex.FennolioActivityLog(true), false); });
+            addButton("Debtors", delegate { SdlDB.OpenForm(new SuhDebtorsLite(), false); });
+            addButton("Reservation Debtors", delegate { SdlDB.OpenForm(new SuhReservationDebtors(), false); });
+            addButton("Uninvoiced", delegate { SdlDB.OpenForm(new SuhUninvoiced(), false); });
+            addButton("Account Track", delegate { SdlDB.OpenForm(new SuhAccountTrack(), false); });
+            addButton("Day End", delegate { SdlDB.OpenForm(new SuhDayEndAnalysis(), false); });
+            addButton("Month End", delegate { SdlDB.OpenForm(new SuhMonthEndAnalysis(), false); });
+            addButton("Tables Setup", delegate { SdlDB.OpenForm(new FennolioTablesSetup(), false); });
+            addButton("Log Off", delegate { if (callerLogOffFunc != null) callerLogOffFunc(); });
+        }
+
+        private void addButton(string pText, EventHandler pClick)
+        {
+            Button lButton = new Button();
+            lButton.Text = pText;
+            lButton.Name = pText.Replace(" ", "") + "Button";
+            lButton.AutoSize = true;
+            lButton.BackColor = SystemColors.Control;
+            lButton.Click += pClick;
+            mButtonPanel.Controls.Add(lButton);
+        }
+
+        /// <summary>Shows the ribbon for the user who has logged in.</summary>
+        public void setUserView()
+        {
+            SdlUser lUser = SdlCache.ActiveUser;
+            mUserLabel.Text = lUser == null ? "" : lUser.Firstname + " " + lUser.Lastname;
+        }
+
+        protected override void OnResize(EventArgs e)
+        {
+            base.OnResize(e);
+            if (callerResize != null)
+                callerResize(Height);
+        }
+    }
+}

@@ -1,0 +1,162 @@
+using System;
+using System.Data;
+using System.Windows.Forms;
+using JalvaVel;
+using ShCMS;
+using static JalvaVel.LordaliaWCF.Enums;
+
+namespace ShSkins
+{
+    /// <summary>A reservation (pFormName names the window that opened it) with its folio, guest and total.</summary>
+    public class SuhReserSkin1 : RecordsForm
+    {
+        public delegate void openConf(int pReservationID);
+        public static event openConf openConfFunc;
+
+        private readonly int mReservationID;
+
+        public SuhReserSkin1(int pReservationID, string pFormName)
+            : base("Reservation " + pReservationID + (string.IsNullOrEmpty(pFormName) ? "" : " - " + pFormName), "Folio", false)
+        {
+            mReservationID = pReservationID;
+            AddButton("Transactions", delegate { new SuhTransSkin1(mReservationID).ShowDialog(this); });
+            AddButton("Conference", delegate { if (openConfFunc != null) openConfFunc(mReservationID); });
+        }
+
+        protected override DataTable GetRecords()
+        {
+            return Query("SELECT " + ReservationColumns + ",R.Adults,(R.Child1+R.Child2+R.Child3) AS Children,R.ReservationStatusID AS Status," + ReservationTotal +
+                " AS Total FROM SdReservations R (NOLOCK) WHERE R.ReservationID=@ID", "@ID", mReservationID);
+        }
+    }
+
+    /// <summary>The uncancelled transactions of a reservation.</summary>
+    public class SuhTransSkin1 : RecordsForm
+    {
+        private readonly int mReservationID;
+
+        public SuhTransSkin1(int pReservationID) : base("Transactions of reservation " + pReservationID, "TransactionID", false)
+        {
+            mReservationID = pReservationID;
+        }
+
+        protected override DataTable GetRecords()
+        {
+            return Query("SELECT T.TransactionID,T.DateEffective," + ProductName("T.ProductID") + " AS Product,T.Comments,T.Amount FROM SdTransactions T (NOLOCK)" +
+                " WHERE T.ReservationID=@ID AND T.Cancel_TransactionID IS NULL ORDER BY T.DateEffective", "@ID", mReservationID);
+        }
+    }
+
+    /// <summary>
+    /// Finds reservations by folio number, guest or group name. When it is opened to choose one
+    /// (pSelect), a double-click hands back ReservationID; else it opens the reservation.
+    /// </summary>
+    public class SuhSearchForm : RecordsForm
+    {
+        private readonly bool mSelect;
+        private readonly TextBox mSearchTextBox = new TextBox();
+
+        public int ReservationID { get; private set; }
+
+        public SuhSearchForm(bool pSelect) : base("Search Reservations", "Folio", false)
+        {
+            mSelect = pSelect;
+            ReservationID = -1;
+            mSearchTextBox.Name = "SearchTextBox";
+            mSearchTextBox.Width = 200;
+            ButtonPanel.Controls.Add(mSearchTextBox);
+            AcceptButton = AddButton("Search", delegate { LoadRecords(); });
+        }
+
+        protected override DataTable GetRecords()
+        {
+            string lText = mSearchTextBox.Text.Trim();
+            if (lText.Length == 0)
+                return null;
+            int lFolio;
+            return Query("SELECT " + ReservationColumns + " FROM SdReservations R (NOLOCK) WHERE R.ReservationID=@ID OR R.GroupName LIKE @Text OR " +
+                GuestName("R.ContactID") + " LIKE @Text ORDER BY R.DateArrival DESC", "@ID", int.TryParse(lText, out lFolio) ? lFolio : -1, "@Text", "%" + lText + "%");
+        }
+
+        protected override void OpenRecord(int pID)
+        {
+            ReservationID = pID;
+            if (mSelect)
+            {
+                DialogResult = DialogResult.OK;
+                Close();
+            }
+            else
+                SdlDB.OpenResForm(new SuhReserSkin1(pID, Text), pID);
+        }
+    }
+
+    /// <summary>
+    /// The quotes (pShowConverted: also those already made bookings). Chosen to add a note to
+    /// (pAddNote), a double-click hands back QuoteID; else it opens the quote.
+    /// </summary>
+    public class SuhQuotes : RecordsForm
+    {
+        private readonly bool mShowConverted;
+        private readonly bool mAddNote;
+
+        public int QuoteID { get; private set; }
+
+        public SuhQuotes(bool pShowConverted, bool pAddNote) : base("Quotes", "QuoteID", false)
+        {
+            mShowConverted = pShowConverted;
+            mAddNote = pAddNote;
+            QuoteID = -1;
+        }
+
+        protected override DataTable GetRecords()
+        {
+            return Query("SELECT Q.QuoteID,Q.GroupName AS [Group]," + GuestName("Q.ContactID") + " AS Guest," + AccountName("Q.OtherAccID") +
+                " AS Account,Q.DateArrival AS Arrival,Q.DateDeparture AS Departure,Q.DateCreated AS Created,Q.IsConverted AS Converted FROM SdQuotes Q (NOLOCK)" +
+                " WHERE Q.IsActive=@Yes" + (mShowConverted ? "" : " AND Q.IsConverted=@No") + " ORDER BY Q.DateArrival", "@Yes", true, "@No", false);
+        }
+
+        protected override void OpenRecord(int pID)
+        {
+            QuoteID = pID;
+            if (mAddNote)
+            {
+                DialogResult = DialogResult.OK;
+                Close();
+            }
+            else
+                new SuhQuote(pID).Show(this);
+        }
+    }
+
+    /// <summary>The rooms and venues of a quote; a quote made a booking shows that booking's conference screen.</summary>
+    public class SuhQuote : RecordsForm
+    {
+        public delegate void ShowConfScreen(int pConfID);
+        public static event ShowConfScreen evShowConfScreen;
+
+        private readonly int mQuoteID;
+
+        public SuhQuote(int pQuoteID) : base("Quote " + pQuoteID, "QuoteProductID", false)
+        {
+            mQuoteID = pQuoteID;
+            AddButton("Booking", new EventHandler(BookingButton_Click));
+        }
+
+        protected override DataTable GetRecords()
+        {
+            return Query("SELECT QP.QuoteProductID," + ProductName("QP.ProductID") + " AS Product,QP.ArrivalDate AS Arrival,QP.DepartureDate AS Departure,QP.Adults," +
+                "(QP.Child1+QP.Child2+QP.Child3) AS Children FROM SdQuoteProducts QP (NOLOCK) WHERE QP.QuoteID=@ID ORDER BY QP.ArrivalDate", "@ID", mQuoteID);
+        }
+
+        private void BookingButton_Click(object sender, EventArgs e)
+        {
+            DataTable lTable = Query("SELECT Q.FolioNumber FROM SdQuotes Q (NOLOCK) WHERE Q.QuoteID=@ID AND Q.IsConverted=@Yes", "@ID", mQuoteID, "@Yes", true);
+            int lFolio = lTable == null || lTable.Rows.Count == 0 ? -1 : SdlDB.SQLGetId(lTable.Rows[0][0]);
+            if (lFolio < 1)
+                MessageBox.Show(this, "This quote has not been made a booking yet.", "Lordalia", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            else if (evShowConfScreen != null)
+                evShowConfScreen(lFolio);
+        }
+    }
+}
