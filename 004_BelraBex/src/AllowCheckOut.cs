@@ -55,7 +55,7 @@ namespace BelraBex {
         /// any type flagged ShowRefund, so these never count as charges still to invoice.
         /// </summary>
         private static string getCommString() {
-            return " AND (T.ExpenseTypeID IS NULL OR (T.ExpenseTypeID IS NOT NULL AND (T.ExpenseTypeID<>" + ((int) SdlCache.ExpenseTypes.Refunded).ToString() + " AND T.ExpenseTypeID<>" + ((int) SdlCache.ExpenseTypes.Returned).ToString() + ") AND T.ExpenseTypeID NOT IN (SELECT SdlExpenseTypes.ExpenseTypeID FROM SdlExpenseTypes WHERE SdlExpenseTypes.ShowRefund=" + SBase.Utils.SQLBoolean(true) + ")))";
+            return " AND (T.ExpenseTypeID IS NULL OR (T.ExpenseTypeID IS NOT NULL AND (T.ExpenseTypeID<>" + ((int) Enums.ExpenseTypes.Refunded).ToString() + " AND T.ExpenseTypeID<>" + ((int) Enums.ExpenseTypes.Returned).ToString() + ") AND T.ExpenseTypeID NOT IN (SELECT SdlExpenseTypes.ExpenseTypeID FROM SdlExpenseTypes WHERE SdlExpenseTypes.ShowRefund=" + SBase.Utils.SQLBoolean(true) + ")))";
         }
         #endregion
 

@@ -1,6 +1,5 @@
 using SBase;
-using SBase.Extensions;
-using Spms.Constants;
+using static BelraBex.Enums;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -7,7 +7,7 @@ using LanteLio;
 
 namespace BelraBex
 {
-    public class Devices
+    public partial class Devices
     {
         public struct DeviceInfo
         {

@@ -58,6 +58,10 @@ namespace BelraBex
             public const int TaxRefundFee = 67;
             public const int VarianceCharge = 68;
             public const int VarianceSpend = 69;
+            // The cash-up and check-out names (CashupManagement, AllowCheckOut)
+            public const int Refunded = Refund;
+            public const int Pay_Out = 70;
+            public const int Returned = 71;
         }
 
         /// <summary>The same ExpenseTypeID codes, under the name some callers use.</summary>
@@ -158,7 +162,12 @@ namespace BelraBex
             ForexChanged,
             Refund,
             Variance,
-            VarianceSpend
+            VarianceSpend,
+            // The cash-up's names (CashupManagement)
+            ReceivedTransferToAccount,
+            ReceivedTransferToRoom,
+            NormalTransfer = PaymentTypeConsts.Transfer,
+            PayOut = PaymentTypeConsts.PayOut
         }
 
         /// <summary>Payment device kinds that SdlCache.GetPaymentDeviceType returns.</summary>

@@ -164,3 +164,20 @@ namespace Base.SdlSMSService
     {
     }
 }
+
+namespace BelraBex
+{
+    public partial class Devices
+    {
+        /// <summary>Licensed applications beyond Enums.ShAppTypes, as the serial lists them.</summary>
+        public enum ExecutableApps
+        {
+            CaptainManager = 8227
+        }
+
+        public static bool MayExecuteApp(ExecutableApps pApp)
+        {
+            return MayExecuteApp((int)pApp);
+        }
+    }
+}

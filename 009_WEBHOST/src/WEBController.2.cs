@@ -426,7 +426,7 @@ namespace WEBHOST
         public bool SaveAutomateEntries (List<Structs.AutomateEntry> pAutomateEntries)
         {
             try {
-                return AutomateCorrespondence.SaveAutomateEntries (pAutomateEntries);
+                return BelraBex.AutomateCorrespondence.SaveAutomateEntries (pAutomateEntries);
             } catch (ApplicationException ae) {
                 throw new Exception (ae.Message, ae.InnerException);
             }

@@ -10,8 +10,8 @@ using static BelraBex.DayEndAnalysisClass;
 using static BelraBex.Dashboard;
 using static BelraBex.Dashboard.DayEndPicker;
 using static BelraBex.Dashboard.CashFlow;
-using BelraBex.Structs;
-using BelraBex.Enums;
+using static BelraBex.Structs;
+using static BelraBex.Enums;
 using WEBHOST.Attributes;
 using static BelraBex.Dashboard.BookingAnalysis;
 
@@ -830,7 +830,7 @@ namespace WEBHOST
         }
 
         [HttpGet]
-        public List<ReservationDetails> GetReservationDetails(DateTime  pStartDate, DateTime pEndDate, int pTypeID, int pID)
+        public List<BookingAnalysis.ReservationDetails> GetReservationDetails(DateTime  pStartDate, DateTime pEndDate, int pTypeID, int pID)
         {
             try
             {
@@ -960,7 +960,7 @@ namespace WEBHOST
             }
         }
         [HttpGet]
-        public List<SearchUserComboModel> loadCashupManagementUsers()
+        public List<CashupManagement.SearchUserComboModel> loadCashupManagementUsers()
         {
             try
             {

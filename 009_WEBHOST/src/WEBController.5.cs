@@ -927,7 +927,7 @@ namespace WEBHOST
         {
             try
             {
-                return OverrideRates.GetOverrideRatesList(pRateNameID, pDateArrival, pProductID, pAdults, pResID);
+                return BelraBex.OverrideRates.GetOverrideRatesList(pRateNameID, pDateArrival, pProductID, pAdults, pResID);
             }
             catch (ApplicationException Ex)
             {
@@ -979,7 +979,7 @@ namespace WEBHOST
         {
             try
             {
-                return SplitReservation.GetSplitRoomsList(pProductID, pDateArrival, pDateDeparture);
+                return BelraBex.SplitReservation.GetSplitRoomsList(pProductID, pDateArrival, pDateDeparture);
             }
             catch (ApplicationException Ex)
             {

@@ -9,7 +9,7 @@ using System.Drawing;
 using Newtonsoft.Json;
 using BelraBex;
 using WEBHOST.Attributes;
-using BelraBex.Structs;
+using static BelraBex.Structs;
 
 namespace WEBHOST
 {
@@ -497,7 +497,7 @@ namespace WEBHOST
         }
 
         [HttpGet]
-        public List<POSItem> LoadPOSRevenues() { try { return SdhPosTerminals.LoadPOSRevenues(); } catch (System.ApplicationException ae) { throw new System.Exception(ae.Message, ae.InnerException); } }
+        public List<POSItem> LoadPOSRevenues() { try { return SdhTerminals.LoadPOSRevenues(); } catch (System.ApplicationException ae) { throw new System.Exception(ae.Message, ae.InnerException); } }
 
     }
 }

@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Web.Http;
 using System.Web;
-using WEBHOST.DTO;
 using BelraBex;
-using WEBHOST.Filters;
 using System.Net.Http.Headers;
 using System.Web.Http.Filters;
-using BelraBex.Enums;
-using BelraBex.Structs;
+using static BelraBex.Enums;
+using static BelraBex.Structs;
 
 
 
@@ -22,7 +20,7 @@ namespace WEBHOST
         {
             try
             {
-                return SdhPosTerminals.CountTerminalsInDB(pTerminalID);
+                return SdhTerminals.CountTerminalsInDB(pTerminalID);
             }
             catch (ApplicationException ex)
             {
@@ -35,7 +33,7 @@ namespace WEBHOST
         {
             try
             {
-                return SdhPosTerminals.CountTerminalsInfoInDB(pPosTerminalID, pTerminalName, pTerminalNo);
+                return SdhTerminals.CountTerminalsInfoInDB(pPosTerminalID, pTerminalName, pTerminalNo);
             }
             catch (ApplicationException ex)
             {
@@ -342,7 +340,7 @@ namespace WEBHOST
         {
             try
             {
-                return AutomateCorrespondence.LoadAutomateEntries();
+                return BelraBex.AutomateCorrespondence.LoadAutomateEntries();
             }
             catch (ApplicationException ex)
             {

@@ -2,7 +2,7 @@ using System.Net.Http;
 using System.Web.Http;
 using System.Collections.Generic;
 using BelraBex;
-using BelraBex.Structs;
+using static BelraBex.Structs;
 using Newtonsoft.Json.Linq;
 using System.Web.Script.Serialization;
 using System;

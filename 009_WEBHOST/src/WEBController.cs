@@ -5,15 +5,12 @@ using System.Net.Http;
 using System.Web.Http;
 using WEBHOST.Attributes;
 using BelraBex;
-using BelraBex.Structs;
+using static BelraBex.Structs;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using BelraBex.Exceptions;
-using LANREVO.ChannelContracts;
+using static LANREVO.ChannelContracts;
 using System.Drawing;
 using System.IO;
-using BelraBex.Reports;
-using BelraBex.Xml;
 
 namespace WEBHOST
 {

@@ -4,7 +4,6 @@ using System.Data;
 using System.ServiceModel;
 using BelraBex;
 using SBase;
-using SHD = BelraBex.SHD;
 
 namespace SelreDor {
 

@@ -130,11 +130,7 @@ namespace Program.Tests
             mHost.AddServiceEndpoint(typeof(IOfficeServer), new BasicHttpBinding(), "");
             mHost.Open();
 
-            // Each call on its own connection: under Mono a kept-alive connection to the host can
-            // stop answering after a while.
-            System.ServiceModel.Channels.CustomBinding binding = new System.ServiceModel.Channels.CustomBinding(new BasicHttpBinding());
-            binding.Elements.Find<System.ServiceModel.Channels.HttpTransportBindingElement>().KeepAliveEnabled = false;
-            Client = new SelreDorClient(binding, new EndpointAddress(address));
+            Client = new SelreDorClient(new BasicHttpBinding(), new EndpointAddress(address));
         }
 
         public SelreDorClient Client { get; }
@@ -155,6 +151,10 @@ namespace Program.Tests
             mServer.Activities.Clear();
             SdlDB.DBServer = pFixture.Client;
             SdlDB.Active = true;
+
+            // Under Mono a reply can wait for the form thread's synchronization context, which the
+            // blocked test thread never runs; so the forms here install none.
+            WindowsFormsSynchronizationContext.AutoInstall = false;
         }
 
         private static T find<T>(Control pParent, string pName) where T : Control
@@ -365,6 +365,7 @@ namespace Program.Tests
         /// </summary>
         private string writeProForma(int pLines)
         {
+            SdlDB.CurrentApp = Enums.ShAppTypes.RES;
             SdlCache.Countries = new List<SdlCountry> { new SdlCountry { ID = 1, Name = "South Africa" } };
             SdlCache.ProductTypes = new List<SdhProductType>();
             SdlCache.Products = new List<SdhProduct>();

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.Serialization;
-using System.ServiceModel.Description;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.Serialization;
 using System.ServiceModel;
+using System.ServiceModel.Description;
 using Xunit;
 
 namespace Program.Tests

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.ServiceModel;
 using System.Windows.Forms;
 using JalvaVel;
@@ -50,10 +52,22 @@ namespace Program.Tests
 
         [OperationContract]
         void AddActivity(string pDescription, Enums.ActivityCategory pCategory, int pTag, int pUserID);
+
+        [OperationContract]
+        List<WebRoomType.RoomTypeFacility> GetAllRoomTypeFacilities();
+    }
+
+    /// <summary>The CRS web service call of the uploaded rules list, answered on this machine.</summary>
+    [ServiceContract(Name = "PMS2WEBSoap", Namespace = "http://tempuri.org/")]
+    [XmlSerializerFormat]
+    public interface IWelroVexCrs
+    {
+        [OperationContract(Action = "http://tempuri.org/GetVenueChannelRateRules")]
+        bool GetVenueChannelRateRules(int pVenueID, int pChannelID, int pPublicRateID, int pCompanyRateID, ref byte[] pData);
     }
 
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, UseSynchronizationContext = false)]
-    public class WelroVexServer : IWelroVexServer
+    public class WelroVexServer : IWelroVexServer, IWelroVexCrs
     {
         public SdlVenueInfo Venue;
         public List<SdlVenueInfo> Venues = new List<SdlVenueInfo>();
@@ -65,6 +79,17 @@ namespace Program.Tests
         public List<Structs.DBParam> ProcedureParameters;
         public string ProcedureResult = "Success";
         public readonly List<string> Activities = new List<string>();
+        public LANREVO.RateRule.Rule[] RateRules;
+
+        public List<WebRoomType.RoomTypeFacility> GetAllRoomTypeFacilities() { return new List<WebRoomType.RoomTypeFacility>(); }
+
+        public bool GetVenueChannelRateRules(int pVenueID, int pChannelID, int pPublicRateID, int pCompanyRateID, ref byte[] pData)
+        {
+            MemoryStream stream = new MemoryStream();
+            new BinaryFormatter().Serialize(stream, RateRules);
+            pData = stream.ToArray();
+            return true;
+        }
 
         public SdlVenueInfo GetActiveVenue() { return Venue; }
         public List<SdlVenueInfo> LoadAllVenues() { return Venues; }
@@ -103,6 +128,7 @@ namespace Program.Tests
     {
         public readonly WelroVexServer Server = new WelroVexServer();
         public readonly string Address;
+        public readonly string CrsAddress;
         public readonly SelreDorClient Client;
         private readonly ServiceHost mHost;
 
@@ -110,13 +136,20 @@ namespace Program.Tests
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
-            Address = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/SelreDor";
+            string root = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
             probe.Stop();
+            Address = root + "SelreDor";
+            CrsAddress = root + "CRS";
 
-            mHost = new ServiceHost(Server, new Uri(Address));
-            mHost.AddServiceEndpoint(typeof(IWelroVexServer), new BasicHttpBinding(), "");
+            mHost = new ServiceHost(Server, new Uri(root));
+            mHost.AddServiceEndpoint(typeof(IWelroVexServer), new BasicHttpBinding(), "SelreDor");
+            mHost.AddServiceEndpoint(typeof(IWelroVexCrs), new BasicHttpBinding(), "CRS");
             mHost.Open();
-            Client = new SelreDorClient(new BasicHttpBinding(), new EndpointAddress(Address));
+            // A fresh connection for each call: Mono's listener can leave a kept-alive one hanging.
+            System.ServiceModel.Channels.CustomBinding binding = new System.ServiceModel.Channels.CustomBinding(
+                new System.ServiceModel.Channels.TextMessageEncodingBindingElement(System.ServiceModel.Channels.MessageVersion.Soap11, System.Text.Encoding.UTF8),
+                new System.ServiceModel.Channels.HttpTransportBindingElement { KeepAliveEnabled = false });
+            Client = new SelreDorClient(binding, new EndpointAddress(Address));
         }
 
         public void Dispose()
@@ -130,11 +163,13 @@ namespace Program.Tests
     {
         private readonly WelroVexServer mServer;
         private readonly string mAddress;
+        private readonly string mCrsAddress;
 
         public WelroVexTests(WelroVexServerFixture pFixture)
         {
             mServer = pFixture.Server;
             mAddress = pFixture.Address;
+            mCrsAddress = pFixture.CrsAddress;
             mServer.Activities.Clear();
             SdlDB.DBServer = pFixture.Client;
             SdlDB.Active = true;
@@ -207,6 +242,7 @@ namespace Program.Tests
             forms.Add(new SuhForeignExchange());
             forms.Add(new SuhSetForeignExchangeReminder(DateTime.Today));
             forms.Add(new SuhUpdateVat());
+            forms.Add(new Form { Controls = { new FennolioSurveys() } });
 
             foreach (Form form in forms)
             {
@@ -355,6 +391,74 @@ namespace Program.Tests
                 SdlCache.mActiveVenueAltCurrencyActivated = false;
                 SdlCache.Currencies = null;
             }
+        }
+
+        [Fact]
+        public void UploadedRules_ListsTheActiveRulesOfTheChosenRoomTypeOldestFirst()
+        {
+            mServer.Venue = venue();
+            mServer.Venue.CRSAddress = mCrsAddress;
+            SdlCache.ProductTypes = new List<SdhProductType>
+            {
+                new SdhProductType { ProductTypeID = 10, Name = "Double", IsAccommodation = true, IsActive = true },
+                new SdhProductType { ProductTypeID = 11, Name = "Suite", IsAccommodation = true, IsActive = true }
+            };
+            mServer.RateRules = new[]
+            {
+                new LANREVO.RateRule.Rule { RateRuleID = 1, ProductTypeID = 10, RuleType = 2, RuleValue = 5, OffsetType = "D", IsActive = true, DateCreated = new DateTime(2024, 2, 1), FromDate = new DateTime(2024, 3, 1), ToDate = new DateTime(2024, 3, 9) },
+                new LANREVO.RateRule.Rule { RateRuleID = 2, ProductTypeID = 10, RuleType = 3, RuleValue = 1, IsActive = true, DateCreated = new DateTime(2024, 1, 1), FromDate = new DateTime(2024, 4, 1), ToDate = new DateTime(2024, 4, 2) },
+                new LANREVO.RateRule.Rule { RateRuleID = 3, ProductTypeID = 10, RuleType = 0, RuleValue = 1, IsActive = false, DateCreated = new DateTime(2024, 1, 5) },
+                new LANREVO.RateRule.Rule { RateRuleID = 4, ProductTypeID = 11, RuleType = 0, RuleValue = 0, IsActive = true, DateCreated = new DateTime(2024, 1, 5) }
+            };
+
+            try
+            {
+                SuhUploadedRules form = new SuhUploadedRules(7, 1, 20, 21, "Double", false);
+                form.Show();
+                ListView rules = find<ListView>(form, "rateRuleListView");
+
+                Assert.Equal(new object[] { 2, 1 }, rules.Items.Cast<ListViewItem>().Select(i => i.Tag));
+                Assert.Equal("Closed On Arrival", rules.Items[0].Text);
+                Assert.Equal("Yes", rules.Items[0].SubItems[1].Text);
+                Assert.Equal("Max LOS", rules.Items[1].Text);
+                Assert.Equal("5 Days", rules.Items[1].SubItems[1].Text);
+                form.Close();
+            }
+            finally
+            {
+                SdlCache.ProductTypes = null;
+            }
+        }
+
+        [Fact]
+        public void InternetRoomSetup_RefusesASubRoomNumberSharedByTwoRoomTypes()
+        {
+            WebRoomType roomType = new WebRoomType
+            {
+                ProductTypeID = 10, BookingComRoomTypeID = 1, FloorSize = 30,
+                BedSetups = new List<WebRoomType.RoomTypeBedSetup>
+                {
+                    new WebRoomType.RoomTypeBedSetup { ProductTypeID = 10, Description = "Double", Pax = 2, Quantity = 1, SubRoomNo = "1", SubRoomType = "Bedroom", PrivateBathroom = true },
+                    new WebRoomType.RoomTypeBedSetup { ProductTypeID = 10, Description = "Sofa Bed", Pax = 2, Quantity = 1, SubRoomNo = "1", SubRoomType = "Living room" },
+                    new WebRoomType.RoomTypeBedSetup { ProductTypeID = 11, Description = "Single", Pax = 1, Quantity = 1, SubRoomNo = "1", SubRoomType = "Bedroom" }
+                }
+            };
+
+            InternetRoomSetupForm form = new InternetRoomSetupForm(roomType);
+            form.Show();
+            DataGridView beds = find<DataGridView>(form, "dataGridViewSetupBeds");
+            Assert.Equal(2, beds.Rows.Count);
+
+            Assert.Equal(1, answerMessageBoxes(DialogResult.OK, () => find<Button>(form, "buttonSave").PerformClick()));
+            Assert.NotEqual(DialogResult.OK, form.DialogResult);
+
+            beds.Rows[1].Cells[3].Value = "2";
+            beds.Rows[1].Cells[4].Value = "Bathroom";
+            Assert.Equal(0, answerMessageBoxes(DialogResult.OK, () => find<Button>(form, "buttonSave").PerformClick()));
+            Assert.Equal(DialogResult.OK, form.DialogResult);
+            Assert.Equal(new[] { 2, 0 }, form.RoomTypeSetup.Select(b => b.Pax));
+            Assert.Equal(new[] { "Double", "" }, form.RoomTypeSetup.Select(b => b.Description));
+            Assert.Equal(30d, form.FloorSize);
         }
 
         [Fact]

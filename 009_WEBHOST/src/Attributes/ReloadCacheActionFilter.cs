@@ -30,7 +30,7 @@ namespace WEBHOST.Attributes
         {
             try
             {
-                if (!SdlCache.IsLordaliaDevelopmentPC() || Environment.MachineName.ToUpper() == "WORKSTATION-01")
+                if (!JalvaVel.SdlCache.IsLordaliaDevelopmentPC() || Environment.MachineName.ToUpper() == "WORKSTATION-01")
                 {
 
                     string lURL = pRequest.RequestUri.AbsoluteUri;
@@ -62,7 +62,7 @@ namespace WEBHOST.Attributes
                             lConvertedUrlExcludes.Add(lUrlExclude.ToLower());
                         }
 
-                        if (!lConvertedUrlExcludes.Contains(lURL.ToLower()))
+                        if (!lConvertedUrlExcludes.Exists(E => pRequest.RequestUri.AbsolutePath.ToLower().EndsWith(E)))
                         {
                             if (lDebug)
                             {
