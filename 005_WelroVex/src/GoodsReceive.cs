@@ -472,7 +472,7 @@ namespace WelroVex
             decimal retVal = 0;
             switch (SdlCache.GetProductMeasurementType(pProductID))
             {
-                case MeasurementTypes.mg:
+                case MeasurementTypes.Weight:
                     // weight...
                     SdhProduct prodWgt = SdlCache.GetProduct(pProductID);
                     if (prodWgt.IsBulkProduct)
@@ -484,7 +484,7 @@ namespace WelroVex
                         retVal = pUnits * prodWgt.SalesQuantity;
                     }
                     break;
-                case MeasurementTypes.ml:
+                case MeasurementTypes.Volume:
                     // volume...
                     SdhProduct prodVol = SdlCache.GetProduct(pProductID);
                     if (prodVol.IsBulkProduct)
@@ -881,7 +881,7 @@ namespace WelroVex
                 }
                 else
                 {
-                    LessDiscountTextBox.Text = (disc * (100 + taxp) / 100).ToString(SdlCache.ActiveVenueCurrencySymbol + " 0.00");
+                    LessDiscountTextBox.Text = (disc * (1 + taxp)).ToString(SdlCache.ActiveVenueCurrencySymbol + " 0.00");
                 }
             }
             else
@@ -1613,7 +1613,7 @@ namespace WelroVex
 
                 switch (SdlCache.GetProductMeasurementType(pd.ProdID))
                 {
-                    case MeasurementTypes.ml:
+                    case MeasurementTypes.Volume:
                         OrderDataGrid.Rows[OrderDataGrid.Rows.Count - 1].Cells["hdrMeasurementType"].Value = "ml";
                         OrderDataGrid.Rows[OrderDataGrid.Rows.Count - 1].Cells["hdrMeasurement"].Value = SdlCache.GetProductMeasurementString(SdlCache.GetProduct(pd.ProdID));
                         // Products without a fixed size ask for litres or kg, and the
@@ -1626,7 +1626,7 @@ namespace WelroVex
 
                         }
                         break;
-                    case MeasurementTypes.mg:
+                    case MeasurementTypes.Weight:
                         OrderDataGrid.Rows[OrderDataGrid.Rows.Count - 1].Cells["hdrMeasurementType"].Value = "mg";
                         OrderDataGrid.Rows[OrderDataGrid.Rows.Count - 1].Cells["hdrMeasurement"].Value = SdlCache.GetProductMeasurementString(SdlCache.GetProduct(pd.ProdID));
                         if (OrderDataGrid.Rows[OrderDataGrid.Rows.Count - 1].Cells["hdrMeasurement"].Value.ToString() == "Unspecified")

@@ -5,7 +5,6 @@ using System.Data;
 using System.Windows.Forms;
 using JalvaVel;
 using JalvaVel.LordaliaWCF;
-using LANREVO;
 
 namespace WelroVex
 {

@@ -154,7 +154,7 @@ namespace WelroVex
             DBServer.SaveVenueInfo(ref mActiveVenue);
             // The web service proxy is pointed at the new address straight away, so polling does
             // not need a restart to use it.
-            DBServer.PMS2WEB.Url = mActiveVenue.CRSAddress;
+            SdlDB.PMS2WEB.Url = mActiveVenue.CRSAddress;
             MessageBox.Show(this, SdlResources.getValue("strUpdateSucc"), SdlResources.getValue("strResult"));
         }
 

@@ -608,7 +608,7 @@ namespace WelroVex
 			this.checkBoxAllocatePayToWaiter.Checked = this.mActiveVenue.AllocateSupervisorPaymentsToWaiter;
 
 			// The POS tab is only kept when the POS application is licensed.
-			if (!SdlDB.DBServer.MayExecuteApp(Enums.ShAppTypes.POS))
+			if (!SdlDB.DBServer.MayExecuteApp((int)Enums.ShAppTypes.POS))
 			{
 				VenueTabControl.TabPages.Remove(TabPosSettings);
 			}

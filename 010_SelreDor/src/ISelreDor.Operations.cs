@@ -15,6 +15,9 @@ namespace SelreDor {
         bool SaveMonthRates(ref SdhMonthRates pMonthRates, bool pIsAccom, int pProductID, bool pIsLinkedRateExtras, bool pDeleteAll);
 
         [OperationContract]
+        bool SaveGoodsOnHand(GoodsOnHand pGoodsOnHand, int pOldNumUnits);
+
+        [OperationContract]
         bool SaveVenueInfo(ref SdlVenueInfo pVenueInfo);
 
         [OperationContract]

@@ -19,6 +19,16 @@ namespace SelreDor {
             }
         }
 
+        public bool SaveGoodsOnHand(GoodsOnHand pGoodsOnHand, int pOldNumUnits) {
+            try {
+                BypassCrossDomain();
+                return pGoodsOnHand.Save(pOldNumUnits);
+            } catch (ApplicationException oEx) {
+                throw new FaultException<ApplicationException>
+                    (oEx, new FaultReason(oEx.Message), new FaultCode("Sender"));
+            }
+        }
+
         public bool SaveVenueInfo(ref SdlVenueInfo pVenueInfo) {
             try {
                 BypassCrossDomain();

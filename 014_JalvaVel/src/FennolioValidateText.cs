@@ -86,6 +86,15 @@ namespace JalvaVel
 
 
 		/// <summary>
+		/// Limits the length only; any of the characters of a comment may be typed and the box may
+		/// stay empty.
+		/// </summary>
+		public static bool initialise(TextBox textBox, int maxLength)
+		{
+			return initialise(textBox, maxLength, allCommentsStr, true);
+		}
+
+		/// <summary>
 		/// Returns false and marks the box red when Tag is already used, because validation keeps
 		/// its state in Tag. Key and leave checks are hooked up only on success.
 		/// </summary>

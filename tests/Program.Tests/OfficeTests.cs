@@ -359,7 +359,7 @@ namespace Program.Tests
 
             Assert.False(bookmarks.mayNotShow(end.AddYears(1), start, end, true, FennolioWordStatementClass.StatementType.All));
         }
-    
+
         /// <summary>
         /// Writes a pro forma for one guest with pLines room lines and returns the file.
         /// </summary>
@@ -400,8 +400,35 @@ namespace Program.Tests
             Assert.StartsWith("%PDF", System.IO.File.ReadAllText(shortDoc));
             Assert.Equal(1, pageCount(shortDoc));
 
+            // The file name carries the time to the second.
             System.Threading.Thread.Sleep(1100);
             Assert.Equal(2, pageCount(writeProForma(60)));
+        }
+
+        [Fact]
+        public void TabGrid_TabSkipsReadOnlyCellsAndWrapsToTheFirstEditableCell()
+        {
+            using (Form form = new Form())
+            {
+                TabDataGridView grid = new TabDataGridView { AllowUserToAddRows = false };
+                grid.Columns.Add("Product", "Product");
+                grid.Columns.Add("Quantity", "Quantity");
+                grid.Columns.Add("Total", "Total");
+                grid.Columns[2].ReadOnly = true;
+                grid.Rows.Add("Tea", "1", "10");
+                grid.Rows.Add("Coffee", "2", "24");
+                form.Controls.Add(grid);
+                form.Show();
+                grid.CurrentCell = grid.Rows[0].Cells[0];
+
+                Func<string> tab = () =>
+                {
+                    typeof(TabDataGridView).GetMethod("ProcessDialogKey", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(grid, new object[] { Keys.Tab });
+                    return grid.CurrentCell.RowIndex + "," + grid.CurrentCell.ColumnIndex;
+                };
+
+                Assert.Equal(new[] { "0,1", "1,0", "1,1", "0,0" }, new[] { tab(), tab(), tab(), tab() });
+            }
         }
     }
 }

@@ -21,15 +21,20 @@ using static JalvaVel.LordaliaWCF.Structs;
 
 namespace Program.Tests
 {
+    [CollectionDefinition("ZenviDexCrs", DisableParallelization = true)]
+    public class ZenviDexCrsCollection
+    {
+    }
+
     /// <summary>
     /// Jobs of 007_ZenviDex and 013_ShCRSInterface that run without the data server (the CRS tests
     /// answer its calls in-process): the report centre's
     /// tree and favourites built from given data, the deposits export to a sheet, and a downloaded
     /// central reservation turned into the property's reservation and transactions.
-    /// Test classes that set the client's statics (SdlDB.Active, SdlDB.DBServer, the SdlCache
-    /// lists) must not run side by side; this collection is for them.
+    /// They set the client's statics (SdlDB.Active, SdlDB.DBServer, the SdlCache lists), so they
+    /// run on their own, after the classes that run side by side.
     /// </summary>
-    [Collection("Client statics")]
+    [Collection("ZenviDexCrs")]
     public class ZenviDexCrsTests
     {
         private static T Field<T>(object pObject, string pName)

@@ -3,7 +3,7 @@ namespace JalvaVel.LordaliaWCF {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.Runtime.Serialization.DataContractAttribute(Name="DashboardManagementAlerts", Namespace="http://schemas.datacontract.org/2004/07/BelraBex")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="Dashboard.ManagementAlerts", Namespace="http://schemas.datacontract.org/2004/07/BelraBex")]
     public partial class DashboardManagementAlerts : System.Runtime.Serialization.IExtensibleDataObject {
         
         [System.NonSerializedAttribute()]

@@ -51,6 +51,9 @@ namespace JalvaVel.LordaliaWCF {
             UserOptions = System,
             
             GoodsReceive = Stock,
+            
+            // The venue setup's name (005_WelroVex SuhVenueForm); not a member of the data contract.
+            UnlockScreen = System,
         }
     }
 }

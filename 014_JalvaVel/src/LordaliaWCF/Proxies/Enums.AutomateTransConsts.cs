@@ -14,6 +14,19 @@ namespace JalvaVel.LordaliaWCF {
             
             [System.Runtime.Serialization.EnumMemberAttribute()]
             DayEnd = 2,
+            
+            // The venue setup's names (005_WelroVex SuhVenueForm); not members of the data contract.
+            Disabled = None,
+            
+            Enabled = Always,
+            
+            EnableOnDayEnd = DayEnd,
+            
+            NoAutoTrans = None,
+            
+            AlwaysAutoTrans = Always,
+            
+            AutoTransDayEnd = DayEnd,
         }
     }
 }

@@ -23,6 +23,11 @@ namespace JalvaVel.LordaliaWCF {
             
             [System.Runtime.Serialization.EnumMemberAttribute()]
             DayEnd = 32,
+            
+            // The venue setup's names (005_WelroVex SuhVenueForm); not members of the data contract.
+            Admin = SetupAdmin,
+            
+            Stock = StockControl,
         }
     }
 }

@@ -160,6 +160,12 @@ namespace JalvaVel.LordaliaWCF {
             // The Web API host (009_WEBHOST) starts the client core as PMS, the PMS.dll of ShINT;
             // not a member of the data contract.
             PMS = ShINT,
+            
+            // Editions the venue setup (005_WelroVex SuhVenueForm) tells apart; no program here
+            // starts as either, and neither is a member of the data contract.
+            DES = 0x10000,
+            
+            CleanService = 0x20000,
         }
     }
 }

@@ -8,6 +8,12 @@ namespace JalvaVel.LordaliaWCF {
             
             [System.Runtime.Serialization.EnumMemberAttribute()]
             Skin1 = 1,
+            
+            // The venue setup's names (005_WelroVex SuhVenueForm) for the one skin the server
+            // knows; not members of the data contract.
+            Default = Skin1,
+            
+            DevX = Skin1,
         }
     }
 }

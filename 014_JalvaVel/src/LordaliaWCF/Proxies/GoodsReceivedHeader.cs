@@ -34,6 +34,9 @@ namespace JalvaVel.LordaliaWCF {
         private string OrderNumberField;
         
         [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string InvoiceNumberField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
         private bool DiscountInclTaxField;
         
         [System.Runtime.Serialization.OptionalFieldAttribute()]
@@ -104,6 +107,16 @@ namespace JalvaVel.LordaliaWCF {
             }
             set {
                 this.DiscountInclTaxField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string InvoiceNumber {
+            get {
+                return this.InvoiceNumberField;
+            }
+            set {
+                this.InvoiceNumberField = value;
             }
         }
         

@@ -3,7 +3,7 @@ namespace JalvaVel.LordaliaWCF {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.Runtime.Serialization.DataContractAttribute(Name="SMSRecipient", Namespace="http://schemas.datacontract.org/2004/07/Base.SdlSMSService")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="SMSRecipient", Namespace="http://schemas.datacontract.org/2004/07/LANREVO.SMSService")]
     public partial class SMSRecipient : System.Runtime.Serialization.IExtensibleDataObject {
         
         [System.NonSerializedAttribute()]

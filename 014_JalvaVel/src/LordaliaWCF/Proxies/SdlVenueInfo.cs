@@ -28,6 +28,21 @@ namespace JalvaVel.LordaliaWCF {
         private int AddressWorkCntryIDField;
         
         [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string AddressPostalAddressField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string AddressPostalCityField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string AddressPostalProvField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string AddressPostalCodeField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private int AddressPostalCntryIDField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
         private string AddressWorkProvField;
         
         [System.Runtime.Serialization.OptionalFieldAttribute()]
@@ -2305,6 +2320,56 @@ namespace JalvaVel.LordaliaWCF {
             }
             set {
                 this.AddressWorkCntryIDField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string AddressPostalAddress {
+            get {
+                return this.AddressPostalAddressField;
+            }
+            set {
+                this.AddressPostalAddressField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string AddressPostalCity {
+            get {
+                return this.AddressPostalCityField;
+            }
+            set {
+                this.AddressPostalCityField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string AddressPostalProv {
+            get {
+                return this.AddressPostalProvField;
+            }
+            set {
+                this.AddressPostalProvField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string AddressPostalCode {
+            get {
+                return this.AddressPostalCodeField;
+            }
+            set {
+                this.AddressPostalCodeField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public int AddressPostalCntryID {
+            get {
+                return this.AddressPostalCntryIDField;
+            }
+            set {
+                this.AddressPostalCntryIDField = value;
             }
         }
         

@@ -14,6 +14,9 @@ namespace JalvaVel.LordaliaWCF {
             [System.Runtime.Serialization.OptionalFieldAttribute()]
             private int IDField;
             
+            [System.Runtime.Serialization.OptionalFieldAttribute()]
+            private string TextField;
+            
             public System.Runtime.Serialization.ExtensionDataObject ExtensionData {
                 get {
                     return this.extensionDataField;
@@ -30,6 +33,16 @@ namespace JalvaVel.LordaliaWCF {
                 }
                 set {
                     this.IDField = value;
+                }
+            }
+            
+            [System.Runtime.Serialization.DataMemberAttribute()]
+            public string Text {
+                get {
+                    return this.TextField;
+                }
+                set {
+                    this.TextField = value;
                 }
             }
         }

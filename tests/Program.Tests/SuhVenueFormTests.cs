@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using JalvaVel;
+using JalvaVel.LordaliaWCF;
+using WelroVex;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// The venue setup against the service the other WelroVex forms use on this machine (the real
+    /// SelreDor service cannot answer GetActiveVenue without its SQL Server, and the form reads
+    /// the venue first).
+    /// </summary>
+    public class SuhVenueFormTests : IClassFixture<WelroVexServerFixture>
+    {
+        public SuhVenueFormTests(WelroVexServerFixture pFixture)
+        {
+            pFixture.Server.Venue = new SdlVenueInfo { SkinType = Enums.SkinTypes.Skin1 };
+            SdlDB.DBServer = pFixture.Client;
+            // No database is active here, so the form keeps its designer values; the user is the
+            // supervisor, who may open the venue setup without a rights lookup.
+            SdlDB.Active = false;
+            SdlCache.Users = new List<SdlUser> { new SdlUser { UserID = 1, IsActive = true, IsSuperUser = true } };
+        }
+
+        private static T find<T>(Control pParent, string pName) where T : Control
+        {
+            return (T)pParent.Controls.Find(pName, true).Single();
+        }
+
+        private static SdlVenueInfo venue(SuhVenueForm pForm)
+        {
+            return (SdlVenueInfo)typeof(SuhVenueForm).GetField("mActiveVenue", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pForm);
+        }
+
+        [Fact]
+        public void Opens_WithTheVenueTheServerHolds()
+        {
+            using (SuhVenueForm form = new SuhVenueForm())
+            {
+                form.Show();
+                Application.DoEvents();
+
+                Assert.True(form.Visible);
+                Assert.NotNull(venue(form));
+                Assert.Equal(7, find<TabControl>(form, "VenueTabControl").TabPages.Count);
+                // The venue keeps no accounting system, so its tax settings stay editable.
+                Assert.True(find<GroupBox>(form, "TaxGroupBox").Enabled);
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void DepositDate_ArrivalCountsDaysBeforeAndFirstTransactionDaysAfter()
+        {
+            using (SuhVenueForm form = new SuhVenueForm())
+            {
+                form.Show();
+                TextBox days = find<TextBox>(form, "DaysTextBox");
+                days.Text = "7";
+
+                find<RadioButton>(form, "DepositArrivalRadioButton").Checked = true;
+                Assert.Equal("-7", days.Text);
+                Assert.Equal(-7, venue(form).DepositDue);
+                Assert.Equal(0, venue(form).DepositDateType);
+
+                find<RadioButton>(form, "rdoFirstTransCap").Checked = true;
+                Assert.False(find<RadioButton>(form, "DepositArrivalRadioButton").Checked);
+                Assert.Equal("7", days.Text);
+                Assert.Equal(7, venue(form).DepositDue);
+                Assert.Equal(2, venue(form).DepositDateType);
+                form.Close();
+            }
+        }
+    }
+}
