@@ -12,7 +12,6 @@ namespace WelroVex
     /// </summary>
     public class SuhProduct : FormTemplate
     {
-        private readonly int mProductID;
         private readonly int mAddOnlyMode;
         private TextBox NameTextBox;
         private ComboBox ProductTypeComboBox;
@@ -24,7 +23,6 @@ namespace WelroVex
 
         public SuhProduct(int pProductID, int pAddOnlyMode)
         {
-            mProductID = pProductID;
             mAddOnlyMode = pAddOnlyMode;
             NewAddedProductID = -1;
             AddedProductStr = "";
