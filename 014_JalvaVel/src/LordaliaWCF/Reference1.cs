@@ -8,8 +8,8 @@ namespace JalvaVel.LordaliaWCF {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Runtime.Serialization.DataContractAttribute(Name="GarletorContactType", Namespace="http://schemas.datacontract.org/2004/07/BelraBex")]
-    public partial class GarletorContactType : JalvaVel.LordaliaWCF.SdlLookupElement {
+    [System.Runtime.Serialization.DataContractAttribute(Name="SdlContactType", Namespace="http://schemas.datacontract.org/2004/07/BelraBex")]
+    public partial class SdlContactType : JalvaVel.LordaliaWCF.SdlLookupElement {
         
         [System.Runtime.Serialization.OptionalFieldAttribute()]
         private int ContactTypeIDField;
@@ -199,8 +199,8 @@ namespace JalvaVel.LordaliaWCF {
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Runtime.Serialization.DataContractAttribute(Name="GarletorImage", Namespace="http://schemas.datacontract.org/2004/07/BelraBex")]
-    public partial class GarletorImage : object, System.Runtime.Serialization.IExtensibleDataObject {
+    [System.Runtime.Serialization.DataContractAttribute(Name="SdlImage", Namespace="http://schemas.datacontract.org/2004/07/BelraBex")]
+    public partial class SdlImage : object, System.Runtime.Serialization.IExtensibleDataObject {
         [NonSerialized()]
         private System.Runtime.Serialization.ExtensionDataObject extensionDataField;
 
