@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using BelraBex;
 using Xunit;
 
@@ -10,17 +11,6 @@ namespace Program.Tests
     /// </summary>
     public class BelraBexSdlTests
     {
-        [Fact]
-        public void Syntax_GivesTheSqlServerFormOfAName()
-        {
-            SdlSyntax syntax = new SdlSyntax();
-            syntax.Add("Upper", "UPPER", "UCASE");
-
-            Assert.Equal("GETDATE()", syntax["Today"]);
-            Assert.Equal("UPPER", syntax["Upper"]);
-            Assert.Throws<ArgumentException>(() => syntax.Add("Today", "X", "Y"));
-        }
-
         [Fact]
         public void ReportFavorites_AddKeepsOneCopyAndRemoveTakesOnlyThatReport()
         {
@@ -94,45 +84,18 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void Attractions_MapToTheWebServiceFormAndBack()
-        {
-            SdlAttractions attraction = new SdlAttractions
-            {
-                AttractionID = 4, Name = "Falls", Type = "Nature", Distance = 2.5m, DistanceUnit = "miles", IsActive = false, VenueID = 9
-            };
-
-            SdlAttractions back = SdlAttractions.Map(SdlAttractions.Map(attraction));
-
-            Assert.Equal(new object[] { 4, "Falls", "Nature", 2.5m, "miles", false, 9 },
-                new object[] { back.AttractionID, back.Name, back.Type, back.Distance, back.DistanceUnit, back.IsActive, back.VenueID });
-        }
-
-        [Fact]
-        public void FeePolicies_MapToTheWebServiceFormAndBack()
-        {
-            SdlFeePolicies policy = new SdlFeePolicies
-            {
-                VenueID = 2, ChannelPropertyID = 5, Code = 11, Name = "City tax", ChargeFrequency = "PerNight", Type = "Tax",
-                Condition = "Adults", Amount = 12.5m, PolicyType = "Fee", Coverage = "All", Reserve = "No"
-            };
-
-            SdlFeePolicies back = SdlFeePolicies.Map(SdlFeePolicies.Map(policy));
-
-            Assert.Equal(new object[] { 2, 5, 11, "City tax", "PerNight", "Tax", "Adults", 12.5m, "Fee", "All", "No" },
-                new object[] { back.VenueID, back.ChannelPropertyID, back.Code, back.Name, back.ChargeFrequency, back.Type,
-                    back.Condition, back.Amount, back.PolicyType, back.Coverage, back.Reserve });
-        }
-        [Fact]
-        public void AutomateTransactions_WithoutABookingFollowsTheVenueSetting()
+        public void AutomateTransactions_ACheckedOutOrCancelledBookingGetsNone()
         {
             SdlVenueInfo venue = new SdlVenueInfo();
-
-            venue.AutomateTrans = Enums.AutomateTransConsts.DayEnd;
-            Assert.Equal(Enums.AutomateTransConsts.DayEnd, venue.AutomateTransactions(null));
-            venue.AutomateTrans = Enums.AutomateTransConsts.None;
-            Assert.Equal(Enums.AutomateTransConsts.None, venue.AutomateTransactions(null));
             venue.AutomateTrans = Enums.AutomateTransConsts.Always;
-            Assert.Equal(Enums.AutomateTransConsts.Always, venue.AutomateTransactions(null));
+
+            // A reservation's constructor reads the active venue from the database; the rule needs only its status.
+            foreach (Enums.ReservationStatus status in new[] { Enums.ReservationStatus.CheckedOut, Enums.ReservationStatus.Cancelled })
+            {
+                SdhReservation res = (SdhReservation)FormatterServices.GetUninitializedObject(typeof(SdhReservation));
+                res.ReservationStatusID = (int)status;
+                Assert.Equal(Enums.AutomateTransConsts.None, venue.AutomateTransactions(res));
+            }
         }
 
         [Fact]

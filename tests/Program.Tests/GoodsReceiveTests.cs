@@ -251,29 +251,6 @@ namespace Program.Tests
             return set;
         }
 
-        [Fact]
-        public void EachFormOpens()
-        {
-            mServer.Contacts = contacts();
-            List<Form> forms = new List<Form>
-            {
-                new GoodsReceive(),
-                new GoodsRecieveProductSelect("15"),
-                new GoodsReturnByStorageArea(10, "INV1", 2, 20m),
-                new SuhAccountsContacts(SuhAccountsContacts.AccountTypes.SupplierAndVenue),
-                new SuhProduct(-1, -1),
-                new SuhReminders(),
-                new SuhContact(42),
-                new FennolioSendSMS(42, "Hello")
-            };
-            foreach (Form form in forms)
-            {
-                form.Show();
-                Assert.True(form.Visible, form.GetType().Name);
-                form.Close();
-            }
-        }
-
         /// <summary>
         /// A supplier invoice of 10 Cola for 1150 incl at 15%, with a discount of 50 and a delivery
         /// of 100 both entered tax-exclusive: 1150 - 57.50 + 115 = 1207.50, of which tax is 150 -

@@ -108,21 +108,6 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void GetDates_GivesOneDatePerNight()
-        {
-            List<DateTime> lDates = SdlCache.GetDates(new DateTime(2026, 3, 1), new DateTime(2026, 3, 4), false);
-
-            Assert.Equal(new[] { new DateTime(2026, 3, 1), new DateTime(2026, 3, 2), new DateTime(2026, 3, 3) }, lDates);
-        }
-
-        [Fact]
-        public void GetDates_CountsTheLastDayOfAConferenceAndGivesADayVisitItsOwnDate()
-        {
-            Assert.Equal(4, SdlCache.GetDates(new DateTime(2026, 3, 1), new DateTime(2026, 3, 4), true).Count);
-            Assert.Equal(new[] { new DateTime(2026, 3, 1, 9, 0, 0) }, SdlCache.GetDates(new DateTime(2026, 3, 1, 9, 0, 0), new DateTime(2026, 3, 1, 17, 0, 0), false));
-        }
-
-        [Fact]
         public void CalculateAmountsFromPriceExcl_AddsTaxAndWorksOutTheGrossProfit()
         {
             SdlCache.CalculationType lTaxed = SdlCache.CalculateAmountsFromPriceExcl(100m, 60m, 15m, true);

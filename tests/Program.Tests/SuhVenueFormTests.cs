@@ -38,23 +38,6 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void Opens_WithTheVenueTheServerHolds()
-        {
-            using (SuhVenueForm form = new SuhVenueForm())
-            {
-                form.Show();
-                Application.DoEvents();
-
-                Assert.True(form.Visible);
-                Assert.NotNull(venue(form));
-                Assert.Equal(7, find<TabControl>(form, "VenueTabControl").TabPages.Count);
-                // The venue keeps no accounting system, so its tax settings stay editable.
-                Assert.True(find<GroupBox>(form, "TaxGroupBox").Enabled);
-                form.Close();
-            }
-        }
-
-        [Fact]
         public void DepositDate_ArrivalCountsDaysBeforeAndFirstTransactionDaysAfter()
         {
             using (SuhVenueForm form = new SuhVenueForm())

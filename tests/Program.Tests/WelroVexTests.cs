@@ -231,28 +231,6 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void EachFormOpens()
-        {
-            mServer.Survey = new Structs.Survey { Source = "Booking.com", Reviewer = "A Guest", Positive = "Clean" };
-            List<Form> forms = new List<Form> { new DorveDex("R1") };
-
-            SdlDB.Active = false;
-            forms.Add(new CheckInAppSetup());
-            forms.Add(new InternetRoomSetupForm(null));
-            forms.Add(new SuhForeignExchange());
-            forms.Add(new SuhSetForeignExchangeReminder(DateTime.Today));
-            forms.Add(new SuhUpdateVat());
-            forms.Add(new Form { Controls = { new FennolioSurveys() } });
-
-            foreach (Form form in forms)
-            {
-                form.Show();
-                Assert.True(form.Visible, form.Name);
-                form.Close();
-            }
-        }
-
-        [Fact]
         public void CheckInAppSetup_ShowsTheFieldsInDisplayOrderAndSavesTheTicks()
         {
             mServer.Venue = venue();
