@@ -106,6 +106,7 @@ namespace ShSERVER
             place(this.UpgradeGroupBox, this, "Upgrades", 540, 8, 350, 76);
             place(this.buttonUpgrade, this.UpgradeGroupBox, "Check Now", 8, 18, 90, 24).Click += new System.EventHandler(this.buttonUpgrade_Click);
             place(this.checkBoxPrompt, this.UpgradeGroupBox, "Prompt before download", 106, 20, 170, 20).Tag = "Prompt";
+            this.checkBoxPrompt.Checked = true;
             place(this.UpgradeComboBox, this.UpgradeGroupBox, "", 8, 46, 90, 21);
             place(this.labelCheck, this.UpgradeGroupBox, "", 106, 48, 236, 18);
             // 

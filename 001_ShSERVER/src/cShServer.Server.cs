@@ -32,7 +32,8 @@ namespace ShSERVER
         static void Main()
         {
             Application.EnableVisualStyles();
-            Application.Run(new cShServer());
+            cShServer lServer = new cShServer();
+            if (!lServer.mCloseApplication) Application.Run(lServer);
         }
 
         /// <summary>
@@ -223,7 +224,8 @@ namespace ShSERVER
         private void doSurveys()
         {
             mAllowSurveyChange = false;
-            checkBoxSurveyInterfaceActive.Checked = mActiveVenue.SurveyActive;
+            checkBoxSurveyInterfaceActive.Checked = mActiveVenue.ActivateSurveyInterface;
+            checkBoxMajesticActive.Checked = mActiveVenue.ActivateMajesticInterface;
             checkBoxManualControl.Checked = mActiveVenue.SurveyManualControl;
             checkBoxeGuestSurvActive.Checked = mActiveVenue.eGuestSurvUID > 0;
             mAllowSurveyChange = true;

@@ -474,9 +474,11 @@ namespace BelraBex {
 					mGenerateAllDays = reader.GetBoolean(212);
 					mDepositAccomOnly = reader.GetBoolean(213);
 					mConfDepositAccomConfOnly = reader.GetBoolean(214);
-					// Columns 215 and 216 are skipped.
+					mActivateSurveyInterface = !reader.IsDBNull(215) && reader.GetBoolean(215);
+					// Column 216 is skipped.
 					mInvoiceSummarisePackagesByDay = reader.GetBoolean(217);
 					mGenAccommFromRates = reader.GetBoolean(218);
+					mActivateMajesticInterface = !reader.IsDBNull(219) && reader.GetBoolean(219);
 					// Columns 220 and 221 name the shared contact database. ShareContactDatabase,
 					// called after the reader closes, may depend on these values.
 					mContactDatabaseServer = Utils.SQLGetString(reader, 220);

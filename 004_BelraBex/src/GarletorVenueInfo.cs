@@ -109,6 +109,8 @@ namespace BelraBex
         private bool mDayEndPaymentsByCaptureDate;
         private string mLevyHeading;
         private bool mSurveyActive;
+        private bool mActivateSurveyInterface;
+        private bool mActivateMajesticInterface;
         private bool mSurveyManualControl;
         private bool mEnforceOnCheckIn;
         private bool mDrawStockFromMainStorage;
@@ -558,6 +560,18 @@ namespace BelraBex
         {
             get { return mSurveyActive; }
             set { mSurveyActive = value; }
+        }
+
+        public bool ActivateSurveyInterface
+        {
+            get { return mActivateSurveyInterface; }
+            set { mActivateSurveyInterface = value; }
+        }
+
+        public bool ActivateMajesticInterface
+        {
+            get { return mActivateMajesticInterface; }
+            set { mActivateMajesticInterface = value; }
         }
 
         public bool SurveyManualControl

@@ -1211,6 +1211,7 @@ namespace BelraBex
 
         public static void ServerMustReloadCache()
         {
+            new SdlCache();
         }
 
         /// <summary>

@@ -36,10 +36,23 @@ namespace BelraBex
     {
     }
 
+    /// <summary>Scripts of the shared database pSharedDBName; an empty name is the program's own database.</summary>
+    public SdlDBScripts(string pSharedDBName)
+    {
+      mSharedDBName = pSharedDBName;
+    }
+
+    private string mSharedDBName;
+
+    private SqlConnection newConnection()
+    {
+      return String.IsNullOrEmpty(mSharedDBName) ? Utils.newConnection() : Utils.newSharedContactsConnection(mSharedDBName);
+    }
+
     public int LoadScripts()
     {
       SqlDataReader reader;
-      SqlConnection SQLcon = Utils.newConnection();
+      SqlConnection SQLcon = newConnection();
 
       try
       {
@@ -162,7 +175,7 @@ namespace BelraBex
     private void runMetaUpdate()
     {
       bool retval = true;
-      SqlConnection SQLcon = Utils.newConnection();
+      SqlConnection SQLcon = newConnection();
       
       try
       {
@@ -223,7 +236,7 @@ namespace BelraBex
       bool retval = true;
       string sqlText;
       SqlCommand cmd;
-      SqlConnection SQLcon = Utils.newConnection();
+      SqlConnection SQLcon = newConnection();
 
       LoadScripts();
       if (mScripts == null || mScripts.Count <= 0)

@@ -798,7 +798,7 @@ namespace SelreDor {
         void AddSRSAvailability(int pResID);
 
         [OperationContract]
-        Enums.AutomateTransConsts AutomateVenueTransactions(System.Nullable<Enums.AutomateTransConsts> pSetting);
+        Enums.AutomateTransConsts AutomateVenueTransactions(SdhReservation pRes);
 
         [OperationContract]
         int CRSUserExist(string pUserName, string pLastname);

@@ -374,7 +374,7 @@ namespace SelreDor {
         public bool AccountingSummarySalesExport1(Structs.AccountingExportStruct pData, int pReconID) {
             try {
                 BypassCrossDomain();
-                return new SdlPastelExport().AccountingSummarySalesExport(pData.Transactions, pData.ExportDate);
+                return new SdlPastelExport() { RecondID = pReconID }.AccountingSummarySalesExport(pData.Transactions, pData.ExportDate);
             } catch (ApplicationException oEx) {
                 throw new FaultException<ApplicationException>
                     (oEx, new FaultReason(oEx.Message), new FaultCode("Sender"));
@@ -2643,10 +2643,10 @@ namespace SelreDor {
             }
         }
 
-        public Enums.AutomateTransConsts AutomateVenueTransactions(System.Nullable<Enums.AutomateTransConsts> pSetting) {
+        public Enums.AutomateTransConsts AutomateVenueTransactions(SdhReservation pRes) {
             try {
                 BypassCrossDomain();
-                return SdlCache.ActiveVenueFromDB.AutomateTransactions(null);
+                return SdlCache.ActiveVenueFromDB.AutomateTransactions(pRes);
             } catch (ApplicationException oEx) {
                 throw new FaultException<ApplicationException>
                     (oEx, new FaultReason(oEx.Message), new FaultCode("Sender"));
@@ -2656,7 +2656,7 @@ namespace SelreDor {
         public int CRSUserExist(string pUserName, string pLastname) {
             try {
                 BypassCrossDomain();
-                return SdlUsers.CRSUserExist(pUserName, pLastname);
+                return SdlUsers.CRSExist(pUserName, pLastname);
             } catch (ApplicationException oEx) {
                 throw new FaultException<ApplicationException>
                     (oEx, new FaultReason(oEx.Message), new FaultCode("Sender"));
@@ -2737,7 +2737,9 @@ namespace SelreDor {
             try {
                 BypassCrossDomain();
                 pBackupFilename = "";
-                pDestDir = "";
+                // The folder chosen in the server window (001_ShSERVER, registry value BackupPath).
+                using (Microsoft.Win32.RegistryKey lKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\Lordalia\ShServer"))
+                    pDestDir = Convert.ToString(lKey.GetValue("BackupPath", ""));
                 return Utils.DataBaseBackup(pVenueID, SdlCache.ActiveVenue.IsSymDSSlave, ref pDestDir, ref pBackupFilename);
             } catch (ApplicationException oEx) {
                 throw new FaultException<ApplicationException>
@@ -3499,7 +3501,7 @@ namespace SelreDor {
         public bool SaveNewTransaction(ref SdhTransaction pTran, int pAccountID, int pResID, int pProductID, int pPaymentID, bool pIsCashSale, int pActiveUserID) {
             try {
                 BypassCrossDomain();
-                return pTran.SaveNew(pAccountID, pResID, pProductID, pPaymentID, pIsCashSale, pActiveUserID);
+                return (pTran = SdhTransaction.SaveNewTransaction(pTran, pAccountID, pResID, pProductID, pPaymentID, pIsCashSale, pActiveUserID)) != null;
             } catch (ApplicationException oEx) {
                 throw new FaultException<ApplicationException>
                     (oEx, new FaultReason(oEx.Message), new FaultCode("Sender"));
@@ -3653,9 +3655,7 @@ namespace SelreDor {
         public bool UpdateDBScripts(int pVenueID, string pSharedDBName, ref bool pDoRestart) {
             try {
                 BypassCrossDomain();
-                SdlDBScripts lScripts = new SdlDBScripts();
-                pDoRestart = lScripts.LoadScripts() > 0;
-                return lScripts.ExecuteScripts(pVenueID);
+                return new SdlDBScripts(pSharedDBName).ExecuteScripts(pVenueID);
             } catch (ApplicationException oEx) {
                 throw new FaultException<ApplicationException>
                     (oEx, new FaultReason(oEx.Message), new FaultCode("Sender"));

@@ -770,7 +770,7 @@ namespace JalvaVel.LordaliaWCF {
         void AddSRSAvailability(int pResID);
         
         [System.ServiceModel.OperationContractAttribute()]
-        Enums.AutomateTransConsts AutomateVenueTransactions(System.Nullable<Enums.AutomateTransConsts> pSetting);
+        Enums.AutomateTransConsts AutomateVenueTransactions(SdhReservation pRes);
         
         [System.ServiceModel.OperationContractAttribute()]
         int CRSUserExist(string pUserName, string pLastname);

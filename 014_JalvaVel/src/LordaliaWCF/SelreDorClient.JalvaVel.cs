@@ -390,8 +390,8 @@ namespace JalvaVel.LordaliaWCF {
             base.Channel.AddSRSAvailability(pResID);
         }
         
-        public Enums.AutomateTransConsts AutomateVenueTransactions(System.Nullable<Enums.AutomateTransConsts> pSetting) {
-            return base.Channel.AutomateVenueTransactions(pSetting);
+        public Enums.AutomateTransConsts AutomateVenueTransactions(SdhReservation pRes) {
+            return base.Channel.AutomateVenueTransactions(pRes);
         }
         
         public int CRSUserExist(string pUserName, string pLastname) {

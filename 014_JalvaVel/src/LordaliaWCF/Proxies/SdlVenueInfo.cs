@@ -463,6 +463,12 @@ namespace JalvaVel.LordaliaWCF {
         private bool SurveyActiveField;
         
         [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private bool ActivateSurveyInterfaceField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private bool ActivateMajesticInterfaceField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
         private bool PromptReasonField;
         
         [System.Runtime.Serialization.OptionalFieldAttribute()]
@@ -930,6 +936,26 @@ namespace JalvaVel.LordaliaWCF {
             }
             set {
                 this.SurveyActiveField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public bool ActivateSurveyInterface {
+            get {
+                return this.ActivateSurveyInterfaceField;
+            }
+            set {
+                this.ActivateSurveyInterfaceField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public bool ActivateMajesticInterface {
+            get {
+                return this.ActivateMajesticInterfaceField;
+            }
+            set {
+                this.ActivateMajesticInterfaceField = value;
             }
         }
         
