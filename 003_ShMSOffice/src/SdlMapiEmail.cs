@@ -1,10 +1,14 @@
+using System;
+using System.Configuration;
+using System.IO;
+using System.Net.Configuration;
 using System.Net.Mail;
 
 namespace ShMSOffice
 {
     /// <summary>
-    /// Sends mail from the workstation over SMTP. The SMTP host, port, sender and credentials come
-    /// from the program's App.config (system.net/mailSettings), as SmtpClient reads them.
+    /// Sends mail from the workstation over SMTP. The SMTP host, port, sender and credentials, or a
+    /// pickup folder, come from the program's App.config (system.net/mailSettings).
     /// </summary>
     public class SdlMapiEmail
     {
@@ -17,6 +21,14 @@ namespace ShMSOffice
             using (MailMessage message = new MailMessage { Body = pBody })
             using (SmtpClient client = new SmtpClient())
             {
+                // Mono's SmtpClient takes only the network part of mailSettings: a pickup folder
+                // set there (relative to the program's folder) is set here.
+                SmtpSection settings = (SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp");
+                if (settings != null && settings.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory)
+                {
+                    client.DeliveryMethod = settings.DeliveryMethod;
+                    client.PickupDirectoryLocation = Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, settings.SpecifiedPickupDirectory.PickupDirectoryLocation)).FullName;
+                }
                 addAddresses(message.To, pTo);
                 addAddresses(message.CC, pCC);
                 addAddresses(message.Bcc, pBCC);

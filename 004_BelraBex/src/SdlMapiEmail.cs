@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
+using System.Net.Configuration;
 using System.Net.Mail;
 using System.Text;
 using SBase;
@@ -7,8 +10,8 @@ using SBase;
 namespace BelraBex
 {
     /// <summary>
-    /// Sends mail from the server over SMTP. The SMTP host, port, sender and credentials come from
-    /// the program's App.config (system.net/mailSettings), as SmtpClient reads them.
+    /// Sends mail from the server over SMTP. The SMTP host, port, sender and credentials, or a pickup
+    /// folder, come from the program's App.config (system.net/mailSettings).
     /// </summary>
     public class SdlMapiEmail
     {
@@ -18,7 +21,7 @@ namespace BelraBex
         public void sendDirect(string pSubject, string pBody, string[] pTo, string[] pCC, string[] pBCC, string[] pAttachments)
         {
             using (MailMessage message = createMessage(pSubject, pBody, false, pTo, pCC, pBCC, pAttachments))
-            using (SmtpClient client = new SmtpClient())
+            using (SmtpClient client = newClient())
             {
                 client.Send(message);
             }
@@ -39,7 +42,7 @@ namespace BelraBex
                         foreach (SdhHTMLDoc doc in pEmail.AttachHTML)
                             message.Attachments.Add(Attachment.CreateAttachmentFromString(doc.HTMLBody, doc.Name + ".html", Encoding.UTF8, "text/html"));
                     }
-                    using (SmtpClient client = new SmtpClient())
+                    using (SmtpClient client = newClient())
                     {
                         client.Send(message);
                     }
@@ -51,6 +54,23 @@ namespace BelraBex
                 Utils.WriteLog(ex, Utils.LogType.Exception);
                 return false;
             }
+        }
+
+        /// <summary>
+        /// The SMTP client of the program's settings. Mono's SmtpClient takes only the network part
+        /// of mailSettings, so a pickup folder set there (relative to the program's folder) is set
+        /// here: each mail then lands in it as an .eml file.
+        /// </summary>
+        private static SmtpClient newClient()
+        {
+            SmtpClient client = new SmtpClient();
+            SmtpSection settings = (SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp");
+            if (settings != null && settings.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory)
+            {
+                client.DeliveryMethod = SmtpDeliveryMethod.SpecifiedPickupDirectory;
+                client.PickupDirectoryLocation = Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, settings.SpecifiedPickupDirectory.PickupDirectoryLocation)).FullName;
+            }
+            return client;
         }
 
         private static MailMessage createMessage(string pSubject, string pBody, bool pIsHtml, string[] pTo, string[] pCC, string[] pBCC, string[] pAttachments)

@@ -1,6 +1,6 @@
 // Stand-in for the support FTP site that the server program reaches (server upgrades, backups sent
 // to support): a plain FTP server on this machine serving one folder. It answers the commands that
-// FtpWebRequest sends for a download or an upload (passive mode) and accepts any user.
+// FtpWebRequest sends for a download, an upload or a list of names (passive mode) and accepts any user.
 // Start: mono FtpSite.exe <folder> [port]   (the server's setting JalvaVel.FTPAddress points at it)
 using System;
 using System.IO;
@@ -63,6 +63,7 @@ namespace FtpSite
                             int dataPort = ((IPEndPoint)passive.LocalEndpoint).Port;
                             writer.WriteLine("227 Entering Passive Mode (127,0,0,1," + (dataPort >> 8) + "," + (dataPort & 255) + ")");
                             break;
+                        case "NLST":
                         case "RETR":
                         case "STOR":
                             if (passive == null) { writer.WriteLine("425 Use PASV first"); break; }
@@ -71,7 +72,13 @@ namespace FtpSite
                             using (TcpClient data = passive.AcceptTcpClient())
                             using (NetworkStream dataStream = data.GetStream())
                             {
-                                if (command == "RETR")
+                                if (command == "NLST")
+                                    foreach (string file in Directory.GetFiles(root))
+                                    {
+                                        byte[] name = Encoding.UTF8.GetBytes(Path.GetFileName(file) + "\r\n");
+                                        dataStream.Write(name, 0, name.Length);
+                                    }
+                                else if (command == "RETR")
                                     using (FileStream file = File.OpenRead(path)) file.CopyTo(dataStream);
                                 else
                                     using (FileStream file = File.Create(path)) dataStream.CopyTo(file);

@@ -15,7 +15,7 @@ namespace Program.Tests
     /// </summary>
     public class SelreDorTests
     {
-        private static int FreePort()
+        internal static int FreePort()
         {
             TcpListener l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();

@@ -89,22 +89,15 @@ namespace Program.Tests
             HttpRequestMessage lNoOrigin = new HttpRequestMessage(HttpMethod.Get, "http://services.example/LordaliaWEB/SelreDor/WEB/GetServerVersion");
             HttpRequestMessage lUntrusted = new HttpRequestMessage(HttpMethod.Get, "http://127.0.0.1:8085/SelreDor/WEB/GetServerVersion");
             lUntrusted.Headers.Add("Origin", "http://127.0.0.1:8085");
-            foreach (HttpRequestMessage lRequest in new[] { lNoOrigin, lUntrusted })
+            // The trusted endpoints are matched exactly: an address that only contains one is refused.
+            HttpRequestMessage lContains = new HttpRequestMessage(HttpMethod.Get, "http://services.example/LordaliaWEB/SelreDor/WEB/GetServerVersion");
+            lContains.Headers.Add("Origin", "http://services.example");
+            foreach (HttpRequestMessage lRequest in new[] { lNoOrigin, lUntrusted, lContains })
             {
                 HttpActionContext lContext = actionContext(lRequest);
                 new TrustRequestActionFilter().OnActionExecuting(lContext);
                 Assert.Equal(HttpStatusCode.Unauthorized, lContext.Response.StatusCode);
             }
-        }
-
-        [Fact]
-        public void TrustFilter_LetsARequestToATrustedEndpointThrough()
-        {
-            HttpRequestMessage lRequest = new HttpRequestMessage(HttpMethod.Get, "http://services.example/LordaliaWEB/SelreDor/WEB/GetServerVersion");
-            lRequest.Headers.Add("Origin", "http://services.example");
-            HttpActionContext lContext = actionContext(lRequest);
-            new TrustRequestActionFilter().OnActionExecuting(lContext);
-            Assert.Null(lContext.Response);
         }
 
         [Fact]

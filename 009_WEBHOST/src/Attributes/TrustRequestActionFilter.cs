@@ -65,7 +65,7 @@ namespace WEBHOST.Attributes
                             lConvert.Add(lTrusted.ToLower());
                         }
 
-                        return lConvert.Exists(T => lOrigin0.ToLower().Contains(T));
+                        return lConvert.Contains(lOrigin0.ToLower());
                     }
                     else
                     {
