@@ -200,8 +200,8 @@ namespace ShSERVER
             mServerInfo.mPollInterval = 1500;
             mServerInfo.mVersion = tempFile.Version;
 
-            // Without a database (getVenueDetails has said so in the window) start-up ends here,
-            // as it does for an old SQL Server: the window stays up hosting the data service.
+            // Without a database (getVenueDetails has said so in the window) start-up ends here:
+            // the window stays up hosting the data service.
             if (!SdlDB.Active) return;
 
             String sql="";
