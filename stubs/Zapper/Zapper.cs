@@ -36,10 +36,13 @@ namespace Zapper
         }
     }
 
-    /// <summary>The ways a Zapper payment can be settled.</summary>
+    /// <summary>
+    /// The ways a Zapper payment can be settled: the names BelraBex reads. The SDK's own numbers
+    /// for them are not known here, so the stand-in gives the names alone.
+    /// </summary>
     public enum PaymentTypes
     {
-        Cash = 1,
+        Cash,
         CreditCard,
         Cheque,
         EFT,
@@ -73,12 +76,9 @@ namespace Zapper.QRCode
 {
     public class Enums
     {
+        /// <summary>The SDK's currencies: not known here, so the stand-in lists none.</summary>
         public enum Currency
         {
-            ZAR = 1,
-            USD,
-            GBP,
-            EUR
         }
     }
 }
