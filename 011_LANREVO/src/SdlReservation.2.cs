@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Data.SqlTypes;
+using System.Linq;
 using static LANREVO.SdlDB;
 
 namespace LANREVO
@@ -247,7 +248,7 @@ namespace LANREVO
                 return lAvail;
             string lColumn = UploadedColumn(pSyncType);
             string lSql = "SELECT Row_ReservationID,ProductID,DateArrival,DateDeparture,IsActive,NoShow FROM SdReservations WITH (NOLOCK) WHERE VenueID=@VenueID AND ProductID IN (" +
-                string.Join(",", pProductIDs) + ") AND ReservationStatusID <> " + ((int)SdReservationStatus.Failed).ToString();
+                string.Join(",", pProductIDs.Select((id, i) => "@Product" + i)) + ") AND ReservationStatusID <> @Failed";
             if (pCheckWebUpdated)
                 lSql += " AND (" + lColumn + " IS NULL OR " + lColumn + "=@Again OR " + lColumn + " < LastSaved)";
             try
@@ -257,6 +258,9 @@ namespace LANREVO
                 {
                     lSqlComm.Parameters.Add("@VenueID", SqlDbType.Int).Value = pVenueID;
                     lSqlComm.Parameters.Add("@Again", SqlDbType.DateTime).Value = SqlDateTime.MinValue.Value;
+                    lSqlComm.Parameters.Add("@Failed", SqlDbType.Int).Value = (int)SdReservationStatus.Failed;
+                    for (int i = 0; i < pProductIDs.Count; i++)
+                        lSqlComm.Parameters.Add("@Product" + i, SqlDbType.Int).Value = pProductIDs[i];
                     lSqlConn.Open();
                     using (SqlDataReader lRead = lSqlComm.ExecuteReader())
                         while (lRead.Read())
