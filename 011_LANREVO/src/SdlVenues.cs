@@ -248,8 +248,7 @@ namespace LANREVO
         }
 
         /// <summary>
-        /// The card terminal that takes a booking's payment: the channel's own, else the venue's,
-        /// else the default terminal S024.
+        /// The card terminal that takes a booking's payment: the channel's own, else the venue's.
         /// </summary>
         public static string GetVCSTerminal(int pVenueID, int pChannelID)
         {
@@ -257,7 +256,7 @@ namespace LANREVO
             {
                 using (SqlConnection lConn = SdlDB.newConnection())
                 using (SqlCommand lCmd = new SqlCommand("SELECT ISNULL((SELECT VCSTerminal FROM SdChannels WITH (NOLOCK) WHERE ChannelID=@ChannelID), " +
-                    "ISNULL((SELECT VCSTerminal FROM SdVenues WITH (NOLOCK) WHERE VenueID=@VenueID),'S024'))", lConn))
+                    "(SELECT VCSTerminal FROM SdVenues WITH (NOLOCK) WHERE VenueID=@VenueID))", lConn))
                 {
                     lCmd.Parameters.Add("@ChannelID", SqlDbType.Int).Value = pChannelID;
                     lCmd.Parameters.Add("@VenueID", SqlDbType.Int).Value = pVenueID;
