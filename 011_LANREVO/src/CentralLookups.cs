@@ -247,18 +247,30 @@ namespace LANREVO
 
     public class SdlUsers
     {
-        /// <summary>The ID of the user with this log-in name and password; -1 when none matches.</summary>
+        /// <summary>
+        /// The ID of the active user with this log-in name and password; -1 when none matches. The
+        /// user check of BelraBex.SdlUsers.Exist: name and password trimmed and matched as written
+        /// (case counts), the password against the stored one, which SdUsers keeps encrypted under
+        /// the user name; a user is saved only with a password, so an empty one matches none.
+        /// </summary>
         public static int getUserID(string pUserName, string pPassword)
         {
+            pUserName = pUserName.Trim();
+            pPassword = pPassword.Trim();
+            if (pUserName.Length == 0 || pPassword.Length == 0)
+                return -1;
             using (SqlConnection lConn = SdlDB.newConnection())
-            using (SqlCommand lCmd = new SqlCommand("SELECT UserID FROM SdUsers WITH (NOLOCK) WHERE UserName=@UserName AND Password=@Password", lConn))
+            using (SqlCommand lCmd = new SqlCommand("SELECT UserID,UserName,cast(DecryptByPassPhrase(UserName, [Password]) as nvarchar) FROM SdUsers WITH (NOLOCK) WHERE UserName=@UserName AND IsActive=@IsActive", lConn))
             {
                 lCmd.Parameters.Add("@UserName", SqlDbType.NVarChar).Value = pUserName;
-                lCmd.Parameters.Add("@Password", SqlDbType.NVarChar).Value = pPassword;
+                lCmd.Parameters.Add("@IsActive", SqlDbType.Bit).Value = true;
                 lConn.Open();
-                object lValue = lCmd.ExecuteScalar();
-                return (lValue == null || lValue is DBNull) ? -1 : Convert.ToInt32(lValue);
+                using (SqlDataReader r = lCmd.ExecuteReader())
+                    while (r.Read())
+                        if (string.Compare(SdlDB.SQLGetString(r, 1), pUserName, false) == 0 && string.Compare(SdlDB.SQLGetString(r, 2), pPassword, false) == 0)
+                            return SdlDB.SQLGetId(r, 0);
             }
+            return -1;
         }
 
         /// <summary>The user of this ID, or null.</summary>
