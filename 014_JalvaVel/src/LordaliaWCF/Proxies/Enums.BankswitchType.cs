@@ -7,7 +7,13 @@ namespace JalvaVel.LordaliaWCF {
         public enum BankswitchType : int {
             
             [System.Runtime.Serialization.EnumMemberAttribute()]
+            Unknown = 0,
+            
+            [System.Runtime.Serialization.EnumMemberAttribute()]
             VCS = 2,
+            
+            [System.Runtime.Serialization.EnumMemberAttribute()]
+            PayNow = 3,
         }
     }
 }
