@@ -4,39 +4,19 @@ using System.Data.OleDb;
 
 namespace LanteLio
 {
-    /// <summary>
-    /// A lookup table of the support database (ID, Description), loaded once by its class's
-    /// constructor into a list shared by the process.
-    /// </summary>
-    public abstract class LookupList
-    {
-        private static readonly Dictionary<string, List<KeyValuePair<int, string>>> mLists = new Dictionary<string, List<KeyValuePair<int, string>>>();
-
-        protected LookupList(string pTableName)
-        {
-            List<KeyValuePair<int, string>> lItems = new List<KeyValuePair<int, string>>();
-            using (OleDbConnection lConn = DBCommands.newConnection())
-            {
-                lConn.Open();
-                using (OleDbDataReader lReader = new OleDbCommand("SELECT * FROM " + pTableName, lConn).ExecuteReader())
-                    while (lReader.Read())
-                        lItems.Add(new KeyValuePair<int, string>(DBCommands.SQLGetId(lReader, 0), DBCommands.SQLGetString(lReader, 1)));
-            }
-            lock (mLists) mLists[pTableName] = lItems;
-        }
-    }
-
-    public class ContactMethods : LookupList { public ContactMethods() : base("ContactMethods") { } }
-    public class TicketPriorities : LookupList { public TicketPriorities() : base("TicketPriorities") { } }
-    public class TicketStatuses : LookupList { public TicketStatuses() : base("TicketStatuses") { } }
-    public class VenueStatuses : LookupList { public VenueStatuses() : base("VenueStatuses") { } }
-    public class ProspectStatuses : LookupList { public ProspectStatuses() : base("ProspectStatuses") { } }
-    public class ContactTypes : LookupList { public ContactTypes() : base("ContactTypes") { } }
-    public class SupportAreas : LookupList { public SupportAreas() : base("SupportAreas") { } }
-    public class SdlCountries : LookupList { public SdlCountries() : base("SdlCountries") { } }
-    public class PaymentMethods : LookupList { public PaymentMethods() : base("PaymentMethods") { } }
-    public class Partners : LookupList { public Partners() : base("Partners") { } }
-    public class Products : LookupList { public Products() : base("Products") { } }
+    // The support database's lookup tables that the Cache constructor names; nothing reads their rows, so
+    // nothing is loaded for them.
+    public class ContactMethods { }
+    public class TicketPriorities { }
+    public class TicketStatuses { }
+    public class VenueStatuses { }
+    public class ProspectStatuses { }
+    public class ContactTypes { }
+    public class SupportAreas { }
+    public class SdlCountries { }
+    public class PaymentMethods { }
+    public class Partners { }
+    public class Products { }
 
     /// <summary>The support desk's users, loaded by the constructor.</summary>
     public class Users

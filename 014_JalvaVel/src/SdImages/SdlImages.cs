@@ -3,15 +3,11 @@ using System.Windows.Forms;
 namespace SdImages
 {
     /// <summary>
-    /// The image list the client windows share (SdlCache.ImageList).
+    /// The image list the client windows share (SdlCache.ImageList); no file fills one, so there
+    /// is none.
     /// </summary>
     public class SdlImages
     {
-        private readonly ImageList mImageList = new ImageList();
-
-        public ImageList ImageList
-        {
-            get { return mImageList; }
-        }
+        public ImageList ImageList { get; }
     }
 }
