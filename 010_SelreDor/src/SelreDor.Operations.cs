@@ -1541,7 +1541,7 @@ namespace SelreDor {
         public void GetUpgradeInfo(ref string pFileName, out byte[] pFileData) {
             try {
                 BypassCrossDomain();
-                SdlSupportFTP.GetUpgradeInfo(System.Reflection.Assembly.GetExecutingAssembly().GetName().Version, ref pFileName, out pFileData);
+                JalvaVel.FTPClient.GetUpgradeInfo(System.Reflection.Assembly.GetExecutingAssembly().GetName().Version, ref pFileName, out pFileData);
             } catch (ApplicationException oEx) {
                 throw new FaultException<ApplicationException>
                     (oEx, new FaultReason(oEx.Message), new FaultCode("Sender"));
@@ -1803,7 +1803,7 @@ namespace SelreDor {
         public void DownloadBackupFile(string pBackupName) {
             try {
                 BypassCrossDomain();
-                SdlSupportFTP.DownloadBackupFile(pBackupName);
+                JalvaVel.FTPClient.DownloadBackupFile(pBackupName);
             } catch (ApplicationException oEx) {
                 throw new FaultException<ApplicationException>
                     (oEx, new FaultReason(oEx.Message), new FaultCode("Sender"));
@@ -1813,7 +1813,7 @@ namespace SelreDor {
         public string GetWebBackups(int pVenueID) {
             try {
                 BypassCrossDomain();
-                return SdlSupportFTP.GetWebBackups(pVenueID);
+                return JalvaVel.FTPClient.GetWebBackups(pVenueID);
             } catch (ApplicationException oEx) {
                 throw new FaultException<ApplicationException>
                     (oEx, new FaultReason(oEx.Message), new FaultCode("Sender"));
