@@ -92,24 +92,6 @@ namespace ShCMS
         }
     }
 
-    /// <summary>The reservations the online channels sent that have not been checked yet.</summary>
-    public class SuhOnlineReservations : ReservationsByStatusForm
-    {
-        public delegate void doubleClickFunc(int pReservationID);
-        public static event doubleClickFunc callerClickFunc;
-
-        public SuhOnlineReservations()
-            : base("Online Reservations", "R.WebResNumber IS NOT NULL AND R.IntChecked=@No", "@Yes", true, "@No", false)
-        {
-        }
-
-        protected override void OpenRecord(int pID)
-        {
-            if (callerClickFunc != null)
-                callerClickFunc(pID);
-        }
-    }
-
     /// <summary>The guests in house who depart today or should have departed.</summary>
     public class SuhQuickCheckOut : ReservationsByStatusForm
     {
@@ -145,31 +127,6 @@ namespace ShCMS
         {
             if (callOpenResFunc != null)
                 callOpenResFunc(pID);
-        }
-    }
-
-    /// <summary>The setup (lookup) tables; Reload has the main window read them into its cache again.</summary>
-    public class FennolioTablesSetup : RecordsForm
-    {
-        public delegate void refreshCacheFunc();
-        public static event refreshCacheFunc refreshCache;
-
-        private static readonly string[] mTables = { "SdlReservationTypes", "SdlReservationStatuses", "SdlReferals", "SdlTitles", "SdlMarketCategories", "SdlPaymentTypes", "SdlExpenseTypes" };
-        private readonly ComboBox mTableComboBox = new ComboBox();
-
-        public FennolioTablesSetup() : base("Tables Setup", "", false)
-        {
-            mTableComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
-            mTableComboBox.Items.AddRange(mTables);
-            mTableComboBox.SelectedIndex = 0;
-            mTableComboBox.SelectedIndexChanged += delegate { LoadRecords(); };
-            ButtonPanel.Controls.Add(mTableComboBox);
-            AddButton("Reload", delegate { if (refreshCache != null) refreshCache(); });
-        }
-
-        protected override DataTable GetRecords()
-        {
-            return Query("SELECT * FROM " + mTables[mTableComboBox.SelectedIndex]);
         }
     }
 

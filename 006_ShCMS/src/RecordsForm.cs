@@ -77,7 +77,7 @@ namespace ShCMS
             get { return EndDateTimePicker.Value.Date.AddDays(1); }
         }
 
-        protected void LoadRecords()
+        protected virtual void LoadRecords()
         {
             RecordsGrid.DataSource = GetRecords();
         }

@@ -24,6 +24,9 @@ namespace JalvaVel.LordaliaWCF {
         [System.Runtime.Serialization.OptionalFieldAttribute()]
         private int NoteIDField;
         
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private bool IsRemindedField;
+        
         public System.Runtime.Serialization.ExtensionDataObject ExtensionData {
             get {
                 return this.extensionDataField;
@@ -80,6 +83,16 @@ namespace JalvaVel.LordaliaWCF {
             }
             set {
                 this.ReservationIDField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public bool IsReminded {
+            get {
+                return this.IsRemindedField;
+            }
+            set {
+                this.IsRemindedField = value;
             }
         }
     }

@@ -15,6 +15,12 @@ namespace JalvaVel.LordaliaWCF {
         [System.Runtime.Serialization.OptionalFieldAttribute()]
         private int ReservationStatusIDField;
         
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string CodeField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private bool IsActiveField;
+        
         public System.Runtime.Serialization.ExtensionDataObject ExtensionData {
             get {
                 return this.extensionDataField;
@@ -41,6 +47,26 @@ namespace JalvaVel.LordaliaWCF {
             }
             set {
                 this.DescriptionField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string Code {
+            get {
+                return this.CodeField;
+            }
+            set {
+                this.CodeField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public bool IsActive {
+            get {
+                return this.IsActiveField;
+            }
+            set {
+                this.IsActiveField = value;
             }
         }
     }

@@ -15,6 +15,12 @@ namespace JalvaVel.LordaliaWCF {
         [System.Runtime.Serialization.OptionalFieldAttribute()]
         private int ReservationTypeIDField;
         
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string DescriptionField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private bool IsActiveField;
+        
         public System.Runtime.Serialization.ExtensionDataObject ExtensionData {
             get {
                 return this.extensionDataField;
@@ -41,6 +47,26 @@ namespace JalvaVel.LordaliaWCF {
             }
             set {
                 this.CodeField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string Description {
+            get {
+                return this.DescriptionField;
+            }
+            set {
+                this.DescriptionField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public bool IsActive {
+            get {
+                return this.IsActiveField;
+            }
+            set {
+                this.IsActiveField = value;
             }
         }
     }
