@@ -121,17 +121,12 @@ namespace ShCMS
 
         private void SaveButton_Click(object sender, EventArgs e)
         {
-            try
+            RunAndReload(delegate
             {
                 RecordsGrid.EndEdit();
                 foreach (object lRow in mChanged)
                     saveRow(lRow);
-                LoadRecords();
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show(this, ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
-            }
+            });
         }
 
         private void ReloadButton_Click(object sender, EventArgs e)

@@ -101,15 +101,22 @@ namespace ShCMS
         private void ShowRecords()
         {
             Cursor.Current = Cursors.WaitCursor;
+            RunAndReload(delegate { });
+            Cursor.Current = Cursors.Default;
+        }
+
+        /// <summary>Runs pAction on the server and lists the records again; an error is shown.</summary>
+        protected void RunAndReload(Action pAction)
+        {
             try
             {
+                pAction();
                 LoadRecords();
             }
             catch (Exception ex)
             {
                 MessageBox.Show(this, ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
-            Cursor.Current = Cursors.Default;
         }
 
         private void RecordsGrid_CellDoubleClick(object sender, DataGridViewCellEventArgs e)

@@ -128,35 +128,4 @@ namespace ShSkins
                 new SuhQuote(pID).Show(this);
         }
     }
-
-    /// <summary>The rooms and venues of a quote; a quote made a booking shows that booking's conference screen.</summary>
-    public class SuhQuote : RecordsForm
-    {
-        public delegate void ShowConfScreen(int pConfID);
-        public static event ShowConfScreen evShowConfScreen;
-
-        private readonly int mQuoteID;
-
-        public SuhQuote(int pQuoteID) : base("Quote " + pQuoteID, "QuoteProductID", false)
-        {
-            mQuoteID = pQuoteID;
-            AddButton("Booking", new EventHandler(BookingButton_Click));
-        }
-
-        protected override DataTable GetRecords()
-        {
-            return Query("SELECT QP.QuoteProductID," + ProductName("QP.ProductID") + " AS Product,QP.ArrivalDate AS Arrival,QP.DepartureDate AS Departure,QP.Adults," +
-                "(QP.Child1+QP.Child2+QP.Child3) AS Children FROM SdQuoteProducts QP (NOLOCK) WHERE QP.QuoteID=@ID ORDER BY QP.ArrivalDate", "@ID", mQuoteID);
-        }
-
-        private void BookingButton_Click(object sender, EventArgs e)
-        {
-            DataTable lTable = Query("SELECT Q.FolioNumber FROM SdQuotes Q (NOLOCK) WHERE Q.QuoteID=@ID AND Q.IsConverted=@Yes", "@ID", mQuoteID, "@Yes", true);
-            int lFolio = lTable == null || lTable.Rows.Count == 0 ? -1 : SdlDB.SQLGetId(lTable.Rows[0][0]);
-            if (lFolio < 1)
-                MessageBox.Show(this, "This quote has not been made a booking yet.", "Lordalia", MessageBoxButtons.OK, MessageBoxIcon.Information);
-            else if (evShowConfScreen != null)
-                evShowConfScreen(lFolio);
-        }
-    }
 }

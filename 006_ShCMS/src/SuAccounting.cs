@@ -35,31 +35,6 @@ namespace SuAccounting
         }
     }
 
-    /// <summary>One debtor account: the balances its reservations owe.</summary>
-    public class SuhDebtorDetails : RecordsForm
-    {
-        public delegate void openConf(int pReservationID);
-        public static event openConf openConfFunc;
-
-        private readonly int mAccountID;
-
-        public SuhDebtorDetails(int pAccountID) : base("Debtor " + pAccountID, "Folio", false)
-        {
-            mAccountID = pAccountID;
-        }
-
-        protected override DataTable GetRecords()
-        {
-            return SuhDebtorsLite.DebtorBalances(mAccountID);
-        }
-
-        protected override void OpenRecord(int pID)
-        {
-            if (openConfFunc != null)
-                openConfFunc(pID);
-        }
-    }
-
     /// <summary>Checked-out reservations with transactions that are on no live invoice.</summary>
     public class SuhUninvoiced : RecordsForm
     {
@@ -131,54 +106,6 @@ namespace SuAccounting
         {
             if (callerClickFunc != null)
                 callerClickFunc(pID);
-        }
-    }
-
-    /// <summary>The arrivals, departures, guests in house and revenue of the chosen day.</summary>
-    public class SuhDayEndAnalysis : RecordsForm
-    {
-        public delegate void OpenSuhAllResersFunc();
-        public static event OpenSuhAllResersFunc callerOpenSuhAllResersFunc;
-
-        public SuhDayEndAnalysis() : base("Day End Analysis", "", true)
-        {
-            EndDateTimePicker.Visible = false;
-            AddButton("All Reservations", delegate { if (callerOpenSuhAllResersFunc != null) callerOpenSuhAllResersFunc(); });
-        }
-
-        protected override DataTable GetRecords()
-        {
-            return Analysis(StartDate, StartDate.AddDays(1));
-        }
-
-        /// <summary>The figures of the period from pStart up to (not including) pEnd.</summary>
-        public static DataTable Analysis(DateTime pStart, DateTime pEnd)
-        {
-            return Query("SELECT (SELECT COUNT(*) FROM SdReservations R (NOLOCK) WHERE R.IsActive=@Yes AND R.DateArrival>=@StartDate AND R.DateArrival<@EndDate) AS Arrivals," +
-                "(SELECT COUNT(*) FROM SdReservations R (NOLOCK) WHERE R.IsActive=@Yes AND R.DateDepart>=@StartDate AND R.DateDepart<@EndDate) AS Departures," +
-                "(SELECT COUNT(*) FROM SdReservations R (NOLOCK) WHERE R.ReservationStatusID=@InHouse) AS InHouse," +
-                "(SELECT SUM(T.Amount) FROM SdTransactions T (NOLOCK) WHERE T.Cancel_TransactionID IS NULL AND T.PaymentTypeID IS NULL AND T.ExpenseTypeID IS NULL" +
-                " AND T.DateEffective>=@StartDate AND T.DateEffective<@EndDate) AS Revenue",
-                "@Yes", true, "@InHouse", (int)ReservationStatusConsts.InHouse, "@StartDate", pStart, "@EndDate", pEnd);
-        }
-    }
-
-    /// <summary>The arrivals, departures and revenue of the month of the chosen day.</summary>
-    public class SuhMonthEndAnalysis : RecordsForm
-    {
-        public delegate void OpenSuhAllReservationsFunc();
-        public static event OpenSuhAllReservationsFunc callerOpenSuhAllReservationsFunc;
-
-        public SuhMonthEndAnalysis() : base("Month End Analysis", "", true)
-        {
-            EndDateTimePicker.Visible = false;
-            AddButton("All Reservations", delegate { if (callerOpenSuhAllReservationsFunc != null) callerOpenSuhAllReservationsFunc(); });
-        }
-
-        protected override DataTable GetRecords()
-        {
-            DateTime lMonth = new DateTime(StartDate.Year, StartDate.Month, 1);
-            return SuhDayEndAnalysis.Analysis(lMonth, lMonth.AddMonths(1));
         }
     }
 }

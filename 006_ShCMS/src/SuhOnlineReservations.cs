@@ -33,15 +33,10 @@ namespace ShCMS
                 lResIDs.Add(SdlDB.SQLGetId(lRow.Cells["Folio"].Value));
             if (lResIDs.Count == 0)
                 return;
-            try
+            RunAndReload(delegate
             {
                 SdlDB.DBServer.SetWebChecked2(SdlCache.ActiveUserID, lResIDs);
-                LoadRecords();
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show(this, ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
-            }
+            });
         }
     }
 }

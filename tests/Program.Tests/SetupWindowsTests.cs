@@ -5,6 +5,8 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.Text;
 using System.Windows.Forms;
 using JalvaVel;
 using JalvaVel.LordaliaWCF;
@@ -34,6 +36,33 @@ namespace Program.Tests
 
         [OperationContract]
         bool SetWebChecked2(int pActiveUserID, List<int> pResIDs);
+
+        [OperationContract]
+        int GetnextValueSequence(string pSequenceName);
+
+        [OperationContract]
+        void UpdateDayEndID(int pReconID, bool pIncludeAccomm, DateTime pReconDate, int pCreatedUserID, bool pDoClosingStock);
+
+        [OperationContract]
+        void UpdateMonthEndID(int pMonthEndID, DateTime pMonthEndDate, SdlUser pActiveUser);
+
+        [OperationContract]
+        SdhQuote LoadQuote(int pQuoteID, Enums.ShAppTypes pCurrentApp);
+
+        [OperationContract]
+        int SaveQuote(SdhQuote pQuote, int pActiveUserID);
+
+        [OperationContract]
+        SdlAccount LoadAccount(int pAccountID);
+
+        [OperationContract]
+        bool SaveAccount(ref SdlAccount pAccount, int pActiveUserID);
+
+        [OperationContract]
+        SdlNote LoadNote(int pNoteID);
+
+        [OperationContract]
+        bool SaveNote(SdlNote pNote, int pActiveUserID);
     }
 
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, UseSynchronizationContext = false)]
@@ -72,6 +101,64 @@ namespace Program.Tests
             Calls.Add("SetWebChecked2 " + pActiveUserID + ": " + string.Join(",", pResIDs));
             return true;
         }
+
+        /// <summary>Each sequence's next number is 8.</summary>
+        public int GetnextValueSequence(string pSequenceName)
+        {
+            Calls.Add("GetnextValueSequence " + pSequenceName);
+            return 8;
+        }
+
+        public void UpdateDayEndID(int pReconID, bool pIncludeAccomm, DateTime pReconDate, int pCreatedUserID, bool pDoClosingStock)
+        {
+            Calls.Add("UpdateDayEndID " + pReconID + " " + pIncludeAccomm + " " + pReconDate.ToString("yyyy-MM-dd HH:mm:ss") + " " + pCreatedUserID + " " + pDoClosingStock);
+        }
+
+        public void UpdateMonthEndID(int pMonthEndID, DateTime pMonthEndDate, SdlUser pActiveUser)
+        {
+            Calls.Add("UpdateMonthEndID " + pMonthEndID + " " + pMonthEndDate.ToString("yyyy-MM-dd HH:mm:ss") + " " + pActiveUser.UserID);
+        }
+
+        public SdhQuote SavedQuote;
+        public SdlAccount SavedAccount;
+        public SdlNote SavedNote;
+        public int SavedBy;
+
+        public SdhQuote LoadQuote(int pQuoteID, Enums.ShAppTypes pCurrentApp)
+        {
+            return new SdhQuote { QuoteID = pQuoteID, GroupName = "Smith Wedding", Remarks = "", DateArrival = new DateTime(2026, 3, 1), DateDeparture = new DateTime(2026, 3, 3) };
+        }
+
+        public int SaveQuote(SdhQuote pQuote, int pActiveUserID)
+        {
+            SavedQuote = pQuote;
+            SavedBy = pActiveUserID;
+            return pQuote.QuoteID;
+        }
+
+        public SdlAccount LoadAccount(int pAccountID)
+        {
+            return new SdlAccount { accountID = pAccountID, name = "Acme", telNo = "021 555 0100" };
+        }
+
+        public bool SaveAccount(ref SdlAccount pAccount, int pActiveUserID)
+        {
+            SavedAccount = pAccount;
+            SavedBy = pActiveUserID;
+            return true;
+        }
+
+        public SdlNote LoadNote(int pNoteID)
+        {
+            return new SdlNote { NoteID = pNoteID, Description = "Call the guest", DueDate = new DateTime(2026, 3, 1), ReservationID = 11 };
+        }
+
+        public bool SaveNote(SdlNote pNote, int pActiveUserID)
+        {
+            SavedNote = pNote;
+            SavedBy = pActiveUserID;
+            return true;
+        }
     }
 
     public class SetupWindowsTests : IDisposable
@@ -86,10 +173,14 @@ namespace Program.Tests
             string address = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/SelreDor";
             probe.Stop();
             mHost = new ServiceHost(mServer, new Uri(address));
-            mHost.AddServiceEndpoint(typeof(ISetupWindowsServer), new BasicHttpBinding(), "");
+            // Basic HTTP without keep-alive: under Mono a request on a kept connection after an
+            // operation that returns nothing can wait for its reply until the time-out.
+            CustomBinding binding = new CustomBinding(new TextMessageEncodingBindingElement(MessageVersion.Soap11, Encoding.UTF8),
+                new HttpTransportBindingElement { KeepAliveEnabled = false });
+            mHost.AddServiceEndpoint(typeof(ISetupWindowsServer), binding, "");
             mHost.Open();
 
-            SdlDB.DBServer = new SelreDorClient(new BasicHttpBinding(), new EndpointAddress(address));
+            SdlDB.DBServer = new SelreDorClient(binding, new EndpointAddress(address));
             SdlDB.Active = true;
             SdlDB.CurrentApp = Enums.ShAppTypes.CorporateSkin;
             SdlCache.Users = new List<SdlUser> { new SdlUser { UserID = 3, LoginName = "ann", Firstname = "Ann", Lastname = "Smith", IsActive = true } };
@@ -183,6 +274,95 @@ namespace Program.Tests
             form.Close();
 
             Assert.Equal(new[] { "SetWebChecked2 3: 12" }, mServer.Calls);
+        }
+
+        [Fact]
+        public void DayEndAnalysis_RunsTheDayEndOfTheChosenDayUnderTheNextNumber()
+        {
+            SuAccounting.SuhDayEndAnalysis form = show(new SuAccounting.SuhDayEndAnalysis());
+            form.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<DateTimePicker>().First().Value = new DateTime(2026, 3, 4, 10, 0, 0);
+            find<CheckBox>(form, "IncludeAccommCheckBox").Checked = true;
+            Assert.Empty(messagesOf(() => find<Button>(form, "RunDayEndButton").PerformClick()));
+            form.Close();
+
+            Assert.Equal(new[] { "GetnextValueSequence SdSalesRecon", "UpdateDayEndID 8 True 2026-03-04 23:59:59 3 False" }, mServer.Calls);
+        }
+
+        [Fact]
+        public void MonthEndAnalysis_RunsTheMonthEndOfTheChosenMonthUnderTheNextNumber()
+        {
+            SuAccounting.SuhMonthEndAnalysis form = show(new SuAccounting.SuhMonthEndAnalysis());
+            form.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<DateTimePicker>().First().Value = new DateTime(2026, 2, 10);
+            Assert.Empty(messagesOf(() => find<Button>(form, "RunMonthEndButton").PerformClick()));
+            form.Close();
+
+            Assert.Equal(new[] { "GetnextValueSequence SdlMonthEnds", "UpdateMonthEndID 8 2026-02-28 23:59:59 3" }, mServer.Calls);
+        }
+
+        [Fact]
+        public void Quote_SavesTheChangedGroupDatesAndRemarks()
+        {
+            ShSkins.SuhQuote form = show(new ShSkins.SuhQuote(21));
+            Assert.Equal("Smith Wedding", find<TextBox>(form, "GroupNameTextBox").Text);
+            find<TextBox>(form, "GroupNameTextBox").Text = "Smith-Jones Wedding";
+            find<DateTimePicker>(form, "DepartureDateTimePicker").Value = new DateTime(2026, 3, 4);
+            find<TextBox>(form, "RemarksTextBox").Text = "Late arrival";
+            Assert.Empty(messagesOf(() => find<Button>(form, "SaveButton").PerformClick()));
+            form.Close();
+
+            Assert.Equal(21, mServer.SavedQuote.QuoteID);
+            Assert.Equal("Smith-Jones Wedding", mServer.SavedQuote.GroupName);
+            Assert.Equal(new DateTime(2026, 3, 1), mServer.SavedQuote.DateArrival);
+            Assert.Equal(new DateTime(2026, 3, 4), mServer.SavedQuote.DateDeparture);
+            Assert.Equal("Late arrival", mServer.SavedQuote.Remarks);
+            Assert.Equal(3, mServer.SavedBy);
+        }
+
+        [Fact]
+        public void DebtorDetails_SavesTheChangedAccount()
+        {
+            SuAccounting.SuhDebtorDetails form = show(new SuAccounting.SuhDebtorDetails(5));
+            Assert.Equal("Acme", find<TextBox>(form, "NameTextBox").Text);
+            find<TextBox>(form, "EmailTextBox").Text = "accounts@acme.example";
+            Assert.Empty(messagesOf(() => find<Button>(form, "SaveButton").PerformClick()));
+            form.Close();
+
+            Assert.Equal(5, mServer.SavedAccount.accountID);
+            Assert.Equal("Acme", mServer.SavedAccount.name);
+            Assert.Equal("021 555 0100", mServer.SavedAccount.telNo);
+            Assert.Equal("accounts@acme.example", mServer.SavedAccount.emailAddress);
+            Assert.Equal(3, mServer.SavedBy);
+        }
+
+        [Fact]
+        public void NoteForm_SavesTheChosenNoteAsChanged()
+        {
+            mServer.Records = new DataTable("Notes");
+            mServer.Records.Columns.Add("NoteID", typeof(int));
+            mServer.Records.Columns.Add("DueDate", typeof(DateTime));
+            mServer.Records.Columns.Add("Description", typeof(string));
+            mServer.Records.Columns.Add("Reminded", typeof(bool));
+            mServer.Records.Columns.Add("ReservationID", typeof(int));
+            mServer.Records.Columns.Add("QuoteID", typeof(int));
+            mServer.Records.Columns.Add("AccountID", typeof(int));
+            mServer.Records.Columns.Add("Account", typeof(string));
+            mServer.Records.Rows.Add(4, new DateTime(2026, 2, 1), "Send the invoice", false, DBNull.Value, DBNull.Value, 5, "Acme");
+            mServer.Records.Rows.Add(6, new DateTime(2026, 3, 1), "Call the guest", false, 11, DBNull.Value, DBNull.Value, null);
+            FennolioNoteForm form = show(new FennolioNoteForm());
+            DataGridView grid = find<DataGridView>(form, "RecordsGrid");
+            grid.CurrentCell = grid.Rows[1].Cells["Description"];
+            Assert.Equal("Call the guest", find<TextBox>(form, "DescriptionTextBox").Text);
+            find<TextBox>(form, "DescriptionTextBox").Text = "Call the guest about the flight";
+            find<CheckBox>(form, "RemindedCheckBox").Checked = true;
+            Assert.Empty(messagesOf(() => find<Button>(form, "SaveButton").PerformClick()));
+            form.Close();
+
+            Assert.Equal(6, mServer.SavedNote.NoteID);
+            Assert.Equal("Call the guest about the flight", mServer.SavedNote.Description);
+            Assert.True(mServer.SavedNote.IsReminded);
+            Assert.Equal(new DateTime(2026, 3, 1), mServer.SavedNote.DueDate);
+            Assert.Equal(11, mServer.SavedNote.ReservationID);
+            Assert.Equal(3, mServer.SavedBy);
         }
     }
 }
