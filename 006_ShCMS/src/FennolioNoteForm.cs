@@ -83,9 +83,9 @@ namespace ShCMS
             if (RecordsGrid.CurrentRow == null)
                 return;
             DataRowView lRow = (DataRowView)RecordsGrid.CurrentRow.DataBoundItem;
-            DueDateTimePicker.Value = (DateTime)lRow["DueDate"];
+            DueDateTimePicker.Value = SdlDB.SQLGetDateTime(lRow["DueDate"]);
             DescriptionTextBox.Text = lRow["Description"].ToString();
-            RemindedCheckBox.Checked = (bool)lRow["Reminded"];
+            RemindedCheckBox.Checked = SdlDB.SQLGetBoolean(lRow["Reminded"]);
         }
 
         private void SaveButton_Click(object sender, EventArgs e)

@@ -99,7 +99,7 @@ namespace ShCMS
 
         private void TableComboBox_SelectedIndexChanged(object sender, EventArgs e)
         {
-            LoadRecords();
+            RunAndReload(delegate { });
         }
 
         private void AddButton_Click(object sender, EventArgs e)
