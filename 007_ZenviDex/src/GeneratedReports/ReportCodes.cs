@@ -1,3 +1,5 @@
+using JalvaVel.LordaliaWCF;
+
 namespace ZenviDex.GeneratedReports
 {
     // Codes of the lookup tables that the Excel reports write into their SQL.
@@ -5,15 +7,15 @@ namespace ZenviDex.GeneratedReports
     /// <summary>SdReservations.ReservationStatusID codes, as the key statistics name them.</summary>
     public enum SdhStatusID
     {
-        Cancelled = 7
+        Cancelled = SBase.enumReservationStatus.CancelledResCode
     }
 
     /// <summary>SdlProductTypes.ProductTypeType codes.</summary>
     public enum SdhProductTypeType
     {
-        Accommodation = 0,
-        NonAccommodation = 1,
-        Conference = 2
+        Accommodation = Enums.ProductTypeTypes.IsAccommodation,
+        NonAccommodation = Enums.ProductTypeTypes.NonAccommodation,
+        Conference = Enums.ProductTypeTypes.IsConference
     }
 
     /// <summary>
@@ -22,21 +24,21 @@ namespace ZenviDex.GeneratedReports
     /// </summary>
     public enum SdhReservationTypeCode
     {
-        SPContractRes = 1
+        SPContractRes = Enums.ReservationTypes.Complimentary
     }
 }
 
 namespace ZenviDex
 {
-    /// <summary>SdReservations.ReservationStatusID codes (7 is the cancelled code).</summary>
+    /// <summary>SdReservations.ReservationStatusID codes: the code the server gives a cancelled reservation.</summary>
     public enum eReservationStatus
     {
-        Canceled = 7
+        Canceled = SBase.enumReservationStatus.CancelledResCode
     }
 
     /// <summary>
-    /// SdlExpenseTypes.ExpenseTypeID codes. No file fixes the code of accommodation; 0 matches no
-    /// expense type, so amounts keep their VAT until one is set.
+    /// SdlExpenseTypes.ExpenseTypeID codes. No file gives the code of accommodation (Enums.ExpenseTypeConsts
+    /// has none); 0 matches no expense type, so amounts keep their VAT until one is given.
     /// </summary>
     public enum eExpenseType
     {

@@ -1,0 +1,216 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
+using System.Windows.Forms;
+using JalvaVel;
+using JalvaVel.LordaliaWCF;
+
+namespace ZenviDex
+{
+    /// <summary>An item of an invoice report's columns: its ID and the name it is shown under.</summary>
+    public struct myNameIDItem
+    {
+        public int mID;
+        public string mName;
+    }
+
+    /// <summary>System codes of the lookup tables the invoice reports filter on.</summary>
+    public static class SdiDicEnum
+    {
+        /// <summary>SdlAccountTypes.AccountTypeID of companies and trade agents.</summary>
+        public enum SysAccountType
+        {
+            Company = Enums.AccountTypeConsts.Company,
+            TradeAgent = Enums.AccountTypeConsts.TravelAgent
+        }
+    }
+
+    /// <summary>
+    /// The invoice report window: the period, which invoice date it goes by, the columns (products
+    /// or product types) and, for the departmental report, whose invoices; Run writes the report
+    /// into a sheet and shows it. Reports without a builder in this form do nothing when run.
+    /// </summary>
+    public partial class SuhInvoices : FormTemplate
+    {
+        public enum ReportName
+        {
+            ActiveInvoicesDetailed, AgedAnalInvoices, CancelledInvoicesDetailed, ConferenceInvoices, CreditNotes, DailyActiveInvoicesProd, DailyActiveInvoicesProdType, DetailedActiveAccountInvoices, DetailedActiveCompanyInvoices, DetailedCancelledAccountInvoices, DetailedCancelledCompanyInvoices, DetailedSumInvoicesActive, DetailedSumInvoicesCanc, InvDepartmental, InvoiceByGLCode, Invoices, ReservationInvoices, TaxReturn
+        }
+
+        private ReportName mReportName;
+        private ShMSOffice.ClosedXML mExcelView;
+        private int mRow = 1;
+        private int mCol = 1;
+        private DateTime mStartDate;
+        private DateTime mEndDate;
+
+        public SuhInvoices(ReportName pReportName)
+        {
+            InitializeComponent();
+            mReportName = pReportName;
+            Text = pReportName.ToString();
+        }
+
+        private void CloseButton_Click(object sender, EventArgs e)
+        {
+            Close();
+        }
+
+        private void RunButton_Click(object sender, EventArgs e)
+        {
+            Cursor c = Cursor.Current;
+            Cursor.Current = Cursors.WaitCursor;
+            try
+            {
+                if (RunReport())
+                    mExcelView.showExcel();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            Cursor.Current = c;
+        }
+
+        /// <summary>
+        /// Writes the report for the chosen period into a new sheet. False when this form has no
+        /// builder for the report.
+        /// </summary>
+        public bool RunReport()
+        {
+            mStartDate = StartDateTimePicker.Value.Date;
+            mEndDate = EndDateTimePicker.Value.Date;
+            mExcelView = new ShMSOffice.ClosedXML(Text);
+            mRow = mCol = 1;
+            mExcelView.setRowFontBold(mRow);
+            mExcelView.setCellValue(mRow++, 1, Text + " from " + mStartDate.ToString("dd/MM/yyyy") + " to " + mEndDate.ToString("dd/MM/yyyy"));
+            mRow++;
+
+            switch (mReportName)
+            {
+                case ReportName.Invoices:
+                    getInvoices("", "");
+                    break;
+                case ReportName.InvDepartmental:
+                    if (GuestsRadioButton.Checked)
+                        getInvDepartmentalGuests();
+                    else if (AccountsRadioButton.Checked)
+                        getInvDepartmentalAccounts();
+                    else if (CompaniesRadioButton.Checked)
+                        getInvDepartmentalCompanies();
+                    else
+                        getInvDepartmentalAll();
+                    break;
+                default:
+                    return false;
+            }
+            return true;
+        }
+
+        /// <summary>The invoices of the period, by the date chosen (as printInvoices selects them).</summary>
+        private string invoiceDateCondition()
+        {
+            if (rdoEffectiveDate.Checked)
+                return " AND SdInvoices.IssueDate >= @StartDate AND SdInvoices.IssueDate <= @EndDate ";
+            if (rdoCancelled.Checked)
+                return " AND ((SdInvoices.ReservationID IS NULL AND SdInvoices.DateCreated >= @StartDate AND SdInvoices.DateCreated <= @EndDate) " +
+                    "OR SdInvoices.ReservationID IN (SELECT ReservationID FROM SdReservations (NOLOCK) WHERE SdReservations.DateArrival >= @StartDate AND SdReservations.DateArrival <= @EndDate)) ";
+            return " AND SdInvoices.DateCreated >= @StartDate AND SdInvoices.DateCreated <= @EndDate ";
+        }
+
+        private List<Structs.DBParam> periodParams(DateTime pStartDate, DateTime pEndDate, bool pIsCancelled)
+        {
+            List<Structs.DBParam> parameters = new List<Structs.DBParam>();
+            parameters.Add(new Structs.DBParam { Name = "@StartDate", DBType = SqlDbType.DateTime, Value = pStartDate.Date });
+            parameters.Add(new Structs.DBParam { Name = "@EndDate", DBType = SqlDbType.DateTime, Value = pEndDate.Date.AddDays(1).AddSeconds(-1) });
+            parameters.Add(new Structs.DBParam { Name = "@IsCancelled", DBType = SqlDbType.Bit, Value = pIsCancelled });
+            return parameters;
+        }
+
+        private const string InvoiceTransactions = " FROM SxInvoiceTransaction (NOLOCK) INNER JOIN SdTransactions (NOLOCK) ON SdTransactions.TransactionID = SxInvoiceTransaction.TransactionID " +
+            "INNER JOIN SdInvoices (NOLOCK) ON SdInvoices.InvoiceID = SxInvoiceTransaction.InvoiceID ";
+
+        /// <summary>
+        /// The products, levies, expense types and payment types on the invoices of the period,
+        /// each array null when there are none.
+        /// </summary>
+        private void getAllDistinctArrays(DateTime pStartDate, DateTime pEndDate, string pWhereStr, string pJoinStr, bool pIsCancelled,
+            out myNameIDItem[] pProducts, out myNameIDItem[] pLevies, out myNameIDItem[] pExpenseTypes, out myNameIDItem[] pPayments)
+        {
+            pProducts = distinctItems("ProductID", SdlCache.GetProductName, pStartDate, pEndDate, pWhereStr, pJoinStr, pIsCancelled);
+            pLevies = distinctItems("LevyID", SdlCache.GetLevyName, pStartDate, pEndDate, pWhereStr, pJoinStr, pIsCancelled);
+            pExpenseTypes = distinctItems("ExpenseTypeID", SdlCache.GetExpenseTypeDescription, pStartDate, pEndDate, pWhereStr, pJoinStr, pIsCancelled);
+            pPayments = distinctItems("PaymentTypeID", SdlCache.GetPaymentTypeDescription, pStartDate, pEndDate, pWhereStr, pJoinStr, pIsCancelled);
+        }
+
+        private myNameIDItem[] distinctItems(string pField, Func<int, string> pName, DateTime pStartDate, DateTime pEndDate, string pWhereStr, string pJoinStr, bool pIsCancelled)
+        {
+            string sql = "SELECT DISTINCT SdTransactions." + pField + InvoiceTransactions + pJoinStr +
+                " WHERE SxInvoiceTransaction.IsCancelled = @IsCancelled AND SdInvoices.IsCancelled = @IsCancelled AND SdTransactions." + pField + " IS NOT NULL" +
+                invoiceDateCondition() + pWhereStr + " ORDER BY SdTransactions." + pField;
+
+            List<myNameIDItem> items = new List<myNameIDItem>();
+            foreach (DataRow row in SdlDB.GetDataSetTable(SdlDB.DBServer.GetDataSet2(sql, periodParams(pStartDate, pEndDate, pIsCancelled))).Rows)
+            {
+                int id = SdlDB.SQLGetId(row[0]);
+                items.Add(new myNameIDItem { mID = id, mName = pName(id) });
+            }
+            return items.Count > 0 ? items.ToArray() : null;
+        }
+
+        /// <summary>The product types of the given products, each once, in the order first met.</summary>
+        private myNameIDItem[] getDistinctProdTypesArray(myNameIDItem[] pProducts)
+        {
+            List<myNameIDItem> types = new List<myNameIDItem>();
+            foreach (myNameIDItem product in pProducts)
+            {
+                int typeID = SdlCache.GetProductTypeID(product.mID);
+                if (!types.Exists(t => t.mID == typeID))
+                    types.Add(new myNameIDItem { mID = typeID, mName = SdlCache.GetProductTypeNameFromProductTypeID(typeID) });
+            }
+            return types.ToArray();
+        }
+
+        /// <summary>
+        /// The invoiced amounts of the period per department (product type, or levies, expenses
+        /// and payments), with the tax in them.
+        /// </summary>
+        private void InvoiceDepartmentalTax(DateTime pStartDate, DateTime pEndDate, string pWhereStr, string pJoinStr, bool pIsCancelled)
+        {
+            string department = "CASE WHEN SdTransactions.ProductID IS NOT NULL THEN (SELECT PT.Name FROM SdlProductTypes PT (NOLOCK) WHERE PT.ProductTypeID = " +
+                "(SELECT P.ProductTypeID FROM SdlProducts P (NOLOCK) WHERE P.ProductID = SdTransactions.ProductID)) WHEN SdTransactions.LevyID IS NOT NULL THEN 'Levies' " +
+                "WHEN SdTransactions.ExpenseTypeID IS NOT NULL THEN 'Expenses' ELSE 'Payments' END";
+            string sql = "SELECT " + department + ",SUM(SxInvoiceTransaction.Amount),SUM(SdTransactions.Tax1)" + InvoiceTransactions + pJoinStr +
+                " WHERE SxInvoiceTransaction.IsCancelled = @IsCancelled AND SdInvoices.IsCancelled = @IsCancelled" + invoiceDateCondition() + pWhereStr +
+                " GROUP BY " + department + " ORDER BY 1";
+
+            mCol = 1;
+            mExcelView.setRowFontBold(mRow);
+            foreach (string title in new string[] { "Department", "Amount", "Tax", "Amount excl. Tax" })
+                mExcelView.setCellValue(mRow, mCol++, title);
+            mRow++;
+
+            decimal total = 0, tax = 0;
+            foreach (DataRow row in SdlDB.GetDataSetTable(SdlDB.DBServer.GetDataSet2(sql, periodParams(pStartDate, pEndDate, pIsCancelled))).Rows)
+            {
+                decimal amount = SdlDB.SQLGetDecimal(row[1]);
+                decimal rowTax = SdlDB.SQLGetDecimal(row[2]);
+                mCol = 1;
+                mExcelView.setCellValue(mRow, mCol++, SdlDB.SQLGetString(row[0]));
+                mExcelView.setCellValue(mRow, mCol++, amount);
+                mExcelView.setCellValue(mRow, mCol++, rowTax);
+                mExcelView.setCellValue(mRow++, mCol++, amount - rowTax);
+                total += amount;
+                tax += rowTax;
+            }
+
+            mExcelView.setRowFontBold(mRow);
+            mExcelView.setCellValue(mRow, 1, "Total");
+            mExcelView.setCellValue(mRow, 2, total);
+            mExcelView.setCellValue(mRow, 3, tax);
+            mExcelView.setCellValue(mRow++, 4, total - tax);
+            mCol = 1;
+        }
+    }
+}
