@@ -46,7 +46,7 @@ namespace ShCMS
 
         protected override DataTable GetRecords()
         {
-            return Query("SELECT " + ReservationColumns + ",R.ReservationStatusID AS Status FROM SdReservations R (NOLOCK) WHERE R.IsActive=@Yes ORDER BY R.DateArrival DESC", "@Yes", true);
+            return Query("SELECT " + ReservationColumns + ",R.ReservationStatusID AS Status FROM SdReservations R (NOLOCK) WHERE R.IsActive=@Yes AND R.VenueID=@VenueID ORDER BY R.DateArrival DESC", "@Yes", true);
         }
 
         protected override void OpenRecord(int pID)
@@ -69,7 +69,7 @@ namespace ShCMS
 
         protected override DataTable GetRecords()
         {
-            return Query("SELECT " + ReservationColumns + "," + ReservationTotal + " AS Total FROM SdReservations R (NOLOCK) WHERE R.IsActive=@Yes AND " + mWhere + " ORDER BY R.DateDepart DESC",
+            return Query("SELECT " + ReservationColumns + "," + ReservationTotal + " AS Total FROM SdReservations R (NOLOCK) WHERE R.IsActive=@Yes AND R.VenueID=@VenueID AND " + mWhere + " ORDER BY R.DateDepart DESC",
                 mParams);
         }
     }

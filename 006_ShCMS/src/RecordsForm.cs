@@ -121,10 +121,14 @@ namespace ShCMS
                 OpenRecord(lID);
         }
 
-        /// <summary>Runs a query on the server; pNamesAndValues pairs each @name with its value.</summary>
+        /// <summary>
+        /// Runs a query on the server; pNamesAndValues pairs each @name with its value. @VenueID
+        /// holds the active venue (SdlCache.ActiveVenueID), which the lists filter on.
+        /// </summary>
         public static DataTable Query(string pSql, params object[] pNamesAndValues)
         {
             List<Structs.DBParam> lParams = new List<Structs.DBParam>();
+            lParams.Add(new Structs.DBParam { Name = "@VenueID", DBType = SqlDbType.Int, Value = SdlCache.ActiveVenueID });
             for (int i = 0; i + 1 < pNamesAndValues.Length; i += 2)
             {
                 Structs.DBParam lParam = new Structs.DBParam();

@@ -74,8 +74,8 @@ namespace ShSkins
             if (lText.Length == 0)
                 return null;
             int lFolio;
-            return Query("SELECT " + ReservationColumns + " FROM SdReservations R (NOLOCK) WHERE R.ReservationID=@ID OR R.GroupName LIKE @Text OR " +
-                GuestName("R.ContactID") + " LIKE @Text ORDER BY R.DateArrival DESC", "@ID", int.TryParse(lText, out lFolio) ? lFolio : -1, "@Text", "%" + lText + "%");
+            return Query("SELECT " + ReservationColumns + " FROM SdReservations R (NOLOCK) WHERE R.VenueID=@VenueID AND (R.ReservationID=@ID OR R.GroupName LIKE @Text OR " +
+                GuestName("R.ContactID") + " LIKE @Text) ORDER BY R.DateArrival DESC", "@ID", int.TryParse(lText, out lFolio) ? lFolio : -1, "@Text", "%" + lText + "%");
         }
 
         protected override void OpenRecord(int pID)

@@ -30,7 +30,7 @@ namespace SuAccounting
         public static DataTable DebtorBalances(int pAccountID)
         {
             return Query("SELECT X.Folio," + AccountName("X.AccountID") + " AS Account,X.Balance FROM (SELECT T.ReservationID AS Folio,T.AccountID,SUM(T.Amount) AS Balance" +
-                " FROM SdTransactions T (NOLOCK) WHERE T.AccountID IS NOT NULL AND T.ReservationID IS NOT NULL AND T.Cancel_TransactionID IS NULL" +
+                " FROM SdTransactions T (NOLOCK) WHERE T.VenueID=@VenueID AND T.AccountID IS NOT NULL AND T.ReservationID IS NOT NULL AND T.Cancel_TransactionID IS NULL" +
                 (pAccountID > 0 ? " AND T.AccountID=@AccountID" : "") + " GROUP BY T.ReservationID,T.AccountID HAVING SUM(T.Amount)<>0) X ORDER BY Account,X.Folio", "@AccountID", pAccountID);
         }
     }
@@ -74,7 +74,7 @@ namespace SuAccounting
         {
             const string lUninvoiced = "FROM SdTransactions T (NOLOCK) WHERE T.ReservationID=R.ReservationID AND T.Cancel_TransactionID IS NULL AND NOT EXISTS" +
                 " (SELECT SX.TransactionID FROM SxInvoiceTransaction SX WHERE SX.IsCancelled=@No AND SX.TransactionID=T.TransactionID)";
-            return Query("SELECT " + ReservationColumns + ",(SELECT SUM(T.Amount) " + lUninvoiced + ") AS Uninvoiced FROM SdReservations R (NOLOCK) WHERE R.ReservationStatusID=@Status AND EXISTS (SELECT T.TransactionID " +
+            return Query("SELECT " + ReservationColumns + ",(SELECT SUM(T.Amount) " + lUninvoiced + ") AS Uninvoiced FROM SdReservations R (NOLOCK) WHERE R.VenueID=@VenueID AND R.ReservationStatusID=@Status AND EXISTS (SELECT T.TransactionID " +
                 lUninvoiced + " AND T.ExpenseTypeID IS NULL AND T.PaymentTypeID IS NULL) ORDER BY R.DateDepart", "@No", false, "@Status", (int)ReservationStatusConsts.CheckedOut);
         }
 
@@ -98,7 +98,7 @@ namespace SuAccounting
 
         protected override DataTable GetRecords()
         {
-            return Query("SELECT " + ReservationColumns + "," + ReservationTotal + " AS Total FROM SdReservations R (NOLOCK) WHERE R.Other_AccountID IS NOT NULL AND R.IsActive=@Yes" +
+            return Query("SELECT " + ReservationColumns + "," + ReservationTotal + " AS Total FROM SdReservations R (NOLOCK) WHERE R.Other_AccountID IS NOT NULL AND R.IsActive=@Yes AND R.VenueID=@VenueID" +
                 " AND R.DateDepart>=@StartDate AND R.DateDepart<@EndDate ORDER BY R.DateDepart", "@Yes", true, "@StartDate", StartDate, "@EndDate", EndDate);
         }
 
@@ -123,7 +123,7 @@ namespace SuAccounting
         protected override DataTable GetRecords()
         {
             return Query("SELECT T.ReservationID AS Folio,T.DateEffective," + AccountName("T.AccountID") + " AS Account,T.Comments,T.Amount FROM SdTransactions T (NOLOCK)" +
-                " WHERE T.AccountID IS NOT NULL AND T.Cancel_TransactionID IS NULL AND T.DateEffective>=@StartDate AND T.DateEffective<@EndDate ORDER BY T.DateEffective",
+                " WHERE T.VenueID=@VenueID AND T.AccountID IS NOT NULL AND T.Cancel_TransactionID IS NULL AND T.DateEffective>=@StartDate AND T.DateEffective<@EndDate ORDER BY T.DateEffective",
                 "@StartDate", StartDate, "@EndDate", EndDate);
         }
 

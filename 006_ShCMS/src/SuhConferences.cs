@@ -69,7 +69,7 @@ namespace ShCMS
                 return;
 
             DataTable lBookings = RecordsForm.Query("SELECT R.ReservationID,R.ProductID,R.DateArrival,R.DateDepart,R.GroupName FROM SdReservations R (NOLOCK)" +
-                " WHERE R.IsConference=@Yes AND R.IsActive=@Yes AND R.DateArrival<@EndDate AND R.DateDepart>=@StartDate ORDER BY R.DateArrival",
+                " WHERE R.IsConference=@Yes AND R.IsActive=@Yes AND R.VenueID=@VenueID AND R.DateArrival<@EndDate AND R.DateDepart>=@StartDate ORDER BY R.DateArrival",
                 "@Yes", true, "@StartDate", lStart, "@EndDate", lStart.AddDays(Days));
             if (lBookings == null)
                 return;

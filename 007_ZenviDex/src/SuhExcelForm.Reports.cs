@@ -281,13 +281,14 @@ namespace ZenviDex
         #region Deposits
         // A deposit is a payment on a reservation; DateCreated is when it was received and
         // DateEffective when it is applied.
-        private const string DepositWhere = " WHERE SdTransactions.PaymentTypeID IS NOT NULL AND SdTransactions.ReservationID IS NOT NULL AND SdTransactions.Cancel_TransactionID IS NULL";
+        private const string DepositWhere = " WHERE SdTransactions.PaymentTypeID IS NOT NULL AND SdTransactions.ReservationID IS NOT NULL AND SdTransactions.Cancel_TransactionID IS NULL AND SdTransactions.VenueID=@VenueID";
 
         private List<DBParam> depositParams(DateTime pStartDate, DateTime pEndDate)
         {
             List<DBParam> pParams = new List<DBParam>();
             pParams.Add(new DBParam() { Name = "@StartDate", DBType = SqlDbType.DateTime, Value = pStartDate.Date });
             pParams.Add(new DBParam() { Name = "@EndDate", DBType = SqlDbType.DateTime, Value = pEndDate.Date.AddDays(1).AddSeconds(-1) });
+            pParams.Add(new DBParam() { Name = "@VenueID", DBType = SqlDbType.Int, Value = SdlCache.ActiveVenueID });
             return pParams;
         }
 
@@ -389,12 +390,13 @@ namespace ZenviDex
             string paid = "ISNULL((SELECT SUM(T.Amount) FROM SdTransactions T (NOLOCK) WHERE T.ReservationID=R.ReservationID AND T.PaymentTypeID IS NOT NULL AND T.Cancel_TransactionID IS NULL),0)";
             string sql = "SELECT R.ReservationID,(SELECT ISNULL(C.FirstName,'') + ' ' + ISNULL(C.LastName,'') FROM " + SdlCache.GetSharedTableName("SdContacts") +
                 " C (NOLOCK) WHERE C.ContactID=R.ContactID),R.DateArrival,R.DepositDate,R.DepositAmount," + paid + " FROM SdReservations R (NOLOCK) " +
-                "WHERE R.IsActive=@Yes AND R.DepositAmount > 0 AND R.DepositDate >= @StartDate AND R.DepositDate <= @EndDate AND ABS(" + paid + ") < R.DepositAmount ORDER BY R.DepositDate";
+                "WHERE R.IsActive=@Yes AND R.VenueID=@VenueID AND R.DepositAmount > 0 AND R.DepositDate >= @StartDate AND R.DepositDate <= @EndDate AND ABS(" + paid + ") < R.DepositAmount ORDER BY R.DepositDate";
 
             List<DBParam> pParams = new List<DBParam>();
             pParams.Add(new DBParam() { Name = "@StartDate", DBType = SqlDbType.DateTime, Value = pStartDate });
             pParams.Add(new DBParam() { Name = "@EndDate", DBType = SqlDbType.DateTime, Value = pEndDate == DateTime.MaxValue ? System.Data.SqlTypes.SqlDateTime.MaxValue.Value : pEndDate });
             pParams.Add(new DBParam() { Name = "@Yes", DBType = SqlDbType.Bit, Value = true });
+            pParams.Add(new DBParam() { Name = "@VenueID", DBType = SqlDbType.Int, Value = SdlCache.ActiveVenueID });
 
             foreach (DataRow row in SdlDB.GetDataSetTable(SdlDB.DBServer.GetDataSet2(sql, pParams)).Rows)
             {

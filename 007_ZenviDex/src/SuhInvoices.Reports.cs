@@ -125,6 +125,7 @@ namespace ZenviDex
             parameters.Add(new Structs.DBParam { Name = "@StartDate", DBType = SqlDbType.DateTime, Value = pStartDate.Date });
             parameters.Add(new Structs.DBParam { Name = "@EndDate", DBType = SqlDbType.DateTime, Value = pEndDate.Date.AddDays(1).AddSeconds(-1) });
             parameters.Add(new Structs.DBParam { Name = "@IsCancelled", DBType = SqlDbType.Bit, Value = pIsCancelled });
+            parameters.Add(new Structs.DBParam { Name = "@VenueID", DBType = SqlDbType.Int, Value = SdlCache.ActiveVenueID });
             return parameters;
         }
 
@@ -147,7 +148,7 @@ namespace ZenviDex
         private myNameIDItem[] distinctItems(string pField, Func<int, string> pName, DateTime pStartDate, DateTime pEndDate, string pWhereStr, string pJoinStr, bool pIsCancelled)
         {
             string sql = "SELECT DISTINCT SdTransactions." + pField + InvoiceTransactions + pJoinStr +
-                " WHERE SxInvoiceTransaction.IsCancelled = @IsCancelled AND SdInvoices.IsCancelled = @IsCancelled AND SdTransactions." + pField + " IS NOT NULL" +
+                " WHERE SxInvoiceTransaction.IsCancelled = @IsCancelled AND SdInvoices.IsCancelled = @IsCancelled AND SdTransactions.VenueID=@VenueID AND SdTransactions." + pField + " IS NOT NULL" +
                 invoiceDateCondition() + pWhereStr + " ORDER BY SdTransactions." + pField;
 
             List<myNameIDItem> items = new List<myNameIDItem>();
@@ -182,7 +183,7 @@ namespace ZenviDex
                 "(SELECT P.ProductTypeID FROM SdlProducts P (NOLOCK) WHERE P.ProductID = SdTransactions.ProductID)) WHEN SdTransactions.LevyID IS NOT NULL THEN 'Levies' " +
                 "WHEN SdTransactions.ExpenseTypeID IS NOT NULL THEN 'Expenses' ELSE 'Payments' END";
             string sql = "SELECT " + department + ",SUM(SxInvoiceTransaction.Amount),SUM(SdTransactions.Tax1)" + InvoiceTransactions + pJoinStr +
-                " WHERE SxInvoiceTransaction.IsCancelled = @IsCancelled AND SdInvoices.IsCancelled = @IsCancelled" + invoiceDateCondition() + pWhereStr +
+                " WHERE SxInvoiceTransaction.IsCancelled = @IsCancelled AND SdInvoices.IsCancelled = @IsCancelled AND SdTransactions.VenueID=@VenueID" + invoiceDateCondition() + pWhereStr +
                 " GROUP BY " + department + " ORDER BY 1";
 
             mCol = 1;

@@ -15,7 +15,7 @@ namespace ZenviDex
             protected override string GetSql()
             {
                 return "SELECT G.GLAccount,G.GLAccountDescription," + ProductName("G.ProductID") + " AS Product,G.PaymentTypeID,G.ExpenseTypeID,G.LevyID," +
-                    "(SELECT SUM(T.Amount) FROM SdTransactions T (NOLOCK) WHERE T.Cancel_TransactionID IS NULL AND T.DateEffective >= @StartDate AND T.DateEffective <= @EndDate " +
+                    "(SELECT SUM(T.Amount) FROM SdTransactions T (NOLOCK) WHERE T.VenueID=@VenueID AND T.Cancel_TransactionID IS NULL AND T.DateEffective >= @StartDate AND T.DateEffective <= @EndDate " +
                     "AND (T.ProductID=G.ProductID OR T.PaymentTypeID=G.PaymentTypeID OR T.ExpenseTypeID=G.ExpenseTypeID OR T.LevyID=G.LevyID)) AS Amount " +
                     "FROM SdlGLCodes G (NOLOCK) ORDER BY G.GLAccount";
             }

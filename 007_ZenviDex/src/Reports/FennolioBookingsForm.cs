@@ -16,7 +16,7 @@ namespace ZenviDex
         protected override string GetSql()
         {
             return "SELECT " + ReservationColumns + "," + ReservationTotal + " AS Total FROM SdReservations R (NOLOCK) " +
-                "WHERE R.IsActive=@Yes AND R.DateArrival >= @StartDate AND R.DateArrival <= @EndDate ORDER BY R.DateArrival";
+                "WHERE R.VenueID=@VenueID AND R.IsActive=@Yes AND R.DateArrival >= @StartDate AND R.DateArrival <= @EndDate ORDER BY R.DateArrival";
         }
     }
 }

@@ -25,9 +25,9 @@ namespace ZenviDex
 
             if (mReportType == Enums.ReportType.GroupForecast)
                 return "SELECT R.GroupName,MIN(R.DateArrival) AS Arrival,MAX(R.DateDepart) AS Departure,COUNT(*) AS Rooms,SUM(R.Adults+R.Child1+R.Child2+R.Child3) AS Pax," +
-                    "SUM(" + ReservationTotal + ") AS Balance FROM SdReservations R (NOLOCK) WHERE " + where + " AND ISNULL(R.GroupName,'') <> '' GROUP BY R.GroupName ORDER BY Arrival";
+                    "SUM(" + ReservationTotal + ") AS Balance FROM SdReservations R (NOLOCK) WHERE R.VenueID=@VenueID AND " + where + " AND ISNULL(R.GroupName,'') <> '' GROUP BY R.GroupName ORDER BY Arrival";
 
-            return "SELECT " + ReservationColumns + "," + ReservationTotal + " AS Balance FROM SdReservations R (NOLOCK) WHERE " + where +
+            return "SELECT " + ReservationColumns + "," + ReservationTotal + " AS Balance FROM SdReservations R (NOLOCK) WHERE R.VenueID=@VenueID AND " + where +
                 " AND " + ReservationTotal + " <> 0 ORDER BY R.DateArrival";
         }
     }

@@ -18,7 +18,7 @@ namespace ZenviDex
         protected override string GetSql()
         {
             string nationality = "(SELECT C.CountryID FROM " + Contacts + " C (NOLOCK) WHERE C.ContactID=R.ContactID)";
-            string from = " FROM SdReservations R (NOLOCK) WHERE R.IsActive=@Yes AND R.DateArrival >= @StartDate AND R.DateArrival <= @EndDate";
+            string from = " FROM SdReservations R (NOLOCK) WHERE R.VenueID=@VenueID AND R.IsActive=@Yes AND R.DateArrival >= @StartDate AND R.DateArrival <= @EndDate";
 
             switch (mReportType)
             {

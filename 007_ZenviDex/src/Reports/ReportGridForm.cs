@@ -13,7 +13,7 @@ namespace ZenviDex
     /// The plain window that the report windows of the report centre share: a date range, a Show
     /// button and a grid holding the records of the report, read through SdlDB.DBServer. Each
     /// report gives its query in GetSql; @StartDate and @EndDate hold the chosen range (the end day
-    /// included) and @Yes/@No the two bit values. Export writes the records to a sheet in the
+    /// included), @Yes/@No the two bit values and @VenueID the active venue, which the reports filter on. Export writes the records to a sheet in the
     /// format chosen in the report centre (FennolioExcelApplication1.mReportFormatType).
     /// </summary>
     public class ReportGridForm : FormTemplate
@@ -156,6 +156,7 @@ namespace ZenviDex
             AddParam("@EndDate", SqlDbType.DateTime, EndDateTimePicker.Value.Date.AddDays(1).AddSeconds(-1));
             AddParam("@Yes", SqlDbType.Bit, true);
             AddParam("@No", SqlDbType.Bit, false);
+            AddParam("@VenueID", SqlDbType.Int, SdlCache.ActiveVenueID);
             string sql = GetSql();
 
             DataTable table = SdlDB.GetDataSetTable(SdlDB.DBServer.GetDataSet2(sql, mParams));

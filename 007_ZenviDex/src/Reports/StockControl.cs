@@ -66,13 +66,13 @@ namespace ZenviDex
                         (mIncludeEmpty ? "" : " AND X.BalanceAvail <> 0") + product + " ORDER BY StorageArea,Product";
                 case reportType.VoidTransactions:
                     return "SELECT X.DateEffective,X.PosTabID," + ProductName("X.ProductID") + " AS Product,X.Quantity,X.Amount," + UserName("X.UserID") + " AS UserName " +
-                        "FROM SdTransactions X (NOLOCK) WHERE X.PosTabID IS NOT NULL AND X.Cancel_TransactionID IS NOT NULL AND X.DateEffective >= @StartDate AND X.DateEffective <= @EndDate" +
+                        "FROM SdTransactions X (NOLOCK) WHERE X.VenueID=@VenueID AND X.PosTabID IS NOT NULL AND X.Cancel_TransactionID IS NOT NULL AND X.DateEffective >= @StartDate AND X.DateEffective <= @EndDate" +
                         product + " ORDER BY X.DateEffective";
                 default:
                     // Sales of stock controlled products: quantity, income, cost and gross profit.
                     return "SELECT " + StorageArea + "," + ProductName("X.ProductID") + " AS Product,SUM(X.Quantity) AS Quantity,SUM(X.Amount) AS Income," +
                         "SUM(X.CostPrice) AS Cost,SUM(X.Amount) - SUM(X.CostPrice) AS GrossProfit FROM SdTransactions X (NOLOCK) " +
-                        "WHERE X.StorageAreaID IS NOT NULL AND X.ProductID IS NOT NULL AND X.Cancel_TransactionID IS NULL AND X.DateEffective >= @StartDate AND X.DateEffective <= @EndDate" +
+                        "WHERE X.VenueID=@VenueID AND X.StorageAreaID IS NOT NULL AND X.ProductID IS NOT NULL AND X.Cancel_TransactionID IS NULL AND X.DateEffective >= @StartDate AND X.DateEffective <= @EndDate" +
                         product + " GROUP BY X.StorageAreaID,X.ProductID ORDER BY " + (mReportType == reportType.BottomMovers ? "Quantity" : "Income DESC");
             }
         }

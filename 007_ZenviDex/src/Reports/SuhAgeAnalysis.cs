@@ -31,7 +31,7 @@ namespace ZenviDex
                 accounts += " AND (SELECT A.AccountTypeID FROM " + Accounts + " A (NOLOCK) WHERE A.AccountID=T.AccountID) IN " +
                     "(SELECT AT.AccountTypeID FROM SdlAccountTypes AT (NOLOCK) WHERE AT.Name LIKE '%' + @AccountType + '%')";
             }
-            string where = " FROM SdTransactions T (NOLOCK) WHERE " + accounts + " AND T.Cancel_TransactionID IS NULL AND T.DateEffective <= @EndDate";
+            string where = " FROM SdTransactions T (NOLOCK) WHERE T.VenueID=@VenueID AND " + accounts + " AND T.Cancel_TransactionID IS NULL AND T.DateEffective <= @EndDate";
 
             if (mCustom)
                 return "SELECT " + AccountName("T.AccountID") + " AS Account,T.ReservationID AS Folio,T.DateEffective,T.Comments,T.Amount" + where + " ORDER BY Account,T.DateEffective";

@@ -21,7 +21,7 @@ namespace ZenviDex
                 GuestName("R.ContactID") + " AS Contact," + AccountName("R.Other_AccountID") + " AS Account,R.Adults AS Delegates," +
                 "(SELECT S.Description FROM SdlReservationStatuses S (NOLOCK) WHERE S.ReservationStatusID=R.ReservationStatusID) AS Status," +
                 UserName("R.UserID") + " AS CoOrdinator," + ReservationTotal + " AS Total";
-            string where = " FROM SdReservations R (NOLOCK) WHERE (R.IsConference=@Yes OR R.IsConfRoom=@Yes) AND R.DateArrival <= @EndDate AND R.DateDepart >= @StartDate";
+            string where = " FROM SdReservations R (NOLOCK) WHERE R.VenueID=@VenueID AND (R.IsConference=@Yes OR R.IsConfRoom=@Yes) AND R.DateArrival <= @EndDate AND R.DateDepart >= @StartDate";
 
             switch (mReportName)
             {

@@ -24,7 +24,7 @@ namespace ZenviDex
                 paid = " AND T.CommissionPaid=@Yes";
 
             return "SELECT " + AccountName("T.AccountID") + " AS Agent,T.ReservationID AS Folio,T.DateEffective,T.Comments,T.Amount,T.CommissionPaid " +
-                "FROM SdTransactions T (NOLOCK) WHERE T.TransactionID IN (SELECT C.Comm_TransactionID FROM SdTransactions C (NOLOCK) WHERE C.Comm_TransactionID IS NOT NULL) " +
+                "FROM SdTransactions T (NOLOCK) WHERE T.VenueID=@VenueID AND T.TransactionID IN (SELECT C.Comm_TransactionID FROM SdTransactions C (NOLOCK) WHERE C.Comm_TransactionID IS NOT NULL) " +
                 "AND T.Cancel_TransactionID IS NULL AND T.DateEffective >= @StartDate AND T.DateEffective <= @EndDate" + paid + " ORDER BY Agent,T.DateEffective";
         }
     }

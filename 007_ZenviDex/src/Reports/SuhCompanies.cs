@@ -46,7 +46,7 @@ namespace ZenviDex
 
         protected override string GetSql()
         {
-            string where = " FROM SdReservations R (NOLOCK) WHERE R.IsActive=@Yes AND R.DateArrival >= @StartDate AND R.DateArrival <= @EndDate";
+            string where = " FROM SdReservations R (NOLOCK) WHERE R.VenueID=@VenueID AND R.IsActive=@Yes AND R.DateArrival >= @StartDate AND R.DateArrival <= @EndDate";
             if (mReportName == ReportName.RevenueListCMS || mReportName == ReportName.RevenueListCMSCustom)
                 where += " AND R.IsConference=@Yes";
 

@@ -12,7 +12,7 @@ namespace ZenviDex
         protected override string GetSql()
         {
             return "SELECT " + ReservationColumns + ",(SELECT C.Comment FROM " + Contacts + " C (NOLOCK) WHERE C.ContactID=R.ContactID) AS Requests " +
-                "FROM SdReservations R (NOLOCK) WHERE R.IsActive=@Yes AND R.IsConference=@No AND R.DateArrival <= @EndDate AND R.DateDepart > @StartDate ORDER BY Room";
+                "FROM SdReservations R (NOLOCK) WHERE R.VenueID=@VenueID AND R.IsActive=@Yes AND R.IsConference=@No AND R.DateArrival <= @EndDate AND R.DateDepart > @StartDate ORDER BY Room";
         }
     }
 }

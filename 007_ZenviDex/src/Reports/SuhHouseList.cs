@@ -21,14 +21,14 @@ namespace ZenviDex
 
         protected override string GetSql()
         {
-            string inHouse = " FROM SdReservations R (NOLOCK) WHERE R.IsActive=@Yes AND R.IsConference=@No AND R.DateArrival <= @EndDate AND R.DateDepart > @StartDate";
+            string inHouse = " FROM SdReservations R (NOLOCK) WHERE R.VenueID=@VenueID AND R.IsActive=@Yes AND R.IsConference=@No AND R.DateArrival <= @EndDate AND R.DateDepart > @StartDate";
 
             switch (mReportName)
             {
                 case ReportName.ArrivalsDepartures:
                 case ReportName.ArrivalsDeparturesCustom:
                     return "SELECT CASE WHEN R.DateArrival >= @StartDate THEN 'Arrival' ELSE 'Departure' END AS Movement," + ReservationColumns +
-                        " FROM SdReservations R (NOLOCK) WHERE R.IsActive=@Yes AND R.IsConference=@No AND ((R.DateArrival >= @StartDate AND R.DateArrival <= @EndDate) " +
+                        " FROM SdReservations R (NOLOCK) WHERE R.VenueID=@VenueID AND R.IsActive=@Yes AND R.IsConference=@No AND ((R.DateArrival >= @StartDate AND R.DateArrival <= @EndDate) " +
                         "OR (R.DateDepart >= @StartDate AND R.DateDepart <= @EndDate)) ORDER BY Movement,Room";
                 case ReportName.GroupArrivalsDepartures:
                     return "SELECT R.GroupName,MIN(R.DateArrival) AS Arrival,MAX(R.DateDepart) AS Departure,COUNT(*) AS Rooms,SUM(R.Adults+R.Child1+R.Child2+R.Child3) AS Pax" +

@@ -17,7 +17,7 @@ namespace ZenviDex
 
         protected override string GetSql()
         {
-            string where = " FROM SdReservations R (NOLOCK) WHERE R.IsActive=@Yes AND R.Agent_AccountID IS NOT NULL AND R.DateArrival >= @StartDate AND R.DateArrival <= @EndDate";
+            string where = " FROM SdReservations R (NOLOCK) WHERE R.VenueID=@VenueID AND R.IsActive=@Yes AND R.Agent_AccountID IS NOT NULL AND R.DateArrival >= @StartDate AND R.DateArrival <= @EndDate";
             if (mReportName == ReportName.IntTourOperator)
             {
                 AddParam("@VenueCountryID", System.Data.SqlDbType.Int, JalvaVel.SdlDB.DBServer.GetActiveVenue().DefaultCountryID);

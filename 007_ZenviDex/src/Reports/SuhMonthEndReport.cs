@@ -12,7 +12,7 @@ namespace ZenviDex
         protected override string GetSql()
         {
             return "SELECT M.MonthEndID,M.MonthEndDate,M.DateCreated," + UserName("M.UserID") + " AS UserName,M.OpenBalance,M.CloseBalance," +
-                "(SELECT SUM(T.Amount) FROM SdTransactions T (NOLOCK) WHERE T.MonthEndID=M.MonthEndID) AS Movement " +
+                "(SELECT SUM(T.Amount) FROM SdTransactions T (NOLOCK) WHERE T.VenueID=@VenueID AND T.MonthEndID=M.MonthEndID) AS Movement " +
                 "FROM SdlMonthEnds M (NOLOCK) WHERE M.MonthEndDate >= @StartDate AND M.MonthEndDate <= @EndDate ORDER BY M.MonthEndDate";
         }
     }

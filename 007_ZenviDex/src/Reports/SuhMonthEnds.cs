@@ -19,7 +19,7 @@ namespace ZenviDex
         protected override string GetSql()
         {
             string from = " FROM SdTransactions T (NOLOCK) INNER JOIN SdlMonthEnds M (NOLOCK) ON M.MonthEndID=T.MonthEndID " +
-                "WHERE M.MonthEndDate >= @StartDate AND M.MonthEndDate <= @EndDate";
+                "WHERE T.VenueID=@VenueID AND M.MonthEndDate >= @StartDate AND M.MonthEndDate <= @EndDate";
 
             switch (mReportName)
             {

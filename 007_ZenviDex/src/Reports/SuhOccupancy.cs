@@ -13,9 +13,9 @@ namespace ZenviDex
         internal static string NightsSql()
         {
             return "WITH Nights AS (SELECT CAST(@StartDate AS DATE) AS Night UNION ALL SELECT DATEADD(day,1,Night) FROM Nights WHERE DATEADD(day,1,Night) <= CAST(@EndDate AS DATE)) " +
-                "SELECT N.Night,(SELECT COUNT(*) FROM SdReservations R (NOLOCK) WHERE R.IsActive=@Yes AND R.IsConference=@No AND R.DateArrival <= N.Night AND R.DateDepart > N.Night) AS Rooms," +
-                "(SELECT SUM(R.Adults+R.Child1+R.Child2+R.Child3) FROM SdReservations R (NOLOCK) WHERE R.IsActive=@Yes AND R.IsConference=@No AND R.DateArrival <= N.Night AND R.DateDepart > N.Night) AS Guests," +
-                "(SELECT COUNT(*) FROM SdRooms (NOLOCK)) AS RoomsAvailable FROM Nights N OPTION (MAXRECURSION 0)";
+                "SELECT N.Night,(SELECT COUNT(*) FROM SdReservations R (NOLOCK) WHERE R.VenueID=@VenueID AND R.IsActive=@Yes AND R.IsConference=@No AND R.DateArrival <= N.Night AND R.DateDepart > N.Night) AS Rooms," +
+                "(SELECT SUM(R.Adults+R.Child1+R.Child2+R.Child3) FROM SdReservations R (NOLOCK) WHERE R.VenueID=@VenueID AND R.IsActive=@Yes AND R.IsConference=@No AND R.DateArrival <= N.Night AND R.DateDepart > N.Night) AS Guests," +
+                "(SELECT COUNT(*) FROM SdRooms (NOLOCK) WHERE SdRooms.VenueID=@VenueID) AS RoomsAvailable FROM Nights N OPTION (MAXRECURSION 0)";
         }
 
         protected override string GetSql()

@@ -14,7 +14,7 @@ namespace ZenviDex
         {
             return "SELECT (SELECT X.Name FROM SdlReservationText3s X (NOLOCK) WHERE X.ReservationText3ID=R.ReservationText3ID) AS ReservationText,COUNT(*) AS Reservations," +
                 "SUM(R.Adults) AS Adults,SUM(R.Child1+R.Child2+R.Child3) AS Children FROM SdReservations R (NOLOCK) " +
-                "WHERE R.IsActive=@Yes AND R.DateArrival <= @EndDate AND R.DateDepart > @StartDate GROUP BY R.ReservationText3ID ORDER BY ReservationText";
+                "WHERE R.VenueID=@VenueID AND R.IsActive=@Yes AND R.DateArrival <= @EndDate AND R.DateDepart > @StartDate GROUP BY R.ReservationText3ID ORDER BY ReservationText";
         }
     }
 }

@@ -21,7 +21,7 @@ namespace ZenviDex
         {
             AddParam("@TypeID", System.Data.SqlDbType.Int, mBudgetTypeID);
             string budget = "(SELECT SUM(B.Amount) FROM SdlBudgets B (NOLOCK) WHERE B.YearVal=YEAR(T.DateEffective) AND B.MonthVal=MONTH(T.DateEffective) AND (@TypeID <= 0 OR B.TypeID=@TypeID))";
-            string from = " FROM SdTransactions T (NOLOCK) WHERE T.Cancel_TransactionID IS NULL AND T.PaymentTypeID IS NULL AND T.DateEffective >= @StartDate AND T.DateEffective <= @EndDate";
+            string from = " FROM SdTransactions T (NOLOCK) WHERE T.VenueID=@VenueID AND T.Cancel_TransactionID IS NULL AND T.PaymentTypeID IS NULL AND T.DateEffective >= @StartDate AND T.DateEffective <= @EndDate";
 
             if (mReportName == ReportName.DailyRevenueVSBudget)
                 return "SELECT CAST(T.DateEffective AS DATE) AS Day,SUM(T.Amount) AS Revenue,MAX(" + budget + ") / DAY(EOMONTH(MAX(T.DateEffective))) AS Budget" +
