@@ -89,49 +89,45 @@ namespace ZenviDex
 
         protected void AddParam(string pName, SqlDbType pType, object pValue)
         {
-            Structs.DBParam param = new Structs.DBParam();
-            param.Name = pName;
-            param.DBType = pType;
-            param.Value = pValue;
-            mParams.Add(param);
+            mParams.Add(new Structs.DBParam { Name = pName, DBType = pType, Value = pValue });
         }
 
-        protected static string Contacts
+        protected internal static string Contacts
         {
             get { return SdlCache.GetSharedTableName("SdContacts"); }
         }
 
-        protected static string Accounts
+        protected internal static string Accounts
         {
             get { return SdlCache.GetSharedTableName("SdAccounts"); }
         }
 
         /// <summary>Guest name of the contact in column pContactID.</summary>
-        protected static string GuestName(string pContactID)
+        protected internal static string GuestName(string pContactID)
         {
             return "(SELECT ISNULL(C.FirstName,'') + ' ' + ISNULL(C.LastName,'') FROM " + Contacts + " C (NOLOCK) WHERE C.ContactID=" + pContactID + ")";
         }
 
         /// <summary>Name of the account in column pAccountID.</summary>
-        protected static string AccountName(string pAccountID)
+        protected internal static string AccountName(string pAccountID)
         {
             return "(SELECT A.Name FROM " + Accounts + " A (NOLOCK) WHERE A.AccountID=" + pAccountID + ")";
         }
 
         /// <summary>Description of the product in column pProductID.</summary>
-        protected static string ProductName(string pProductID)
+        protected internal static string ProductName(string pProductID)
         {
             return "(SELECT P.Description FROM SdlProducts P (NOLOCK) WHERE P.ProductID=" + pProductID + ")";
         }
 
         /// <summary>Name of the user in column pUserID.</summary>
-        protected static string UserName(string pUserID)
+        protected internal static string UserName(string pUserID)
         {
             return "(SELECT ISNULL(U.Firstname,'') + ' ' + ISNULL(U.Lastname,'') FROM SdUsers U (NOLOCK) WHERE U.UserID=" + pUserID + ")";
         }
 
         /// <summary>Folio, room, dates, guest, pax and account of reservation alias R.</summary>
-        protected static string ReservationColumns
+        protected internal static string ReservationColumns
         {
             get
             {
@@ -141,9 +137,33 @@ namespace ZenviDex
         }
 
         /// <summary>Sum of the active transactions of reservation alias R.</summary>
-        protected static string ReservationTotal
+        protected internal static string ReservationTotal
         {
             get { return "(SELECT SUM(T.Amount) FROM SdTransactions T (NOLOCK) WHERE T.ReservationID=R.ReservationID AND T.Cancel_TransactionID IS NULL)"; }
+        }
+
+        /// <summary>Type of the product in column pProductID.</summary>
+        protected internal static string ProductTypeName(string pProductID)
+        {
+            return "(SELECT PT.Name FROM SdlProductTypes PT (NOLOCK) WHERE PT.ProductTypeID=(SELECT P.ProductTypeID FROM SdlProducts P (NOLOCK) WHERE P.ProductID=" + pProductID + "))";
+        }
+
+        /// <summary>The values every report query may use, for the range pStart to pEnd (both days included).</summary>
+        internal static List<Structs.DBParam> RangeParams(DateTime pStart, DateTime pEnd)
+        {
+            List<Structs.DBParam> parameters = new List<Structs.DBParam>();
+            parameters.Add(new Structs.DBParam { Name = "@StartDate", DBType = SqlDbType.DateTime, Value = pStart.Date });
+            parameters.Add(new Structs.DBParam { Name = "@EndDate", DBType = SqlDbType.DateTime, Value = pEnd.Date.AddDays(1).AddSeconds(-1) });
+            parameters.Add(new Structs.DBParam { Name = "@Yes", DBType = SqlDbType.Bit, Value = true });
+            parameters.Add(new Structs.DBParam { Name = "@No", DBType = SqlDbType.Bit, Value = false });
+            parameters.Add(new Structs.DBParam { Name = "@VenueID", DBType = SqlDbType.Int, Value = SdlCache.ActiveVenueID });
+            return parameters;
+        }
+
+        /// <summary>The records of pSql, read through the data service.</summary>
+        internal static DataTable Read(string pSql, List<Structs.DBParam> pParams)
+        {
+            return SdlDB.GetDataSetTable(SdlDB.DBServer.GetDataSet2(pSql, pParams));
         }
 
         /// <summary>
@@ -151,15 +171,8 @@ namespace ZenviDex
         /// </summary>
         public DataTable LoadReport()
         {
-            mParams = new List<Structs.DBParam>();
-            AddParam("@StartDate", SqlDbType.DateTime, StartDateTimePicker.Value.Date);
-            AddParam("@EndDate", SqlDbType.DateTime, EndDateTimePicker.Value.Date.AddDays(1).AddSeconds(-1));
-            AddParam("@Yes", SqlDbType.Bit, true);
-            AddParam("@No", SqlDbType.Bit, false);
-            AddParam("@VenueID", SqlDbType.Int, SdlCache.ActiveVenueID);
-            string sql = GetSql();
-
-            DataTable table = SdlDB.GetDataSetTable(SdlDB.DBServer.GetDataSet2(sql, mParams));
+            mParams = RangeParams(StartDateTimePicker.Value, EndDateTimePicker.Value);
+            DataTable table = Read(GetSql(), mParams);
             ReportDataGridView.DataSource = table;
             return table;
         }

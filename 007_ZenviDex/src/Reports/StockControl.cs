@@ -33,6 +33,7 @@ namespace ZenviDex
         {
             string product = " AND (@Product = '' OR " + ProductName("X.ProductID") + " LIKE '%' + @Product + '%')";
             AddParam("@Product", System.Data.SqlDbType.NVarChar, mProductFilter == null ? "" : mProductFilter);
+            AddParam("@Promotions", System.Data.SqlDbType.Int, (int)JalvaVel.LordaliaWCF.Enums.ExpenseTypeConsts.Promotions);
 
             switch (mReportType)
             {
@@ -40,40 +41,69 @@ namespace ZenviDex
                 case reportType.GoodReceivedPerSup:
                 case reportType.GoodsReceivedPerCat:
                 case reportType.GoodReturned:
-                    return "SELECT H.OrderNumber,H.DateTimeReceived," + AccountName("H.SupplierID") + " AS Supplier," + ProductName("X.ProductID") + " AS Product," +
-                        "X.NumUnitsReceived,X.NumUnitsReturned,X.UnitPrice,X.Discount,X.TaxPerc FROM SdlGoodsReceivedDetail X (NOLOCK) " +
+                    string order = mReportType == reportType.GoodReceivedPerSup ? "Supplier,H.DateTimeReceived" :
+                        mReportType == reportType.GoodsReceivedPerCat ? "Category,Product,H.DateTimeReceived" : "H.DateTimeReceived,H.OrderNumber";
+                    return "SELECT H.OrderNumber,H.DateTimeReceived," + AccountName("H.SupplierID") + " AS Supplier," + ProductTypeName("X.ProductID") + " AS Category," +
+                        ProductName("X.ProductID") + " AS Product,X.NumUnitsReceived,X.NumUnitsReturned,X.UnitPrice,X.Discount,X.TaxPerc FROM SdlGoodsReceivedDetail X (NOLOCK) " +
                         "INNER JOIN SdlGoodsReceivedHeader H (NOLOCK) ON H.OrderNumber=X.OrderNumber WHERE H.DateTimeReceived >= @StartDate AND H.DateTimeReceived <= @EndDate" +
-                        (mReportType == reportType.GoodReturned ? " AND X.NumUnitsReturned > 0" : "") + product + " ORDER BY Supplier,H.DateTimeReceived";
+                        (mReportType == reportType.GoodReturned ? " AND X.NumUnitsReturned > 0" : "") + product + " ORDER BY " + order;
                 case reportType.IssuedStockProducts:
+                    return "SELECT " + ProductName("X.ProductID") + " AS Product,SUM(X.Quantity) AS Quantity,SUM(X.CostPrice) AS CostPrice FROM SdlIssuedStock X (NOLOCK) " +
+                        "WHERE X.DateIssued >= @StartDate AND X.DateIssued <= @EndDate" + product + " GROUP BY X.ProductID ORDER BY Product";
                 case reportType.IssuedStockPerUser:
                 case reportType.IssuedStockByReason:
                 case reportType.IssuedStockByStorageArea:
                     return "SELECT X.DateIssued," + StorageArea + "," + ProductName("X.ProductID") + " AS Product,X.Quantity,X.CostPrice,X.Reason," +
                         UserName("X.UserIDIssued") + " AS IssuedBy," + UserName("X.ReceivingUserID") + " AS ReceivedBy FROM SdlIssuedStock X (NOLOCK) " +
-                        "WHERE X.DateIssued >= @StartDate AND X.DateIssued <= @EndDate" + product + " ORDER BY X.DateIssued";
+                        "WHERE X.DateIssued >= @StartDate AND X.DateIssued <= @EndDate" + product + " ORDER BY " +
+                        (mReportType == reportType.IssuedStockPerUser ? "ReceivedBy" : mReportType == reportType.IssuedStockByReason ? "X.Reason" : "StorageArea") + ",X.DateIssued";
                 case reportType.StockLoss:
                 case reportType.PromotionalLoss:
-                    return "SELECT X.DateCreated," + StorageArea + "," + ProductName("X.ProductID") + " AS Product,X.Quantity,X.TransactionID FROM SdlStockLoss X (NOLOCK) " +
-                        "WHERE X.DateCreated >= @StartDate AND X.DateCreated <= @EndDate" + product + " ORDER BY X.DateCreated";
+                    return "SELECT X.DateCreated," + StorageArea + "," + ProductName("X.ProductID") + " AS Product,X.Quantity,X.Reason,X.TransactionID FROM SdlStockLoss X (NOLOCK) " +
+                        "WHERE X.DateCreated >= @StartDate AND X.DateCreated <= @EndDate" + (mReportType == reportType.PromotionalLoss ? " AND X.TransactionID IN (SELECT T.TransactionID FROM SdTransactions T (NOLOCK) WHERE T.ExpenseTypeID=@Promotions)" : "") +
+                        product + " ORDER BY X.DateCreated";
+                case reportType.StockTransfer:
+                    return "SELECT X.TransferDate,(SELECT S.Name FROM SdlStorageAreas S (NOLOCK) WHERE S.AreaID=X.FromStorageAreaID) AS FromArea," +
+                        "(SELECT S.Name FROM SdlStorageAreas S (NOLOCK) WHERE S.AreaID=X.ToStorageAreaID) AS ToArea," + ProductName("X.ProductID") + " AS Product,X.Units," +
+                        UserName("X.UserID") + " AS UserName FROM SdlStockTransfer X (NOLOCK) WHERE X.TransferDate >= @StartDate AND X.TransferDate <= @EndDate" + product + " ORDER BY X.TransferDate";
+                case reportType.StockVariance:
+                    return "SELECT X.StockTakeDateTime," + StorageArea + "," + ProductName("X.ProductID") + " AS Product,X.BalanceAvailable,X.UnitsRecorded," +
+                        "X.UnitsRecorded - X.BalanceAvailable AS Variance FROM SdlStockTake X (NOLOCK) WHERE X.StockTakeDateTime >= @StartDate AND X.StockTakeDateTime <= @EndDate " +
+                        "AND X.BalanceAvailable <> X.UnitsRecorded" + product + " ORDER BY StorageArea,Product";
                 case reportType.StockOnHand:
                 case reportType.StockAvailable:
                 case reportType.StockListPerStorageArea:
                 case reportType.KeyTermsAvailable:
+                    return "SELECT " + StorageArea + "," + ProductName("X.ProductID") + " AS Product,X.BalanceAvail,X.UnitPrice,X.BalanceAvail * X.UnitPrice AS Value FROM SdlGoodsOnHand X (NOLOCK) WHERE 1=1" +
+                        (mReportType == reportType.StockOnHand ? (mIncludeEmpty ? "" : " AND X.BalanceAvail <> 0") : " AND X.BalanceAvail > 0") + product +
+                        (mReportType == reportType.StockListPerStorageArea ? " ORDER BY StorageArea,Product" : " ORDER BY Product,StorageArea");
                 case reportType.PriceListReport:
-                case reportType.StockVariance:
-                case reportType.StockTransfer:
-                    return "SELECT " + StorageArea + "," + ProductName("X.ProductID") + " AS Product,X.BalanceAvail,X.UnitPrice FROM SdlGoodsOnHand X (NOLOCK) WHERE 1=1" +
-                        (mIncludeEmpty ? "" : " AND X.BalanceAvail <> 0") + product + " ORDER BY StorageArea,Product";
+                case reportType.StockMargins:
+                case reportType.recipeProducts:
+                case reportType.PrepSheet:
+                    return "SELECT " + ProductTypeName("X.ProductID") + " AS Category,X.Description AS Product,X.Price,X.ProfitMargin FROM SdlProducts X (NOLOCK) " +
+                        "WHERE X.VenueID=@VenueID AND X.IsActive=@Yes" + (mReportType == reportType.recipeProducts || mReportType == reportType.PrepSheet ? " AND X.IsRecipe=@Yes" : "") +
+                        (mReportType == reportType.StockMargins ? " AND X.StockItem=@Yes" : "") + product + " ORDER BY " + (mReportType == reportType.StockMargins ? "X.ProfitMargin" : "Category,Product");
                 case reportType.VoidTransactions:
                     return "SELECT X.DateEffective,X.PosTabID," + ProductName("X.ProductID") + " AS Product,X.Quantity,X.Amount," + UserName("X.UserID") + " AS UserName " +
                         "FROM SdTransactions X (NOLOCK) WHERE X.VenueID=@VenueID AND X.PosTabID IS NOT NULL AND X.Cancel_TransactionID IS NOT NULL AND X.DateEffective >= @StartDate AND X.DateEffective <= @EndDate" +
                         product + " ORDER BY X.DateEffective";
+                case reportType.IncomeAnalysis:
+                case reportType.IncomeAnalysisByCat:
+                case reportType.IncomeByType:
+                    // Sales per product type (category).
+                    return "SELECT " + ProductTypeName("X.ProductID") + " AS Category,SUM(X.Quantity) AS Quantity,SUM(X.Amount) AS Income,SUM(X.CostPrice) AS Cost," +
+                        "SUM(X.Amount) - SUM(X.CostPrice) AS GrossProfit FROM SdTransactions X (NOLOCK) WHERE X.VenueID=@VenueID AND X.StorageAreaID IS NOT NULL AND X.ProductID IS NOT NULL " +
+                        "AND X.Cancel_TransactionID IS NULL AND X.DateEffective >= @StartDate AND X.DateEffective <= @EndDate" + product + " GROUP BY " + ProductTypeName("X.ProductID") + " ORDER BY Income DESC";
                 default:
                     // Sales of stock controlled products: quantity, income, cost and gross profit.
-                    return "SELECT " + StorageArea + "," + ProductName("X.ProductID") + " AS Product,SUM(X.Quantity) AS Quantity,SUM(X.Amount) AS Income," +
+                    string top = mReportType == reportType.Top20SellingProds ? "TOP 20 " : "";
+                    string sort = mReportType == reportType.BottomMovers ? "Quantity" : mReportType == reportType.Top20SellingProds ? "Quantity DESC" :
+                        mReportType == reportType.HighestProfitItems || mReportType == reportType.GrossProfit ? "GrossProfit DESC" : "Income DESC";
+                    return "SELECT " + top + StorageArea + "," + ProductName("X.ProductID") + " AS Product,SUM(X.Quantity) AS Quantity,SUM(X.Amount) AS Income," +
                         "SUM(X.CostPrice) AS Cost,SUM(X.Amount) - SUM(X.CostPrice) AS GrossProfit FROM SdTransactions X (NOLOCK) " +
                         "WHERE X.VenueID=@VenueID AND X.StorageAreaID IS NOT NULL AND X.ProductID IS NOT NULL AND X.Cancel_TransactionID IS NULL AND X.DateEffective >= @StartDate AND X.DateEffective <= @EndDate" +
-                        product + " GROUP BY X.StorageAreaID,X.ProductID ORDER BY " + (mReportType == reportType.BottomMovers ? "Quantity" : "Income DESC");
+                        product + " GROUP BY X.StorageAreaID,X.ProductID ORDER BY " + sort;
             }
         }
     }

@@ -31,6 +31,16 @@ namespace ZenviDex
                     return select + where + " AND R.IsActive=@Yes ORDER BY Status,R.DateArrival";
                 case ReportName.CoOrdinator:
                     return select + where + " AND R.IsActive=@Yes ORDER BY CoOrdinator,R.DateArrival";
+                case ReportName.Daily:
+                    return select + where + " AND R.IsActive=@Yes ORDER BY CAST(R.DateArrival AS DATE),Venue";
+                case ReportName.Forecast:
+                    return "SELECT YEAR(R.DateArrival) AS Year,MONTH(R.DateArrival) AS Month,COUNT(*) AS Conferences,SUM(R.Adults) AS Delegates,SUM(" + ReservationTotal + ") AS Total" +
+                        where + " AND R.IsActive=@Yes GROUP BY YEAR(R.DateArrival),MONTH(R.DateArrival) ORDER BY Year,Month";
+                case ReportName.FuncSheet:
+                    // Each function with what is ordered for it.
+                    return "SELECT R.ReservationID AS Folio,R.GroupName,R.DateArrival AS Starts," + ProductName("R.ProductID") + " AS Venue,R.Adults AS Delegates,T.DateEffective," +
+                        ProductName("T.ProductID") + " AS Item,T.Comments,T.Quantity,T.Amount FROM SdReservations R (NOLOCK) INNER JOIN SdTransactions T (NOLOCK) ON T.ReservationID=R.ReservationID " +
+                        where.Substring(where.IndexOf(" WHERE ")) + " AND R.IsActive=@Yes AND T.Cancel_TransactionID IS NULL AND T.ProductID IS NOT NULL ORDER BY R.ReservationID,T.DateEffective";
                 default:
                     return select + where + " AND R.IsActive=@Yes ORDER BY R.DateArrival";
             }

@@ -34,11 +34,17 @@ namespace ZenviDex
                     return "SELECT R.GroupName,MIN(R.DateArrival) AS Arrival,MAX(R.DateDepart) AS Departure,COUNT(*) AS Rooms,SUM(R.Adults+R.Child1+R.Child2+R.Child3) AS Pax" +
                         inHouse + " AND ISNULL(R.GroupName,'') <> '' GROUP BY R.GroupName ORDER BY Arrival";
                 case ReportName.HousekeepingSummarised:
-                case ReportName.HouseListSummarised:
                     return "SELECT " + ProductName("R.ProductID") + " AS Room,COUNT(*) AS Reservations,SUM(R.Adults+R.Child1+R.Child2+R.Child3) AS Pax" + inHouse +
                         " GROUP BY R.ProductID ORDER BY Room";
+                case ReportName.HouseListSummarised:
+                    return "SELECT " + ProductTypeName("R.ProductID") + " AS RoomType,COUNT(*) AS Rooms,SUM(R.Adults) AS Adults,SUM(R.Child1+R.Child2+R.Child3) AS Children" + inHouse +
+                        " GROUP BY " + ProductTypeName("R.ProductID") + " ORDER BY RoomType";
+                case ReportName.HousekeepingDetailed:
+                case ReportName.HousekeepingCustom:
                 case ReportName.HousekeepingDetailedRemarks:
-                    return "SELECT " + ReservationColumns + ",(SELECT C.Comment FROM " + Contacts + " C (NOLOCK) WHERE C.ContactID=R.ContactID) AS Remarks" + inHouse + " ORDER BY Room";
+                    // Each room to service, and whether its guest arrives, departs or stays over in the range.
+                    return "SELECT " + ReservationColumns + ",CASE WHEN R.DateArrival >= @StartDate THEN 'Arrival' WHEN R.DateDepart <= @EndDate THEN 'Departure' ELSE 'Stay Over' END AS Movement" +
+                        (mReportName == ReportName.HousekeepingDetailedRemarks ? ",(SELECT C.Comment FROM " + Contacts + " C (NOLOCK) WHERE C.ContactID=R.ContactID) AS Remarks" : "") + inHouse + " ORDER BY Room";
                 default:
                     return "SELECT " + ReservationColumns + inHouse + " ORDER BY Room";
             }

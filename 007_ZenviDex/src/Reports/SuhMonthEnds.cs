@@ -21,29 +21,46 @@ namespace ZenviDex
             string from = " FROM SdTransactions T (NOLOCK) INNER JOIN SdlMonthEnds M (NOLOCK) ON M.MonthEndID=T.MonthEndID " +
                 "WHERE T.VenueID=@VenueID AND M.MonthEndDate >= @StartDate AND M.MonthEndDate <= @EndDate";
 
+            string line = "CASE WHEN T.PaymentTypeID IS NOT NULL THEN 'Payments' WHEN T.ExpenseTypeID IS NOT NULL THEN 'Expenses' WHEN T.LevyID IS NOT NULL THEN 'Levies' ELSE " +
+                ProductTypeName("T.ProductID") + " END";
+            string group = "CASE WHEN T.PaymentTypeID IS NOT NULL THEN 'Payments' WHEN T.ExpenseTypeID IS NOT NULL THEN 'Expenses' WHEN T.LevyID IS NOT NULL THEN 'Levies' ELSE 'Sales' END";
+            string accountType = "(SELECT AT.Name FROM SdlAccountTypes AT (NOLOCK) WHERE AT.AccountTypeID=(SELECT A.AccountTypeID FROM " + Accounts + " A (NOLOCK) WHERE A.AccountID=T.AccountID))";
+
             switch (mReportName)
             {
                 case Enums.ReportName.MonthEndBalance:
+                    // The balance of each debtor account at the last month end of the range.
+                    return "SELECT " + AccountName("T.AccountID") + " AS Account,SUM(T.Amount) AS Balance FROM SdTransactions T (NOLOCK) INNER JOIN SdlMonthEnds M (NOLOCK) ON M.MonthEndID=T.MonthEndID " +
+                        "WHERE T.VenueID=@VenueID AND T.AccountID IS NOT NULL AND M.MonthEndDate <= @EndDate GROUP BY T.AccountID HAVING SUM(T.Amount) <> 0 ORDER BY Account";
                 case Enums.ReportName.DebtorsMonthlyMovement:
-                case Enums.ReportName.AccountSummary:
-                case Enums.ReportName.GroupAccountSummary:
                     return "SELECT M.MonthEndDate," + AccountName("T.AccountID") + " AS Account,SUM(T.Amount) AS Movement" + from +
                         " AND T.AccountID IS NOT NULL GROUP BY M.MonthEndDate,T.AccountID ORDER BY M.MonthEndDate,Account";
+                case Enums.ReportName.AccountSummary:
+                    return "SELECT " + AccountName("T.AccountID") + " AS Account,SUM(CASE WHEN T.PaymentTypeID IS NULL THEN T.Amount ELSE 0 END) AS Charges," +
+                        "SUM(CASE WHEN T.PaymentTypeID IS NOT NULL THEN T.Amount ELSE 0 END) AS Payments,SUM(T.Amount) AS Movement" + from +
+                        " AND T.AccountID IS NOT NULL GROUP BY T.AccountID ORDER BY Account";
+                case Enums.ReportName.GroupAccountSummary:
+                    return "SELECT " + accountType + " AS AccountType,SUM(CASE WHEN T.PaymentTypeID IS NULL THEN T.Amount ELSE 0 END) AS Charges," +
+                        "SUM(CASE WHEN T.PaymentTypeID IS NOT NULL THEN T.Amount ELSE 0 END) AS Payments,SUM(T.Amount) AS Movement" + from +
+                        " AND T.AccountID IS NOT NULL GROUP BY " + accountType + " ORDER BY AccountType";
                 case Enums.ReportName.CashFlowDetail:
                     return "SELECT M.MonthEndDate,T.DateEffective,T.ReservationID AS Folio,(SELECT P.Description FROM SdlPaymentTypes P (NOLOCK) WHERE P.PaymentTypeID=T.PaymentTypeID) AS PaymentType," +
                         "T.Comments,T.Amount" + from + " AND T.PaymentTypeID IS NOT NULL ORDER BY M.MonthEndDate,T.DateEffective";
                 case Enums.ReportName.CashFlowSummary:
                     return "SELECT M.MonthEndDate,(SELECT P.Description FROM SdlPaymentTypes P (NOLOCK) WHERE P.PaymentTypeID=T.PaymentTypeID) AS PaymentType,SUM(T.Amount) AS Amount" +
                         from + " AND T.PaymentTypeID IS NOT NULL GROUP BY M.MonthEndDate,T.PaymentTypeID ORDER BY M.MonthEndDate";
+                case Enums.ReportName.IncomeReport:
+                    return "SELECT M.MonthEndDate," + ProductTypeName("T.ProductID") + " AS ProductType,SUM(T.Amount) AS Amount,SUM(T.Tax1) AS Tax" + from +
+                        " AND T.PaymentTypeID IS NULL AND T.ExpenseTypeID IS NULL AND T.ProductID IS NOT NULL GROUP BY M.MonthEndDate," + ProductTypeName("T.ProductID") + " ORDER BY M.MonthEndDate,ProductType";
+                case Enums.ReportName.GroupSummary:
+                    return "SELECT M.MonthEndDate," + group + " AS Line,SUM(T.Amount) AS Amount,SUM(T.Tax1) AS Tax" + from + " GROUP BY M.MonthEndDate," + group + " ORDER BY M.MonthEndDate,Line";
+                case Enums.ReportName.TrialBalance:
+                    // Totals per GL account that the transactions' products, levies, expenses and payments are mapped to.
+                    return "SELECT G.GLAccount,G.GLAccountDescription,SUM(T.Amount) AS Amount" + from.Replace(" WHERE ", " INNER JOIN SdlGLCodes G (NOLOCK) ON G.ProductID=T.ProductID OR G.LevyID=T.LevyID " +
+                        "OR G.ExpenseTypeID=T.ExpenseTypeID OR G.PaymentTypeID=T.PaymentTypeID WHERE ") + " GROUP BY G.GLAccount,G.GLAccountDescription ORDER BY G.GLAccount";
                 default:
-                    // Income, full and group summaries and the trial balance: totals per product
-                    // type, levy, expense type and payment type.
-                    return "SELECT M.MonthEndDate,CASE WHEN T.PaymentTypeID IS NOT NULL THEN 'Payments' WHEN T.ExpenseTypeID IS NOT NULL THEN 'Expenses' " +
-                        "WHEN T.LevyID IS NOT NULL THEN 'Levies' ELSE (SELECT PT.Name FROM SdlProductTypes PT (NOLOCK) WHERE PT.ProductTypeID=" +
-                        "(SELECT P.ProductTypeID FROM SdlProducts P (NOLOCK) WHERE P.ProductID=T.ProductID)) END AS Line,SUM(T.Amount) AS Amount,SUM(T.Tax1) AS Tax" +
-                        from + " GROUP BY M.MonthEndDate,CASE WHEN T.PaymentTypeID IS NOT NULL THEN 'Payments' WHEN T.ExpenseTypeID IS NOT NULL THEN 'Expenses' " +
-                        "WHEN T.LevyID IS NOT NULL THEN 'Levies' ELSE (SELECT PT.Name FROM SdlProductTypes PT (NOLOCK) WHERE PT.ProductTypeID=" +
-                        "(SELECT P.ProductTypeID FROM SdlProducts P (NOLOCK) WHERE P.ProductID=T.ProductID)) END ORDER BY M.MonthEndDate,Line";
+                    // The full summary: totals per product type, levy, expense type and payment type.
+                    return "SELECT M.MonthEndDate," + line + " AS Line,SUM(T.Amount) AS Amount,SUM(T.Tax1) AS Tax" + from + " GROUP BY M.MonthEndDate," + line + " ORDER BY M.MonthEndDate,Line";
             }
         }
     }
