@@ -135,11 +135,200 @@ namespace ZenviDex
                 case ReportName.AccountDepositReceived:
                     getAccDepositsReceived();
                     break;
+                case ReportName.AccountDepositApplied:
+                case ReportName.CompanyDepositApplied:
+                case ReportName.CompanyDepositReceived:
+                    getAccountTypeDeposits();
+                    break;
+                case ReportName.DepositsAppliedReceived:
+                    printEstHeaderInfo();
+                    getAllDepositsReceived(true);
+                    getAllDepositsApplied(true);
+                    break;
                 default:
-                    return false;
+                    string sql = reportSql();
+                    if (sql == null)
+                        return false;
+                    mExcelView = ReportGridForm.ToSheet(Text + " " + mStartDate.ToString("dd/MM/yyyy") + " - " + mEndDate.ToString("dd/MM/yyyy"), ReportGridForm.Read(sql, reportParams()));
+                    break;
             }
             return true;
         }
+
+        #region Reports of one table
+        /// <summary>
+        /// The range's values (ReportGridForm.RangeParams), the periods the comparisons set beside
+        /// it, and the codes the queries filter on.
+        /// </summary>
+        private List<DBParam> reportParams()
+        {
+            List<DBParam> pParams = ReportGridForm.RangeParams(mStartDate, mEndDate);
+            int days = (mEndDate - mStartDate).Days;
+            object[] values =
+            {
+                "@LastMonthStart", mStartDate.AddMonths(-1), "@LastMonthEnd", mStartDate.AddMonths(-1).AddDays(days + 1).AddSeconds(-1),
+                "@LastYearStart", mStartDate.AddYears(-1), "@LastYearEnd", mStartDate.AddYears(-1).AddDays(days + 1).AddSeconds(-1),
+                "@Day", mEndDate, "@LastMonthDay", mEndDate.AddMonths(-1), "@LastYearDay", mEndDate.AddYears(-1),
+                "@Company", (int)SdiDicEnum.SysAccountType.Company, "@TravelAgent", (int)SdiDicEnum.SysAccountType.TradeAgent,
+                "@Patron", (int)Enums.AccountTypeConsts.Patron, "@Staff", (int)Enums.AccountTypeConsts.Staff,
+                "@InHouse", (int)Enums.ReservationStatusConsts.InHouse, "@ActiveOut", (int)Enums.ReservationStatusConsts.ActiveOut,
+                "@Accommodation", (int)Enums.ProductTypeTypes.IsAccommodation
+            };
+            for (int i = 0; i < values.Length; i += 2)
+                pParams.Add(new DBParam() { Name = (string)values[i], DBType = values[i + 1] is int ? SqlDbType.Int : SqlDbType.DateTime, Value = values[i + 1] });
+            return pParams;
+        }
+
+        /// <summary>Accounts of the patron and staff types, or (pCompanies) of the company and travel agent types.</summary>
+        private static string accountTypeIn(string pAccountID, bool pCompanies)
+        {
+            return "(SELECT A.AccountTypeID FROM " + SdlCache.GetSharedTableName("SdAccounts") + " A (NOLOCK) WHERE A.AccountID=" + pAccountID + ") IN " +
+                (pCompanies ? "(@Company,@TravelAgent)" : "(@Patron,@Staff)");
+        }
+
+        /// <summary>
+        /// Deposits of the period on patron and staff accounts (Account...) or on company and
+        /// travel agent accounts (Company...): received (created) or applied (effective) in it.
+        /// </summary>
+        private void getAccountTypeDeposits()
+        {
+            bool companies = mReportName != ReportName.AccountDepositApplied;
+            bool applied = mReportName != ReportName.CompanyDepositReceived;
+            printEstHeaderInfo();
+            printReportName(Text + " " + mStartDate.ToString("dd/MM/yyyy") + " - " + mEndDate.ToString("dd/MM/yyyy"));
+            printDepositDetailsHeader();
+            string date = applied ? "SdTransactions.DateEffective" : "SdTransactions.DateCreated";
+            string sql = "SELECT SdTransactions.ReservationID,SdTransactions.DateCreated,SdTransactions.DateEffective," + ReportGridForm.AccountName("SdTransactions.AccountID") +
+                ",SdlPaymentTypes.Description,SdTransactions.Comments,SdTransactions.Amount FROM SdTransactions WITH (NOLOCK) INNER JOIN SdlPaymentTypes WITH (NOLOCK) ON " +
+                "SdlPaymentTypes.PaymentTypeID=SdTransactions.PaymentTypeID" + DepositWhere + " AND SdTransactions.AccountID IS NOT NULL AND " + accountTypeIn("SdTransactions.AccountID", companies) +
+                " AND " + date + " >= @StartDate AND " + date + " <= @EndDate ORDER BY SdlPaymentTypes.Description," + date;
+            printDepositRows(ReportGridForm.Read(sql, reportParams()));
+            printDepositTotals();
+        }
+
+        /// <summary>The query of the reports that are one table, or null for a report this form does not build.</summary>
+        private string reportSql()
+        {
+            string amount = checkBoxIncludeVAT.Checked ? "T.Amount" : "(T.Amount-ISNULL(T.Tax1,0))";
+            string from = " FROM SdTransactions T (NOLOCK) WHERE T.VenueID=@VenueID AND T.Cancel_TransactionID IS NULL";
+            string period = " AND T.DateEffective >= @StartDate AND T.DateEffective <= @EndDate";
+            string group = ReportGridForm.TransactionGroup;
+            bool byType = mReportName.ToString().Contains("ProdType") || mReportName.ToString().Contains("ProductType");
+            string item = ReportGridForm.TransactionItem(byType);
+            string itemName = byType ? "ProductType" : "Product";
+            string uninvoiced = " AND NOT EXISTS (SELECT X.TransactionID FROM SxInvoiceTransaction X (NOLOCK) WHERE X.TransactionID=T.TransactionID AND X.IsCancelled=@No)";
+            string detail = "SELECT T.DateEffective,T.ReservationID AS Folio," + ReportGridForm.GuestName("T.ContactID") + " AS Guest," + ReportGridForm.AccountName("T.AccountID") + " AS Account," +
+                group + " AS Department," + item + " AS Item,T.Comments,T.Quantity," + amount + " AS Amount," + ReportGridForm.UserName("T.UserID") + " AS UserName";
+            string accommodation = " AND (SELECT PT.ProductTypeType FROM SdlProductTypes PT (NOLOCK) WHERE PT.ProductTypeID=(SELECT P.ProductTypeID FROM SdlProducts P (NOLOCK) WHERE P.ProductID=T.ProductID))=@Accommodation";
+            string charges = "SUM(CASE WHEN T.PaymentTypeID IS NULL AND T.ExpenseTypeID IS NULL THEN T.Amount ELSE 0 END)";
+            string payments = "SUM(CASE WHEN T.PaymentTypeID IS NOT NULL THEN T.Amount ELSE 0 END)";
+
+            switch (mReportName)
+            {
+                case ReportName.DepartmentalSumByProd:
+                case ReportName.DepartmentalSumByProdType:
+                    return "SELECT " + group + " AS Department," + item + " AS " + itemName + ",SUM(T.Quantity) AS Quantity,SUM(" + amount + ") AS Amount,SUM(T.Tax1) AS Tax" +
+                        from + period + " GROUP BY " + group + "," + item + " ORDER BY Department," + itemName;
+                case ReportName.DepartmentalPerDayByProduct:
+                case ReportName.DepartmentalPerDayByProductType:
+                    return "SELECT CAST(T.DateEffective AS DATE) AS Day," + group + " AS Department," + item + " AS " + itemName + ",SUM(T.Quantity) AS Quantity,SUM(" + amount + ") AS Amount" +
+                        from + period + " GROUP BY CAST(T.DateEffective AS DATE)," + group + "," + item + " ORDER BY Day,Department," + itemName;
+                case ReportName.RevenueByProd:
+                case ReportName.RevenueByProdType:
+                    // The last day of the range beside the same day last month and last year.
+                    return "SELECT " + group + " AS Department," + item + " AS " + itemName + "," +
+                        "SUM(CASE WHEN CAST(T.DateEffective AS DATE)=@Day THEN " + amount + " ELSE 0 END) AS Today," +
+                        "SUM(CASE WHEN CAST(T.DateEffective AS DATE)=@LastMonthDay THEN " + amount + " ELSE 0 END) AS LastMonth," +
+                        "SUM(CASE WHEN CAST(T.DateEffective AS DATE)=@LastYearDay THEN " + amount + " ELSE 0 END) AS LastYear" + from +
+                        " AND CAST(T.DateEffective AS DATE) IN (@Day,@LastMonthDay,@LastYearDay) GROUP BY " + group + "," + item + " ORDER BY Department," + itemName;
+                case ReportName.IncomeComparisonByProd:
+                case ReportName.IncomeComparisonByProdType:
+                    // The range beside the same days a month and a year earlier.
+                    string range = "(T.DateEffective >= @StartDate AND T.DateEffective <= @EndDate)";
+                    string lastMonth = "(T.DateEffective >= @LastMonthStart AND T.DateEffective <= @LastMonthEnd)";
+                    string lastYear = "(T.DateEffective >= @LastYearStart AND T.DateEffective <= @LastYearEnd)";
+                    return "SELECT " + group + " AS Department," + item + " AS " + itemName + ",SUM(CASE WHEN " + range + " THEN " + amount + " ELSE 0 END) AS ThisPeriod," +
+                        "SUM(CASE WHEN " + lastMonth + " THEN " + amount + " ELSE 0 END) AS LastMonth,SUM(CASE WHEN " + lastYear + " THEN " + amount + " ELSE 0 END) AS LastYear" +
+                        from + " AND (" + range + " OR " + lastMonth + " OR " + lastYear + ") GROUP BY " + group + "," + item + " ORDER BY Department," + itemName;
+                case ReportName.IncomeComparisonByProdMonthly:
+                case ReportName.IncomeComparisonByProdTypeMonthly:
+                    return "SELECT YEAR(T.DateEffective) AS Year,MONTH(T.DateEffective) AS Month," + group + " AS Department," + item + " AS " + itemName + ",SUM(" + amount + ") AS Amount" +
+                        from + period + " GROUP BY YEAR(T.DateEffective),MONTH(T.DateEffective)," + group + "," + item + " ORDER BY Year,Month,Department," + itemName;
+                case ReportName.IncomeComparisonByProdTypeYearly:
+                    // The range and the year before it, per year.
+                    return "SELECT " + group + " AS Department," + item + " AS ProductType,YEAR(T.DateEffective) AS Year,SUM(" + amount + ") AS Amount" + from +
+                        " AND T.DateEffective >= @LastYearStart AND T.DateEffective <= @EndDate GROUP BY " + group + "," + item + ",YEAR(T.DateEffective) ORDER BY Department,ProductType,Year";
+                case ReportName.AccomIncomePerProduct:
+                    return "SELECT " + ReportGridForm.ProductName("T.ProductID") + " AS Room,R.ReservationID AS Folio,R.DateArrival AS Arrival,R.DateDepart AS Departure," +
+                        ReportGridForm.GuestName("R.ContactID") + " AS Guest,(R.Adults+R.Child1+R.Child2+R.Child3) AS Pax,SUM(" + amount + ") AS Income FROM SdTransactions T (NOLOCK) " +
+                        "INNER JOIN SdReservations R (NOLOCK) ON R.ReservationID=T.ReservationID WHERE T.VenueID=@VenueID AND T.Cancel_TransactionID IS NULL" + period + accommodation +
+                        " GROUP BY T.ProductID,R.ReservationID,R.DateArrival,R.DateDepart,R.ContactID,R.Adults,R.Child1,R.Child2,R.Child3 ORDER BY Room,Arrival";
+                case ReportName.AccomIncomePerProductSum:
+                    return "SELECT " + ReportGridForm.ProductName("X.ProductID") + " AS Room,COUNT(*) AS Reservations,SUM(X.Pax) AS Pax,SUM(X.Income) AS Income FROM (SELECT T.ProductID," +
+                        "T.ReservationID,MAX(R.Adults+R.Child1+R.Child2+R.Child3) AS Pax,SUM(" + amount + ") AS Income FROM SdTransactions T (NOLOCK) INNER JOIN SdReservations R (NOLOCK) " +
+                        "ON R.ReservationID=T.ReservationID WHERE T.VenueID=@VenueID AND T.Cancel_TransactionID IS NULL" + period + accommodation + " GROUP BY T.ProductID,T.ReservationID) X " +
+                        "GROUP BY X.ProductID ORDER BY Room";
+                case ReportName.AccountsPaymentsReceived:
+                case ReportName.CompaniesPaymentsReceived:
+                    // Companies' payments go by the bank date.
+                    bool companies = mReportName == ReportName.CompaniesPaymentsReceived;
+                    string date = companies ? "T.BankDate" : "T.DateEffective";
+                    return "SELECT " + ReportGridForm.AccountName("T.AccountID") + " AS Account," + item + " AS PaymentType,T.ReservationID AS Folio,T.DateEffective,T.BankDate,T.Comments,T.Amount" +
+                        from + " AND T.PaymentTypeID IS NOT NULL AND T.AccountID IS NOT NULL AND " + accountTypeIn("T.AccountID", companies) + " AND " + date + " >= @StartDate AND " + date +
+                        " <= @EndDate ORDER BY PaymentType,Account," + date;
+                case ReportName.UninvoicedTransAll:
+                    return detail + from + period + uninvoiced + " ORDER BY T.DateEffective";
+                case ReportName.UninvoicedTransGuest:
+                    return detail + from + period + uninvoiced + " AND T.AccountID IS NULL ORDER BY T.DateEffective";
+                case ReportName.UninvoicedTransAccount:
+                case ReportName.UninvoicedTransCompany:
+                    return detail + from + period + uninvoiced + " AND T.AccountID IS NOT NULL AND " + accountTypeIn("T.AccountID", mReportName == ReportName.UninvoicedTransCompany) +
+                        " ORDER BY Account,T.DateEffective";
+                case ReportName.ActiveOutUninvoicedTransactions:
+                    return detail + from + uninvoiced + " AND T.ReservationID IN (SELECT R.ReservationID FROM SdReservations R (NOLOCK) WHERE R.VenueID=@VenueID AND R.ReservationStatusID=@ActiveOut)" +
+                        " ORDER BY T.ReservationID,T.DateEffective";
+                case ReportName.InhouseDebDetailed:
+                    return detail + from + " AND T.DateEffective >= @StartDate AND T.ReservationID IN (SELECT R.ReservationID FROM SdReservations R (NOLOCK) WHERE R.VenueID=@VenueID " +
+                        "AND R.ReservationStatusID=@InHouse) ORDER BY Department,T.ReservationID,T.DateEffective";
+                case ReportName.PostedToAccounts:
+                    return detail + ",T.PosTabID" + from + period + " AND T.PosTabID IS NOT NULL AND T.AccountID IS NOT NULL ORDER BY Account,T.DateEffective";
+                case ReportName.PostedToReservations:
+                    return detail + ",T.PosTabID" + from + period + " AND T.PosTabID IS NOT NULL AND T.ReservationID IS NOT NULL ORDER BY T.ReservationID,T.DateEffective";
+                case ReportName.Transactions:
+                    return detail + from + period + " ORDER BY T.DateEffective";
+                case ReportName.Covers:
+                    return "SELECT T.DateEffective,P.PosTabID,P.Name AS TableName,P.Covers," + ReportGridForm.ProductName("T.ProductID") + " AS Product,T.Comments,T.Quantity,T.Amount," +
+                        ReportGridForm.UserName("T.UserID") + " AS UserName FROM SdTransactions T (NOLOCK) INNER JOIN SdPosTabs P (NOLOCK) ON P.PosTabID=T.PosTabID " +
+                        "WHERE T.VenueID=@VenueID AND T.Cancel_TransactionID IS NULL AND T.ProductID IS NOT NULL" + period + " ORDER BY T.DateEffective,P.PosTabID";
+                case ReportName.TransByGLCode:
+                    return "SELECT G.GLAccount,G.GLAccountDescription,T.DateEffective,T.ReservationID AS Folio," + item + " AS Item,T.Comments," + amount + " AS Amount FROM SdTransactions T (NOLOCK) " +
+                        "INNER JOIN SdlGLCodes G (NOLOCK) ON G.ProductID=T.ProductID OR G.LevyID=T.LevyID OR G.ExpenseTypeID=T.ExpenseTypeID OR G.PaymentTypeID=T.PaymentTypeID " +
+                        from.Substring(from.IndexOf("WHERE ")) + period + " ORDER BY G.GLAccount,T.DateEffective";
+                case ReportName.TurnOver:
+                case ReportName.ManagementStatistics:
+                    // Reservations arriving or departing in the range: their charges and payments
+                    // (management statistics: what of it is invoiced).
+                    string invoiced = mReportName == ReportName.ManagementStatistics ? ",SUM(CASE WHEN EXISTS (SELECT X.TransactionID FROM SxInvoiceTransaction X (NOLOCK) " +
+                        "WHERE X.TransactionID=T.TransactionID AND X.IsCancelled=@No) THEN T.Amount ELSE 0 END) AS Invoiced" : "";
+                    return "SELECT R.ReservationID AS Folio," + ReportGridForm.GuestName("R.ContactID") + " AS Guest," + ReportGridForm.AccountName("R.Other_AccountID") + " AS Account," +
+                        "R.DateArrival AS Arrival,R.DateDepart AS Departure," + charges + " AS Charges," + payments + " AS Payments,SUM(T.Amount) AS Balance" + invoiced +
+                        " FROM SdReservations R (NOLOCK) INNER JOIN SdTransactions T (NOLOCK) ON T.ReservationID=R.ReservationID AND T.Cancel_TransactionID IS NULL " +
+                        "WHERE R.VenueID=@VenueID AND R.IsActive=@Yes AND ((R.DateArrival >= @StartDate AND R.DateArrival <= @EndDate) OR (R.DateDepart >= @StartDate AND R.DateDepart <= @EndDate)) " +
+                        "GROUP BY R.ReservationID,R.ContactID,R.Other_AccountID,R.DateArrival,R.DateDepart ORDER BY R.DateArrival";
+                case ReportName.ResersTrial:
+                case ReportName.ResersTrailDept:
+                    // What each reservation owes at the end of the range (by department: its sales,
+                    // levies, expenses and payments).
+                    string parts = mReportName == ReportName.ResersTrailDept ? ",SUM(CASE WHEN " + group + "='Sales' THEN T.Amount ELSE 0 END) AS Sales," +
+                        "SUM(CASE WHEN T.LevyID IS NOT NULL THEN T.Amount ELSE 0 END) AS Levies,SUM(CASE WHEN T.ExpenseTypeID IS NOT NULL THEN T.Amount ELSE 0 END) AS Expenses," +
+                        payments + " AS Payments" : "";
+                    return "SELECT T.ReservationID AS Folio," + ReportGridForm.GuestName("(SELECT R.ContactID FROM SdReservations R (NOLOCK) WHERE R.ReservationID=T.ReservationID)") + " AS Guest" +
+                        parts + ",SUM(T.Amount) AS Balance" + from + " AND T.ReservationID IS NOT NULL AND T.DateEffective <= @EndDate GROUP BY T.ReservationID HAVING SUM(T.Amount) <> 0 ORDER BY T.ReservationID";
+                default:
+                    return null;
+            }
+        }
+        #endregion
 
         #region Sheet headers
         /// <summary>The venue's name and the date printed, in the first rows of the sheet.</summary>

@@ -148,6 +148,22 @@ namespace ZenviDex
             return "(SELECT PT.Name FROM SdlProductTypes PT (NOLOCK) WHERE PT.ProductTypeID=(SELECT P.ProductTypeID FROM SdlProducts P (NOLOCK) WHERE P.ProductID=" + pProductID + "))";
         }
 
+        /// <summary>Which part of the accounts transaction alias T is: sales, levies, expenses or payments.</summary>
+        protected internal const string TransactionGroup = "CASE WHEN T.PaymentTypeID IS NOT NULL THEN 'Payments' WHEN T.ExpenseTypeID IS NOT NULL THEN 'Expenses' " +
+            "WHEN T.LevyID IS NOT NULL THEN 'Levies' ELSE 'Sales' END";
+
+        /// <summary>
+        /// What transaction alias T is for: its payment type, expense type, levy, or its product
+        /// (pByType: the product's type).
+        /// </summary>
+        protected internal static string TransactionItem(bool pByType)
+        {
+            return "CASE WHEN T.PaymentTypeID IS NOT NULL THEN (SELECT PY.Description FROM SdlPaymentTypes PY (NOLOCK) WHERE PY.PaymentTypeID=T.PaymentTypeID) " +
+                "WHEN T.ExpenseTypeID IS NOT NULL THEN (SELECT E.Description FROM SdlExpenseTypes E (NOLOCK) WHERE E.ExpenseTypeID=T.ExpenseTypeID) " +
+                "WHEN T.LevyID IS NOT NULL THEN (SELECT L.Name FROM SdlLevies L (NOLOCK) WHERE L.LevyID=T.LevyID) ELSE " +
+                (pByType ? ProductTypeName("T.ProductID") : ProductName("T.ProductID")) + " END";
+        }
+
         /// <summary>The values every report query may use, for the range pStart to pEnd (both days included).</summary>
         internal static List<Structs.DBParam> RangeParams(DateTime pStart, DateTime pEnd)
         {

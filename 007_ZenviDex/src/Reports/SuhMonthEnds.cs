@@ -23,7 +23,6 @@ namespace ZenviDex
 
             string line = "CASE WHEN T.PaymentTypeID IS NOT NULL THEN 'Payments' WHEN T.ExpenseTypeID IS NOT NULL THEN 'Expenses' WHEN T.LevyID IS NOT NULL THEN 'Levies' ELSE " +
                 ProductTypeName("T.ProductID") + " END";
-            string group = "CASE WHEN T.PaymentTypeID IS NOT NULL THEN 'Payments' WHEN T.ExpenseTypeID IS NOT NULL THEN 'Expenses' WHEN T.LevyID IS NOT NULL THEN 'Levies' ELSE 'Sales' END";
             string accountType = "(SELECT AT.Name FROM SdlAccountTypes AT (NOLOCK) WHERE AT.AccountTypeID=(SELECT A.AccountTypeID FROM " + Accounts + " A (NOLOCK) WHERE A.AccountID=T.AccountID))";
 
             switch (mReportName)
@@ -53,7 +52,7 @@ namespace ZenviDex
                     return "SELECT M.MonthEndDate," + ProductTypeName("T.ProductID") + " AS ProductType,SUM(T.Amount) AS Amount,SUM(T.Tax1) AS Tax" + from +
                         " AND T.PaymentTypeID IS NULL AND T.ExpenseTypeID IS NULL AND T.ProductID IS NOT NULL GROUP BY M.MonthEndDate," + ProductTypeName("T.ProductID") + " ORDER BY M.MonthEndDate,ProductType";
                 case Enums.ReportName.GroupSummary:
-                    return "SELECT M.MonthEndDate," + group + " AS Line,SUM(T.Amount) AS Amount,SUM(T.Tax1) AS Tax" + from + " GROUP BY M.MonthEndDate," + group + " ORDER BY M.MonthEndDate,Line";
+                    return "SELECT M.MonthEndDate," + TransactionGroup + " AS Line,SUM(T.Amount) AS Amount,SUM(T.Tax1) AS Tax" + from + " GROUP BY M.MonthEndDate," + TransactionGroup + " ORDER BY M.MonthEndDate,Line";
                 case Enums.ReportName.TrialBalance:
                     // Totals per GL account that the transactions' products, levies, expenses and payments are mapped to.
                     return "SELECT G.GLAccount,G.GLAccountDescription,SUM(T.Amount) AS Amount" + from.Replace(" WHERE ", " INNER JOIN SdlGLCodes G (NOLOCK) ON G.ProductID=T.ProductID OR G.LevyID=T.LevyID " +

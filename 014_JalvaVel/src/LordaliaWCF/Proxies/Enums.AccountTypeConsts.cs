@@ -8,11 +8,16 @@ namespace JalvaVel.LordaliaWCF {
         public enum AccountTypeConsts : int {
             
             [System.Runtime.Serialization.EnumMemberAttribute()]
+            Patron = 2,
+            
+            [System.Runtime.Serialization.EnumMemberAttribute()]
             TravelAgent = 3,
             
             [System.Runtime.Serialization.EnumMemberAttribute()]
             Company = 5,
-
+            
+            [System.Runtime.Serialization.EnumMemberAttribute()]
+            Staff = 7,
         }
         
         // SdlReservationTypes.ReservationTypeID codes, as BelraBex's Enums.ReservationTypes gives
