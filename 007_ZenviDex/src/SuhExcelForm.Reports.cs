@@ -164,26 +164,13 @@ namespace ZenviDex
         {
             List<DBParam> pParams = ReportGridForm.RangeParams(mStartDate, mEndDate);
             int days = (mEndDate - mStartDate).Days;
-            object[] values =
-            {
+            ReportGridForm.AddParams(pParams,
                 "@LastMonthStart", mStartDate.AddMonths(-1), "@LastMonthEnd", mStartDate.AddMonths(-1).AddDays(days + 1).AddSeconds(-1),
                 "@LastYearStart", mStartDate.AddYears(-1), "@LastYearEnd", mStartDate.AddYears(-1).AddDays(days + 1).AddSeconds(-1),
                 "@Day", mEndDate, "@LastMonthDay", mEndDate.AddMonths(-1), "@LastYearDay", mEndDate.AddYears(-1),
-                "@Company", (int)SdiDicEnum.SysAccountType.Company, "@TravelAgent", (int)SdiDicEnum.SysAccountType.TradeAgent,
-                "@Patron", (int)Enums.AccountTypeConsts.Patron, "@Staff", (int)Enums.AccountTypeConsts.Staff,
                 "@InHouse", (int)Enums.ReservationStatusConsts.InHouse, "@ActiveOut", (int)Enums.ReservationStatusConsts.ActiveOut,
-                "@Accommodation", (int)Enums.ProductTypeTypes.IsAccommodation
-            };
-            for (int i = 0; i < values.Length; i += 2)
-                pParams.Add(new DBParam() { Name = (string)values[i], DBType = values[i + 1] is int ? SqlDbType.Int : SqlDbType.DateTime, Value = values[i + 1] });
+                "@Accommodation", (int)Enums.ProductTypeTypes.IsAccommodation);
             return pParams;
-        }
-
-        /// <summary>Accounts of the patron and staff types, or (pCompanies) of the company and travel agent types.</summary>
-        private static string accountTypeIn(string pAccountID, bool pCompanies)
-        {
-            return "(SELECT A.AccountTypeID FROM " + SdlCache.GetSharedTableName("SdAccounts") + " A (NOLOCK) WHERE A.AccountID=" + pAccountID + ") IN " +
-                (pCompanies ? "(@Company,@TravelAgent)" : "(@Patron,@Staff)");
         }
 
         /// <summary>
@@ -200,7 +187,7 @@ namespace ZenviDex
             string date = applied ? "SdTransactions.DateEffective" : "SdTransactions.DateCreated";
             string sql = "SELECT SdTransactions.ReservationID,SdTransactions.DateCreated,SdTransactions.DateEffective," + ReportGridForm.AccountName("SdTransactions.AccountID") +
                 ",SdlPaymentTypes.Description,SdTransactions.Comments,SdTransactions.Amount FROM SdTransactions WITH (NOLOCK) INNER JOIN SdlPaymentTypes WITH (NOLOCK) ON " +
-                "SdlPaymentTypes.PaymentTypeID=SdTransactions.PaymentTypeID" + DepositWhere + " AND SdTransactions.AccountID IS NOT NULL AND " + accountTypeIn("SdTransactions.AccountID", companies) +
+                "SdlPaymentTypes.PaymentTypeID=SdTransactions.PaymentTypeID" + DepositWhere + " AND SdTransactions.AccountID IS NOT NULL AND " + ReportGridForm.AccountTypeIn("SdTransactions.AccountID", companies) +
                 " AND " + date + " >= @StartDate AND " + date + " <= @EndDate ORDER BY SdlPaymentTypes.Description," + date;
             printDepositRows(ReportGridForm.Read(sql, reportParams()));
             printDepositTotals();
@@ -274,7 +261,7 @@ namespace ZenviDex
                     bool companies = mReportName == ReportName.CompaniesPaymentsReceived;
                     string date = companies ? "T.BankDate" : "T.DateEffective";
                     return "SELECT " + ReportGridForm.AccountName("T.AccountID") + " AS Account," + item + " AS PaymentType,T.ReservationID AS Folio,T.DateEffective,T.BankDate,T.Comments,T.Amount" +
-                        from + " AND T.PaymentTypeID IS NOT NULL AND T.AccountID IS NOT NULL AND " + accountTypeIn("T.AccountID", companies) + " AND " + date + " >= @StartDate AND " + date +
+                        from + " AND T.PaymentTypeID IS NOT NULL AND T.AccountID IS NOT NULL AND " + ReportGridForm.AccountTypeIn("T.AccountID", companies) + " AND " + date + " >= @StartDate AND " + date +
                         " <= @EndDate ORDER BY PaymentType,Account," + date;
                 case ReportName.UninvoicedTransAll:
                     return detail + from + period + uninvoiced + " ORDER BY T.DateEffective";
@@ -282,7 +269,7 @@ namespace ZenviDex
                     return detail + from + period + uninvoiced + " AND T.AccountID IS NULL ORDER BY T.DateEffective";
                 case ReportName.UninvoicedTransAccount:
                 case ReportName.UninvoicedTransCompany:
-                    return detail + from + period + uninvoiced + " AND T.AccountID IS NOT NULL AND " + accountTypeIn("T.AccountID", mReportName == ReportName.UninvoicedTransCompany) +
+                    return detail + from + period + uninvoiced + " AND T.AccountID IS NOT NULL AND " + ReportGridForm.AccountTypeIn("T.AccountID", mReportName == ReportName.UninvoicedTransCompany) +
                         " ORDER BY Account,T.DateEffective";
                 case ReportName.ActiveOutUninvoicedTransactions:
                     return detail + from + uninvoiced + " AND T.ReservationID IN (SELECT R.ReservationID FROM SdReservations R (NOLOCK) WHERE R.VenueID=@VenueID AND R.ReservationStatusID=@ActiveOut)" +

@@ -103,9 +103,89 @@ namespace ZenviDex
                         getInvDepartmentalAll();
                     break;
                 default:
-                    return false;
+                    string sql = reportSql();
+                    if (sql == null)
+                        return false;
+                    List<Structs.DBParam> parameters = ReportGridForm.RangeParams(mStartDate, mEndDate);
+                    ReportGridForm.AddParams(parameters, "@IsCancelled", mReportName.ToString().Contains("Canc"));
+                    mExcelView = ReportGridForm.ToSheet(Text + " " + mStartDate.ToString("dd/MM/yyyy") + " - " + mEndDate.ToString("dd/MM/yyyy"), ReportGridForm.Read(sql, parameters));
+                    break;
             }
             return true;
+        }
+
+        /// <summary>
+        /// The query of the invoice reports that are one table, over the invoices of the period
+        /// (by the date chosen), active or (@IsCancelled) cancelled; null for a report this form
+        /// does not build.
+        /// </summary>
+        private string reportSql()
+        {
+            bool byType = mReportName == ReportName.DailyActiveInvoicesProdType || ProdTypesRadioButton.Checked;
+            string item = ReportGridForm.TransactionItem(byType);
+            string group = ReportGridForm.TransactionGroup;
+            string name = "ISNULL(" + ReportGridForm.AccountName("SdInvoices.AccountID") + "," + ReportGridForm.GuestName("SdInvoices.ContactID") + ")";
+            string from = " FROM SdInvoices (NOLOCK) INNER JOIN SxInvoiceTransaction X (NOLOCK) ON X.InvoiceID=SdInvoices.InvoiceID AND X.IsCancelled=@IsCancelled " +
+                "INNER JOIN SdTransactions T (NOLOCK) ON T.TransactionID=X.TransactionID WHERE T.VenueID=@VenueID AND SdInvoices.IsCancelled=@IsCancelled" + invoiceDateCondition();
+            string cancelled = mReportName.ToString().Contains("Canc") ? ",SdInvoices.CancelDate," + ReportGridForm.UserName("SdInvoices.Cancel_UserID") + " AS CancelledBy,SdInvoices.CancelReason" : "";
+            string detail = "SELECT SdInvoices.InvoiceID,SdInvoices.DateCreated,SdInvoices.IssueDate,SdInvoices.ReservationID AS Folio," + name + " AS Name" + cancelled + "," +
+                group + " AS Department," + item + " AS Item,T.Comments,T.Quantity,X.Amount,T.Tax1 AS Tax";
+            string sum = "SUM(CASE WHEN T.PaymentTypeID IS NULL AND T.ExpenseTypeID IS NULL THEN X.Amount ELSE 0 END) AS Charges,SUM(CASE WHEN T.PaymentTypeID IS NULL AND T.ExpenseTypeID IS NULL " +
+                "THEN T.Tax1 ELSE 0 END) AS Tax,SUM(CASE WHEN T.ExpenseTypeID IS NOT NULL THEN X.Amount ELSE 0 END) AS Expenses,SUM(CASE WHEN T.PaymentTypeID IS NOT NULL THEN X.Amount ELSE 0 END) AS Payments," +
+                "SUM(X.Amount) AS Total";
+            string perInvoice = " GROUP BY SdInvoices.InvoiceID,SdInvoices.DateCreated,SdInvoices.IssueDate,SdInvoices.ReservationID,SdInvoices.AccountID,SdInvoices.ContactID";
+
+            switch (mReportName)
+            {
+                case ReportName.ActiveInvoicesDetailed:
+                case ReportName.CancelledInvoicesDetailed:
+                    return detail + from + " ORDER BY SdInvoices.InvoiceID";
+                case ReportName.DetailedActiveAccountInvoices:
+                case ReportName.DetailedCancelledAccountInvoices:
+                case ReportName.DetailedActiveCompanyInvoices:
+                case ReportName.DetailedCancelledCompanyInvoices:
+                    return detail + from + " AND SdInvoices.AccountID IS NOT NULL AND " + ReportGridForm.AccountTypeIn("SdInvoices.AccountID", mReportName.ToString().Contains("Company")) +
+                        " ORDER BY SdInvoices.InvoiceID";
+                case ReportName.DetailedSumInvoicesActive:
+                case ReportName.DetailedSumInvoicesCanc:
+                    return "SELECT SdInvoices.InvoiceID,SdInvoices.IssueDate,SdInvoices.DateCreated," + ReportGridForm.UserName("MAX(SdInvoices.UserID)") + " AS UserName,SdInvoices.ReservationID AS Folio," +
+                        "MAX(R.DateArrival) AS Arrival,MAX(R.DateDepart) AS Departure,MAX(DATEDIFF(day,R.DateArrival,R.DateDepart)) AS Nights," + ReportGridForm.GuestName("MAX(R.ContactID)") + " AS Guest," +
+                        ReportGridForm.AccountName("SdInvoices.AccountID") + " AS Account" + (cancelled.Length > 0 ? ",MAX(SdInvoices.CancelDate) AS CancelDate,MAX(SdInvoices.CancelReason) AS CancelReason" : "") +
+                        "," + sum + from.Replace(" WHERE ", " LEFT OUTER JOIN SdReservations R (NOLOCK) ON R.ReservationID=SdInvoices.ReservationID WHERE ") + perInvoice + " ORDER BY SdInvoices.InvoiceID";
+                case ReportName.TaxReturn:
+                case ReportName.ConferenceInvoices:
+                case ReportName.ReservationInvoices:
+                    // Conference invoices are those of a conference booking; reservation invoices the others of a reservation.
+                    string which = mReportName == ReportName.ConferenceInvoices ? " AND SdInvoices.Conf_ReservationID IS NOT NULL" :
+                        mReportName == ReportName.ReservationInvoices ? " AND SdInvoices.ReservationID IS NOT NULL AND SdInvoices.Conf_ReservationID IS NULL" : "";
+                    return "SELECT SdInvoices.InvoiceID,SdInvoices.IssueDate,SdInvoices.DateCreated,SdInvoices.ReservationID AS Folio,MAX(" + name + ") AS Name," + sum + from + which +
+                        perInvoice + " ORDER BY SdInvoices.InvoiceID";
+                case ReportName.DailyActiveInvoicesProd:
+                case ReportName.DailyActiveInvoicesProdType:
+                    string day = rdoEffectiveDate.Checked ? "CAST(SdInvoices.IssueDate AS DATE)" : "CAST(SdInvoices.DateCreated AS DATE)";
+                    return "SELECT " + day + " AS Day," + group + " AS Department," + item + " AS Item,SUM(T.Quantity) AS Quantity,SUM(X.Amount) AS Amount" + from +
+                        " GROUP BY " + day + "," + group + "," + item + " ORDER BY Day,Department,Item";
+                case ReportName.InvoiceByGLCode:
+                    return "SELECT " + group + " AS Department,G.GLAccount,G.GLAccountDescription,SUM(T.Quantity) AS Quantity,SUM(X.Amount) AS Amount" +
+                        from.Replace(" WHERE ", " INNER JOIN SdlGLCodes G (NOLOCK) ON G.ProductID=T.ProductID OR G.LevyID=T.LevyID OR G.ExpenseTypeID=T.ExpenseTypeID OR G.PaymentTypeID=T.PaymentTypeID WHERE ") +
+                        " GROUP BY " + group + ",G.GLAccount,G.GLAccountDescription ORDER BY Department,G.GLAccount";
+                case ReportName.AgedAnalInvoices:
+                    // What each invoice still owes, aged from the day it was created to the end of the range.
+                    string age = "DATEDIFF(day,SdInvoices.DateCreated,@EndDate)";
+                    return "SELECT MAX(" + name + ") AS Name,SdInvoices.InvoiceID,SdInvoices.DateCreated," +
+                        "CASE WHEN " + age + " < 30 THEN SUM(X.Amount) ELSE 0 END AS [Current],CASE WHEN " + age + " >= 30 AND " + age + " < 60 THEN SUM(X.Amount) ELSE 0 END AS [30 Days]," +
+                        "CASE WHEN " + age + " >= 60 AND " + age + " < 90 THEN SUM(X.Amount) ELSE 0 END AS [60 Days],CASE WHEN " + age + " >= 90 AND " + age + " < 120 THEN SUM(X.Amount) ELSE 0 END AS [90 Days]," +
+                        "CASE WHEN " + age + " >= 120 THEN SUM(X.Amount) ELSE 0 END AS [120 Days],SUM(X.Amount) AS Balance FROM SdInvoices (NOLOCK) INNER JOIN SxInvoiceTransaction X (NOLOCK) " +
+                        "ON X.InvoiceID=SdInvoices.InvoiceID AND X.IsCancelled=@No INNER JOIN SdTransactions T (NOLOCK) ON T.TransactionID=X.TransactionID WHERE T.VenueID=@VenueID " +
+                        "AND T.Cancel_TransactionID IS NULL AND SdInvoices.IsCancelled=@No AND SdInvoices.DateCreated <= @EndDate" + (GuestsRadioButton.Checked ? " AND SdInvoices.AccountID IS NULL" : "") +
+                        " GROUP BY SdInvoices.InvoiceID,SdInvoices.DateCreated HAVING SUM(X.Amount) <> 0 ORDER BY Name,SdInvoices.InvoiceID";
+                case ReportName.CreditNotes:
+                    return "SELECT C.CreditNoteID,C.DateCreated,C.InvoiceID," + ReportGridForm.UserName("C.UserID") + " AS UserName,C.Comments,(SELECT SUM(T.Amount) FROM SdTransactions T (NOLOCK) " +
+                        "WHERE T.CreditNoteID=C.CreditNoteID AND T.Cancel_TransactionID IS NULL) AS Amount FROM SdCreditNotes C (NOLOCK) WHERE C.VenueID=@VenueID AND C.DateCreated >= @StartDate " +
+                        "AND C.DateCreated <= @EndDate ORDER BY C.CreditNoteID";
+                default:
+                    return null;
+            }
         }
 
         /// <summary>The invoices of the period, by the date chosen (as printInvoices selects them).</summary>

@@ -164,15 +164,31 @@ namespace ZenviDex
                 (pByType ? ProductTypeName("T.ProductID") : ProductName("T.ProductID")) + " END";
         }
 
+        /// <summary>
+        /// Whether account pAccountID is of the patron and staff types, or (pCompanies) of the
+        /// company and travel agent types (the @Patron, @Staff, @Company and @TravelAgent of RangeParams).
+        /// </summary>
+        protected internal static string AccountTypeIn(string pAccountID, bool pCompanies)
+        {
+            return "(SELECT A.AccountTypeID FROM " + Accounts + " A (NOLOCK) WHERE A.AccountID=" + pAccountID + ") IN " + (pCompanies ? "(@Company,@TravelAgent)" : "(@Patron,@Staff)");
+        }
+
+        /// <summary>Adds to pParams each @name of pNamesAndValues with the value after it (an int, a date or a bit).</summary>
+        internal static void AddParams(List<Structs.DBParam> pParams, params object[] pNamesAndValues)
+        {
+            for (int i = 0; i + 1 < pNamesAndValues.Length; i += 2)
+            {
+                object value = pNamesAndValues[i + 1];
+                pParams.Add(new Structs.DBParam { Name = (string)pNamesAndValues[i], DBType = value is int ? SqlDbType.Int : value is bool ? SqlDbType.Bit : SqlDbType.DateTime, Value = value });
+            }
+        }
+
         /// <summary>The values every report query may use, for the range pStart to pEnd (both days included).</summary>
         internal static List<Structs.DBParam> RangeParams(DateTime pStart, DateTime pEnd)
         {
             List<Structs.DBParam> parameters = new List<Structs.DBParam>();
-            parameters.Add(new Structs.DBParam { Name = "@StartDate", DBType = SqlDbType.DateTime, Value = pStart.Date });
-            parameters.Add(new Structs.DBParam { Name = "@EndDate", DBType = SqlDbType.DateTime, Value = pEnd.Date.AddDays(1).AddSeconds(-1) });
-            parameters.Add(new Structs.DBParam { Name = "@Yes", DBType = SqlDbType.Bit, Value = true });
-            parameters.Add(new Structs.DBParam { Name = "@No", DBType = SqlDbType.Bit, Value = false });
-            parameters.Add(new Structs.DBParam { Name = "@VenueID", DBType = SqlDbType.Int, Value = SdlCache.ActiveVenueID });
+            AddParams(parameters, "@StartDate", pStart.Date, "@EndDate", pEnd.Date.AddDays(1).AddSeconds(-1), "@Yes", true, "@No", false, "@VenueID", SdlCache.ActiveVenueID, "@Company", (int)SdiDicEnum.SysAccountType.Company, "@TravelAgent", (int)SdiDicEnum.SysAccountType.TradeAgent,
+                "@Patron", (int)Enums.AccountTypeConsts.Patron, "@Staff", (int)Enums.AccountTypeConsts.Staff);
             return parameters;
         }
 
