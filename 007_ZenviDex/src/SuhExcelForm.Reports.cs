@@ -168,8 +168,7 @@ namespace ZenviDex
                 "@LastMonthStart", mStartDate.AddMonths(-1), "@LastMonthEnd", mStartDate.AddMonths(-1).AddDays(days + 1).AddSeconds(-1),
                 "@LastYearStart", mStartDate.AddYears(-1), "@LastYearEnd", mStartDate.AddYears(-1).AddDays(days + 1).AddSeconds(-1),
                 "@Day", mEndDate, "@LastMonthDay", mEndDate.AddMonths(-1), "@LastYearDay", mEndDate.AddYears(-1),
-                "@InHouse", (int)Enums.ReservationStatusConsts.InHouse, "@ActiveOut", (int)Enums.ReservationStatusConsts.ActiveOut,
-                "@Accommodation", (int)Enums.ProductTypeTypes.IsAccommodation);
+                "@InHouse", (int)Enums.ReservationStatusConsts.InHouse, "@ActiveOut", (int)Enums.ReservationStatusConsts.ActiveOut);
             return pParams;
         }
 

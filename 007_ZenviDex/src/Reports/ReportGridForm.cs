@@ -13,7 +13,8 @@ namespace ZenviDex
     /// The plain window that the report windows of the report centre share: a date range, a Show
     /// button and a grid holding the records of the report, read through SdlDB.DBServer. Each
     /// report gives its query in GetSql; @StartDate and @EndDate hold the chosen range (the end day
-    /// included), @Yes/@No the two bit values and @VenueID the active venue, which the reports filter on. Export writes the records to a sheet in the
+    /// included), @Yes/@No the two bit values and @VenueID the active venue, which the reports filter on
+    /// (RangeParams gives them and the account and product type codes). Export writes the records to a sheet in the
     /// format chosen in the report centre (FennolioExcelApplication1.mReportFormatType).
     /// </summary>
     public class ReportGridForm : FormTemplate
@@ -188,7 +189,7 @@ namespace ZenviDex
         {
             List<Structs.DBParam> parameters = new List<Structs.DBParam>();
             AddParams(parameters, "@StartDate", pStart.Date, "@EndDate", pEnd.Date.AddDays(1).AddSeconds(-1), "@Yes", true, "@No", false, "@VenueID", SdlCache.ActiveVenueID, "@Company", (int)SdiDicEnum.SysAccountType.Company, "@TravelAgent", (int)SdiDicEnum.SysAccountType.TradeAgent,
-                "@Patron", (int)Enums.AccountTypeConsts.Patron, "@Staff", (int)Enums.AccountTypeConsts.Staff);
+                "@Patron", (int)Enums.AccountTypeConsts.Patron, "@Staff", (int)Enums.AccountTypeConsts.Staff, "@Accommodation", (int)Enums.ProductTypeTypes.IsAccommodation);
             return parameters;
         }
 
