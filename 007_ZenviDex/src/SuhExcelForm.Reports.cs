@@ -13,7 +13,7 @@ namespace ZenviDex
     /// <summary>
     /// The Excel report window: the period and the options of the report it is opened for, and Run,
     /// which writes the report into a sheet (mExcelView) and shows it in the format chosen in the
-    /// report centre. Reports without a builder in this form do nothing when run.
+    /// report centre. Each report name has its builder.
     /// </summary>
     public partial class SuhExcelForm : FormTemplate
     {

@@ -29,7 +29,7 @@ namespace ZenviDex
     /// <summary>
     /// The invoice report window: the period, which invoice date it goes by, the columns (products
     /// or product types) and, for the departmental report, whose invoices; Run writes the report
-    /// into a sheet and shows it. Reports without a builder in this form do nothing when run.
+    /// into a sheet and shows it. Each report name has its builder.
     /// </summary>
     public partial class SuhInvoices : FormTemplate
     {
