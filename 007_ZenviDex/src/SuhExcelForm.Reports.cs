@@ -202,6 +202,10 @@ namespace ZenviDex
             bool byType = mReportName.ToString().Contains("ProdType") || mReportName.ToString().Contains("ProductType");
             string item = ReportGridForm.TransactionItem(byType);
             string itemName = byType ? "ProductType" : "Product";
+            string keys = "Department," + itemName;
+            // The income records, by what they are for, to be totalled (ReportGridForm.GroupBy).
+            string records = "SELECT " + group + " AS Department," + item + " AS " + itemName + ",T.DateEffective,CAST(T.DateEffective AS DATE) AS Day,YEAR(T.DateEffective) AS Year," +
+                "MONTH(T.DateEffective) AS Month,T.Quantity," + amount + " AS Amount,T.Tax1 AS Tax" + from;
             string uninvoiced = " AND NOT EXISTS (SELECT X.TransactionID FROM SxInvoiceTransaction X (NOLOCK) WHERE X.TransactionID=T.TransactionID AND X.IsCancelled=@No)";
             string detail = "SELECT T.DateEffective,T.ReservationID AS Folio," + ReportGridForm.GuestName("T.ContactID") + " AS Guest," + ReportGridForm.AccountName("T.AccountID") + " AS Account," +
                 group + " AS Department," + item + " AS Item,T.Comments,T.Quantity," + amount + " AS Amount," + ReportGridForm.UserName("T.UserID") + " AS UserName";
@@ -213,37 +217,31 @@ namespace ZenviDex
             {
                 case ReportName.DepartmentalSumByProd:
                 case ReportName.DepartmentalSumByProdType:
-                    return "SELECT " + group + " AS Department," + item + " AS " + itemName + ",SUM(T.Quantity) AS Quantity,SUM(" + amount + ") AS Amount,SUM(T.Tax1) AS Tax" +
-                        from + period + " GROUP BY " + group + "," + item + " ORDER BY Department," + itemName;
+                    return ReportGridForm.GroupBy(records + period, keys, "SUM(Quantity) AS Quantity,SUM(Amount) AS Amount,SUM(Tax) AS Tax", keys);
                 case ReportName.DepartmentalPerDayByProduct:
                 case ReportName.DepartmentalPerDayByProductType:
-                    return "SELECT CAST(T.DateEffective AS DATE) AS Day," + group + " AS Department," + item + " AS " + itemName + ",SUM(T.Quantity) AS Quantity,SUM(" + amount + ") AS Amount" +
-                        from + period + " GROUP BY CAST(T.DateEffective AS DATE)," + group + "," + item + " ORDER BY Day,Department," + itemName;
+                    return ReportGridForm.GroupBy(records + period, "Day," + keys, "SUM(Quantity) AS Quantity,SUM(Amount) AS Amount", "Day," + keys);
                 case ReportName.RevenueByProd:
                 case ReportName.RevenueByProdType:
                     // The last day of the range beside the same day last month and last year.
-                    return "SELECT " + group + " AS Department," + item + " AS " + itemName + "," +
-                        "SUM(CASE WHEN CAST(T.DateEffective AS DATE)=@Day THEN " + amount + " ELSE 0 END) AS Today," +
-                        "SUM(CASE WHEN CAST(T.DateEffective AS DATE)=@LastMonthDay THEN " + amount + " ELSE 0 END) AS LastMonth," +
-                        "SUM(CASE WHEN CAST(T.DateEffective AS DATE)=@LastYearDay THEN " + amount + " ELSE 0 END) AS LastYear" + from +
-                        " AND CAST(T.DateEffective AS DATE) IN (@Day,@LastMonthDay,@LastYearDay) GROUP BY " + group + "," + item + " ORDER BY Department," + itemName;
+                    return ReportGridForm.GroupBy(records + " AND CAST(T.DateEffective AS DATE) IN (@Day,@LastMonthDay,@LastYearDay)", keys,
+                        "SUM(CASE WHEN Day=@Day THEN Amount ELSE 0 END) AS Today,SUM(CASE WHEN Day=@LastMonthDay THEN Amount ELSE 0 END) AS LastMonth," +
+                        "SUM(CASE WHEN Day=@LastYearDay THEN Amount ELSE 0 END) AS LastYear", keys);
                 case ReportName.IncomeComparisonByProd:
                 case ReportName.IncomeComparisonByProdType:
                     // The range beside the same days a month and a year earlier.
-                    string range = "(T.DateEffective >= @StartDate AND T.DateEffective <= @EndDate)";
-                    string lastMonth = "(T.DateEffective >= @LastMonthStart AND T.DateEffective <= @LastMonthEnd)";
-                    string lastYear = "(T.DateEffective >= @LastYearStart AND T.DateEffective <= @LastYearEnd)";
-                    return "SELECT " + group + " AS Department," + item + " AS " + itemName + ",SUM(CASE WHEN " + range + " THEN " + amount + " ELSE 0 END) AS ThisPeriod," +
-                        "SUM(CASE WHEN " + lastMonth + " THEN " + amount + " ELSE 0 END) AS LastMonth,SUM(CASE WHEN " + lastYear + " THEN " + amount + " ELSE 0 END) AS LastYear" +
-                        from + " AND (" + range + " OR " + lastMonth + " OR " + lastYear + ") GROUP BY " + group + "," + item + " ORDER BY Department," + itemName;
+                    string periods = "(DateEffective >= @StartDate AND DateEffective <= @EndDate)|(DateEffective >= @LastMonthStart AND DateEffective <= @LastMonthEnd)|" +
+                        "(DateEffective >= @LastYearStart AND DateEffective <= @LastYearEnd)";
+                    string[] each = periods.Split('|');
+                    return ReportGridForm.GroupBy(records + " AND (" + periods.Replace("DateEffective", "T.DateEffective").Replace("|", " OR ") + ")", keys,
+                        "SUM(CASE WHEN " + each[0] + " THEN Amount ELSE 0 END) AS ThisPeriod,SUM(CASE WHEN " + each[1] + " THEN Amount ELSE 0 END) AS LastMonth," +
+                        "SUM(CASE WHEN " + each[2] + " THEN Amount ELSE 0 END) AS LastYear", keys);
                 case ReportName.IncomeComparisonByProdMonthly:
                 case ReportName.IncomeComparisonByProdTypeMonthly:
-                    return "SELECT YEAR(T.DateEffective) AS Year,MONTH(T.DateEffective) AS Month," + group + " AS Department," + item + " AS " + itemName + ",SUM(" + amount + ") AS Amount" +
-                        from + period + " GROUP BY YEAR(T.DateEffective),MONTH(T.DateEffective)," + group + "," + item + " ORDER BY Year,Month,Department," + itemName;
+                    return ReportGridForm.GroupBy(records + period, "Year,Month," + keys, "SUM(Amount) AS Amount", "Year,Month," + keys);
                 case ReportName.IncomeComparisonByProdTypeYearly:
                     // The range and the year before it, per year.
-                    return "SELECT " + group + " AS Department," + item + " AS ProductType,YEAR(T.DateEffective) AS Year,SUM(" + amount + ") AS Amount" + from +
-                        " AND T.DateEffective >= @LastYearStart AND T.DateEffective <= @EndDate GROUP BY " + group + "," + item + ",YEAR(T.DateEffective) ORDER BY Department,ProductType,Year";
+                    return ReportGridForm.GroupBy(records + " AND T.DateEffective >= @LastYearStart AND T.DateEffective <= @EndDate", keys + ",Year", "SUM(Amount) AS Amount", keys + ",Year");
                 case ReportName.AccomIncomePerProduct:
                     return "SELECT " + ReportGridForm.ProductName("T.ProductID") + " AS Room,R.ReservationID AS Folio,R.DateArrival AS Arrival,R.DateDepart AS Departure," +
                         ReportGridForm.GuestName("R.ContactID") + " AS Guest,(R.Adults+R.Child1+R.Child2+R.Child3) AS Pax,SUM(" + amount + ") AS Income FROM SdTransactions T (NOLOCK) " +
@@ -294,11 +292,11 @@ namespace ZenviDex
                 case ReportName.ManagementStatistics:
                     // Reservations arriving or departing in the range: their charges and payments
                     // (management statistics: what of it is invoiced).
-                    string invoiced = mReportName == ReportName.ManagementStatistics ? ",SUM(CASE WHEN EXISTS (SELECT X.TransactionID FROM SxInvoiceTransaction X (NOLOCK) " +
-                        "WHERE X.TransactionID=T.TransactionID AND X.IsCancelled=@No) THEN T.Amount ELSE 0 END) AS Invoiced" : "";
+                    string invoiced = mReportName == ReportName.ManagementStatistics ? ",SUM(CASE WHEN X.TransactionID IS NULL THEN 0 ELSE T.Amount END) AS Invoiced" : "";
                     return "SELECT R.ReservationID AS Folio," + ReportGridForm.GuestName("R.ContactID") + " AS Guest," + ReportGridForm.AccountName("R.Other_AccountID") + " AS Account," +
                         "R.DateArrival AS Arrival,R.DateDepart AS Departure," + charges + " AS Charges," + payments + " AS Payments,SUM(T.Amount) AS Balance" + invoiced +
                         " FROM SdReservations R (NOLOCK) INNER JOIN SdTransactions T (NOLOCK) ON T.ReservationID=R.ReservationID AND T.Cancel_TransactionID IS NULL " +
+                        "LEFT OUTER JOIN SxInvoiceTransaction X (NOLOCK) ON X.TransactionID=T.TransactionID AND X.IsCancelled=@No " +
                         "WHERE R.VenueID=@VenueID AND R.IsActive=@Yes AND ((R.DateArrival >= @StartDate AND R.DateArrival <= @EndDate) OR (R.DateDepart >= @StartDate AND R.DateDepart <= @EndDate)) " +
                         "GROUP BY R.ReservationID,R.ContactID,R.Other_AccountID,R.DateArrival,R.DateDepart ORDER BY R.DateArrival";
                 case ReportName.ResersTrial:

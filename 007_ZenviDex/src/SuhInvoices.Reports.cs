@@ -133,7 +133,7 @@ namespace ZenviDex
             string sum = "SUM(CASE WHEN T.PaymentTypeID IS NULL AND T.ExpenseTypeID IS NULL THEN X.Amount ELSE 0 END) AS Charges,SUM(CASE WHEN T.PaymentTypeID IS NULL AND T.ExpenseTypeID IS NULL " +
                 "THEN T.Tax1 ELSE 0 END) AS Tax,SUM(CASE WHEN T.ExpenseTypeID IS NOT NULL THEN X.Amount ELSE 0 END) AS Expenses,SUM(CASE WHEN T.PaymentTypeID IS NOT NULL THEN X.Amount ELSE 0 END) AS Payments," +
                 "SUM(X.Amount) AS Total";
-            string perInvoice = " GROUP BY SdInvoices.InvoiceID,SdInvoices.DateCreated,SdInvoices.IssueDate,SdInvoices.ReservationID,SdInvoices.AccountID,SdInvoices.ContactID";
+            string perInvoice = " GROUP BY SdInvoices.InvoiceID,SdInvoices.DateCreated,SdInvoices.IssueDate,SdInvoices.ReservationID,SdInvoices.AccountID,SdInvoices.ContactID,SdInvoices.UserID";
 
             switch (mReportName)
             {
@@ -148,23 +148,24 @@ namespace ZenviDex
                         " ORDER BY SdInvoices.InvoiceID";
                 case ReportName.DetailedSumInvoicesActive:
                 case ReportName.DetailedSumInvoicesCanc:
-                    return "SELECT SdInvoices.InvoiceID,SdInvoices.IssueDate,SdInvoices.DateCreated," + ReportGridForm.UserName("MAX(SdInvoices.UserID)") + " AS UserName,SdInvoices.ReservationID AS Folio," +
-                        "MAX(R.DateArrival) AS Arrival,MAX(R.DateDepart) AS Departure,MAX(DATEDIFF(day,R.DateArrival,R.DateDepart)) AS Nights," + ReportGridForm.GuestName("MAX(R.ContactID)") + " AS Guest," +
+                    return "SELECT SdInvoices.InvoiceID,SdInvoices.IssueDate,SdInvoices.DateCreated," + ReportGridForm.UserName("SdInvoices.UserID") + " AS UserName,SdInvoices.ReservationID AS Folio," +
+                        "R.DateArrival AS Arrival,R.DateDepart AS Departure,DATEDIFF(day,R.DateArrival,R.DateDepart) AS Nights," + ReportGridForm.GuestName("R.ContactID") + " AS Guest," +
                         ReportGridForm.AccountName("SdInvoices.AccountID") + " AS Account" + (cancelled.Length > 0 ? ",MAX(SdInvoices.CancelDate) AS CancelDate,MAX(SdInvoices.CancelReason) AS CancelReason" : "") +
-                        "," + sum + from.Replace(" WHERE ", " LEFT OUTER JOIN SdReservations R (NOLOCK) ON R.ReservationID=SdInvoices.ReservationID WHERE ") + perInvoice + " ORDER BY SdInvoices.InvoiceID";
+                        "," + sum + from.Replace(" WHERE ", " LEFT OUTER JOIN SdReservations R (NOLOCK) ON R.ReservationID=SdInvoices.ReservationID WHERE ") + perInvoice +
+                        ",R.DateArrival,R.DateDepart,R.ContactID ORDER BY SdInvoices.InvoiceID";
                 case ReportName.TaxReturn:
                 case ReportName.ConferenceInvoices:
                 case ReportName.ReservationInvoices:
                     // Conference invoices are those of a conference booking; reservation invoices the others of a reservation.
                     string which = mReportName == ReportName.ConferenceInvoices ? " AND SdInvoices.Conf_ReservationID IS NOT NULL" :
                         mReportName == ReportName.ReservationInvoices ? " AND SdInvoices.ReservationID IS NOT NULL AND SdInvoices.Conf_ReservationID IS NULL" : "";
-                    return "SELECT SdInvoices.InvoiceID,SdInvoices.IssueDate,SdInvoices.DateCreated,SdInvoices.ReservationID AS Folio,MAX(" + name + ") AS Name," + sum + from + which +
+                    return "SELECT SdInvoices.InvoiceID,SdInvoices.IssueDate,SdInvoices.DateCreated,SdInvoices.ReservationID AS Folio," + name + " AS Name," + sum + from + which +
                         perInvoice + " ORDER BY SdInvoices.InvoiceID";
                 case ReportName.DailyActiveInvoicesProd:
                 case ReportName.DailyActiveInvoicesProdType:
                     string day = rdoEffectiveDate.Checked ? "CAST(SdInvoices.IssueDate AS DATE)" : "CAST(SdInvoices.DateCreated AS DATE)";
-                    return "SELECT " + day + " AS Day," + group + " AS Department," + item + " AS Item,SUM(T.Quantity) AS Quantity,SUM(X.Amount) AS Amount" + from +
-                        " GROUP BY " + day + "," + group + "," + item + " ORDER BY Day,Department,Item";
+                    return ReportGridForm.GroupBy("SELECT " + day + " AS Day," + group + " AS Department," + item + " AS Item,T.Quantity,X.Amount" + from, "Day,Department,Item",
+                        "SUM(Quantity) AS Quantity,SUM(Amount) AS Amount", "Day,Department,Item");
                 case ReportName.InvoiceByGLCode:
                     return "SELECT " + group + " AS Department,G.GLAccount,G.GLAccountDescription,SUM(T.Quantity) AS Quantity,SUM(X.Amount) AS Amount" +
                         from.Replace(" WHERE ", " INNER JOIN SdlGLCodes G (NOLOCK) ON G.ProductID=T.ProductID OR G.LevyID=T.LevyID OR G.ExpenseTypeID=T.ExpenseTypeID OR G.PaymentTypeID=T.PaymentTypeID WHERE ") +
@@ -172,13 +173,13 @@ namespace ZenviDex
                 case ReportName.AgedAnalInvoices:
                     // What each invoice still owes, aged from the day it was created to the end of the range.
                     string age = "DATEDIFF(day,SdInvoices.DateCreated,@EndDate)";
-                    return "SELECT MAX(" + name + ") AS Name,SdInvoices.InvoiceID,SdInvoices.DateCreated," +
+                    return "SELECT " + name + " AS Name,SdInvoices.InvoiceID,SdInvoices.DateCreated," +
                         "CASE WHEN " + age + " < 30 THEN SUM(X.Amount) ELSE 0 END AS [Current],CASE WHEN " + age + " >= 30 AND " + age + " < 60 THEN SUM(X.Amount) ELSE 0 END AS [30 Days]," +
                         "CASE WHEN " + age + " >= 60 AND " + age + " < 90 THEN SUM(X.Amount) ELSE 0 END AS [60 Days],CASE WHEN " + age + " >= 90 AND " + age + " < 120 THEN SUM(X.Amount) ELSE 0 END AS [90 Days]," +
                         "CASE WHEN " + age + " >= 120 THEN SUM(X.Amount) ELSE 0 END AS [120 Days],SUM(X.Amount) AS Balance FROM SdInvoices (NOLOCK) INNER JOIN SxInvoiceTransaction X (NOLOCK) " +
                         "ON X.InvoiceID=SdInvoices.InvoiceID AND X.IsCancelled=@No INNER JOIN SdTransactions T (NOLOCK) ON T.TransactionID=X.TransactionID WHERE T.VenueID=@VenueID " +
                         "AND T.Cancel_TransactionID IS NULL AND SdInvoices.IsCancelled=@No AND SdInvoices.DateCreated <= @EndDate" + (GuestsRadioButton.Checked ? " AND SdInvoices.AccountID IS NULL" : "") +
-                        " GROUP BY SdInvoices.InvoiceID,SdInvoices.DateCreated HAVING SUM(X.Amount) <> 0 ORDER BY Name,SdInvoices.InvoiceID";
+                        " GROUP BY SdInvoices.InvoiceID,SdInvoices.DateCreated,SdInvoices.AccountID,SdInvoices.ContactID HAVING SUM(X.Amount) <> 0 ORDER BY Name,SdInvoices.InvoiceID";
                 case ReportName.CreditNotes:
                     return "SELECT C.CreditNoteID,C.DateCreated,C.InvoiceID," + ReportGridForm.UserName("C.UserID") + " AS UserName,C.Comments,(SELECT SUM(T.Amount) FROM SdTransactions T (NOLOCK) " +
                         "WHERE T.CreditNoteID=C.CreditNoteID AND T.Cancel_TransactionID IS NULL) AS Amount FROM SdCreditNotes C (NOLOCK) WHERE C.VenueID=@VenueID AND C.DateCreated >= @StartDate " +
@@ -262,9 +263,9 @@ namespace ZenviDex
             string department = "CASE WHEN SdTransactions.ProductID IS NOT NULL THEN (SELECT PT.Name FROM SdlProductTypes PT (NOLOCK) WHERE PT.ProductTypeID = " +
                 "(SELECT P.ProductTypeID FROM SdlProducts P (NOLOCK) WHERE P.ProductID = SdTransactions.ProductID)) WHEN SdTransactions.LevyID IS NOT NULL THEN 'Levies' " +
                 "WHEN SdTransactions.ExpenseTypeID IS NOT NULL THEN 'Expenses' ELSE 'Payments' END";
-            string sql = "SELECT " + department + ",SUM(SxInvoiceTransaction.Amount),SUM(SdTransactions.Tax1)" + InvoiceTransactions + pJoinStr +
-                " WHERE SxInvoiceTransaction.IsCancelled = @IsCancelled AND SdInvoices.IsCancelled = @IsCancelled AND SdTransactions.VenueID=@VenueID" + invoiceDateCondition() + pWhereStr +
-                " GROUP BY " + department + " ORDER BY 1";
+            string sql = ReportGridForm.GroupBy("SELECT " + department + " AS Department,SxInvoiceTransaction.Amount,SdTransactions.Tax1" + InvoiceTransactions + pJoinStr +
+                " WHERE SxInvoiceTransaction.IsCancelled = @IsCancelled AND SdInvoices.IsCancelled = @IsCancelled AND SdTransactions.VenueID=@VenueID" + invoiceDateCondition() + pWhereStr,
+                "Department", "SUM(Amount),SUM(Tax1)", "Department");
 
             mCol = 1;
             mExcelView.setRowFontBold(mRow);

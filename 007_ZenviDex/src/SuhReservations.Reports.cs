@@ -20,6 +20,8 @@ namespace ZenviDex
             string charges = "SUM(CASE WHEN T.PaymentTypeID IS NULL AND T.ExpenseTypeID IS NULL THEN T.Amount ELSE 0 END)";
             string withTransactions = " FROM SdReservations R (NOLOCK) INNER JOIN SdTransactions T (NOLOCK) ON T.ReservationID=R.ReservationID AND T.Cancel_TransactionID IS NULL WHERE R.VenueID=@VenueID";
             string pax = "(R.Adults+R.Child1+R.Child2+R.Child3)";
+            string nights = "DATEDIFF(day,R.DateArrival,R.DateDepart) AS RoomNights,";
+            string totals = "COUNT(*) AS Reservations,SUM(RoomNights) AS RoomNights,SUM(Pax) AS Pax,SUM(Revenue) AS Revenue";
             string children = "(R.Child1+R.Child2+R.Child3)";
             string inHouse = "R.DateArrival <= N.Night AND R.DateDepart > N.Night";
             string accommodation = "(SELECT P.ProductID FROM SdlProducts P (NOLOCK) WHERE P.VenueID=@VenueID AND P.ProductTypeID IN (SELECT PT.ProductTypeID FROM SdlProductTypes PT (NOLOCK) " +
@@ -74,8 +76,8 @@ namespace ZenviDex
                         " AND R.ProductID=P.ProductID) AS Booked FROM Nights N CROSS JOIN SdlProducts P (NOLOCK) WHERE P.IsActive=@Yes AND P.ProductID IN " + accommodation +
                         " ORDER BY N.Night,Room OPTION (MAXRECURSION 0)";
                 case Enums.repType.ReservByProdType:
-                    return "SELECT " + ReportGridForm.ProductTypeName("R.ProductID") + " AS ProductType,COUNT(*) AS Reservations,SUM(DATEDIFF(day,R.DateArrival,R.DateDepart)) AS RoomNights," +
-                        "SUM" + pax + " AS Pax,SUM(" + total + ") AS Revenue" + from + " AND R.IsActive=@Yes" + staying + " GROUP BY " + ReportGridForm.ProductTypeName("R.ProductID") + " ORDER BY ProductType";
+                    return ReportGridForm.GroupBy("SELECT " + ReportGridForm.ProductTypeName("R.ProductID") + " AS ProductType," + nights + pax + " AS Pax," + total + " AS Revenue" + from +
+                        " AND R.IsActive=@Yes" + staying, "ProductType", totals, "ProductType");
                 case Enums.repType.MealPlan:
                 case Enums.repType.CateringForecast:
                     // The meal products booked: each one (meal plan) or their quantities per day (catering forecast).
@@ -97,9 +99,9 @@ namespace ZenviDex
                         "FROM SdReservations R (NOLOCK) INNER JOIN " + ReportGridForm.Contacts + " C (NOLOCK) ON C.ContactID=R.ContactID WHERE R.VenueID=@VenueID AND R.IsActive=@Yes" + staying +
                         " ORDER BY R.DateArrival";
                 case Enums.repType.RoomTypesHistory:
-                    return "SELECT YEAR(R.DateArrival) AS Year,MONTH(R.DateArrival) AS Month," + ReportGridForm.ProductTypeName("R.ProductID") + " AS RoomType,COUNT(*) AS Reservations," +
-                        "SUM(DATEDIFF(day,R.DateArrival,R.DateDepart)) AS RoomNights,SUM(" + total + ") AS Revenue" + from + " AND R.IsActive=@Yes AND R.IsConference=@No AND R.ProductID IN " +
-                        accommodation + arriving + " GROUP BY YEAR(R.DateArrival),MONTH(R.DateArrival)," + ReportGridForm.ProductTypeName("R.ProductID") + " ORDER BY Year,Month,RoomType";
+                    return ReportGridForm.GroupBy("SELECT YEAR(R.DateArrival) AS Year,MONTH(R.DateArrival) AS Month," + ReportGridForm.ProductTypeName("R.ProductID") + " AS RoomType," + nights +
+                        pax + " AS Pax," + total + " AS Revenue" + from + " AND R.IsActive=@Yes AND R.IsConference=@No AND R.ProductID IN " + accommodation + arriving,
+                        "Year,Month,RoomType", totals, "Year,Month,RoomType");
                 case Enums.repType.ThreeMthForecast:
                     return "SELECT " + columns + ",R.RateTotal AS NetRoomRate," + total + " AS Total" + from + " AND R.IsActive=@Yes AND R.IsConference=@No AND R.DateArrival >= @StartDate " +
                         "AND R.DateArrival < DATEADD(month,3,@StartDate) ORDER BY R.DateArrival";

@@ -24,8 +24,9 @@ namespace ZenviDex
                 where += " AND R.DateArrival >= @StartDate AND R.DateArrival <= @EndDate";
 
             if (mReportType == Enums.ReportType.GroupForecast)
-                return "SELECT R.GroupName,MIN(R.DateArrival) AS Arrival,MAX(R.DateDepart) AS Departure,COUNT(*) AS Rooms,SUM(R.Adults+R.Child1+R.Child2+R.Child3) AS Pax," +
-                    "SUM(" + ReservationTotal + ") AS Balance FROM SdReservations R (NOLOCK) WHERE R.VenueID=@VenueID AND " + where + " AND ISNULL(R.GroupName,'') <> '' GROUP BY R.GroupName ORDER BY Arrival";
+                return GroupBy("SELECT R.GroupName,R.DateArrival,R.DateDepart,(R.Adults+R.Child1+R.Child2+R.Child3) AS Pax," + ReservationTotal + " AS Balance FROM SdReservations R (NOLOCK) " +
+                    "WHERE R.VenueID=@VenueID AND " + where + " AND ISNULL(R.GroupName,'') <> ''", "GroupName",
+                    "MIN(DateArrival) AS Arrival,MAX(DateDepart) AS Departure,COUNT(*) AS Rooms,SUM(Pax) AS Pax,SUM(Balance) AS Balance", "Arrival");
 
             return "SELECT " + ReservationColumns + "," + ReservationTotal + " AS Balance FROM SdReservations R (NOLOCK) WHERE R.VenueID=@VenueID AND " + where +
                 " AND " + ReservationTotal + " <> 0 ORDER BY R.DateArrival";

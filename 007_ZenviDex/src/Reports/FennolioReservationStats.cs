@@ -29,11 +29,11 @@ namespace ZenviDex
                     return "SELECT N.CountryID,YEAR(N.DateArrival) AS Year,SUM(N.Total) AS Income FROM (SELECT " + nationality + " AS CountryID,R.DateArrival," + ReservationTotal + " AS Total" +
                         from + ") N GROUP BY N.CountryID,YEAR(N.DateArrival) ORDER BY Year,Income DESC";
                 case Enums.ReservationStatsReportType.IncomeProjectionsForProvisionalAndConfirmedBookings:
-                    return "SELECT R.ReservationStatusID,(SELECT S.Description FROM SdlReservationStatuses S (NOLOCK) WHERE S.ReservationStatusID=R.ReservationStatusID) AS Status," +
-                        "COUNT(*) AS Reservations,SUM(" + ReservationTotal + ") AS Income" + from + " GROUP BY R.ReservationStatusID ORDER BY R.ReservationStatusID";
+                    return GroupBy("SELECT R.ReservationStatusID,(SELECT S.Description FROM SdlReservationStatuses S (NOLOCK) WHERE S.ReservationStatusID=R.ReservationStatusID) AS Status," +
+                        ReservationTotal + " AS Income" + from, "ReservationStatusID,Status", "COUNT(*) AS Reservations,SUM(Income) AS Income", "ReservationStatusID");
                 default:
-                    return "SELECT " + AccountName("R.Other_AccountID") + " AS Company," + GuestName("R.Account_ContactID") + " AS BookedBy,COUNT(*) AS Reservations," +
-                        "SUM(" + ReservationTotal + ") AS Income" + from + " GROUP BY R.Other_AccountID,R.Account_ContactID ORDER BY Reservations DESC";
+                    return GroupBy("SELECT " + AccountName("R.Other_AccountID") + " AS Company," + GuestName("R.Account_ContactID") + " AS BookedBy," + ReservationTotal + " AS Income" + from,
+                        "Company,BookedBy", "COUNT(*) AS Reservations,SUM(Income) AS Income", "Reservations DESC");
             }
         }
     }

@@ -184,6 +184,15 @@ namespace ZenviDex
             }
         }
 
+        /// <summary>
+        /// pTotals (over columns of X) per pKeys of the records of pRecords, a SELECT whose columns
+        /// may hold subqueries, which SQL Server neither groups by nor sums directly; ordered by pOrder.
+        /// </summary>
+        protected internal static string GroupBy(string pRecords, string pKeys, string pTotals, string pOrder)
+        {
+            return "SELECT " + pKeys + "," + pTotals + " FROM (" + pRecords + ") X GROUP BY " + pKeys + " ORDER BY " + pOrder;
+        }
+
         /// <summary>The values every report query may use, for the range pStart to pEnd (both days included).</summary>
         internal static List<Structs.DBParam> RangeParams(DateTime pStart, DateTime pEnd)
         {

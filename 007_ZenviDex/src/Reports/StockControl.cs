@@ -92,9 +92,9 @@ namespace ZenviDex
                 case reportType.IncomeAnalysisByCat:
                 case reportType.IncomeByType:
                     // Sales per product type (category).
-                    return "SELECT " + ProductTypeName("X.ProductID") + " AS Category,SUM(X.Quantity) AS Quantity,SUM(X.Amount) AS Income,SUM(X.CostPrice) AS Cost," +
-                        "SUM(X.Amount) - SUM(X.CostPrice) AS GrossProfit FROM SdTransactions X (NOLOCK) WHERE X.VenueID=@VenueID AND X.StorageAreaID IS NOT NULL AND X.ProductID IS NOT NULL " +
-                        "AND X.Cancel_TransactionID IS NULL AND X.DateEffective >= @StartDate AND X.DateEffective <= @EndDate" + product + " GROUP BY " + ProductTypeName("X.ProductID") + " ORDER BY Income DESC";
+                    return GroupBy("SELECT " + ProductTypeName("X.ProductID") + " AS Category,X.Quantity,X.Amount,X.CostPrice FROM SdTransactions X (NOLOCK) WHERE X.VenueID=@VenueID " +
+                        "AND X.StorageAreaID IS NOT NULL AND X.ProductID IS NOT NULL AND X.Cancel_TransactionID IS NULL AND X.DateEffective >= @StartDate AND X.DateEffective <= @EndDate" + product,
+                        "Category", "SUM(Quantity) AS Quantity,SUM(Amount) AS Income,SUM(CostPrice) AS Cost,SUM(Amount) - SUM(CostPrice) AS GrossProfit", "Income DESC");
                 default:
                     // Sales of stock controlled products: quantity, income, cost and gross profit.
                     string top = mReportType == reportType.Top20SellingProds ? "TOP 20 " : "";

@@ -11,9 +11,10 @@ namespace ZenviDex
 
         protected override string GetSql()
         {
-            return "SELECT (SELECT F.Name FROM SdlReferals F (NOLOCK) WHERE F.ReferalID=R.ReferalID) AS BusinessSource,COUNT(*) AS Reservations," +
-                "SUM(R.Adults+R.Child1+R.Child2+R.Child3) AS Pax,SUM(DATEDIFF(day,R.DateArrival,R.DateDepart)) AS RoomNights,SUM(" + ReservationTotal + ") AS Revenue " +
-                "FROM SdReservations R (NOLOCK) WHERE R.VenueID=@VenueID AND R.DateCreated >= @StartDate AND R.DateCreated <= @EndDate GROUP BY R.ReferalID ORDER BY Reservations DESC";
+            return GroupBy("SELECT (SELECT F.Name FROM SdlReferals F (NOLOCK) WHERE F.ReferalID=R.ReferalID) AS BusinessSource,(R.Adults+R.Child1+R.Child2+R.Child3) AS Pax," +
+                "DATEDIFF(day,R.DateArrival,R.DateDepart) AS RoomNights," + ReservationTotal + " AS Revenue FROM SdReservations R (NOLOCK) WHERE R.VenueID=@VenueID AND " +
+                "R.DateCreated >= @StartDate AND R.DateCreated <= @EndDate", "BusinessSource", "COUNT(*) AS Reservations,SUM(Pax) AS Pax,SUM(RoomNights) AS RoomNights,SUM(Revenue) AS Revenue",
+                "Reservations DESC");
         }
     }
 }

@@ -34,8 +34,8 @@ namespace ZenviDex
                 case ReportName.Daily:
                     return select + where + " AND R.IsActive=@Yes ORDER BY CAST(R.DateArrival AS DATE),Venue";
                 case ReportName.Forecast:
-                    return "SELECT YEAR(R.DateArrival) AS Year,MONTH(R.DateArrival) AS Month,COUNT(*) AS Conferences,SUM(R.Adults) AS Delegates,SUM(" + ReservationTotal + ") AS Total" +
-                        where + " AND R.IsActive=@Yes GROUP BY YEAR(R.DateArrival),MONTH(R.DateArrival) ORDER BY Year,Month";
+                    return GroupBy("SELECT YEAR(R.DateArrival) AS Year,MONTH(R.DateArrival) AS Month,R.Adults," + ReservationTotal + " AS Total" + where + " AND R.IsActive=@Yes",
+                        "Year,Month", "COUNT(*) AS Conferences,SUM(Adults) AS Delegates,SUM(Total) AS Total", "Year,Month");
                 case ReportName.FuncSheet:
                     // Each function with what is ordered for it.
                     return "SELECT R.ReservationID AS Folio,R.GroupName,R.DateArrival AS Starts," + ProductName("R.ProductID") + " AS Venue,R.Adults AS Delegates,T.DateEffective," +

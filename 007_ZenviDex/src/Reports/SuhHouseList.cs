@@ -37,8 +37,8 @@ namespace ZenviDex
                     return "SELECT " + ProductName("R.ProductID") + " AS Room,COUNT(*) AS Reservations,SUM(R.Adults+R.Child1+R.Child2+R.Child3) AS Pax" + inHouse +
                         " GROUP BY R.ProductID ORDER BY Room";
                 case ReportName.HouseListSummarised:
-                    return "SELECT " + ProductTypeName("R.ProductID") + " AS RoomType,COUNT(*) AS Rooms,SUM(R.Adults) AS Adults,SUM(R.Child1+R.Child2+R.Child3) AS Children" + inHouse +
-                        " GROUP BY " + ProductTypeName("R.ProductID") + " ORDER BY RoomType";
+                    return GroupBy("SELECT " + ProductTypeName("R.ProductID") + " AS RoomType,R.Adults,(R.Child1+R.Child2+R.Child3) AS Children" + inHouse,
+                        "RoomType", "COUNT(*) AS Rooms,SUM(Adults) AS Adults,SUM(Children) AS Children", "RoomType");
                 case ReportName.HousekeepingDetailed:
                 case ReportName.HousekeepingCustom:
                 case ReportName.HousekeepingDetailedRemarks:

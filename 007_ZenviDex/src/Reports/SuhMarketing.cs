@@ -24,8 +24,8 @@ namespace ZenviDex
                 where += " AND (SELECT A.CountryID FROM " + Accounts + " A (NOLOCK) WHERE A.AccountID=R.Agent_AccountID) <> @VenueCountryID";
             }
 
-            return "SELECT " + AccountName("R.Agent_AccountID") + " AS Agent,COUNT(*) AS Reservations,SUM(R.Adults+R.Child1+R.Child2+R.Child3) AS Pax," +
-                "SUM(DATEDIFF(day,R.DateArrival,R.DateDepart)) AS RoomNights,SUM(" + ReservationTotal + ") AS Revenue" + where + " GROUP BY R.Agent_AccountID ORDER BY Revenue DESC";
+            return GroupBy("SELECT " + AccountName("R.Agent_AccountID") + " AS Agent,(R.Adults+R.Child1+R.Child2+R.Child3) AS Pax,DATEDIFF(day,R.DateArrival,R.DateDepart) AS RoomNights," +
+                ReservationTotal + " AS Revenue" + where, "Agent", "COUNT(*) AS Reservations,SUM(Pax) AS Pax,SUM(RoomNights) AS RoomNights,SUM(Revenue) AS Revenue", "Revenue DESC");
         }
     }
 }

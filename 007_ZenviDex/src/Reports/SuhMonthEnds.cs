@@ -21,8 +21,7 @@ namespace ZenviDex
             string from = " FROM SdTransactions T (NOLOCK) INNER JOIN SdlMonthEnds M (NOLOCK) ON M.MonthEndID=T.MonthEndID " +
                 "WHERE T.VenueID=@VenueID AND M.MonthEndDate >= @StartDate AND M.MonthEndDate <= @EndDate";
 
-            string line = "CASE WHEN T.PaymentTypeID IS NOT NULL THEN 'Payments' WHEN T.ExpenseTypeID IS NOT NULL THEN 'Expenses' WHEN T.LevyID IS NOT NULL THEN 'Levies' ELSE " +
-                ProductTypeName("T.ProductID") + " END";
+            string line = TransactionGroup.Replace("'Sales'", ProductTypeName("T.ProductID"));
             string accountType = "(SELECT AT.Name FROM SdlAccountTypes AT (NOLOCK) WHERE AT.AccountTypeID=(SELECT A.AccountTypeID FROM " + Accounts + " A (NOLOCK) WHERE A.AccountID=T.AccountID))";
 
             switch (mReportName)
@@ -39,9 +38,9 @@ namespace ZenviDex
                         "SUM(CASE WHEN T.PaymentTypeID IS NOT NULL THEN T.Amount ELSE 0 END) AS Payments,SUM(T.Amount) AS Movement" + from +
                         " AND T.AccountID IS NOT NULL GROUP BY T.AccountID ORDER BY Account";
                 case Enums.ReportName.GroupAccountSummary:
-                    return "SELECT " + accountType + " AS AccountType,SUM(CASE WHEN T.PaymentTypeID IS NULL THEN T.Amount ELSE 0 END) AS Charges," +
-                        "SUM(CASE WHEN T.PaymentTypeID IS NOT NULL THEN T.Amount ELSE 0 END) AS Payments,SUM(T.Amount) AS Movement" + from +
-                        " AND T.AccountID IS NOT NULL GROUP BY " + accountType + " ORDER BY AccountType";
+                    return GroupBy("SELECT " + accountType + " AS AccountType,CASE WHEN T.PaymentTypeID IS NULL THEN T.Amount ELSE 0 END AS Charges," +
+                        "CASE WHEN T.PaymentTypeID IS NOT NULL THEN T.Amount ELSE 0 END AS Payments,T.Amount" + from + " AND T.AccountID IS NOT NULL",
+                        "AccountType", "SUM(Charges) AS Charges,SUM(Payments) AS Payments,SUM(Amount) AS Movement", "AccountType");
                 case Enums.ReportName.CashFlowDetail:
                     return "SELECT M.MonthEndDate,T.DateEffective,T.ReservationID AS Folio,(SELECT P.Description FROM SdlPaymentTypes P (NOLOCK) WHERE P.PaymentTypeID=T.PaymentTypeID) AS PaymentType," +
                         "T.Comments,T.Amount" + from + " AND T.PaymentTypeID IS NOT NULL ORDER BY M.MonthEndDate,T.DateEffective";
@@ -49,8 +48,8 @@ namespace ZenviDex
                     return "SELECT M.MonthEndDate,(SELECT P.Description FROM SdlPaymentTypes P (NOLOCK) WHERE P.PaymentTypeID=T.PaymentTypeID) AS PaymentType,SUM(T.Amount) AS Amount" +
                         from + " AND T.PaymentTypeID IS NOT NULL GROUP BY M.MonthEndDate,T.PaymentTypeID ORDER BY M.MonthEndDate";
                 case Enums.ReportName.IncomeReport:
-                    return "SELECT M.MonthEndDate," + ProductTypeName("T.ProductID") + " AS ProductType,SUM(T.Amount) AS Amount,SUM(T.Tax1) AS Tax" + from +
-                        " AND T.PaymentTypeID IS NULL AND T.ExpenseTypeID IS NULL AND T.ProductID IS NOT NULL GROUP BY M.MonthEndDate," + ProductTypeName("T.ProductID") + " ORDER BY M.MonthEndDate,ProductType";
+                    return GroupBy("SELECT M.MonthEndDate," + ProductTypeName("T.ProductID") + " AS ProductType,T.Amount,T.Tax1" + from +
+                        " AND T.PaymentTypeID IS NULL AND T.ExpenseTypeID IS NULL AND T.ProductID IS NOT NULL", "MonthEndDate,ProductType", "SUM(Amount) AS Amount,SUM(Tax1) AS Tax", "MonthEndDate,ProductType");
                 case Enums.ReportName.GroupSummary:
                     return "SELECT M.MonthEndDate," + TransactionGroup + " AS Line,SUM(T.Amount) AS Amount,SUM(T.Tax1) AS Tax" + from + " GROUP BY M.MonthEndDate," + TransactionGroup + " ORDER BY M.MonthEndDate,Line";
                 case Enums.ReportName.TrialBalance:
@@ -59,7 +58,7 @@ namespace ZenviDex
                         "OR G.ExpenseTypeID=T.ExpenseTypeID OR G.PaymentTypeID=T.PaymentTypeID WHERE ") + " GROUP BY G.GLAccount,G.GLAccountDescription ORDER BY G.GLAccount";
                 default:
                     // The full summary: totals per product type, levy, expense type and payment type.
-                    return "SELECT M.MonthEndDate," + line + " AS Line,SUM(T.Amount) AS Amount,SUM(T.Tax1) AS Tax" + from + " GROUP BY M.MonthEndDate," + line + " ORDER BY M.MonthEndDate,Line";
+                    return GroupBy("SELECT M.MonthEndDate," + line + " AS Line,T.Amount,T.Tax1" + from, "MonthEndDate,Line", "SUM(Amount) AS Amount,SUM(Tax1) AS Tax", "MonthEndDate,Line");
             }
         }
     }

@@ -20,15 +20,15 @@ namespace ZenviDex
         protected override string GetSql()
         {
             AddParam("@TypeID", System.Data.SqlDbType.Int, mBudgetTypeID);
-            string budget = "(SELECT SUM(B.Amount) FROM SdlBudgets B (NOLOCK) WHERE B.YearVal=YEAR(T.DateEffective) AND B.MonthVal=MONTH(T.DateEffective) AND (@TypeID <= 0 OR B.TypeID=@TypeID))";
-            string from = " FROM SdTransactions T (NOLOCK) WHERE T.VenueID=@VenueID AND T.Cancel_TransactionID IS NULL AND T.PaymentTypeID IS NULL AND T.DateEffective >= @StartDate AND T.DateEffective <= @EndDate";
+            string budget = "(SELECT SUM(B.Amount) FROM SdlBudgets B (NOLOCK) WHERE B.YearVal=X.Year AND B.MonthVal=X.Month AND (@TypeID <= 0 OR B.TypeID=@TypeID))";
+            string records = "SELECT CAST(T.DateEffective AS DATE) AS Day,YEAR(T.DateEffective) AS Year,MONTH(T.DateEffective) AS Month,T.Amount FROM SdTransactions T (NOLOCK) " +
+                "WHERE T.VenueID=@VenueID AND T.Cancel_TransactionID IS NULL AND T.PaymentTypeID IS NULL AND T.DateEffective >= @StartDate AND T.DateEffective <= @EndDate";
 
+            // The month's budget, spread evenly over its days for the daily report.
             if (mReportName == ReportName.DailyRevenueVSBudget)
-                return "SELECT CAST(T.DateEffective AS DATE) AS Day,SUM(T.Amount) AS Revenue,MAX(" + budget + ") / DAY(EOMONTH(MAX(T.DateEffective))) AS Budget" +
-                    from + " GROUP BY CAST(T.DateEffective AS DATE) ORDER BY Day";
+                return GroupBy(records, "Day,Year,Month", "SUM(Amount) AS Revenue," + budget + " / DAY(EOMONTH(X.Day)) AS Budget", "Day");
 
-            return "SELECT YEAR(T.DateEffective) AS Year,MONTH(T.DateEffective) AS Month,SUM(T.Amount) AS Revenue,MAX(" + budget + ") AS Budget" +
-                from + " GROUP BY YEAR(T.DateEffective),MONTH(T.DateEffective) ORDER BY Year,Month";
+            return GroupBy(records, "Year,Month", "SUM(Amount) AS Revenue," + budget + " AS Budget", "Year,Month");
         }
     }
 }
