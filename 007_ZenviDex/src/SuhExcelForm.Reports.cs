@@ -243,14 +243,15 @@ namespace ZenviDex
                     // The range and the year before it, per year.
                     return ReportGridForm.GroupBy(records + " AND T.DateEffective >= @LastYearStart AND T.DateEffective <= @EndDate", keys + ",Year", "SUM(Amount) AS Amount", keys + ",Year");
                 case ReportName.AccomIncomePerProduct:
+                    // Of the rooms of the product types ticked (and complimentary types only when included).
                     return "SELECT " + ReportGridForm.ProductName("T.ProductID") + " AS Room,R.ReservationID AS Folio,R.DateArrival AS Arrival,R.DateDepart AS Departure," +
                         ReportGridForm.GuestName("R.ContactID") + " AS Guest,(R.Adults+R.Child1+R.Child2+R.Child3) AS Pax,SUM(" + amount + ") AS Income FROM SdTransactions T (NOLOCK) " +
-                        "INNER JOIN SdReservations R (NOLOCK) ON R.ReservationID=T.ReservationID WHERE T.VenueID=@VenueID AND T.Cancel_TransactionID IS NULL" + period + accommodation +
+                        "INNER JOIN SdReservations R (NOLOCK) ON R.ReservationID=T.ReservationID WHERE T.VenueID=@VenueID AND T.Cancel_TransactionID IS NULL" + period + accommodation + getSelectedParametersString("R") +
                         " GROUP BY T.ProductID,R.ReservationID,R.DateArrival,R.DateDepart,R.ContactID,R.Adults,R.Child1,R.Child2,R.Child3 ORDER BY Room,Arrival";
                 case ReportName.AccomIncomePerProductSum:
                     return "SELECT " + ReportGridForm.ProductName("X.ProductID") + " AS Room,COUNT(*) AS Reservations,SUM(X.Pax) AS Pax,SUM(X.Income) AS Income FROM (SELECT T.ProductID," +
                         "T.ReservationID,MAX(R.Adults+R.Child1+R.Child2+R.Child3) AS Pax,SUM(" + amount + ") AS Income FROM SdTransactions T (NOLOCK) INNER JOIN SdReservations R (NOLOCK) " +
-                        "ON R.ReservationID=T.ReservationID WHERE T.VenueID=@VenueID AND T.Cancel_TransactionID IS NULL" + period + accommodation + " GROUP BY T.ProductID,T.ReservationID) X " +
+                        "ON R.ReservationID=T.ReservationID WHERE T.VenueID=@VenueID AND T.Cancel_TransactionID IS NULL" + period + accommodation + getSelectedParametersString("R") + " GROUP BY T.ProductID,T.ReservationID) X " +
                         "GROUP BY X.ProductID ORDER BY Room";
                 case ReportName.AccountsPaymentsReceived:
                 case ReportName.CompaniesPaymentsReceived:
