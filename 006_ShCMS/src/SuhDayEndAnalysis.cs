@@ -29,10 +29,10 @@ namespace SuAccounting
         /// <summary>The figures of the period from pStart up to (not including) pEnd.</summary>
         public static DataTable Analysis(DateTime pStart, DateTime pEnd)
         {
-            return Query("SELECT (SELECT COUNT(*) FROM SdReservations R (NOLOCK) WHERE R.IsActive=@Yes AND R.DateArrival>=@StartDate AND R.DateArrival<@EndDate) AS Arrivals," +
-                "(SELECT COUNT(*) FROM SdReservations R (NOLOCK) WHERE R.IsActive=@Yes AND R.DateDepart>=@StartDate AND R.DateDepart<@EndDate) AS Departures," +
-                "(SELECT COUNT(*) FROM SdReservations R (NOLOCK) WHERE R.ReservationStatusID=@InHouse) AS InHouse," +
-                "(SELECT SUM(T.Amount) FROM SdTransactions T (NOLOCK) WHERE T.Cancel_TransactionID IS NULL AND T.PaymentTypeID IS NULL AND T.ExpenseTypeID IS NULL" +
+            return Query("SELECT (SELECT COUNT(*) FROM SdReservations R (NOLOCK) WHERE R.VenueID=@VenueID AND R.IsActive=@Yes AND R.DateArrival>=@StartDate AND R.DateArrival<@EndDate) AS Arrivals," +
+                "(SELECT COUNT(*) FROM SdReservations R (NOLOCK) WHERE R.VenueID=@VenueID AND R.IsActive=@Yes AND R.DateDepart>=@StartDate AND R.DateDepart<@EndDate) AS Departures," +
+                "(SELECT COUNT(*) FROM SdReservations R (NOLOCK) WHERE R.VenueID=@VenueID AND R.ReservationStatusID=@InHouse) AS InHouse," +
+                "(SELECT SUM(T.Amount) FROM SdTransactions T (NOLOCK) WHERE T.VenueID=@VenueID AND T.Cancel_TransactionID IS NULL AND T.PaymentTypeID IS NULL AND T.ExpenseTypeID IS NULL" +
                 " AND T.DateEffective>=@StartDate AND T.DateEffective<@EndDate) AS Revenue",
                 "@Yes", true, "@InHouse", (int)ReservationStatusConsts.InHouse, "@StartDate", pStart, "@EndDate", pEnd);
         }
