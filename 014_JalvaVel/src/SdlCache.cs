@@ -34,6 +34,15 @@ namespace JalvaVel
     {
         #region Constants
         public const int DefaultContactID = 1;
+
+        /// <summary>
+        /// Security IDs of the setup functions. No file gives the number of the GL codes setup: it
+        /// follows the known IDs (the highest is 1000), so it grants nothing that another ID grants.
+        /// </summary>
+        public enum ActionIDCodes
+        {
+            GLCodes = 1001
+        }
         #endregion
         #region Variables
         static int mActiveVenueID = -1;

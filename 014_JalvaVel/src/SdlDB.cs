@@ -38,6 +38,15 @@ namespace JalvaVel
 
         public static ShAppTypes CurrentApp { get; set; }
 
+        /// <summary>
+        /// Programs that CurrentApp tells apart beside ShAppTypes. No file gives the purchasing
+        /// program's number: it follows the client-only editions (DES, CleanService).
+        /// </summary>
+        public static class AppValue
+        {
+            public const ShAppTypes Purchasing = (ShAppTypes)0x40000;
+        }
+
         /// <summary>The central reservation web service; SdlCache points its Url at the venue's CRSAddress.</summary>
         public static JalvaVel.PMS2WEB.PMS2WEB PMS2WEB
         {

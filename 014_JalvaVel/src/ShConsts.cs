@@ -24,4 +24,19 @@ namespace JalvaVel
     {
         ActiveOut = ReservationStatusConsts.ActiveOut
     }
+
+    /// <summary>The setup forms' base names.</summary>
+    public static class FennolioBase
+    {
+        /// <summary>
+        /// The venue's AccountingSystem as the GL codes setup (005_WelroVex SuhGLCodes) tells it
+        /// apart: Pastel is the venue setup's "PastelX" (1, the server's SageOneAccounting), Xero the
+        /// server's Enums.AccountingSystem.Xero.
+        /// </summary>
+        public enum AccountingSystemTypes
+        {
+            Pastel = 1,
+            Xero = 2
+        }
+    }
 }
