@@ -678,6 +678,9 @@ namespace BelraBex
             Rates = 9,
             Account = 10,
             Reviews = 11,
+            // The cash-up's categories (012_SharedUtils SuhCashUp); no file gives their numbers
+            CASHUP = 12,
+            CASHUP_POSTINGS = 13,
             // The Web API's names (009_WEBHOST)
             Reservations = Reservation,
             ChangeReservation = Reservation,

@@ -59,6 +59,8 @@ namespace ShUISkins
             addButton("Day End", delegate { SdlDB.OpenForm(new SuhDayEndAnalysis(), false); });
             addButton("Month End", delegate { SdlDB.OpenForm(new SuhMonthEndAnalysis(), false); });
             addButton("Tables Setup", delegate { SdlDB.OpenForm(new FennolioTablesSetup(), false); });
+            addButton("Cash Up", delegate { SdlDB.OpenForm(new SharedUtils.SuhCashUp(SdlCache.ActiveUserID), false); });
+            addButton("GL Codes", delegate { SdlDB.OpenForm(new WelroVex.SuhGLCodes(), false); });
             addButton("Log Off", delegate { if (callerLogOffFunc != null) callerLogOffFunc(); });
         }
 

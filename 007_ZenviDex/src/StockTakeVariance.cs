@@ -91,13 +91,13 @@ namespace SharedUtils
                 {
                     switch (product.MeasurementTypeID)
                     {
-                        case (int) MeasurementTypes.Litre:
+                        case (int) MeasurementTypes.Volume:
                             // Bulk litre amounts are held in ml and shown in litres. For example,
                             // 2500 becomes 2.5.
                             balanceAvailable /= 1000;
                             unitsRecorded /= 1000;
                             break;
-                        case (int) MeasurementTypes.Kilogram:
+                        case (int) MeasurementTypes.Weight:
                             // Bulk kilogram amounts are held in mg and shown in kg. For example,
                             // 2500000 becomes 2.5.
                             balanceAvailable /= 1000000;
@@ -123,13 +123,13 @@ namespace SharedUtils
                 {
 			        switch (SdlCache.GetProductMeasurementType(product.ProductID))
 			        {
-                        case MeasurementTypes.Litre:
+                        case MeasurementTypes.Volume:
                             if (smallProduct.SalesQuantity >= 1000)
                                 unitType = (smallProduct.SalesQuantity / 1000).ToString("0.####") + " litre";
                             else
                                 unitType = smallProduct.SalesQuantity.ToString("0.####") + " ml";
                             break;
-						case MeasurementTypes.Kilogram:
+						case MeasurementTypes.Weight:
 							if (smallProduct.SalesQuantity >= 1000000)
 								unitType = (smallProduct.SalesQuantity / 1000000).ToString("0.####") + " kg";
 							else if (smallProduct.SalesQuantity <= 999)
@@ -143,7 +143,7 @@ namespace SharedUtils
                 string smallUnitType = "";
 			    switch ((MeasurementTypes) product.MeasurementTypeID)
 			    {
-                    case MeasurementTypes.Kilogram:
+                    case MeasurementTypes.Weight:
                         {
                             if (product.IsBulkProduct) smallUnitType = "kg";
                             else
@@ -159,7 +159,7 @@ namespace SharedUtils
                             }
                         }
 			            break;
-			        case MeasurementTypes.Litre:
+			        case MeasurementTypes.Volume:
 			        {
                         if (product.IsBulkProduct) smallUnitType = "L";
                         else
@@ -303,13 +303,13 @@ namespace SharedUtils
                 {
                     costVariance *= 1000;
                 }
-                else if (pProduct.MeasurementTypeID == (int) MeasurementTypes.Litre)
+                else if (pProduct.MeasurementTypeID == (int) MeasurementTypes.Volume)
   				{
                     // Non-bulk litre products scale by pack size in ml. For example, 2 x 750 ml
                     // gives 1500.
                     costVariance *= pProduct.SalesQuantity;
 				}
-				else if (pProduct.MeasurementTypeID == (int) MeasurementTypes.Kilogram)
+				else if (pProduct.MeasurementTypeID == (int) MeasurementTypes.Weight)
 				{
                     // Non-bulk kilogram products scale by pack size in grams. For example, 2 x
                     // 500000 mg gives 1000.
@@ -342,7 +342,7 @@ namespace SharedUtils
                     // example, 3 x 250 ml against a 750 ml product adds 1. A product with no
                     // SalesQuantity divides by 1000 for litres, 1000000 for kilograms, or 1
                     // otherwise.
-                    pOutVariance += varianceSmallUnit * pSmallProduct.SalesQuantity / (pProduct.SalesQuantity > 0 ? pProduct.SalesQuantity : (pProduct.MeasurementTypeID == (int)MeasurementTypes.Litre ? 1000 : (pProduct.MeasurementTypeID == (int)MeasurementTypes.Kilogram ? 1000000 : 1)));
+                    pOutVariance += varianceSmallUnit * pSmallProduct.SalesQuantity / (pProduct.SalesQuantity > 0 ? pProduct.SalesQuantity : (pProduct.MeasurementTypeID == (int)MeasurementTypes.Volume ? 1000 : (pProduct.MeasurementTypeID == (int)MeasurementTypes.Weight ? 1000000 : 1)));
 				}
 			}
 			catch
@@ -411,7 +411,7 @@ namespace SharedUtils
                     decimal variance = Convert.ToDecimal(I.SubItems[hdrVariance.Index].Tag);
                     decimal varianceSmallerUnit = Convert.ToDecimal(I.SubItems[hdrVarianceSmallerUnit.Index].Tag);
                     if (varianceSmallerUnit != 0)
-                        variance += varianceSmallerUnit * SdlCache.GetProduct(prd.SmallUnitsProductID).SalesQuantity / (prd.SalesQuantity > 0 ? prd.SalesQuantity : (prd.MeasurementTypeID == (int)MeasurementTypes.Litre ? 1000 : (prd.MeasurementTypeID == (int)MeasurementTypes.Kilogram ? 1000000 : 1)));
+                        variance += varianceSmallerUnit * SdlCache.GetProduct(prd.SmallUnitsProductID).SalesQuantity / (prd.SalesQuantity > 0 ? prd.SalesQuantity : (prd.MeasurementTypeID == (int)MeasurementTypes.Volume ? 1000 : (prd.MeasurementTypeID == (int)MeasurementTypes.Weight ? 1000000 : 1)));
                 }
                 catch (Exception ex)
                 {
@@ -453,7 +453,7 @@ namespace SharedUtils
 		            variance = Convert.ToDecimal(I.SubItems[hdrVariance.Index].Tag);
                     decimal varianceSmallerUnit = Convert.ToDecimal(I.SubItems[hdrVarianceSmallerUnit.Index].Tag);
                     if (varianceSmallerUnit != 0)
-                        variance += varianceSmallerUnit * SdlCache.GetProduct(prd.SmallUnitsProductID).SalesQuantity / (prd.SalesQuantity > 0 ? prd.SalesQuantity : (prd.MeasurementTypeID == (int)MeasurementTypes.Litre ? 1000 : (prd.MeasurementTypeID == (int)MeasurementTypes.Kilogram ? 1000000 : 1)));
+                        variance += varianceSmallerUnit * SdlCache.GetProduct(prd.SmallUnitsProductID).SalesQuantity / (prd.SalesQuantity > 0 ? prd.SalesQuantity : (prd.MeasurementTypeID == (int)MeasurementTypes.Volume ? 1000 : (prd.MeasurementTypeID == (int)MeasurementTypes.Weight ? 1000000 : 1)));
 		        }
 		        catch
 		        {
@@ -475,11 +475,11 @@ namespace SharedUtils
                 {
                     costVariance *= 1000;
                 }
-                else if (prd.MeasurementTypeID == (int)MeasurementTypes.Litre)
+                else if (prd.MeasurementTypeID == (int)MeasurementTypes.Volume)
                 {
                     costVariance *= prd.SalesQuantity;
                 }
-                else if (prd.MeasurementTypeID == (int)MeasurementTypes.Kilogram)
+                else if (prd.MeasurementTypeID == (int)MeasurementTypes.Weight)
                 {
                     costVariance *= prd.SalesQuantity / 1000;
                 }
@@ -523,7 +523,7 @@ namespace SharedUtils
 
 				    switch (SdlCache.GetProductMeasurementType(prd.ProductID))
 				    {
-                        case MeasurementTypes.Litre:
+                        case MeasurementTypes.Volume:
                             if (prd.IsBulkProduct)
                             {
                                 measurementTypeID = 0;
@@ -544,7 +544,7 @@ namespace SharedUtils
 								}
 							}
 							break;
-						case MeasurementTypes.Kilogram:
+						case MeasurementTypes.Weight:
                             if (prd.IsBulkProduct)
 							{
                                 measurementTypeID = 0;

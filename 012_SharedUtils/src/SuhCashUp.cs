@@ -44,7 +44,7 @@ namespace SharedUtils
         private int mUserIDSearch = -1;
         private bool mIgnore;
         private bool mSummarisedAsked;
-        private string mExcludeEmployeeCommissionStr = " AND SdTransactions.ExpenseTypeID NOT IN (" + ((int)ExpenseTypeConsts.EmployeeCommissionPOS).ToString() + "," + ((int)ExpenseTypeConsts.EmployeeCommissionReservations).ToString() + "," + ((int)ExpenseTypeConsts.EmployeeCommissionConf).ToString() + ")";
+        private string mExcludeEmployeeCommissionStr = " AND SdTransactions.ExpenseTypeID NOT IN (" + ((int)ExpenseTypeConsts.EmployeeCommissionPos).ToString() + "," + ((int)ExpenseTypeConsts.EmployeeCommissionRes).ToString() + "," + ((int)ExpenseTypeConsts.EmployeeCommissionConf).ToString() + ")";
 
         private CheckBox HistoryCheckBox;
         private ListView UsersListView;
@@ -1053,7 +1053,7 @@ namespace SharedUtils
                 // Exclude mode lists only tips and gratuities in place of sales and expenses.
                 if (ExcludeCheckBox.Checked)
                 {
-                    lastDate = "SELECT SdTransactions.ExpenseTypeID, SdlExpenseTypes.Name, SdlExpenseTypes.Description" + (DetailRadioButton.Checked ? ",SdTransactions.Amount" : "") + " FROM SdTransactions INNER JOIN SdlExpenseTypes ON SdlExpenseTypes.ExpenseTypeID=SdTransactions.ExpenseTypeID WHERE SdTransactions.ExpenseTypeID IS NOT NULL AND SdTransactions.ExpenseTypeID IN (" + ((int)ExpenseTypeConsts.TipsGratuities).ToString() + ")";
+                    lastDate = "SELECT SdTransactions.ExpenseTypeID, SdlExpenseTypes.Name, SdlExpenseTypes.Description" + (DetailRadioButton.Checked ? ",SdTransactions.Amount" : "") + " FROM SdTransactions INNER JOIN SdlExpenseTypes ON SdlExpenseTypes.ExpenseTypeID=SdTransactions.ExpenseTypeID WHERE SdTransactions.ExpenseTypeID IS NOT NULL AND SdTransactions.ExpenseTypeID IN (" + ((int)ExpenseTypeConsts.GratuityDebit).ToString() + ")";
                     if (pCashUpID > 0)
                     {
                         lastDate = lastDate + " AND SdTransactions.CashUpNumber=" + pCashUpID.ToString();
@@ -2388,6 +2388,15 @@ namespace SharedUtils
             loadHistory();
         }
 
+        private void UserComboBox_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (mIgnore || UserComboBox.SelectedItem == null) return;
+
+            // The history shows the chosen user's cash-ups; < ALL > (-1) shows every user's.
+            mUserIDSearch = ((SdlCache.ComboStruct)UserComboBox.SelectedItem).mID;
+            loadHistory();
+        }
+
         private void ClearButton_Click(object sender, EventArgs e)
         {
             mIgnore = true;
@@ -3456,7 +3465,7 @@ namespace SharedUtils
             // Commission due is read back from the expense rows booked during the cash-up.
             if (SdlDB.DBServer.LoadUser(pUserID).CommPercOnPosSales > 0.0d)
             {
-                tDataTable = SdlDB.GetDataSetTable(SdlDB.DBServer.GetDataSet1("SELECT SUM(Amount) FROM SdTransactions WHERE CashUpNumber=" + pCashUpID.ToString() + " AND ExpenseTypeID  IN (" + ((int)ExpenseTypeConsts.EmployeeCommissionPOS).ToString() + "," + ((int)ExpenseTypeConsts.EmployeeCommissionConf).ToString() + "," + ((int)ExpenseTypeConsts.EmployeeCommissionReservations).ToString() + ")"));
+                tDataTable = SdlDB.GetDataSetTable(SdlDB.DBServer.GetDataSet1("SELECT SUM(Amount) FROM SdTransactions WHERE CashUpNumber=" + pCashUpID.ToString() + " AND ExpenseTypeID  IN (" + ((int)ExpenseTypeConsts.EmployeeCommissionPos).ToString() + "," + ((int)ExpenseTypeConsts.EmployeeCommissionConf).ToString() + "," + ((int)ExpenseTypeConsts.EmployeeCommissionRes).ToString() + ")"));
                 if (tDataTable.Rows != null)
                 {
                     foreach (DataRow tDataRow in tDataTable.Rows)
@@ -3551,11 +3560,11 @@ namespace SharedUtils
                     break;
 
                 case summaryReportTransType.Expenses:
-                    tSelectStr = "SELECT SdTransactions.ExpenseTypeID, SdlExpenseTypes.Name, SdlExpenseTypes.Description, SUM(SdTransactions.Amount) FROM SdTransactions INNER JOIN SdlExpenseTypes ON SdlExpenseTypes.ExpenseTypeID=SdTransactions.ExpenseTypeID WHERE SdTransactions.ExpenseTypeID IS NOT NULL AND SdTransactions.ExpenseTypeID NOT IN " + SdlCache.GetExpensePayments() + " AND SdTransactions.ExpenseTypeID <> " + (int)ExpenseTypeConsts.TipsGratuities + mExcludeEmployeeCommissionStr + (pCashUpID > 0 ? " AND SdTransactions.CashUpNumber=" + pCashUpID.ToString() : getNewCashupString("AND", "SdTransactions", pUserID)) + getTransactionFilter(pTransFilter) + " GROUP BY SdTransactions.ExpenseTypeID, SdlExpenseTypes.Name, SdlExpenseTypes.Description";
+                    tSelectStr = "SELECT SdTransactions.ExpenseTypeID, SdlExpenseTypes.Name, SdlExpenseTypes.Description, SUM(SdTransactions.Amount) FROM SdTransactions INNER JOIN SdlExpenseTypes ON SdlExpenseTypes.ExpenseTypeID=SdTransactions.ExpenseTypeID WHERE SdTransactions.ExpenseTypeID IS NOT NULL AND SdTransactions.ExpenseTypeID NOT IN " + SdlCache.GetExpensePayments() + " AND SdTransactions.ExpenseTypeID <> " + (int)ExpenseTypeConsts.GratuityDebit + mExcludeEmployeeCommissionStr + (pCashUpID > 0 ? " AND SdTransactions.CashUpNumber=" + pCashUpID.ToString() : getNewCashupString("AND", "SdTransactions", pUserID)) + getTransactionFilter(pTransFilter) + " GROUP BY SdTransactions.ExpenseTypeID, SdlExpenseTypes.Name, SdlExpenseTypes.Description";
                     break;
 
                 case summaryReportTransType.Gratuities:
-                    tSelectStr = "SELECT SdTransactions.ExpenseTypeID, SdlExpenseTypes.Name, SdlExpenseTypes.Description, SUM(SdTransactions.Amount) FROM SdTransactions INNER JOIN SdlExpenseTypes ON SdlExpenseTypes.ExpenseTypeID=SdTransactions.ExpenseTypeID WHERE SdTransactions.ExpenseTypeID=" + (int)ExpenseTypeConsts.TipsGratuities + (pCashUpID > 0 ? " AND SdTransactions.CashUpNumber=" + pCashUpID.ToString() : getNewCashupString("AND", "SdTransactions", pUserID)) + getTransactionFilter(pTransFilter) + " GROUP BY SdTransactions.ExpenseTypeID, SdlExpenseTypes.Name, SdlExpenseTypes.Description";
+                    tSelectStr = "SELECT SdTransactions.ExpenseTypeID, SdlExpenseTypes.Name, SdlExpenseTypes.Description, SUM(SdTransactions.Amount) FROM SdTransactions INNER JOIN SdlExpenseTypes ON SdlExpenseTypes.ExpenseTypeID=SdTransactions.ExpenseTypeID WHERE SdTransactions.ExpenseTypeID=" + (int)ExpenseTypeConsts.GratuityDebit + (pCashUpID > 0 ? " AND SdTransactions.CashUpNumber=" + pCashUpID.ToString() : getNewCashupString("AND", "SdTransactions", pUserID)) + getTransactionFilter(pTransFilter) + " GROUP BY SdTransactions.ExpenseTypeID, SdlExpenseTypes.Name, SdlExpenseTypes.Description";
                     break;
 
                 case summaryReportTransType.Payments:
@@ -3563,10 +3572,10 @@ namespace SharedUtils
                     // and forex currency, with a null currency matching only null. Expense-payment
                     // rows match on ExpenseTypeID. Pay-outs are left out here and listed
                     // separately by getSummaryReportPayOuts.
-                    tSelectStr = "SELECT SdTransactions.PaymentTypeID ,ISNULL(SdlPaymentTypes.Name,SdlExpenseTypes.Name) ,ISNULL(SdlPaymentTypes.Description,SdlExpenseTypes.Description) ,(SELECT SUM(T.Amount) FROM SdTransactions T  WHERE ((T.PaymentTypeID IS NOT NULL AND T.PaymentTypeID=SdTransactions.PaymentTypeID AND ((T.ForexCurrencyID IS NULL AND SdTransactions.ForexCurrencyID IS NULL) OR (SdTransactions.ForexCurrencyID IS NOT NULL AND T.ForexCurrencyID=SdTransactions.ForexCurrencyID)))  OR (T.ExpenseTypeID IS NOT NULL AND T.ExpenseTypeID=SdTransactions.ExpenseTypeID)) " + (pCashUpID > 0 ? " AND T.CashUpNumber=" + pCashUpID.ToString() : getNewCashupString("AND", "T", pUserID)) + getTransactionFilter(pTransFilter, "T") + " ) ,(SELECT SUM(T.ForexAmount) FROM SdTransactions T WHERE T.ForexCurrencyID IS NOT NULL AND T.ForexCurrencyID=SdTransactions.ForexCurrencyID " + (pCashUpID > 0 ? " AND T.CashUpNumber=" + pCashUpID.ToString() : getNewCashupString("AND", "T", pUserID)) + getTransactionFilter(pTransFilter, "T") + ") ,ForexCurrencyID ,SdTransactions.ExpenseTypeID FROM SdTransactions LEFT JOIN SdlPaymentTypes ON SdlPaymentTypes.PaymentTypeID=SdTransactions.PaymentTypeID LEFT JOIN SdlExpenseTypes ON SdlExpenseTypes.ExpenseTypeID=SdTransactions.ExpenseTypeID WHERE ((SdTransactions.PaymentTypeID IS NOT NULL AND SdTransactions.PaymentTypeID<>" + (int)POSPaymentTypes.PayOut + ") OR (SdTransactions.ExpenseTypeID IS NOT NULL AND SdTransactions.ExpenseTypeID IN " + SdlCache.GetExpensePayments() + "))" + (pCashUpID > 0 ? " AND SdTransactions.CashUpNumber=" + pCashUpID.ToString() : getNewCashupString("AND", "SdTransactions", pUserID)) + getTransactionFilter(pTransFilter) + " GROUP BY SdTransactions.PaymentTypeID, SdlPaymentTypes.Name, SdlPaymentTypes.Description, SdTransactions.ExpenseTypeID, SdlExpenseTypes.Name,SdlExpenseTypes.Description, SdTransactions.ForexCurrencyID";
+                    tSelectStr = "SELECT SdTransactions.PaymentTypeID ,ISNULL(SdlPaymentTypes.Name,SdlExpenseTypes.Name) ,ISNULL(SdlPaymentTypes.Description,SdlExpenseTypes.Description) ,(SELECT SUM(T.Amount) FROM SdTransactions T  WHERE ((T.PaymentTypeID IS NOT NULL AND T.PaymentTypeID=SdTransactions.PaymentTypeID AND ((T.ForexCurrencyID IS NULL AND SdTransactions.ForexCurrencyID IS NULL) OR (SdTransactions.ForexCurrencyID IS NOT NULL AND T.ForexCurrencyID=SdTransactions.ForexCurrencyID)))  OR (T.ExpenseTypeID IS NOT NULL AND T.ExpenseTypeID=SdTransactions.ExpenseTypeID)) " + (pCashUpID > 0 ? " AND T.CashUpNumber=" + pCashUpID.ToString() : getNewCashupString("AND", "T", pUserID)) + getTransactionFilter(pTransFilter, "T") + " ) ,(SELECT SUM(T.ForexAmount) FROM SdTransactions T WHERE T.ForexCurrencyID IS NOT NULL AND T.ForexCurrencyID=SdTransactions.ForexCurrencyID " + (pCashUpID > 0 ? " AND T.CashUpNumber=" + pCashUpID.ToString() : getNewCashupString("AND", "T", pUserID)) + getTransactionFilter(pTransFilter, "T") + ") ,ForexCurrencyID ,SdTransactions.ExpenseTypeID FROM SdTransactions LEFT JOIN SdlPaymentTypes ON SdlPaymentTypes.PaymentTypeID=SdTransactions.PaymentTypeID LEFT JOIN SdlExpenseTypes ON SdlExpenseTypes.ExpenseTypeID=SdTransactions.ExpenseTypeID WHERE ((SdTransactions.PaymentTypeID IS NOT NULL AND SdTransactions.PaymentTypeID<>" + (int)PaymentTypeConsts.PayOut + ") OR (SdTransactions.ExpenseTypeID IS NOT NULL AND SdTransactions.ExpenseTypeID IN " + SdlCache.GetExpensePayments() + "))" + (pCashUpID > 0 ? " AND SdTransactions.CashUpNumber=" + pCashUpID.ToString() : getNewCashupString("AND", "SdTransactions", pUserID)) + getTransactionFilter(pTransFilter) + " GROUP BY SdTransactions.PaymentTypeID, SdlPaymentTypes.Name, SdlPaymentTypes.Description, SdTransactions.ExpenseTypeID, SdlExpenseTypes.Name,SdlExpenseTypes.Description, SdTransactions.ForexCurrencyID";
                     // Cash and pay-out rows sort first, so the cash balance lines on the slip sit
                     // next to the cash payment.
-                    tSelectStr = tSelectStr + " ORDER BY  CASE WHEN (SdTransactions.PaymentTypeID=" + (int)POSPaymentTypes.Cash + " OR SdTransactions.PaymentTypeID=" + (int)POSPaymentTypes.PayOut + ") THEN 0 ELSE 1 END";
+                    tSelectStr = tSelectStr + " ORDER BY  CASE WHEN (SdTransactions.PaymentTypeID=" + (int)PaymentTypeConsts.Cash + " OR SdTransactions.PaymentTypeID=" + (int)PaymentTypeConsts.PayOut + ") THEN 0 ELSE 1 END";
                     break;
 
                 case summaryReportTransType.Reversed:
@@ -3604,7 +3613,7 @@ namespace SharedUtils
             string tSelectStr = string.Empty;
             System.Data.DataTable tResultTable = new System.Data.DataTable();
 
-            tSelectStr = "SELECT SdTransactions.PaymentTypeID, SdlPaymentTypes.Name, SdlPaymentTypes.Description, SUM(SdTransactions.Amount) FROM SdTransactions INNER JOIN SdlPaymentTypes ON SdlPaymentTypes.PaymentTypeID=SdTransactions.PaymentTypeID WHERE SdTransactions.PaymentTypeID = " + (int)POSPaymentTypes.PayOut + (pCashUpID > 0 ? " AND SdTransactions.CashUpNumber=" + pCashUpID.ToString() : getNewCashupString("AND", "SdTransactions", pUserID)) + " GROUP BY SdTransactions.PaymentTypeID, SdlPaymentTypes.Name, SdlPaymentTypes.Description";
+            tSelectStr = "SELECT SdTransactions.PaymentTypeID, SdlPaymentTypes.Name, SdlPaymentTypes.Description, SUM(SdTransactions.Amount) FROM SdTransactions INNER JOIN SdlPaymentTypes ON SdlPaymentTypes.PaymentTypeID=SdTransactions.PaymentTypeID WHERE SdTransactions.PaymentTypeID = " + (int)PaymentTypeConsts.PayOut + (pCashUpID > 0 ? " AND SdTransactions.CashUpNumber=" + pCashUpID.ToString() : getNewCashupString("AND", "SdTransactions", pUserID)) + " GROUP BY SdTransactions.PaymentTypeID, SdlPaymentTypes.Name, SdlPaymentTypes.Description";
 
             tResultTable = SdlDB.GetDataSetTable(SdlDB.DBServer.GetDataSet1(tSelectStr));
 
@@ -3647,7 +3656,7 @@ namespace SharedUtils
             if (user.CommPercOnPosSales > 0.0d)
             {
                 EmployeeCommStruct tEmpStruct = new EmployeeCommStruct();
-                if (getEmployeeCommissions(pCashUpID, user, ExpenseTypeConsts.EmployeeCommissionPOS, out tEmpStruct))
+                if (getEmployeeCommissions(pCashUpID, user, ExpenseTypeConsts.EmployeeCommissionPos, out tEmpStruct))
                 {
                     pRow++;
                     mExcel.setCellValue(pRow, 1, "Employee Commission - POS");
@@ -3689,7 +3698,7 @@ namespace SharedUtils
             if (user.CommPercOnAccomSales > 0.0d)
             {
                 EmployeeCommStruct tEmpStruct = new EmployeeCommStruct();
-                if (getEmployeeCommissions(pCashUpID, user, ExpenseTypeConsts.EmployeeCommissionReservations, out tEmpStruct))
+                if (getEmployeeCommissions(pCashUpID, user, ExpenseTypeConsts.EmployeeCommissionRes, out tEmpStruct))
                 {
                     pRow++;
                     mExcel.setCellValue(pRow, 1, "Employee Commission - Reservations");
@@ -3778,7 +3787,7 @@ namespace SharedUtils
             outEmpStruct = new EmployeeCommStruct();
             // Only POS commission is calculated. Reservation and conference requests return false,
             // so their report sections and expense rows never appear.
-            if (pExpenseType == ExpenseTypeConsts.EmployeeCommissionReservations || pExpenseType == ExpenseTypeConsts.EmployeeCommissionConf) { return false; }
+            if (pExpenseType == ExpenseTypeConsts.EmployeeCommissionRes || pExpenseType == ExpenseTypeConsts.EmployeeCommissionConf) { return false; }
             if (pUser == null) { return false; }
             if (pUser.UserID <= 0) { return false; }
 
@@ -3787,27 +3796,27 @@ namespace SharedUtils
             // commission does not lower the base.
             string strSql =
             "SELECT SUM(CASE WHEN(ProductID IS NOT NULL OR LevyID IS NOT NULL) THEN Amount" + (pUser.CommCalculateExclTaxes ? " - Tax1" : "") + " ELSE 0 END) as Sales " +
-            ",SUM(CASE WHEN(ExpenseTypeID IS NOT NULL AND ExpenseTypeID=" + (int)ExpenseTypeConsts.AccommodationDiscount + mExcludeEmployeeCommissionStr + ") THEN Amount ELSE 0 END) as Discount " +
-            ",SUM(CASE WHEN(ExpenseTypeID IS NOT NULL AND ExpenseTypeID<>" + (int)ExpenseTypeConsts.AccommodationDiscount + mExcludeEmployeeCommissionStr + ") THEN Amount ELSE 0 END) as Expenses " +
-            ",SUM(CASE WHEN(PaymentTypeID IS NOT NULL AND PaymentTypeID=" + (int)POSPaymentTypes.CreditCard + ") THEN Amount ELSE 0 END) as CCPayments " +
+            ",SUM(CASE WHEN(ExpenseTypeID IS NOT NULL AND ExpenseTypeID=" + (int)ExpenseTypeConsts.Discount + mExcludeEmployeeCommissionStr + ") THEN Amount ELSE 0 END) as Discount " +
+            ",SUM(CASE WHEN(ExpenseTypeID IS NOT NULL AND ExpenseTypeID<>" + (int)ExpenseTypeConsts.Discount + mExcludeEmployeeCommissionStr + ") THEN Amount ELSE 0 END) as Expenses " +
+            ",SUM(CASE WHEN(PaymentTypeID IS NOT NULL AND PaymentTypeID=" + (int)PaymentTypeConsts.CreditCard + ") THEN Amount ELSE 0 END) as CCPayments " +
             "FROM SdTransactions" + (pCashUpID > 0 ? " WHERE SdTransactions.CashUpNumber=" + pCashUpID.ToString() : getNewCashupString("WHERE", "SdTransactions", pUser.UserID));
             switch (pExpenseType)
             {
-                case ExpenseTypeConsts.EmployeeCommissionPOS:
+                case ExpenseTypeConsts.EmployeeCommissionPos:
                     strSql = strSql + " AND PosTabID IS NOT NULL";
                     break;
-                case ExpenseTypeConsts.EmployeeCommissionReservations:
+                case ExpenseTypeConsts.EmployeeCommissionRes:
                     strSql = strSql + " AND PosTabID IS NULL AND ReservationID IS NOT NULL AND Conf_ReservationID IS NULL";
                     if (!pUser.CommInclResExtras)
                     {
-                        strSql = strSql + " AND SdTransactions.ProductID IN (SELECT ProductID FROM SdlProducts WHERE ProductTypeID IN (SELECT ProductTypeID FROM SdlProductTypes WHERE SdlProductTypes.ProductTypeType=" + ((int)ProductTypes.Accommodation).ToString() + "))";
+                        strSql = strSql + " AND SdTransactions.ProductID IN (SELECT ProductID FROM SdlProducts WHERE ProductTypeID IN (SELECT ProductTypeID FROM SdlProductTypes WHERE SdlProductTypes.ProductTypeType=" + ((int)ProductTypeTypes.IsAccommodation).ToString() + "))";
                     }
                     break;
                 case ExpenseTypeConsts.EmployeeCommissionConf:
                     strSql = strSql + " AND PosTabID IS NULL AND Conf_ReservationID IS NOT NULL";
                     if (!pUser.CommInclConfExtras)
                     {
-                        strSql = strSql + " AND SdTransactions.ProductID IN (SELECT ProductID FROM SdlProducts WHERE ProductTypeID IN (SELECT ProductTypeID FROM SdlProductTypes WHERE SdlProductTypes.ProductTypeType=" + ((int)ProductTypes.Conference).ToString() + "))";
+                        strSql = strSql + " AND SdTransactions.ProductID IN (SELECT ProductID FROM SdlProducts WHERE ProductTypeID IN (SELECT ProductTypeID FROM SdlProductTypes WHERE SdlProductTypes.ProductTypeType=" + ((int)ProductTypeTypes.IsConference).ToString() + "))";
                     }
                     break;
             }
@@ -3857,11 +3866,11 @@ namespace SharedUtils
                 string tUserName = SdlCache.DisplayName(pUser);
                 // A commission row is booked only when a positive amount is due. Zero or negative
                 // results add no expense.
-                if (pUser.CommPercOnPosSales > 0.0d && getEmployeeCommissions(pCashUpID, pUser, ExpenseTypeConsts.EmployeeCommissionPOS, out tEmpStruct) && tEmpStruct.CommissionDue > 0)
+                if (pUser.CommPercOnPosSales > 0.0d && getEmployeeCommissions(pCashUpID, pUser, ExpenseTypeConsts.EmployeeCommissionPos, out tEmpStruct) && tEmpStruct.CommissionDue > 0)
                 {
-                    tTransaction = SdlDB.DBServer.LoadTransaction(LordaliaWCF.Enums.TransactionTypes.TRAN_EXPENSE);
+                    tTransaction = SdlDB.DBServer.LoadTransaction(LordaliaWCF.Enums.TransactionTypes.Expense);
                     tTransaction.Amount = tEmpStruct.CommissionDue;
-                    tTransaction.ExpenseTypeID = (int)ExpenseTypeConsts.EmployeeCommissionPOS;
+                    tTransaction.ExpenseTypeID = (int)ExpenseTypeConsts.EmployeeCommissionPos;
                     tTransaction.Comments = "Employee Commission - POS - " + tUserName;
                     tTransaction.UserID = pUser.UserID;
 
@@ -3870,11 +3879,11 @@ namespace SharedUtils
                     SdlDB.DBServer.SaveNewTransaction(ref tTransaction, -1, -1, -1, -1, true, pUser.UserID);
                 }
 
-                if (pUser.CommPercOnAccomSales > 0.0d && getEmployeeCommissions(pCashUpID, pUser, ExpenseTypeConsts.EmployeeCommissionReservations, out tEmpStruct) && tEmpStruct.CommissionDue > 0)
+                if (pUser.CommPercOnAccomSales > 0.0d && getEmployeeCommissions(pCashUpID, pUser, ExpenseTypeConsts.EmployeeCommissionRes, out tEmpStruct) && tEmpStruct.CommissionDue > 0)
                 {
-                    tTransaction = SdlDB.DBServer.LoadTransaction(LordaliaWCF.Enums.TransactionTypes.TRAN_EXPENSE);
+                    tTransaction = SdlDB.DBServer.LoadTransaction(LordaliaWCF.Enums.TransactionTypes.Expense);
                     tTransaction.Amount = tEmpStruct.CommissionDue;
-                    tTransaction.ExpenseTypeID = (int)ExpenseTypeConsts.EmployeeCommissionReservations;
+                    tTransaction.ExpenseTypeID = (int)ExpenseTypeConsts.EmployeeCommissionRes;
                     tTransaction.Comments = "Employee Commission - Reservations - " + tUserName;
                     tTransaction.UserID = pUser.UserID;
 
@@ -3883,7 +3892,7 @@ namespace SharedUtils
 
                 if (pUser.CommPercOnConfSales > 0.0d && getEmployeeCommissions(pCashUpID, pUser, ExpenseTypeConsts.EmployeeCommissionConf, out tEmpStruct) && tEmpStruct.CommissionDue > 0)
                 {
-                    tTransaction = SdlDB.DBServer.LoadTransaction(LordaliaWCF.Enums.TransactionTypes.TRAN_EXPENSE);
+                    tTransaction = SdlDB.DBServer.LoadTransaction(LordaliaWCF.Enums.TransactionTypes.Expense);
                     tTransaction.Amount = tEmpStruct.CommissionDue;
                     tTransaction.ExpenseTypeID = (int)ExpenseTypeConsts.EmployeeCommissionConf;
                     tTransaction.Comments = "Employee Commission - Conference - " + tUserName;

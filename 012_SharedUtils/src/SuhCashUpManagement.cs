@@ -89,6 +89,59 @@ namespace SharedUtils {
 			UsersComboBox.Text = "< ALL >";
 		}
 
+		/// <summary>
+		/// Lists the days with cash-ups in the chosen range (date and number of cash-ups), for the
+		/// chosen user and sources. Each row's Tag is its day; the employees go to mShowUserIDs.
+		/// </summary>
+		private void loadCashUps() {
+			if (mIgnore) return;
+
+			CashupManagementCashUpManagementData lData = new CashupManagementCashUpManagementData {
+				UserDesc = UsersComboBox.Text,
+				UserID = UsersComboBox.SelectedItem is SdlCache.ComboStruct lUser ? lUser.mID : -1,
+				FromDate = FromDateTimePicker.Value,
+				ToDate = ToDateTimePicker.Value,
+				ShowAllChecked = ShowAllCheckBox.Checked, ShowAllEnabled = ShowAllCheckBox.Enabled,
+				AccomChecked = AccomCheckBox.Checked, AccomEnabled = AccomCheckBox.Enabled,
+				ConfChecked = ConfCheckBox.Checked, ConfEnabled = ConfCheckBox.Enabled,
+				POSChecked = POSCheckBox.Checked, POSEnabled = POSCheckBox.Enabled
+			};
+
+			CashUpListView.BeginUpdate();
+			CashUpListView.Items.Clear();
+			foreach (CashupManagementCashupManagementUsers lDay in SdlDB.DBServer.loadCashUpManagement(lData)) {
+				ListViewItem LI = new ListViewItem(lDay.Date);
+				LI.SubItems.Add(lDay.EmployeeCount);
+				LI.Tag = DateTime.ParseExact(lDay.Date, "yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture);
+				CashUpListView.Items.Add(LI);
+				mShowUserIDs = lDay.Employees;
+			}
+			CashUpListView.EndUpdate();
+			GenerateButton.Enabled = false;
+		}
+
+		/// <summary>
+		/// Lists the cash-ups of the chosen day, one row per cash-up in the UsersListView column
+		/// order. Each row's Tag holds the cash-up number and the user who cashed up.
+		/// </summary>
+		private void loadPerUserCashUp() {
+			int lUserID = UsersComboBox.SelectedItem is SdlCache.ComboStruct lUser ? lUser.mID : -1;
+
+			UsersListView.BeginUpdate();
+			UsersListView.Items.Clear();
+			foreach (CashupManagementManagementUsersData lRow in SdlDB.DBServer.loadPerUserCashUp(lUserID, UsersComboBox.Text, (DateTime)CashUpListView.SelectedItems[0].Tag, mShowUserIDs)) {
+				ListViewItem LI = new ListViewItem(lRow.User);
+				LI.SubItems.AddRange(new string[] { lRow.CashupNumberID.ToString(), lRow.CashupDate, lRow.Sales, lRow.Posting, lRow.Expenses, lRow.Revenue,
+					lRow.Cash, lRow.CreditCard, lRow.Transfer, lRow.OtherTotalPayment, lRow.Payout, lRow.Grautities, lRow.Balance, lRow.EmployeeComissions,
+					lRow.floatReceived, lRow.cashupTotal, lRow.Over });
+				SdlUser lCashUpUser = SdlCache.Users.FirstOrDefault(U => SdlCache.DisplayName(U) == lRow.User);
+				LI.Tag = new KeyValuePair<int, int>(lRow.CashupNumberID, lCashUpUser == null ? -1 : lCashUpUser.UserID);
+				UsersListView.Items.Add(LI);
+			}
+			UsersListView.EndUpdate();
+			UsersOpenButton.Enabled = false;
+		}
+
 		private void AccomCheckBox_CheckedChanged(object sender, EventArgs e) {
 			loadCashUps();
 		}

@@ -39,6 +39,14 @@ namespace JalvaVel.LordaliaWCF {
             [System.Runtime.Serialization.EnumMemberAttribute()]
             Reviews = 11,
             
+            // The cash-up's categories (012_SharedUtils SuhCashUp); no file gives their numbers,
+            // so they follow the known ones.
+            [System.Runtime.Serialization.EnumMemberAttribute()]
+            CASHUP = 12,
+            
+            [System.Runtime.Serialization.EnumMemberAttribute()]
+            CASHUP_POSTINGS = 13,
+            
             // The name the CRS sync gives its administrative entries (not sent on the wire).
             Admin = System,
             
