@@ -61,6 +61,12 @@ namespace ShUISkins
             addButton("Tables Setup", delegate { SdlDB.OpenForm(new FennolioTablesSetup(), false); });
             addButton("Cash Up", delegate { SdlDB.OpenForm(new SharedUtils.SuhCashUp(SdlCache.ActiveUserID), false); });
             addButton("GL Codes", delegate { SdlDB.OpenForm(new WelroVex.SuhGLCodes(), false); });
+            // The variances of each counted stock take whose variances are not yet processed.
+            addButton("Stock Take Variance", delegate
+            {
+                foreach (System.Data.DataRow row in SdlDB.DBServer.GetIncompleteStockTakesDataTable(DateTime.Now).Rows)
+                    SdlDB.OpenForm(new SharedUtils.StockTakeVariance(SdlDB.SQLGetId(row[6]), SdlDB.SQLGetId(row[9])), false);
+            });
             addButton("Log Off", delegate { if (callerLogOffFunc != null) callerLogOffFunc(); });
         }
 

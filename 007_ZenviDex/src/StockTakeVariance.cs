@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using JalvaVel;
 using JalvaVel.LordaliaWCF;
 using static JalvaVel.LordaliaWCF.Enums;
+using ZenviDex;
 using LordaliaWCF = JalvaVel.LordaliaWCF;
 
 namespace SharedUtils

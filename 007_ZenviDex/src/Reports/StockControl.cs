@@ -4,7 +4,7 @@ namespace ZenviDex
     /// The stock control reports for the chosen range, read from the stock tables: goods on hand,
     /// goods received and returned, issued stock, stock loss and transfers, and stock sales.
     /// </summary>
-    public class StockControl : ReportGridForm
+    public partial class StockControl : ReportGridForm
     {
         public enum reportType
         {
