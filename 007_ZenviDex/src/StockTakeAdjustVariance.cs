@@ -119,6 +119,7 @@ namespace SharedUtils
             SaveButton = new Button();
             CancelChangesButton = new Button();
             SuspendLayout();
+            VarianceDataGridView.Name = "VarianceDataGridView";
             VarianceDataGridView.AllowUserToAddRows = false;
             VarianceDataGridView.AllowUserToDeleteRows = false;
             VarianceDataGridView.Location = new Point(12, 12);
@@ -131,6 +132,7 @@ namespace SharedUtils
             VarianceDataGridView.Columns.Add("Reason", "Reason");
             VarianceDataGridView.Columns[0].ReadOnly = VarianceDataGridView.Columns[1].ReadOnly = true;
             VarianceDataGridView.Columns[4].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+            SaveButton.Name = "SaveButton";
             SaveButton.Text = "Save";
             SaveButton.Location = new Point(516, 322);
             SaveButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;

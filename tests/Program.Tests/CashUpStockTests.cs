@@ -1,0 +1,326 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.ServiceModel;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using JalvaVel;
+using JalvaVel.LordaliaWCF;
+using SharedUtils;
+using WelroVex;
+using Xunit;
+using CashupManagement = BelraBex.CashupManagement;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// The SelreDor operations that the GL codes, cash-up, cash-up management and stock-take
+    /// variance windows call, answered on this machine under the client contract's name. The two
+    /// cash-up management operations carry the server's own BelraBex types, so the client's
+    /// proxies must meet them on the wire.
+    /// </summary>
+    [ServiceContract(Name = "ISelreDor", Namespace = "http://tempuri.org/")]
+    public interface ICashUpStockServer
+    {
+        [OperationContract] SdlVenueInfo GetActiveVenue();
+        [OperationContract] DataSet GetDataSet1(string pSQLstr);
+        [OperationContract] DataSet GetDataSet2(string pSQLstr, List<Structs.DBParam> pParameters);
+        [OperationContract] int SetDataSet2(string pSQLstr, List<Structs.DBParam> pParameters);
+        [OperationContract] int CountRows(string pTableName, string pWhereStr);
+        [OperationContract] SdlGLCode LoadGLCode1();
+        [OperationContract] List<SdlGLCode> LoadGLCodes();
+        [OperationContract] bool SaveAllGLCodes(ref List<SdlGLCode> pGLCodes);
+        [OperationContract] bool SaveVenueInfo(ref SdlVenueInfo pVenueInfo);
+        [OperationContract] decimal GetProductLastPrice(int pProductID);
+        [OperationContract] decimal GetProductCurrentCostPrice(SdhProduct pProduct, decimal pQty, int pStorageArea);
+        [OperationContract] List<CashupManagement.CashupManagementUsers> loadCashUpManagement(CashupManagement.CashUpManagementData pData);
+        [OperationContract] List<CashupManagement.ManagementUsersData> loadPerUserCashUp(int pUserID, string pUserDesc, DateTime pDate, List<int> pUsers);
+    }
+
+    /// <summary>A day's open transactions of one user, and one stock take, held in memory.</summary>
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, UseSynchronizationContext = false)]
+    public class CashUpStockServer : ICashUpStockServer
+    {
+        /// <summary>ProductID or PaymentTypeID (negative), name and amount of each open transaction.</summary>
+        public readonly List<Tuple<int, string, decimal>> Transactions = new List<Tuple<int, string, decimal>>();
+        public decimal StockBalance = 12, StockRecorded = 10;
+        public List<SdlGLCode> StoredCodes = new List<SdlGLCode>();
+        public List<SdlGLCode> SavedCodes;
+        public SdlVenueInfo SavedVenue;
+        public CashupManagement.CashUpManagementData ManagementFilter;
+        public List<int> ManagementUsers;
+        public DateTime ManagementDate;
+
+        public SdlVenueInfo GetActiveVenue() { return new SdlVenueInfo { SkinType = Enums.SkinTypes.Skin1, AccountingSystem = 1, PostSummary = true }; }
+
+        private static DataSet table(params object[][] pRows)
+        {
+            DataTable result = new DataTable("T");
+            for (int c = 0; c < (pRows.Length > 0 ? pRows[0].Length : 1); c++)
+                result.Columns.Add("C" + c, pRows.Length > 0 && pRows[0][c] != DBNull.Value ? pRows[0][c].GetType() : typeof(string));
+            foreach (object[] row in pRows) result.Rows.Add(row);
+            DataSet set = new DataSet();
+            set.Tables.Add(result);
+            return set;
+        }
+
+        public DataSet GetDataSet1(string pSQLstr)
+        {
+            Match sum = Regex.Match(pSQLstr, @"^SELECT sum\(SdTransactions\.Amount\) FROM SdTransactions WHERE SdTransactions\.(ProductID|PaymentTypeID)=(\d+)");
+            if (sum.Success)
+            {
+                int id = int.Parse(sum.Groups[2].Value) * (sum.Groups[1].Value == "ProductID" ? 1 : -1);
+                return table(new object[] { Transactions.Where(t => t.Item1 == id).Sum(t => t.Item3) });
+            }
+            if (pSQLstr.Contains("INNER JOIN SdlProducts ON"))
+                return table(Transactions.Where(t => t.Item1 > 0).GroupBy(t => t.Item1).Select(g => new object[] { g.Key, g.First().Item2, g.First().Item2 }).ToArray());
+            if (pSQLstr.Contains("LEFT JOIN SdlPaymentTypes"))
+                return table(Transactions.Where(t => t.Item1 < 0).GroupBy(t => t.Item1).Select(g => new object[] { -g.Key, DBNull.Value, g.First().Item2, g.First().Item2 }).ToArray());
+            if (pSQLstr.StartsWith("SELECT ProductID,StockTakeDateTime,BalanceAvailable,UnitsRecorded"))
+                return table(new object[] { 10, DateTime.Today, StockBalance, StockRecorded, false, "", 0m, DBNull.Value });
+            if (pSQLstr.StartsWith("SELECT ProductID,BalanceAvailable,UnitsRecorded"))
+                return table(new object[] { 10, StockBalance, StockRecorded });
+            return table();
+        }
+
+        public DataSet GetDataSet2(string pSQLstr, List<Structs.DBParam> pParameters)
+        {
+            if (pSQLstr.StartsWith("UPDATE SdlStockTake SET UnitsRecorded=@UnitsRecorded") && (int)pParameters.Single(p => p.Name == "@ProductID").Value == 10)
+                StockRecorded = Convert.ToDecimal(pParameters.Single(p => p.Name == "@UnitsRecorded").Value);
+            return table();
+        }
+
+        public int SetDataSet2(string pSQLstr, List<Structs.DBParam> pParameters) { return 0; }
+        public int CountRows(string pTableName, string pWhereStr) { return Transactions.Count; }
+        public SdlGLCode LoadGLCode1() { return new SdlGLCode { GLCodeID = -1, GLPastelID = -1, GLAccount = "", GLAccountDescription = "", DefaultAccount = "", ReverseAccount = "", AccountingSystem = "" }; }
+        public List<SdlGLCode> LoadGLCodes() { return StoredCodes; }
+
+        public bool SaveAllGLCodes(ref List<SdlGLCode> pGLCodes)
+        {
+            SavedCodes = pGLCodes;
+            return true;
+        }
+
+        public bool SaveVenueInfo(ref SdlVenueInfo pVenueInfo)
+        {
+            SavedVenue = pVenueInfo;
+            return true;
+        }
+
+        public decimal GetProductLastPrice(int pProductID) { return 5m; }
+        public decimal GetProductCurrentCostPrice(SdhProduct pProduct, decimal pQty, int pStorageArea) { return 5m; }
+
+        public List<CashupManagement.CashupManagementUsers> loadCashUpManagement(CashupManagement.CashUpManagementData pData)
+        {
+            ManagementFilter = pData;
+            return new List<CashupManagement.CashupManagementUsers>
+            {
+                new CashupManagement.CashupManagementUsers { Date = "2026/03/14", EmployeeCount = "2", Employees = new List<int> { 5, 6 } }
+            };
+        }
+
+        public List<CashupManagement.ManagementUsersData> loadPerUserCashUp(int pUserID, string pUserDesc, DateTime pDate, List<int> pUsers)
+        {
+            ManagementDate = pDate;
+            ManagementUsers = pUsers;
+            return new List<CashupManagement.ManagementUsersData>
+            {
+                new CashupManagement.ManagementUsersData { User = "Ann Lee", CashupNumberID = 41, CashupDate = "14:05:09", Sales = "100.00", Posting = "20.00", Expenses = "-15.00", Revenue = "105.00",
+                    Cash = "-60.00", CreditCard = "-45.00", Transfer = "0.00", OtherTotalPayment = "0.00", Payout = "0.00", Grautities = "0.00", Balance = "0.00", EmployeeComissions = "0.00",
+                    floatReceived = "50.00", cashupTotal = "48.50", Over = "1.50" }
+            };
+        }
+    }
+
+    public class CashUpStockServerFixture : IDisposable
+    {
+        public readonly CashUpStockServer Server = new CashUpStockServer();
+        public readonly SelreDorClient Client;
+        private readonly ServiceHost mHost;
+
+        public CashUpStockServerFixture()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string root = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
+
+            mHost = new ServiceHost(Server, new Uri(root));
+            mHost.AddServiceEndpoint(typeof(ICashUpStockServer), new BasicHttpBinding(), "SelreDor");
+            mHost.Open();
+            // A fresh connection for each call: Mono's listener can leave a kept-alive one hanging.
+            System.ServiceModel.Channels.CustomBinding binding = new System.ServiceModel.Channels.CustomBinding(
+                new System.ServiceModel.Channels.TextMessageEncodingBindingElement(System.ServiceModel.Channels.MessageVersion.Soap11, System.Text.Encoding.UTF8),
+                new System.ServiceModel.Channels.HttpTransportBindingElement { KeepAliveEnabled = false });
+            Client = new SelreDorClient(binding, new EndpointAddress(root + "SelreDor"));
+        }
+
+        public void Dispose()
+        {
+            Client.Abort();
+            mHost.Close();
+        }
+    }
+
+    public class CashUpStockTests : IClassFixture<CashUpStockServerFixture>, IDisposable
+    {
+        private readonly CashUpStockServer mServer;
+
+        public CashUpStockTests(CashUpStockServerFixture pFixture)
+        {
+            mServer = pFixture.Server;
+            SdlDB.DBServer = pFixture.Client;
+            SdlDB.Active = true;
+            SdlCache.Users = new List<SdlUser>
+            {
+                new SdlUser { UserID = 5, Firstname = "Sam", Lastname = "Moyo", IsActive = true, IsSuperUser = true },
+                new SdlUser { UserID = 6, Firstname = "Ann", Lastname = "Lee", IsActive = true }
+            };
+            SdlCache.Products = new List<SdhProduct> { new SdhProduct { ProductID = 10, Name = "Cola", Description = "Cola 330ml", IsActive = true, IsStockItem = true, SalesQuantity = 1 } };
+            SdlCache.ProductTypes = new List<SdhProductType>();
+            SdlCache.Payments = new List<SdlPaymentType> { new SdlPaymentType { PaymentTypeID = 1, Name = "Cash", IsActive = true } };
+            SdlCache.ExpenseTypes = new List<SdlExpenseType>();
+            SdlCache.Levies = new List<Structs.LevyInfo>();
+            SdlCache.DatabaseTables = new List<Table>();
+            new FennolioValidate();
+        }
+
+        public void Dispose()
+        {
+            SdlCache.Users = null;
+            SdlCache.Products = null;
+            SdlCache.ProductTypes = null;
+            SdlCache.Payments = null;
+            SdlCache.ExpenseTypes = null;
+            SdlCache.Levies = null;
+            SdlCache.DatabaseTables = null;
+        }
+
+        private static T find<T>(Control pParent, string pName) where T : Control
+        {
+            return (T)pParent.Controls.Find(pName, true).Single();
+        }
+
+        /// <summary>Runs pAction; the modal dialog of type T that it opens is handed to pDialog once it shows.</summary>
+        private static void withDialog<T>(Action<T> pDialog, Action pAction) where T : Form
+        {
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && f.Modal);
+                if (dialog == null) return;
+                timer.Stop();
+                pDialog(dialog);
+            };
+            timer.Start();
+            try { pAction(); } finally { timer.Dispose(); }
+        }
+
+        /// <summary>
+        /// The stored code of the cash payment type comes back into the grid, and Save and Close
+        /// writes it again as a new code of the set, with the venue's guest control account.
+        /// </summary>
+        [Fact]
+        public void GLCodes_SavesTheCodesAndTheVenueAccounts()
+        {
+            SdlCache.Products = new List<SdhProduct>();
+            mServer.StoredCodes = new List<SdlGLCode> { new SdlGLCode { GLCodeID = 3, PaymentTypeID = 1, ProductID = -1, ExpenseTypeID = -1, LevyID = -1, Purchase_ProductID = -1,
+                GLAccount = "8400", GLAccountDescription = "Cash on hand", GLPastelID = -1, DefaultAccount = "", ReverseAccount = "", AccountingSystem = "" } };
+            SuhGLCodes form = new SuhGLCodes();
+            form.Show();
+            find<TextBox>(form, "GuestAccountTextBox").Text = "9000";
+            find<Button>(form, "buttonSaveClose").PerformClick();
+
+            SdlGLCode saved = mServer.SavedCodes.Single();
+            Assert.Equal(new object[] { 1, "8400", "Cash on hand", -1 }, new object[] { saved.PaymentTypeID, saved.GLAccount, saved.GLAccountDescription, saved.GLCodeID });
+            Assert.Equal("9000", mServer.SavedVenue.PastelGuestControlAccount);
+            Assert.True(form.IsDisposed);
+        }
+
+        /// <summary>
+        /// A day of 500 and 300 in rooms and 120 at the bar, paid with 620 cash and 300 by card:
+        /// the user's open cash-up totals 920 in sales and -920 in payments.
+        /// </summary>
+        [Fact]
+        public void CashUp_ShowsTheTotalsOfTheDay()
+        {
+            mServer.Transactions.Clear();
+            mServer.Transactions.AddRange(new[]
+            {
+                Tuple.Create(1, "Room", 500m), Tuple.Create(1, "Room", 300m), Tuple.Create(2, "Bar", 120m),
+                Tuple.Create(-1, "Cash", -620m), Tuple.Create(-2, "Card", -300m)
+            });
+            SuhCashUp form = new SuhCashUp(5);
+            form.Show();
+
+            Dictionary<string, string> lines = find<ListView>(form, "TransactionListView").Items.Cast<ListViewItem>()
+                .ToDictionary(i => i.SubItems[1].Text + "/" + i.Text, i => i.SubItems[3].Text);
+            Assert.Equal("800.00", lines["Room/Room"]);
+            Assert.Equal("920.00", lines["Total Sales/Sales"]);
+            Assert.Equal("-620.00", lines["Cash/Cash"]);
+            Assert.Equal("-920.00", lines["Total Payments Received/Payments"]);
+            Assert.True(find<Button>(form, "CashUpButton").Enabled);
+            form.Close();
+        }
+
+        /// <summary>
+        /// The days of today's cash-ups for all users and sources, then the cash-ups of the chosen
+        /// day for its employees, each row keyed by its cash-up number and the user who cashed up.
+        /// </summary>
+        [Fact]
+        public void CashUpManagement_ListsTheDaysAndTheirCashUps()
+        {
+            SuhCashUpManagement form = new SuhCashUpManagement();
+            form.Show();
+            Assert.Equal("< ALL >", mServer.ManagementFilter.UserDesc);
+            Assert.Equal(DateTime.Today, mServer.ManagementFilter.FromDate.Date);
+            Assert.True(mServer.ManagementFilter.AccomChecked == find<CheckBox>(form, "AccomCheckBox").Checked && mServer.ManagementFilter.ShowAllEnabled);
+
+            ListView days = find<ListView>(form, "CashUpListView");
+            Assert.Equal(new[] { "2026/03/14", "2" }, days.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray());
+            days.Items[0].Selected = true;
+            find<Button>(form, "GenerateButton").PerformClick();
+
+            Assert.Equal(new DateTime(2026, 3, 14), mServer.ManagementDate);
+            Assert.Equal(new[] { 5, 6 }, mServer.ManagementUsers);
+            ListViewItem row = find<ListView>(form, "UsersListView").Items.Cast<ListViewItem>().Single();
+            Assert.Equal(new[] { "Ann Lee", "41", "14:05:09", "100.00" }, row.SubItems.Cast<ListViewItem.ListViewSubItem>().Take(4).Select(s => s.Text).ToArray());
+            Assert.Equal("1.50", row.SubItems[17].Text);
+            Assert.Equal(new KeyValuePair<int, int>(41, 6), row.Tag);
+            form.Close();
+        }
+
+        /// <summary>
+        /// 12 Cola on hand and 10 counted is a variance of -2 at a cost of 5. Adjusting the count to
+        /// 11 saves it to the stock-take list, and the reload shows -1 with the reason given.
+        /// </summary>
+        [Fact]
+        public void StockTakeVariance_ShowsAndAdjustsTheVariance()
+        {
+            mServer.StockBalance = 12;
+            mServer.StockRecorded = 10;
+            StockTakeVariance form = new StockTakeVariance(7, 1);
+            form.Show();
+            ListView list = find<ListView>(form, "VarianceListView");
+            Assert.Equal("-2 x Units", list.Items[0].SubItems[7].Text);
+            Assert.Equal("-10.00", list.Items[0].SubItems[14].Text);
+
+            withDialog<StockTakeAdjustVariance>(d =>
+            {
+                DataGridView grid = find<DataGridView>(d, "VarianceDataGridView");
+                Assert.Equal(new object[] { "Cola", "12", "10", "5.00" }, Enumerable.Range(0, 4).Select(c => grid.Rows[0].Cells[c].Value).ToArray());
+                grid.Rows[0].Cells[2].Value = "11";
+                grid.Rows[0].Cells[4].Value = "Breakage";
+                find<Button>(d, "SaveButton").PerformClick();
+            }, () => find<Button>(form, "AdjustVariancesBtn").PerformClick());
+
+            Assert.Equal(11m, mServer.StockRecorded);
+            Assert.Equal("-1 x Units", list.Items[0].SubItems[7].Text);
+            Assert.Equal("Breakage", list.Items[0].SubItems[9].Text);
+            form.Close();
+        }
+    }
+}
