@@ -59,7 +59,7 @@ namespace ShUISkins
             addButton("Day End", delegate { SdlDB.OpenForm(new SuhDayEndAnalysis(), false); });
             addButton("Month End", delegate { SdlDB.OpenForm(new SuhMonthEndAnalysis(), false); });
             addButton("Tables Setup", delegate { SdlDB.OpenForm(new FennolioTablesSetup(), false); });
-            addButton("Cash Up", delegate { SdlDB.OpenForm(new SharedUtils.SuhCashUp(SdlCache.ActiveUserID), false); });
+            addButton("Cash Up", delegate { SdlDB.OpenForm(new SharedUtils.SuhCashUp(-1), false); });
             addButton("GL Codes", delegate { SdlDB.OpenForm(new WelroVex.SuhGLCodes(), false); });
             // The variances of each counted stock take whose variances are not yet processed.
             addButton("Stock Take Variance", delegate

@@ -109,6 +109,7 @@ namespace SharedUtils {
 
 			CashUpListView.BeginUpdate();
 			CashUpListView.Items.Clear();
+			mShowUserIDs = new List<int>();
 			foreach (CashupManagementCashupManagementUsers lDay in SdlDB.DBServer.loadCashUpManagement(lData)) {
 				ListViewItem LI = new ListViewItem(lDay.Date);
 				LI.SubItems.Add(lDay.EmployeeCount);
