@@ -290,6 +290,10 @@ namespace Program.Tests
             Assert.Equal(new[] { "Ann Lee", "41", "14:05:09", "100.00" }, row.SubItems.Cast<ListViewItem.ListViewSubItem>().Take(4).Select(s => s.Text).ToArray());
             Assert.Equal("1.50", row.SubItems[17].Text);
             Assert.Equal(new KeyValuePair<int, int>(41, 6), row.Tag);
+
+            // One user's cash-ups are asked for by that user, with the source filters off.
+            find<ComboBox>(form, "UsersComboBox").Text = "Ann Lee";
+            Assert.Equal(new object[] { 6, "Ann Lee", false }, new object[] { mServer.ManagementFilter.UserID, mServer.ManagementFilter.UserDesc, mServer.ManagementFilter.AccomEnabled });
             form.Close();
         }
 
