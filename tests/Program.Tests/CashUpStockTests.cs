@@ -34,6 +34,7 @@ namespace Program.Tests
         [OperationContract] List<SdlGLCode> LoadGLCodes();
         [OperationContract] bool SaveAllGLCodes(ref List<SdlGLCode> pGLCodes);
         [OperationContract] bool SaveVenueInfo(ref SdlVenueInfo pVenueInfo);
+        [OperationContract] DataTable GetIncompleteStockTakesDataTable(DateTime pDate);
         [OperationContract] decimal GetProductLastPrice(int pProductID);
         [OperationContract] decimal GetProductCurrentCostPrice(SdhProduct pProduct, decimal pQty, int pStorageArea);
         [OperationContract] List<CashupManagement.CashupManagementUsers> loadCashUpManagement(CashupManagement.CashUpManagementData pData);
@@ -108,6 +109,12 @@ namespace Program.Tests
         {
             SavedVenue = pVenueInfo;
             return true;
+        }
+
+        /// <summary>Schedule 7 of store 1, counted and its variances not yet processed.</summary>
+        public DataTable GetIncompleteStockTakesDataTable(DateTime pDate)
+        {
+            return table(new object[] { "Main Store", DateTime.Today, DateTime.Today, "Sam Moyo", DateTime.Today, "Sam Moyo", 7, true, false, 1 }).Tables[0];
         }
 
         public decimal GetProductLastPrice(int pProductID) { return 5m; }
@@ -204,6 +211,18 @@ namespace Program.Tests
             return (T)pParent.Controls.Find(pName, true).Single();
         }
 
+        /// <summary>Clicks a button of the main window's ribbon and returns the window of type T that it opens.</summary>
+        private static T fromRibbon<T>(string pButton) where T : Form
+        {
+            using (Form main = new Form())
+            {
+                main.Controls.Add(new ShUISkins.CustomRibbonControl { Dock = DockStyle.Top });
+                main.Show();
+                find<Button>(main, pButton).PerformClick();
+            }
+            return Application.OpenForms.OfType<T>().Single();
+        }
+
         /// <summary>Runs pAction; the modal dialog of type T that it opens is handed to pDialog once it shows.</summary>
         private static void withDialog<T>(Action<T> pDialog, Action pAction) where T : Form
         {
@@ -229,8 +248,7 @@ namespace Program.Tests
             SdlCache.Products = new List<SdhProduct>();
             mServer.StoredCodes = new List<SdlGLCode> { new SdlGLCode { GLCodeID = 3, PaymentTypeID = 1, ProductID = -1, ExpenseTypeID = -1, LevyID = -1, Purchase_ProductID = -1,
                 GLAccount = "8400", GLAccountDescription = "Cash on hand", GLPastelID = -1, DefaultAccount = "", ReverseAccount = "", AccountingSystem = "" } };
-            SuhGLCodes form = new SuhGLCodes();
-            form.Show();
+            SuhGLCodes form = fromRibbon<SuhGLCodes>("GLCodesButton");
             find<TextBox>(form, "GuestAccountTextBox").Text = "9000";
             find<Button>(form, "buttonSaveClose").PerformClick();
 
@@ -298,16 +316,16 @@ namespace Program.Tests
         }
 
         /// <summary>
-        /// 12 Cola on hand and 10 counted is a variance of -2 at a cost of 5. Adjusting the count to
-        /// 11 saves it to the stock-take list, and the reload shows -1 with the reason given.
+        /// The ribbon opens the stock take awaiting its variances: 12 Cola on hand and 10 counted is a
+        /// variance of -2 at a cost of 5. Adjusting the count to 11 saves it to the stock-take list,
+        /// and the reload shows -1 with the reason given.
         /// </summary>
         [Fact]
         public void StockTakeVariance_ShowsAndAdjustsTheVariance()
         {
             mServer.StockBalance = 12;
             mServer.StockRecorded = 10;
-            StockTakeVariance form = new StockTakeVariance(7, 1);
-            form.Show();
+            StockTakeVariance form = fromRibbon<StockTakeVariance>("StockTakeVarianceButton");
             ListView list = find<ListView>(form, "VarianceListView");
             Assert.Equal("-2 x Units", list.Items[0].SubItems[7].Text);
             Assert.Equal("-10.00", list.Items[0].SubItems[14].Text);
