@@ -28,6 +28,7 @@ namespace ShCMS
         private SuhUserLogin mLogin;
         private SuhStatusBar SuhStatusBar;
         static System.Windows.Forms.Timer mIdleTimer;
+        static int mIdleInterval = Convert.ToInt32(System.Configuration.ConfigurationManager.AppSettings["ShCMS.IdleLockInterval"]);
         private ImageList ShImageList;
         private int mVenueNum = -1;
         private int mTreeLayoutNum = -1;
@@ -117,6 +118,9 @@ namespace ShCMS
             CustomRibbonControl.callerRefreshFunc += new CustomRibbonControl.SuhCalndrRefreshFunc(refreshCalendar);
             SuhDayEndAnalysis.callerOpenSuhAllResersFunc += new SuhDayEndAnalysis.OpenSuhAllResersFunc(SuhMonthEndAnalysis_callerOpenSuhAllReservationsFunc);
             SuhMonthEndAnalysis.callerOpenSuhAllReservationsFunc += new SuhMonthEndAnalysis.OpenSuhAllReservationsFunc(SuhMonthEndAnalysis_callerOpenSuhAllReservationsFunc);
+
+            Application.AddMessageFilter(new MouseMessageFilter());
+            MouseMessageFilter.MouseMove += new MouseEventHandler(OnGlobalMouseMove);
 
             this.Text = "CMS-" + SdlCache.ActiveVenueName;
 
@@ -474,6 +478,18 @@ namespace ShCMS
             {
                 System.Windows.Forms.MessageBox.Show(this, "Please setup Conference Types before creating bookings.", "Lordalia", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
+
+            if (mWsConnection != null)
+                mWsConnection.disconnect();
+            mWsConnection = new cWsConnection(new cWsConnection.delPolled(onPolled), new cWsConnection.delConnectError(closeOnConnectError));
+            mWs2SrvResers = new cReservations(mWsConnection);
+
+            if (mIdleTimer != null)
+                mIdleTimer.Dispose();
+            mIdleTimer = new System.Windows.Forms.Timer();
+            mIdleTimer.Interval = mIdleInterval;
+            mIdleTimer.Tick += new EventHandler(idleTimer_Tick);
+            mIdleTimer.Start();
         }
 
         private void OnGlobalMouseMove(object sender, MouseEventArgs e)

@@ -22,9 +22,12 @@ namespace ShCMS
         private readonly Button mLoginButton = new Button();
         private readonly Button mQuitButton = new Button();
 
+        /// <summary>The login panel; a start-up venue pVenueNum (above 0) is made the active venue, with its cache.</summary>
         public SuhUserLogin(int pVenueNum)
         {
             InitializeComponent();
+            if (pVenueNum > 0)
+                new SdlCache(false, pVenueNum);
         }
 
         /// <summary>The panel of a locked session: the name is that of the user pUserID.</summary>

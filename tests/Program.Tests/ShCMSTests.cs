@@ -80,6 +80,7 @@ namespace Program.Tests
     public class ShCMSTests : IDisposable
     {
         private readonly ShCMSServer mServer = new ShCMSServer();
+        private readonly ConnectionServiceHost mConnection = new ConnectionServiceHost();
         private readonly ServiceHost mHost;
 
         public ShCMSTests()
@@ -106,6 +107,7 @@ namespace Program.Tests
         public void Dispose()
         {
             mHost.Close();
+            mConnection.Dispose();
             // The main window hooks the activity log's static events and never lets go of them;
             // other tests open that window without it.
             foreach (string name in new[] { "openResFunc", "openTransFunc", "openConfFunc" })
