@@ -59,6 +59,13 @@ namespace ShUISkins
             addButton("Day End", delegate { SdlDB.OpenForm(new SuhDayEndAnalysis(), false); });
             addButton("Month End", delegate { SdlDB.OpenForm(new SuhMonthEndAnalysis(), false); });
             addButton("Tables Setup", delegate { SdlDB.OpenForm(new FennolioTablesSetup(), false); });
+            addButton("Reports", delegate { SdlDB.OpenForm(new ZenviDex.SuhReportForm(Enums.ReportFilter.None), false); });
+            addButton("Venue Setup", delegate { SdlDB.OpenForm(new WelroVex.SuhVenueForm(), false); });
+            addButton("Check In App", delegate { SdlDB.OpenForm(new WelroVex.CheckInAppSetup(), false); });
+            addButton("Goods Receive", delegate { SdlDB.OpenForm(new WelroVex.GoodsReceive(), false); });
+            addButton("Reminders", delegate { SdlDB.OpenForm(new WelroVex.SuhReminders(), false); });
+            addButton("Foreign Exchange", delegate { SdlDB.OpenForm(new WelroVex.SuhForeignExchange(), false); });
+            addButton("Update VAT", delegate { SdlDB.OpenForm(new WelroVex.SuhUpdateVat(), false); });
             addButton("Log Off", delegate { if (callerLogOffFunc != null) callerLogOffFunc(); });
         }
 

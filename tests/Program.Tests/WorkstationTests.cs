@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Data;
 using System.Diagnostics;
 using System.Linq;
 using System.Net;
@@ -71,7 +72,7 @@ namespace Program.Tests
     {
         private readonly ConnectionServiceHost mConnection = new ConnectionServiceHost();
         private readonly ServiceHost mHost;
-        private readonly List<SdlUser> mUsers = new List<SdlUser> { new SdlUser { UserID = 3, LoginName = "ann", Firstname = "Ann", Lastname = "Smith", LoginPassword = "pw1", IsActive = true } };
+        private readonly List<SdlUser> mUsers = new List<SdlUser> { new SdlUser { UserID = 3, LoginName = "ann", Firstname = "Ann", Lastname = "Smith", LoginPassword = "pw1", IsActive = true, IsSuperUser = true } };
         private readonly List<SdhProductType> mProductTypes = new List<SdhProductType> { new SdhProductType { ProductTypeID = 1001, IsActive = true, IsConference = true, ProductTypeType = Enums.ProductTypeTypes.IsConference } };
         private readonly List<SdhProduct> mProducts = new List<SdhProduct> { new SdhProduct { ProductID = 1001, ProductTypeID = 1001, IsActive = true, Description = "Boardroom" } };
         private readonly List<Form> mOpened = new List<Form>();
@@ -87,8 +88,8 @@ namespace Program.Tests
 
         /// <summary>
         /// A data service that answers every client operation: the login's and the calendar's as
-        /// ShCMSTests' server does, the cache's with this venue's users and conference room, two
-        /// venues, and the rest with empty answers.
+        /// ShCMSTests' server does, other queries with no rows, the cache's with this venue's users
+        /// and conference room, two venues, the active venue, and the rest with empty answers.
         /// </summary>
         public WorkstationTests()
         {
@@ -98,12 +99,13 @@ namespace Program.Tests
             {
                 switch (op)
                 {
-                    case "GetDataSet2": return calendar.GetDataSet2((string)args["pSQLstr"], null);
+                    case "GetDataSet2": return ((string)args["pSQLstr"]).Contains("R.GroupName") ? calendar.GetDataSet2(null, null) : new DataSet { Tables = { new DataTable() } };
                     case "LoadConferenceTypes": return calendar.LoadConferenceTypes();
                     case "ActivateUser": return true;
                     case "LoadAllUsers": return mUsers;
                     case "LoadAllProductTypes1": return mProductTypes;
                     case "LoadAllProducts": return mProducts;
+                    case "GetForexDate": return DateTime.Today;
                     case "GetActiveVenue": return new SdlVenueInfo { VenueID = 1001, SkinType = Enums.SkinTypes.Skin1, ReservationText1 = "Source", CRSAddress = "http://127.0.0.1:" + FreePort() + "/PMS2WEB" };
                     case "LoadAllVenues": return new List<SdlVenueInfo> { new SdlVenueInfo { VenueID = 1001, SkinType = Enums.SkinTypes.Skin1 }, new SdlVenueInfo { VenueID = 1002, SkinType = Enums.SkinTypes.Skin1 } };
                     default: return null;
@@ -114,7 +116,8 @@ namespace Program.Tests
             mHost.Description.Behaviors.Find<ServiceBehaviorAttribute>().UseSynchronizationContext = false;
             mHost.Open();
 
-            // Under Mono, calls of the data service stall on WinForms' synchronization context.
+            // Under Mono, calls of the data service from the window's thread stall once WinForms has
+            // installed its synchronization context there; it stays off for the tests that follow.
             WindowsFormsSynchronizationContext.AutoInstall = false;
             System.Threading.SynchronizationContext.SetSynchronizationContext(null);
             SdlDB.DBServer = new SelreDorClient(binding, new EndpointAddress(address));
@@ -123,6 +126,7 @@ namespace Program.Tests
             SdlCache.Users = mUsers;
             SdlCache.ProductTypes = mProductTypes;
             SdlCache.Products = mProducts;
+            unhookClosedWindows();
         }
 
         public void Dispose()
@@ -133,9 +137,22 @@ namespace Program.Tests
             mHost.Close();
             mConnection.Dispose();
             SdlCache.ResetAll();
-            WindowsFormsSynchronizationContext.AutoInstall = true;
-            foreach (string name in new[] { "openResFunc", "openTransFunc", "openConfFunc" })
-                typeof(ZenviDex.FennolioActivityLog).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            unhookClosedWindows();
+        }
+
+        /// <summary>
+        /// The main window hooks static events of the client's windows and never lets go of them;
+        /// the handlers of closed windows are taken off, so that other tests meet only their own.
+        /// </summary>
+        private static void unhookClosedWindows()
+        {
+            foreach (Type type in new[] { typeof(SuhMainForm), typeof(ZenviDex.FennolioActivityLog), typeof(MouseMessageFilter) }.SelectMany(t => t.Assembly.GetTypes()).Where(t => !t.ContainsGenericParameters))
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
+                {
+                    Delegate handlers = (Delegate)field.GetValue(null);
+                    if (handlers != null)
+                        field.SetValue(null, handlers.GetInvocationList().Where(h => !(h.Target is Control c && c.IsDisposed)).Aggregate((Delegate)null, Delegate.Combine));
+                }
         }
 
         private static T find<T>(Control pParent, string pName) where T : Control
@@ -252,6 +269,32 @@ namespace Program.Tests
         {
             open("1002");
             Assert.Equal(1002, SdlCache.ActiveVenueID);
+        }
+
+        [Fact]
+        public void Ribbon_OpensTheReportCentreAndTheLibraryWindows()
+        {
+            SuhMainForm form = open("1001");
+            login(form);
+            CustomRibbonControl ribbon = form.Controls.OfType<CustomRibbonControl>().Single();
+            Dictionary<string, Type> windows = new Dictionary<string, Type>
+            {
+                { "ReportsButton", typeof(ZenviDex.SuhReportForm) },
+                { "VenueSetupButton", typeof(WelroVex.SuhVenueForm) },
+                { "CheckInAppButton", typeof(WelroVex.CheckInAppSetup) },
+                { "GoodsReceiveButton", typeof(WelroVex.GoodsReceive) },
+                { "RemindersButton", typeof(WelroVex.SuhReminders) },
+                { "ForeignExchangeButton", typeof(WelroVex.SuhForeignExchange) },
+                { "UpdateVATButton", typeof(WelroVex.SuhUpdateVat) },
+            };
+            foreach (KeyValuePair<string, Type> window in windows)
+            {
+                Assert.Equal(0, closeMessageBoxes(() => find<Button>(ribbon, window.Key).PerformClick()));
+                Form opened = Application.OpenForms.Cast<Form>().Single(f => f.GetType() == window.Value);
+                mOpened.Add(opened);
+                Assert.True(opened.Visible, window.Key);
+                opened.Close();
+            }
         }
     }
 }
