@@ -77,6 +77,12 @@ namespace ShCMS
             get { return EndDateTimePicker.Value.Date.AddDays(1); }
         }
 
+        /// <summary>The number in the ID column of the chosen record, or -1.</summary>
+        protected int SelectedID
+        {
+            get { return RecordsGrid.CurrentRow == null ? -1 : SdlDB.SQLGetId(RecordsGrid.CurrentRow.Cells[mIDColumn].Value); }
+        }
+
         protected void LoadRecords()
         {
             RecordsGrid.DataSource = GetRecords();
@@ -155,7 +161,7 @@ namespace ShCMS
         }
 
         /// <summary>Folio, room, group, dates, guest and account of the reservation alias R.</summary>
-        protected static string ReservationColumns
+        protected internal static string ReservationColumns
         {
             get
             {

@@ -7,29 +7,6 @@ using static JalvaVel.LordaliaWCF.Enums;
 
 namespace ShSkins
 {
-    /// <summary>A reservation (pFormName names the window that opened it) with its folio, guest and total.</summary>
-    public class SuhReserSkin1 : RecordsForm
-    {
-        public delegate void openConf(int pReservationID);
-        public static event openConf openConfFunc;
-
-        private readonly int mReservationID;
-
-        public SuhReserSkin1(int pReservationID, string pFormName)
-            : base("Reservation " + pReservationID + (string.IsNullOrEmpty(pFormName) ? "" : " - " + pFormName), "Folio", false)
-        {
-            mReservationID = pReservationID;
-            AddButton("Transactions", delegate { new SuhTransSkin1(mReservationID).ShowDialog(this); });
-            AddButton("Conference", delegate { if (openConfFunc != null) openConfFunc(mReservationID); });
-        }
-
-        protected override DataTable GetRecords()
-        {
-            return Query("SELECT " + ReservationColumns + ",R.Adults,(R.Child1+R.Child2+R.Child3) AS Children,R.ReservationStatusID AS Status," + ReservationTotal +
-                " AS Total FROM SdReservations R (NOLOCK) WHERE R.ReservationID=@ID", "@ID", mReservationID);
-        }
-    }
-
     /// <summary>The uncancelled transactions of a reservation.</summary>
     public class SuhTransSkin1 : RecordsForm
     {

@@ -34,6 +34,12 @@ namespace Program.Tests
 
         [OperationContract]
         bool LogOut(int pCurrentUserID, Enums.ShAppTypes pAppType);
+
+        [OperationContract]
+        SdhReservation LoadReservation();
+
+        [OperationContract]
+        List<Structs.AccountsStruct> LoadAllAccounts();
     }
 
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, UseSynchronizationContext = false)]
@@ -74,6 +80,16 @@ namespace Program.Tests
         {
             LoggedOutUser = pCurrentUserID;
             return true;
+        }
+
+        public SdhReservation LoadReservation()
+        {
+            return new SdhReservation { ReservationID = -1 };
+        }
+
+        public List<Structs.AccountsStruct> LoadAllAccounts()
+        {
+            return new List<Structs.AccountsStruct>();
         }
     }
 

@@ -1,0 +1,323 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.ServiceModel;
+using System.Windows.Forms;
+using JalvaVel;
+using JalvaVel.LordaliaWCF;
+using ShCMS;
+using ShSkins;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>The SelreDor operations the client's reservation and conference windows call, answered on this machine.</summary>
+    [ServiceContract(Name = "ISelreDor", Namespace = "http://tempuri.org/")]
+    public interface IReservationServer
+    {
+        [OperationContract]
+        DataSet GetDataSet2(string pSQLstr, List<Structs.DBParam> pParameters);
+
+        [OperationContract]
+        SdhReservation LoadReservation();
+
+        [OperationContract]
+        SdhReservation LoadReservation1(int pResID);
+
+        [OperationContract]
+        List<Structs.AccountsStruct> LoadAllAccounts();
+
+        [OperationContract]
+        bool SaveReservation(ref SdhReservation pRes, int pActiveUserID);
+
+        [OperationContract]
+        List<SdhReservation> GetGroupReservations(int pGroupReservationFolio);
+
+        [OperationContract]
+        List<SdhTransaction> GetReservationGroupTransactions(int pReservationID, bool pIsGroup);
+
+        [OperationContract]
+        Structs.ResponseStruct GetAllowCheckOutMsg(int pResID, bool pEntireGroup, bool pIsConference);
+
+        [OperationContract]
+        bool ChangeReservationStatus(ref SdhReservation pRes, int pChangeToStatus, bool pCheckGroup, bool pActiveUserMayCheckout, out string pMessage, bool pEntireGroup, Enums.StatusChangeAllowed pAllowedStatus, int pActiveUserID);
+
+        [OperationContract]
+        Structs.ResponseStruct CopyReservation(SdhReservation pRes, string pArrivalDate, string pDepartureDate, int pProdID, bool pAddResToGroup, int pActiveUserID);
+    }
+
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, UseSynchronizationContext = false)]
+    public class ReservationServer : IReservationServer
+    {
+        /// <summary>Folio 55, in group 50, on room or venue pProductID, 09:00 on the 20th to 17:00 on the 22nd.</summary>
+        public SdhReservation Stored = new SdhReservation
+        {
+            ReservationID = 55, GroupReservationFolio = 50, ProductID = 2001, OtherAccID = 9, GroupName = "Smith Wedding", Adults = 2,
+            DateArrival = new DateTime(2026, 12, 20, 9, 0, 0), DateDeparture = new DateTime(2026, 12, 22, 17, 0, 0)
+        };
+        public SdhReservation Saved;
+        public int SavedBy = -1, GroupAsked = -1, CheckOutAsked = -1, StatusAsked = -1;
+        public Enums.StatusChangeAllowed StatusAllowed;
+        public string AllowMessage = "";
+        public SdhReservation Copied;
+        public string[] CopyDates;
+
+        public DataSet GetDataSet2(string pSQLstr, List<Structs.DBParam> pParameters)
+        {
+            DataTable table = new DataTable("Reservations");
+            table.Columns.Add("Folio", typeof(int));
+            table.Columns.Add("Group", typeof(string));
+            table.Rows.Add(55, "Smith Wedding");
+            DataSet set = new DataSet();
+            set.Tables.Add(table);
+            return set;
+        }
+
+        public SdhReservation LoadReservation()
+        {
+            return new SdhReservation { ReservationID = -1, ProductID = -1, OtherAccID = -1, GroupName = "", DateArrival = DateTime.Today, DateDeparture = DateTime.Today };
+        }
+
+        public SdhReservation LoadReservation1(int pResID)
+        {
+            return pResID == Stored.ReservationID ? Stored : null;
+        }
+
+        public List<Structs.AccountsStruct> LoadAllAccounts()
+        {
+            return new List<Structs.AccountsStruct>
+            {
+                new Structs.AccountsStruct { mAccountID = 9, mName = "Acme", mIsActive = true },
+                new Structs.AccountsStruct { mAccountID = 11, mName = "Closed Ltd", mIsActive = false }
+            };
+        }
+
+        public bool SaveReservation(ref SdhReservation pRes, int pActiveUserID)
+        {
+            Saved = pRes;
+            SavedBy = pActiveUserID;
+            if (pRes.ReservationID < 1)
+                pRes.ReservationID = 77;
+            return true;
+        }
+
+        public List<SdhReservation> GetGroupReservations(int pGroupReservationFolio)
+        {
+            GroupAsked = pGroupReservationFolio;
+            return new List<SdhReservation> { new SdhReservation { ReservationID = 80, ProductID = 2001, GroupReservationFolio = pGroupReservationFolio } };
+        }
+
+        public List<SdhTransaction> GetReservationGroupTransactions(int pReservationID, bool pIsGroup)
+        {
+            return new List<SdhTransaction> { new SdhTransaction { TransactionID = 7, ReservationID = pReservationID, ProductID = 2001, Amount = 450m } };
+        }
+
+        public Structs.ResponseStruct GetAllowCheckOutMsg(int pResID, bool pEntireGroup, bool pIsConference)
+        {
+            CheckOutAsked = pResID;
+            return new Structs.ResponseStruct { ID = -1, Result = true, MessageText = AllowMessage };
+        }
+
+        public bool ChangeReservationStatus(ref SdhReservation pRes, int pChangeToStatus, bool pCheckGroup, bool pActiveUserMayCheckout, out string pMessage, bool pEntireGroup, Enums.StatusChangeAllowed pAllowedStatus, int pActiveUserID)
+        {
+            StatusAsked = pChangeToStatus;
+            StatusAllowed = pAllowedStatus;
+            pMessage = "";
+            return true;
+        }
+
+        public Structs.ResponseStruct CopyReservation(SdhReservation pRes, string pArrivalDate, string pDepartureDate, int pProdID, bool pAddResToGroup, int pActiveUserID)
+        {
+            Copied = pRes;
+            CopyDates = new[] { pArrivalDate, pDepartureDate, pProdID.ToString(), pAddResToGroup.ToString() };
+            return new Structs.ResponseStruct { ID = 78, Result = true };
+        }
+    }
+
+    public class ReservationWindowsTests : IDisposable
+    {
+        private readonly ReservationServer mServer = new ReservationServer();
+        private readonly ServiceHost mHost;
+
+        public ReservationWindowsTests()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string address = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/SelreDor";
+            probe.Stop();
+            mHost = new ServiceHost(mServer, new Uri(address));
+            mHost.AddServiceEndpoint(typeof(IReservationServer), new BasicHttpBinding(), "");
+            mHost.Open();
+
+            // A fresh connection for each call: Mono's listener can leave a kept-alive one hanging.
+            SdlDB.DBServer = new SelreDorClient(new System.ServiceModel.Channels.CustomBinding(
+                new System.ServiceModel.Channels.TextMessageEncodingBindingElement(System.ServiceModel.Channels.MessageVersion.Soap11, System.Text.Encoding.UTF8),
+                new System.ServiceModel.Channels.HttpTransportBindingElement { KeepAliveEnabled = false }), new EndpointAddress(address));
+            SdlCache.Users = new List<SdlUser> { new SdlUser { UserID = 3, Firstname = "Ann", IsActive = true } };
+            typeof(SdlCache).GetField("mActiveUserRow", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+            SdlCache.ReservationStatuses = new List<SdlReservationStatus>();
+            SdlCache.ProductTypes = new List<SdhProductType>
+            {
+                new SdhProductType { ProductTypeID = 1001, IsActive = true, IsConference = true, ProductTypeType = Enums.ProductTypeTypes.IsConference },
+                new SdhProductType { ProductTypeID = 2001, IsActive = true, ProductTypeType = Enums.ProductTypeTypes.IsAccommodation }
+            };
+            SdlCache.Products = new List<SdhProduct>
+            {
+                new SdhProduct { ProductID = 1001, ProductTypeID = 1001, IsActive = true, Description = "Boardroom" },
+                new SdhProduct { ProductID = 2001, ProductTypeID = 2001, IsActive = true, Description = "Room 1" }
+            };
+        }
+
+        public void Dispose()
+        {
+            mHost.Close();
+        }
+
+        private static T find<T>(Control pParent, string pName) where T : Control
+        {
+            return (T)pParent.Controls.Find(pName, true).Single();
+        }
+
+        /// <summary>Runs pAction, answering each message box it opens with OK; returns their texts.</summary>
+        private static List<string> answerMessageBoxes(Action pAction)
+        {
+            List<string> texts = new List<string>();
+            List<Form> seen = new List<Form>();
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.GetType().Name == "MessageBoxForm" && !seen.Contains(f)).ToList())
+                {
+                    seen.Add(box);
+                    texts.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
+                    box.DialogResult = DialogResult.OK;
+                }
+            };
+            timer.Start();
+            try
+            {
+                pAction();
+            }
+            finally
+            {
+                timer.Stop();
+                timer.Dispose();
+            }
+            return texts;
+        }
+
+        [Fact]
+        public void NewConference_IsMadeOnTheDateGivenSavedWithItsDetailsAndThenListsItsGroup()
+        {
+            using (SuhConferenceForm form = new SuhConferenceForm(-1, new DateTime(2026, 12, 24, 15, 30, 0)))
+            {
+                form.Show();
+                Application.DoEvents();
+                // The day's conference bookings show, and only venues and active accounts may be chosen.
+                Assert.Equal(1, find<DataGridView>(form, "RecordsGrid").Rows.Count);
+                ComboBox venues = find<ComboBox>(form, "ProductComboBox");
+                Assert.Equal(new[] { 1001 }, venues.Items.Cast<SdhProduct>().Select(p => p.ProductID));
+                ComboBox accounts = find<ComboBox>(form, "AccountComboBox");
+                Assert.Equal(2, accounts.Items.Count);
+
+                find<TextBox>(form, "GroupNameTextBox").Text = "Jones Launch";
+                accounts.SelectedIndex = 1;
+                venues.SelectedIndex = 0;
+                find<NumericUpDown>(form, "AdultsNumericUpDown").Value = 30;
+                find<Button>(form, "SaveButton").PerformClick();
+
+                SdhReservation saved = mServer.Saved;
+                Assert.True(saved.IsConference);
+                Assert.Equal(new DateTime(2026, 12, 24), saved.DateArrival);
+                Assert.Equal(new DateTime(2026, 12, 24), saved.DateDeparture);
+                Assert.Equal("Jones Launch", saved.GroupName);
+                Assert.Equal(9, saved.OtherAccID);
+                Assert.Equal(1001, saved.ProductID);
+                Assert.Equal(30, saved.Adults);
+                Assert.Equal(3, mServer.SavedBy);
+                // Saved, it is folio 77 and lists its group's reservations.
+                Assert.Equal("Conference 77", form.Text);
+                Assert.Equal(77, mServer.GroupAsked);
+                Assert.Equal(80, find<DataGridView>(form, "RecordsGrid").Rows[0].Cells["Folio"].Value);
+            }
+        }
+
+        [Fact]
+        public void Reservation_ShowsItsTransactionsAndSavesWhatIsChanged()
+        {
+            using (SuhReserSkin1 form = new SuhReserSkin1(55, "Search"))
+            {
+                form.Show();
+                Application.DoEvents();
+                Assert.Equal("Reservation 55 - Search", form.Text);
+                DataGridView grid = find<DataGridView>(form, "RecordsGrid");
+                Assert.Equal(1, grid.Rows.Count);
+                Assert.Equal("Room 1", grid.Rows[0].Cells["Product"].Value);
+                Assert.Equal(450m, grid.Rows[0].Cells["Amount"].Value);
+
+                find<DateTimePicker>(form, "DepartureDateTimePicker").Value = new DateTime(2026, 12, 23, 10, 0, 0);
+                find<NumericUpDown>(form, "AdultsNumericUpDown").Value = 3;
+                find<Button>(form, "SaveButton").PerformClick();
+
+                SdhReservation saved = mServer.Saved;
+                Assert.Equal(55, saved.ReservationID);
+                Assert.Equal(new DateTime(2026, 12, 23, 10, 0, 0), saved.DateDeparture);
+                Assert.Equal(new DateTime(2026, 12, 20, 9, 0, 0), saved.DateArrival);
+                Assert.Equal(3, saved.Adults);
+                Assert.Equal(2001, saved.ProductID);
+                Assert.Equal(9, saved.OtherAccID);
+                Assert.Equal("Smith Wedding", saved.GroupName);
+            }
+        }
+
+        [Fact]
+        public void QuickCheckOut_ChecksOutOnlyWhenTheRuleAllowsAndShowsTheRulesMessageWhenNot()
+        {
+            using (SuhQuickCheckOut form = new SuhQuickCheckOut())
+            {
+                form.Show();
+                Application.DoEvents();
+                mServer.AllowMessage = "The following accounts have an amount outstanding for:\nAcme\n\nChange Status to Active Out ?";
+                Assert.Equal(new[] { mServer.AllowMessage }, answerMessageBoxes(find<Button>(form, "CheckOutButton").PerformClick));
+                Assert.Equal(55, mServer.CheckOutAsked);
+                Assert.Equal(-1, mServer.StatusAsked);
+
+                mServer.AllowMessage = "";
+                Assert.Empty(answerMessageBoxes(find<Button>(form, "CheckOutButton").PerformClick));
+                Assert.Equal((int)Enums.ReservationStatusConsts.CheckedOut, mServer.StatusAsked);
+                Assert.Equal(Enums.StatusChangeAllowed.CheckOut, mServer.StatusAllowed);
+            }
+        }
+
+        [Fact]
+        public void CopyConference_CopiesTheChosenConferenceToTheChosenDatesAndOpensTheCopy()
+        {
+            int opened = -1;
+            FennolioCopyConf.openConfFunc open = id => opened = id;
+            FennolioCopyConf.callOpenResFunc += open;
+            try
+            {
+                using (FennolioCopyConf form = new FennolioCopyConf())
+                {
+                    form.Show();
+                    Application.DoEvents();
+                    find<DateTimePicker>(form, "ArrivalDateTimePicker").Value = new DateTime(2027, 1, 10);
+                    find<DateTimePicker>(form, "DepartureDateTimePicker").Value = new DateTime(2027, 1, 12);
+                    find<Button>(form, "CopyButton").PerformClick();
+                }
+                Assert.Equal(55, mServer.Copied.ReservationID);
+                // The copy keeps the booking's times of day, on its own product, outside the group.
+                Assert.Equal(new[] { "2027-01-10 09:00:00", "2027-01-12 17:00:00", "2001", "False" }, mServer.CopyDates);
+                Assert.Equal(78, opened);
+            }
+            finally
+            {
+                FennolioCopyConf.callOpenResFunc -= open;
+            }
+        }
+    }
+}
