@@ -7,6 +7,9 @@ namespace ShCMS
         private System.Windows.Forms.TextBox GroupNameTextBox;
         private System.Windows.Forms.Label AccountLabel;
         private System.Windows.Forms.ComboBox AccountComboBox;
+        private System.Windows.Forms.Label GuestLabel;
+        private System.Windows.Forms.TextBox GuestFirstNameTextBox;
+        private System.Windows.Forms.TextBox GuestLastNameTextBox;
         private System.Windows.Forms.Label ProductLabel;
         private System.Windows.Forms.ComboBox ProductComboBox;
         private System.Windows.Forms.Label ArrivalLabel;
@@ -26,6 +29,9 @@ namespace ShCMS
             this.GroupNameTextBox = new System.Windows.Forms.TextBox();
             this.AccountLabel = new System.Windows.Forms.Label();
             this.AccountComboBox = new System.Windows.Forms.ComboBox();
+            this.GuestLabel = new System.Windows.Forms.Label();
+            this.GuestFirstNameTextBox = new System.Windows.Forms.TextBox();
+            this.GuestLastNameTextBox = new System.Windows.Forms.TextBox();
             this.ProductLabel = new System.Windows.Forms.Label();
             this.ProductComboBox = new System.Windows.Forms.ComboBox();
             this.ArrivalLabel = new System.Windows.Forms.Label();
@@ -43,11 +49,11 @@ namespace ShCMS
             // DetailsPanel
             // 
             this.DetailsPanel.Controls.AddRange(new System.Windows.Forms.Control[] {
-                this.GroupNameLabel, this.GroupNameTextBox, this.AccountLabel, this.AccountComboBox, this.ProductLabel, this.ProductComboBox,
+                this.GroupNameLabel, this.GroupNameTextBox, this.AccountLabel, this.AccountComboBox, this.GuestLabel, this.GuestFirstNameTextBox, this.GuestLastNameTextBox, this.ProductLabel, this.ProductComboBox,
                 this.ArrivalLabel, this.ArrivalDateTimePicker, this.DepartureLabel, this.DepartureDateTimePicker, this.AdultsLabel, this.AdultsNumericUpDown});
             this.DetailsPanel.Dock = System.Windows.Forms.DockStyle.Top;
             this.DetailsPanel.Name = "DetailsPanel";
-            this.DetailsPanel.Size = new System.Drawing.Size(800, 104);
+            this.DetailsPanel.Size = new System.Drawing.Size(800, 130);
             this.GroupNameLabel.Text = "Group";
             this.GroupNameLabel.SetBounds(8, 11, 80, 20);
             this.GroupNameTextBox.Name = "GroupNameTextBox";
@@ -58,6 +64,12 @@ namespace ShCMS
             this.AccountComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.AccountComboBox.DisplayMember = "mName";
             this.AccountComboBox.SetBounds(90, 38, 250, 20);
+            this.GuestLabel.Text = "Guest";
+            this.GuestLabel.SetBounds(8, 101, 80, 20);
+            this.GuestFirstNameTextBox.Name = "GuestFirstNameTextBox";
+            this.GuestFirstNameTextBox.SetBounds(90, 98, 122, 20);
+            this.GuestLastNameTextBox.Name = "GuestLastNameTextBox";
+            this.GuestLastNameTextBox.SetBounds(218, 98, 122, 20);
             this.ProductLabel.Text = "Venue / Room";
             this.ProductLabel.SetBounds(8, 71, 80, 20);
             this.ProductComboBox.Name = "ProductComboBox";

@@ -8,9 +8,10 @@ using JalvaVel.LordaliaWCF;
 namespace ShCMS
 {
     /// <summary>
-    /// A reservation read through SdlDB.DBServer, its group name, account, venue or room, arrival,
-    /// departure and pax over a grid of the records that belong to it; Save hands the changes to
-    /// SaveReservation. pTitle holds {0} where the folio number goes.
+    /// A reservation read through SdlDB.DBServer, its group name, account, guest, venue or room,
+    /// arrival, departure and pax over a grid of the records that belong to it; Save hands the
+    /// changes to SaveReservation. A reservation without a guest gets the one named, saved as a new
+    /// contact. pTitle holds {0} where the folio number goes.
     /// </summary>
     public partial class ReservationEditForm : FormTemplate
     {
@@ -88,6 +89,10 @@ namespace ShCMS
         {
             Text = string.Format(mTitle, Reservation.ReservationID > 0 ? Reservation.ReservationID.ToString() : "");
             GroupNameTextBox.Text = Reservation.GroupName;
+            SdlContact lGuest = Reservation.Contacts == null ? null : Reservation.Contacts.Find(C => C.ContactID == Reservation.ContactID);
+            GuestFirstNameTextBox.Text = lGuest == null ? "" : lGuest.Firstname;
+            GuestLastNameTextBox.Text = lGuest == null ? "" : lGuest.Lastname;
+            GuestFirstNameTextBox.ReadOnly = GuestLastNameTextBox.ReadOnly = Reservation.ContactID > 0;
             AccountComboBox.SelectedIndex = 0;
             foreach (object lItem in AccountComboBox.Items)
                 if (lItem is Structs.AccountsStruct && ((Structs.AccountsStruct)lItem).mAccountID == Reservation.OtherAccID)
@@ -115,6 +120,14 @@ namespace ShCMS
             Cursor.Current = Cursors.WaitCursor;
             try
             {
+                if (Reservation.ContactID <= 0 && GuestLastNameTextBox.Text.Trim().Length > 0)
+                {
+                    SdlContact lGuest = SdlDB.DBServer.LoadContact(-1);
+                    lGuest.Firstname = GuestFirstNameTextBox.Text.Trim();
+                    lGuest.Lastname = GuestLastNameTextBox.Text.Trim();
+                    if (SdlDB.DBServer.SaveContact(ref lGuest, SdlCache.ActiveUserID))
+                        SdlDB.DBServer.AddContact(ref Reservation, lGuest.ContactID);
+                }
                 if (SdlDB.DBServer.SaveReservation(ref Reservation, SdlCache.ActiveUserID))
                     showReservation();
                 else

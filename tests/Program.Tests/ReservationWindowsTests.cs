@@ -35,6 +35,15 @@ namespace Program.Tests
         bool SaveReservation(ref SdhReservation pRes, int pActiveUserID);
 
         [OperationContract]
+        SdlContact LoadContact(int pContactID);
+
+        [OperationContract]
+        bool SaveContact(ref SdlContact pContact, int pActiveUserID);
+
+        [OperationContract]
+        bool AddContact(ref SdhReservation pRes, int pContactID);
+
+        [OperationContract]
         List<SdhReservation> GetGroupReservations(int pGroupReservationFolio);
 
         [OperationContract]
@@ -63,6 +72,7 @@ namespace Program.Tests
         public int SavedBy = -1, GroupAsked = -1, CheckOutAsked = -1, StatusAsked = -1;
         public Enums.StatusChangeAllowed StatusAllowed;
         public string AllowMessage = "";
+        public SdlContact SavedGuest;
         public SdhReservation Copied;
         public string[] CopyDates;
 
@@ -102,6 +112,26 @@ namespace Program.Tests
             SavedBy = pActiveUserID;
             if (pRes.ReservationID < 1)
                 pRes.ReservationID = 77;
+            return true;
+        }
+
+        public SdlContact LoadContact(int pContactID)
+        {
+            return new SdlContact { ContactID = pContactID };
+        }
+
+        public bool SaveContact(ref SdlContact pContact, int pActiveUserID)
+        {
+            SavedGuest = pContact;
+            pContact.ContactID = 12;
+            return true;
+        }
+
+        /// <summary>As the server does for a reservation's first contact, it becomes the guest.</summary>
+        public bool AddContact(ref SdhReservation pRes, int pContactID)
+        {
+            pRes.Contacts = new List<SdlContact> { new SdlContact { ContactID = pContactID } };
+            pRes.ContactID = pContactID;
             return true;
         }
 
@@ -211,7 +241,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void NewConference_IsMadeOnTheDateGivenSavedWithItsDetailsAndThenListsItsGroup()
+        public void NewConference_IsMadeOnTheDateGivenSavedWithItsAccountGuestAndVenueAndThenListsItsGroup()
         {
             using (SuhConferenceForm form = new SuhConferenceForm(-1, new DateTime(2026, 12, 24, 15, 30, 0)))
             {
@@ -226,6 +256,8 @@ namespace Program.Tests
 
                 find<TextBox>(form, "GroupNameTextBox").Text = "Jones Launch";
                 accounts.SelectedIndex = 1;
+                find<TextBox>(form, "GuestFirstNameTextBox").Text = "Tom";
+                find<TextBox>(form, "GuestLastNameTextBox").Text = "Jones";
                 venues.SelectedIndex = 0;
                 find<NumericUpDown>(form, "AdultsNumericUpDown").Value = 30;
                 find<Button>(form, "SaveButton").PerformClick();
@@ -236,6 +268,8 @@ namespace Program.Tests
                 Assert.Equal(new DateTime(2026, 12, 24), saved.DateDeparture);
                 Assert.Equal("Jones Launch", saved.GroupName);
                 Assert.Equal(9, saved.OtherAccID);
+                Assert.Equal(new[] { "Tom", "Jones" }, new[] { mServer.SavedGuest.Firstname, mServer.SavedGuest.Lastname });
+                Assert.Equal(12, saved.ContactID);
                 Assert.Equal(1001, saved.ProductID);
                 Assert.Equal(30, saved.Adults);
                 Assert.Equal(3, mServer.SavedBy);
@@ -296,6 +330,8 @@ namespace Program.Tests
         [Fact]
         public void CopyConference_CopiesTheChosenConferenceToTheChosenDatesAndOpensTheCopy()
         {
+            // Only this test's handler: a main window opened by another test stays hooked.
+            typeof(FennolioCopyConf).GetField("callOpenResFunc", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             int opened = -1;
             FennolioCopyConf.openConfFunc open = id => opened = id;
             FennolioCopyConf.callOpenResFunc += open;

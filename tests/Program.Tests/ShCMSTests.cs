@@ -108,7 +108,10 @@ namespace Program.Tests
             mHost.AddServiceEndpoint(typeof(IShCMSServer), new BasicHttpBinding(), "");
             mHost.Open();
 
-            SdlDB.DBServer = new SelreDorClient(new BasicHttpBinding(), new EndpointAddress(address));
+            // A fresh connection for each call: Mono's listener can leave a kept-alive one hanging.
+            SdlDB.DBServer = new SelreDorClient(new System.ServiceModel.Channels.CustomBinding(
+                new System.ServiceModel.Channels.TextMessageEncodingBindingElement(System.ServiceModel.Channels.MessageVersion.Soap11, System.Text.Encoding.UTF8),
+                new System.ServiceModel.Channels.HttpTransportBindingElement { KeepAliveEnabled = false }), new EndpointAddress(address));
             SdlDB.Active = true;
             SdlDB.CurrentApp = Enums.ShAppTypes.CorporateSkin;
             SdlCache.Users = new List<SdlUser> { new SdlUser { UserID = 3, LoginName = "ann", Firstname = "Ann", Lastname = "Smith", LoginPassword = "pw1", IsActive = true } };
