@@ -34,6 +34,12 @@ namespace Program.Tests
 
         [OperationContract]
         bool LogOut(int pCurrentUserID, Enums.ShAppTypes pAppType);
+
+        [OperationContract]
+        SdhReservation LoadReservation();
+
+        [OperationContract]
+        List<Structs.AccountsStruct> LoadAllAccounts();
     }
 
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, UseSynchronizationContext = false)]
@@ -75,6 +81,16 @@ namespace Program.Tests
             LoggedOutUser = pCurrentUserID;
             return true;
         }
+
+        public SdhReservation LoadReservation()
+        {
+            return new SdhReservation { ReservationID = -1 };
+        }
+
+        public List<Structs.AccountsStruct> LoadAllAccounts()
+        {
+            return new List<Structs.AccountsStruct>();
+        }
     }
 
     public class ShCMSTests : IDisposable
@@ -93,7 +109,10 @@ namespace Program.Tests
             mHost.AddServiceEndpoint(typeof(IShCMSServer), new BasicHttpBinding(), "");
             mHost.Open();
 
-            SdlDB.DBServer = new SelreDorClient(new BasicHttpBinding(), new EndpointAddress(address));
+            // A fresh connection for each call: Mono's listener can leave a kept-alive one hanging.
+            SdlDB.DBServer = new SelreDorClient(new System.ServiceModel.Channels.CustomBinding(
+                new System.ServiceModel.Channels.TextMessageEncodingBindingElement(System.ServiceModel.Channels.MessageVersion.Soap11, System.Text.Encoding.UTF8),
+                new System.ServiceModel.Channels.HttpTransportBindingElement { KeepAliveEnabled = false }), new EndpointAddress(address));
             SdlDB.Active = true;
             SdlDB.CurrentApp = Enums.ShAppTypes.CorporateSkin;
             SdlCache.Users = new List<SdlUser> { new SdlUser { UserID = 3, LoginName = "ann", Firstname = "Ann", Lastname = "Smith", LoginPassword = "pw1", IsActive = true } };
