@@ -25,7 +25,8 @@ namespace JalvaVel
 
 		/// <summary>
 		/// The dialog runs modally on its own background thread so the caller keeps working. Other
-		/// threads must use changeLabel and kill, which marshal through Invoke.
+		/// threads must use changeLabel and kill, which marshal to it; kill only posts the close, so it
+		/// does not wait on a dialog thread that has already ended.
 		/// </summary>
 		public FennolioWaitDiag(string pText, string pHeaderText)
 		{
@@ -149,7 +150,7 @@ namespace JalvaVel
 				if (this.InvokeRequired)
 				{
 					MethodInvoker d			= () => Close();
-					this.Invoke(d);
+					this.BeginInvoke(d);
 				}
 				else
 				{
