@@ -19,14 +19,15 @@ namespace JalvaVel
 		private System.ComponentModel.IContainer components;
         private PictureBox pictureBox1;
 		double pbUnit;
+		Thread mShowDialog;
 		int mWidth, mHeight, mComplete;
 		Bitmap bmp;
 		System.Drawing.Graphics g;
 
 		/// <summary>
 		/// The dialog runs modally on its own background thread so the caller keeps working. Other
-		/// threads must use changeLabel and kill, which marshal to it; kill only posts the close, so it
-		/// does not wait on a dialog thread that has already ended.
+		/// threads must use changeLabel and kill, which marshal to it; kill waits for the close only while
+		/// the dialog's thread runs, since nothing would close it on a thread that has ended.
 		/// </summary>
 		public FennolioWaitDiag(string pText, string pHeaderText)
 		{
@@ -34,8 +35,8 @@ namespace JalvaVel
 			this.Text		= string.IsNullOrEmpty(pHeaderText) ? "Lordalia" : pHeaderText;
 			PromptLabel.Text = pText;
 
-			Thread lShowDialog = new Thread(ShowForm) { IsBackground = true };
-			lShowDialog.Start();
+			mShowDialog = new Thread(ShowForm) { IsBackground = true };
+			mShowDialog.Start();
             Application.DoEvents();
 		}
 
@@ -150,7 +151,9 @@ namespace JalvaVel
 				if (this.InvokeRequired)
 				{
 					MethodInvoker d			= () => Close();
-					this.BeginInvoke(d);
+					IAsyncResult lClosed	= this.BeginInvoke(d);
+					while (!lClosed.IsCompleted && mShowDialog.IsAlive)
+						lClosed.AsyncWaitHandle.WaitOne(20);
 				}
 				else
 				{
