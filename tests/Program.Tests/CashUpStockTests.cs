@@ -142,41 +142,11 @@ namespace Program.Tests
         }
     }
 
-    public class CashUpStockServerFixture : IDisposable
-    {
-        public readonly CashUpStockServer Server = new CashUpStockServer();
-        public readonly SelreDorClient Client;
-        private readonly ServiceHost mHost;
-
-        public CashUpStockServerFixture()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string root = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
-
-            mHost = new ServiceHost(Server, new Uri(root));
-            mHost.AddServiceEndpoint(typeof(ICashUpStockServer), new BasicHttpBinding(), "SelreDor");
-            mHost.Open();
-            // A fresh connection for each call: Mono's listener can leave a kept-alive one hanging.
-            System.ServiceModel.Channels.CustomBinding binding = new System.ServiceModel.Channels.CustomBinding(
-                new System.ServiceModel.Channels.TextMessageEncodingBindingElement(System.ServiceModel.Channels.MessageVersion.Soap11, System.Text.Encoding.UTF8),
-                new System.ServiceModel.Channels.HttpTransportBindingElement { KeepAliveEnabled = false });
-            Client = new SelreDorClient(binding, new EndpointAddress(root + "SelreDor"));
-        }
-
-        public void Dispose()
-        {
-            Client.Abort();
-            mHost.Close();
-        }
-    }
-
-    public class CashUpStockTests : IClassFixture<CashUpStockServerFixture>, IDisposable
+    public class CashUpStockTests : IClassFixture<SelreDorServiceFixture<ICashUpStockServer, CashUpStockServer>>, IDisposable
     {
         private readonly CashUpStockServer mServer;
 
-        public CashUpStockTests(CashUpStockServerFixture pFixture)
+        public CashUpStockTests(SelreDorServiceFixture<ICashUpStockServer, CashUpStockServer> pFixture)
         {
             mServer = pFixture.Server;
             SdlDB.DBServer = pFixture.Client;

@@ -147,41 +147,11 @@ namespace Program.Tests
         public void AddActivity(string pDescription, Enums.ActivityCategory pCategory, int pTag, int pUserID) { }
     }
 
-    public class GoodsReceiveServerFixture : IDisposable
-    {
-        public readonly GoodsReceiveServer Server = new GoodsReceiveServer();
-        public readonly SelreDorClient Client;
-        private readonly ServiceHost mHost;
-
-        public GoodsReceiveServerFixture()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string root = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
-
-            mHost = new ServiceHost(Server, new Uri(root));
-            mHost.AddServiceEndpoint(typeof(IGoodsReceiveServer), new BasicHttpBinding(), "SelreDor");
-            mHost.Open();
-            // A fresh connection for each call: Mono's listener can leave a kept-alive one hanging.
-            System.ServiceModel.Channels.CustomBinding binding = new System.ServiceModel.Channels.CustomBinding(
-                new System.ServiceModel.Channels.TextMessageEncodingBindingElement(System.ServiceModel.Channels.MessageVersion.Soap11, System.Text.Encoding.UTF8),
-                new System.ServiceModel.Channels.HttpTransportBindingElement { KeepAliveEnabled = false });
-            Client = new SelreDorClient(binding, new EndpointAddress(root + "SelreDor"));
-        }
-
-        public void Dispose()
-        {
-            Client.Abort();
-            mHost.Close();
-        }
-    }
-
-    public class GoodsReceiveTests : IClassFixture<GoodsReceiveServerFixture>, IDisposable
+    public class GoodsReceiveTests : IClassFixture<SelreDorServiceFixture<IGoodsReceiveServer, GoodsReceiveServer>>, IDisposable
     {
         private readonly GoodsReceiveServer mServer;
 
-        public GoodsReceiveTests(GoodsReceiveServerFixture pFixture)
+        public GoodsReceiveTests(SelreDorServiceFixture<IGoodsReceiveServer, GoodsReceiveServer> pFixture)
         {
             mServer = pFixture.Server;
             SdlDB.DBServer = pFixture.Client;
