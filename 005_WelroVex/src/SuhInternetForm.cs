@@ -6,6 +6,7 @@ using JalvaVel.LordaliaWCF;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using LANREVO;
+using SdlDB = JalvaVel.SdlDB;
 
 
 namespace WelroVex

@@ -68,6 +68,7 @@ namespace ShUISkins
             addButton("Update VAT", delegate { SdlDB.OpenForm(new WelroVex.SuhUpdateVat(), false); });
             addButton("Cash Up", delegate { SdlDB.OpenForm(new SharedUtils.SuhCashUp(-1), false); });
             addButton("GL Codes", delegate { SdlDB.OpenForm(new WelroVex.SuhGLCodes(), false); });
+            addButton("Internet", delegate { SdlDB.OpenForm(new WelroVex.SuhInternetForm(), false); });
             // The variances of each counted stock take whose variances are not yet processed.
             addButton("Stock Take Variance", delegate
             {

@@ -414,6 +414,9 @@ namespace SelreDor {
         List<WebRoomType> GetWebRoomTypes(int pVenueID);
 
         [OperationContract]
+        bool UploadRateInfo(int pRateNameID, int pChannelID, bool pOwnWebsiteChannel, int pActiveUserID);
+
+        [OperationContract]
         bool UploadPolicySetups(out string pMessage, List<WebRoomType.PolicySetup> pPolicies, bool pToBookingCom, int pVenueID, int pChannelPropertyID);
 
         [OperationContract]

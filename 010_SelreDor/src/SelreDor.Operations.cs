@@ -1358,6 +1358,16 @@ namespace SelreDor {
             }
         }
 
+        public bool UploadRateInfo(int pRateNameID, int pChannelID, bool pOwnWebsiteChannel, int pActiveUserID) {
+            try {
+                BypassCrossDomain();
+                return ChannelManagement.UploadRateInfo(pRateNameID, pChannelID, pOwnWebsiteChannel, pActiveUserID);
+            } catch (ApplicationException oEx) {
+                throw new FaultException<ApplicationException>
+                    (oEx, new FaultReason(oEx.Message), new FaultCode("Sender"));
+            }
+        }
+
         public bool UploadPolicySetups(out string pMessage, List<WebRoomType.PolicySetup> pPolicies, bool pToBookingCom, int pVenueID, int pChannelPropertyID) {
             try {
                 BypassCrossDomain();

@@ -55,6 +55,15 @@ namespace Program.Tests
 
         [OperationContract]
         List<WebRoomType.RoomTypeFacility> GetAllRoomTypeFacilities();
+
+        [OperationContract]
+        List<WebRoomType> GetWebRoomTypes(int pVenueID);
+
+        [OperationContract]
+        bool UploadRoomTypeInfo(out string pMessage, WebRoomType pWebRoomType, Structs.RoomTypeImageStruct pImages);
+
+        [OperationContract]
+        bool UploadRateInfo(int pRateNameID, int pChannelID, bool pOwnWebsiteChannel, int pActiveUserID);
     }
 
     /// <summary>The CRS web service call of the uploaded rules list, answered on this machine.</summary>
@@ -64,6 +73,21 @@ namespace Program.Tests
     {
         [OperationContract(Action = "http://tempuri.org/GetVenueChannelRateRules")]
         bool GetVenueChannelRateRules(int pVenueID, int pChannelID, int pPublicRateID, int pCompanyRateID, ref byte[] pData);
+
+        [OperationContract(Action = "http://tempuri.org/DownloadVenueChannels")]
+        bool DownloadVenueChannels(int pVenueID, ref byte[] pData);
+
+        [OperationContract(Action = "http://tempuri.org/DownloadVenueProducts")]
+        bool DownloadVenueProducts(int pVenueID, ref byte[] pData);
+
+        [OperationContract(Action = "http://tempuri.org/DeleteVenueRates")]
+        bool DeleteVenueRates(int pVenueID);
+
+        [OperationContract(Action = "http://tempuri.org/UpdateChannelVenueRateInfoNew")]
+        bool UpdateChannelVenueRateInfoNew(int pChannelID, int pVenueID, string pVenueName, string pRateName, int pRateID, string pCompRateName, string pDefaultCompRateName, int pDefaultCompRateID, string pRateDescription, bool pRateIsPackage, string pCurrencySymbol);
+
+        [OperationContract(Action = "http://tempuri.org/UpdateChannelVenueRateInfoOwnWebsite")]
+        bool UpdateChannelVenueRateInfoOwnWebsite(byte[] pData, int pChannelID, int pVenueID, string pRateDescription, string pRateDescription2, string pRateDescription3, string pRateDescription4, bool pRateIsPackage, bool pRateIsPackage2, bool pRateIsPackage3, bool pRateIsPackage4);
     }
 
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, UseSynchronizationContext = false)]
@@ -82,6 +106,56 @@ namespace Program.Tests
         public LANREVO.RateRule.Rule[] RateRules;
 
         public List<WebRoomType.RoomTypeFacility> GetAllRoomTypeFacilities() { return new List<WebRoomType.RoomTypeFacility>(); }
+
+        public LANREVO.VenueChannelInfo[] Channels;
+        public List<WebRoomType> WebRoomTypes = new List<WebRoomType>();
+        public WebRoomType UploadedRoomType;
+        public readonly List<string> Uploads = new List<string>();
+        public LANREVO.SdlVenueChannel OwnWebsiteChannel;
+
+        public List<WebRoomType> GetWebRoomTypes(int pVenueID) { return WebRoomTypes; }
+
+        public bool UploadRoomTypeInfo(out string pMessage, WebRoomType pWebRoomType, Structs.RoomTypeImageStruct pImages)
+        {
+            pMessage = "";
+            UploadedRoomType = pWebRoomType;
+            return true;
+        }
+
+        public bool UploadRateInfo(int pRateNameID, int pChannelID, bool pOwnWebsiteChannel, int pActiveUserID)
+        {
+            Uploads.Add("rate " + pRateNameID + " channel " + pChannelID + (pOwnWebsiteChannel ? " own website" : ""));
+            return true;
+        }
+
+        public bool DownloadVenueChannels(int pVenueID, ref byte[] pData)
+        {
+            MemoryStream stream = new MemoryStream();
+            new BinaryFormatter().Serialize(stream, Channels);
+            pData = stream.ToArray();
+            return true;
+        }
+
+        public bool DownloadVenueProducts(int pVenueID, ref byte[] pData) { return false; }
+
+        public bool DeleteVenueRates(int pVenueID)
+        {
+            Uploads.Add("delete");
+            return true;
+        }
+
+        public bool UpdateChannelVenueRateInfoNew(int pChannelID, int pVenueID, string pVenueName, string pRateName, int pRateID, string pCompRateName, string pDefaultCompRateName, int pDefaultCompRateID, string pRateDescription, bool pRateIsPackage, string pCurrencySymbol)
+        {
+            Uploads.Add("channel " + pChannelID + " " + pRateName + " " + pCurrencySymbol);
+            return true;
+        }
+
+        public bool UpdateChannelVenueRateInfoOwnWebsite(byte[] pData, int pChannelID, int pVenueID, string pRateDescription, string pRateDescription2, string pRateDescription3, string pRateDescription4, bool pRateIsPackage, bool pRateIsPackage2, bool pRateIsPackage3, bool pRateIsPackage4)
+        {
+            OwnWebsiteChannel = (LANREVO.SdlVenueChannel)new BinaryFormatter().Deserialize(new MemoryStream(pData));
+            Uploads.Add("own website " + pChannelID);
+            return true;
+        }
 
         public bool GetVenueChannelRateRules(int pVenueID, int pChannelID, int pPublicRateID, int pCompanyRateID, ref byte[] pData)
         {
@@ -437,6 +511,99 @@ namespace Program.Tests
             Assert.Equal(new[] { 2, 0 }, form.RoomTypeSetup.Select(b => b.Pax));
             Assert.Equal(new[] { "Double", "" }, form.RoomTypeSetup.Select(b => b.Description));
             Assert.Equal(30d, form.FloorSize);
+        }
+
+        private static LANREVO.VenueChannelInfo channel(int pChannelID, string pName, bool pOwnWebsite, LANREVO.SdlVenueChannel pVenueChannel)
+        {
+            return new LANREVO.VenueChannelInfo { mChannel = new LANREVO.SdlChannel { ChannelID = pChannelID, Name = pName, OwnWebsiteChannel = pOwnWebsite }, mVenueChannel = pVenueChannel };
+        }
+
+        [Fact]
+        public void InternetForm_UploadsEachChannelsRatesOnceAndTheOwnWebsiteRates()
+        {
+            mServer.Venue = venue();
+            mServer.Venue.CRSActive = true;
+            mServer.Venue.CRSAddress = mCrsAddress;
+            mServer.Uploads.Clear();
+            mServer.Channels = new[]
+            {
+                channel(11, "Agent", false, new LANREVO.SdlVenueChannel { RateNameID = 20, CurrencySymbol = "R" }),
+                channel(12, "Travel", false, new LANREVO.SdlVenueChannel { RateNameID = 20, CurrencySymbol = "R" }),
+                channel(5, "Website", true, new LANREVO.SdlVenueChannel { RateNameID = 20, RateNameID2 = 22, RateNameID3 = 22, RateNameID4 = 20, CompanyRateNameID = 21, CompanyRateNameID2 = 21, CompanyRateNameID3 = 21, CompanyRateNameID4 = 21, IncludedPriceText2 = "Breakfast", CurrencySymbol = "R" })
+            };
+            SdlCache.RateNames = new List<SdhRateName>
+            {
+                new SdhRateName { RateNameID = 20, Name = "Rack", Description = "Rack rate" },
+                new SdhRateName { RateNameID = 21, Name = "Corporate", Description = "Company rate" },
+                new SdhRateName { RateNameID = 22, Name = "Weekend", Description = "Weekend rate" }
+            };
+            try
+            {
+                SuhInternetForm form = new SuhInternetForm();
+                form.Show();
+                find<DataGridView>(form, "dataGridViewSetupChannels").Rows[1].Cells["SelectRate"].Value = 22;
+
+                Assert.Equal(1, answerMessageBoxes(DialogResult.OK, () => find<Button>(form, "buttonRate").PerformClick()));
+
+                Assert.Equal(new[]
+                {
+                    "delete", "rate 20 channel 11", "channel 11 Rack R", "rate 22 channel 12", "channel 12 Weekend R",
+                    "rate 21 channel 5 own website", "own website 5"
+                }, mServer.Uploads);
+                Assert.Equal(new[] { 20, 22, 22, 20 }, new[] { mServer.OwnWebsiteChannel.RateNameID, mServer.OwnWebsiteChannel.RateNameID2, mServer.OwnWebsiteChannel.RateNameID3, mServer.OwnWebsiteChannel.RateNameID4 });
+                Assert.Equal("Corporate", mServer.OwnWebsiteChannel.CompanyRateName);
+                Assert.Equal("Breakfast", mServer.OwnWebsiteChannel.IncludedPriceText2);
+                Assert.Single(mServer.Activities);
+                form.Close();
+            }
+            finally
+            {
+                SdlCache.RateNames = null;
+            }
+        }
+
+        [Fact]
+        public void InternetForm_UploadsARoomTypesWebSetup()
+        {
+            mServer.Venue = venue();
+            mServer.Venue.CRSAddress = mCrsAddress;
+            mServer.Channels = new LANREVO.VenueChannelInfo[0];
+            mServer.WebRoomTypes = new List<WebRoomType>
+            {
+                new WebRoomType { ProductTypeID = 10, ProductTypeName = "Double", ProductTypeDescription = "Sea view", BookingComRoomTypeID = 1, FloorSize = 30, BedSetups = new List<WebRoomType.RoomTypeBedSetup>() }
+            };
+            SdlCache.RateNames = new List<SdhRateName>();
+            try
+            {
+                SuhInternetForm form = new SuhInternetForm();
+                form.Show();
+                find<TabControl>(form, "tabControlInternet").SelectedIndex = 1;
+                find<ListView>(form, "listViewRoomTypes").Items[0].Selected = true;
+
+                Timer timer = new Timer { Interval = 50 };
+                timer.Tick += (s, e) =>
+                {
+                    InternetRoomSetupForm setup = Application.OpenForms.OfType<InternetRoomSetupForm>().FirstOrDefault();
+                    if (setup == null) return;
+                    timer.Stop();
+                    find<TextBox>(setup, "textBoxSize").Text = "42";
+                    find<RichTextBox>(setup, "richTextBoxChildrenPolicy").Text = "Under 12 free";
+                    find<Button>(setup, "buttonSave").PerformClick();
+                };
+                timer.Start();
+                find<Button>(form, "buttonRoomType").PerformClick();
+                timer.Dispose();
+
+                Assert.Equal(10, mServer.UploadedRoomType.ProductTypeID);
+                Assert.Equal(42d, mServer.UploadedRoomType.FloorSize);
+                Assert.Equal("Under 12 free", mServer.UploadedRoomType.ChildPolicy);
+                Assert.Equal("Sea view", mServer.UploadedRoomType.ProductTypeDescription);
+                form.Close();
+            }
+            finally
+            {
+                SdlCache.RateNames = null;
+            }
         }
 
         [Fact]

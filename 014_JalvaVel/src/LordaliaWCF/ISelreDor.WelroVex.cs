@@ -47,5 +47,8 @@ namespace JalvaVel.LordaliaWCF {
         
         [System.ServiceModel.OperationContractAttribute()]
         bool DeleteCurrency(SdhCurrency pCurrency);
+        
+        [System.ServiceModel.OperationContractAttribute()]
+        bool UploadRateInfo(int pRateNameID, int pChannelID, bool pOwnWebsiteChannel, int pActiveUserID);
     }
 }

@@ -62,5 +62,9 @@ namespace JalvaVel.LordaliaWCF {
         public bool DeleteCurrency(SdhCurrency pCurrency) {
             return base.Channel.DeleteCurrency(pCurrency);
         }
+        
+        public bool UploadRateInfo(int pRateNameID, int pChannelID, bool pOwnWebsiteChannel, int pActiveUserID) {
+            return base.Channel.UploadRateInfo(pRateNameID, pChannelID, pOwnWebsiteChannel, pActiveUserID);
+        }
     }
 }

@@ -135,6 +135,24 @@ namespace JalvaVel.PMS2WEB
             object[] results = Invoke("SetWebUpdated2", new object[] { pRowReservationID, pReservationID, pGroupReservationFolio, pVenueID, pFinishTime });
             return (bool)results[0];
         }
+
+        [SoapHeader("AuthenticationHeaderValue")]
+        [SoapDocumentMethod(ServiceNamespace + "DownloadVenueChannels", RequestNamespace = ServiceNamespace, ResponseNamespace = ServiceNamespace, Use = SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]
+        public bool DownloadVenueChannels(int pVenueID, ref byte[] pData)
+        {
+            object[] results = Invoke("DownloadVenueChannels", new object[] { pVenueID, pData });
+            pData = (byte[])results[1];
+            return (bool)results[0];
+        }
+
+        [SoapHeader("AuthenticationHeaderValue")]
+        [SoapDocumentMethod(ServiceNamespace + "DownloadVenueProducts", RequestNamespace = ServiceNamespace, ResponseNamespace = ServiceNamespace, Use = SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]
+        public bool DownloadVenueProducts(int pVenueID, ref byte[] pData)
+        {
+            object[] results = Invoke("DownloadVenueProducts", new object[] { pVenueID, pData });
+            pData = (byte[])results[1];
+            return (bool)results[0];
+        }
     }
 
     [System.Xml.Serialization.XmlRoot(Namespace = PMS2WEB.ServiceNamespace, IsNullable = false)]

@@ -62,6 +62,9 @@ namespace JalvaVel.LordaliaWCF {
             
             // The venue setup's name (005_WelroVex SuhVenueForm); not a member of the data contract.
             UnlockScreen = System,
+            
+            // The internet form's name (005_WelroVex SuhInternetForm); not a member of the data contract.
+            Maintenance = System,
         }
     }
 }
