@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Windows.Forms;
 using JalvaVel;
 using JalvaVel.LordaliaWCF;
 using ShCMS;
@@ -8,7 +9,8 @@ namespace ShSkins
 {
     /// <summary>
     /// A reservation (pFormName names the window that opened it) with its transactions; Conference
-    /// hands it to the main window's conference screen.
+    /// hands it to the main window's conference screen; Card Payment takes the reservation's balance
+    /// by card on the active venue's payment page.
     /// </summary>
     public partial class SuhReserSkin1 : ReservationEditForm
     {
@@ -52,6 +54,29 @@ namespace ShSkins
         {
             if (openConfFunc != null)
                 openConfFunc(mReservationID);
+        }
+
+        /// <summary>Pays the reservation's balance (company and guest share) by card; an accepted payment reloads it and its transactions.</summary>
+        private void CardPaymentButton_Click(object sender, EventArgs e)
+        {
+            if (Reservation == null)
+                return;
+            try
+            {
+                using (WelroVex.SuhVCSPayment lPayment = new WelroVex.SuhVCSPayment(Reservation.ReservationID, Reservation.OtherAccID, Reservation.ContactID,
+                    Reservation.GroupName, Reservation.BalanceCompany + Reservation.BalanceGuest, SdlCache.ActiveVenueCRSAddress))
+                {
+                    lPayment.ShowDialog(this);
+                    if (!lPayment.PaymentAccepted)
+                        return;
+                }
+                Reservation = LoadReservation();
+                RecordsGrid.DataSource = GetRecords();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
     }
 }
