@@ -36,7 +36,9 @@ namespace WelroVex
                 lvColumn.ValueMember = "RateNameID";
                 lvColumn.DisplayMember = "Name";
             }
-            loadChannels();
+            // The channels stand on the booking service only for a venue registered there.
+            if (mActiveVenue.CRSActive)
+                loadChannels();
             loadRoomTypes();
         }
 
