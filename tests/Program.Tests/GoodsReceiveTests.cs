@@ -58,7 +58,16 @@ namespace Program.Tests
         bool SaveGoodsReceivedHeader(ref GoodsReceivedHeader pHeader, string pOrderNumber);
 
         [OperationContract]
+        SdhProduct LoadProduct2();
+
+        [OperationContract]
         bool SaveProduct(ref SdhProduct pProduct);
+
+        [OperationContract]
+        List<SdhProduct> LoadAllProducts();
+
+        [OperationContract]
+        bool SaveContact(ref SdlContact pContact, int pActiveUserID);
 
         [OperationContract]
         bool SaveGoodsReceivedDetails(List<Structs.DetailsStruct> pDetails);
@@ -87,6 +96,9 @@ namespace Program.Tests
         public double OrderTaxTotal;
         public string SmsText;
         public string SmsNumber;
+        public SdhProduct Product;
+        public SdlContact Contact;
+        public int SavedBy;
 
         public SdlVenueInfo GetActiveVenue() { return new SdlVenueInfo { SkinType = Enums.SkinTypes.Skin1 }; }
 
@@ -122,7 +134,23 @@ namespace Program.Tests
             return true;
         }
 
-        public bool SaveProduct(ref SdhProduct pProduct) { return true; }
+        public SdhProduct LoadProduct2() { return new SdhProduct { ProductID = -1 }; }
+
+        public bool SaveProduct(ref SdhProduct pProduct)
+        {
+            Product = pProduct;
+            pProduct.ProductID = 11;
+            return true;
+        }
+
+        public List<SdhProduct> LoadAllProducts() { return new List<SdhProduct> { Product }; }
+
+        public bool SaveContact(ref SdlContact pContact, int pActiveUserID)
+        {
+            Contact = pContact;
+            SavedBy = pActiveUserID;
+            return true;
+        }
 
         public bool SaveGoodsReceivedDetails(List<Structs.DetailsStruct> pDetails)
         {
@@ -283,6 +311,26 @@ namespace Program.Tests
             Assert.Equal(157.50, mServer.OrderTaxTotal, 2);
         }
 
+        /// <summary>Add New Product saves a purchasable stock product of the chosen type and puts it on the entry.</summary>
+        [Fact]
+        public void GoodsReceive_AddsANewProductToTheEntry()
+        {
+            SdlCache.ProductTypes = new List<SdhProductType> { new SdhProductType { ProductTypeID = 4, Name = "Beverages" } };
+            GoodsReceive form = new GoodsReceive();
+            form.Show();
+            // Add New Product's click handler: the button shows only once a header is saved.
+            withDialogs<SuhProduct>(d =>
+            {
+                find<TextBox>(d, "NameTextBox").Text = "Lemonade";
+                find<ComboBox>(d, "ProductTypeComboBox").SelectedIndex = 0;
+                find<Button>(d, "OKButton").PerformClick();
+            }, () => typeof(GoodsReceive).GetMethod("AddProductButton_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty }));
+
+            Assert.Equal(new object[] { "Lemonade", 4, true, true, true }, new object[] { mServer.Product.Name, mServer.Product.ProductTypeID, mServer.Product.IsActive, mServer.Product.IsStockItem, mServer.Product.CanBePurchased });
+            Assert.Equal("Lemonade", find<DataGridView>(form, "OrderDataGrid").Rows[0].Cells["hdrProduct"].Value);
+            form.Close();
+        }
+
         /// <summary>
         /// Sets the first row's cell as a finished edit does, with the row current; the current cell
         /// stays on the read-only product column so no open editor writes an old value back.
@@ -332,6 +380,27 @@ namespace Program.Tests
 
             Assert.Equal("Happy Birthday Ann Lee", mServer.SmsText);
             Assert.Equal("082 555 0101", mServer.SmsNumber);
+            form.Close();
+        }
+
+        /// <summary>Opening a birthday's contact and changing the email saves the contact with it.</summary>
+        [Fact]
+        public void Reminders_SavesTheOpenedContact()
+        {
+            mServer.Contacts = contacts();
+            SuhReminders form = new SuhReminders();
+            form.Show();
+            ListView list = find<ListView>(form, "BirthdayListView");
+            list.Items[0].Selected = true;
+            list.FocusedItem = list.Items[0];
+
+            withDialogs<SuhContact>(d =>
+            {
+                find<TextBox>(d, "EmailTextBox").Text = "ann.lee@mail.example";
+                find<Button>(d, "OKButton").PerformClick();
+            }, () => find<Button>(form, "BirthdayOpenButton").PerformClick());
+
+            Assert.Equal(new object[] { 42, "Ann", "Lee", "ann.lee@mail.example", "082 555 0101", 5 }, new object[] { mServer.Contact.ContactID, mServer.Contact.Firstname, mServer.Contact.Lastname, mServer.Contact.EmailAddress, mServer.Contact.TelNumberCell, mServer.SavedBy });
             form.Close();
         }
     }

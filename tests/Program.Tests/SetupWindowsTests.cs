@@ -63,6 +63,12 @@ namespace Program.Tests
 
         [OperationContract]
         bool SaveNote(SdlNote pNote, int pActiveUserID);
+
+        [OperationContract]
+        DateTime GetForexDate();
+
+        [OperationContract]
+        List<SdhCurrency> LoadAllCurrencies();
     }
 
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, UseSynchronizationContext = false)]
@@ -159,6 +165,16 @@ namespace Program.Tests
             SavedBy = pActiveUserID;
             return true;
         }
+
+        public DateTime GetForexDate()
+        {
+            return new DateTime(2026, 3, 31);
+        }
+
+        public List<SdhCurrency> LoadAllCurrencies()
+        {
+            return new List<SdhCurrency>();
+        }
     }
 
     public class SetupWindowsTests : IDisposable
@@ -207,8 +223,11 @@ namespace Program.Tests
             return pForm;
         }
 
-        /// <summary>Runs pAction; a message box it shows is closed and its texts come back.</summary>
-        private static List<string> messagesOf(Action pAction)
+        /// <summary>
+        /// Runs pAction; the first modal window it shows is handed to pDialog where one is given,
+        /// any other is closed and its texts come back.
+        /// </summary>
+        private static List<string> messagesOf(Action pAction, Action<Form> pDialog = null)
         {
             List<string> messages = new List<string>();
             Timer timer = new Timer { Interval = 50 };
@@ -216,6 +235,13 @@ namespace Program.Tests
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
                 {
+                    Action<Form> dialog = pDialog;
+                    pDialog = null;
+                    if (dialog != null)
+                    {
+                        dialog(form);
+                        continue;
+                    }
                     messages.Add(string.Join(" ", form.Controls.Cast<Control>().Select(c => c.Text)));
                     form.Close();
                 }
@@ -363,6 +389,21 @@ namespace Program.Tests
             Assert.Equal(new DateTime(2026, 3, 1), mServer.SavedNote.DueDate);
             Assert.Equal(11, mServer.SavedNote.ReservationID);
             Assert.Equal(3, mServer.SavedBy);
+        }
+
+        [Fact]
+        public void ForeignExchange_SetsTheReminderOnTheRatesDate()
+        {
+            SdlCache.Users[0].IsSuperUser = true;
+            WelroVex.SuhForeignExchange form = show(new WelroVex.SuhForeignExchange());
+            Assert.Empty(messagesOf(() => find<Button>(form, "setReminderBtn").PerformClick(),
+                d => d.Controls.OfType<Button>().Single(b => b.Text == "Save").PerformClick()));
+            form.Close();
+            // The currencies the window read stay out of the shared cache.
+            SdlCache.Currencies = null;
+
+            Assert.Equal(new object[] { -1, "Update the foreign exchange rates", new DateTime(2026, 3, 31), 3, 3 },
+                new object[] { mServer.SavedNote.NoteID, mServer.SavedNote.Description, mServer.SavedNote.DueDate, mServer.SavedNote.UserID, mServer.SavedBy });
         }
     }
 }
