@@ -141,6 +141,7 @@ namespace ShCMS
             confForm.ShowDialog(this);
 
             SuhConferences.rePaint();
+            tellServerRedraw(true, false);
         }
         void FennolioNoteForm_openQuoteForm(int pQuoteID)
         {
@@ -159,6 +160,7 @@ namespace ShCMS
         {
             Cursor.Current = Cursors.WaitCursor;
             SuhConferenceForm resForm = new SuhConferenceForm(pReservationID, DateTime.Now);
+            resForm.FormClosed += delegate { tellServerRedraw(true, false); };
             {
                 SdlDB.OpenResForm(resForm, pReservationID);
             }
@@ -170,6 +172,7 @@ namespace ShCMS
             if (reservationID > 0)
             {
                 ShSkins.SuhReserSkin1 resForm = new ShSkins.SuhReserSkin1(reservationID, "");
+                resForm.FormClosed += delegate { tellServerRedraw(true, false); };
                 SdlDB.OpenForm(resForm, false);
             }
         }
@@ -188,6 +191,7 @@ namespace ShCMS
             Cursor.Current = Cursors.WaitCursor;
 
             ShSkins.SuhReserSkin1 resForm = new ShSkins.SuhReserSkin1(pReservationID, "");
+            resForm.FormClosed += delegate { tellServerRedraw(true, false); };
             {
                 SdlDB.OpenResForm(resForm, pReservationID);
             }
@@ -205,6 +209,7 @@ namespace ShCMS
             }
 
             SuhConferences.rePaint();
+            tellServerRedraw(true, false);
 
             Cursor.Current = Cursors.Default;
         }
@@ -250,6 +255,7 @@ namespace ShCMS
 
                 bookResForm.ShowDialog(this);
             }
+            tellServerRedraw(true, false);
         }
 
         protected override void Dispose(bool disposing)
@@ -272,6 +278,7 @@ namespace ShCMS
             if (pRreservationID > 0)
             {
                 ShSkins.SuhReserSkin1 bookResForm = new ShSkins.SuhReserSkin1(pRreservationID, "");
+                bookResForm.FormClosed += delegate { tellServerRedraw(true, false); };
 
                 SdlDB.OpenResForm(bookResForm, pRreservationID);
             }
@@ -282,6 +289,7 @@ namespace ShCMS
             if (reservationID > 0)
             {
                 ShSkins.SuhReserSkin1 bookResForm = new ShSkins.SuhReserSkin1(reservationID, pFormName);
+                bookResForm.FormClosed += delegate { tellServerRedraw(true, false); };
 
                 SdlDB.OpenResForm(bookResForm, reservationID);
             }

@@ -9,8 +9,8 @@ namespace ShCMS
 {
     /// <summary>
     /// The guests in house who depart today or should have departed. Check Out checks the chosen
-    /// one out when the server's check-out rule (GetAllowCheckOutMsg) lets it, else shows the
-    /// rule's message; a double-click hands the folio to the main window.
+    /// one out as the client's check-out rule (SdlCache.AllowCheckOut) allows: checked out, or
+    /// Active Out when the user agrees to it; a double-click hands the folio to the main window.
     /// </summary>
     public partial class SuhQuickCheckOut : ReservationsByStatusForm
     {
@@ -38,11 +38,11 @@ namespace ShCMS
             try
             {
                 SdhReservation lRes = SdlDB.DBServer.LoadReservation1(lResID);
-                Structs.ResponseStruct lAllow = SdlDB.DBServer.GetAllowCheckOutMsg(lResID, false, lRes.IsConference);
-                string lMessage = lAllow.Result ? lAllow.MessageText : "No billing accounts were found for this reservation";
+                StatusChangeAllowed lAllowed = SdlCache.AllowCheckOut(lResID, false, lRes.IsConference);
+                string lMessage = "";
                 string lKeys;
-                if (string.IsNullOrEmpty(lMessage) && !SdlDB.DBServer.ChangeReservationStatus(ref lRes, (int)ReservationStatusConsts.CheckedOut, false, SdlCache.ActiveUser.IsSuperUser,
-                    out lKeys, false, StatusChangeAllowed.CheckOut, SdlCache.ActiveUserID))
+                if (lAllowed != StatusChangeAllowed.None && !SdlDB.DBServer.ChangeReservationStatus(ref lRes, (int)ReservationStatusConsts.CheckedOut, false, SdlCache.ActiveUser.IsSuperUser,
+                    out lKeys, false, lAllowed, SdlCache.ActiveUserID))
                     lMessage = string.IsNullOrEmpty(lKeys) ? "Reservation could not be saved !" : string.Join(". ", lKeys.Split(',').Select(SdlResources.getValue));
                 if (!string.IsNullOrEmpty(lMessage))
                     MessageBox.Show(this, lMessage, Text, MessageBoxButtons.OK, MessageBoxIcon.Information);

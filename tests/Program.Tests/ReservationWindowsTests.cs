@@ -50,13 +50,31 @@ namespace Program.Tests
         List<SdhTransaction> GetReservationGroupTransactions(int pReservationID, bool pIsGroup);
 
         [OperationContract]
-        Structs.ResponseStruct GetAllowCheckOutMsg(int pResID, bool pEntireGroup, bool pIsConference);
+        SdlVenueInfo GetActiveVenue();
+
+        [OperationContract]
+        string GetContactNameSurname(int pContactID);
+
+        [OperationContract]
+        int GetReservationStatus(int pResID);
+
+        [OperationContract]
+        void AddActivity(string pDescription, Enums.ActivityCategory pCategory, int pTag, int pUserID);
 
         [OperationContract]
         bool ChangeReservationStatus(ref SdhReservation pRes, int pChangeToStatus, bool pCheckGroup, bool pActiveUserMayCheckout, out string pMessage, bool pEntireGroup, Enums.StatusChangeAllowed pAllowedStatus, int pActiveUserID);
 
         [OperationContract]
         Structs.ResponseStruct CopyReservation(SdhReservation pRes, string pArrivalDate, string pDepartureDate, int pProdID, bool pAddResToGroup, int pActiveUserID);
+
+        [OperationContract]
+        SdlConferenceTypes LoadConferenceTypes();
+
+        [OperationContract]
+        bool ActivateUser(int uID);
+
+        [OperationContract]
+        bool LogOut(int pCurrentUserID, Enums.ShAppTypes pAppType);
     }
 
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, UseSynchronizationContext = false)]
@@ -69,19 +87,28 @@ namespace Program.Tests
             DateArrival = new DateTime(2026, 12, 20, 9, 0, 0), DateDeparture = new DateTime(2026, 12, 22, 17, 0, 0)
         };
         public SdhReservation Saved;
-        public int SavedBy = -1, GroupAsked = -1, CheckOutAsked = -1, StatusAsked = -1;
+        public int SavedBy = -1, GroupAsked = -1, StatusAsked = -1, CopyID = 78;
         public Enums.StatusChangeAllowed StatusAllowed;
-        public string AllowMessage = "";
         public SdlContact SavedGuest;
         public SdhReservation Copied;
         public string[] CopyDates;
 
+        /// <summary>SdlCache.AllowCheckOut's columns: guest 12 of folio 55 owes 100, all invoiced. The main window's calendar: none.</summary>
         public DataSet GetDataSet2(string pSQLstr, List<Structs.DBParam> pParameters)
         {
             DataTable table = new DataTable("Reservations");
-            table.Columns.Add("Folio", typeof(int));
-            table.Columns.Add("Group", typeof(string));
-            table.Rows.Add(55, "Smith Wedding");
+            if (pSQLstr.Contains("BookedByAmount"))
+            {
+                for (int i = 0; i < 13; i++)
+                    table.Columns.Add("C" + i, i >= 4 && i <= 7 ? typeof(decimal) : typeof(int));
+                table.Rows.Add(12, DBNull.Value, DBNull.Value, DBNull.Value, 100m, 0m, 0m, 0m, 0, 0, 0, 0, 55);
+            }
+            else if (!pSQLstr.Contains("R.ProductID,R.DateArrival"))
+            {
+                table.Columns.Add("Folio", typeof(int));
+                table.Columns.Add("Group", typeof(string));
+                table.Rows.Add(55, "Smith Wedding");
+            }
             DataSet set = new DataSet();
             set.Tables.Add(table);
             return set;
@@ -89,12 +116,13 @@ namespace Program.Tests
 
         public SdhReservation LoadReservation()
         {
-            return new SdhReservation { ReservationID = -1, ProductID = -1, OtherAccID = -1, GroupName = "", DateArrival = DateTime.Today, DateDeparture = DateTime.Today };
+            return new SdhReservation { ReservationID = -1, ProductID = -1, OtherAccID = -1, GroupName = "", VenueID = 1, ConferenceTypeID = -1, DateArrival = DateTime.Today, DateDeparture = DateTime.Today };
         }
 
+        /// <summary>Folio 55, or the copy (78) as CopyReservation leaves it: no conference, no group name, the server's venue.</summary>
         public SdhReservation LoadReservation1(int pResID)
         {
-            return pResID == Stored.ReservationID ? Stored : null;
+            return pResID == Stored.ReservationID ? Stored : pResID == 78 ? new SdhReservation { ReservationID = 78, GroupName = "", VenueID = 1 } : null;
         }
 
         public List<Structs.AccountsStruct> LoadAllAccounts()
@@ -146,10 +174,23 @@ namespace Program.Tests
             return new List<SdhTransaction> { new SdhTransaction { TransactionID = 7, ReservationID = pReservationID, ProductID = 2001, Amount = 450m } };
         }
 
-        public Structs.ResponseStruct GetAllowCheckOutMsg(int pResID, bool pEntireGroup, bool pIsConference)
+        public SdlVenueInfo GetActiveVenue()
         {
-            CheckOutAsked = pResID;
-            return new Structs.ResponseStruct { ID = -1, Result = true, MessageText = AllowMessage };
+            return new SdlVenueInfo { SkinType = Enums.SkinTypes.Skin1 };
+        }
+
+        public string GetContactNameSurname(int pContactID)
+        {
+            return pContactID == 12 ? "Tom Jones" : "";
+        }
+
+        public int GetReservationStatus(int pResID)
+        {
+            return (int)Enums.ReservationStatusConsts.InHouse;
+        }
+
+        public void AddActivity(string pDescription, Enums.ActivityCategory pCategory, int pTag, int pUserID)
+        {
         }
 
         public bool ChangeReservationStatus(ref SdhReservation pRes, int pChangeToStatus, bool pCheckGroup, bool pActiveUserMayCheckout, out string pMessage, bool pEntireGroup, Enums.StatusChangeAllowed pAllowedStatus, int pActiveUserID)
@@ -164,7 +205,23 @@ namespace Program.Tests
         {
             Copied = pRes;
             CopyDates = new[] { pArrivalDate, pDepartureDate, pProdID.ToString(), pAddResToGroup.ToString() };
-            return new Structs.ResponseStruct { ID = 78, Result = true };
+            return new Structs.ResponseStruct { ID = CopyID, Result = true };
+        }
+
+        /// <summary>Wedding is active, Old is not.</summary>
+        public SdlConferenceTypes LoadConferenceTypes()
+        {
+            return new SdlConferenceTypes { ConferenceTypes = new List<SdlConferenceType> { new SdlConferenceType { ConferenceTypeID = 5, Name = "Wedding", IsActive = true }, new SdlConferenceType { ConferenceTypeID = 6, Name = "Old" } } };
+        }
+
+        public bool ActivateUser(int uID)
+        {
+            return true;
+        }
+
+        public bool LogOut(int pCurrentUserID, Enums.ShAppTypes pAppType)
+        {
+            return true;
         }
     }
 
@@ -187,9 +244,10 @@ namespace Program.Tests
             SdlDB.DBServer = new SelreDorClient(new System.ServiceModel.Channels.CustomBinding(
                 new System.ServiceModel.Channels.TextMessageEncodingBindingElement(System.ServiceModel.Channels.MessageVersion.Soap11, System.Text.Encoding.UTF8),
                 new System.ServiceModel.Channels.HttpTransportBindingElement { KeepAliveEnabled = false }), new EndpointAddress(address));
-            SdlCache.Users = new List<SdlUser> { new SdlUser { UserID = 3, Firstname = "Ann", IsActive = true } };
+            SdlCache.Users = new List<SdlUser> { new SdlUser { UserID = 3, LoginName = "ann", LoginPassword = "pw1", Firstname = "Ann", IsActive = true, IsSuperUser = true } };
             typeof(SdlCache).GetField("mActiveUserRow", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
-            SdlCache.ReservationStatuses = new List<SdlReservationStatus>();
+            typeof(SdlCache).GetField("mActiveVenueID", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 1001);
+            SdlCache.ReservationStatuses = new List<SdlReservationStatus> { new SdlReservationStatus { ReservationStatusID = (int)Enums.ReservationStatusConsts.InHouse, Description = "In House" } };
             SdlCache.ProductTypes = new List<SdhProductType>
             {
                 new SdhProductType { ProductTypeID = 1001, IsActive = true, IsConference = true, ProductTypeType = Enums.ProductTypeTypes.IsConference },
@@ -205,6 +263,7 @@ namespace Program.Tests
         public void Dispose()
         {
             mHost.Close();
+            typeof(SdlCache).GetField("mActiveVenueID", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1);
         }
 
         private static T find<T>(Control pParent, string pName) where T : Control
@@ -212,8 +271,8 @@ namespace Program.Tests
             return (T)pParent.Controls.Find(pName, true).Single();
         }
 
-        /// <summary>Runs pAction, answering each message box it opens with OK; returns their texts.</summary>
-        private static List<string> answerMessageBoxes(Action pAction)
+        /// <summary>Runs pAction, answering each message box it opens with pAnswer; returns their texts.</summary>
+        private static List<string> answerMessageBoxes(Action pAction, DialogResult pAnswer = DialogResult.OK)
         {
             List<string> texts = new List<string>();
             List<Form> seen = new List<Form>();
@@ -224,7 +283,7 @@ namespace Program.Tests
                 {
                     seen.Add(box);
                     texts.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
-                    box.DialogResult = DialogResult.OK;
+                    box.DialogResult = pAnswer;
                 }
             };
             timer.Start();
@@ -241,7 +300,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void NewConference_IsMadeOnTheDateGivenSavedWithItsAccountGuestAndVenueAndThenListsItsGroup()
+        public void NewConference_IsMadeOnTheDateGivenInTheClientsVenueSavedWithItsAccountGuestVenueAndTypeAndThenListsItsGroup()
         {
             using (SuhConferenceForm form = new SuhConferenceForm(-1, new DateTime(2026, 12, 24, 15, 30, 0)))
             {
@@ -253,6 +312,9 @@ namespace Program.Tests
                 Assert.Equal(new[] { 1001 }, venues.Items.Cast<SdhProduct>().Select(p => p.ProductID));
                 ComboBox accounts = find<ComboBox>(form, "AccountComboBox");
                 Assert.Equal(2, accounts.Items.Count);
+                ComboBox types = find<ComboBox>(form, "ConferenceTypeComboBox");
+                Assert.Equal(new[] { 5 }, types.Items.OfType<SdlConferenceType>().Select(t => t.ConferenceTypeID));
+                types.SelectedIndex = 1;
 
                 find<TextBox>(form, "GroupNameTextBox").Text = "Jones Launch";
                 accounts.SelectedIndex = 1;
@@ -272,6 +334,8 @@ namespace Program.Tests
                 Assert.Equal(12, saved.ContactID);
                 Assert.Equal(1001, saved.ProductID);
                 Assert.Equal(30, saved.Adults);
+                Assert.Equal(5, saved.ConferenceTypeID);
+                Assert.Equal(1001, saved.VenueID);
                 Assert.Equal(3, mServer.SavedBy);
                 // Saved, it is folio 77 and lists its group's reservations.
                 Assert.Equal("Conference 77", form.Text);
@@ -309,26 +373,24 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void QuickCheckOut_ChecksOutOnlyWhenTheRuleAllowsAndShowsTheRulesMessageWhenNot()
+        public void QuickCheckOut_AsksToGoActiveOutForABalanceAndSendsTheAnswerOrStops()
         {
             using (SuhQuickCheckOut form = new SuhQuickCheckOut())
             {
                 form.Show();
                 Application.DoEvents();
-                mServer.AllowMessage = "The following accounts have an amount outstanding for:\nAcme\n\nChange Status to Active Out ?";
-                Assert.Equal(new[] { mServer.AllowMessage }, answerMessageBoxes(find<Button>(form, "CheckOutButton").PerformClick));
-                Assert.Equal(55, mServer.CheckOutAsked);
+                Assert.Equal(new[] { "The following accounts have an amount outstanding for:\nTom Jones\n\nChange Status to Active Out ?" },
+                    answerMessageBoxes(find<Button>(form, "CheckOutButton").PerformClick, DialogResult.No));
                 Assert.Equal(-1, mServer.StatusAsked);
 
-                mServer.AllowMessage = "";
-                Assert.Empty(answerMessageBoxes(find<Button>(form, "CheckOutButton").PerformClick));
+                answerMessageBoxes(find<Button>(form, "CheckOutButton").PerformClick, DialogResult.Yes);
                 Assert.Equal((int)Enums.ReservationStatusConsts.CheckedOut, mServer.StatusAsked);
-                Assert.Equal(Enums.StatusChangeAllowed.CheckOut, mServer.StatusAllowed);
+                Assert.Equal(Enums.StatusChangeAllowed.ActiveOut, mServer.StatusAllowed);
             }
         }
 
         [Fact]
-        public void CopyConference_CopiesTheChosenConferenceToTheChosenDatesAndOpensTheCopy()
+        public void CopyConference_CopiesTheChosenConferenceToTheChosenDatesAsAConferenceOfItsGroupAndOpensTheCopy()
         {
             // Only this test's handler: a main window opened by another test stays hooked.
             typeof(FennolioCopyConf).GetField("callOpenResFunc", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
@@ -344,16 +406,63 @@ namespace Program.Tests
                     find<DateTimePicker>(form, "ArrivalDateTimePicker").Value = new DateTime(2027, 1, 10);
                     find<DateTimePicker>(form, "DepartureDateTimePicker").Value = new DateTime(2027, 1, 12);
                     find<Button>(form, "CopyButton").PerformClick();
+                    Assert.Equal(55, mServer.Copied.ReservationID);
+                    // The copy keeps the booking's times of day, on its own product, outside the group.
+                    Assert.Equal(new[] { "2027-01-10 09:00:00", "2027-01-12 17:00:00", "2001", "False" }, mServer.CopyDates);
+                    // It is saved as a conference of the group's name in the client's venue.
+                    Assert.Equal(new object[] { 78, true, "Smith Wedding", 1001 }, new object[] { mServer.Saved.ReservationID, mServer.Saved.IsConference, mServer.Saved.GroupName, mServer.Saved.VenueID });
+                    Assert.Equal(78, opened);
+
+                    // A copy answered with the source's own ID failed.
+                    mServer.CopyID = 55;
+                    opened = -1;
+                    Assert.Equal(new[] { "Reservation could not be saved !" }, answerMessageBoxes(find<Button>(form, "CopyButton").PerformClick));
+                    Assert.Equal(-1, opened);
                 }
-                Assert.Equal(55, mServer.Copied.ReservationID);
-                // The copy keeps the booking's times of day, on its own product, outside the group.
-                Assert.Equal(new[] { "2027-01-10 09:00:00", "2027-01-12 17:00:00", "2001", "False" }, mServer.CopyDates);
-                Assert.Equal(78, opened);
             }
             finally
             {
                 FennolioCopyConf.callOpenResFunc -= open;
             }
+        }
+
+        [Fact]
+        public void MainWindow_TellsTheServerTheBookingsChangedAfterANewConference()
+        {
+            using (ConnectionServiceHost connection = new ConnectionServiceHost())
+            {
+                SdlDB.Active = true;
+                typeof(SuhMainForm).GetField("mSplash", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new FennolioWaitDiag("Loading", ""));
+                using (SuhMainForm main = new SuhMainForm("", ""))
+                {
+                    main.Show();
+                    Application.DoEvents();
+                    SuhUserLogin login = main.Controls.OfType<SuhUserLogin>().Single();
+                    find<TextBox>(login, "UserNameTextBox").Text = "ann";
+                    find<TextBox>(login, "PasswordTextBox").Text = "pw1";
+                    find<Button>(login, "LoginButton").PerformClick();
+
+                    Timer timer = new Timer { Interval = 50 };
+                    timer.Tick += (s, e) =>
+                    {
+                        SuhConferenceForm conf = Application.OpenForms.OfType<SuhConferenceForm>().FirstOrDefault(f => f.Modal);
+                        if (conf == null)
+                            return;
+                        timer.Stop();
+                        find<Button>(conf, "SaveButton").PerformClick();
+                        conf.Close();
+                    };
+                    timer.Start();
+                    find<Button>(main, "NewConferenceButton").PerformClick();
+                    timer.Dispose();
+                    Assert.Equal(77, mServer.Saved.ReservationID);
+                    Assert.Contains("redraw products False bookings True", connection.Calls);
+                    main.Close();
+                }
+            }
+            // The main window hooks the activity log's static events and never lets go of them.
+            foreach (string name in new[] { "openResFunc", "openTransFunc", "openConfFunc" })
+                typeof(ZenviDex.FennolioActivityLog).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
     }
 }

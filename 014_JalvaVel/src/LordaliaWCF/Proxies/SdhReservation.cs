@@ -112,6 +112,9 @@ namespace JalvaVel.LordaliaWCF {
         private int VenueIDField;
         
         [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private int ConferenceTypeIDField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
         private bool UpdateAvailabilityField;
         
         [System.Runtime.Serialization.OptionalFieldAttribute()]
@@ -738,6 +741,16 @@ namespace JalvaVel.LordaliaWCF {
             }
             set {
                 this.VenueIDField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public int ConferenceTypeID {
+            get {
+                return this.ConferenceTypeIDField;
+            }
+            set {
+                this.ConferenceTypeIDField = value;
             }
         }
         

@@ -10,7 +10,13 @@ namespace JalvaVel.LordaliaWCF {
         private System.Runtime.Serialization.ExtensionDataObject extensionDataField;
         
         [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private int ConferenceTypeIDField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
         private bool IsActiveField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private string NameField;
         
         public System.Runtime.Serialization.ExtensionDataObject ExtensionData {
             get {
@@ -22,12 +28,32 @@ namespace JalvaVel.LordaliaWCF {
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]
+        public int ConferenceTypeID {
+            get {
+                return this.ConferenceTypeIDField;
+            }
+            set {
+                this.ConferenceTypeIDField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
         public bool IsActive {
             get {
                 return this.IsActiveField;
             }
             set {
                 this.IsActiveField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string Name {
+            get {
+                return this.NameField;
+            }
+            set {
+                this.NameField = value;
             }
         }
     }
