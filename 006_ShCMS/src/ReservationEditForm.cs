@@ -106,6 +106,9 @@ namespace ShCMS
             RecordsGrid.DataSource = GetRecords();
         }
 
+        /// <summary>Raised when the reservation has been saved.</summary>
+        public event EventHandler Saved;
+
         private void SaveButton_Click(object sender, EventArgs e)
         {
             if (Reservation == null)
@@ -129,7 +132,11 @@ namespace ShCMS
                         SdlDB.DBServer.AddContact(ref Reservation, lGuest.ContactID);
                 }
                 if (SdlDB.DBServer.SaveReservation(ref Reservation, SdlCache.ActiveUserID))
+                {
                     showReservation();
+                    if (Saved != null)
+                        Saved(this, EventArgs.Empty);
+                }
                 else
                     MessageBox.Show(this, "Reservation could not be saved !", Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }

@@ -138,10 +138,10 @@ namespace ShCMS
         void SuhQuote_evShowConfScreen(int pConfID)
         {
             SuhConferenceForm confForm = new SuhConferenceForm(pConfID, DateTime.Now);
+            confForm.Saved += bookingSaved;
             confForm.ShowDialog(this);
 
             SuhConferences.rePaint();
-            tellServerRedraw(true, false);
         }
         void FennolioNoteForm_openQuoteForm(int pQuoteID)
         {
@@ -160,7 +160,7 @@ namespace ShCMS
         {
             Cursor.Current = Cursors.WaitCursor;
             SuhConferenceForm resForm = new SuhConferenceForm(pReservationID, DateTime.Now);
-            resForm.FormClosed += delegate { tellServerRedraw(true, false); };
+            resForm.Saved += bookingSaved;
             {
                 SdlDB.OpenResForm(resForm, pReservationID);
             }
@@ -172,7 +172,7 @@ namespace ShCMS
             if (reservationID > 0)
             {
                 ShSkins.SuhReserSkin1 resForm = new ShSkins.SuhReserSkin1(reservationID, "");
-                resForm.FormClosed += delegate { tellServerRedraw(true, false); };
+                resForm.Saved += bookingSaved;
                 SdlDB.OpenForm(resForm, false);
             }
         }
@@ -191,7 +191,7 @@ namespace ShCMS
             Cursor.Current = Cursors.WaitCursor;
 
             ShSkins.SuhReserSkin1 resForm = new ShSkins.SuhReserSkin1(pReservationID, "");
-            resForm.FormClosed += delegate { tellServerRedraw(true, false); };
+            resForm.Saved += bookingSaved;
             {
                 SdlDB.OpenResForm(resForm, pReservationID);
             }
@@ -204,12 +204,12 @@ namespace ShCMS
             Cursor.Current = Cursors.WaitCursor;
 
             SuhConferenceForm bookConfForm = new SuhConferenceForm(-1, DateTime.Now.Date);
+            bookConfForm.Saved += bookingSaved;
             {
                 bookConfForm.ShowDialog(this);
             }
 
             SuhConferences.rePaint();
-            tellServerRedraw(true, false);
 
             Cursor.Current = Cursors.Default;
         }
@@ -246,16 +246,15 @@ namespace ShCMS
             if (SdlDB.CurrentApp == ShAppTypes.CorporateSkin && SdlDB.DBServer.IsConferenceReservation(pResID))
             {
                 SuhConferenceForm bookConfForm = new SuhConferenceForm(pResID, DateTime.Now);
-
+                bookConfForm.Saved += bookingSaved;
                 bookConfForm.ShowDialog(this);
             }
             else
             {
                 ShSkins.SuhReserSkin1 bookResForm = new ShSkins.SuhReserSkin1(pResID, "");
-
+                bookResForm.Saved += bookingSaved;
                 bookResForm.ShowDialog(this);
             }
-            tellServerRedraw(true, false);
         }
 
         protected override void Dispose(bool disposing)
@@ -278,7 +277,7 @@ namespace ShCMS
             if (pRreservationID > 0)
             {
                 ShSkins.SuhReserSkin1 bookResForm = new ShSkins.SuhReserSkin1(pRreservationID, "");
-                bookResForm.FormClosed += delegate { tellServerRedraw(true, false); };
+                bookResForm.Saved += bookingSaved;
 
                 SdlDB.OpenResForm(bookResForm, pRreservationID);
             }
@@ -289,7 +288,7 @@ namespace ShCMS
             if (reservationID > 0)
             {
                 ShSkins.SuhReserSkin1 bookResForm = new ShSkins.SuhReserSkin1(reservationID, pFormName);
-                bookResForm.FormClosed += delegate { tellServerRedraw(true, false); };
+                bookResForm.Saved += bookingSaved;
 
                 SdlDB.OpenResForm(bookResForm, reservationID);
             }
@@ -520,6 +519,12 @@ namespace ShCMS
             Controls.Add(mLogin);
             mLogin.SuhUserLoginShow(this);
             SdlDB.SendAllFormsToBack();
+        }
+
+        /// <summary>A booking was saved from a window the main window opened.</summary>
+        private void bookingSaved(object sender, EventArgs e)
+        {
+            tellServerRedraw(true, false);
         }
 
         private void tellServerRedraw(bool bookingsChanged, bool productsChanged)
