@@ -138,6 +138,7 @@ namespace ShCMS
         void SuhQuote_evShowConfScreen(int pConfID)
         {
             SuhConferenceForm confForm = new SuhConferenceForm(pConfID, DateTime.Now);
+            confForm.Saved += bookingSaved;
             confForm.ShowDialog(this);
 
             SuhConferences.rePaint();
@@ -159,6 +160,7 @@ namespace ShCMS
         {
             Cursor.Current = Cursors.WaitCursor;
             SuhConferenceForm resForm = new SuhConferenceForm(pReservationID, DateTime.Now);
+            resForm.Saved += bookingSaved;
             {
                 SdlDB.OpenResForm(resForm, pReservationID);
             }
@@ -170,6 +172,7 @@ namespace ShCMS
             if (reservationID > 0)
             {
                 ShSkins.SuhReserSkin1 resForm = new ShSkins.SuhReserSkin1(reservationID, "");
+                resForm.Saved += bookingSaved;
                 SdlDB.OpenForm(resForm, false);
             }
         }
@@ -188,6 +191,7 @@ namespace ShCMS
             Cursor.Current = Cursors.WaitCursor;
 
             ShSkins.SuhReserSkin1 resForm = new ShSkins.SuhReserSkin1(pReservationID, "");
+            resForm.Saved += bookingSaved;
             {
                 SdlDB.OpenResForm(resForm, pReservationID);
             }
@@ -200,6 +204,7 @@ namespace ShCMS
             Cursor.Current = Cursors.WaitCursor;
 
             SuhConferenceForm bookConfForm = new SuhConferenceForm(-1, DateTime.Now.Date);
+            bookConfForm.Saved += bookingSaved;
             {
                 bookConfForm.ShowDialog(this);
             }
@@ -241,13 +246,13 @@ namespace ShCMS
             if (SdlDB.CurrentApp == ShAppTypes.CorporateSkin && SdlDB.DBServer.IsConferenceReservation(pResID))
             {
                 SuhConferenceForm bookConfForm = new SuhConferenceForm(pResID, DateTime.Now);
-
+                bookConfForm.Saved += bookingSaved;
                 bookConfForm.ShowDialog(this);
             }
             else
             {
                 ShSkins.SuhReserSkin1 bookResForm = new ShSkins.SuhReserSkin1(pResID, "");
-
+                bookResForm.Saved += bookingSaved;
                 bookResForm.ShowDialog(this);
             }
         }
@@ -272,6 +277,7 @@ namespace ShCMS
             if (pRreservationID > 0)
             {
                 ShSkins.SuhReserSkin1 bookResForm = new ShSkins.SuhReserSkin1(pRreservationID, "");
+                bookResForm.Saved += bookingSaved;
 
                 SdlDB.OpenResForm(bookResForm, pRreservationID);
             }
@@ -282,6 +288,7 @@ namespace ShCMS
             if (reservationID > 0)
             {
                 ShSkins.SuhReserSkin1 bookResForm = new ShSkins.SuhReserSkin1(reservationID, pFormName);
+                bookResForm.Saved += bookingSaved;
 
                 SdlDB.OpenResForm(bookResForm, reservationID);
             }
@@ -512,6 +519,12 @@ namespace ShCMS
             Controls.Add(mLogin);
             mLogin.SuhUserLoginShow(this);
             SdlDB.SendAllFormsToBack();
+        }
+
+        /// <summary>A booking was saved from a window the main window opened.</summary>
+        private void bookingSaved(object sender, EventArgs e)
+        {
+            tellServerRedraw(true, false);
         }
 
         private void tellServerRedraw(bool bookingsChanged, bool productsChanged)
