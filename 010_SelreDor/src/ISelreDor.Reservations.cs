@@ -14,9 +14,6 @@ namespace SelreDor {
         List<SdhTransaction> GetReservationGroupTransactions(int pReservationID, bool pIsGroup);
 
         [OperationContract]
-        Structs.ResponseStruct GetAllowCheckOutMsg(int pResID, bool pEntireGroup, bool pIsConference);
-
-        [OperationContract]
         bool ChangeReservationStatus(ref SdhReservation pRes, int pChangeToStatus, bool pCheckGroup, bool pActiveUserMayCheckout, out string pMessage, bool pEntireGroup, Enums.StatusChangeAllowed pAllowedStatus, int pActiveUserID);
 
         [OperationContract]

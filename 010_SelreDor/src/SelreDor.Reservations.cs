@@ -27,16 +27,6 @@ namespace SelreDor {
             }
         }
 
-        public Structs.ResponseStruct GetAllowCheckOutMsg(int pResID, bool pEntireGroup, bool pIsConference) {
-            try {
-                BypassCrossDomain();
-                return AllowCheckOut.GetAllowCheckOutMsg(pResID, pEntireGroup, pIsConference);
-            } catch (ApplicationException oEx) {
-                throw new FaultException<ApplicationException>
-                    (oEx, new FaultReason(oEx.Message), new FaultCode("Sender"));
-            }
-        }
-
         public bool ChangeReservationStatus(ref SdhReservation pRes, int pChangeToStatus, bool pCheckGroup, bool pActiveUserMayCheckout, out string pMessage, bool pEntireGroup, Enums.StatusChangeAllowed pAllowedStatus, int pActiveUserID) {
             try {
                 BypassCrossDomain();

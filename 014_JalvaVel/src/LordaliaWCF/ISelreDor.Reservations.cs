@@ -10,9 +10,6 @@ namespace JalvaVel.LordaliaWCF {
         System.Collections.Generic.List<SdhTransaction> GetReservationGroupTransactions(int pReservationID, bool pIsGroup);
         
         [System.ServiceModel.OperationContractAttribute()]
-        Structs.ResponseStruct GetAllowCheckOutMsg(int pResID, bool pEntireGroup, bool pIsConference);
-        
-        [System.ServiceModel.OperationContractAttribute()]
         bool ChangeReservationStatus(ref SdhReservation pRes, int pChangeToStatus, bool pCheckGroup, bool pActiveUserMayCheckout, out string pMessage, bool pEntireGroup, Enums.StatusChangeAllowed pAllowedStatus, int pActiveUserID);
         
         [System.ServiceModel.OperationContractAttribute()]

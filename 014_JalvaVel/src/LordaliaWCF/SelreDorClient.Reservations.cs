@@ -11,10 +11,6 @@ namespace JalvaVel.LordaliaWCF {
             return base.Channel.GetReservationGroupTransactions(pReservationID, pIsGroup);
         }
         
-        public Structs.ResponseStruct GetAllowCheckOutMsg(int pResID, bool pEntireGroup, bool pIsConference) {
-            return base.Channel.GetAllowCheckOutMsg(pResID, pEntireGroup, pIsConference);
-        }
-        
         public bool ChangeReservationStatus(ref SdhReservation pRes, int pChangeToStatus, bool pCheckGroup, bool pActiveUserMayCheckout, out string pMessage, bool pEntireGroup, Enums.StatusChangeAllowed pAllowedStatus, int pActiveUserID) {
             return base.Channel.ChangeReservationStatus(ref pRes, pChangeToStatus, pCheckGroup, pActiveUserMayCheckout, out pMessage, pEntireGroup, pAllowedStatus, pActiveUserID);
         }
