@@ -45,8 +45,9 @@ namespace SharedUtils
             foreach (ListViewItem lItem in pItems)
                 if (lItem.Tag != null) lNames[(int)lItem.Tag] = lItem.Text;
 
-            string strSQL = "SELECT ProductID,BalanceAvailable,UnitsRecorded FROM SdlStockTake WHERE ScheduleID=" + SdlDB.SQLSetIdStr(mScheduleID);
-            foreach (DataRow dr in SdlDB.GetDataSetTable(SdlDB.DBServer.GetDataSet1(strSQL)).Rows)
+            string strSQL = "SELECT ProductID,BalanceAvailable,UnitsRecorded FROM SdlStockTake WHERE ScheduleID=@ScheduleID";
+            List<Structs.DBParam> vScheduleParams = new List<Structs.DBParam> { new Structs.DBParam { DBType = SqlDbType.Int, Name = "@ScheduleID", Value = mScheduleID } };
+            foreach (DataRow dr in SdlDB.GetDataSetTable(SdlDB.DBServer.GetDataSet2(strSQL, vScheduleParams)).Rows)
             {
                 int lProductID = SdlDB.SQLGetId(dr[0]);
                 if (!lNames.ContainsKey(lProductID) || dr[2] == DBNull.Value || SdlDB.SQLGetDecimal(dr[2]) == SdlDB.SQLGetDecimal(dr[1]))

@@ -174,7 +174,7 @@ namespace ZenviDex
 
         /// <summary>
         /// Deposits of the period on patron and staff accounts (Account...) or on company and
-        /// travel agent accounts (Company...): received (created) or applied (effective) in it.
+        /// travel agent accounts (Company...): received (bank date) or applied (effective) in it.
         /// </summary>
         private void getAccountTypeDeposits()
         {
@@ -183,7 +183,7 @@ namespace ZenviDex
             printEstHeaderInfo();
             printReportName(Text + " " + mStartDate.ToString("dd/MM/yyyy") + " - " + mEndDate.ToString("dd/MM/yyyy"));
             printDepositDetailsHeader();
-            string date = applied ? "SdTransactions.DateEffective" : "SdTransactions.DateCreated";
+            string date = applied ? "SdTransactions.DateEffective" : "SdTransactions.BankDate";
             string sql = "SELECT SdTransactions.ReservationID,SdTransactions.DateCreated,SdTransactions.DateEffective," + ReportGridForm.AccountName("SdTransactions.AccountID") +
                 ",SdlPaymentTypes.Description,SdTransactions.Comments,SdTransactions.Amount FROM SdTransactions WITH (NOLOCK) INNER JOIN SdlPaymentTypes WITH (NOLOCK) ON " +
                 "SdlPaymentTypes.PaymentTypeID=SdTransactions.PaymentTypeID" + DepositWhere + " AND SdTransactions.AccountID IS NOT NULL AND " + ReportGridForm.AccountTypeIn("SdTransactions.AccountID", companies) +

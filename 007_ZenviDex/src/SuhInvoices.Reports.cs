@@ -28,8 +28,8 @@ namespace ZenviDex
 
     /// <summary>
     /// The invoice report window: the period, which invoice date it goes by, the columns (products
-    /// or product types) and, for the departmental report, whose invoices; Run writes the report
-    /// into a sheet and shows it. Each report name has its builder.
+    /// or product types) and, for the departmental report and All Invoices, whose invoices; Run
+    /// writes the report into a sheet and shows it. Each report name has its builder.
     /// </summary>
     public partial class SuhInvoices : FormTemplate
     {
@@ -90,8 +90,6 @@ namespace ZenviDex
             switch (mReportName)
             {
                 case ReportName.Invoices:
-                    getInvoices("", "");
-                    break;
                 case ReportName.InvDepartmental:
                     if (GuestsRadioButton.Checked)
                         getInvDepartmentalGuests();
@@ -151,7 +149,7 @@ namespace ZenviDex
                     return "SELECT SdInvoices.InvoiceID,SdInvoices.IssueDate,SdInvoices.DateCreated," + ReportGridForm.UserName("SdInvoices.UserID") + " AS UserName,SdInvoices.ReservationID AS Folio," +
                         "R.DateArrival AS Arrival,R.DateDepart AS Departure,DATEDIFF(day,R.DateArrival,R.DateDepart) AS Nights," + ReportGridForm.GuestName("R.ContactID") + " AS Guest," +
                         ReportGridForm.AccountName("SdInvoices.AccountID") + " AS Account" + (cancelled.Length > 0 ? ",MAX(SdInvoices.CancelDate) AS CancelDate,MAX(SdInvoices.CancelReason) AS CancelReason" : "") +
-                        "," + sum + from.Replace(" WHERE ", " LEFT OUTER JOIN SdReservations R (NOLOCK) ON R.ReservationID=SdInvoices.ReservationID WHERE ") + perInvoice +
+                        "," + sum + from.Replace(" WHERE T.", " LEFT OUTER JOIN SdReservations R (NOLOCK) ON R.ReservationID=SdInvoices.ReservationID WHERE T.") + perInvoice +
                         ",R.DateArrival,R.DateDepart,R.ContactID ORDER BY SdInvoices.InvoiceID";
                 case ReportName.TaxReturn:
                 case ReportName.ConferenceInvoices:
@@ -168,7 +166,7 @@ namespace ZenviDex
                         "SUM(Quantity) AS Quantity,SUM(Amount) AS Amount", "Day,Department,Item");
                 case ReportName.InvoiceByGLCode:
                     return "SELECT " + group + " AS Department,G.GLAccount,G.GLAccountDescription,SUM(T.Quantity) AS Quantity,SUM(X.Amount) AS Amount" +
-                        from.Replace(" WHERE ", " INNER JOIN SdlGLCodes G (NOLOCK) ON G.ProductID=T.ProductID OR G.LevyID=T.LevyID OR G.ExpenseTypeID=T.ExpenseTypeID OR G.PaymentTypeID=T.PaymentTypeID WHERE ") +
+                        from.Replace(" WHERE T.", " INNER JOIN SdlGLCodes G (NOLOCK) ON G.ProductID=T.ProductID OR G.LevyID=T.LevyID OR G.ExpenseTypeID=T.ExpenseTypeID OR G.PaymentTypeID=T.PaymentTypeID WHERE T.") +
                         " GROUP BY " + group + ",G.GLAccount,G.GLAccountDescription ORDER BY Department,G.GLAccount";
                 case ReportName.AgedAnalInvoices:
                     // What each invoice still owes, aged from the day it was created to the end of the range.
@@ -256,10 +254,16 @@ namespace ZenviDex
 
         /// <summary>
         /// The invoiced amounts of the period per department (product type, or levies, expenses
-        /// and payments), with the tax in them.
+        /// and payments), with the tax in them. For All Invoices, the invoices of the same choice
+        /// (getInvoices); its invoice query has no transaction, so guests go by the invoice's account.
         /// </summary>
         private void InvoiceDepartmentalTax(DateTime pStartDate, DateTime pEndDate, string pWhereStr, string pJoinStr, bool pIsCancelled)
         {
+            if (mReportName == ReportName.Invoices)
+            {
+                getInvoices(pWhereStr.Replace("SdTransactions.AccountID", "SdInvoices.AccountID"), pJoinStr);
+                return;
+            }
             string department = "CASE WHEN SdTransactions.ProductID IS NOT NULL THEN (SELECT PT.Name FROM SdlProductTypes PT (NOLOCK) WHERE PT.ProductTypeID = " +
                 "(SELECT P.ProductTypeID FROM SdlProducts P (NOLOCK) WHERE P.ProductID = SdTransactions.ProductID)) WHEN SdTransactions.LevyID IS NOT NULL THEN 'Levies' " +
                 "WHEN SdTransactions.ExpenseTypeID IS NOT NULL THEN 'Expenses' ELSE 'Payments' END";

@@ -1,9 +1,87 @@
+using System;
+using System.Windows.Forms;
 using JalvaVel.LordaliaWCF;
 
 namespace ZenviDex
 {
+    /// <summary>
+    /// The reservation report window: the period and Run, which writes the report into a sheet
+    /// and shows it: bookings and cancellations in two blocks, the other reports as one table
+    /// (reportSql).
+    /// </summary>
     public partial class SuhReservations
     {
+        public SuhReservations(Enums.repType pRepType)
+        {
+            InitializeComponent();
+            mRepType = pRepType;
+            Text = pRepType.ToString();
+        }
+
+        private void CloseButton_Click(object sender, EventArgs e)
+        {
+            Close();
+        }
+
+        private void RunButton_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                RunReport();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+
+        /// <summary>
+        /// Writes the report and shows the sheet (for bookings and cancellations: the title and the
+        /// bookings header, then the report). False when this form has no builder for the report.
+        /// </summary>
+        public bool RunReport()
+        {
+            if (mRepType != Enums.repType.BookingsAndCancellations)
+            {
+                string sql = reportSql();
+                if (sql == null)
+                    return false;
+                DateTime start = StartDateTimePicker.Value, end = EndDateTimePicker.Value;
+                ReportGridForm.ToSheet(Text + " " + start.ToString("dd/MM/yyyy") + " - " + end.ToString("dd/MM/yyyy"), ReportGridForm.Read(sql, ReportGridForm.RangeParams(start, end))).showExcel();
+                return true;
+            }
+
+            mExcelView = new ShMSOffice.ClosedXML("Bookings and Cancellations");
+            mRow = mCol = 1;
+            mExcelView.setRowFontBold(mRow);
+            mExcelView.setCellValue(mRow, 1, "Bookings and Cancellations from " + StartDateTimePicker.Value.ToString("dd/MM/yyyy") + " to " + EndDateTimePicker.Value.ToString("dd/MM/yyyy"));
+            // The bookings title on row 3 and their headers on row 4; the report writes from the
+            // next row on.
+            mRow = 4;
+            printColumnHeaders(mRow, "Bookings", BookingColumns);
+            BookingsAndCancellations();
+            return true;
+        }
+
+        private void printColumnHeaders(int pRow, string pTitle, string[] pColumns)
+        {
+            mExcelView.setRowFontBold(pRow - 1);
+            mExcelView.setCellValue(pRow - 1, 1, pTitle);
+            mExcelView.setRowFontBold(pRow);
+            for (int i = 0; i < pColumns.Length; i++)
+                mExcelView.setCellValue(pRow, i + 1, pColumns[i]);
+        }
+
+        /// <summary>
+        /// The cancellations title and column headers, one row after the bookings; the report
+        /// writes the cancellations from the row after mCancelledRow.
+        /// </summary>
+        private void printCancelledBookingsHeaderInfo()
+        {
+            mCancelledRow += 2;
+            printColumnHeaders(mCancelledRow, "Cancellations", CancelledColumns);
+        }
+
         /// <summary>
         /// The query of the reservation reports that are one table, over the chosen range (the
         /// values of ReportGridForm.RangeParams); null for a report this form does not build.

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.ServiceModel;
 using System.Windows.Forms;
 using JalvaVel;
@@ -64,7 +65,7 @@ namespace Program.Tests
     /// <summary>
     /// Reports the report centre opens that did nothing before: each window, run from the centre,
     /// sends its query for the active venue to the data service; the account-type split of the
-    /// invoices; and renaming a favourites group.
+    /// invoices; reports that sent another report's query; and renaming a favourites group.
     /// </summary>
     [Collection("ZenviDexCrs")]
     public class ReportTests : IDisposable
@@ -242,6 +243,30 @@ namespace Program.Tests
             Assert.Equal(2, mServer.Queries.Count);
             Assert.Matches(@"AccountTypeID = 5 OR \S+\.AccountTypeID\s+= 3 \)", mServer.Queries[0]);
             Assert.Matches(@"AccountTypeID <> 5 AND \S+\.AccountTypeID <>\s+3", mServer.Queries[1]);
+        }
+
+        [Fact]
+        public void Reports_EachSendsTheQueryOfItsOwnQuestion()
+        {
+            fromReportCentre<SuhInvoices>(118, f =>
+            {
+                field<RadioButton>(f, "rdoCancelled").Checked = true;
+                f.RunReport();
+            });
+            foreach (int report in new[] { 187, 246, 219, 180, 183 })
+                fromReportCentre<StockControl>(report, f => f.LoadReport());
+            fromReportCentre<SuhAgeAnalysis>(2, f => f.LoadReport());
+
+            List<string> sql = mServer.Queries;
+            Assert.Equal(7, sql.Count);
+            // Invoice details by arrival date: the reservation joined once, not inside the arrival subquery.
+            Assert.Single(Regex.Matches(sql[0], "SdReservations R "));
+            // Income analysis, income by type and income by category; gross profit and highest profit items.
+            Assert.Equal(3, sql.Skip(1).Take(3).Distinct().Count());
+            Assert.NotEqual(sql[4], sql[5]);
+            // Staff ageing: the staff account type's code.
+            Assert.Contains("T.AccountID)=@Staff", sql[6]);
+            Assert.Equal((int)AccountTypeConsts.Staff, value("@Staff"));
         }
 
         [Fact]

@@ -70,36 +70,53 @@ namespace ZenviDex
                     return "SELECT X.StockTakeDateTime," + StorageArea + "," + ProductName("X.ProductID") + " AS Product,X.BalanceAvailable,X.UnitsRecorded," +
                         "X.UnitsRecorded - X.BalanceAvailable AS Variance FROM SdlStockTake X (NOLOCK) WHERE X.StockTakeDateTime >= @StartDate AND X.StockTakeDateTime <= @EndDate " +
                         "AND X.BalanceAvailable <> X.UnitsRecorded" + product + " ORDER BY StorageArea,Product";
-                case reportType.StockOnHand:
                 case reportType.StockAvailable:
+                    // Stock on hand per product, over all storage areas.
+                    return "SELECT " + ProductTypeName("X.ProductID") + " AS Category," + ProductName("X.ProductID") + " AS Product,SUM(X.BalanceAvail) AS BalanceAvail,SUM(X.BalanceAvail * X.UnitPrice) AS Value " +
+                        "FROM SdlGoodsOnHand X (NOLOCK) WHERE X.BalanceAvail > 0" + product + " GROUP BY X.ProductID ORDER BY Category,Product";
+                case reportType.StockOnHand:
                 case reportType.StockListPerStorageArea:
                 case reportType.KeyTermsAvailable:
                     return "SELECT " + StorageArea + "," + ProductName("X.ProductID") + " AS Product,X.BalanceAvail,X.UnitPrice,X.BalanceAvail * X.UnitPrice AS Value FROM SdlGoodsOnHand X (NOLOCK) WHERE 1=1" +
                         (mReportType == reportType.StockOnHand ? (mIncludeEmpty ? "" : " AND X.BalanceAvail <> 0") : " AND X.BalanceAvail > 0") + product +
                         (mReportType == reportType.StockListPerStorageArea ? " ORDER BY StorageArea,Product" : " ORDER BY Product,StorageArea");
+                case reportType.PrepSheet:
+                    // Per storage area and product: the balance on hand now (SdlGoodsOnHand), the range's sales from the area, the opening
+                    // balance before them, and whether the balance is at the product's re-order level.
+                    return "SELECT " + StorageArea + ",P.Description AS Product,X.Remaining + ISNULL(S.Sold,0) AS Opening,ISNULL(S.Sold,0) AS Sold,X.Remaining,P.ReOrderLevel," +
+                        "CASE WHEN X.Remaining <= P.ReOrderLevel THEN @Yes ELSE @No END AS ReOrder FROM (SELECT G.StorageAreaID,G.ProductID,SUM(G.BalanceAvail) AS Remaining " +
+                        "FROM SdlGoodsOnHand G (NOLOCK) GROUP BY G.StorageAreaID,G.ProductID) X INNER JOIN SdlProducts P (NOLOCK) ON P.ProductID=X.ProductID LEFT OUTER JOIN " +
+                        "(SELECT T.StorageAreaID,T.ProductID,SUM(T.Quantity) AS Sold FROM SdTransactions T (NOLOCK) WHERE T.VenueID=@VenueID AND T.Cancel_TransactionID IS NULL " +
+                        "AND T.DateEffective >= @StartDate AND T.DateEffective <= @EndDate GROUP BY T.StorageAreaID,T.ProductID) S ON S.StorageAreaID=X.StorageAreaID AND S.ProductID=X.ProductID " +
+                        "WHERE P.VenueID=@VenueID AND P.IsActive=@Yes" + product + " ORDER BY StorageArea,Product";
                 case reportType.PriceListReport:
                 case reportType.StockMargins:
                 case reportType.recipeProducts:
-                case reportType.PrepSheet:
                     return "SELECT " + ProductTypeName("X.ProductID") + " AS Category,X.Description AS Product,X.Price,X.ProfitMargin FROM SdlProducts X (NOLOCK) " +
-                        "WHERE X.VenueID=@VenueID AND X.IsActive=@Yes" + (mReportType == reportType.recipeProducts || mReportType == reportType.PrepSheet ? " AND X.IsRecipe=@Yes" : "") +
+                        "WHERE X.VenueID=@VenueID AND X.IsActive=@Yes" + (mReportType == reportType.recipeProducts ? " AND X.IsRecipe=@Yes" : "") +
                         (mReportType == reportType.StockMargins ? " AND X.StockItem=@Yes" : "") + product + " ORDER BY " + (mReportType == reportType.StockMargins ? "X.ProfitMargin" : "Category,Product");
                 case reportType.VoidTransactions:
                     return "SELECT X.DateEffective,X.PosTabID," + ProductName("X.ProductID") + " AS Product,X.Quantity,X.Amount," + UserName("X.UserID") + " AS UserName " +
                         "FROM SdTransactions X (NOLOCK) WHERE X.VenueID=@VenueID AND X.PosTabID IS NOT NULL AND X.Cancel_TransactionID IS NOT NULL AND X.DateEffective >= @StartDate AND X.DateEffective <= @EndDate" +
                         product + " ORDER BY X.DateEffective";
+                case reportType.IncomeByType:
+                    // Sales, expenses and payments of the tables that are not deleted, per table type (SdPosTabs.TableTypeID), by creation date.
+                    return "SELECT P.TableTypeID,COUNT(DISTINCT P.PosTabID) AS Tables,SUM(CASE WHEN X.PaymentTypeID IS NULL AND X.ExpenseTypeID IS NULL THEN X.Amount ELSE 0 END) AS Sales," +
+                        "SUM(CASE WHEN X.ExpenseTypeID IS NOT NULL THEN X.Amount ELSE 0 END) AS Expenses,SUM(CASE WHEN X.PaymentTypeID IS NOT NULL THEN X.Amount ELSE 0 END) AS Payments " +
+                        "FROM SdTransactions X (NOLOCK) INNER JOIN SdPosTabs P (NOLOCK) ON P.PosTabID=X.PosTabID WHERE X.VenueID=@VenueID AND P.IsDeleted=@No AND X.Cancel_TransactionID IS NULL " +
+                        "AND X.DateCreated >= @StartDate AND X.DateCreated <= @EndDate GROUP BY P.TableTypeID ORDER BY P.TableTypeID";
                 case reportType.IncomeAnalysis:
                 case reportType.IncomeAnalysisByCat:
-                case reportType.IncomeByType:
-                    // Sales per product type (category).
-                    return GroupBy("SELECT " + ProductTypeName("X.ProductID") + " AS Category,X.Quantity,X.Amount,X.CostPrice FROM SdTransactions X (NOLOCK) WHERE X.VenueID=@VenueID " +
+                    // Sales per product (income analysis) or per product type (category).
+                    string key = mReportType == reportType.IncomeAnalysis ? "Product" : "Category";
+                    return GroupBy("SELECT " + (mReportType == reportType.IncomeAnalysis ? ProductName("X.ProductID") : ProductTypeName("X.ProductID")) + " AS " + key + ",X.Quantity,X.Amount,X.CostPrice FROM SdTransactions X (NOLOCK) WHERE X.VenueID=@VenueID " +
                         "AND X.StorageAreaID IS NOT NULL AND X.ProductID IS NOT NULL AND X.Cancel_TransactionID IS NULL AND X.DateEffective >= @StartDate AND X.DateEffective <= @EndDate" + product,
-                        "Category", "SUM(Quantity) AS Quantity,SUM(Amount) AS Income,SUM(CostPrice) AS Cost,SUM(Amount) - SUM(CostPrice) AS GrossProfit", "Income DESC");
+                        key, "SUM(Quantity) AS Quantity,SUM(Amount) AS Income,SUM(CostPrice) AS Cost,SUM(Amount) - SUM(CostPrice) AS GrossProfit", "Income DESC");
                 default:
                     // Sales of stock controlled products: quantity, income, cost and gross profit.
                     string top = mReportType == reportType.Top20SellingProds ? "TOP 20 " : "";
                     string sort = mReportType == reportType.BottomMovers ? "Quantity" : mReportType == reportType.Top20SellingProds ? "Quantity DESC" :
-                        mReportType == reportType.HighestProfitItems || mReportType == reportType.GrossProfit ? "GrossProfit DESC" : "Income DESC";
+                        mReportType == reportType.HighestProfitItems ? "GrossProfit DESC" : mReportType == reportType.GrossProfit ? "StorageArea,Product" : "Income DESC";
                     return "SELECT " + top + StorageArea + "," + ProductName("X.ProductID") + " AS Product,SUM(X.Quantity) AS Quantity,SUM(X.Amount) AS Income," +
                         "SUM(X.CostPrice) AS Cost,SUM(X.Amount) - SUM(X.CostPrice) AS GrossProfit FROM SdTransactions X (NOLOCK) " +
                         "WHERE X.VenueID=@VenueID AND X.StorageAreaID IS NOT NULL AND X.ProductID IS NOT NULL AND X.Cancel_TransactionID IS NULL AND X.DateEffective >= @StartDate AND X.DateEffective <= @EndDate" +

@@ -27,9 +27,8 @@ namespace ZenviDex
             string accounts = "T.AccountID IS NOT NULL";
             if (mReportName == ReportName.Staff || mReportName == ReportName.Patron)
             {
-                AddParam("@AccountType", System.Data.SqlDbType.NVarChar, mReportName.ToString());
-                accounts += " AND (SELECT A.AccountTypeID FROM " + Accounts + " A (NOLOCK) WHERE A.AccountID=T.AccountID) IN " +
-                    "(SELECT AT.AccountTypeID FROM SdlAccountTypes AT (NOLOCK) WHERE AT.Name LIKE '%' + @AccountType + '%')";
+                // @Staff or @Patron (RangeParams): the account type's code.
+                accounts += " AND (SELECT A.AccountTypeID FROM " + Accounts + " A (NOLOCK) WHERE A.AccountID=T.AccountID)=@" + mReportName;
             }
             string where = " FROM SdTransactions T (NOLOCK) WHERE T.VenueID=@VenueID AND " + accounts + " AND T.Cancel_TransactionID IS NULL AND T.DateEffective <= @EndDate";
 

@@ -5,7 +5,7 @@ namespace ZenviDex
     /// <summary>
     /// Month end reports over the transactions of the month ends in the chosen range: balances and
     /// movement per debtor account, income per product type, cash flow per payment type, and the
-    /// summaries per account, group and trial balance line.
+    /// summaries per GL code (in all, or per account then GL code), group and trial balance line.
     /// </summary>
     public class SuhMonthEnds : ReportGridForm
     {
@@ -21,7 +21,9 @@ namespace ZenviDex
             string from = " FROM SdTransactions T (NOLOCK) INNER JOIN SdlMonthEnds M (NOLOCK) ON M.MonthEndID=T.MonthEndID " +
                 "WHERE T.VenueID=@VenueID AND M.MonthEndDate >= @StartDate AND M.MonthEndDate <= @EndDate";
 
-            string line = TransactionGroup.Replace("'Sales'", ProductTypeName("T.ProductID"));
+            // The GL accounts that the transactions' products, levies, expenses and payments are mapped to.
+            string glCodes = from.Replace(" WHERE ", " INNER JOIN SdlGLCodes G (NOLOCK) ON G.ProductID=T.ProductID OR G.LevyID=T.LevyID OR G.ExpenseTypeID=T.ExpenseTypeID " +
+                "OR G.PaymentTypeID=T.PaymentTypeID WHERE ");
             string accountType = "(SELECT AT.Name FROM SdlAccountTypes AT (NOLOCK) WHERE AT.AccountTypeID=(SELECT A.AccountTypeID FROM " + Accounts + " A (NOLOCK) WHERE A.AccountID=T.AccountID))";
 
             switch (mReportName)
@@ -34,9 +36,8 @@ namespace ZenviDex
                     return "SELECT M.MonthEndDate," + AccountName("T.AccountID") + " AS Account,SUM(T.Amount) AS Movement" + from +
                         " AND T.AccountID IS NOT NULL GROUP BY M.MonthEndDate,T.AccountID ORDER BY M.MonthEndDate,Account";
                 case Enums.ReportName.AccountSummary:
-                    return "SELECT " + AccountName("T.AccountID") + " AS Account,SUM(CASE WHEN T.PaymentTypeID IS NULL THEN T.Amount ELSE 0 END) AS Charges," +
-                        "SUM(CASE WHEN T.PaymentTypeID IS NOT NULL THEN T.Amount ELSE 0 END) AS Payments,SUM(T.Amount) AS Movement" + from +
-                        " AND T.AccountID IS NOT NULL GROUP BY T.AccountID ORDER BY Account";
+                    return "SELECT " + AccountName("T.AccountID") + " AS Account,G.GLAccount,G.GLAccountDescription,SUM(T.Amount) AS Amount,SUM(T.Tax1) AS Tax" + glCodes +
+                        " AND T.AccountID IS NOT NULL GROUP BY T.AccountID,G.GLAccount,G.GLAccountDescription ORDER BY Account,G.GLAccount";
                 case Enums.ReportName.GroupAccountSummary:
                     return GroupBy("SELECT " + accountType + " AS AccountType,CASE WHEN T.PaymentTypeID IS NULL THEN T.Amount ELSE 0 END AS Charges," +
                         "CASE WHEN T.PaymentTypeID IS NOT NULL THEN T.Amount ELSE 0 END AS Payments,T.Amount" + from + " AND T.AccountID IS NOT NULL",
@@ -53,12 +54,12 @@ namespace ZenviDex
                 case Enums.ReportName.GroupSummary:
                     return "SELECT M.MonthEndDate," + TransactionGroup + " AS Line,SUM(T.Amount) AS Amount,SUM(T.Tax1) AS Tax" + from + " GROUP BY M.MonthEndDate," + TransactionGroup + " ORDER BY M.MonthEndDate,Line";
                 case Enums.ReportName.TrialBalance:
-                    // Totals per GL account that the transactions' products, levies, expenses and payments are mapped to.
-                    return "SELECT G.GLAccount,G.GLAccountDescription,SUM(T.Amount) AS Amount" + from.Replace(" WHERE ", " INNER JOIN SdlGLCodes G (NOLOCK) ON G.ProductID=T.ProductID OR G.LevyID=T.LevyID " +
-                        "OR G.ExpenseTypeID=T.ExpenseTypeID OR G.PaymentTypeID=T.PaymentTypeID WHERE ") + " GROUP BY G.GLAccount,G.GLAccountDescription ORDER BY G.GLAccount";
+                    // Totals per GL account.
+                    return "SELECT G.GLAccount,G.GLAccountDescription,SUM(T.Amount) AS Amount" + glCodes + " GROUP BY G.GLAccount,G.GLAccountDescription ORDER BY G.GLAccount";
                 default:
-                    // The full summary: totals per product type, levy, expense type and payment type.
-                    return GroupBy("SELECT M.MonthEndDate," + line + " AS Line,T.Amount,T.Tax1" + from, "MonthEndDate,Line", "SUM(Amount) AS Amount,SUM(Tax1) AS Tax", "MonthEndDate,Line");
+                    // The full summary: totals per month end and GL account.
+                    return "SELECT M.MonthEndDate,G.GLAccount,G.GLAccountDescription,SUM(T.Amount) AS Amount,SUM(T.Tax1) AS Tax" + glCodes +
+                        " GROUP BY M.MonthEndDate,G.GLAccount,G.GLAccountDescription ORDER BY M.MonthEndDate,G.GLAccount";
             }
         }
     }
