@@ -82,8 +82,6 @@ namespace Program.Tests
                 return table(Transactions.Where(t => t.Item1 < 0).GroupBy(t => t.Item1).Select(g => new object[] { -g.Key, DBNull.Value, g.First().Item2, g.First().Item2 }).ToArray());
             if (pSQLstr.StartsWith("SELECT ProductID,StockTakeDateTime,BalanceAvailable,UnitsRecorded"))
                 return table(new object[] { 10, DateTime.Today, StockBalance, StockRecorded, false, "", 0m, DBNull.Value });
-            if (pSQLstr.StartsWith("SELECT ProductID,BalanceAvailable,UnitsRecorded"))
-                return table(new object[] { 10, StockBalance, StockRecorded });
             return table();
         }
 
@@ -91,6 +89,8 @@ namespace Program.Tests
         {
             if (pSQLstr.StartsWith("UPDATE SdlStockTake SET UnitsRecorded=@UnitsRecorded") && (int)pParameters.Single(p => p.Name == "@ProductID").Value == 10)
                 StockRecorded = Convert.ToDecimal(pParameters.Single(p => p.Name == "@UnitsRecorded").Value);
+            if (pSQLstr.StartsWith("SELECT ProductID,BalanceAvailable,UnitsRecorded") && (int)pParameters.Single(p => p.Name == "@ScheduleID").Value == 7)
+                return table(new object[] { 10, StockBalance, StockRecorded });
             return table();
         }
 
