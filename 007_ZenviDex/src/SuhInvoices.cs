@@ -267,8 +267,8 @@ namespace ZenviDex
 			}
 			else if (rdoCancelled.Checked == true)
 			{
-				lSQLDateCondition = " AND (ReservationID IS NULL AND SdInvoices.DateCreated  >=@StartDate AND SdInvoices.DateCreated  <=@EndDate) " +
-									  "OR SdInvoices.ReservationID in (Select ReservationID From SdReservations (NOLOCK) Where  SdReservations.DateArrival  >=@StartDate AND SdReservations.DateArrival  <=@EndDate) ";
+				lSQLDateCondition = " AND ((ReservationID IS NULL AND SdInvoices.DateCreated  >=@StartDate AND SdInvoices.DateCreated  <=@EndDate) " +
+									  "OR SdInvoices.ReservationID in (Select ReservationID From SdReservations (NOLOCK) Where  SdReservations.DateArrival  >=@StartDate AND SdReservations.DateArrival  <=@EndDate)) ";
 			}
 			else
 			{
