@@ -69,6 +69,15 @@ namespace ShUISkins
             addButton("Cash Up", delegate { SdlDB.OpenForm(new SharedUtils.SuhCashUp(-1), false); });
             addButton("GL Codes", delegate { SdlDB.OpenForm(new WelroVex.SuhGLCodes(), false); });
             addButton("Internet", delegate { SdlDB.OpenForm(new WelroVex.SuhInternetForm(), false); });
+            // The guest surveys of all contacts; a double-click on a Booking.com review opens DorveDex for a reply.
+            addButton("Surveys", delegate
+            {
+                WelroVex.FennolioSurveys lSurveys = new WelroVex.FennolioSurveys { Dock = DockStyle.Fill };
+                FormTemplate lForm = new FormTemplate { Text = "Surveys", ClientSize = lSurveys.Size };
+                lForm.Controls.Add(lSurveys);
+                lSurveys.refreshList(-1);
+                SdlDB.OpenForm(lForm, false);
+            });
             // The variances of each counted stock take whose variances are not yet processed.
             addButton("Stock Take Variance", delegate
             {

@@ -29,7 +29,6 @@ namespace ShCMS
         public FennolioNoteForm() : base("Notes", "NoteID", false)
         {
             InitializeComponent();
-            RecordsGrid.SelectionChanged += new EventHandler(RecordsGrid_SelectionChanged);
         }
 
         private void showNotes(string pFilter, int pID)
@@ -98,7 +97,8 @@ namespace ShCMS
                 lNote.DueDate = DueDateTimePicker.Value.Date;
                 lNote.Description = DescriptionTextBox.Text;
                 lNote.IsReminded = RemindedCheckBox.Checked;
-                SdlDB.DBServer.SaveNote(lNote, SdlCache.ActiveUserID);
+                if (!SdlDB.DBServer.SaveNote(lNote, SdlCache.ActiveUserID))
+                    throw new Exception("Could not save the note !");
             });
         }
     }

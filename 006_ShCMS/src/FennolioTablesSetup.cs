@@ -124,8 +124,13 @@ namespace ShCMS
             RunAndReload(delegate
             {
                 RecordsGrid.EndEdit();
-                foreach (object lRow in mChanged)
-                    saveRow(lRow);
+                // A row saved leaves the changed list, so a retry after a failure does not add it again.
+                while (mChanged.Count > 0)
+                {
+                    if (!saveRow(mChanged[0]))
+                        throw new Exception("Could not save the row !");
+                    mChanged.RemoveAt(0);
+                }
             });
         }
 

@@ -53,7 +53,8 @@ namespace SuAccounting
             mAccount.emailAddress = EmailTextBox.Text;
             RunAndReload(delegate
             {
-                SdlDB.DBServer.SaveAccount(ref mAccount, SdlCache.ActiveUserID);
+                if (!SdlDB.DBServer.SaveAccount(ref mAccount, SdlCache.ActiveUserID))
+                    throw new Exception("Could not save the debtor !");
             });
         }
     }

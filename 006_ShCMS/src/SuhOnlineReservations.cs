@@ -35,7 +35,8 @@ namespace ShCMS
                 return;
             RunAndReload(delegate
             {
-                SdlDB.DBServer.SetWebChecked2(SdlCache.ActiveUserID, lResIDs);
+                if (!SdlDB.DBServer.SetWebChecked2(SdlCache.ActiveUserID, lResIDs))
+                    throw new Exception("Could not mark the reservations as checked !");
             });
         }
     }

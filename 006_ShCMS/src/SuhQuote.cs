@@ -49,7 +49,8 @@ namespace ShSkins
             mQuote.Remarks = RemarksTextBox.Text;
             RunAndReload(delegate
             {
-                SdlDB.DBServer.SaveQuote(mQuote, SdlCache.ActiveUserID);
+                if (SdlDB.DBServer.SaveQuote(mQuote, SdlCache.ActiveUserID) < 0)
+                    throw new Exception("Could not save the quote !");
             });
         }
 

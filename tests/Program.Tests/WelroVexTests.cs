@@ -48,6 +48,9 @@ namespace Program.Tests
         Structs.Survey GetSurvey(string pBDCReviewID);
 
         [OperationContract]
+        DataSet GetDataSet2(string pSQLstr, List<Structs.DBParam> pParameters);
+
+        [OperationContract]
         DataSet GetDataSetStoredProcedure2(string pName, List<Structs.DBParam> pParameters);
 
         [OperationContract]
@@ -100,6 +103,9 @@ namespace Program.Tests
         public List<SdlVenueInfo.CheckInAppFieldsData> SavedFields;
         public Structs.Survey Survey;
         public string ProcedureName;
+        public string Sql;
+        public List<Structs.DBParam> SqlParameters;
+        public DataTable Surveys;
         public List<Structs.DBParam> ProcedureParameters;
         public string ProcedureResult = "Success";
         public readonly List<string> Activities = new List<string>();
@@ -179,6 +185,15 @@ namespace Program.Tests
         public List<SdlVenueInfo.CheckInAppFieldsData> GetCheckInAppFieldsData() { return Fields; }
         public void SaveCheckInAppFieldsData(List<SdlVenueInfo.CheckInAppFieldsData> pFieldsData) { SavedFields = pFieldsData; }
         public Structs.Survey GetSurvey(string pBDCReviewID) { return Survey; }
+
+        public DataSet GetDataSet2(string pSQLstr, List<Structs.DBParam> pParameters)
+        {
+            Sql = pSQLstr;
+            SqlParameters = pParameters;
+            DataSet set = new DataSet();
+            set.Tables.Add(Surveys.Copy());
+            return set;
+        }
 
         public DataSet GetDataSetStoredProcedure2(string pName, List<Structs.DBParam> pParameters)
         {
@@ -378,6 +393,30 @@ namespace Program.Tests
             Assert.False(send.Enabled);
             reply.Text = "Sorry about the noise";
             Assert.True(send.Enabled);
+            form.Close();
+        }
+
+        [Fact]
+        public void SurveysButton_ListsTheSurveysOfAllContacts()
+        {
+            mServer.Surveys = new DataTable("Surveys");
+            foreach (string column in new[] { "Guest", "CompletedDate", "ReservationID", "Venue", "Result1", "Result2", "Result3", "Link", "BDCReviewID", "Source", "Reply", "Positive", "Negative" })
+                mServer.Surveys.Columns.Add(column, column == "CompletedDate" ? typeof(DateTime) : typeof(string));
+            mServer.Surveys.Rows.Add("A Guest ", new DateTime(2024, 3, 5), "12", "", "4", "2", "5", "", "R1", "Booking.com", "", "Noisy", "Bed");
+
+            using (Form main = new Form())
+            {
+                main.Controls.Add(new ShUISkins.CustomRibbonControl { Dock = DockStyle.Top });
+                main.Show();
+                find<Button>(main, "SurveysButton").PerformClick();
+            }
+            Form form = Application.OpenForms.Cast<Form>().Single(f => f.Controls.OfType<FennolioSurveys>().Any());
+            ListView list = find<ListView>(form, "SurveysListView");
+
+            Assert.EndsWith(",Result1,Result2,Result3,Link,BDCReviewID,Source,Reply,Positive,Negative FROM SdSurveys ORDER BY CompletedDate", mServer.Sql);
+            Assert.Empty(mServer.SqlParameters);
+            Assert.Equal("A Guest", list.Items[0].Text);
+            Assert.Equal("R1", list.Items[0].Tag);
             form.Close();
         }
 
