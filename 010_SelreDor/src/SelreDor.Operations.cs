@@ -3511,7 +3511,7 @@ namespace SelreDor {
         public bool SaveNewTransaction(ref SdhTransaction pTran, int pAccountID, int pResID, int pProductID, int pPaymentID, bool pIsCashSale, int pActiveUserID) {
             try {
                 BypassCrossDomain();
-                return (pTran = SdhTransaction.SaveNewTransaction(pTran, pAccountID, pResID, pProductID, pPaymentID, pIsCashSale, pActiveUserID)) != null;
+                return (pTran = SdhTransaction.SaveNewTransaction(pTran, pAccountID, pResID, pProductID, pPaymentID, pIsCashSale, pActiveUserID)).TransactionID > 0;
             } catch (ApplicationException oEx) {
                 throw new FaultException<ApplicationException>
                     (oEx, new FaultReason(oEx.Message), new FaultCode("Sender"));

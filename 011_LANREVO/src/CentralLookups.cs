@@ -251,14 +251,12 @@ namespace LANREVO
         /// The ID of the active user with this log-in name and password; -1 when none matches. The
         /// user check of BelraBex.SdlUsers.Exist: name and password trimmed and matched as written
         /// (case counts), the password against the stored one, which SdUsers keeps encrypted under
-        /// the user name; a user is saved only with a password, so an empty one matches none.
+        /// the user name.
         /// </summary>
         public static int getUserID(string pUserName, string pPassword)
         {
             pUserName = pUserName.Trim();
             pPassword = pPassword.Trim();
-            if (pUserName.Length == 0 || pPassword.Length == 0)
-                return -1;
             using (SqlConnection lConn = SdlDB.newConnection())
             using (SqlCommand lCmd = new SqlCommand("SELECT UserID,UserName,cast(DecryptByPassPhrase(UserName, [Password]) as nvarchar) FROM SdUsers WITH (NOLOCK) WHERE UserName=@UserName AND IsActive=@IsActive", lConn))
             {

@@ -37,15 +37,18 @@ namespace Zapper
     }
 
     /// <summary>
-    /// The ways a Zapper payment can be settled: the names BelraBex reads. The SDK's own numbers
-    /// for them are not known here, so the stand-in gives the names alone.
+    /// The ways a Zapper payment can be settled: the names BelraBex reads. The accounting export
+    /// compares them with the program's own payment-type IDs (SdTransactions.PaymentTypeID), so
+    /// Cash, CreditCard, Cheque and EFT take those IDs from BelraBex.Enums.PaymentTypeConsts (EFT
+    /// as BankTransfer). The SDK's numbers for the rest are not known here; the compiler numbers
+    /// them on from EFT.
     /// </summary>
     public enum PaymentTypes
     {
-        Cash,
-        CreditCard,
-        Cheque,
-        EFT,
+        Cash = 1,
+        CreditCard = 2,
+        Cheque = 3,
+        EFT = 4,
         ZapperAmEx,
         PartnerCashIn,
         ThirdPartyVouchers,

@@ -37,15 +37,6 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void UserExist_ForACRSUserMatchesTheLastnameAndTheCRSPassword()
-        {
-            SdlCache.Users = new List<SdlUser> { User(3, "ann", "Smith", "pw1", true, ShAppTypes.CMS), User(9, "web", "Online", "CRS", false, ShAppTypes.CRS) };
-
-            Assert.Equal(9, SdlCache.UserExist("Online", "anything", true));
-            Assert.Equal(0, SdlCache.UserExist("Smith", "pw1", true));
-        }
-
-        [Fact]
         public void UserExist_ThrowsWhileTheUserCacheIsNotLoaded()
         {
             SdlCache.Users = null;

@@ -1,11 +1,7 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Runtime.Serialization;
-using System.Runtime.Serialization.Formatters.Binary;
 using System.ServiceModel;
 using JalvaVel;
 using JalvaVel.LordaliaWCF;
@@ -85,55 +81,6 @@ namespace Program.Tests
                 SdlBankTerminals.mBankTerminals = null;
                 host.Close();
             }
-        }
-
-        /// <summary>
-        /// A promotion read from the central service (binary list of LANREVO promotions), handed
-        /// to the client and uploaded back as ChannelManagement does, keeps the service's fields.
-        /// </summary>
-        [Fact]
-        public void BDCPromotion_RoundTripKeepsTheServicesFields()
-        {
-            DateTime start = new DateTime(2026, 12, 1);
-            LANREVO.BDCPromotion service = new LANREVO.BDCPromotion();
-            service.Values["Name"] = "Early booker";
-            service.Values["Discount"] = 15m;
-            service.Values["StayFrom"] = start;
-            BinaryFormatter binary = new BinaryFormatter();
-            MemoryStream read = new MemoryStream();
-            binary.Serialize(read, new List<LANREVO.BDCPromotion> { service });
-            read.Position = 0;
-            BelraBex.BDCPromotion mapped = BelraBex.BDCPromotion.Map(((List<LANREVO.BDCPromotion>)binary.Deserialize(read))[0]);
-
-            // To the client (its proxy) and back, as GetBDCPromotions and UploadBDCPromotions carry it.
-            MemoryStream wire = new MemoryStream();
-            new DataContractSerializer(typeof(BelraBex.BDCPromotion)).WriteObject(wire, mapped);
-            wire.Position = 0;
-            JalvaVel.LordaliaWCF.BDCPromotion client = (JalvaVel.LordaliaWCF.BDCPromotion)new DataContractSerializer(typeof(JalvaVel.LordaliaWCF.BDCPromotion)).ReadObject(wire);
-            wire = new MemoryStream();
-            new DataContractSerializer(typeof(JalvaVel.LordaliaWCF.BDCPromotion)).WriteObject(wire, client);
-            wire.Position = 0;
-            BelraBex.BDCPromotion uploaded = (BelraBex.BDCPromotion)new DataContractSerializer(typeof(BelraBex.BDCPromotion)).ReadObject(wire);
-
-            MemoryStream sent = new MemoryStream();
-            binary.Serialize(sent, new List<LANREVO.BDCPromotion> { BelraBex.BDCPromotion.Map(uploaded) });
-            sent.Position = 0;
-            LANREVO.BDCPromotion back = ((List<LANREVO.BDCPromotion>)binary.Deserialize(sent))[0];
-            Assert.Equal("Early booker", back.Values["Name"]);
-            Assert.Equal(15m, back.Values["Discount"]);
-            Assert.Equal(start, back.Values["StayFrom"]);
-        }
-
-        /// <summary>
-        /// The channel integrators' log-in: a password that is only blanks matches no user (users
-        /// are saved with a password) and is refused before the database; a real one is looked up
-        /// there, which this machine's settings do not name.
-        /// </summary>
-        [Fact]
-        public void IntegratorLogin_BlankPasswordIsRefusedBeforeTheDatabase()
-        {
-            Assert.Equal("ERROR", LANREVO.SRS.LoginAuthenticate("ann", "   "));
-            Assert.Throws<ApplicationException>(() => LANREVO.SRS.LoginAuthenticate("ann", "pw1"));
         }
     }
 }

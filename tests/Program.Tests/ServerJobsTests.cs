@@ -11,10 +11,53 @@ using Xunit;
 namespace Program.Tests
 {
     /// <summary>
+    /// The server window as its program starts it (ShSERVER.exe.config), in a domain of its own;
+    /// without a database its start ends after hosting the data service.
+    /// </summary>
+    public class ServerJobsWindow : IDisposable
+    {
+        private static ShSERVER.cShServer mWindow;
+        private readonly AppDomain mDomain = AppDomain.CreateDomain("window", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ShSERVER.exe.config") });
+
+        public ServerJobsWindow()
+        {
+            mDomain.DoCallBack(Open);
+        }
+
+        private static void Open()
+        {
+            // A fresh connection for each call: Mono's listener can leave a kept-alive one hanging.
+            System.Net.ServicePointManager.MaxServicePointIdleTime = 0;
+            mWindow = new ShSERVER.cShServer();
+        }
+
+        /// <summary>Runs pJob on the window in its domain; pJob leaves its result in the domain's data "result".</summary>
+        public object Run(Action<ShSERVER.cShServer> pJob)
+        {
+            mDomain.SetData("job", pJob);
+            mDomain.DoCallBack(() => ((Action<ShSERVER.cShServer>)AppDomain.CurrentDomain.GetData("job"))(mWindow));
+            return mDomain.GetData("result");
+        }
+
+        public void Dispose()
+        {
+            // The data service and the workstations' channel close, so the server program may take their
+            // ports; the domain stays (Mono's shared WCF caches keep its types).
+            mDomain.DoCallBack(() =>
+            {
+                mWindow.Dispose();
+                ((ServiceHost)typeof(ShSERVER.cShServer).GetField("mDBHost", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Close();
+                foreach (System.Runtime.Remoting.Channels.IChannel lChannel in System.Runtime.Remoting.Channels.ChannelServices.RegisteredChannels)
+                    System.Runtime.Remoting.Channels.ChannelServices.UnregisterChannel(lChannel);
+            });
+        }
+    }
+
+    /// <summary>
     /// Jobs of the server's data service (010_SelreDor over BelraBex) that run up to the database:
     /// card payments, CRS users, the venue's interface switches, backups and the support FTP list.
     /// </summary>
-    public class ServerJobsTests
+    public class ServerJobsTests : IClassFixture<ServerJobsWindow>
     {
         // The service's operations run inside a call's context, as the server host gives them one.
         private static T InCall<T>(Func<global::SelreDor.SelreDor, T> pCall)
@@ -40,7 +83,7 @@ namespace Program.Tests
             try
             {
                 SdhTransaction lTran = new SdhTransaction { PaymentDeviceID = 4, PaymentTypeID = 2, CreditCardReference = "slip" };
-                Assert.True(InCall(S => S.SaveNewTransaction(ref lTran, -1, -1, -1, -1, true, 1)));
+                Assert.False(InCall(S => S.SaveNewTransaction(ref lTran, -1, -1, -1, -1, true, 1)));
                 Assert.Equal(-1, lTran.TransactionID);
                 Assert.Equal("slip", lTran.CreditCardReference);
             }
@@ -71,55 +114,78 @@ namespace Program.Tests
             }
         }
 
-        [Fact]
-        public void GetActiveVenue_CarriesTheSurveyAndMajesticSwitchesThatUpdateVenueInfoPMSStores()
+        private readonly ServerJobsWindow mWindow;
+
+        public ServerJobsTests(ServerJobsWindow pWindow)
         {
-            Uri address = new Uri("http://127.0.0.1:" + SelreDorTests.FreePort() + "/SelreDor");
-            ServiceHost host = new ServiceHost(typeof(global::SelreDor.SelreDor));
-            host.AddServiceEndpoint(typeof(global::SelreDor.ISelreDor), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, address);
-            host.Open();
+            mWindow = pWindow;
+        }
+
+        private static object Window(ShSERVER.cShServer pWindow, string pMember, params object[] pArgs)
+        {
+            const BindingFlags lFlags = BindingFlags.NonPublic | BindingFlags.Instance;
+            MethodInfo lMethod = typeof(ShSERVER.cShServer).GetMethod(pMember, lFlags);
+            return lMethod != null ? lMethod.Invoke(pWindow, pArgs) : typeof(ShSERVER.cShServer).GetField(pMember, lFlags).GetValue(pWindow);
+        }
+
+        private static void ShowSurveys(ShSERVER.cShServer pWindow)
+        {
             // A venue as read from the database: its texts are set.
-            SdlVenueInfo lVenue = new SdlVenueInfo { ActivateSurveyInterface = true, ActivateMajesticInterface = true, SurveyActive = false, ExpireValue = "" };
+            SdlVenueInfo lVenue = new SdlVenueInfo { ActivateSurveyInterface = true, ActivateMajesticInterface = true, ExpireValue = "" };
             foreach (string lText in new[] { "PastelDebtorControlAccount", "PastelGuestControlAccount", "PastelSupplierCode", "PastelSupplierDescription", "PastelDepositCode", "PastelDepositDescription" })
                 typeof(SdlVenueInfo).GetProperty(lText).SetValue(lVenue, "");
             SdlCache.Venues = new List<SdlVenueInfo> { lVenue };
-            JalvaVel.LordaliaWCF.SelreDorClient client = new JalvaVel.LordaliaWCF.SelreDorClient(new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new EndpointAddress(address));
-            try
+            // What the window's start does with a database: it takes the active venue from the service.
+            typeof(ShSERVER.cShServer).GetField("mActiveVenue", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(pWindow, JalvaVel.SdlDB.DBServer.GetActiveVenue());
+            Window(pWindow, "doSurveys");
+            AppDomain.CurrentDomain.SetData("result", ((System.Windows.Forms.CheckBox)Window(pWindow, "checkBoxSurveyInterfaceActive")).Checked + " " + ((System.Windows.Forms.CheckBox)Window(pWindow, "checkBoxMajesticActive")).Checked);
+        }
+
+        [Fact]
+        public void GetActiveVenue_CarriesTheSurveyAndMajesticSwitchesToTheServerWindow()
+        {
+            Assert.Equal("True True", mWindow.Run(ShowSurveys));
+        }
+
+        private static void BackUp(ShSERVER.cShServer pWindow)
+        {
+            string lFolder = Path.Combine(Path.GetTempPath(), "backups-" + Guid.NewGuid().ToString("N"));
+            SdlVenueInfo lSlave = new SdlVenueInfo();
+            typeof(SdlVenueInfo).GetField("mIDPrefix", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(lSlave, 2);
+            SdlCache.Venues = new List<SdlVenueInfo> { lSlave };
+            // The folder is chosen with the window's Browse button: its dialog is accepted as opened.
+            ((System.Windows.Forms.TextBox)Window(pWindow, "textBoxPath")).Text = Directory.CreateDirectory(lFolder).FullName;
+            System.Windows.Forms.Timer lAccept = new System.Windows.Forms.Timer { Interval = 200 };
+            lAccept.Tick += (s, e) =>
             {
-                JalvaVel.LordaliaWCF.SdlVenueInfo lActive = client.GetActiveVenue();
-                Assert.True(lActive.ActivateSurveyInterface);
-                Assert.True(lActive.ActivateMajesticInterface);
-                Assert.False(lActive.SurveyActive);
-            }
-            finally
-            {
-                client.Abort();
-                host.Close();
-                SdlCache.Venues = null;
-            }
+                foreach (System.Windows.Forms.Form lDialog in System.Windows.Forms.Application.OpenForms)
+                    if (lDialog.Modal && lDialog.AcceptButton != null)
+                    {
+                        lAccept.Stop();
+                        lDialog.AcceptButton.PerformClick();
+                        return;
+                    }
+            };
+            lAccept.Start();
+            Window(pWindow, "buttonBrowse_Click", null, EventArgs.Empty);
+            Directory.Delete(lFolder);
+            string lFile, lDir;
+            // A replication slave makes no backup, so the call ends before SQL Server.
+            bool lDone = JalvaVel.SdlDB.DBServer.DataBaseBackup(out lFile, out lDir, 7);
+            AppDomain.CurrentDomain.SetData("result", lDone + " " + (lDir == lFolder));
         }
 
         [Fact]
         public void DataBaseBackup_GoesToTheFolderChosenInTheServerWindow()
         {
-            string lServerKey = @"HKEY_CURRENT_USER\Software\Lordalia\ShServer";
-            string lFolder = Path.Combine(Path.GetTempPath(), "backups-" + Guid.NewGuid().ToString("N"));
-            SdlVenueInfo lSlave = new SdlVenueInfo();
-            typeof(SdlVenueInfo).GetField("mIDPrefix", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(lSlave, 2);
-            SdlCache.Venues = new List<SdlVenueInfo> { lSlave };
-            object lOld = Registry.GetValue(lServerKey, "BackupPath", null);
-            Registry.SetValue(lServerKey, "BackupPath", lFolder);
+            object lOld = Registry.GetValue(@"HKEY_CURRENT_USER\Software\Lordalia\ShServer", "BackupPath", null);
             try
             {
-                string lFile = null, lDir = null;
-                // A replication slave makes no backup, so the call ends before SQL Server.
-                Assert.False(InCall(S => S.DataBaseBackup(out lFile, out lDir, 7)));
-                Assert.Equal(lFolder, lDir);
+                Assert.Equal("False True", mWindow.Run(BackUp));
             }
             finally
             {
-                Registry.SetValue(lServerKey, "BackupPath", lOld ?? "");
-                SdlCache.Venues = null;
+                Registry.SetValue(@"HKEY_CURRENT_USER\Software\Lordalia\ShServer", "BackupPath", lOld ?? "");
             }
         }
 
