@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
 using BelraBex;
 using Microsoft.Win32;
 using Xunit;
@@ -11,45 +12,30 @@ using Xunit;
 namespace Program.Tests
 {
     /// <summary>
-    /// The server window as its program starts it (ShSERVER.exe.config), in a domain of its own;
-    /// without a database its start ends after hosting the data service.
+    /// The server window over the data service hosted here. Its start needs SQL Server, so the window
+    /// is built as its InitializeComponent lays it out, without the start.
     /// </summary>
     public class ServerJobsWindow : IDisposable
     {
-        private static ShSERVER.cShServer mWindow;
-        private readonly AppDomain mDomain = AppDomain.CreateDomain("window", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ShSERVER.exe.config") });
+        public readonly ShSERVER.cShServer Window = (ShSERVER.cShServer)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(ShSERVER.cShServer));
+        private readonly ServiceHost mHost = new ServiceHost(typeof(global::SelreDor.SelreDor));
 
         public ServerJobsWindow()
         {
-            mDomain.DoCallBack(Open);
-        }
-
-        private static void Open()
-        {
+            typeof(JalvaVel.FormTemplate).GetConstructor(Type.EmptyTypes).Invoke(Window, null);
+            typeof(ShSERVER.cShServer).GetMethod("InitializeComponent", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Window, null);
+            Uri lAddress = new Uri("http://127.0.0.1:" + SelreDorTests.FreePort() + "/SelreDor");
+            mHost.AddServiceEndpoint(typeof(global::SelreDor.ISelreDor), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, lAddress);
+            mHost.Open();
             // A fresh connection for each call: Mono's listener can leave a kept-alive one hanging.
-            System.Net.ServicePointManager.MaxServicePointIdleTime = 0;
-            mWindow = new ShSERVER.cShServer();
-        }
-
-        /// <summary>Runs pJob on the window in its domain; pJob leaves its result in the domain's data "result".</summary>
-        public object Run(Action<ShSERVER.cShServer> pJob)
-        {
-            mDomain.SetData("job", pJob);
-            mDomain.DoCallBack(() => ((Action<ShSERVER.cShServer>)AppDomain.CurrentDomain.GetData("job"))(mWindow));
-            return mDomain.GetData("result");
+            JalvaVel.SdlDB.DBServer = new JalvaVel.LordaliaWCF.SelreDorClient(new CustomBinding(new TextMessageEncodingBindingElement(MessageVersion.Soap11, System.Text.Encoding.UTF8), new HttpTransportBindingElement { KeepAliveEnabled = false, MaxReceivedMessageSize = int.MaxValue }), new EndpointAddress(lAddress));
         }
 
         public void Dispose()
         {
-            // The data service and the workstations' channel close, so the server program may take their
-            // ports; the domain stays (Mono's shared WCF caches keep its types).
-            mDomain.DoCallBack(() =>
-            {
-                mWindow.Dispose();
-                ((ServiceHost)typeof(ShSERVER.cShServer).GetField("mDBHost", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Close();
-                foreach (System.Runtime.Remoting.Channels.IChannel lChannel in System.Runtime.Remoting.Channels.ChannelServices.RegisteredChannels)
-                    System.Runtime.Remoting.Channels.ChannelServices.UnregisterChannel(lChannel);
-            });
+            Window.Dispose();
+            JalvaVel.SdlDB.DBServer.Abort();
+            mHost.Close();
         }
     }
 
@@ -128,26 +114,33 @@ namespace Program.Tests
             return lMethod != null ? lMethod.Invoke(pWindow, pArgs) : typeof(ShSERVER.cShServer).GetField(pMember, lFlags).GetValue(pWindow);
         }
 
-        private static void ShowSurveys(ShSERVER.cShServer pWindow)
+        private static string ShowSurveys(ShSERVER.cShServer pWindow)
         {
             // A venue as read from the database: its texts are set.
             SdlVenueInfo lVenue = new SdlVenueInfo { ActivateSurveyInterface = true, ActivateMajesticInterface = true, ExpireValue = "" };
             foreach (string lText in new[] { "PastelDebtorControlAccount", "PastelGuestControlAccount", "PastelSupplierCode", "PastelSupplierDescription", "PastelDepositCode", "PastelDepositDescription" })
                 typeof(SdlVenueInfo).GetProperty(lText).SetValue(lVenue, "");
             SdlCache.Venues = new List<SdlVenueInfo> { lVenue };
-            // What the window's start does with a database: it takes the active venue from the service.
+            // What the window's start does: it takes the active venue from the service.
             typeof(ShSERVER.cShServer).GetField("mActiveVenue", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(pWindow, JalvaVel.SdlDB.DBServer.GetActiveVenue());
             Window(pWindow, "doSurveys");
-            AppDomain.CurrentDomain.SetData("result", ((System.Windows.Forms.CheckBox)Window(pWindow, "checkBoxSurveyInterfaceActive")).Checked + " " + ((System.Windows.Forms.CheckBox)Window(pWindow, "checkBoxMajesticActive")).Checked);
+            return ((System.Windows.Forms.CheckBox)Window(pWindow, "checkBoxSurveyInterfaceActive")).Checked + " " + ((System.Windows.Forms.CheckBox)Window(pWindow, "checkBoxMajesticActive")).Checked;
         }
 
         [Fact]
         public void GetActiveVenue_CarriesTheSurveyAndMajesticSwitchesToTheServerWindow()
         {
-            Assert.Equal("True True", mWindow.Run(ShowSurveys));
+            try
+            {
+                Assert.Equal("True True", ShowSurveys(mWindow.Window));
+            }
+            finally
+            {
+                SdlCache.Venues = null;
+            }
         }
 
-        private static void BackUp(ShSERVER.cShServer pWindow)
+        private static string BackUp(ShSERVER.cShServer pWindow)
         {
             string lFolder = Path.Combine(Path.GetTempPath(), "backups-" + Guid.NewGuid().ToString("N"));
             SdlVenueInfo lSlave = new SdlVenueInfo();
@@ -172,7 +165,7 @@ namespace Program.Tests
             string lFile, lDir;
             // A replication slave makes no backup, so the call ends before SQL Server.
             bool lDone = JalvaVel.SdlDB.DBServer.DataBaseBackup(out lFile, out lDir, 7);
-            AppDomain.CurrentDomain.SetData("result", lDone + " " + (lDir == lFolder));
+            return lDone + " " + (lDir == lFolder);
         }
 
         [Fact]
@@ -181,11 +174,12 @@ namespace Program.Tests
             object lOld = Registry.GetValue(@"HKEY_CURRENT_USER\Software\Lordalia\ShServer", "BackupPath", null);
             try
             {
-                Assert.Equal("False True", mWindow.Run(BackUp));
+                Assert.Equal("False True", BackUp(mWindow.Window));
             }
             finally
             {
                 Registry.SetValue(@"HKEY_CURRENT_USER\Software\Lordalia\ShServer", "BackupPath", lOld ?? "");
+                SdlCache.Venues = null;
             }
         }
 
