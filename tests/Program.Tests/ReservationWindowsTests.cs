@@ -460,9 +460,7 @@ namespace Program.Tests
                     main.Close();
                 }
             }
-            // The main window hooks the activity log's static events and never lets go of them.
-            foreach (string name in new[] { "openResFunc", "openTransFunc", "openConfFunc" })
-                typeof(ZenviDex.FennolioActivityLog).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            WorkstationTests.unhookClosedWindows();
         }
     }
 }

@@ -131,6 +131,7 @@ namespace Program.Tests
             // other tests open that window without it.
             foreach (string name in new[] { "openResFunc", "openTransFunc", "openConfFunc" })
                 typeof(ZenviDex.FennolioActivityLog).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            WorkstationTests.unhookClosedWindows();
         }
 
         private static T find<T>(Control pParent, string pName) where T : Control

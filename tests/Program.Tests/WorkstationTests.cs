@@ -144,7 +144,7 @@ namespace Program.Tests
         /// The main window hooks static events of the client's windows and never lets go of them;
         /// the handlers of closed windows are taken off, so that other tests meet only their own.
         /// </summary>
-        private static void unhookClosedWindows()
+        internal static void unhookClosedWindows()
         {
             foreach (Type type in new[] { typeof(SuhMainForm), typeof(ZenviDex.FennolioActivityLog), typeof(MouseMessageFilter) }.SelectMany(t => t.Assembly.GetTypes()).Where(t => !t.ContainsGenericParameters))
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
