@@ -106,8 +106,8 @@ namespace ShCMS
             RecordsGrid.DataSource = GetRecords();
         }
 
-        /// <summary>Raised when the reservation has been saved.</summary>
-        public event EventHandler Saved;
+        /// <summary>Raised when any booking window has saved its reservation.</summary>
+        public static event EventHandler Saved;
 
         private void SaveButton_Click(object sender, EventArgs e)
         {

@@ -102,6 +102,7 @@ namespace ShCMS
             FennolioNoteForm.openQuoteForm += new FennolioNoteForm.OpenQuoteForm(FennolioNoteForm_openQuoteForm);
 
             SuhQuote.evShowConfScreen += new SuhQuote.ShowConfScreen(SuhQuote_evShowConfScreen);
+            ReservationEditForm.Saved += new EventHandler(bookingSaved);
 
             SuhDebtorsLite.openConfFunc += new SuhDebtorsLite.openConf(FennolioActivityLog_openConfFunc);
             SuhDebtorDetails.openConfFunc += new SuhDebtorDetails.openConf(FennolioActivityLog_openConfFunc);
@@ -138,7 +139,6 @@ namespace ShCMS
         void SuhQuote_evShowConfScreen(int pConfID)
         {
             SuhConferenceForm confForm = new SuhConferenceForm(pConfID, DateTime.Now);
-            confForm.Saved += bookingSaved;
             confForm.ShowDialog(this);
 
             SuhConferences.rePaint();
@@ -160,7 +160,6 @@ namespace ShCMS
         {
             Cursor.Current = Cursors.WaitCursor;
             SuhConferenceForm resForm = new SuhConferenceForm(pReservationID, DateTime.Now);
-            resForm.Saved += bookingSaved;
             {
                 SdlDB.OpenResForm(resForm, pReservationID);
             }
@@ -172,7 +171,6 @@ namespace ShCMS
             if (reservationID > 0)
             {
                 ShSkins.SuhReserSkin1 resForm = new ShSkins.SuhReserSkin1(reservationID, "");
-                resForm.Saved += bookingSaved;
                 SdlDB.OpenForm(resForm, false);
             }
         }
@@ -191,7 +189,6 @@ namespace ShCMS
             Cursor.Current = Cursors.WaitCursor;
 
             ShSkins.SuhReserSkin1 resForm = new ShSkins.SuhReserSkin1(pReservationID, "");
-            resForm.Saved += bookingSaved;
             {
                 SdlDB.OpenResForm(resForm, pReservationID);
             }
@@ -204,7 +201,6 @@ namespace ShCMS
             Cursor.Current = Cursors.WaitCursor;
 
             SuhConferenceForm bookConfForm = new SuhConferenceForm(-1, DateTime.Now.Date);
-            bookConfForm.Saved += bookingSaved;
             {
                 bookConfForm.ShowDialog(this);
             }
@@ -246,13 +242,13 @@ namespace ShCMS
             if (SdlDB.CurrentApp == ShAppTypes.CorporateSkin && SdlDB.DBServer.IsConferenceReservation(pResID))
             {
                 SuhConferenceForm bookConfForm = new SuhConferenceForm(pResID, DateTime.Now);
-                bookConfForm.Saved += bookingSaved;
+
                 bookConfForm.ShowDialog(this);
             }
             else
             {
                 ShSkins.SuhReserSkin1 bookResForm = new ShSkins.SuhReserSkin1(pResID, "");
-                bookResForm.Saved += bookingSaved;
+
                 bookResForm.ShowDialog(this);
             }
         }
@@ -277,7 +273,6 @@ namespace ShCMS
             if (pRreservationID > 0)
             {
                 ShSkins.SuhReserSkin1 bookResForm = new ShSkins.SuhReserSkin1(pRreservationID, "");
-                bookResForm.Saved += bookingSaved;
 
                 SdlDB.OpenResForm(bookResForm, pRreservationID);
             }
@@ -288,7 +283,6 @@ namespace ShCMS
             if (reservationID > 0)
             {
                 ShSkins.SuhReserSkin1 bookResForm = new ShSkins.SuhReserSkin1(reservationID, pFormName);
-                bookResForm.Saved += bookingSaved;
 
                 SdlDB.OpenResForm(bookResForm, reservationID);
             }
@@ -521,7 +515,7 @@ namespace ShCMS
             SdlDB.SendAllFormsToBack();
         }
 
-        /// <summary>A booking was saved from a window the main window opened.</summary>
+        /// <summary>A booking window saved its booking.</summary>
         private void bookingSaved(object sender, EventArgs e)
         {
             tellServerRedraw(true, false);
