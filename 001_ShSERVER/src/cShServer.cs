@@ -426,6 +426,7 @@ namespace ShSERVER
                     buttonSupport.PerformClick();
                     mMayClose = true;
                     this.Close();
+                    return;
                 }
 
             }
@@ -436,6 +437,7 @@ namespace ShSERVER
                 MessageBox.Show("Could not verify primary IDs, please contact Lordalia Support to verify.\n\n" + ex.Message, "Lordalia", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 mMayClose = true;
                 this.Close();
+                return;
             }
             //if we are a slave to a prime server dont run the background scripts.
             if (!IsSymDSSlave())
