@@ -35,7 +35,10 @@ namespace ShRates
 			if (!JalvaVel.SdlDB.Active)
 				return;
 
-			YearCombo.Text = System.DateTime.Today.Year.ToString();
+			string currentYear = System.DateTime.Today.Year.ToString();
+			if (!YearCombo.Items.Contains(currentYear))
+				YearCombo.Items.Add(currentYear);
+			YearCombo.Text = currentYear;
 			// Month is 1 to 12 but SelectedIndex is zero-based, so March gives index 2. This
 			// relies on MonthCombo listing twelve months in calendar order.
 			MonthCombo.SelectedIndex = System.DateTime.Today.Month - 1;
