@@ -148,11 +148,13 @@ namespace ShMSOffice
                         // PayGuestBalance is removed before PayGuest, because PayGuest is a prefix
                         // of it. Matching the shorter name first would leave a stray "Balance" in
                         // the text.
+                        myRange = pWordApp.ActiveDocument.Range(0, 0);
                         matchCase = "PayGuestBalance";
                         myRange.Find.Execute(matchCase, matchAllWordForms, Forward, matchAllWordForms, matchAllWordForms,
                             matchAllWordForms, Forward, Wrap, matchAllWordForms, matchWildCards, matchSoundsLike, matchAllWordForms,
                             matchAllWordForms, matchAllWordForms, matchAllWordForms);
 
+                        myRange = pWordApp.ActiveDocument.Range(0, 0);
                         matchCase = "PayGuest";
                         myRange.Find.Execute(matchCase, matchAllWordForms, Forward, matchAllWordForms, matchAllWordForms,
                             matchAllWordForms, Forward, Wrap, matchAllWordForms, matchWildCards, matchSoundsLike, matchAllWordForms,
@@ -225,10 +227,12 @@ namespace ShMSOffice
                     {
                         // PayCompanyBalance goes first again so the shorter PayCompany search
                         // cannot eat its prefix.
+                        myRange = pWordApp.ActiveDocument.Range(0, 0);
                         matchCase = "PayCompanyBalance";
                         myRange.Find.Execute(matchCase, matchAllWordForms, Forward, matchAllWordForms, matchAllWordForms,
                             matchAllWordForms, Forward, Wrap, matchAllWordForms, matchWildCards, matchSoundsLike, matchAllWordForms,
                             matchAllWordForms, matchAllWordForms, matchAllWordForms);
+                        myRange = pWordApp.ActiveDocument.Range(0, 0);
                         matchCase = "PayCompany";
                         myRange.Find.Execute(matchCase, matchAllWordForms, Forward, matchAllWordForms, matchAllWordForms,
                             matchAllWordForms, Forward, Wrap, matchAllWordForms, matchWildCards, matchSoundsLike, matchAllWordForms,
