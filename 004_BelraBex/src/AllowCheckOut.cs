@@ -221,9 +221,10 @@ namespace BelraBex {
 
                 }
             } catch (Exception e) {
-                // Any database or lookup error yields an empty message, which reads the same as
-                // "nothing outstanding", while Result keeps whatever was set before the error.
+                // Any database or lookup error yields an empty message with Result false, the
+                // same as when no account row was read.
                 resultMsg = "";
+                result.Result = false;
             }
 
             result.MessageText = resultMsg;
