@@ -4,6 +4,7 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Net.Mail;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Web.Services;
 using SBase;
 using BelraBex;
@@ -204,7 +205,7 @@ namespace BelraBex
                 // returns a value containing a comma.
                 string[] mContactName = Utils.SQLGetString(mReader, 4).Trim().Split(',');
                 mRes.GuestFirstName = mContactName[0];
-                mRes.GuestLastName = mContactName[1];
+                mRes.GuestLastName = mContactName.Length > 1 ? mContactName[1] : string.Empty;
                 mRes.DateArrival = Utils.SQLGetDateTime(mReader, 5);
                 mRes.DateDeparture = Utils.SQLGetDateTime(mReader, 6);
                 mRes.DepositAmount = Utils.SQLGetDecimal(mReader, 7);
@@ -321,12 +322,17 @@ namespace BelraBex
       mSMSMessage.Recipient = mRecipients;
 
       // Subject and body are joined into one SMS text. replaceVariables also turns line breaks
-      // into HTML markup, and that markup ends up in the SMS text too.
-      mSMSMessage.Data = replaceVariables(pSubject, pRes) + "\n\n" + replaceVariables(pBody, pRes);
+      // into HTML markup, so that markup is turned back into plain text for the SMS.
+      mSMSMessage.Data = toSMSText(replaceVariables(pSubject, pRes) + "\n\n" + replaceVariables(pBody, pRes));
 
       GuestOnlineAccount.SendSMS(mSMSMessage, SdlCache.ActiveVenue.InterfaceUserID, SdlCache.ActiveVenue.Name,SdlCache.ActiveVenue.GOSMsgCellNo);
 
       return mResult;
+    }
+    private static string toSMSText(string pText)
+    {
+      string mText = Regex.Replace(pText, "<span>Click <a href='([^']*)'><u>Here</u></a></span>", "Click $1");
+      return mText.Replace("<br/>", "\n");
     }
     private static Boolean sendAutoCancelEmail(AutoCancelReservationStruct pRes, string pSubject, string pBody)
     {
@@ -492,8 +498,8 @@ namespace BelraBex
         }
         else if (SdlAccount.GetAccountEmailCell(mReservation.OtherAccID, out mAccEmail, out mAccCell))
         {
-          // The agent branch below adds the account e-mail without this empty check, so an empty
-          // address can reach the recipient list.
+          // The agent branch below applies the same empty check, so an empty address never
+          // reaches the recipient list.
           if (!string.IsNullOrEmpty(mAccEmail))
             mRecipients.Add(mAccEmail);
         }
@@ -510,7 +516,8 @@ namespace BelraBex
         }
         else if (SdlAccount.GetAccountEmailCell(mReservation.AgentID, out mAccEmail, out mAccCell))
         {
-          mRecipients.Add(mAccEmail);
+          if (!string.IsNullOrEmpty(mAccEmail))
+            mRecipients.Add(mAccEmail);
         }
       }
 
