@@ -17,9 +17,10 @@ namespace BelraBex
         if (pAutomateEntries != null && pAutomateEntries.Count > 0)
         {
           mConn.Open();
-          // The delete and the inserts run without a transaction, so a failure partway leaves the
-          // table with only part of the new rows.
-          new SqlCommand("DELETE FROM SdlAutomateEntries", mConn).ExecuteNonQuery();
+          // The delete and the inserts run in one transaction, so a failure partway leaves the
+          // old rows in place.
+          SqlTransaction mTrans = mConn.BeginTransaction();
+          new SqlCommand("DELETE FROM SdlAutomateEntries", mConn, mTrans).ExecuteNonQuery();
           foreach (Structs.AutomateEntry mEntry in pAutomateEntries)
           {
             SqlCommand mCmd = new SqlCommand("INSERT INTO SdlAutomateEntries" +
@@ -40,12 +41,13 @@ namespace BelraBex
               "@SMSText," +
               mEntry.RuleValue + ", " +
               mEntry.DOCID +
-              ")", mConn);
+              ")", mConn, mTrans);
             mCmd.Parameters.Add("@DOCName", System.Data.SqlDbType.VarChar).Value = mEntry.DOCName ?? string.Empty;
             mCmd.Parameters.Add("@SMSText", System.Data.SqlDbType.VarChar).Value = mEntry.SMSText ?? string.Empty;
 
             mCmd.ExecuteNonQuery();
           }
+          mTrans.Commit();
           mConn.Close();
           return true;
         }
@@ -135,8 +137,8 @@ namespace BelraBex
       List<Structs.AutomateEntry> autoCorrespondenceList = new List<Structs.AutomateEntry>();
       autoCorrespondenceList = BelraBex.AutomateCorrespondence.LoadAutomateEntries();
 
-      // This throws when the table is empty. Only the first entry's SendSMS flag is read.
-      if (autoCorrespondenceList[0].SendSMS)
+      // An empty table returns false. Only the first entry's SendSMS flag is read.
+      if (autoCorrespondenceList.Count > 0 && autoCorrespondenceList[0].SendSMS)
       {
         return true;
       }
