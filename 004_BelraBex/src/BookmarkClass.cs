@@ -337,10 +337,9 @@ namespace BelraBex
 										html += "</tr>";
 									}
 
-									pTransactionAmount = invPayment.mAmount;
-									// runningtotal takes the full payment amount, so later rows
-									// carry it in full. This row's own Balance cell subtracts the
-									// allocated part again.
+									pTransactionAmount = invPayment.mAmount - ph_Payment_Allocated_Amount;
+									// runningtotal takes only the unallocated part, because the
+									// allocations were already added in the invoice section.
 									runningtotal += pTransactionAmount;
 									html += "<tr>";
 									html += getTableData(invPayment.mDate == SqlDateTime.MinValue.Value ? "" : invPayment.mDate.ToString("dd MMMM yy"), bl, "left");
@@ -351,9 +350,9 @@ namespace BelraBex
 									// -40.
 									html += getTableData((invPayment.mAmount - ph_Payment_Allocated_Amount).ToString("0.00"), bl, "right");
 									// Example: running 500 before a -100 payment with -60
-									// allocated. runningtotal becomes 400, and this cell shows 400
-									// - (-60) = 460, i.e. 500 plus the -40 unallocated.
-									html += getTableData((runningtotal - ph_Payment_Allocated_Amount).ToString("0.00"), bl, "right");
+									// allocated. runningtotal becomes 460, i.e. 500 plus the -40
+									// unallocated, and this cell shows it.
+									html += getTableData(runningtotal.ToString("0.00"), bl, "right");
 									html += "</tr>";
 
 									// Only the unallocated remainder adds to the balance and the
@@ -410,16 +409,16 @@ namespace BelraBex
 										html += "</tr>";
 									}
 
-									pTransactionAmount = invExpense.mAmount;
+									pTransactionAmount = invExpense.mAmount - ph_Payment_Allocated_Amount;
 									runningtotal += pTransactionAmount;
 									html += "<tr>";
 									html += getTableData(invExpense.mDate == SqlDateTime.MinValue.Value ? "" : invExpense.mDate.ToString("dd MMMM yy"), bl, "left");
 									html += getTableData("", bl, "center");
 									html += getTableData(WebUtility.HtmlEncode(invExpense.mDescription), bl, "left");
-									// As with payments, the Amount column shows the unallocated
-									// part, while runningtotal advanced by the full amount.
+									// As with payments, the Amount column and runningtotal both
+									// use the unallocated part.
 									html += getTableData((invExpense.mAmount - ph_Payment_Allocated_Amount).ToString("0.00"), bl, "right");
-									html += getTableData((runningtotal - ph_Payment_Allocated_Amount).ToString("0.00"), bl, "right");
+									html += getTableData(runningtotal.ToString("0.00"), bl, "right");
 									html += "</tr>";
 
 									// Only the unallocated remainder of the expense is added to
