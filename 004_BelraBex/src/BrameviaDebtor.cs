@@ -480,7 +480,7 @@ namespace BelraBex
                     // CommissionPaid. The second column is the creation date of the transaction
                     // whose Comm_TransactionID points back at this one. If more than one such
                     // transaction exists, the subquery fails and the whole load throws.
-                    var comm6 = new System.Data.SqlClient.SqlCommand("SELECT SdTransactions.DateEffective,(SELECT DateCreated FROM SdTransactions WHERE Comm_TransactionID=SdTransactions.TransactionID),SdTransactions.Comments,SdTransactions.Amount,SdTransactions.CommissionPaid FROM SdTransactions WHERE SdTransactions.ReservationID = " + pResID.ToString() + " AND "
+                    var comm6 = new System.Data.SqlClient.SqlCommand("SELECT SdTransactions.DateEffective,(SELECT c.DateCreated FROM SdTransactions AS c WHERE c.Comm_TransactionID=SdTransactions.TransactionID),SdTransactions.Comments,SdTransactions.Amount,SdTransactions.CommissionPaid FROM SdTransactions WHERE SdTransactions.ReservationID = " + pResID.ToString() + " AND "
                     + (pAccountID > 0 ? "SdTransactions.AccountID = " + pAccountID.ToString() : "SdTransactions.ContactID = " + pContactID.ToString() + " AND SdTransactions.AccountID IS NULL")
                     + " AND SdTransactions.Cancel_TransactionID IS NULL AND SdTransactions.ExpenseTypeID IS NOT NULL AND (SdTransactions.ExpenseTypeID = " + (int)Enums.ExpenseType.Agent
                     + " OR SdTransactions.ExpenseTypeID = " + (int)Enums.ExpenseType.Commission
