@@ -1007,14 +1007,15 @@ namespace BelraBex
                     SBase.Utils.WriteLog(total.ToString()); 
                 }
 
-                // The number is MAX+1 read before the UPDATE, so it is only reserved once the
-                // batch below commits.
+                // The number is MAX+1, read again under an update lock inside the batch below, so
+                // a concurrent cash-up waits until this batch commits.
                 pCashUpID = getNewID();
 
                 // Active rows must be stamped before the reversal statement runs. Stamping them
                 // sets CashUpNumber, which takes them out of the Active filter on any later
                 // cash-up.
-                SQL = "UPDATE SdTransactions SET CashUpNumber=@CashUpNumber,DateCashedUp=@DateCashedUp" + getNewCashupString("WHERE", "", u.UserID, TranType.Active) + ";";
+                SQL = "SET XACT_ABORT ON; BEGIN TRAN; SELECT @CashUpNumber = ISNULL(MAX(CashUpNumber), 0) + 1 FROM SdTransactions WITH (UPDLOCK, HOLDLOCK); IF @CashUpNumber <= 0 SET @CashUpNumber = 1;";
+                SQL += " UPDATE SdTransactions SET CashUpNumber=@CashUpNumber,DateCashedUp=@DateCashedUp" + getNewCashupString("WHERE", "", u.UserID, TranType.Active) + ";";
                 // This marks the user's cancelled, already cashed-up transactions as counted in
                 // this cash-up, so each reversal appears under Altered Transactions exactly once.
                 SQL += " UPDATE SdTransactions SET Reversed_CashUpNumber=@CashUpNumber" + getNewCashupString("WHERE", "", u.UserID, TranType.Reversals) + ";";
@@ -1022,12 +1023,15 @@ namespace BelraBex
                 {
                     SQL += " INSERT INTO SXCashUps ( LinkID, CashUpNumber, FloatReceived, Total ) VALUES ( " + SdlSequence.GetNextValue("SXCashUps") + ", @CashUpNumber, @FloatReceived, @Total);";
                 }
+                SQL += " COMMIT TRAN;";
                 using (SqlConnection conn = SBase.Utils.newConnection())
                 {
                     conn.Open();
 
                     SqlCommand cmd = new SqlCommand(SQL, conn);
-                    cmd.Parameters.Add("@CashUpNumber", System.Data.SqlDbType.Int).Value = pCashUpID;
+                    SqlParameter cashUpParam = cmd.Parameters.Add("@CashUpNumber", System.Data.SqlDbType.Int);
+                    cashUpParam.Value = pCashUpID;
+                    cashUpParam.Direction = System.Data.ParameterDirection.InputOutput;
                     cmd.Parameters.Add("@DateCashedUp", System.Data.SqlDbType.DateTime).Value = DateTime.Now;
                     if (u.FloatControl)
                     {
@@ -1041,6 +1045,7 @@ namespace BelraBex
                     // ExecuteNonQuery returns the row count summed over every statement in the
                     // batch, so one updated reversal is enough to count as success.
                     good = cmd.ExecuteNonQuery() > 0;
+                    pCashUpID = Convert.ToInt32(cashUpParam.Value);
 
                     conn.Close();
                     if (u.FloatControl)
