@@ -179,10 +179,6 @@ namespace BelraBex
                                 // Each employee ID is recorded once, however many cash-ups they
                                 // made.
                                 int EmployeeID = SBase.Utils.SQLGetId(reader, 2);
-                                if (!_employees.Contains(EmployeeID))
-                                {
-                                    _employees.Add(EmployeeID);//Store Employees per Date
-                                }
                                 //Compare Date Cashup Dates
                                 CashedUpDate = SBase.Utils.SQLGetDateTime(reader, 0);
                                 // The first kept row starts the current date group.
@@ -211,6 +207,11 @@ namespace BelraBex
                                     cashupUsers.Add(_cashupUser);
                                     CompareCashunDate = CashedUpDate;
                                     EmployeeCount = 1;
+                                    _employees = new List<int>();
+                                }
+                                if (!_employees.Contains(EmployeeID))
+                                {
+                                    _employees.Add(EmployeeID);//Store Employees per Date
                                 }
                             }
                             //Add the last one if cashed up date is not MinValue
