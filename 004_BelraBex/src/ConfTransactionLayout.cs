@@ -1077,15 +1077,16 @@ namespace BelraBex
             if (SdlCache.ActiveVenue.ConfInvoiceSetup.ConfSummarisePackages && SdlCache.ActiveVenue.ConfInvoiceSetup.AccomSummarisePackages &&
                         SdlCache.ActiveVenue.ConfInvoiceSetup.ConfPackagesSummariseBy == 0 && SdlCache.ActiveVenue.ConfInvoiceSetup.AccomPackagesSummariseBy == 0)
             {
-                // These totals are declared once for the whole loop and never reset between
-                // packages. Each package line gets the running total of all levies gathered so
-                // far.
+                // These totals are declared once for the whole loop and reset for each package.
+                // Each package line gets only the levies gathered for that line.
                 decimal lLevies = 0;
                 decimal lLevyTaxes = 0;
                 SdhTransaction.sTransDispInfo lTransDispInfo;
                 for (int i = 0; i < pTranArr.Count; i++)
                 {
                     lTransDispInfo.mTransacts = new List<SdhTransaction>();
+                    lLevies = 0;
+                    lLevyTaxes = 0;
                     // Under the new levy display, levy rows never seed a package line. They are
                     // folded into their charge through getTotalLevies.
                     if (newLevyDisplay() && pTranArr[i].LevyID > 0)
@@ -1162,6 +1163,8 @@ namespace BelraBex
             for (int i = 0; i < pTranArr.Count; i++)
             {
                 lTransDispInfo.mTransacts = new List<SdhTransaction>();
+                lLevies = 0m;
+                lLevyTaxes = 0m;
                 if (newLevyDisplay() && pTranArr[i].LevyID > 0)
                 {
                     continue;
@@ -1299,6 +1302,8 @@ namespace BelraBex
             for (int i = 0; i < pTranArr.Count; i++)
             {
                 lTransDispInfo.mTransacts = new List<SdhTransaction>();
+                lLevies = 0m;
+                lLevyTaxes = 0m;
                 if (newLevyDisplay() && pTranArr[i].LevyID > 0)
                 {
                     continue;
@@ -1622,8 +1627,9 @@ namespace BelraBex
                     pTranDispInfo.mQuantity = lQuantity;
                 // The unit price is the total amount divided by the shown quantity, rounded to 2
                 // places with midpoint values rounded away from zero. Example: 100.00 over 3 gives
-                // 33.33.
-                pTranDispInfo.mUnitPrice = removeExtraDecimals(pTranDispInfo.mAmount / pTranDispInfo.mQuantity);
+                // 33.33. Rows whose quantities cancel out, such as a charge and its reversal, keep
+                // the first row's unit price, which the "...Exist" checks compare with.
+                pTranDispInfo.mUnitPrice = (pTranDispInfo.mQuantity != 0 ? removeExtraDecimals(pTranDispInfo.mAmount / pTranDispInfo.mQuantity) : pTransaction.UnitPrice);
             }
             // The product name wins over the levy, payment and expense names, in that order. A
             // transaction carrying both a product and a levy is named after its product.
@@ -1727,7 +1733,7 @@ namespace BelraBex
                             // Under the new levy display, non-accommodation product lines show a
                             // unit price that includes the folded levies. Example: amount 90 +
                             // levies 10 at quantity 2 gives "2 @ <currency>50.00".
-                            pTranDispInfo.mDescription += " " + pTranDispInfo.mQuantity.ToString() + " @ " + SdlCache.ActiveVenue.CurrencySymbol + ((pTranDispInfo.mAmount + pTranDispInfo.mLevies) / pTranDispInfo.mQuantity).ToString("0.00");
+                            pTranDispInfo.mDescription += " " + pTranDispInfo.mQuantity.ToString() + " @ " + SdlCache.ActiveVenue.CurrencySymbol + (pTranDispInfo.mQuantity != 0 ? (pTranDispInfo.mAmount + pTranDispInfo.mLevies) / pTranDispInfo.mQuantity : 0).ToString("0.00");
                         }
                     }
                 }
@@ -1957,7 +1963,7 @@ namespace BelraBex
                 {
                     // Under the new levy display, the unit price shown includes the folded levies.
                     // Example: amount 300 + levies 30 at quantity 3 gives 110.00.
-                    pTranDispInfo.mDescription += ((pTranDispInfo.mAmount + pTranDispInfo.mLevies) / pTranDispInfo.mQuantity).ToString("0.00");
+                    pTranDispInfo.mDescription += (pTranDispInfo.mQuantity != 0 ? (pTranDispInfo.mAmount + pTranDispInfo.mLevies) / pTranDispInfo.mQuantity : 0).ToString("0.00");
                 }
                 else
                 {
