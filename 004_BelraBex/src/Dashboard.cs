@@ -841,8 +841,8 @@ namespace BelraBex {
                         using (SqlDataReader rdr = cmd.ExecuteReader()) {
                             if (rdr.Read()) {
                                 pAccom = SBase.Utils.SQLGetDecimal(rdr,0);
-                                pConf = SBase.Utils.SQLGetDecimal(rdr,1);
-                                pOtherSales = SBase.Utils.SQLGetDecimal(rdr,2);
+                                pConf = SBase.Utils.SQLGetDecimal(rdr,2);
+                                pOtherSales = SBase.Utils.SQLGetDecimal(rdr,1);
                                 pExpenses = SBase.Utils.SQLGetDecimal(rdr,3);
                                 pCash = SBase.Utils.SQLGetDecimal(rdr,4);
                                 pCard = SBase.Utils.SQLGetDecimal(rdr,5);
@@ -999,14 +999,14 @@ namespace BelraBex {
                                  " ,(SELECT COUNT(ReservationID) FROM SdReservations WHERE DateDepart=@StartDate" + where + ")" +
 
                                                                   ",( " +
-                                                                  "(SELECT SUM(R.Adults + R.Child1 + R.Child2 + R.Child3) FROM SdReservations R WHERE R.DateArrival < @EndDate" +
+                                                                  "(SELECT SUM(R.Adults + R.Child1 + R.Child2 + R.Child3) FROM SdReservations R WHERE R.DateArrival < DATEADD(DAY, 1, @StartDate)" +
                                                                   " AND R.DateDepart > @StartDate" + where +
                                                                  " AND R.ReservationID NOT IN(SELECT SxR.ReservationID FROM SxReservationRates SxR WHERE CONVERT(DATETIME,SUBSTRING(CONVERT(VARCHAR,SxR.Date),0,12)) = CONVERT(DATETIME,SUBSTRING(CONVERT(VARCHAR,@StartDate),0,12))))" +
 
                                                                  "+ (SELECT SUM(SxR.Adults + SxR.Child1 + SxR.Child2 + SxR.Child3) FROM SxReservationRates SxR WHERE  CONVERT(DATETIME,SUBSTRING(CONVERT(VARCHAR,SxR.Date),0,12)) = CONVERT(DATETIME,SUBSTRING(CONVERT(VARCHAR,@StartDate),0,12))))" +
 
                                                                   ",( " +
-                                                                 "(SELECT SUM(R.Adults + R.Child1 + R.Child2 + R.Child3) FROM SdReservations R WHERE R.DateArrival < DATEADD(MONTH, -1, @EndDate)" +
+                                                                 "(SELECT SUM(R.Adults + R.Child1 + R.Child2 + R.Child3) FROM SdReservations R WHERE R.DateArrival < DATEADD(DAY, 1, DATEADD(MONTH, -1, @StartDate))" +
                                                                  " AND R.DateDepart > DATEADD(MONTH, -1, @StartDate)" + where +
                                                                  " AND R.ReservationID NOT IN (SELECT SxR.ReservationID FROM SxReservationRates SxR WHERE CONVERT(DATETIME,SUBSTRING(CONVERT(VARCHAR,SxR.Date),0,12))=CONVERT(DATETIME,SUBSTRING(CONVERT(VARCHAR,DATEADD(MONTH, -1, @StartDate)),0,12))))" +
 
@@ -1014,7 +1014,7 @@ namespace BelraBex {
                                                                  " (SELECT SUM(SxR.Adults + SxR.Child1 + SxR.Child2 + SxR.Child3) FROM SxReservationRates SxR WHERE  CONVERT(DATETIME,SUBSTRING(CONVERT(VARCHAR,SxR.Date),0,12))=CONVERT(DATETIME,SUBSTRING(CONVERT(VARCHAR,DATEADD(MONTH, -1, @StartDate)),0,12))))" +
 
                                                                   ",( " +
-                                                                 "(SELECT SUM(R.Adults + R.Child1 + R.Child2 + R.Child3) FROM SdReservations R WHERE R.DateArrival < DATEADD(YEAR, -1, @EndDate)" +
+                                                                 "(SELECT SUM(R.Adults + R.Child1 + R.Child2 + R.Child3) FROM SdReservations R WHERE R.DateArrival < DATEADD(DAY, 1, DATEADD(YEAR, -1, @StartDate))" +
                                                                  " AND R.DateDepart > DATEADD(YEAR, -1, @StartDate)" + where +
                                                                  " AND R.ReservationID NOT IN (SELECT SxR.ReservationID FROM SxReservationRates SxR WHERE CONVERT(DATETIME,SUBSTRING(CONVERT(VARCHAR,SxR.Date),0,12))=CONVERT(DATETIME,SUBSTRING(CONVERT(VARCHAR,DATEADD(YEAR, -1, @StartDate)),0,12))))" +
 
