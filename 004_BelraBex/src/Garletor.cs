@@ -582,7 +582,7 @@ namespace BelraBex
             else if (this.mDataType == "varchar")
                 return System.Data.SqlDbType.VarChar;
             else if (this.mDataType == "nvarchar")
-                return System.Data.SqlDbType.VarChar;
+                return System.Data.SqlDbType.NVarChar;
             else if (this.mDataType == "char")
                 return System.Data.SqlDbType.Char;
             else if (this.mDataType == "smallint")
