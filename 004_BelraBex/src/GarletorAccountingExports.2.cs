@@ -156,7 +156,7 @@ namespace BelraBex
                 jsonClass["Debtors"] = jsonArray;
 
                 List<PastelMapping> pastelMapping = getMapping(out pMessage);
-                if ((pastelMapping == null) || pastelMapping.Count <= 0)
+                if ((pastelMapping == null) || pastelMapping.Count <= 0 || !string.IsNullOrEmpty(pMessage))
                 {
                     if (string.IsNullOrEmpty(pMessage))
                         pMessage = "Error loading mapping codes";
@@ -171,9 +171,9 @@ namespace BelraBex
                 jsonArray = new JArray();
                 jsonArray.Add(jsonObject);
                 jsonClass["TaxInvoices"] = jsonArray;
-                // This sends mIsPost, which is set to true just above, not mRePost, so the field
-                // is true on every successful build.
-                jsonClass["IsRepost"] = mIsPost;
+                // This sends mRePost, so the field is true only when the period was already
+                // exported.
+                jsonClass["IsRepost"] = mRePost;
 
                 if (!mRePost)
                 {
