@@ -586,19 +586,19 @@ namespace BelraBex
                     string lDummy = "";
                     // Lines are posted only after the header is accepted. They reuse
                     // pOriginalData, whose ID is still not positive, so the line case does not
-                    // skip them. The line outcome is discarded, so the return value reflects the
-                    // header alone.
+                    // skip them. The line outcome becomes the return value, so a failed line post
+                    // fails the whole record.
                     if (pRequestUrl == "TaxInvoice/Save")
                     {
-                        getWebResponse("TaxInvoiceLines/Save", pOriginalData, ref lDummy, pExportID, pCheckDuplicate);
+                        lResult = getWebResponse("TaxInvoiceLines/Save", pOriginalData, ref lDummy, pExportID, pCheckDuplicate);
                     }
                     else if (pRequestUrl == "CustomerReturn/Save")
                     {
-                        getWebResponse("CustomerReturnLines/Save", pOriginalData, ref lDummy, pExportID, pCheckDuplicate);
+                        lResult = getWebResponse("CustomerReturnLines/Save", pOriginalData, ref lDummy, pExportID, pCheckDuplicate);
                     }
                     else if (pRequestUrl == "SupplierInvoice/Save")
                     {
-                        getWebResponse("SupplierInvoiceLines/Save", pOriginalData, ref lDummy, pExportID, pCheckDuplicate);
+                        lResult = getWebResponse("SupplierInvoiceLines/Save", pOriginalData, ref lDummy, pExportID, pCheckDuplicate);
                     }
                     
                 }
