@@ -514,8 +514,8 @@ namespace BelraBex
             tmpObj["PostalAddress05"] = "";
             pObjList.Add(tmpObj);
 
-            // This Xero object is built but never added to pObjList, so for Xero the list holds
-            // only the general control customer.
+            // For Xero, a control contact that carries the stored Guid is also added to
+            // pObjList.
             if (GarletorCache.ActiveVenue.AccountingSystem == (int)AccountingSystems.Xero)
             {
                 tmpObj = new JObject();
@@ -524,6 +524,7 @@ namespace BelraBex
                 tmpObj["InternalGuid"] = GarletorCache.ActiveVenue.PastelDebtorControlGuid;
                 tmpObj["Name"] = tmpObj["ContactName"];
                 tmpObj["Active"] = true;
+                pObjList.Add(tmpObj);
             }
 
             if (GarletorCache.ActiveVenue.AccountingSystem != (int)AccountingSystems.Xero)
