@@ -59,13 +59,14 @@ namespace BelraBex
         {
             string sQry;
             SqlConnection oConn = Utils.newConnection();
-            if (mContacText1ID == -1)
+            bool bNew = (mContacText1ID == -1);
+            if (bNew)
             {
                 // get the next id
                 mContacText1ID = GarletorSequence.GetNextValue("GarletorContactText1s");
 
                 sQry = "INSERT INTO " + GarletorCache.GetSharedTableName("GarletorContactText1s") + "    (ContactText1ID,IsActive,Name) VALUES (" +
-                        Utils.SQLSetIdStr(mContacText1ID) + "," + Utils.SQLBoolean(true) + ",@Name)";
+                        Utils.SQLSetIdStr(mContacText1ID) + "," + Utils.SQLBoolean(mIsActive) + ",@Name)";
             }
             else
             {
@@ -89,7 +90,10 @@ namespace BelraBex
                 // rethrown.
                 oConn.Close();
                 Utils.WriteLog(ex, Utils.LogType.Unexpected);
-                throw new Exception("Could not save Contact Text1 " + mContacText1ID.ToString(), ex);
+                Exception oErr = new Exception("Could not save Contact Text1 " + mContacText1ID.ToString(), ex);
+                if (bNew)
+                    mContacText1ID = -1;
+                throw oErr;
             }
 
             // reload the cached contact text1s
