@@ -85,11 +85,12 @@ namespace BelraBex
         public bool Save()
         {
             string sql;
+            bool isNew = this.mMealCategoryID == -1;
             SqlConnection conn = SBase.Utils.newConnection();
             if (this.mMealCategoryID == -1)
             {
-                // The ID is assigned before the insert runs, so if the insert fails the object
-                // keeps the new ID and the next save becomes an update.
+                // The ID is assigned before the insert runs; if the insert fails the ID is
+                // reset to -1 so the next save inserts again.
                 this.mMealCategoryID = GarletorSequence.GetNextValue("GarletorMealCategory");
                 // New rows are always saved as active, whatever IsActive holds.
                 sql = "INSERT INTO GarletorMealCategory (MealCategoryID,Description,IsActive,ChargeOnArrival) VALUES (" + SBase.Utils.SQLSetIdStr(this.mMealCategoryID) + ",@Description," + SBase.Utils.SQLBoolean(true) + "," + SBase.Utils.SQLBoolean(mChargeOnArrival) + ")";
@@ -110,7 +111,10 @@ namespace BelraBex
             catch (Exception ex)
             {
                 conn.Close();
-                throw new Exception("Could not save Meal Category " + this.mMealCategoryID.ToString(), ex);
+                int failedID = this.mMealCategoryID;
+                if (isNew)
+                    this.mMealCategoryID = -1;
+                throw new Exception("Could not save Meal Category " + failedID.ToString(), ex);
             }
             GarletorCache.MealCategories = GarletorMealCategories.LoadAll();
             return true;
