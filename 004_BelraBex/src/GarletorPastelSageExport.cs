@@ -59,15 +59,15 @@ namespace BelraBex
             string fileyear;
             string filetime;
             string strExportPath = AppDomain.CurrentDomain.BaseDirectory + "\\Accounting\\";
-            // Ensures the stored export path ends in a backslash before the later checks, because
-            // file names are appended to it directly.
-            if (!GarletorCache.ActiveVenue.ExportPath.Trim().EndsWith("\\"))
+            // Ensures a non-empty stored export path ends in a backslash before the later checks,
+            // because file names are appended to it directly.
+            if (GarletorCache.ActiveVenue.ExportPath.Trim() != "" && !GarletorCache.ActiveVenue.ExportPath.Trim().EndsWith("\\"))
             {
                 GarletorCache.ActiveVenue.UpdateExportPath(GarletorCache.ActiveVenue.ExportPath.Trim() + "\\");
             }
             // An empty path or the bare application folder is redirected to an Accounting
             // subfolder of the application folder, and that choice is saved back to the venue.
-            if (GarletorCache.ActiveVenue.ExportPath.Trim() == "" || GarletorCache.ActiveVenue.ExportPath.Trim() == AppDomain.CurrentDomain.BaseDirectory + "\\")
+            if (GarletorCache.ActiveVenue.ExportPath.Trim() == "" || GarletorCache.ActiveVenue.ExportPath.Trim() == AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\') + "\\")
             {
                 GarletorCache.ActiveVenue.UpdateExportPath(strExportPath);
             }
