@@ -470,6 +470,11 @@ namespace BelraBex
                     {
                         // otherwise it is for this year
                         tmp = new DateTime(fromDate.Year, mMonth, 1);
+                        if ((fromDate.Month == mMonth) && (mFixed ? (fromDate.Day > mOffset) : (findDayInMonth(tmp) < fromDate)))
+                        {
+                            // the day has already passed this year
+                            tmp = new DateTime(fromDate.Year + 1, mMonth, 1);
+                        }
                     }
 
                     goto case Enums.RecurrenceType.Monthly;
@@ -585,7 +590,7 @@ namespace BelraBex
                     // none is ticked does it jump mInterval weeks from that week's Sunday.
                     // Example: last is Wed, Mon is ticked, interval 2: the run lands on the Monday
                     // two weeks later.
-                    for (int i = (int)tmp.DayOfWeek; i <= (int)System.DayOfWeek.Saturday; i++)
+                    for (int i = (int)last.DayOfWeek + 1; i <= (int)System.DayOfWeek.Saturday; i++)
                     {
                         if (mDaysOfWeek[i] == true)
                         {
@@ -622,8 +627,9 @@ namespace BelraBex
                     if (mFixed)
                     {
                         // AddMonths clamps to the month's end, so the 31st becomes the 28th or
-                        // 30th. From then on every later run keeps that shorter day.
+                        // 30th. The day is then set back to the fixed day where the month allows.
                         next = last.AddMonths(mInterval);
+                        next = next.AddDays(Math.Min(mOffset, DateTime.DaysInMonth(next.Year, next.Month)) - next.Day);
                         return (next <= mEndDate);
                     }
                     else
