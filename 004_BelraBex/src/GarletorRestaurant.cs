@@ -270,7 +270,7 @@ namespace BelraBex
                             lCuisinesProvided = lCuisinesProvided.Substring(0, lCuisinesProvided.Length - 1);
                         }
                         lUpdSql = lUpdSql + ",CuisinesProvided='" + lCuisinesProvided.Replace("'", "''") + "'";
-                        lUpdSql = lUpdSql + " WHERE Name=" + Utils.SQLString(mName);
+                        lUpdSql = lUpdSql + " WHERE RestaurantID=" + Utils.SQLSetIdParm(mRestaurantID);
                     }
                     lSql = lUpdSql;
 
