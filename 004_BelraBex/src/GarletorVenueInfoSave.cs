@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using SBase;
 using System.Data;
 using System.Data.SqlClient;
@@ -145,7 +146,7 @@ namespace BelraBex {
                 + "," + Utils.SQLSetIdStr(mAccountID)
                 + ",'" + mTimeArrive.Trim() + "'"
                 + ",'" + mTimeDepart.Trim() + "'"
-                + "," + mDepositPercentage
+                + "," + mDepositPercentage.ToString(CultureInfo.InvariantCulture)
                 + "," + mDepositDue
                 + "," + Utils.SQLBoolean(mRoundAccAmnts)
                 + ",'" + mExpiryValue.Trim() + "'"
@@ -158,15 +159,15 @@ namespace BelraBex {
                 + ",'" + mSupportType.Trim() + "'"
                 + ",'" + mVersion.Trim() + "'"
                 + "," + Utils.SQLBoolean(IsRental)
-                + "," + mAmountAcquired
-                + ",'" + mSupportRemarks.Trim() + "'"
+                + "," + mAmountAcquired.ToString(CultureInfo.InvariantCulture)
+                + ",'" + mSupportRemarks.Trim().Replace("'", "''") + "'"
                 + "," + mAllocDays
                 + "," + Utils.SQLBoolean(mForceDeposit)
                 + "," + Utils.SQLBoolean(mForceDepositPayment)
                 + "," + Utils.SQLBoolean(mCommAutomate)
                 + "," + Utils.SQLBoolean(mCommOnInvoice)
                 + "," + Utils.SQLBoolean(mCommOnAccomOnly)
-                + "," + mTomsaPercentage
+                + "," + mTomsaPercentage.ToString(CultureInfo.InvariantCulture)
                 + "," + Utils.SQLBoolean(mTomsaDisplay)
                 + "," + mYearEnd
                 + "," + mPastelCategory;
@@ -175,11 +176,15 @@ namespace BelraBex {
                 {
                     sSql += ",1";
                 }
+                else
+                {
+                    sSql += ",0";
+                }
 
-                sSql += ",'" + mExportPath.Trim() + "'"
-                + ",'" + mChild1Text.Trim() + "'"
-                + ",'" + mChild2Text.Trim() + "'"
-                + ",'" + mChild3Text.Trim() + "'"
+                sSql += ",'" + mExportPath.Trim().Replace("'", "''") + "'"
+                + ",'" + mChild1Text.Trim().Replace("'", "''") + "'"
+                + ",'" + mChild2Text.Trim().Replace("'", "''") + "'"
+                + ",'" + mChild3Text.Trim().Replace("'", "''") + "'"
 
                 + "," + Utils.SQLString(mReservationText1, false)
                 + "," + Utils.SQLString(mReservationText2, false)
@@ -225,13 +230,13 @@ namespace BelraBex {
                 + "," + Utils.SQLBoolean(mBOSinRES)
                 + "," + Utils.SQLBoolean(mResetReserColor)
 
-                + "," + mConfDepositPercentage
+                + "," + mConfDepositPercentage.ToString(CultureInfo.InvariantCulture)
                 + "," + mConfDepositDue
-                + "," + mConfPaymentPercentage
+                + "," + mConfPaymentPercentage.ToString(CultureInfo.InvariantCulture)
                 + "," + mConfPaymentDue
                 + "," + mSrvPortNo
-                + "," + mLatitude
-                + "," + mLongitude
+                + "," + mLatitude.ToString(CultureInfo.InvariantCulture)
+                + "," + mLongitude.ToString(CultureInfo.InvariantCulture)
 
                 + "," + Utils.SQLBoolean(mInvoiceShowRateNameNonAcc)
                 + "," + Utils.SQLBoolean(mIsTrail)
@@ -325,9 +330,9 @@ namespace BelraBex {
 
                 sSql += ",'" + tmpStr + "'"
                 + "," + Tables.SQLString("SdVenues", "VenueType", mVenueType, true)
-                + "," + mSinglesFrom
-                + "," + mDormsFrom
-                + "," + mSharingFrom
+                + "," + mSinglesFrom.ToString(CultureInfo.InvariantCulture)
+                + "," + mDormsFrom.ToString(CultureInfo.InvariantCulture)
+                + "," + mSharingFrom.ToString(CultureInfo.InvariantCulture)
                 + "," + Tables.SQLString("SdVenues", "ChildPolicy", mChildPolicy, true)
                 + "," + Utils.SQLSetIdStr(mStarGrading)
                 + "," + Tables.SQLString("SdVenues", "WebDescriptionShort", WebDescriptionShort, true)
@@ -525,9 +530,9 @@ namespace BelraBex {
                 + "," + Utils.SQLBoolean(mRenovation)
                 + "," + Utils.SQLBoolean(mPayBeforeStay)
                 + "," + Utils.SQLBoolean(mSecurityDeposit)
-                + "," + mSecurityDepositAmount
+                + "," + mSecurityDepositAmount.ToString(CultureInfo.InvariantCulture)
                 + "," + Tables.SQLString("SdVenues", "AirportCode", mAirportCode, true)
-                + "," + mTransportPrice
+                + "," + mTransportPrice.ToString(CultureInfo.InvariantCulture)
                 + "," + Tables.SQLString("SdVenues", "JourneyTime", mJourneyTime, true)
                 + "," + Utils.SQLBoolean(mTransportArranged)
                 + "," + Tables.SQLString("SdVenues", "TransportType", mTransportType, true)
@@ -535,7 +540,7 @@ namespace BelraBex {
                 + ",@RenovationFrom"
                 + ",@RenovationTo"
                 + "," + Utils.SQLBoolean(mHasRestaurant)
-                + "," + mBreakfastPrice
+                + "," + mBreakfastPrice.ToString(CultureInfo.InvariantCulture)
                 + "," + Tables.SQLString("SdVenues", "ReportServers", mReportServers, true)
                 + "," + Utils.SQLSetIdStr(mDefaultConferenceRateNameID)
                 + "," + Utils.SQLSetIdStr(mDefaultCMSCalenderView)
@@ -640,7 +645,7 @@ namespace BelraBex {
                 "UPDATE SdVenues SET AccountID=" + Utils.SQLSetIdStr(mAccountID) +
                 ",TimeArrive='" + mTimeArrive.Trim() + "'" +
                 ",TimeDepart='" + mTimeDepart.Trim() + "'" +
-                ",DepositPercentage=" + mDepositPercentage +
+                ",DepositPercentage=" + mDepositPercentage.ToString(CultureInfo.InvariantCulture) +
                 ",DepositDays=" + mDepositDue +
                 ",RoundAccAmnts=" + Utils.SQLBoolean(mRoundAccAmnts) +
                 ",MayRun=" + (int)mVenueApps +
@@ -651,15 +656,15 @@ namespace BelraBex {
                 ",SupportType = '" + mSupportType.Trim() + "'" +
                 ",Version = '" + mVersion.Trim() + "'" +
                 ",IsRental = " + Utils.SQLBoolean(mIsRental) +
-                ",AmountAcquired = " + mAmountAcquired +
-                ",SupportRemarks = '" + mSupportRemarks.Trim() + "'" +
+                ",AmountAcquired = " + mAmountAcquired.ToString(CultureInfo.InvariantCulture) +
+                ",SupportRemarks = '" + mSupportRemarks.Trim().Replace("'", "''") + "'" +
                 ",AllocationDays = " + mAllocDays +
                 ",ForceDeposit = " + Utils.SQLBoolean(mForceDeposit) +
                 ",ForceDepositPayment=" + Utils.SQLBoolean(mForceDepositPayment) +
                 ",CommAutomate=" + Utils.SQLBoolean(mCommAutomate) +
                 ",CommOnInvoice=" + Utils.SQLBoolean(mCommOnInvoice) +
                 ",CommOnAccomOnly=" + Utils.SQLBoolean(mCommOnAccomOnly) +
-                ",TomsaPercentage = " + mTomsaPercentage +
+                ",TomsaPercentage = " + mTomsaPercentage.ToString(CultureInfo.InvariantCulture) +
                 ",TomsaDisplay = " + Utils.SQLBoolean(mTomsaDisplay) +
                 ",YearEnd = " + mYearEnd +
                 ",PastelCatagory = " + mPastelCategory;
@@ -668,10 +673,10 @@ namespace BelraBex {
                     sSql += ",ReserSkin = " + 1;
                 }
 
-                sSql += ",ExportPath = '" + mExportPath.Trim() + "'" +
-                ",Child1Text = '" + mChild1Text.Trim() + "'" +
-                ",Child2Text = '" + mChild2Text.Trim() + "'" +
-                ",Child3Text = '" + mChild3Text.Trim() + "'" +
+                sSql += ",ExportPath = '" + mExportPath.Trim().Replace("'", "''") + "'" +
+                ",Child1Text = '" + mChild1Text.Trim().Replace("'", "''") + "'" +
+                ",Child2Text = '" + mChild2Text.Trim().Replace("'", "''") + "'" +
+                ",Child3Text = '" + mChild3Text.Trim().Replace("'", "''") + "'" +
                 ",UserLabel = " + Utils.SQLString(mReservationText1, false) +
                 ",UserField1Label = " + Utils.SQLString(mReservationText2, false) +
                 ",UserField2Label = " + Utils.SQLString(mReservationText3, false) +
@@ -713,13 +718,13 @@ namespace BelraBex {
                 ",IsLite=" + Utils.SQLBoolean(mIsLite) +
                 ",BOSinRES=" + Utils.SQLBoolean(mBOSinRES) +
                 ",ResetReserColor=" + Utils.SQLBoolean(mResetReserColor) +
-                ",ConfDepositPercentage=" + mConfDepositPercentage +
+                ",ConfDepositPercentage=" + mConfDepositPercentage.ToString(CultureInfo.InvariantCulture) +
                 ",ConfDepositDays=" + mConfDepositDue +
-                ",ConfPaymentPercentage=" + mConfPaymentPercentage +
+                ",ConfPaymentPercentage=" + mConfPaymentPercentage.ToString(CultureInfo.InvariantCulture) +
                 ",ConfPaymentDays=" + mConfPaymentDue +
                 ",SrvPortNo=" + mSrvPortNo +
-                ",Latitude=" + mLatitude +
-                ",Longitude=" + mLongitude +
+                ",Latitude=" + mLatitude.ToString(CultureInfo.InvariantCulture) +
+                ",Longitude=" + mLongitude.ToString(CultureInfo.InvariantCulture) +
                 ",InvoiceShowRateNameNonAcc=" + Utils.SQLBoolean(mInvoiceShowRateNameNonAcc) +
                 ",IsTrail=" + Utils.SQLBoolean(mIsTrail) +
                 ",BOSinCMS=" + Utils.SQLBoolean(mBOSinCMS) +
@@ -813,9 +818,9 @@ namespace BelraBex {
                 }
                 sSql += ",Location='" + tmpStr + "'" +
                 ",VenueType=" + Tables.SQLString("SdVenues", "VenueType", mVenueType, true) +
-                ",SinglesFrom=" + mSinglesFrom +
-                ",DormsFrom=" + mDormsFrom +
-                ",SharingFrom=" + mSharingFrom +
+                ",SinglesFrom=" + mSinglesFrom.ToString(CultureInfo.InvariantCulture) +
+                ",DormsFrom=" + mDormsFrom.ToString(CultureInfo.InvariantCulture) +
+                ",SharingFrom=" + mSharingFrom.ToString(CultureInfo.InvariantCulture) +
                 ",ChildPolicy=" + Tables.SQLString("SdVenues", "ChildPolicy", mChildPolicy, true) +
                 ",StarGrading=" + Utils.SQLSetIdStr(mStarGrading) +
                 ",WebDescriptionShort=" + Tables.SQLString("SdVenues", "WebDescriptionShort", mWebDescriptionShort, true) +
@@ -998,16 +1003,16 @@ namespace BelraBex {
                 ",Renovation=" + Utils.SQLBoolean(mRenovation) +
                 ",PayBeforeStay=" + Utils.SQLBoolean(mPayBeforeStay) +
                 ",SecurityDeposit=" + Utils.SQLBoolean(mSecurityDeposit) +
-                ",SecurityDepositAmount=" + mSecurityDepositAmount +
+                ",SecurityDepositAmount=" + mSecurityDepositAmount.ToString(CultureInfo.InvariantCulture) +
                 ",AirportCode=" + Tables.SQLString("SdVenues", "AirportCode", mAirportCode, true) +
-                ",TransportPrice=" + mTransportPrice +
+                ",TransportPrice=" + mTransportPrice.ToString(CultureInfo.InvariantCulture) +
                 ",JourneyTime=" + Tables.SQLString("SdVenues", "JourneyTime", mJourneyTime, true) +
                 ",TransportArranged=" + Utils.SQLBoolean(mTransportArranged) +
                 ",TransportType=" + Tables.SQLString("SdVenues", "TransportType", mTransportType, true) +
                 ",TattooRestriction=" + Utils.SQLBoolean(mTattooRestriction) +
                 ",RenovationFrom=@RenovationFrom,RenovationTo=@RenovationTo" +
                 ",HasRestaurant=" + Utils.SQLBoolean(mHasRestaurant) +
-                ",BreakfastPrice=" + mBreakfastPrice +
+                ",BreakfastPrice=" + mBreakfastPrice.ToString(CultureInfo.InvariantCulture) +
                 ",ReportServers=" + Utils.SQLString(mReportServers, true) +
                 ",Conference_RateNameID=" + Utils.SQLSetIdStr(mDefaultConferenceRateNameID) +
                 ",DefaultCMSCalenderView=" + Utils.SQLSetIdStr(mDefaultCMSCalenderView) +
