@@ -115,7 +115,7 @@ namespace BelraBex
             //check if it is a number that the search key represents
             if (isNumberSearckKey(pKey))
             {
-                int lKeyInteger = 0;
+                decimal lKeyInteger = 0;
                 decimal lDecimal;
                 if (Decimal.TryParse(pKey
                    , out lDecimal))
@@ -123,7 +123,7 @@ namespace BelraBex
                     // Truncates toward negative infinity, so "12.7" becomes 12 and "-3.2" becomes
                     // -4. The key is rewritten as a plain integer because Invoice and Reservation
                     // append it straight into their SQL.
-                    lKeyInteger = (int)Math.Floor(lDecimal);
+                    lKeyInteger = Math.Floor(lDecimal);
 
                 }
                 mSearchKey = lKeyInteger.ToString();
