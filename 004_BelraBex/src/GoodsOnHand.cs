@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 
 namespace BelraBex
@@ -118,9 +119,9 @@ namespace BelraBex
                 using (var lCon = SBase.Utils.newConnection())
                 {
                     lCon.Open();
-                    // The number columns are written into the SQL text with the current culture's
+                    // The number columns are written into the SQL text with the invariant culture's
                     // ToString. Only the receive time is passed as a parameter.
-                    using (var lCom = new System.Data.SqlClient.SqlCommand("INSERT INTO SdlGoodsOnHand (GoodsID,OrderNumber,ProductID,StorageAreaID,NumUnitsReceived,UnitPrice,TaxPerc,DateTimeReceived,ReceivingUserID,BalanceAvail) VALUES (" + SBase.Utils.SQLSetIdStr(lGoodsOnHandID) + "," + SBase.Utils.SQLString(mOrderNumber, false) + "," + SBase.Utils.SQLSetIdStr(mProductID) + "," + SBase.Utils.SQLSetIdStr(mStorageAreaID) + "," + mUnitsReceived.ToString("g") + "," + mUnitPrice.ToString() + "," + mTaxPercentage.ToString() + ",@Date," + mReceivingUserID.ToString() + "," + lConvertedUnits.ToString("g") + ")", lCon))
+                    using (var lCom = new System.Data.SqlClient.SqlCommand("INSERT INTO SdlGoodsOnHand (GoodsID,OrderNumber,ProductID,StorageAreaID,NumUnitsReceived,UnitPrice,TaxPerc,DateTimeReceived,ReceivingUserID,BalanceAvail) VALUES (" + SBase.Utils.SQLSetIdStr(lGoodsOnHandID) + "," + SBase.Utils.SQLString(mOrderNumber, false) + "," + SBase.Utils.SQLSetIdStr(mProductID) + "," + SBase.Utils.SQLSetIdStr(mStorageAreaID) + "," + mUnitsReceived.ToString("g", CultureInfo.InvariantCulture) + "," + mUnitPrice.ToString(CultureInfo.InvariantCulture) + "," + mTaxPercentage.ToString(CultureInfo.InvariantCulture) + ",@Date," + mReceivingUserID.ToString() + "," + lConvertedUnits.ToString("g", CultureInfo.InvariantCulture) + ")", lCon))
                     {
                         lCom.Parameters.Add("@Date", System.Data.SqlDbType.DateTime).Value = DateTime.Now;
                         lCom.ExecuteNonQuery();
@@ -233,11 +234,11 @@ namespace BelraBex
                         // several transfers keeps the running total. StockTransferID and the
                         // transfer user and time reflect only the latest transfer.
                         lSQLCommand = "UPDATE SdlGoodsOnHand SET BalanceAvail=" 
-                                    + lBalanceAvail.ToString("g")
+                                    + lBalanceAvail.ToString("g", CultureInfo.InvariantCulture)
                                     + ",TransferDateTime=@Date,TransferUserID=" 
                                     + SBase.Utils.SQLSetIdStr(pUserID) 
                                     + ",NumUnitsTransferred=(ISNULL(NumUnitsTransferred, 0) + " 
-                                    + lTransferUnits.ToString("g") 
+                                    + lTransferUnits.ToString("g", CultureInfo.InvariantCulture) 
                                     + "),StockTransferID=" 
                                     + SBase.Utils.SQLSetIdStr(pStockTransferID)
                                     + " WHERE GoodsID=" + SBase.Utils.SQLSetIdStr(lGoodsID);
@@ -267,10 +268,10 @@ namespace BelraBex
                             + SBase.Utils.SQLSetIdStr(lNewGoodsID)
                             + "," + SBase.Utils.SQLSetIdStr(pProductID)
                             + "," + SBase.Utils.SQLSetIdStr(pStorageAreaID)
-                            + "," + lTransferUnits.ToString("g") + ",(SELECT UnitPrice FROM SdlGoodsOnHand WHERE GoodsID=" + SBase.Utils.SQLSetIdStr(lGoodsID) + "),"
-                            + SdhTaxes.GetTaxInfo(SdhTaxes.GetDefaultTaxID()).mPercentage.ToString() + ",@Date,"
+                            + "," + lTransferUnits.ToString("g", CultureInfo.InvariantCulture) + ",(SELECT UnitPrice FROM SdlGoodsOnHand WHERE GoodsID=" + SBase.Utils.SQLSetIdStr(lGoodsID) + "),"
+                            + SdhTaxes.GetTaxInfo(SdhTaxes.GetDefaultTaxID()).mPercentage.ToString(CultureInfo.InvariantCulture) + ",@Date,"
                             + SBase.Utils.SQLSetIdStr(pUserID)
-                            + "," + lTransferUnits.ToString("g") 
+                            + "," + lTransferUnits.ToString("g", CultureInfo.InvariantCulture) 
                             + "," + SBase.Utils.SQLSetIdStr(pStockTransferID)
                             +",(SELECT OrderNumber FROM SdlGoodsOnHand WHERE GoodsID=" + SBase.Utils.SQLSetIdStr(lGoodsID) + ")";
                         try
@@ -318,7 +319,7 @@ namespace BelraBex
                                 + pStockTransferInfo.FromStorageAreaID.ToString() + ","
                                 + pStockTransferInfo.ToStorageAreaID.ToString() + ","
                                 + pStockTransferInfo.ProductID.ToString() + ","
-                                + pStockTransferInfo.Units.ToString() + ","
+                                + pStockTransferInfo.Units.ToString(CultureInfo.InvariantCulture) + ","
                                 + pStockTransferInfo.UserID.ToString()  + ")";
             try
             {
@@ -686,9 +687,8 @@ namespace BelraBex
         }
 
         /// <summary>
-        /// Despite the name, the rows are sorted newest first and only the first row is added. The
-        /// result is the net units (received - returned) of the most recent receipt at or before
-        /// pForDate, or 0 when there is none.
+        /// The result is the net units (received - returned) of all receipts at or before
+        /// pForDate, or 0 when there are none.
         /// </summary>
         private static decimal getSumGRVforProduct(int pProductID, int pStorageAreaID, DateTime pForDate)
         {
@@ -726,7 +726,7 @@ namespace BelraBex
                     {
                         if (lReader.HasRows)
                         {
-                            if (lReader.Read())
+                            while (lReader.Read())
                             {
                                 lSumGRV += SBase.Utils.SQLGetDecimal(lReader, 0);
                             }
@@ -1081,7 +1081,7 @@ namespace BelraBex
                                                     decimal lUnitsRecipe = lUnits;
 
                                                     SdhProduct lProductRecipe = SdhProducts.GetProduct(lSelectedProduct.SmallUnitsProductID);
-                                                    if (lProductRecipe != null && lProductRecipe.ProductID > 0)
+                                                    if (lProductRecipe != null && lProductRecipe.ProductID > 0 && lMeasureConversionUnits > 0)
                                                     {
                                                         lUnitsRecipe = ((lProductRecipe.SalesQuantity / lMeasureConversionUnits) * lUnitsRecipe);
                                                     }
