@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using SBase;using System.Data.SqlClient;
 using System.Xml.Serialization;
 
@@ -51,13 +52,13 @@ namespace BelraBex
                         sSQL += "SELECT " + Utils.SQLSetIdStr(nextValue) +
                         "," + Utils.SQLString(detail.OrderNumber, true) +
                         "," + Utils.SQLSetIdStr(detail.ProductID) +
-                        "," + detail.UnitsReceived.ToString() +
-                        "," + detail.UnitPrice.ToString() +
-                        "," + detail.TaxPercentage.ToString() +
-                        "," + detail.TotalUnits.ToString() +
+                        "," + Convert.ToString(detail.UnitsReceived, CultureInfo.InvariantCulture) +
+                        "," + Convert.ToString(detail.UnitPrice, CultureInfo.InvariantCulture) +
+                        "," + Convert.ToString(detail.TaxPercentage, CultureInfo.InvariantCulture) +
+                        "," + Convert.ToString(detail.TotalUnits, CultureInfo.InvariantCulture) +
                         "," + detail.MeasurementID.ToString() +
-                        "," + detail.TotalGoodsOnHand.ToString() +
-                        "," + detail.Discount.ToString() +
+                        "," + Convert.ToString(detail.TotalGoodsOnHand, CultureInfo.InvariantCulture) +
+                        "," + Convert.ToString(detail.Discount, CultureInfo.InvariantCulture) +
                         " UNION ALL ";
                 }
                 // Remove the trailing UNION ALL
@@ -106,13 +107,13 @@ namespace BelraBex
                         Utils.SQLSetIdStr(nextValue) +
                         "," + Utils.SQLString(pDetails[i].OrderNumber, false) +
                         "," + Utils.SQLSetIdStr(pDetails[i].ProductID) +
-                        "," + pDetails[i].UnitsReceived.ToString() +
-                        "," + pDetails[i].UnitPrice.ToString() +
-                        "," + pDetails[i].TaxPercentage.ToString() +
-                        "," + pDetails[i].TotalUnits.ToString() +
+                        "," + Convert.ToString(pDetails[i].UnitsReceived, CultureInfo.InvariantCulture) +
+                        "," + Convert.ToString(pDetails[i].UnitPrice, CultureInfo.InvariantCulture) +
+                        "," + Convert.ToString(pDetails[i].TaxPercentage, CultureInfo.InvariantCulture) +
+                        "," + Convert.ToString(pDetails[i].TotalUnits, CultureInfo.InvariantCulture) +
                         "," + pDetails[i].MeasurementID.ToString() +
-                        "," + pDetails[i].TotalGoodsOnHand.ToString() +
-                        "," + pDetails[i].Discount.ToString() +
+                        "," + Convert.ToString(pDetails[i].TotalGoodsOnHand, CultureInfo.InvariantCulture) +
+                        "," + Convert.ToString(pDetails[i].Discount, CultureInfo.InvariantCulture) +
                         ")";
                     try
                     {
