@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using SBase;
 using System.Data.SqlClient;
 
@@ -144,13 +145,13 @@ namespace BelraBex
                     ",VenueAccountNumber=" + Utils.SQLString(this.mVenueAccountNumber, false) +
                     ",ReceivingUserID=" + Utils.SQLSetIdStr(this.mUserID) +
                     ",StorageAreaID=" + Utils.SQLSetIdStr(this.mStorageAreaID) +
-                    ",InvoiceTaxPerc=" + this.mTaxPercentage.ToString() +
-                    ",DiscountAmount=" + this.mSupplierDiscount.ToString() +
+                    ",InvoiceTaxPerc=" + this.mTaxPercentage.ToString(CultureInfo.InvariantCulture) +
+                    ",DiscountAmount=" + this.mSupplierDiscount.ToString(CultureInfo.InvariantCulture) +
                     ",DiscountIncTax=" + Utils.SQLBoolean(this.mDiscountInclTax) +
-                    ",DeliveryCost=" + this.mDeliveryCost.ToString() +
+                    ",DeliveryCost=" + this.mDeliveryCost.ToString(CultureInfo.InvariantCulture) +
                     ",InvoiceInclTax=" + Utils.SQLBoolean(this.mInvoiceInclTax) +
                     ",DeliveryCostInclTax=" + Utils.SQLBoolean(this.mDeliveryInclTax) +
-                    ",DeliveryCostTaxAmount=" + this.mDeliveryTaxAmount +
+                    ",DeliveryCostTaxAmount=" + this.mDeliveryTaxAmount.ToString(CultureInfo.InvariantCulture) +
                 " WHERE OrderNumber=" + Utils.SQLString(pOldOrderNumber, false);
             }
             else
@@ -168,13 +169,13 @@ namespace BelraBex
                     ",@Date" +
                     "," + Utils.SQLSetIdStr(this.mUserID) +
                     "," + Utils.SQLSetIdStr(this.mStorageAreaID) +
-                    "," + this.mTaxPercentage.ToString() +
-                    "," + this.mSupplierDiscount.ToString() +
+                    "," + this.mTaxPercentage.ToString(CultureInfo.InvariantCulture) +
+                    "," + this.mSupplierDiscount.ToString(CultureInfo.InvariantCulture) +
                     "," + Utils.SQLBoolean(this.mDiscountInclTax) +
-                    "," + this.mDeliveryCost.ToString() +
+                    "," + this.mDeliveryCost.ToString(CultureInfo.InvariantCulture) +
                     "," + Utils.SQLBoolean(this.mInvoiceInclTax) +
                     "," + Utils.SQLBoolean(this.mDeliveryInclTax) +
-                    "," + this.mDeliveryTaxAmount +
+                    "," + this.mDeliveryTaxAmount.ToString(CultureInfo.InvariantCulture) +
                     ")";
                     
             }
@@ -257,8 +258,8 @@ namespace BelraBex
             SqlConnection c = Utils.newConnection();
 
             sSQL = "UPDATE SdlGoodsReceivedHeader SET " +
-                "InvoiceAmount=" + pOrderTotal.ToString() +
-                ",InvTaxTotal=" + pOrderTaxTotal.ToString() +
+                "InvoiceAmount=" + pOrderTotal.ToString(CultureInfo.InvariantCulture) +
+                ",InvTaxTotal=" + pOrderTaxTotal.ToString(CultureInfo.InvariantCulture) +
                 " WHERE OrderNumber=" + Utils.SQLString(pOrderNumber, false);
             try
             {
