@@ -50,7 +50,7 @@ namespace BelraBex
                     int IssueID = SdlSequence.GetNextValue("SdlIssuedStock");
 
                     sql = "INSERT INTO SdlIssuedStock (IssueID,ReceivingUserID,ProductID,Quantity,DateIssued,StorageAreaID,UserIDIssued,CostPrice,ProductName,Measurement,Reason,RecipeID) VALUES ("
-                        + SBase.Utils.SQLSetIdStr(IssueID) + "," + SBase.Utils.SQLSetIdStr(pUserID) + "," + SBase.Utils.SQLSetIdStr(Is.ProductID) + "," + Is.Quantity.ToString()
+                        + SBase.Utils.SQLSetIdStr(IssueID) + "," + SBase.Utils.SQLSetIdStr(pUserID) + "," + SBase.Utils.SQLSetIdStr(Is.ProductID) + "," + Is.Quantity.ToString(System.Globalization.CultureInfo.InvariantCulture)
                         + ",@IssueDate," + SBase.Utils.SQLSetIdStr(Is.StorageAreaID) + "," + SBase.Utils.SQLSetIdStr(pActiveUserID) + ",@CostPrice," + SBase.Utils.SQLString(Prod.Name, false)
                         + "," + SBase.Utils.SQLString(Is.Measurement, false) + "," + SBase.Utils.SQLString(pReason, false) + "," + SBase.Utils.SQLSetIdStr(Is.RecipeID) + ")";
                     try
