@@ -121,7 +121,7 @@ namespace BelraBex{
                                         availQty = 0;
                                         // Non-minibar products skip stock checks, so availQty
                                         // stays 0 and their colours are never set.
-                                        if ((!pProductType.IsMiniBar) || mayShow(P, pCategoryNode.Data.StorageAreaID, out availQty, pStockEnabled)){
+                                        if ((!pProductType.IsMiniBar) || mayShow(P, ((pRoom != null && pRoom.MiniBarCategoryID > 0 && pProductType.ProductTypeID == pRoom.MiniBarCategoryID && pRoom.MiniBarStorageAreaID > 0) ? pRoom.MiniBarStorageAreaID : P.MiniBarStorageAreaID), out availQty, pStockEnabled)){
                                             Node cNode = new Node();
                                             cNode.Label = P.Name + " - " + P.Description;
                                             // Data is not reset with new NodeInfo as in the other
@@ -214,7 +214,7 @@ namespace BelraBex{
                             if (P.SubCategoryID > 0 || P.SubCategoryID2 > 0 || P.SubCategoryID3 > 0 || P.SubCategoryID4 > 0 || P.SubCategoryID5 > 0){
                                 if (P.SubCategoryID == pSubCategoryNode.Data.SubCategoryID || P.SubCategoryID2 == pSubCategoryNode.Data.SubCategoryID || P.SubCategoryID3 == pSubCategoryNode.Data.SubCategoryID || P.SubCategoryID4 == pSubCategoryNode.Data.SubCategoryID || P.SubCategoryID5 == pSubCategoryNode.Data.SubCategoryID){
                                     availQty = 0;
-                                    if ((!pProductType.IsMiniBar) || mayShow(P, pSubCategoryNode.Data.StorageAreaID, out availQty, pStockEnabled)){
+                                    if ((!pProductType.IsMiniBar) || mayShow(P, ((pRoom != null && pRoom.MiniBarCategoryID > 0 && pCategoryNode.Data.ProductTypeID == pRoom.MiniBarCategoryID && pRoom.MiniBarStorageAreaID > 0) ? pRoom.MiniBarStorageAreaID : P.MiniBarStorageAreaID), out availQty, pStockEnabled)){
                                         Node cNode = new Node();
                                         cNode.Label = P.Name + " - " + P.Description;
                                         cNode.Data = new NodeInfo();
