@@ -254,13 +254,13 @@ namespace BelraBex
                                         // For quotes the whole stay range is passed, which lets
                                         // long-stay rules see the full length. Reservations pass
                                         // only the night being charged.
-                                        lTran.Tax1 = SdlCache.CalculateTax(out lIsLongStay, lTran.Amount, lTaxes[i].mTaxID, lTran.ProductID, mQuote.DateArrival, mQuote.DateDeparture, false, lTran.RateNameID);
+                                        lTran.Tax1 = SdlCache.CalculateTax(out lIsLongStay, lTran.Amount, lTaxes[i].mTaxID, lTran.ProductID, mQuote.DateArrival, mQuote.DateDeparture, false, mRateNameID);
                                     }
                                     else
                                     {
                                         // lTran.RateNameID is still unset at this point; it is
                                         // assigned from mRateNameID only further down.
-                                        lTran.Tax1 = SdlCache.CalculateTax(out lIsLongStay, lTran.Amount, lTaxes[i].mTaxID, lTran.ProductID, lTran.DateEffective, false, lTran.RateNameID);
+                                        lTran.Tax1 = SdlCache.CalculateTax(out lIsLongStay, lTran.Amount, lTaxes[i].mTaxID, lTran.ProductID, lTran.DateEffective, false, mRateNameID);
                                     }
                                     lTran.Tax1Perc = lTaxes[i].mPercentage;
                                     lTran.IsLongStay = lIsLongStay;
