@@ -105,9 +105,8 @@ namespace BelraBex {
 
             EatWhiteSpace();
 
-            // Runs until '>', so input that ends before the tag closes does not stop here by
-            // reaching the end.
-            while (GetCurrentChar() != '>') {
+            // Runs until '>' or the end of the input.
+            while (Eof() == false && GetCurrentChar() != '>') {
                 ParseName = "";
                 ParseValue = "";
                 ParseDelim = '\0';
@@ -142,7 +141,7 @@ namespace BelraBex {
                     return '\0';
                 }
                 else {
-                    return AdvanceCurrentChar();
+                    return '<';
                 }
             }
             else {
