@@ -134,7 +134,7 @@ namespace BelraBex
                 foreach (SdhTransaction lItem in lList)
                 {
                     lComments = "Contact changed from " + SdlContact.GetNameSurname(lItem.ContactID) + " to " + SdlContact.GetNameSurname(pNewContactID);
-                    lItem.ContactID = -1;
+                    lItem.ContactID = pNewContactID;
                     lItem.EditTransaction(lComments, pActiveUserID, false, false);
                 }
             }
