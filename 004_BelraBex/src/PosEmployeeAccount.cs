@@ -188,7 +188,7 @@ namespace BelraBex
                     if(objProduct == null || objProduct.ProductID <= 0)
                         continue;
 
-                    decimal newAmount = PosEmployeeAccount.GetStaffAmount(objProduct, tran.UnitPrice, tran.Quantity, pPosTab.PosTabID, tran.StorageAreaID, pPosTab.AccountID);
+                    decimal newAmount = PosEmployeeAccount.GetStaffAmount(objProduct, tran.UnitPrice * ((tran.Quantity <= 0) ? 1 : tran.Quantity), tran.Quantity, pPosTab.PosTabID, tran.StorageAreaID, pPosTab.AccountID);
                     // This is the same object as tran, so the loaded transaction itself is changed
                     // before saving.
                     SdhTransaction newTran = tran;
