@@ -287,8 +287,8 @@ namespace BelraBex
             {
                 PosDelivery delInfo = PosDelivery.Load(tab.PosTabID, tab.ContactID);
                 SdlContact contact = SdlContact.getContact(delInfo.ContactID);
-                // The title lookup requires a matching active title for the contact.
-                lText = SdlCache.LuLookupTitlesActive.list.FirstOrDefault(T => T.ID == contact.TitleID).name + " "
+                // A contact with no matching active title prints without one.
+                lText = SdlCache.LuLookupTitlesActive.list.Where(T => T.ID == contact.TitleID).Select(T => T.name).FirstOrDefault() + " "
                         + (string.IsNullOrEmpty(contact.Firstname) ? "" : contact.Firstname + ", ")
                         + contact.Lastname;
                 printLine(lText, this.mFormatCenter, g, ref y, 1);
@@ -482,7 +482,8 @@ namespace BelraBex
                                 if ((tt.ProductID > 0 && t.ProductID == tt.ProductID && t.UnitPrice == tt.UnitPrice)
                                     || (tt.ExpenseTypeID > 0 && t.ExpenseTypeID == tt.ExpenseTypeID && t.UnitPrice == tt.UnitPrice)
                                     || (tt.PaymentTypeID > 0 && t.PaymentTypeID == tt.PaymentTypeID && t.UnitPrice == tt.UnitPrice)
-                                    || (tt.LevyID > 0 && t.LevyID == tt.LevyID && t.UnitPrice == tt.UnitPrice))
+                                    || (tt.LevyID > 0 && t.LevyID == tt.LevyID && t.UnitPrice == tt.UnitPrice)
+                                    || (tt.PackageID > 0 && t.PackageID == tt.PackageID && t.ProductID == tt.ProductID && t.UnitPrice == tt.UnitPrice))
                                 {
                                     qty += tt.Quantity;
                                     total += tt.Amount;
@@ -521,10 +522,10 @@ namespace BelraBex
                             });
                         }
 
-                        // InvChg counts products, levies, packages and rows with no type ID.
+                        // InvChg counts products other than 2, levies, packages and rows with no type ID.
                         // Expenses and payments are left out, so Total Charges excludes discounts,
                         // gratuity expenses and payments.
-                        if (t.ProductID > 0 || t.LevyID > 0 || t.PackageID > 0)
+                        if ((t.ProductID > 0 && t.ProductID != 2) || t.LevyID > 0 || t.PackageID > 0)
                             invChg += total;
                         else if (t.ProductID <= 0 && t.LevyID <= 0 && t.ExpenseTypeID <= 0 && t.PaymentTypeID <= 0)
                         {
@@ -736,9 +737,9 @@ namespace BelraBex
                         for (int j = 0; j < posTrans.Count; j++)
                         {
                             PosTrans posRow = posTrans[j];
-                            // Printed rows are found by value comparison of the struct, which lets
-                            // the loop skip rows already drawn on an earlier page.
-                            if (!printedTrans.Contains(posRow))
+                            // Rows are drawn in order, so the count of printed rows lets the loop
+                            // skip rows already drawn on an earlier page.
+                            if (j >= printedTrans.Count)
                             {
                                 columnRectDraw = columnRect;
 
@@ -787,7 +788,7 @@ namespace BelraBex
                         // Payments are expected to be negative amounts, and change is taken off
                         // them. For example, -100.00 paid with 5.00 change gives -95.00. Only a
                         // negative sum prints the payment breakdown.
-                        decimal sumOfPayments = outTranTotals.InvPay - outTranTotals.InvChange;
+                        decimal sumOfPayments = outTranTotals.InvPay + outTranTotals.InvChange;
 
                         if (!printedLines.TotalSection.TotCharges)
                         {
