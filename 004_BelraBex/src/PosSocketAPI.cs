@@ -8,6 +8,7 @@ using System.Reflection;
 using BelraBex;
 using System.Windows.Forms;
 using System.Text.RegularExpressions;
+using System.Globalization;
 
 namespace BelraBex
 {
@@ -169,7 +170,8 @@ namespace BelraBex
             }
             catch (Exception ex)
             {
-                mSocketClient.WriteLog("Send Request Error.", ex);
+                if (mSocketClient != null)
+                    mSocketClient.WriteLog("Send Request Error.", ex);
             }
             return (T)Convert.ChangeType(null, typeof(T));
         }
@@ -230,12 +232,14 @@ namespace BelraBex
                 List<Structs.ReservationProductDetails> retVal = new List<Structs.ReservationProductDetails>();
 
                 // Greedy, so with several product blocks in one record the match runs from the
-                // first "<GSTP>" to the last "<GSTPEOF>". With no match, the whole input string is
-                // parsed as product data.
+                // first "<GSTP>" to the last "<GSTPEOF>". With no match, the record has no
+                // products and an empty list is returned.
                 Regex rx = new Regex(@"<GSTP>(.*)<GSTPEOF>");
                 Match productsMatch = rx.Match(pString);
                 if (productsMatch.Success)
                     pString = productsMatch.Groups[1].Value;
+                else
+                    return retVal;
                 if (string.IsNullOrEmpty(pString))
                     return retVal;
 
@@ -368,8 +372,8 @@ namespace BelraBex
                     retVal += T.Date + ",";
                     retVal += T.Time + ",";
                     retVal += T.Receipt + ",";
-                    retVal += T.ExclAmt.ToString() + ",";
-                    retVal += T.VATAmt.ToString() + ",";
+                    retVal += T.ExclAmt.ToString(CultureInfo.InvariantCulture) + ",";
+                    retVal += T.VATAmt.ToString(CultureInfo.InvariantCulture) + ",";
                     retVal += T.TermNo + ",";
                     retVal += T.Split.ToString() + ",";
                     retVal += T.WaiterName + ",";
@@ -404,7 +408,7 @@ namespace BelraBex
                     retVal += T.Time + ",";
                     retVal += T.Receipt + ",";
                     retVal += T.TermNo + ",";
-                    retVal += T.Ammount.ToString() + ",";
+                    retVal += T.Ammount.ToString(CultureInfo.InvariantCulture) + ",";
                     retVal += T.WaiterName;
                     
                     // Reference goes last and only for guest or account payments. The server must
