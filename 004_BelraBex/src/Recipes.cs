@@ -628,9 +628,9 @@ namespace BelraBex
                         {
                             if (read.Read())
                             {
-                                // A rate type is looked up only when RateNameID is zero or less.
+                                // A rate type is looked up only when RateNameID is positive.
                                 // Otherwise the perUnit default stays in place.
-                                if (Utils.SQLGetId(read, 0) <= 0)
+                                if (Utils.SQLGetId(read, 0) > 0)
                                 {
                                     vRateType = SdhMonthRates.GetRateType(pProductID, Utils.SQLGetId(read, 0), Utils.SQLGetDateTime(read, 1));
                                 }
