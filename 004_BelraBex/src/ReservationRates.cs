@@ -257,11 +257,12 @@ namespace BelraBex
         }
 
         /// <summary>
-        /// Deletes only this single night by its LinkID. A LinkID of -1 does not pass the pLinkID
-        /// &gt; -1 test, so the delete falls back to ReservationID = -1.
+        /// Deletes only this single night by its LinkID. A LinkID of -1 means the line was never
+        /// saved, so nothing is deleted and false is returned.
         /// </summary>
         public bool Delete()
         {
+            if (LinkID <= -1) return false;
             return Delete(-1,false,LinkID);
         }
 
