@@ -278,9 +278,9 @@ namespace BelraBex
                     addParameter(pParameters, "@ReservationTextTrim", SqlDbType.NVarChar, pSearchFields.ReservationText.Trim());
 
                     // Each word searched for becomes its own @PersonN pair. Straight apostrophes
-                    // are changed to ’ before matching. Double spaces give empty words, and "x%"
-                    // with an empty word matches every name.
-                    string[] v_Persons = pSearchFields.PersonText.Replace("'", "’").Trim().Split(' ');
+                    // are changed to ’ before matching. Repeated spaces give no empty words.
+                    string[] v_Persons = pSearchFields.PersonText.Replace("'", "’").Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                    if (v_Persons.Length == 0) v_Persons = new string[] { "" };
                     // Phone numbers are compared with all spaces removed on both sides, so "082
                     // 555" matches "082555...".
                     addParameter(pParameters, "@PersonPhone", SqlDbType.NVarChar, pSearchFields.PersonText.Replace(" ", "").Trim());
@@ -328,7 +328,8 @@ namespace BelraBex
                 }
                 else if (pSearchFields.PersonText != "" || pSearchFields.PersonText.Length > 0)
                 {
-                    string[] v_Persons = pSearchFields.PersonText.Replace("'", "’").Trim().Split(' ');
+                    string[] v_Persons = pSearchFields.PersonText.Replace("'", "’").Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                    if (v_Persons.Length == 0) v_Persons = new string[] { "" };
                     addParameter(pParameters, "@PersonPhone", SqlDbType.NVarChar, pSearchFields.PersonText.Replace(" ", "").Trim());
                     v_Reservations += " AND (";
 
