@@ -195,9 +195,9 @@ namespace BelraBex
             RateInfo r;
 
             // Whole nights between the two calendar dates, ignoring times of day; arrival 10 Mar
-            // 14:00 and departure 13 Mar 10:00 give 3. If both fall on one date this is 0, and the
-            // per-night divisions further down then divide by zero.
-            decimal totalNights = mDateDeparture.Date.Subtract(mDateArrival.Date).Days;
+            // 14:00 and departure 13 Mar 10:00 give 3. If both fall on one date this counts as 1,
+            // so a same-day stay is priced as a single night.
+            decimal totalNights = Math.Max(1, mDateDeparture.Date.Subtract(mDateArrival.Date).Days);
             List<RateInfo> productResRates = new List<RateInfo>();
 
             List<SdhTransaction> resResTrans = null;
