@@ -300,14 +300,13 @@ namespace BelraBex
                         }
 
                         break;
-                    // Covers issue dates in (now - 120, now - 90], a 30-day window like the
-                    // others.
+                    // Covers issue dates on or before now - 90, with no lower bound.
                     case Enums.AgeingDays.days90plus:
                         {
                             Date = DateTime.Now.AddDays(-90);
                             Date30 = Date.AddDays(-30);
                             SQL = "SELECT SUM(SxInvoiceTransaction.Amount) FROM SxInvoiceTransaction INNER JOIN SdInvoices ON SxInvoiceTransaction.InvoiceID=SdInvoices.InvoiceID INNER JOIN SdTransactions ON SxInvoiceTransaction.TransactionID=SdTransactions.TransactionID";
-                            SQL = SQL + " WHERE SdInvoices.IssueDate<=@StartDate AND SdInvoices.IssueDate>@EndDate AND SdInvoices.IsCancelled=" + SBase.Utils.SQLBoolean(false) + " AND SdTransactions.Cancel_TransactionID IS NULL";
+                            SQL = SQL + " WHERE SdInvoices.IssueDate<=@StartDate AND SdInvoices.IsCancelled=" + SBase.Utils.SQLBoolean(false) + " AND SdTransactions.Cancel_TransactionID IS NULL";
                             if (accountID > 0)
                             {
                                 SQL = SQL + " AND SdInvoices.AccountID=" + accountID;
@@ -816,8 +815,8 @@ namespace BelraBex
             {
                 // AND binds tighter than OR, so a link counts when its transaction has a payment
                 // type, or has an expense type that is not commission. Cancelled transactions are
-                // not filtered out here.
-                SqlCommand Command = new SqlCommand("SELECT SUM(SxInvoiceTransaction.Amount) FROM SxInvoiceTransaction INNER JOIN SdTransactions ON SxInvoiceTransaction.TransactionID=SdTransactions.TransactionID WHERE SxInvoiceTransaction.IsPayment=" + SBase.Utils.SQLBoolean(true) + " AND (SdTransactions.PaymentTypeID IS NOT NULL OR SdTransactions.ExpenseTypeID IS NOT NULL AND SdTransactions.ExpenseTypeID<>" + (int)Enums.ExpenseTypes.Commission + ") AND SxInvoiceTransaction.InvoiceID=" + invoiceID, Connection);
+                // left out.
+                SqlCommand Command = new SqlCommand("SELECT SUM(SxInvoiceTransaction.Amount) FROM SxInvoiceTransaction INNER JOIN SdTransactions ON SxInvoiceTransaction.TransactionID=SdTransactions.TransactionID WHERE SxInvoiceTransaction.IsPayment=" + SBase.Utils.SQLBoolean(true) + " AND (SdTransactions.PaymentTypeID IS NOT NULL OR SdTransactions.ExpenseTypeID IS NOT NULL AND SdTransactions.ExpenseTypeID<>" + (int)Enums.ExpenseTypes.Commission + ") AND SdTransactions.Cancel_TransactionID IS NULL AND SxInvoiceTransaction.InvoiceID=" + invoiceID, Connection);
                 Connection.Open();
                 Reader = Command.ExecuteReader();
                 while (Reader.Read())
@@ -931,7 +930,7 @@ namespace BelraBex
             Connection = SBase.Utils.newConnection();
             try
             {
-                SqlCommand Command = new SqlCommand("SELECT SdTransactions.TransactionID,SdTransactions.DateCreated,SdTransactions.Comments,SUM(DISTINCT SdTransactions.Amount),SUM(SxInvoiceTransaction.Amount) FROM SdTransactions LEFT OUTER JOIN SxInvoiceTransaction ON SdTransactions.TransactionID=SxInvoiceTransaction.TransactionID WHERE SdTransactions.AccountID=" + accountID + " AND SdTransactions.PaymentTypeID IS NOT NULL OR (SdTransactions.ExpenseTypeID IS NOT NULL AND SdTransactions.ExpenseTypeID<>" + 6 + ") AND SdTransactions.ReservationID IS NULL AND SdTransactions.Cancel_TransactionID IS NULL GROUP BY SdTransactions.TransactionID,SdTransactions.DateCreated,SdTransactions.Comments", Connection);
+                SqlCommand Command = new SqlCommand("SELECT SdTransactions.TransactionID,SdTransactions.DateCreated,SdTransactions.Comments,SUM(DISTINCT SdTransactions.Amount),SUM(SxInvoiceTransaction.Amount) FROM SdTransactions LEFT OUTER JOIN SxInvoiceTransaction ON SdTransactions.TransactionID=SxInvoiceTransaction.TransactionID WHERE SdTransactions.AccountID=" + accountID + " AND SdTransactions.PaymentTypeID IS NOT NULL AND SdTransactions.ReservationID IS NULL AND SdTransactions.Cancel_TransactionID IS NULL GROUP BY SdTransactions.TransactionID,SdTransactions.DateCreated,SdTransactions.Comments", Connection);
                 Connection.Open();
                 Reader = Command.ExecuteReader();
                 while (Reader.Read())
@@ -1146,10 +1145,10 @@ namespace BelraBex
             Connection = SBase.Utils.newConnection();
             try
             {
-                string sSQL = "SELECT (SUM(SdTransactions.Amount) - ISNULL(SUM(SxInvoiceTransaction.Amount), 0)) as paym ";
+                string sSQL = "SELECT (SUM(SdTransactions.Amount) - ISNULL(SUM(alloc.Allocated), 0)) as paym ";
                 sSQL += "FROM SdTransactions ";
-                sSQL += "LEFT OUTER JOIN SxInvoiceTransaction ON SdTransactions.TransactionID=SxInvoiceTransaction.TransactionID ";
-                sSQL += "LEFT OUTER JOIN SdInvoices as inv ON SxInvoiceTransaction.InvoiceID=inv.InvoiceID ";
+                sSQL += "LEFT OUTER JOIN (SELECT SxInvoiceTransaction.TransactionID, SUM(SxInvoiceTransaction.Amount) as Allocated FROM SxInvoiceTransaction ";
+                sSQL += "LEFT OUTER JOIN SdInvoices as inv ON SxInvoiceTransaction.InvoiceID=inv.InvoiceID GROUP BY SxInvoiceTransaction.TransactionID) as alloc ON SdTransactions.TransactionID=alloc.TransactionID ";
                 // Only payment-type transactions count here. Expense transactions are not part of
                 // this total.
                 sSQL += "WHERE SdTransactions.PaymentTypeID IS NOT NULL AND SdTransactions.AccountID=" + pAccountID + " ";
