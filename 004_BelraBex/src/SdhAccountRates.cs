@@ -284,8 +284,8 @@ namespace BelraBex
                 return false;
             }
 
-            // With one entry or none, the list is set to null without checking the ID.
-            if (mAccountRates.Count <= 1)
+            // With no entries, or a single entry with this ID, the list is set to null.
+            if (mAccountRates.Count == 0 || (mAccountRates.Count == 1 && mAccountRates[0].mRateNameID == pRateNameID))
             {
                 mAccountRates = null;
                 return true;
