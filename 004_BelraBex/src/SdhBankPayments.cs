@@ -163,7 +163,7 @@ namespace BelraBex
                                                  "@PaymentDate" + "," +
                                                  Utils.SQLSetIdStr(mTransactionID) + "," +
                                                  ((int)Enums.PaymentTypeConsts.VCSPayment).ToString() + "," +
-                                                 mAmount.ToString("0.00") +
+                                                 mAmount.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) +
                                                  ")", loConn);
 
                 // The stored date is today's date at midnight, not PaymentDate, so the time of day
