@@ -233,8 +233,7 @@ namespace BelraBex
 
         /// <summary>
         /// Parses the sign-on reply as "|"-separated fields. Field 1 is the response code, and on
-        /// "00" field 2 is the session ID. Split never returns an empty array, so a reply with no
-        /// "|" throws on retVal[1] instead of reaching "Nothing Returned".
+        /// "00" field 2 is the session ID. A reply with no "|" gives "Nothing Returned".
         /// </summary>
         public Structs.ReturnMessage ConnectResponse()
         {
@@ -246,7 +245,7 @@ namespace BelraBex
             string[] retVal = mResponse.Split('|');
             Structs.ReturnMessage mRetVal = new Structs.ReturnMessage();
 
-            if (retVal.Length != 0)
+            if (retVal.Length > 1)
             {
                 if (retVal[1].ToString() == "00")
                 {
@@ -370,13 +369,18 @@ namespace BelraBex
             messageInitialise();
             string[] retVal = mResponse.Split('|');
 
-            if (retVal[1].ToString() == "00")
+            if (retVal.Length < 2)
+            {
+                mMessage.mSuccessfull = false;
+                mMessage.mMessage = "Nothing Returned\r\n\r\n";
+            }
+            else if (retVal[1].ToString() == "00")
             {
                 mMessage.mSuccessfull = true;
                 mMessage.mMessage = "Transaction accepted... Sending confirmation\r\n\r\n";
                 mAmount = retVal[4].ToString();
             }
-            else if (retVal.Length < 6)
+            else if (retVal.Length < 7)
             {
                 // Each pass overwrites the message, so only the last field survives, before the
                 // error text is appended.
@@ -392,7 +396,7 @@ namespace BelraBex
             else
             {
                 mMessage.mSuccessfull = false;
-                // Replies with 6 or more fields carry extra detail in field 6, which is shown next
+                // Replies with 7 or more fields carry extra detail in field 6, which is shown next
                 // to the code.
                 mMessage.mMessage = "ERROR: " + retVal[6].ToString() + " " + retVal[1].ToString() + "\r\n\r\nPlease contact " + mSupport.mName.ToString() + " on " + mSupport.mTelNumber.ToString() + "\r\n\r\n";
                 mMessage.mMessage += errorCode(retVal[1].ToString());
@@ -449,7 +453,7 @@ namespace BelraBex
 
             string[] retVal = mResponse.Split('|');
 
-            if (retVal.Length != 0)
+            if (retVal.Length > 1)
             {
                 if (retVal[1].ToString() == "00")
                 {
@@ -513,7 +517,7 @@ namespace BelraBex
             messageInitialise();
 
             string[] retVal = mResponse.Split('|');
-            if (retVal.Length != 0)
+            if (retVal.Length > 1)
             {
                 if (retVal[1].ToString() == "00")
                 {
@@ -556,17 +560,15 @@ namespace BelraBex
         }
 
         /// <summary>
-        /// Prepends a 4-byte length header. Each mask keeps the byte in its original position, and
-        /// the byte cast then keeps only the low 8 bits. So bytes 0 to 2 are always 0, and byte 3
-        /// is len mod 256. Example: len 300 gives 00 00 00 2C.
+        /// Prepends a 4-byte big-endian length header. Example: len 300 gives 00 00 01 2C.
         /// </summary>
         private byte[] copyToByteArray(int len, byte[] dtabuff)
         {
             byte[] tmpLen = new byte[len + 4];
-            tmpLen[0] = (byte)(len & 0xff000000);
-            tmpLen[1] = (byte)(len & 0x00ff0000);
-            tmpLen[2] = (byte)(len & 0x0000ff00);
-            tmpLen[3] = (byte)(len & 0x000000ff);
+            tmpLen[0] = (byte)((len >> 24) & 0xff);
+            tmpLen[1] = (byte)((len >> 16) & 0xff);
+            tmpLen[2] = (byte)((len >> 8) & 0xff);
+            tmpLen[3] = (byte)(len & 0xff);
 
             for (int i = 0; i < len; i++)
             {
