@@ -130,6 +130,7 @@ namespace BelraBex
             if (mVenueID <= 0) { return false; }
             if (mContactID <= 0) { return false; }
 
+            int lOriginalID = mBilkerID;
             try
             {
                 SqlConnection OleDbConnection = SBase.Utils.newConnection();
@@ -139,7 +140,7 @@ namespace BelraBex
                 if (mBilkerID < 1)
                 {
                     // The sequence value is taken before the insert, so a failed insert still uses
-                    // up an ID and leaves mBilkerID set to it.
+                    // up an ID; mBilkerID is put back to its previous value on failure.
                     mBilkerID = SdlSequence.GetNextValue("SdBilkers");
                     SQL = "Insert Into SdBilkers" +
                           "(ContactID,VenueID,CaseNumber,Offence,BilkerID)" +
@@ -159,10 +160,9 @@ namespace BelraBex
 
                 cmd.Parameters.Add("@ContactID", System.Data.SqlDbType.Int).Value = mContactID;
                 cmd.Parameters.Add("@VenueID", System.Data.SqlDbType.Int).Value = mVenueID;
-                // A null CaseNumber or Offence leaves the parameter Value null, and ADO.NET then
-                // sends no value for it. Set these to DBNull.Value if NULL must be written.
-                cmd.Parameters.Add("@CaseNumber", System.Data.SqlDbType.VarChar).Value = mCaseNumber;
-                cmd.Parameters.Add("@Offence", System.Data.SqlDbType.VarChar).Value = mOffence;
+                // A null CaseNumber or Offence is sent as DBNull.Value, so NULL is written.
+                cmd.Parameters.Add("@CaseNumber", System.Data.SqlDbType.VarChar).Value = (object)mCaseNumber ?? DBNull.Value;
+                cmd.Parameters.Add("@Offence", System.Data.SqlDbType.VarChar).Value = (object)mOffence ?? DBNull.Value;
                 cmd.Parameters.Add("@BilkerID", System.Data.SqlDbType.Int).Value = mBilkerID;
 
                 cmd.ExecuteNonQuery();
@@ -172,7 +172,9 @@ namespace BelraBex
             }
             catch (System.Exception ex)
             {
-                throw new System.Exception("SdlBilkers : Error in Bilkers table, could not save Bilker  (" + mBilkerID.ToString() + ")'s details...", ex);
+                System.Exception lError = new System.Exception("SdlBilkers : Error in Bilkers table, could not save Bilker  (" + mBilkerID.ToString() + ")'s details...", ex);
+                mBilkerID = lOriginalID;
+                throw lError;
             }
         }
     }
