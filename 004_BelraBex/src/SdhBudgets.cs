@@ -140,9 +140,9 @@ namespace BelraBex
             }
 
             // Refreshes the cache only after a commit or rollback. It runs even on the rollback
-            // path, where the method still returns true.
+            // path, where the method returns false.
             SdlCache.Budgets = LoadAll();
-            return true;
+            return !Fail;
         }
 	}
 }
