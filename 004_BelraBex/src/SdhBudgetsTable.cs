@@ -160,8 +160,8 @@ namespace BelraBex
                 {
                     if (Failed)
                     {
-                        // This rollback path returns true just like a commit, so callers cannot
-                        // tell the two apart by the result.
+                        // This rollback path returns false, so callers can tell it apart from a
+                        // commit by the result.
                         SaveTransaction.Rollback();
                     }
                     else
@@ -183,7 +183,7 @@ namespace BelraBex
             // whatever is actually stored.
             SdlCache.BudgetsTable = LoadAll();
 
-            return true;
+            return !Failed;
         }
     }
 }
