@@ -199,8 +199,8 @@ namespace BelraBex
 
         /// <summary>
         /// Cancels the uninvoiced commission expenses that belong to pReservationID, then reloads
-        /// the list. A list holding just that one commission is set to null instead of being
-        /// cancelled.
+        /// the list. A list holding just that one commission has it cancelled the same way and is
+        /// then set to null.
         /// </summary>
         private static void removeCommIfExist(ref List<SdhTransaction> tranArray, int pReservationID, int pActiveUserID)
         {
@@ -216,6 +216,8 @@ namespace BelraBex
                     if ((tranArray[0].OriginalReservationID > 0 && tranArray[0].OriginalReservationID == pReservationID)
                         || (tranArray[0].OriginalReservationID <= 0 && tranArray[0].ReservationID == pReservationID))
                     {
+                        if (!tranArray[0].IsInvoiced())
+                            tranArray[0].CancelTransaction(Comments, pActiveUserID);
                         tranArray = null;
                     }
                 }
@@ -566,7 +568,7 @@ namespace BelraBex
             }
             else
             {
-                TranArray = SdhTransaction.GetResGroupTrans(Res.GroupReservationFolio, (Res.GroupReservationFolio > 0 ? true : false));
+                TranArray = loadTranArray(Res);
             }
             SetCommissionValues(ref CommTrans, Res, TranArray);
 
