@@ -250,9 +250,9 @@ namespace BelraBex
                 }
                 else
                 {
-                    if (StartTime == "" || StartTime == null)
+                    if (mStartTime == null || mStartTime.Trim() == "")
                         StartTime = SdlCache.ActiveVenue.TimeArrive;
-                    if (EndTime == "" || StartTime == null)
+                    if (mEndTime == null || mEndTime.Trim() == "")
                         EndTime = SdlCache.ActiveVenue.TimeDepart;
                 }
             }
