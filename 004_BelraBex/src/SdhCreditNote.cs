@@ -163,6 +163,7 @@ namespace BelraBex
                 if (pInvoiceID <= 0) return;
 
                 mInvoiceID = pInvoiceID;
+                mComments = pComments;
                 // A non-positive user or venue falls back to the active user or the active venue.
                 // These fallbacks go into the fields used by INSERT only; UPDATE writes the raw
                 // arguments.
@@ -183,6 +184,7 @@ namespace BelraBex
                     //create new Transacrtion Header
                     if (pCreditNoteID > 0)
                     {
+                        mCreditNoteID = pCreditNoteID;
                         ls = "UPDATE SdCreditNotes SET InvoiceID=" + Utils.SQLSetIdStr(pInvoiceID) + "," +
                                                 "DateCreated=@DateCreated," +
                                                 "UserID=" + Utils.SQLSetIdStr(pUserID) + "," +
