@@ -199,14 +199,14 @@ namespace BelraBex
                 sqlQuery = "INSERT INTO SdlCurrencies (CurrencyID,Name,Symbol,ExchangeRate) "
                     + "VALUES (" + Utils.SQLSetIdStr(mCurrencyID) + "," + Tables.SQLString("SdlCurrencies", "Name", mName, false)
                     + "," + Tables.SQLString("SdlCurrencies", "Description", mSymbol, false)
-                    + "," + mExchangeRate.ToString() +" )";
+                    + "," + mExchangeRate.ToString(System.Globalization.CultureInfo.InvariantCulture) +" )";
             }
             else
             {
                 sqlQuery = "UPDATE SdlCurrencies "
                     + "SET Name=" + Utils.SQLString(mName,false)
                     + ",Symbol=" + Utils.SQLString(mSymbol,false)
-                    + ",ExchangeRate=" + mExchangeRate.ToString()
+                    + ",ExchangeRate=" + mExchangeRate.ToString(System.Globalization.CultureInfo.InvariantCulture)
                     + " WHERE CurrencyID=" + Utils.SQLSetIdStr(mCurrencyID);
             }
 
