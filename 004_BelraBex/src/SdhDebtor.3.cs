@@ -76,7 +76,7 @@ namespace BelraBex {
                 else { sql += " AND SdTransactions.AccountID IS NOT NULL"; }
                 sql += " AND SdTransactions.TransactionID IN " +
                     "(SELECT SxInvoiceTransaction.TransactionID FROM SxInvoiceTransaction WHERE SxInvoiceTransaction.IsCancelled=" + Utils.SQLBoolean(false) + " " + (pLastCloseToInclude > 0 ? " AND SxInvoiceTransaction.Pastel_ExportID > 0 AND SxInvoiceTransaction.Pastel_ExportID <= " + pLastCloseToInclude : "") +
-                    " and SxInvoiceTransaction.IsAllocated=" + Utils.SQLBoolean(true) + ")";
+                    " and SxInvoiceTransaction.IsAllocated=" + Utils.SQLBoolean(true) + " and SxInvoiceTransaction.DateCreated<=@Date)";
                 sql += pLastCloseToInclude > 0 ? " AND SdTransactions.Pastel_ExportID > 0 AND SdTransactions.Pastel_ExportID <= " + pLastCloseToInclude : "";
                 // The HAVING clause repeats the remainder expression so that fully allocated
                 // payments are dropped. It must stay in step with the select list above.
