@@ -293,7 +293,7 @@ namespace BelraBex
                 cmd.Parameters.Add("@EndDate", SqlDbType.DateTime).Value = pEndDate.Date;
             }
             else
-            { cmd.Parameters.Add("@EndDate", SqlDbType.DateTime).Value = pStartDate.Date; }
+            { cmd.Parameters.Add("@EndDate", SqlDbType.DateTime).Value = DateTime.Now; }
 
             reader = cmd.ExecuteReader();
             while (reader.Read())
