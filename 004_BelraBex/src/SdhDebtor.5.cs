@@ -639,7 +639,7 @@ namespace BelraBex
             {
                 // The second column is the DateCreated of the transaction whose Comm_TransactionID
                 // points at this row. SQL Server raises an error if more than one such row exists.
-                SqlCommand SQLcmd = new SqlCommand("SELECT SdTransactions.DateEffective,(SELECT DateCreated FROM SdTransactions WHERE Comm_TransactionID=SdTransactions.TransactionID),SdTransactions.Comments,SdTransactions.Amount,SdTransactions.CommissionPaid "
+                SqlCommand SQLcmd = new SqlCommand("SELECT SdTransactions.DateEffective,(SELECT PaidTrans.DateCreated FROM SdTransactions PaidTrans WHERE PaidTrans.Comm_TransactionID=SdTransactions.TransactionID),SdTransactions.Comments,SdTransactions.Amount,SdTransactions.CommissionPaid "
                     + "FROM SdTransactions "
                     + "WHERE SdTransactions.AccountID=" + accountID.ToString() + " "
                     + "AND SdTransactions.ReservationID IS NOT NULL AND SdTransactions.Cancel_TransactionID IS NULL AND SdTransactions.ExpenseTypeID IS NOT NULL AND (SdTransactions.ExpenseTypeID = " + ((int)Enums.ExpenseTypes.Commission).ToString() + " OR SdTransactions.ExpenseTypeID = " + ((int)Enums.ExpenseTypes.Staff).ToString() + " OR (SdTransactions.ExpenseTypeID = " + ((int)Enums.ExpenseTypes.Travel).ToString() + " AND CommissionPaid=" + Utils.SQLBoolean(true) + ")) AND SdTransactions.TransactionID "
@@ -681,7 +681,7 @@ namespace BelraBex
 
             try
             {
-                SqlCommand SQLcmd = new SqlCommand("SELECT SdTransactions.DateEffective,(SELECT DateCreated FROM SdTransactions WHERE Comm_TransactionID=SdTransactions.TransactionID),SdTransactions.Comments,SdTransactions.Amount,SdTransactions.CommissionPaid "
+                SqlCommand SQLcmd = new SqlCommand("SELECT SdTransactions.DateEffective,(SELECT PaidTrans.DateCreated FROM SdTransactions PaidTrans WHERE PaidTrans.Comm_TransactionID=SdTransactions.TransactionID),SdTransactions.Comments,SdTransactions.Amount,SdTransactions.CommissionPaid "
                     + "FROM SdTransactions "
                     + "WHERE SdTransactions.AccountID=" + mAccID.ToString() + " "
                     + "AND SdTransactions.ReservationID=" + mResID.ToString() + " AND SdTransactions.Cancel_TransactionID IS NULL AND SdTransactions.ExpenseTypeID IS NOT NULL AND (SdTransactions.ExpenseTypeID = " + ((int)Enums.ExpenseTypes.Commission).ToString() + " OR SdTransactions.ExpenseTypeID = " + ((int)Enums.ExpenseTypes.Staff).ToString() + " OR (SdTransactions.ExpenseTypeID = " + ((int)Enums.ExpenseTypes.Travel).ToString() + " AND CommissionPaid=" + Utils.SQLBoolean(true) + ")) AND SdTransactions.TransactionID "
