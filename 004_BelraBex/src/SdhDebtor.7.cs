@@ -232,7 +232,7 @@ namespace BelraBex
                         // Parameters are added under the same conditions that emitted their
                         // placeholders above. Keep the two sets of conditions in step, or the
                         // command fails on an undeclared variable.
-                        if (pStartDate.Date != DateTime.MinValue.Date && pEndDate.Date != DateTime.MaxValue.Date)
+                        if (pVerifyZeroValueAccom || (pStartDate.Date != DateTime.MinValue.Date && pEndDate.Date != DateTime.MaxValue.Date))
                             l_Cmd.Parameters.Add("@DateArrival", SqlDbType.DateTime).Value = pStartDate.Date;
                         if (pVerifyZeroValueAccom || (pStartDate.Date != DateTime.MinValue.Date && pEndDate.Date != DateTime.MaxValue.Date))
                             l_Cmd.Parameters.Add("@DateDepart", SqlDbType.DateTime).Value = pEndDate.Date;
@@ -358,7 +358,7 @@ namespace BelraBex
                     {
                         // Parameters must mirror the placeholders emitted above under the same
                         // conditions.
-                        if (pStartDate.Date != DateTime.MinValue.Date && pEndDate.Date != DateTime.MaxValue.Date)
+                        if (pVerifyZeroValueAccom || (pStartDate.Date != DateTime.MinValue.Date && pEndDate.Date != DateTime.MaxValue.Date))
                             l_Cmd.Parameters.Add("@DateArrival", SqlDbType.DateTime).Value = pStartDate.Date;
                         if (pVerifyZeroValueAccom || (pStartDate.Date != DateTime.MinValue.Date && pEndDate.Date != DateTime.MaxValue.Date))
                             l_Cmd.Parameters.Add("@DateDepart", SqlDbType.DateTime).Value = pEndDate.Date;
