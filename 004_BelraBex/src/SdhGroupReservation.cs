@@ -2583,9 +2583,10 @@ namespace BelraBex
             }
             catch (Exception ex)
             {
-                // An exception is logged and the default result, which is true with the source ID,
-                // is returned.
+                // An exception is logged and the result is set to false.
                 SBase.Utils.WriteLog(ex, SBase.Utils.LogType.Production);
+                retVal.Result = false;
+                retVal.MessageText = "Reservation could not be saved !";
             }
 
             return retVal;
