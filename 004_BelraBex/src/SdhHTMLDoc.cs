@@ -488,8 +488,8 @@ namespace BelraBex
                 //Replace the Display bookmark with the correct Quote
                 string gParamQuote = pHTMLDocID.ToString() + "|" + lRes.ReservationID.ToString() + "|" + pQuote.QuoteID.ToString() + "|" + pContactID.ToString() + "|" + pAccountID.ToString() + "|" + pInvoiceID.ToString() + "|" + pHTMLDocType.ToString() + "|" + pInvoiceType.ToString() + "|" + pUseGroupPax.ToString();
                 // This quote link has a different field layout, with the quote ID third. Its
-                // base64 value is not URL-encoded.
-                string gURLQuote = pRequestURL + "/datatables?pData=" + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(gParamQuote)) + "&pVenueID=" + lRes.VenueID.ToString();
+                // base64 value is URL-encoded before it goes in the query string.
+                string gURLQuote = pRequestURL + "/datatables?pData=" + System.Web.HttpUtility.UrlEncode(Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(gParamQuote))) + "&pVenueID=" + lRes.VenueID.ToString();
 
                 HTMLBody = HTMLBody.Replace("[Display]", "<a target='_blank' href='" + gURLQuote + "'>Click here</a>");
 
@@ -629,7 +629,7 @@ namespace BelraBex
                 //Load variables into wordarray
                 if (pHTMLDocType == Enums.HTMLDocType.SelfServiceCheckIn)
                 {
-                    lRes.ContactID = lContact.ContactID;
+                    if (lContact != null) { lRes.ContactID = lContact.ContactID; }
                     lWordArray = lVariableClass.LoadVer6WordVariables(lContact, lAccount, lRes, pInvoiceID, lResArray, lTransArray, pHTMLDocType, "", "", pUseGroupPax);
                     lWordArray = lVariableClass.LoadSelfServiceVariables();
                 }
