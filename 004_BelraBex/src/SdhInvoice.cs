@@ -479,8 +479,8 @@ namespace BelraBex
                     }
                 }
 
-                // Link rows are inserted for every held transaction on updates as well as inserts.
-                if (blnResult)
+                // Link rows are inserted for the held transactions only when the invoice is new.
+                if (blnResult && originalInvoiceID <= 0)
                     // save the related data
                     saveSXTableInfo();
             }
@@ -1128,6 +1128,8 @@ namespace BelraBex
                             {
                                 lInvoice.IssueDate = System.DateTime.Now;
                             }
+                            else
+                                continue;
 
                             string pMessage = "";
                             // save the invoice
@@ -1452,11 +1454,11 @@ namespace BelraBex
                             objCommand.Parameters.Add("@TransactionID", SqlDbType.Int).Value = Tran.TransactionID;
                             objCommand.Parameters.Add("@Amount", SqlDbType.Decimal).Value = Tran.Amount;
 
-                            // IsPayment is set from the first matching rule: products and levies
+                            // IsPayment is set from the first matching rule: products, levies and packages
                             // are charges, payments and expenses are payments, and open balances
                             // are charges. If none matches, no @IsPayment parameter is added, and
                             // SQL Server rejects the command for the missing parameter.
-                            if (Tran.ProductID > 0 || Tran.LevyID > 0)
+                            if (Tran.ProductID > 0 || Tran.LevyID > 0 || Tran.PackageID > 0)
                                 objCommand.Parameters.Add("@IsPayment", SqlDbType.Bit).Value = false;
                             else if (Tran.PaymentTypeID > 0 || Tran.ExpenseTypeID > 0)
                                 objCommand.Parameters.Add("@IsPayment", SqlDbType.Bit).Value = true;
@@ -2739,7 +2741,7 @@ namespace BelraBex
            
             try
             {
-                lQry = "SELECT SdInvoices.IssueDate FROM SdInvoices (NOLOCK) WHERE SdInvoices.Conf_ReservationID=" + pConfResID.ToString() + " OR SdInvoices.ReservationID = " + pReservationID.ToString() + " AND SdInvoices.IsCancelled = " + Utils.SQLBoolean(false);
+                lQry = "SELECT SdInvoices.IssueDate FROM SdInvoices (NOLOCK) WHERE (SdInvoices.Conf_ReservationID=" + pConfResID.ToString() + " OR SdInvoices.ReservationID = " + pReservationID.ToString() + ") AND SdInvoices.IsCancelled = " + Utils.SQLBoolean(false);
 
                 using (SqlConnection conn = Utils.newConnection())
                 {
@@ -2791,7 +2793,7 @@ namespace BelraBex
                 }
                 else if (pIsAccount)
                 {
-                    strSQLs = strSQLs + ",SUM(SxInvoiceTransaction.Amount),(SELECT SUM(Amount) FROM SdTransactions (nolock) WHERE WriteOff_InvoiceID=SdInvoices.InvoiceID AND Cancel_TransactionID IS NULL) FROM SdInvoices (nolock) INNER JOIN SxInvoiceTransaction ON SdInvoices.InvoiceID=SxInvoiceTransaction.InvoiceID WHERE AccountID=" + pID.ToString() + " AND SxInvoiceTransaction.IsAllocated=" + Utils.SQLBoolean(false);
+                    strSQLs = strSQLs + ",SUM(SxInvoiceTransaction.Amount),(SELECT SUM(Amount) FROM SdTransactions (nolock) WHERE WriteOff_InvoiceID=SdInvoices.InvoiceID AND Cancel_TransactionID IS NULL)" + COSSQL + " FROM SdInvoices (nolock) INNER JOIN SxInvoiceTransaction ON SdInvoices.InvoiceID=SxInvoiceTransaction.InvoiceID WHERE AccountID=" + pID.ToString() + " AND SxInvoiceTransaction.IsAllocated=" + Utils.SQLBoolean(false);
                 }
                 else
                 {
@@ -2862,8 +2864,10 @@ namespace BelraBex
                                         }
 
                                         // Details are reloaded for every row. lPayment and lTotal
-                                        // keep the previous row's values when no detail matches
-                                        // this invoice.
+                                        // start at zero for each row, so an invoice with no
+                                        // matching detail shows none.
+                                        lPayment = 0;
+                                        lTotal = 0;
                                         SdhDebtor.LoadInvoiceDetailsForGuestOrAcc((pIsAccount ? -1 : pIsGroup ? lResID : pID), -1, pIsAccount, ref lInvoices, true, false);
 
                                         foreach (Structs.InvoiceDetailsStruct inv in lInvoices)
