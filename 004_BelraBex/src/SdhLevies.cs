@@ -71,13 +71,12 @@ namespace BelraBex
                 pLevyInfo.mVenueID = SdlCache.ActiveVenue.VenueID;
                 pLevyInfo.mIsActive = true;
                 pLevyInfo.mLevyID = SdlSequence.GetNextValue("SdlLevies");
-                // Amount is written with ToString(), so the result depends on the current
-                // culture's decimal separator.
-                insertUpdate = "INSERT INTO SdlLevies (LevyID,VenueID,Name,Description,Amount,AmountType,AccomOnly,IsActive) VALUES (" + Utils.SQLSetIdStr(pLevyInfo.mLevyID) + "," + Utils.SQLSetIdStr(pLevyInfo.mVenueID) + "," + Utils.SQLString(pLevyInfo.mName, false) + "," + Utils.SQLString(pLevyInfo.mDescription, true) + "," + pLevyInfo.mAmount.ToString() + "," + ((int)pLevyInfo.mAmountType).ToString() + "," + Utils.SQLBoolean(pLevyInfo.mAccomOnly) + "," + Utils.SQLBoolean(pLevyInfo.mIsActive) + ")";
+                // Amount is written with the invariant culture, so the decimal separator is always a point.
+                insertUpdate = "INSERT INTO SdlLevies (LevyID,VenueID,Name,Description,Amount,AmountType,AccomOnly,IsActive) VALUES (" + Utils.SQLSetIdStr(pLevyInfo.mLevyID) + "," + Utils.SQLSetIdStr(pLevyInfo.mVenueID) + "," + Utils.SQLString(pLevyInfo.mName, false) + "," + Utils.SQLString(pLevyInfo.mDescription, true) + "," + pLevyInfo.mAmount.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + ((int)pLevyInfo.mAmountType).ToString() + "," + Utils.SQLBoolean(pLevyInfo.mAccomOnly) + "," + Utils.SQLBoolean(pLevyInfo.mIsActive) + ")";
             }
             else
             {
-                insertUpdate = "UPDATE SdlLevies SET  VenueID=" + Utils.SQLSetIdStr(pLevyInfo.mVenueID) + ",Name=" + Utils.SQLString(pLevyInfo.mName, false) + ",Description=" + Utils.SQLString(pLevyInfo.mDescription, true) + ",Amount=" + pLevyInfo.mAmount.ToString() + ",AmountType=" + ((int)pLevyInfo.mAmountType).ToString() + ",AccomOnly=" + Utils.SQLBoolean(pLevyInfo.mAccomOnly) + ",IsActive=" + Utils.SQLBoolean(pLevyInfo.mIsActive) + " WHERE LevyID=" + pLevyInfo.mLevyID.ToString();
+                insertUpdate = "UPDATE SdlLevies SET  VenueID=" + Utils.SQLSetIdStr(pLevyInfo.mVenueID) + ",Name=" + Utils.SQLString(pLevyInfo.mName, false) + ",Description=" + Utils.SQLString(pLevyInfo.mDescription, true) + ",Amount=" + pLevyInfo.mAmount.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",AmountType=" + ((int)pLevyInfo.mAmountType).ToString() + ",AccomOnly=" + Utils.SQLBoolean(pLevyInfo.mAccomOnly) + ",IsActive=" + Utils.SQLBoolean(pLevyInfo.mIsActive) + " WHERE LevyID=" + pLevyInfo.mLevyID.ToString();
             }
 
             try
