@@ -47,13 +47,13 @@ namespace BelraBex
         public bool IsPackage
         {
             // Read from the first entry, not from the private field. False when nothing is loaded.
-            get { return mRateVals != null ? mRateVals[0].mIsPackage : false; }
+            get { return mRateVals != null && mRateVals.Count > 0 ? mRateVals[0].mIsPackage : false; }
         }
         int mRateNameID = -1;
         public int RateNameID
         {
             // Read from the first entry. -1 when nothing is loaded.
-            get { return mRateVals != null ? mRateVals[0].mRateNameID : -1; }
+            get { return mRateVals != null && mRateVals.Count > 0 ? mRateVals[0].mRateNameID : -1; }
         }
         bool mRangeLoaded = false;
 
@@ -281,7 +281,7 @@ namespace BelraBex
                         zRate.mChild2pp = new List<decimal>() { };
                         zRate.mChild3pp = new List<decimal>() { };
 
-                        mRateVals.Add(zRate);
+                        mRateVals[zIndex] = zRate;
                     }
                 }
 
@@ -522,9 +522,8 @@ namespace BelraBex
                 while (reader.Read())
                 {
                     retVal = true;
-                    // The first row read sets the month and year reference that later rows are
-                    // compared against.
-                    if (zMonth == 0 || zYear == 0)
+                    // Each row sets the month and year reference used for its own entry.
+                    if (zMonth != reader.GetByte(4) || zYear != reader.GetInt16(5))
                     {
                         zMonth = reader.GetByte(4);
                         zYear = reader.GetInt16(5);
@@ -1591,14 +1590,14 @@ namespace BelraBex
                     
                     Structs.RateDisplayDetails zValues = new Structs.RateDisplayDetails();
                     zValues.Date = pStartDate.AddDays(i);
-                    if (zRates == null || zRates.mRateVals == null)
+                    if (zRates == null)
                     {
                         zRatesLst.Add(zValues);
                         continue;
                     }
-                    // When the walk crosses into a new month, the rates are reloaded and the index
-                    // restarts at 0, which is day 1.
-                    if(zRates.mRateVals[0].mMonth != pStartDate.AddDays(i).Month || zRates.mRateVals[0].mYear != pStartDate.AddDays(i).Year)
+                    // When nothing is loaded or the walk crosses into a new month, the rates are
+                    // reloaded and the index restarts at 0, which is day 1.
+                    if(zRates.mRateVals == null || zRates.mRateVals[0].mMonth != pStartDate.AddDays(i).Month || zRates.mRateVals[0].mYear != pStartDate.AddDays(i).Year)
                     {
                         if (!zRates.Load(pRateNameID, pStartDate.AddDays(i).Month, pStartDate.AddDays(i).Year))
                         {
