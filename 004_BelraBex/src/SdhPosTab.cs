@@ -1126,11 +1126,10 @@ namespace BelraBex
                     if (posDelivery != null)
                     {
                         GarletorContact contact = GarletorContact.getContact(posDelivery.ContactID);
-                        // The contact's title must be in the active titles list, since its name is
-                        // read directly.
+                        // A title missing from the active titles list is left out of the name.
                         GarletorLookupElement title = GarletorCache.LuLookupTitlesActive.list.FirstOrDefault(T => T.ID == contact.TitleID);
                         strText += "\n";
-                        strText += centerText(title.name + " " + (String.IsNullOrEmpty(contact.Firstname) ? "" : contact.Firstname + " ") + contact.Lastname, true);
+                        strText += centerText((title != null ? title.name + " " : "") + (String.IsNullOrEmpty(contact.Firstname) ? "" : contact.Firstname + " ") + contact.Lastname, true);
                         strText += centerText(contact.TelNumberCell, true);
                         foreach (var address in contact.AddressHomeAddress.Replace("\r\n", "\n").Replace("\r", "\n").Trim().Split('\n'))
                         {
@@ -2101,6 +2100,7 @@ namespace BelraBex
                 if (pTransactions.Select(T => T.CategoryID).Intersect(categories).Any() && !printerList.Contains(printerName))
                 {
                     validTran = false;
+                    printText = string.Empty;
                     printerList.Add(printerName);
                     Structs.PosProcessStruct tmpTran;
                     for (int x = 0; x < pTransactions.Count; x++)
@@ -2196,7 +2196,7 @@ namespace BelraBex
                     {
                         // Matches when the configured name contains the installed name, ignoring
                         // case. The first match wins.
-                        if (printCategory.Printer.ToUpper().Contains(PrinterSettings.InstalledPrinters[i].ToUpper()))
+                        if (printerName.ToUpper().Contains(PrinterSettings.InstalledPrinters[i].ToUpper()))
                         {
                             // The user ID must exist in the user cache, since its FullName is read
                             // directly.
@@ -2996,7 +2996,7 @@ namespace BelraBex
                     if (!pPosPlateDetails.TransToPlate.All(T => T.CategoryID != printCategory.CategoryID) && !printers.Contains(printCategory.Printer))
                     {
                         printers.Add(printCategory.Printer);
-                        foreach (SdhTransaction tran in pPosPlateDetails.TransToPlate.Where(T => T.CategoryID == printCategory.CategoryID))
+                        foreach (SdhTransaction tran in pPosPlateDetails.TransToPlate.Where(T => getCategoriesForPrinter(printCategory.Printer, pPosPlateDetails.PosTerminal.CategoryStoragePrinterList, true).Contains(T.CategoryID)))
                         {
                             // Trims Comments on the caller's transaction objects as well.
                             tran.Comments = tran.Comments.Trim();
@@ -3064,7 +3064,7 @@ namespace BelraBex
                     if (!pPosPlateDetails.TransToPlate.All(T => T.CategoryID != printCategory.CategoryID) && !printers.Contains(printCategory.Printer2))
                     {
                         printers.Add(printCategory.Printer2);
-                        foreach (SdhTransaction tran in pPosPlateDetails.TransToPlate.Where(T => T.CategoryID == printCategory.CategoryID))
+                        foreach (SdhTransaction tran in pPosPlateDetails.TransToPlate.Where(T => getCategoriesForPrinter(printCategory.Printer2, pPosPlateDetails.PosTerminal.CategoryStoragePrinterList, false).Contains(T.CategoryID)))
                         {
                             tran.Comments = tran.Comments.Trim();
 
