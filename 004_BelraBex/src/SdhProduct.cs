@@ -1008,7 +1008,7 @@ namespace BelraBex
             {
                 if (pTransactionID > 0)
                 {
-                    return UpdateRecipeStockOnHand(pStorageAreaID, Convert.ToInt32(Math.Abs(pQuantity)), pProductID, pQuantity > 0 ? true : false, null, pActiveUserID, pTransactionID);
+                    return UpdateRecipeStockOnHand(pStorageAreaID, Convert.ToInt32(Math.Abs(pQuantity)), pProductID, pQuantity < 0 ? true : false, null, pActiveUserID, pTransactionID);
                 }
                 else
                     return 0;     
