@@ -141,12 +141,14 @@ namespace BelraBex
         {
             bool lSuccessful = false;
             string lCommand;
+            bool lInsertPending = false;
             SqlConnection lCon = Utils.newConnection();
             if (this.ProductStatusID == -1)
             {
-                // The ID is set before the insert runs, so if the insert fails the object keeps
-                // the new ID and a later Save becomes an UPDATE.
+                // The ID is set before the insert runs; if the insert fails the ID goes back to -1
+                // so that a later Save inserts again.
                 this.ProductStatusID = GarletorSequence.GetNextValue("GarletorProductStatuses");
+                lInsertPending = true;
                 lCommand = "INSERT INTO GarletorProductStatuses "
                 + " ( ProductStatusID,Code,IsActive,Description,ColForeR,ColForeG,ColForeB,ColBackR,ColBackG,ColBackB,OnCheckIn,OnCheckOut) VALUES ("
                 + Utils.SQLSetIdStr(this.ProductStatusID) + "," + Tables.SQLString("GarletorProducts", "Name", this.Name, false)
@@ -182,6 +184,7 @@ namespace BelraBex
                 // Success means exactly one row was written; the clearing updates below do not
                 // change the result.
                 lSuccessful = new System.Data.SqlClient.SqlCommand(lCommand, lCon).ExecuteNonQuery() == 1;
+                lInsertPending = false;
                 //clear others if necessary
                 if (this.OnCheckIn)
                 {
@@ -205,6 +208,8 @@ namespace BelraBex
                 lCon.Close();
                 // The message names the ID, which for a failed insert is the newly assigned one.
                 Exception exc = new Exception("Could not save Product StatusID=" + this.ProductStatusID.ToString(), ex);
+                if (lInsertPending)
+                    this.ProductStatusID = -1;
                 throw exc;
             }
             return lSuccessful;
