@@ -108,14 +108,14 @@ namespace BelraBex
                     var vProductType = GarletorCache.ProductTypes.FirstOrDefault(a => a.ProductTypeID == Convert.ToInt32(vId));
                     if (vProductType != null && vProductType.IsActive && !vProductType.BlockPOS)
                     {
-                        // This changes the shared cached object itself. Its StorageAreas is
-                        // replaced by the single area for this row, and its Printer by the
-                        // terminal's printer. Other users of the cache will see these values.
-                        vProductType.StorageAreas = new List<int> { Utils.SQLGetId(vReader, 1) };
-                        vProductType.Printer = Utils.SQLGetString(vReader, 2);
-                        // If a category appears on several rows, the same object is added again
-                        // each time, and the last row's storage area and printer win.
-                        vList.Add(vProductType);
+                        // A copy of the cached object is used. Its StorageAreas is the single
+                        // area for this row, and its Printer the terminal's printer.
+                        var vPosProductType = CopyProductType(vProductType);
+                        vPosProductType.StorageAreas = new List<int> { Utils.SQLGetId(vReader, 1) };
+                        vPosProductType.Printer = Utils.SQLGetString(vReader, 2);
+                        // If a category appears on several rows, a copy is added for each row,
+                        // holding that row's storage area and printer.
+                        vList.Add(vPosProductType);
                     }
                 }
 
@@ -129,6 +129,44 @@ namespace BelraBex
                 throw new Exception("Could not load terminal product types", e);
             }
             return vList;
+        }
+
+        /// <summary>
+        /// Copies the fields loaded by LoadAll, except Printer and StorageAreas, which the caller sets.
+        /// </summary>
+        private static SdhProductType CopyProductType(SdhProductType pSource)
+        {
+            SdhProductType vCopy = new SdhProductType();
+            vCopy.ProductTypeID = pSource.ProductTypeID;
+            vCopy.VenueID = pSource.VenueID;
+            vCopy.Is24Hours = pSource.Is24Hours;
+            vCopy.IsActive = pSource.IsActive;
+            vCopy.ProductTypeType = pSource.ProductTypeType;
+            vCopy.Name = pSource.Name;
+            vCopy.Description = pSource.Description;
+            vCopy.ImageIndex = pSource.ImageIndex;
+            vCopy.DateCreated = pSource.DateCreated;
+            vCopy.IsInternetBlocked = pSource.IsInternetBlocked;
+            vCopy.InternetDescription = pSource.InternetDescription;
+            vCopy.BlockPOS = pSource.BlockPOS;
+            vCopy.WebGUID = pSource.WebGUID;
+            vCopy.MaxPax = pSource.MaxPax;
+            vCopy.Grading = pSource.Grading;
+            vCopy.eResRoomCode = pSource.eResRoomCode;
+            vCopy.In1RoomCode = pSource.In1RoomCode;
+            vCopy.UseCustomReport = pSource.UseCustomReport;
+            vCopy.CustomReportPath = pSource.CustomReportPath;
+            vCopy.Image1ID = pSource.Image1ID;
+            vCopy.Image2ID = pSource.Image2ID;
+            vCopy.Image3ID = pSource.Image3ID;
+            vCopy.Image4ID = pSource.Image4ID;
+            vCopy.VideoLink = pSource.VideoLink;
+            vCopy.AlwaysVisible = pSource.AlwaysVisible;
+            vCopy.DisplayDateTime = pSource.DisplayDateTime;
+            vCopy.SalesDepartments = pSource.SalesDepartments;
+            vCopy.IsMiniBar = pSource.IsMiniBar;
+            vCopy.PlateControl = pSource.PlateControl;
+            return vCopy;
         }
 
         /// <summary>
