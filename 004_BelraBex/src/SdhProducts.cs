@@ -558,7 +558,7 @@ namespace BelraBex
                 string sql = "SELECT StorageAreaID, BalanceAvail " +
                 " FROM SdlGoodsOnHand WHERE ProductID=" + SBase.Utils.SQLSetIdStr(pProductID) + " AND OrderNumber=" + SBase.Utils.SQLString(pOrderNumber);
                 // With a unit price given, only rows received at exactly that price are counted.
-                if (pMatchUnitPrice.HasValue) { sql += " AND UnitPrice=" + Convert.ToDecimal(pMatchUnitPrice).ToString(); }
+                if (pMatchUnitPrice.HasValue) { sql += " AND UnitPrice=" + Convert.ToDecimal(pMatchUnitPrice).ToString(System.Globalization.CultureInfo.InvariantCulture); }
                 using (SqlConnection cn = SBase.Utils.newConnection())
                 {
                     using (SqlCommand command = new SqlCommand(sql, cn))
