@@ -625,10 +625,9 @@ namespace BelraBex
                 dr = cmd.ExecuteReader();
                 while (dr.Read())
                 {
-                    // The value looked up for AccountName comes from column 3, BookedByContactID.
-                    // The account name selected in column 10 is stored in AccountContactName
-                    // instead.
-                    string AcctName = SdlAccount.GetName(Utils.SQLGetId(dr, 3));
+                    // AccountName is the account name selected in column 10, which is also
+                    // stored in AccountContactName.
+                    string AcctName = Utils.SQLGetString(dr, 10);
                     quote = new SdhQuotesList();
                     quote.QuoteID = Utils.SQLGetId(dr, 0);
                     quote.ContactID = Utils.SQLGetId(dr, 1);
@@ -1213,10 +1212,8 @@ namespace BelraBex
             }
 
             // A group contact is only made when the quote has no guest contact, has an account,
-            // and has more than one accommodation product. The check calls AccProducts.Count
-            // without a null test, so it depends on the earlier short-circuit conditions to avoid
-            // reading a null list.
-            if (pQuote.ContactID <= 0 && pQuote.OtherAccID > 0 && pQuote.AccProducts.Count > 1)
+            // and has more than one accommodation product. A null product list counts as none.
+            if (pQuote.ContactID <= 0 && pQuote.OtherAccID > 0 && pQuote.AccProducts != null && pQuote.AccProducts.Count > 1)
             {
                 // When SingleGroupContact is on, every group reservation is filed under contact 1.
                 // Otherwise a new contact is created, with the group name as its last name.
