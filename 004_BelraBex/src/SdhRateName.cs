@@ -204,8 +204,8 @@ namespace BelraBex {
                 // A new rate is always saved as active, overriding whatever IsActive was set to
                 // before saving.
                 mIsActive = true;
-                // The ID is taken from the sequence before the insert runs, so the object carries
-                // the new ID even if the insert later fails.
+                // The ID is taken from the sequence before the insert runs, and is cleared again
+                // if the insert fails so a later Save inserts afresh.
                 mRateNameID = SdlSequence.GetNextValue("SdlRateNames");
                 theQuery = "INSERT INTO SdlRateNames (RateNameID,VenueID,IsActive,Name," +
                     "Description,IsPackage,IsInternet,HasChanged,WebGUIDno,IsMonthRate," +
@@ -274,7 +274,11 @@ namespace BelraBex {
             }
             catch (System.Exception ex) {
                 conn.Close();
-                throw new Exception("Error saving RateNameID" + mRateNameID.ToString(), ex);
+                Exception error = new Exception("Error saving RateNameID" + mRateNameID.ToString(), ex);
+                if (isNew && !isUpdated) {
+                    mRateNameID = 0;
+                }
+                throw error;
             }
             return isUpdated;
         }
