@@ -188,6 +188,7 @@ namespace BelraBex
         {
             // Writes the receipt only; the linked transaction row is not touched.
             string sQry;
+            int iNewID = -1;
             SqlConnection oConn = Utils.newConnection();
 
             // A receipt must point at a transaction, so without one the save is silently skipped.
@@ -212,11 +213,11 @@ namespace BelraBex
                 else
                 {
                     // get the next id
-                    mReceiptID = GarletorSequence.GetNextValue("SdReceipts");
+                    iNewID = GarletorSequence.GetNextValue("SdReceipts");
 
                     sQry = "INSERT INTO SdReceipts " +
                             "(ReceiptID,TransactionID,DateCreated,UserID,VenueID,Comments) VALUES (" +
-                            Utils.SQLSetIdStr(mReceiptID) + "," +
+                            Utils.SQLSetIdStr(iNewID) + "," +
                             Utils.SQLSetIdStr(mTransactionID) + "," +
                             "@DateCreated," +
                             Utils.SQLSetIdStr(pActiveUserID) + "," +
@@ -232,6 +233,10 @@ namespace BelraBex
                 oCom.Parameters.Add("@DateCreated", System.Data.SqlDbType.DateTime).Value = mDateCreated;
                 // execute the non query
                 oCom.ExecuteNonQuery();
+                if (mReceiptID <= 0)
+                {
+                    mReceiptID = iNewID;
+                }
 
                 // close the connection
                 oConn.Close();
