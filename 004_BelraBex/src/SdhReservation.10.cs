@@ -286,8 +286,8 @@ namespace BelraBex
                 foreach(DataRow Row in dtPaxTotal.Rows)
                 {
                     // SUM always returns one row. If no reservations match, that value is DBNull,
-                    // and Convert.ToInt32 turns it into 0.
-                    pax = Convert.ToInt32(Row[0]);
+                    // and it is read as 0.
+                    pax = (Row[0] == DBNull.Value) ? 0 : Convert.ToInt32(Row[0]);
                 }
             }
             return pax;
