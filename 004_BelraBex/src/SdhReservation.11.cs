@@ -30,7 +30,7 @@ namespace BelraBex {
                     SdhTransaction lTran = ((SdhTransaction)lFullTransactions[i]);
                     if ((lCurr.AgentID <= 0 || lCurr.AgentID == lTran.AccountID)
                     && ((lCurr.AgentID > 0 || ((lTran.AccountID <= 0) && lCurr.ContactID == lTran.ContactID))
-                    && (lCurr.ReservationID == lCurr.ReservationID
+                    && (lCurr.ReservationID == lTran.ReservationID
                     && (lTran.PaymentTypeID <= 0
                     && (lTran.ExpenseTypeID <= 0 || (pIncludeCommission && lTran.ExpenseTypeID == Convert.ToInt32(Enums.ExpenseTypes.Commission))))))) {
                         if (pAccomOnly) {
