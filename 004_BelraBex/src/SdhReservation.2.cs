@@ -76,7 +76,7 @@ namespace BelraBex
                     mRateNameID = Utils.SQLGetId(lRdr, 10);
 
                     // A missing rate name falls back to the active venue's default.
-                    if (mRateNameID <= 0) { 
+                    if (mRateNameID <= 0 && GarletorCache.ActiveVenue != null) { 
                         mRateNameID = GarletorCache.ActiveVenue.DefaultReservationRateNameID;
                     }
 
