@@ -16,7 +16,7 @@ namespace BelraBex
 
             if (this.mContacts == null) return;
 
-            if (this.mContacts.Count != 1)
+            if (this.mContacts.Count != 1 || this.mContacts[0].ContactID != contactID)
             {
                 contactList = new List<SdlContact>();
 
