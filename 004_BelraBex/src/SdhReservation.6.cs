@@ -18,14 +18,14 @@ namespace BelraBex
             {
                 using (SqlConnection Con = Utils.newConnection())
                 {
-                    // AutoCancelDate is cleared by setting it to DateTime.MaxValue rather than
-                    // NULL. Readers therefore treat the maximum date as "no auto-cancel date".
+                    // AutoCancelDate is cleared by setting it to NULL, which readers load as
+                    // DateTime.MaxValue, "no auto-cancel date".
                     string query = "UPDATE SdReservations SET AutoCancelDate=@AutoCancelDate, IsAutoCancel=" + Utils.SQLBoolean(pIsAutoCancel)
                         + " WHERE ReservationID = " + pResID.ToString();
                     Con.Open();
                     using (SqlCommand cmd = new SqlCommand(query, Con))
                     {
-                        cmd.Parameters.Add("@AutoCancelDate", System.Data.SqlDbType.DateTime).Value = DateTime.MaxValue;
+                        cmd.Parameters.Add("@AutoCancelDate", System.Data.SqlDbType.DateTime).Value = DBNull.Value;
                         // Returns true only when at least one row matched the reservation ID.
                         if (cmd.ExecuteNonQuery() > 0)
                         {
