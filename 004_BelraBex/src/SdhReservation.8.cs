@@ -715,13 +715,14 @@ namespace BelraBex
                 List<int> transIds = new List<int>();
                 using (SqlConnection myConn = SBase.Utils.newConnection())
                 {
-                    // Only transactions transferred from this reservation are selected, not those
-                    // posted directly to it. The end date is exclusive, so the departure night is
+                    // Transactions posted directly to this reservation and those transferred from
+                    // it are selected. The end date is exclusive, so the departure night is
                     // not moved.
                     using (SqlCommand myCmd = new SqlCommand(
                     "SELECT TransactionID FROM SdTransactions WHERE ProductID="
                     + pOldProductID.ToString() + " AND ("
-                    + "TransferedFrom_ReservationID=" + pResID.ToString() + ") "
+                    + "ReservationID=" + pResID.ToString()
+                    + " OR TransferedFrom_ReservationID=" + pResID.ToString() + ") "
                     + "AND Cancel_TransactionID IS NULL "
                     + "AND DateEffective >= @StartDate AND DateEffective < @EndDate", myConn))
                     {
