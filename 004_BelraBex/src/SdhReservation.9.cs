@@ -99,7 +99,7 @@ namespace BelraBex
                                     // contact's name, with AccountID -1.
                                     if (accId > 0)
                                     {
-                                        if (!resReader.GetBoolean(14))// Dont Block FromPOS
+                                        if (!resReader.GetBoolean(13))// Dont Block FromPOS
                                         {
                                             resInfo = new ReserTagInfo()
                                             {
@@ -336,7 +336,7 @@ namespace BelraBex
             // The old and new texts are both prefixed with the contact's name, so the search only
             // matches this contact's own line. Example: "Ann Lee vegan" is replaced by "Ann Lee
             // late arrival".
-            pOldSpecReq = pContact.Firstname + " " + pContact.Lastname + " " + pOldSpecReq;
+            pOldSpecReq = string.IsNullOrEmpty(pOldSpecReq) ? string.Empty : pContact.Firstname + " " + pContact.Lastname + " " + pOldSpecReq;
             string sNewSpecReq = pContact.Firstname + " " + pContact.Lastname + " " + pContact.Comment;
 
             // Gets an entry for each update that touched no row. The method returns true only if
@@ -460,11 +460,10 @@ namespace BelraBex
                 {
                     conn.Open();
 
-                    // The CASE tests the deposit date already stored, not the new one. If the
-                    // stored date is after arrival, arrival is written and the new date is
-                    // ignored.
+                    // The CASE tests the new deposit date. If the new date is after arrival,
+                    // arrival is written instead.
                     SqlCommand cmd = new SqlCommand("UPDATE SdReservations SET " +
-                        "DepositDate=(CASE When DepositDate > DateArrival THEN DateArrival Else @DepositDate END)," +
+                        "DepositDate=(CASE When @DepositDate > DateArrival THEN DateArrival Else @DepositDate END)," +
                         "DepositPercentage=@DepositPercentage," +
                         "DepositAmount=@DepositAmount," +
                         "CustomDeposit=" + Utils.SQLBoolean(pDepVals.CustomDeposit) + " " +
@@ -517,12 +516,12 @@ namespace BelraBex
                     "(ReservationstatusID=" + (int)ReservationStatus.CheckedOut + " OR ReservationStatusID=" + (int)ReservationStatus.CheckedIn + ")) " +
                     "AS TotalUninvoicedBalance,SdReservations.Agent_AccountID";
 
-                // The account join matches any of three account columns, so one booking can
-                // produce several rows. They are collapsed by folio further down.
+                // The account join matches only the agent account column. Any repeated rows of a
+                // booking are collapsed by folio further down.
                 sql += " FROM SdTransactions " +
                     "INNER JOIN SdReservations ON SdTransactions.ReservationID=SdReservations.ReservationID " +
                     "INNER JOIN " + SdlCache.GetSharedTableName("SdContacts") + " C ON SdReservations.ContactID=C.ContactID " +
-                    "LEFT JOIN " + SdlCache.GetSharedTableName("SdAccounts") + " A ON SdReservations.Agent_AccountID=A.AccountID OR SdReservations.Other_AccountID=A.AccountID OR SdReservations.Agent2_AccountID=A.AccountID " +
+                    "LEFT JOIN " + SdlCache.GetSharedTableName("SdAccounts") + " A ON SdReservations.Agent_AccountID=A.AccountID " +
                     "WHERE SdTransactions.Cancel_TransactionID IS NULL AND ExpenseTypeID IS NULL AND PaymentTypeID IS NULL AND SdTransactions.ReservationID IS NOT NULL AND NOT EXISTS " +
                     "(SELECT SxInvoiceTransaction.TransactionID FROM SxInvoiceTransaction WHERE SxInvoiceTransaction.IsCancelled=" + Utils.SQLBoolean(false) +
                     " AND SdTransactions.TransactionID=SxInvoiceTransaction.TransactionID)";
