@@ -62,9 +62,8 @@ namespace BelraBex {
                         }
 
                         mySqlCommand = new SqlCommand(mySQL, SqlCn);
-                        // Remarks is passed as-is; a null value leaves the parameter without a
-                        // value, and SqlClient then rejects the command.
-                        mySqlCommand.Parameters.Add("@Remarks", SqlDbType.VarChar).Value = Remarks;
+                        // Remarks is passed as-is; a null value is sent as a database null.
+                        mySqlCommand.Parameters.Add("@Remarks", SqlDbType.VarChar).Value = (object)Remarks ?? DBNull.Value;
                         mySqlCommand.Parameters.Add("@ReservationID", SqlDbType.Int).Value = SBase.Utils.SQLSetIdParm(ReservationID);
                         mySqlCommand.Parameters.Add("@ReservationStatusID", SqlDbType.Int).Value = (Int32)Enums.ReservationStatus.Departed;
 
