@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.Linq;
 
 namespace BelraBex
@@ -86,10 +87,10 @@ namespace BelraBex
                 pTaxInfo.mVenueID = GarletorCache.ActiveVenue.VenueID;
                 pTaxInfo.mIsActive = true;
                 pTaxInfo.mTaxID = GarletorSequence.GetNextValue("GarletorTaxes");
-                // Percentages are written with double.ToString(), so the SQL text follows the
-                // current culture's decimal separator.
+                // Percentages are written with the invariant culture, so the SQL text always uses
+                // a period as the decimal separator.
                 tSQL = "INSERT INTO GarletorTaxes (TaxID,VenueID,Name,Description,RefNumber,Percentage,IsActive,RuleDays,RuleActive,RuleInclPackages,RulePercentage,RuleRefNumber)" +
-                                    " VALUES (" + Utils.SQLSetIdStr(pTaxInfo.mTaxID) + "," + Utils.SQLSetIdStr(pTaxInfo.mVenueID) + "," + Utils.SQLString(pTaxInfo.mName, false) + "," + Utils.SQLString(pTaxInfo.mDescription) + "," + Utils.SQLString(pTaxInfo.mTaxNumber) + "," + pTaxInfo.mPercentage.ToString() + "," + Utils.SQLBoolean(pTaxInfo.mIsActive) + "," + pTaxInfo.mRuleDays.ToString() + "," + Utils.SQLBoolean(pTaxInfo.mRuleActive) + "," + Utils.SQLBoolean(pTaxInfo.mRuleInclPackages) + "," + pTaxInfo.mRulePercentage.ToString() + "," + pTaxInfo.mRuleRefNumber.ToString() + ")";
+                                    " VALUES (" + Utils.SQLSetIdStr(pTaxInfo.mTaxID) + "," + Utils.SQLSetIdStr(pTaxInfo.mVenueID) + "," + Utils.SQLString(pTaxInfo.mName, false) + "," + Utils.SQLString(pTaxInfo.mDescription) + "," + Utils.SQLString(pTaxInfo.mTaxNumber) + "," + pTaxInfo.mPercentage.ToString(CultureInfo.InvariantCulture) + "," + Utils.SQLBoolean(pTaxInfo.mIsActive) + "," + pTaxInfo.mRuleDays.ToString() + "," + Utils.SQLBoolean(pTaxInfo.mRuleActive) + "," + Utils.SQLBoolean(pTaxInfo.mRuleInclPackages) + "," + pTaxInfo.mRulePercentage.ToString(CultureInfo.InvariantCulture) + "," + pTaxInfo.mRuleRefNumber.ToString() + ")";
             }
             else
             {
@@ -98,12 +99,12 @@ namespace BelraBex
                         " Name=" + Utils.SQLString(pTaxInfo.mName, false) + "," +
                         " Description=" + Utils.SQLString(pTaxInfo.mDescription) + "," +
                         " RefNumber=" + Utils.SQLString(pTaxInfo.mTaxNumber) + "," +
-                        " Percentage=" + pTaxInfo.mPercentage.ToString() + "," +
+                        " Percentage=" + pTaxInfo.mPercentage.ToString(CultureInfo.InvariantCulture) + "," +
                         " IsActive=" + Utils.SQLBoolean(pTaxInfo.mIsActive) + "," +
                         " RuleDays=" + pTaxInfo.mRuleDays.ToString() + "," +
                         " RuleActive=" + Utils.SQLBoolean(pTaxInfo.mRuleActive) + "," +
                         " RuleInclPackages=" + Utils.SQLBoolean(pTaxInfo.mRuleInclPackages) + "," +
-                        " RulePercentage=" + pTaxInfo.mRulePercentage.ToString() + "," +
+                        " RulePercentage=" + pTaxInfo.mRulePercentage.ToString(CultureInfo.InvariantCulture) + "," +
                         " RuleRefNumber=" + pTaxInfo.mRuleRefNumber.ToString() +
                         " WHERE TaxID=" + pTaxInfo.mTaxID.ToString();
             }
