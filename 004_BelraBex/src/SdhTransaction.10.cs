@@ -43,7 +43,7 @@ namespace BelraBex
 					// of the change is kept.
 					if (this.mustEditPayment())
 					{
-						this.updatePayment();
+						return this.updatePayment();
 					}
 					else
 					{
@@ -239,7 +239,7 @@ namespace BelraBex
 					"POSComment=" + Tables.SQLString("SdTransactions", "POSComment", this.mPOSComment, true) + ", " +
 					"Cancel_TransactionID=" + SBase.Utils.SQLSetIdStr(this.mCancelTransactionID) + ", " +
 					"UnitPrice=@UnitPrice, " +
-					"Tax1Perc=" + this.mTax1Perc.ToString() + ", " +
+					"Tax1Perc=" + this.mTax1Perc.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", " +
 					"CRSPaymentNo=" + SBase.Utils.SQLSetIdStr(this.mCRSPaymentNo) + ", " +
 					"CRSChargeNo=" + SBase.Utils.SQLSetIdStr(this.mCRSChargeNo) + ", " +
 					"POSRevenueID=" + SBase.Utils.SQLSetIdStr(this.mPOSRevenueID) + ", " +
@@ -675,6 +675,8 @@ namespace BelraBex
 							"(SELECT " + accountTableName + ".Name FROM " + accountTableName + " WHERE " + accountTableName + ".AccountID=SdTransactions.AccountID) " +
 							"FROM SdTransactions WHERE ReservationID IS NULL AND AccountID IS NOT NULL AND PosTabID=" + SBase.Utils.SQLSetIdStr(pPosTabId) + " AND IsTransferred=" + SBase.Utils.SQLBoolean(false) + " AND Cancel_TransactionID IS NULL GROUP BY AccountID";
 
+
+					lODr.Close();
 
 					lOCmd = new SqlCommand(lsSql, lOConn);
 					lODr = lOCmd.ExecuteReader();
