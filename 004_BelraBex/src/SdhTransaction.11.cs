@@ -353,10 +353,10 @@ namespace BelraBex
                             // Comments equal to "General Discount" force a discount negative even
                             // when it was entered as a positive value.
                             bool isNeg = (pTrans[i].Amount < decimal.Zero || pTrans[i].Comments == "General Discount");
-                            // Multiplies by the stored quantity, not by the newly entered one. For
-                            // example, -5 with a stored quantity of 2 gives -10, which is already
+                            // Multiplies by the newly entered quantity. For
+                            // example, -5 with a quantity of 2 gives -10, which is already
                             // negative and so stays as it is.
-                            pTrans[i].Amount = pTrans[i].Amount * currTran.Quantity;
+                            pTrans[i].Amount = pTrans[i].Amount * pTrans[i].Quantity;
                             if (isNeg && pTrans[i].Amount > decimal.Zero)
                             {
                                 pTrans[i].Amount = pTrans[i].Amount * decimal.MinusOne;
@@ -553,9 +553,8 @@ namespace BelraBex
                                 newTran.PackageID = (prodInfo.PackageID > 0) ? prodInfo.PackageID : -1;
                                 newTran.LevyID = (prodInfo.LevyID > 0) ? prodInfo.LevyID : -1;
                                 newTran.ExpenseTypeID = (prodInfo.ExpenseTypeID > 0) ? prodInfo.ExpenseTypeID : -1;
-                                // The effective date comes from the product info or from arrival.
-                                // It does not follow the date of the loop.
-                                newTran.DateEffective = (prodInfo.EffectiveDate != DateTime.MinValue) ? prodInfo.EffectiveDate : res.DateArrival;
+                                // The effective date follows the date of the loop.
+                                newTran.DateEffective = dateList2[i];
                                 newTran.Comments = (!string.IsNullOrEmpty(prodInfo.Comments)) ? prodInfo.Comments : "";
                                 newTran.Adults = ((prodInfo.Adults > 0) ? prodInfo.Adults : Convert.ToInt16(0));
                                 newTran.Child1 = Convert.ToInt16(0);
@@ -621,7 +620,7 @@ namespace BelraBex
                                         // keeps its earlier value.
                                         if (quote != null)
                                         {
-                                            ok = newTran.InsertQuote(DateTime.Now, newTran.AccountID, newTran.ReservationID, pActiveUserID);
+                                            ok = newTran.InsertQuote(DateTime.Now, newTran.AccountID, pProdInfos[0].QuoteID, pActiveUserID);
                                         }
                                         else if (res.ReservationID > 0)
                                         {
@@ -735,7 +734,7 @@ namespace BelraBex
                                 }
                                 if (quote != null)
                                 {
-                                    ok = newTran.InsertQuote(DateTime.Now, newTran.AccountID, newTran.ReservationID, pActiveUserID);
+                                    ok = newTran.InsertQuote(DateTime.Now, newTran.AccountID, pProdInfos[0].QuoteID, pActiveUserID);
                                 }
                                 else if (res.ReservationID > 0)
                                 {
