@@ -224,7 +224,7 @@ namespace BelraBex {
 
 					if (tWalker.ChangeByUserID > 0) {
 						sdlWalkUser = SdlUsers.getUserFromUserID(tWalker.ChangeByUserID);
-						tRow.ChangeUserID = tWalker.UserID;
+						tRow.ChangeUserID = tWalker.ChangeByUserID;
 						if (sdlWalkUser == null) {
 							tRow.ChangeUserName = "Unknown";
 						} else {
