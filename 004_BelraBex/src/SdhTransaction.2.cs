@@ -62,8 +62,8 @@ namespace BelraBex
                 // The reads below use column ordinals, so a new column must be added at the end of
                 // this list and read at the next index. Index 15 is a literal 0 that keeps later
                 // ordinals in place and is never read. Index 93 is the transaction amount plus its
-                // active levies, but when no levy rows match, the SUM is NULL and so is the whole
-                // expression. WITH (NOLOCK) is added only when the caller's clause does not
+                // active levies, and when no levy rows match, the SUM counts as zero.
+                // WITH (NOLOCK) is added only when the caller's clause does not
                 // already contain a NOLOCK hint.
                 string cmd = "SELECT " +
                     (pTop > 0 ? "TOP " + pTop.ToString() + " " : "") + 
@@ -71,7 +71,7 @@ namespace BelraBex
                      "(SELECT TOP 1 SdReceipts.ReceiptID FROM SdReceipts WITH (NOLOCK) WHERE SdReceipts.TransactionID=SdTransactions.TransactionID) AS ReceiptID," +
                      "(SELECT TOP 1 SdInvoices.InvoiceID FROM SdInvoices WITH (NOLOCK) INNER JOIN SxInvoiceTransaction WITH (NOLOCK) ON SdInvoices.InvoiceID=SxInvoiceTransaction.InvoiceID WHERE SxInvoiceTransaction.TransactionID=SdTransactions.TransactionID AND SxInvoiceTransaction.IsCancelled=" + Utils.SQLBoolean(false) + ") AS InvoiceID," +
                      "SdTransactions.Original_AccountID,SdTransactions.UnitPrice,SdTransactions.Tax1Perc,SdTransactions.BankDate,SdTransactions.ContactID,SdTransactions.CRSPaymentNo,SdTransactions.CRSChargeNo,SdTransactions.POSRevenueID,SdTransactions.TipPaid,SdTransactions.TipPaid_TransactionID,SdTransactions.PackageGroupID,SdTransactions.POSReceipt,SdTransactions.Tip_UserID,SdTransactions.Tip_TransactionID,SdTransactions.Adults,SdTransactions.Child1,SdTransactions.Child2,SdTransactions.Child3,SdTransactions.ForexCurrencyID,SdTransactions.ForexAmount,SdTransactions.ForexExchangeRate,SdTransactions.ForexSymbol,SdTransactions.Change_TransactionID,SdTransactions.LevySource_TransactionID,SdTransactions.RateNameID,SdTransactions.CRS_TransactionID,SdTransactions.CRS_DateCreated,SdTransactions.POSTerminalIDs,SdTransactions.SalesDepartmentID,SdTransactions.StorageAreaID,SdTransactions.StockUpdated,SdTransactions.StockExcluded,SdTransactions.Room_ProductID,SdTransactions.CostPrice,SdTransactions.IsPrePaid,SdTransactions.Pastel_ExportID,SdTransactions.CreditNote_InvoiceID,SdTransactions.WriteOff_InvoiceID,SdTransactions.IsLongStay,SdTransactions.CashChangeAmount,SdTransactions.Modifier_TransactionID,SdTransactions.CategoryID,SdTransactions.MonthEndID,SdTransactions.SalesReconID,SdTransactions.CashUpNumber,SdTransactions.Reversed_MonthEndID,SdTransactions.Reversed_SalesReconID,SdTransactions.Reversed_CashUpNumber," +
-                     "(SELECT SUM(T.Amount) FROM SdTransactions T WITH (NOLOCK)  WHERE T.Cancel_TransactionID IS NULL AND T.LevyID in (SELECT X.LevyID FROM SxRateNameLevy X WHERE X.LevyRateType <> " + (int)Enums.LevyRateTypes.NotActive + " AND X.RateNameID = SdTransactions.RateNameID) AND T.LevySource_TransactionID = SdTransactions.TransactionID) + SdTransactions.Amount," +
+                     "ISNULL((SELECT SUM(T.Amount) FROM SdTransactions T WITH (NOLOCK)  WHERE T.Cancel_TransactionID IS NULL AND T.LevyID in (SELECT X.LevyID FROM SxRateNameLevy X WHERE X.LevyRateType <> " + (int)Enums.LevyRateTypes.NotActive + " AND X.RateNameID = SdTransactions.RateNameID) AND T.LevySource_TransactionID = SdTransactions.TransactionID), 0) + SdTransactions.Amount," +
                      "SdTransactions.ConsumedIndicator,SdTransactions.PayoutReason,SdTransactions.ChargedByUserID,SdTransactions.HasBeenPlated,SdTransactions.Barcode,SdTransactions.CreditCardReference,SdTransactions.Originator_UserID," +
                      "SdTransactions.Debtors_DayEnd,SdTransactions.InHouse_DayEnd,SdTransactions.IsPOSDouble,SdTransactions.POSRateRuleID,SdTransactions.TerminalID,SdTransactions.ModifierRuleID,SdTransactions.ModifierExpenseTranID,SdTransactions.PosRuleCategoryID,SdTransactions.ProcessMessage,SdTransactions.PromotionalValue,"
                      + "SdTransactions.MealCategoryTimeID,SdTransactions.POSRateRuleLinkID,SdTransactions.RecipeCredit_TransactionID,SdTransactions.RecipeExclusions,SdTransactions.IsStockProcessed,SdTransactions.ZapperID "
@@ -234,6 +234,8 @@ namespace BelraBex
                     // counts as none. A non-numeric item makes int.Parse throw.
                     if (!string.IsNullOrEmpty(tmpRecipeExclusions) && tmpRecipeExclusions != "NULL")
                         RecipeExclusions = tmpRecipeExclusions.Split(',').Select(x => int.Parse(x)).ToList();
+                    else
+                        RecipeExclusions = new List<int>();
 
                     transaction = new SdhTransaction(Enums.TransactionTypes.Income);
                     // The row was read into this instance's own fields, so a copy is taken before
@@ -357,7 +359,7 @@ namespace BelraBex
             System.Text.StringBuilder SB = new System.Text.StringBuilder();
             SB.Append("venueid=" + SdlCache.ActiveVenue.VenueID + "&");
             // The body is form-encoded as venueid, chargetotal and oid.
-            SB.Append("chargetotal=" + pAmount.ToString() + "&");
+            SB.Append("chargetotal=" + pAmount.ToString(System.Globalization.CultureInfo.InvariantCulture) + "&");
             SB.Append("oid=" + mOrderID);
             #endregion
             string reply = WebRequests.DoWebRequest(new WebRequests.RequestStruct { Data = SB.ToString(), URL = URL, Method = "POST", ContentType = "application/x-www-form-urlencoded", LogType = Utils.LogType.PayRemotely });
