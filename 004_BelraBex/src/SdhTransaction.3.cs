@@ -315,7 +315,7 @@ namespace BelraBex
         {
 
             SqlConnection lConnection = Utils.newConnection();
-            SqlDataReader lReader;
+            SqlDataReader lReader = null;
 
             // lNewTran is always null here, so a fresh income transaction is always built.
             SdhTransaction lNewTran = null;
@@ -340,10 +340,12 @@ namespace BelraBex
                     UpdateCreditNotePaid(pTranID);
                     UpdateCreditNotePaid(lNewTran.TransactionID);
 
-                    // This connection is never closed on the paths shown.
+                    // Once opened, this connection is closed on every path.
                     string lSQL = "SELECT DateArrival, Agent_AccountID, ContactID, Conf_ReservationID, IsConfRoom " +
                         "FROM SdReservations WHERE ReservationID= " + pResID.ToString();
                     lConnection.Open();
+                    try
+                    {
                     SqlCommand lCmd = new SqlCommand(lSQL, lConnection);
                     lReader = lCmd.ExecuteReader();
                     if (lReader.Read())
@@ -377,6 +379,15 @@ namespace BelraBex
                         {
                             return true;
                         }
+                    }
+                    }
+                    finally
+                    {
+                        if (lReader != null)
+                        {
+                            lReader.Close();
+                        }
+                        lConnection.Close();
                     }
                 }
             }
