@@ -274,7 +274,7 @@ namespace BelraBex
 					    str = str + Tables.SQLString("SdTransactions", "POSComment", mPOSComment, true) + ",";
 					    str = str + SBase.Utils.SQLSetIdStr(mCancelTransactionID) + ",";
 					    str = str + "@UnitPrice,";
-					    str = str + mTax1Perc.ToString() + ",";
+					    str = str + mTax1Perc.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
 					    str = str + SBase.Utils.SQLSetIdStr(mCRSPaymentNo) + ",";
 					    str = str + SBase.Utils.SQLSetIdStr(mCRSChargeNo) + ",";
 					    str = str + SBase.Utils.SQLSetIdStr(mPOSRevenueID) + ",";
