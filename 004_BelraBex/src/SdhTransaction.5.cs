@@ -647,12 +647,20 @@ namespace BelraBex
             try
             {
                 threadValue = 0;
+                Exception threadError = null;
                 // Debtor allocations are fetched on a separate thread while the balance query
                 // runs, so the two round trips overlap. The thread writes threadValue, which is
                 // read only after Join.
                 var t1 = new Thread(() =>
                 {
-                    threadValue = SdhDebtor.GetDebtorAlloctions(pReservationID);
+                    try
+                    {
+                        threadValue = SdhDebtor.GetDebtorAlloctions(pReservationID);
+                    }
+                    catch (Exception lEx)
+                    {
+                        threadError = lEx;
+                    }
                 });
                 t1.Start();
 
@@ -690,11 +698,10 @@ namespace BelraBex
                 // balances split the rows of the venue between them.
                 accSQL += " AND SdTransactions.VenueID=" + SdlCache.ActiveVenue.VenueID.ToString() + " AND " + (pAccountID > 0 ? "SdTransactions.AccountID=" + Utils.SQLSetIdStr(pAccountID) : "SdTransactions.AccountID IS NOT NULL") + " AND SdTransactions.Cancel_TransactionID IS NULL";
 
-                // Both sums are scalar subqueries, so their filters are independent of the outer
-                // FROM. The outer query only decides whether a row comes back at all: if the
-                // reservation has no SdTransactions rows, Read fails and both balances stay 0,
-                // even for a group or conference whose member reservations do have rows.
-                string mySQL = "SELECT (" + guestSQL + ") AS resBalance,(" + accSQL + ") AS accBalance FROM SdTransactions WHERE SdTransactions.ReservationID=" + pReservationID.ToString();
+                // Both sums are scalar subqueries with their own filters. The outer query has no
+                // FROM, so exactly one row always comes back, also for a group or conference
+                // whose master reservation has no SdTransactions rows.
+                string mySQL = "SELECT (" + guestSQL + ") AS resBalance,(" + accSQL + ") AS accBalance";
 
                 using (SqlConnection myConn = Utils.newConnection())
                 using (SqlCommand myCommand = new SqlCommand(mySQL, myConn))
@@ -718,6 +725,8 @@ namespace BelraBex
                  // Join, threadValue may still be 0 and the allocations would be left out of the
                  // account balance.
                  t1.Join();
+                 if (threadError != null)
+                     throw threadError;
                  // Debtor allocations count toward the account side only, never the guest side, so
                  // the total balance equals the transaction sum plus the allocations.
                  pAccountBalance = pAccountBalance + threadValue;
