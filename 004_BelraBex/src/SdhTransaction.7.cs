@@ -365,11 +365,11 @@ namespace BelraBex
                         Refund_Date,Refund_Comment,Refund_UserID,IsPOSPrinted, POSComment,Cancel_TransactionID,Original_AccountID,BankDate,POSRevenueID,
                         PackageGroupID,Adults,Child1,Child2,Child3,LevySource_TransactionID,RateNameID,
                                 StockUpdated,StockExcluded,Room_ProductID,CostPrice,IsPrePaid,Pastel_ExportID,CreditNote_InvoiceID,WriteOff_InvoiceID,IsLongStay,
-                                (
+                                ISNULL((
                                 SELECT SUM(T.Amount) FROM SdQuoteTransactions T WHERE T.LevyID in 
                                 (SELECT X.LevyID FROM SxRateNameLevy X WHERE X.LevyRateType <> " +
                         ((int)Enums.LevyRateTypes.SingleRateNoCount).ToString() + @" AND X.RateNameID = SdQuoteTransactions.RateNameID)
-                                AND T.LevySource_TransactionID = SdQuoteTransactions.QuoteTransactionID) + SdQuoteTransactions.Amount,CategoryID,Tip_UserID
+                                AND T.LevySource_TransactionID = SdQuoteTransactions.QuoteTransactionID), 0) + SdQuoteTransactions.Amount,CategoryID,Tip_UserID
                                 FROM SdQuoteTransactions " + vWhere +
                                     @" ORDER BY ProductID DESC,LevyID DESC,PaymentTypeID DESC,ExpenseTypeID DESC,DateEffective,LevySource_TransactionID,RateNameID";
                 cntTrans.Open();
@@ -463,10 +463,10 @@ namespace BelraBex
                     mChild3 = rdrTrans.IsDBNull(50) ? Convert.ToInt16(0) : rdrTrans.GetInt16(50);
                     mLevySource_TransactionID = Utils.SQLGetId(rdrTrans, 51);
                     mRateNameID = Utils.SQLGetId(rdrTrans, 52);
-                    // These flags are true when the column is null, which is the opposite of how
-                    // the other boolean columns are read.
-                    mStockUpdated = rdrTrans.IsDBNull(53);
-                    mStockExcluded = rdrTrans.IsDBNull(54);
+                    // These flags are false when the column is null, like the other boolean
+                    // columns.
+                    mStockUpdated = !rdrTrans.IsDBNull(53) && rdrTrans.GetBoolean(53);
+                    mStockExcluded = !rdrTrans.IsDBNull(54) && rdrTrans.GetBoolean(54);
                     mRoom_ProductID = Utils.SQLGetId(rdrTrans, 55);
                     mCostPrice = Utils.SQLGetDecimal(rdrTrans, 56);
                     mIsPrePaid = rdrTrans.GetBoolean(57);
@@ -766,7 +766,7 @@ namespace BelraBex
                                 }
                                 else
                                 {
-                                    TransferTrans(vTran.TransactionID, pRes.ReservationID, pActiveUserID);            
+                                    TransferTrans(vTran.TransactionID, pRes.GroupReservationFolio, pActiveUserID);            
                                 }
                             }
                         }
