@@ -71,6 +71,9 @@ namespace BelraBex
                     m_SQL = "INSERT INTO SdlPOSRevenueCentres (POSRevenueID, Name, IsActive, Accomodation, Conference, POS) VALUES (" + Utils.SQLSetIdStr(SdlSequence.GetNextValue("SdlPOSRevenueCentres")) + "," + Utils.SQLString(pRevenueCentre.Name, false) + "," + Utils.SQLBoolean(true) + "," + Utils.SQLBoolean(pRevenueCentre.IsAccom) + "," + Utils.SQLBoolean(pRevenueCentre.IsConf) + "," + Utils.SQLBoolean(pRevenueCentre.IsPos) + ")";
                 }
 
+                if (m_SQL == "")
+                    return false;
+
                 using (SqlConnection Conn = Utils.newConnection())
                 {
                     using (SqlCommand Q = new SqlCommand(m_SQL, Conn))
