@@ -198,7 +198,7 @@ namespace BelraBex
                                     {
                                         //short stay, conference room or conference
                                         //if the "tran" is not within the dates then cancel it
-                                        if (tListTran.DateEffective.Date < pDateArrival || tListTran.DateEffective.Date > pDateDeparture)
+                                        if (tListTran.DateEffective.Date < pDateArrival.Date || tListTran.DateEffective.Date > pDateDeparture)
                                         {
                                             tListTran.CancelTransaction(eMessage, pActiveUserID);
                                         }
@@ -474,11 +474,10 @@ namespace BelraBex
                                 {
                                     if (trans.PackageID > 0)
                                     {
-                                        // The filter tests the outer trans's date, which is
-                                        // already known to match, so every row of the package is
-                                        // picked, whatever its date. Where() never returns null.
-                                        List<SdhTransaction> mPackageRes = mTransactions.Where(T => (T.PackageID == trans.PackageID && trans.DateEffective.Date == pForDate.Date) ||
-                                            (T.PackageID == trans.PackageID && trans.DateEffective.Date == pForDate.Date.AddDays(1))).ToList();
+                                        // The filter picks the package's rows dated on this day
+                                        // or the next one. Where() never returns null.
+                                        List<SdhTransaction> mPackageRes = mTransactions.Where(T => (T.PackageID == trans.PackageID && T.DateEffective.Date == pForDate.Date) ||
+                                            (T.PackageID == trans.PackageID && T.DateEffective.Date == pForDate.Date.AddDays(1))).ToList();
                                         if (mPackageRes == null)
                                         {
                                             break;
@@ -523,7 +522,8 @@ namespace BelraBex
         private bool cancelTransaction(string pReason, bool pFromEditTranFunction, int pActiveUserID, bool pUpdateStock)
         {
             //check to see if we are cancelling tip transactions with this transaction
-            if (this.mProductID > 0)
+            bool mIsInvoiced = SdhTransaction.IsInvoiced(this.TransactionID);
+            if (this.mProductID > 0 && !mIsInvoiced)
             {
                 // Product 2 carries tips through TipPaid_TransactionID; expense type 26 below does
                 // the same for expense rows.
@@ -535,7 +535,7 @@ namespace BelraBex
                 //check for levy transactions which should be cancelled as well
                 SdhTransaction.CancelExtraTransactions(pReason, "SELECT TransactionID FROM SdTransactions WHERE LevySource_TransactionID=" + TransactionID.ToString() + " AND TransactionID<>" + TransactionID.ToString(), pActiveUserID);
             }
-            else if (this.mExpenseTypeID > 0 && this.mExpenseTypeID == 26)
+            else if (this.mExpenseTypeID > 0 && this.mExpenseTypeID == 26 && !mIsInvoiced)
             {
                 SdhTransaction.CancelExtraTransactions(pReason, "SELECT TransactionID FROM SdTransactions WHERE TipPaid_TransactionID=" + TransactionID.ToString() + " AND TransactionID<>" + TransactionID.ToString(), pActiveUserID);
             }
@@ -554,9 +554,10 @@ namespace BelraBex
                     if (mCommTrans.IsInvoiced() == true)
                     {
                         // An invoiced transaction is never cancelled here, and its tips and levies
-                        // are not put back, even though they were already cancelled above.
+                        // were left as they are above.
                         return false;
                     }
+                    int mRecipeCreditID = mCommTrans.RecipeCredit_TransactionID;
 
                     SqlConnection myConnection = SBase.Utils.newConnection();
                     string err = "Could not update the transaction";
@@ -622,12 +623,12 @@ namespace BelraBex
 
                         }
 
-                        // mCommTrans may now hold the commission or change-facility row, so this
-                        // reads the recipe credit of whichever transaction was loaded last.
-                        if (mCommTrans.RecipeCredit_TransactionID > 0)
+                        // Uses this transaction's own recipe credit, read before any partner was
+                        // loaded into mCommTrans.
+                        if (mRecipeCreditID > 0)
                         {
                             //Cancel "credit (+) recipe" transaction
-                            if (mCommTrans.Load(mCommTrans.RecipeCredit_TransactionID))
+                            if (mCommTrans.Load(mRecipeCreditID))
                             {
                                 mCommTrans.CancelTransaction(pReason, pActiveUserID);
                             }
@@ -944,7 +945,7 @@ namespace BelraBex
                 else
                 {
                     //we need to add a new record                    
-                    myDetails.ProductID = this.ProductID;
+                    myDetails.ProductID = pProduct.IsSmallProduct ? pProduct.MasterProductID : pProduct.ProductID;
                     myDetails.TaxPercentage = this.mTax1Perc;
                     myDetails.TotalGoodsOnHand = pTotalQty;
                     myDetails.UnitPrice = priceToSave;
