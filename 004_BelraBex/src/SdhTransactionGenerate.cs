@@ -547,7 +547,7 @@ namespace BelraBex
                 tmpChargeInfo.ReservationRates = tmpReser.ReservationRates;
 
                 // If conference room generate room related extras and rates on conference reservation
-                if (pMasterRes.ChargeConference & pAllocateMaster)
+                if (pMasterRes.ChargeConference & pAllocateMaster && tmpConfRoomRes != null)
                 {
                     tmpChargeInfo.ChargeTo_AccountID = tmpConfRoomRes.AgentID;
                     tmpChargeInfo.ChargeTo_ReservationID = tmpConfRoomRes.ReservationID;
@@ -1765,6 +1765,7 @@ namespace BelraBex
                                 }
                                 else
                                 {
+                                    bool tmpAlreadyRaised = false;
                                     if (pCheckLevyGenerated != null && pCheckLevyGenerated.Count > 0)
                                     {
                                         foreach (checkLevyGenerated tmpChk in pCheckLevyGenerated)
@@ -1774,14 +1775,15 @@ namespace BelraBex
                                             // same time part to match.
                                             if (tmpChk.ProdID == pProductID && tmpChk.DateTime == pEffectiveDate)
                                             {
-                                                // This returns null from the whole method, not just
-                                                // this levy, so levies already built in this call
-                                                // are dropped. The same happens at the database
-                                                // check below.
-                                                return null;
+                                                // Only this levy is skipped, so levies already
+                                                // built in this call are kept. The same happens at
+                                                // the database check below.
+                                                tmpAlreadyRaised = true;
+                                                break;
                                             }
                                         }
                                     }
+                                    if (tmpAlreadyRaised) { continue; }
 
                                     if (pResID > 0)
                                     {
@@ -1792,7 +1794,7 @@ namespace BelraBex
                                         // transfers are matched.
                                         if (SBase.Utils.CountRows("SdTransactions", pEffectiveDate, " WHERE LevyID IS NOT NULL AND Cancel_TransactionID IS NULL AND TransferedFrom_ReservationID=" + (pOriginalResIDForLevy > 0 ? pOriginalResIDForLevy : pResID) + " AND DateEffective=@DateEff", "@DateEff") > 0)
                                         {
-                                             return null;
+                                             continue;
                                         }
                                     }
 
@@ -1902,6 +1904,7 @@ namespace BelraBex
                         }
 
                         if (pLevies[i].mLevyInfo.mIsActive == false) { continue; }
+                        if (pLevies[i].mLevyRateType != 2) { continue; }
 
                         // Each inclusive levy is a percentage of the net-of-everything amount, so
                         // the 5% levy on the 100 net gives 5. Any fixed amount here is read as a
@@ -2420,7 +2423,7 @@ namespace BelraBex
 
             // Per-day rate rows replace the stay dates. Each row is priced on its own date, and
             // the counter goes up across all rows without restarting per rate, unlike genTrans.
-            if (pRes.ReservationRates != null)
+            if (pRes.ReservationRates != null && pRes.ReservationRates.Count > 0)
             {
                 foreach (ReservationRates tmpRR in pRes.ReservationRates)
                 {
