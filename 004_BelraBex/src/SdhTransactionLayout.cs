@@ -2012,7 +2012,7 @@ namespace BelraBex
                         {
                             continue;
                         }
-                        else if (TInfo.mReservationID != reservationID || TInfo.mAccountID != accountID || TInfo.mContactID != contactID)
+                        else if ((TInfo.mReservationID != reservationID && mRes.GroupReservationFolio <= 0) || TInfo.mAccountID != accountID || TInfo.mContactID != contactID)
                         {
                             continue;
                         }
@@ -2840,8 +2840,10 @@ namespace BelraBex
                     info.mQuantity = qty;
                 }
                 // Unit price is the line total over the quantity, rounded to cents. Example: 3
-                // nights totalling 300.00 give 100.00.
-                info.mUnitPrice = removeExtraDecimals(info.mAmount / info.mQuantity);
+                // nights totalling 300.00 give 100.00. Rows whose quantities cancel out, such as a
+                // charge and its reversal, keep the first row's unit price, which the "...Exist"
+                // checks compare with.
+                info.mUnitPrice = (info.mQuantity != 0 ? removeExtraDecimals(info.mAmount / info.mQuantity) : trans.UnitPrice);
             }
 
             if (trans.ProductID > 0 && tempproduct != null)
@@ -3086,7 +3088,7 @@ namespace BelraBex
                             // Example: 2 items, amount 40.00, levies 4.00 give "2 @ 22.00".
                             if (newLevyDisplay() && info.mProductID > 0)
                             {
-                                info.mDescription += " " + info.mQuantity.ToString() + " @ " + SdlCache.ActiveVenue.CurrencySymbol + ((info.mAmount + info.mLevies) / info.mQuantity).ToString("0.00");
+                                info.mDescription += " " + info.mQuantity.ToString() + " @ " + SdlCache.ActiveVenue.CurrencySymbol + (info.mQuantity != 0 ? (info.mAmount + info.mLevies) / info.mQuantity : 0).ToString("0.00");
                             }
                         }
                     }
@@ -3264,7 +3266,7 @@ namespace BelraBex
 
                     if (newLevyDisplay())
                     {
-                        info.mDescription += ((info.mAmount + info.mLevies) / info.mQuantity).ToString("0.00");
+                        info.mDescription += (info.mQuantity != 0 ? (info.mAmount + info.mLevies) / info.mQuantity : 0).ToString("0.00");
                     }
                     else
                     {
@@ -3296,7 +3298,7 @@ namespace BelraBex
 
                     if (newLevyDisplay())
                     {
-                        info.mDescription += ((info.mAmount + info.mLevies) / info.mQuantity).ToString("0.00");
+                        info.mDescription += (info.mQuantity != 0 ? (info.mAmount + info.mLevies) / info.mQuantity : 0).ToString("0.00");
                     }
                     else
                     {
