@@ -246,18 +246,18 @@ namespace BelraBex
                                         if (allTrans[i].ProductID > 0)
                                         {
                                             // The totals cover every transaction with the same
-                                            // product, levy or expense type, whatever its tax
+                                            // product, levy or expense type at this tax
                                             // rate. Only the first match fixes the line's GL code
                                             // and rate.
-                                            tempAllTrans = allTrans.Where(x => x.ProductID == allTrans[i].ProductID).ToList();
+                                            tempAllTrans = allTrans.Where(x => x.ProductID == allTrans[i].ProductID && x.Tax1Perc == lines[j].TaxPerc).ToList();
                                         }
                                         else if (allTrans[i].LevyID > 0)
                                         {
-                                            tempAllTrans = allTrans.Where(x => x.LevyID == allTrans[i].LevyID).ToList();
+                                            tempAllTrans = allTrans.Where(x => x.LevyID == allTrans[i].LevyID && x.Tax1Perc == lines[j].TaxPerc).ToList();
                                         }
                                         else if (allTrans[i].ExpenseTypeID > 0)
                                         {
-                                            tempAllTrans = allTrans.Where(x => x.ExpenseTypeID == allTrans[i].ExpenseTypeID).ToList();
+                                            tempAllTrans = allTrans.Where(x => x.ExpenseTypeID == allTrans[i].ExpenseTypeID && x.Tax1Perc == lines[j].TaxPerc).ToList();
                                         }
 
                                         if (!SdlCache.ListIsNullOrEmpty<SdhTransaction>(tempAllTrans))
@@ -321,9 +321,9 @@ namespace BelraBex
                         tempObj["Quantity"] = 1;
                         int taxID = linesTax[i].TaxTypeID;
 
-                        // These take the first line's values, not line i's, so every line carries
-                        // the same selection id and guid.
-                        tempObj["SelectionId"] = linesTax[0].Pastel_InternalID;
+                        // The guid takes the first line's value, not line i's, so every line carries
+                        // the same selection guid.
+                        tempObj["SelectionId"] = linesTax[i].Pastel_InternalID;
                         tempObj["SelectionGuid"] = linesTax[0].InternalGuid;
 
                         tempObj["UnitPriceInclusive"] = linesTax[i].Amount;
