@@ -93,7 +93,7 @@ namespace BelraBex
                     // all parties to a clash are named, including accounts outside the scope
                     // filter.
                     status = "SELECT Name "
-                        + "FROM SdAccounts "
+                        + "FROM " + SdlCache.GetSharedTableName("SdAccounts") + " "
                         + "WHERE AccountNumber IN "
                         + "(SELECT AccountNumber FROM " + SdlCache.GetSharedTableName("SdAccounts") + " WHERE AccountNumber IS NOT NULL AND AccountID > 0 AND AccountTypeID<>" + ((int)Enums.AccountTypeConsts.Patron).ToString() + " AND "
                         + "((AccountID IN (SELECT AccountID FROM SdInvoices WHERE AccountID IS NOT NULL AND " + getIDString(1, intLast) + ")) OR (AccountID IN (SELECT AccountID FROM SdTransactions WHERE AccountID IS NOT NULL AND " + getIDString(1, intLast) + ")) OR (AccountID=" + SdlCache.ActiveVenue.AccountID.ToString() + ")) "
@@ -175,7 +175,7 @@ namespace BelraBex
                     // selects suppliers, the middle one groups their numbers, and the outer one
                     // lists every account holding a repeated number.
                     status = "SELECT Name "
-                        + "FROM SdAccounts "
+                        + "FROM " + SdlCache.GetSharedTableName("SdAccounts") + " "
                         + "WHERE AccountNumber IN "
                         + "(SELECT AccountNumber FROM " + SdlCache.GetSharedTableName("SdAccounts") + " "
                         + "WHERE AccountID > 0 AND AccountNumber IS NOT NULL AND AccountID IN "
