@@ -32,10 +32,11 @@ namespace BelraBex
                 // brace is discarded with it.
                 json = json.Substring(0, json.LastIndexOf("}"));
                 json = json.Substring(0, json.LastIndexOf("}") + 1);
-                // Every backslash is removed. This turns escaped quotes from a string-encoded
-                // payload into real quotes, but it also strips any backslash that belongs inside a
-                // data value.
-                json = json.Replace("\\", string.Empty);
+                // A string-encoded payload is unescaped one level as a JSON string. This turns
+                // escaped quotes into real quotes and keeps backslashes that belong inside a data
+                // value.
+                if (json.StartsWith("{\\\""))
+                    json = JsonConvert.DeserializeObject<string>("\"" + json + "\"");
             }
 
             // The unwrapped text is logged before parsing, so a payload that fails to parse can
@@ -499,20 +500,20 @@ namespace BelraBex
                 {
                     string _SQL = string.Empty;
 
-                    // Each accounting type queries its own table and ID column. ORDER BY ASC with
-                    // TOP 1 returns the lowest exported ID.
+                    // Each accounting type queries its own table and ID column. ORDER BY DESC with
+                    // TOP 1 returns the highest exported ID.
                     switch (pAccountingType)
                     {
                         case (int)Enums.ReportAccountingType.MonthEnd:
                             // NOLOCK lets this read rows from uncommitted transactions, so an
                             // export still in progress can be counted as exported.
-                            _SQL += @"SELECT TOP 1 AccountingExportID FROM SdlAccountingExports (NOLOCK) WHERE DateExported IS NOT NULL ORDER BY AccountingExportID ASC";
+                            _SQL += @"SELECT TOP 1 AccountingExportID FROM SdlAccountingExports (NOLOCK) WHERE DateExported IS NOT NULL ORDER BY AccountingExportID DESC";
                             break;
                         case (int)Enums.ReportAccountingType.DayEnd:
-                            _SQL += @"SELECT TOP 1 MonthEndID FROM SdlMonthEnds (NOLOCK) WHERE DateExported IS NOT NULL ORDER BY MonthEndID ASC";
+                            _SQL += @"SELECT TOP 1 MonthEndID FROM SdlMonthEnds (NOLOCK) WHERE DateExported IS NOT NULL ORDER BY MonthEndID DESC";
                             break;
                         case (int)Enums.ReportAccountingType.CloseAndPost:
-                            _SQL += @"SELECT TOP 1 SalesReconID FROM SdSalesRecon (NOLOCK) WHERE DateExported IS NOT NULL ORDER BY SalesReconID ASC";
+                            _SQL += @"SELECT TOP 1 SalesReconID FROM SdSalesRecon (NOLOCK) WHERE DateExported IS NOT NULL ORDER BY SalesReconID DESC";
                             break;
                         // For an unknown type the SQL stays empty. The command then throws when
                         // executed, and the catch returns -1.
