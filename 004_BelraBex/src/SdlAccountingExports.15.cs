@@ -240,7 +240,7 @@ namespace BelraBex {
                         Structs.AccountingTransStruct transStruct = new Structs.AccountingTransStruct();
                         transStruct.InvoiceID = (taxInvoice["InvoiceID"] != null ? Convert.ToInt32((taxInvoice["InvoiceID"])) : -1);
                         transStruct.InvoiceDate = (taxInvoice["DueDate"] != null ? Convert.ToDateTime(taxInvoice["DueDate"]) : DateTime.MinValue);
-                        transStruct.EffectiveDate = (taxInvoiceLine["Effective"] != null ? Convert.ToDateTime((taxInvoiceLine["Date"])) : DateTime.MinValue);
+                        transStruct.EffectiveDate = (taxInvoiceLine["Effective"] != null ? Convert.ToDateTime((taxInvoiceLine["Effective"])) : DateTime.MinValue);
                         transStruct.Description = (taxInvoice["Debtor"] != null ? taxInvoice["Debtor"].ToString() : string.Empty);
                         // The suffix is added only when the line has a code. A missing code stays
                         // empty rather than becoming " (Credit Note)".
