@@ -214,6 +214,7 @@ namespace BelraBex
                             lDebtor = "Cash Sales";
                         }
                         o["CustomerId"] = lCustID;
+                        o["CustomerGuid"] = lCustGuid;
                         int i = Utils.SQLGetId(reader, 5);
                         o["ID"] = i > 0 ? i : 0;
                         o["ResID"] = Utils.SQLGetId(reader, 6).ToString();
