@@ -477,11 +477,20 @@ namespace BelraBex
                         meth = PaymentMethods.EFT;
                     }
                     objJ["PaymentMethod"] = (int)meth;
-                    // No summary override and no cash-sale fallback are applied here. A venue with
-                    // no account mapping therefore sends ID and guid values as SQLGetId and
-                    // SQLGetGuid return them for NULL.
-                    objJ["CustomerId"] = Utils.SQLGetId(reader, 8);
-                    objJ["CustomerGuid"] = Utils.SQLGetGuid(reader, 25);
+                    // No summary override is applied here. A venue with no account mapping falls
+                    // back to the cash-sale customer for the ID and the guid.
+                    int custID = Utils.SQLGetId(reader, 8);
+                    Guid customerGuid = Utils.SQLGetGuid(reader, 25);
+                    if (custID <= 0)
+                    {
+                        custID = SdlCache.ActiveVenue.PastelCashSaleID;
+                    }
+                    if (SdlCache.GuidIsNullOrEmpty(customerGuid))
+                    {
+                        customerGuid = SdlCache.ActiveVenue.PastelCashSaleGuid;
+                    }
+                    objJ["CustomerId"] = custID;
+                    objJ["CustomerGuid"] = customerGuid;
                     int strInvoiceTransactionID = Utils.SQLGetId(reader, 9);
                     objJ["ID"] = strInvoiceTransactionID > 0 ? strInvoiceTransactionID : 0;
                     objJ["InvoiceGuid"] = Utils.SQLGetGuid(reader, 23);
