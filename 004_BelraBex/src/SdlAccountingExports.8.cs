@@ -179,7 +179,7 @@ namespace BelraBex
                     jObj["Date"] = SBase.Utils.SQLGetDateTime(daDBReader, 2);
                     jObj["Total"] = SBase.Utils.SQLGetDecimal(daDBReader, 3);
                     int lCustomerID = SBase.Utils.SQLGetId(daDBReader, 4);
-                    // With summary posting on, any invoice tied to a reservation (column 5 > 0) is
+                    // With summary posting on, any invoice that has a contact (column 5 > 0) is
                     // charged to the guest control customer. This replaces both the account
                     // mapping and the reservation/contact mapping.
                     if (SdlCache.ActiveVenue.PostSummary && SBase.Utils.SQLGetId(daDBReader, 5) > 0)
