@@ -360,7 +360,8 @@ namespace BelraBex
                            "AND SdTransactions.ExpenseTypeID<>" + 18 + " AND SdTransactions.ExpenseTypeID<>" + 19 + " AND SdTransactions.ExpenseTypeID<>" + 6 +
                            " AND SdTransactions.TransactionID IN " +
                            "(SELECT SxInvoiceTransaction.TransactionID FROM SxInvoiceTransaction WHERE SxInvoiceTransaction.InvoiceID=" + invList[i] +
-                           " AND SxInvoiceTransaction.IsAllocated=" + SBase.Utils.SQLBoolean(true) + "  AND SxInvoiceTransaction.IsCancelled = " + SBase.Utils.SQLBoolean(false) + ")";
+                           " AND SxInvoiceTransaction.IsAllocated=" + SBase.Utils.SQLBoolean(true) + "  AND SxInvoiceTransaction.IsCancelled = " + SBase.Utils.SQLBoolean(false) + ")" +
+                           " AND SxInvoiceTransaction.InvoiceID=" + invList[i] + " AND SxInvoiceTransaction.IsAllocated=" + SBase.Utils.SQLBoolean(true) + " AND SxInvoiceTransaction.IsCancelled = " + SBase.Utils.SQLBoolean(false);
 
                     SQLR = new System.Data.SqlClient.SqlCommand(SQL, conn)
                     { CommandTimeout = 0 }.ExecuteReader();
