@@ -1690,6 +1690,10 @@ namespace BelraBex
                 conn.Close();
                 Utils.WriteLog(ae, Utils.LogType.Other);
             }
+            finally
+            {
+                conn.Close();
+            }
 
             // On a caught failure the result is an empty DataSet, which GetDataTable turns into an
             // empty table.
@@ -2394,7 +2398,7 @@ namespace BelraBex
         {
             // An empty symbol argument falls back to the venue's alternative currency symbol. That
             // lookup can return null when no currency matches.
-            string AltCurrSymbol = string.IsNullOrEmpty(pAltCurrSymbol) && ActiveVenue != null ? GetAltCurrency().Symbol : pAltCurrSymbol;
+            string AltCurrSymbol = string.IsNullOrEmpty(pAltCurrSymbol) && ActiveVenue != null ? GetAltCurrency()?.Symbol : pAltCurrSymbol;
             // The amount is converted only when the rate is positive. Otherwise it is shown
             // unconverted with the alternative symbol.
             if (pInput != decimal.Zero && pAltCurrencyRate > decimal.Zero)
@@ -3081,7 +3085,7 @@ namespace BelraBex
                     // divided by the small product's size. For example, 2.5 units of a product
                     // with SalesQuantity 750 and a small product of 250 gives 0.5 × 750 / 250 =
                     // 1.5 small units, leaving 2 whole units.
-                    pSmallProdUnits = (decimal)Math.Round((pProdUnits - (int)pProdUnits) * ((pProduct.SalesQuantity > 0 ? pProduct.SalesQuantity : (pProduct.MeasurementTypeID == (int)Enums.MeasurementTypes.Weight ? 1000 : pProduct.MeasurementTypeID == (int)Enums.MeasurementTypes.Volume ? 1000000 : 1))), 15) / pSmallProduct.SalesQuantity;
+                    pSmallProdUnits = (decimal)Math.Round((pProdUnits - (int)pProdUnits) * ((pProduct.SalesQuantity > 0 ? pProduct.SalesQuantity : (pProduct.MeasurementTypeID == (int)Enums.MeasurementTypes.Weight ? 1000000 : pProduct.MeasurementTypeID == (int)Enums.MeasurementTypes.Volume ? 1000 : 1))), 15) / pSmallProduct.SalesQuantity;
                     // pProdUnits is truncated only after the fraction has been moved into
                     // pSmallProdUnits. Swapping these two lines would always produce zero small
                     // units.
