@@ -65,7 +65,7 @@ namespace BelraBex
             mCities.Add(value);
         }
 
-        public List<SdlCity> mCities;
+        public List<SdlCity> mCities = new List<SdlCity>();
         
         /// <summary>
         /// populate the list of cities this way...
