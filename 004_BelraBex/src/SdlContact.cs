@@ -1838,7 +1838,8 @@ namespace BelraBex
                     if (!string.IsNullOrEmpty(orerString))
                         contact.Load(orerString);
 
-                    contact.ContactID = APIInfo.ContactID;
+                    if (APIInfo.ContactID > 0)
+                        contact.ContactID = APIInfo.ContactID;
                     contact.TitleID = SdlContact.GetTitleID(APIInfo.Title);
                     contact.Firstname = APIInfo.FirstName;
                     contact.Lastname = APIInfo.LastName;
