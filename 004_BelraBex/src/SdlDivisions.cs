@@ -127,7 +127,7 @@ namespace BelraBex
 		}
         public SdlDivisions()
         {
-
+            mDivisions = new List<SdlDivision>();
         }
         public void RemoveDivisionAt(int pIndex)
         {
