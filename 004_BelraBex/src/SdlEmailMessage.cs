@@ -37,7 +37,7 @@ namespace BelraBex
                 SdlMapiEmail message = new SdlMapiEmail();
                 message.sendDirect(emailSubject, emailMessage, sendTo, null, null, null);
             }
-            catch { }
+            catch { throw; }
         }
     }
 }
