@@ -5,6 +5,7 @@ using System.Data.SqlClient;
 using LANREVO;
 using System.Web.Services;
 using SBase;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 
@@ -82,6 +83,17 @@ namespace BelraBex
         {
         }
 
+        private sealed class FeePoliciesBinder : SerializationBinder
+        {
+            public override System.Type BindToType(string assemblyName, string typeName)
+            {
+                System.Type lType = System.Type.GetType(typeName + ", " + assemblyName, false);
+                if (lType != null && (lType == typeof(List<LANREVO.SdlFeePolicies>) || lType.Assembly == typeof(LANREVO.SdlFeePolicies).Assembly))
+                    return lType;
+                throw new SerializationException("Unexpected type in fee policies data: " + typeName);
+            }
+        }
+
         public static List<SdlFeePolicies> LoadAll(int pChannelPropertyID)
         {
             List<SdlFeePolicies> Policies = new List<SdlFeePolicies>();
@@ -120,6 +132,7 @@ namespace BelraBex
                     using (MemoryStream ms = new MemoryStream(lResponse))
                     {
                         BinaryFormatter bf = new BinaryFormatter();
+                        bf.Binder = new FeePoliciesBinder();
                         lPolicies = (List<LANREVO.SdlFeePolicies>)bf.Deserialize(ms);
                     }
 
