@@ -123,13 +123,12 @@ namespace BelraBex
             List<SdlModifierRules> list = new List<SdlModifierRules>();
             try
             {
-                // The subquery takes the currency symbol from SdVenues rows with VenueID > 0; if
-                // several such rows exist SQL Server raises an error because the subquery must
-                // return one value.
+                // The subquery takes the currency symbol from the SdVenues row with the lowest
+                // VenueID > 0, so it always returns at most one value.
                 string sql = "SELECT SxModifierRules.LinkID " +
                         ",SxModifierRules.ModifierRuleID " +
                         ",ProductID " +
-                        ",ValueFrom,ValueTo,ReplaceValueX,ReplaceValueY,WeekDays,IsActive,SdlModifierRules.RuleDescription,(SELECT CurrencySymbol FROM SdVenues (NOLOCK) WHERE VenueID > 0) " +
+                        ",ValueFrom,ValueTo,ReplaceValueX,ReplaceValueY,WeekDays,IsActive,SdlModifierRules.RuleDescription,(SELECT TOP 1 CurrencySymbol FROM SdVenues (NOLOCK) WHERE VenueID > 0 ORDER BY VenueID) " +
                    "FROM SxModifierRules (NOLOCK) " +
                    "INNER JOIN SdlModifierRules (NOLOCK) ON SdlModifierRules.ModifierRuleID = SxModifierRules.ModifierRuleID " + pWhere;
                 using (SqlConnection cn = Utils.newConnection())
