@@ -102,7 +102,8 @@ namespace BelraBex
           " WHERE MonthEndID = @ID";
 
         conn.Open();
-        SqlCommand cmd = new SqlCommand(SQLcmd, conn);
+        SqlTransaction trans = conn.BeginTransaction();
+        SqlCommand cmd = new SqlCommand(SQLcmd, conn, trans);
 
         cmd.Parameters.Add("@Date", System.Data.SqlDbType.DateTime).Value = System.DateTime.Now;
         cmd.Parameters.Add("@PrevID", System.Data.SqlDbType.Int).Value = pMonthEndID - 1;
@@ -121,10 +122,10 @@ namespace BelraBex
         " SuspenseID,MonthEndID,ReservationID,PosTabID,ContactID,AccountID,Deposits,Payments,CreditNotes,DebtorsBalance,DateEffective)" +
         " VALUES (@SuspenseID,@MonthEndID,@ReservationID,@PosTabID,@ContactID,@AccountID,@Deposits,@Payments,@CreditNotes,@DebtorsBalance,@DateEffective)";
 
-        foreach (SuspenseDetails suspenseRow in pDetails)
+        foreach (SuspenseDetails suspenseRow in pDetails ?? new List<Structs.SuspenseDetails>())
         {
           // A new command is built per row because the parameter names repeat for every insert.
-          cmd = new SqlCommand(SQLcmd, conn);
+          cmd = new SqlCommand(SQLcmd, conn, trans);
 
           // Each inserted row takes its SuspenseID from the shared sequence rather than an
           // identity column, and a non-positive value aborts the whole save.
@@ -151,6 +152,8 @@ namespace BelraBex
 
           cmd.ExecuteNonQuery();
         }
+        trans.Commit();
+        Result = true;
         conn.Close();
       }
       catch (Exception e)
