@@ -229,7 +229,7 @@ namespace BelraBex
                 lCommand.Parameters.Add("@UserCreatedID", SqlDbType.Int).Value = SBase.Utils.SQLSetIdParm(this.mUserCreatedID);
                 lCommand.Parameters.Add("@EmployeeGroupID", SqlDbType.Int).Value = SBase.Utils.SQLSetIdParm(this.mEmployeeGroupID);
                 lCommand.Parameters.Add("@FirstEmployeeCompletes", SqlDbType.Bit).Value = this.mFirstEmployeeCompletes;
-                lCommand.Parameters.Add("@MasterNoteID", SqlDbType.Int).Value = this.mMasterNoteID;
+                lCommand.Parameters.Add("@MasterNoteID", SqlDbType.Int).Value = SBase.Utils.SQLSetIdParm(this.mMasterNoteID);
 
                 lCommand.Parameters.Add("@NoteID", SqlDbType.Int).Value = SBase.Utils.SQLSetIdParm(this.mNoteID);
                 lCommand.Parameters.Add("@BDCReviewID", SqlDbType.NVarChar).Value = SBase.Utils.SQLStringPar(BDCReviewID, true);
@@ -312,6 +312,7 @@ namespace BelraBex
         {
             // A non-positive ID returns false without touching the database.
             if (pNoteID <= 0) return false;
+            bool lLoaded = false;
 
             try
             {
@@ -385,11 +386,12 @@ namespace BelraBex
                                 // The creator's name comes from the cached user list, not from the
                                 // query.
                                 mCreatedByName = getCeratedByUserName(mUserCreatedID);
+                                lLoaded = true;
                             }
                         }
                     }
                 }
-                return true;
+                return lLoaded;
             }
             catch (Exception ex)
             {
