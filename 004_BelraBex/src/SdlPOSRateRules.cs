@@ -268,7 +268,7 @@ namespace BelraBex
                                    ",WeekDays" +
                                    ",IsActive" +
                                    ",SdlPOSRateRules.RuleDescription" +
-                                   ",(SELECT CurrencySymbol FROM SdVenues (NOLOCK) WHERE VenueID > 0)" +
+                                   ",(SELECT TOP 1 CurrencySymbol FROM SdVenues (NOLOCK) WHERE VenueID > 0 ORDER BY VenueID)" +
                                    ",(SELECT SdlProducts.Name FROM SdlProducts (NOLOCK) WHERE SdlProducts.ProductID = SxPOSRateRules.ProductID)" +
                                    ",(SELECT SdlProductTypes.Name FROM SdlProductTypes (NOLOCK) WHERE SdlProductTypes.ProductTypeID = SxPOSRateRules.ProductTypeID)" +
                                    ",(SELECT SdlRateNames.Name FROM SdlRateNames (NOLOCK) WHERE SdlRateNames.RateNameID = SxPOSRateRules.RateID)" +
@@ -442,6 +442,8 @@ namespace BelraBex
                             "ValueTo=@ValueTo," +
                             "ReplaceValue1=@ReplaceValue1," +
                             "ReplaceValue2=@ReplaceValue2," +
+                            "ReplaceValue3=@ReplaceValue3," +
+                            "ReplaceValue4=@ReplaceValue4," +
                             "WeekDays=@WeekDays," +
                             "IsActive=@IsActive," +
                             "TerminalNo=@TerminalNo" +
@@ -691,7 +693,7 @@ namespace BelraBex
                                         // rather than a percentage.
                                         rTransactionDiscount.Amount = Decimal.MinusOne * pPosRateRulesStruct.PosRateRules[rCounter].ReplaceValue3;
                                         rTransactionDiscount.PromotionalValue = Math.Abs(rTransactionDiscount.Amount);
-                                        rTransactionDiscount.AmountInclLevies = pPosRateRulesStruct.PosRateRules[rCounter].ReplaceValue3;
+                                        rTransactionDiscount.AmountInclLevies = rTransactionDiscount.Amount;
                                         rTransactionDiscount.Tax1 = Decimal.Zero;
                                         rTransactionDiscount.Tax1Perc = 0;
                                         if (!rTransactionDiscount.SaveNew(pPosRateRulesStruct.AccountID, pPosRateRulesStruct.ReservationID, -1, -1, pPosRateRulesStruct.IsCashSale, pPosRateRulesStruct.ActiveUserID))
@@ -906,7 +908,7 @@ namespace BelraBex
                                                 // recalculated group discount is cancelled. Groups
                                                 // are matched to discounts by position, in
                                                 // DateCreated order.
-                                                if (rNoCounter < rPosRulesTabDetails.DiscountsApplied.Count && rPosRulesTabDetails.DiscountsApplied[rNoCounter].Amount != Decimal.MinusOne * pPOSRateRule.ReplaceValue3 * rTotalAmount / 100)
+                                                if (rNoCounter < rPosRulesTabDetails.DiscountsApplied.Count && rPosRulesTabDetails.DiscountsApplied[rNoCounter].Amount != Math.Round(Decimal.MinusOne * pPOSRateRule.ReplaceValue3 * rTotalAmount / 100, 2, MidpointRounding.AwayFromZero))
                                                 {
                                                     SdhTransaction rTransactionDiscount = new SdhTransaction(Enums.TransactionTypes.Expense);
                                                     rTransactionDiscount.Load(rPosRulesTabDetails.DiscountsApplied[rNoCounter].TransactionID);
@@ -943,7 +945,7 @@ namespace BelraBex
 
                             // Booked discounts beyond the number of qualifying groups are
                             // cancelled. Equal counts mean no change.
-                            if (rNoCounter < rDiscountsApliedCount)
+                            if (rNoCounter < rPosRulesTabDetails.DiscountsApplied.Count)
                             {
                                 //remove remaining transactions
                                 SdhTransaction rTransactionDiscount = new SdhTransaction(Enums.TransactionTypes.Expense);
@@ -955,7 +957,10 @@ namespace BelraBex
                                         return false;
                                     }
                                 }
-                                return false;
+                                if (rDiscountsApliedCount == rPosRulesTabDetails.DiscountsApplied.Count)
+                                {
+                                    return false;
+                                }
                             }
                             else if (rNoCounter == rDiscountsApliedCount)
                             {
@@ -971,7 +976,7 @@ namespace BelraBex
                                 SdhTransaction rTransactionDiscount = new SdhTransaction(Enums.TransactionTypes.Income);
                                 // Cancels the discounts for this rule type on the tab, newest
                                 // first, and stops when the counter check below breaks.
-                                String rWhere = " WHERE POSRateRuleID = " + pPOSRateRule.POSRateRuleID.ToString() + " AND ExpenseTypeID = 5 AND PosTabID = " + pPosRateRulesStruct.PosTabID.ToString() + " AND Cancel_TransactionID IS NULL ORDER BY DateCreated DESC";
+                                String rWhere = " WHERE POSRateRuleID = " + pPOSRateRule.POSRateRuleID.ToString() + " AND ExpenseTypeID = 5 AND PosRuleCategoryID = " + pPOSRateRule.ProductTypeID.ToString() + " AND PosTabID = " + pPosRateRulesStruct.PosTabID.ToString() + " AND Cancel_TransactionID IS NULL ORDER BY DateCreated DESC";
                                 List<SdhTransaction> rTransactionList = rTransactionDiscount.LoadTransactions(rWhere, 0);
                                 if(rTransactionList != null && rTransactionList.Count > 0)
                                 {
@@ -983,7 +988,7 @@ namespace BelraBex
                                         }
                                         else
                                         {
-                                            if (rCounter + 1 > rNoOfDiscounts6)
+                                            if (rCounter + 1 >= rNoOfDiscounts6)
                                             {
                                                 break;
                                             }
