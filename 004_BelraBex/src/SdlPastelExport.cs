@@ -442,6 +442,8 @@ namespace BelraBex
                         }
                     }
 
+                    SQLrs.Close();
+
                     // Active accounts with transactions but no account number are collected for
                     // the warning message. Such accounts are not exported as customers.
                     tStr = "SELECT Name,AccountTypeID FROM " + SdlCache.GetSharedTableName("SdAccounts")
@@ -1883,12 +1885,11 @@ namespace BelraBex
 
                     for (int i = 0; i < pTransactions.Count; i++)
                     {
-                        // The GL code list makes each code appear once. However, getBalance sums
-                        // only rows sharing this first row's tax percentage, so rows with the same
-                        // code and another rate are left out of the total.
-                        if (pTransactions[i].PaymentTypeID <= 0 && !tGLCodeList.Contains(pTransactions[i].GLCode))
+                        // The GL code list makes each combination of code and tax percentage
+                        // appear once, and getBalance sums the rows sharing that code and rate.
+                        if (pTransactions[i].PaymentTypeID <= 0 && !tGLCodeList.Contains(pTransactions[i].GLCode + "|" + pTransactions[i].TaxPercentage.ToString()))
                         {
-                            tGLCodeList.Add(pTransactions[i].GLCode);
+                            tGLCodeList.Add(pTransactions[i].GLCode + "|" + pTransactions[i].TaxPercentage.ToString());
 
                             tValue = 0;
                             tTaxAmt = 0;
