@@ -135,6 +135,7 @@ namespace BelraBex
         private bool doSave()
         {
             bool lResult = false;
+            int lOldID = mPaymentDeviceID;
             try
             {
                 string lSQL = string.Empty;
@@ -162,6 +163,8 @@ namespace BelraBex
             {
                 Utils.WriteLog(lEx, Utils.LogType.Database);
             }
+            if (!lResult && lOldID <= 0)
+                mPaymentDeviceID = lOldID;
             return lResult;
         }
     }
