@@ -152,12 +152,13 @@ namespace BelraBex
             Boolean lOK = false;
             String lSQL;
             String lName;
+            Boolean lInsert = mPaymentTypeID <= 0;
 
             SqlConnection lConnection = SBase.Utils.newConnection();
             if (mPaymentTypeID <= 0)
             {
-                // The id is taken from the sequence before the insert runs and is kept even if the
-                // insert fails, so a retry will update rather than insert.
+                // The id is taken from the sequence before the insert runs and is cleared again if the
+                // insert fails, so a retry will insert again.
                 mPaymentTypeID = SdlSequence.GetNextValue("SdlPaymentTypes");
                 // Only the insert trims the name; an update writes Name exactly as set.
                 lName = mName.Trim();
@@ -190,6 +191,7 @@ namespace BelraBex
                 // Success means exactly one row changed; an update for an id that no longer exists
                 // returns false without throwing.
                 lOK = lCommand.ExecuteNonQuery() == 1;
+                if (lInsert && !lOK) mPaymentTypeID = -1;
                 lConnection.Close();
                 // The cache is refreshed even when no row changed, and a failure while reloading
                 // is reported as a save failure.
@@ -198,7 +200,9 @@ namespace BelraBex
             catch (Exception e)
             {
                 lConnection.Close();
-                throw new Exception("Could not save PaymentTypeID=" + mPaymentTypeID.ToString(), e);
+                Exception lEx = new Exception("Could not save PaymentTypeID=" + mPaymentTypeID.ToString(), e);
+                if (lInsert && !lOK) mPaymentTypeID = -1;
+                throw lEx;
             }
             return lOK;
         }
