@@ -72,10 +72,10 @@ namespace BelraBex{
 						",InternalOrderNumber=" + SBase.Utils.SQLString(mInternalOrderNumber,false) + " " +
 						",CaptureDateTime=@CaptureDateTime " +
 						",DeliveryDateTime=@DeliveryDateTime " +
-						",TaxPercent=" + mTaxPercentage.ToString() + " " +
-                        ",DiscountAmount=" + mDiscountAmount.ToString() + " " +
+						",TaxPercent=" + mTaxPercentage.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " +
+                        ",DiscountAmount=@DiscountAmount " +
 						",DiscountInclTax=" + SBase.Utils.SQLBoolean(mDiscountInclTax) + " " +
-						",DeliveryCost=" + mDeliveryCost.ToString() + " " +
+						",DeliveryCost=@DeliveryCost " +
 						",DeliveryCostInclTax=" + SBase.Utils.SQLBoolean(mDeliveryCostInclTax) + " " +
 						",VenueAccountName=" + SBase.Utils.SQLString(mVenueAccountName,true) + " " +
 						",SupplierID=" + mSupplierID.ToString() + " " +
@@ -84,8 +84,8 @@ namespace BelraBex{
 						",SupplierContacCellNo=" + SBase.Utils.SQLString(mSupplierContacCellNo, true) + " " +
 						",UserID=" + mUserID.ToString() + " " +
 						",CompletedIndicator=" + mCompletedIndicator.ToString() + " " +
-						",TotalAmount=" + mTotalAmount.ToString() + " " +
-						",TotalTax=" + mTotalTax.ToString() + " " +
+						",TotalAmount=@TotalAmount " +
+						",TotalTax=@TotalTax " +
                         ",StorageAreaID=" + mStorageAreaID.ToString() + " " +
 						"WHERE InternalOrderNumber=" + SBase.Utils.SQLString(mInternalOrderNumber,false);
 			}else{
@@ -96,7 +96,7 @@ namespace BelraBex{
 						SBase.Utils.SQLString(mInternalOrderNumber,false) + "," +
 						"@CaptureDateTime," +
 						"@DeliveryDateTime," +
-						mTaxPercentage.ToString() + "," +
+						mTaxPercentage.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," +
 						"@DiscountAmount," +
                         SBase.Utils.SQLBoolean(mDiscountInclTax) + "," +
 						"@DeliveryCost," +
