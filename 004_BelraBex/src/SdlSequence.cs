@@ -36,7 +36,7 @@ namespace BelraBex
       }
 
       //Add ID Prefix for SymmetricDS Slave
-      if (SdlCache.ActiveVenue.IsSymDSSlave)
+      if (SdlCache.ActiveVenue != null && SdlCache.ActiveVenue.IsSymDSSlave)
       {
         // Slave nodes use their own table, for example prefix 2 uses SsSequences2, so IDs do not
         // collide with other nodes.
@@ -95,6 +95,7 @@ namespace BelraBex
         {
           retVal = Utils.SQLGetId(dr, 0);
         }
+        dr.Close();
         // A connection supplied already open is left open for the caller.
         if (connectionOpened)
           pConn.Close();
