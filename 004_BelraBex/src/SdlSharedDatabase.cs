@@ -174,6 +174,7 @@ namespace BelraBex
                 lTheThread = new System.Threading.Thread(new System.Threading.ThreadStart(syncAccounts));
 
             lTheThread.Priority = System.Threading.ThreadPriority.Highest;
+            mThreadException = null;
             lTheThread.Start();
             lTheThread.Join();
 
@@ -203,11 +204,11 @@ namespace BelraBex
                 int lMasterDBContactID;
                 List<ContactSyncStruct> lSlaveDBContactIDs = loadContactsSyncInfo();
 
+                // Flag columns are added even when there are no contacts, so the account pass can
+                // reset and use them.
+                addMergedCollumns();
                 if (lSlaveDBContactIDs != null && lSlaveDBContactIDs.Count > 0)
                 {
-                    // Flag columns are added only when there is at least one contact. With no
-                    // contacts, the later drop in finally fails and is only logged.
-                    addMergedCollumns();
                     foreach (ContactSyncStruct lInfoStruct in lSlaveDBContactIDs)
                     {
                         // A result of zero or less means no match was found.
