@@ -805,7 +805,6 @@ namespace BelraBex
                         }
                     }
                     #endregion
-                }
                 if (!aReader.IsDBNull(24))
                 {
                     mFingerprint1 = (byte[])aReader.GetValue(24);
@@ -851,6 +850,7 @@ namespace BelraBex
                 // Null falls back to the Modern theme, the same default used in Initialise.
                 mCalendarTheme = (CalendarClass.CalendarThemes)(aReader.IsDBNull(40) ? (int)CalendarClass.CalendarThemes.Modern : aReader.GetInt32(40));
                 mRoomsVisibleSimultaneously = aReader.IsDBNull(41) ? -1 : aReader.GetInt32(41);
+                }
 
                 // Closed before the dashboard is loaded, because that load runs separately on its
                 // own.
@@ -1050,15 +1050,15 @@ namespace BelraBex
                     // The number of values and their order here must match the column list of the
                     // INSERT above.
                     SQLStr = SQLStr + "," + SBase.Utils.SQLBoolean(mCommCalculateExclTaxes) +
-                        "," + mCommDeductCCPerc.ToString() +
-                        "," + mCommPercOnPosSales.ToString() +
-                        "," + mCommPercOnAccomSales.ToString() +
-                        "," + mCommPercOnConfSales.ToString() +
+                        "," + mCommDeductCCPerc.ToString(System.Globalization.CultureInfo.InvariantCulture) +
+                        "," + mCommPercOnPosSales.ToString(System.Globalization.CultureInfo.InvariantCulture) +
+                        "," + mCommPercOnAccomSales.ToString(System.Globalization.CultureInfo.InvariantCulture) +
+                        "," + mCommPercOnConfSales.ToString(System.Globalization.CultureInfo.InvariantCulture) +
                         "," + SBase.Utils.SQLBoolean(mCommInclResExtras) +
                         "," + SBase.Utils.SQLBoolean(mCommInclConfExtras) +
                         "," + SBase.Utils.SQLSetIdStr(mAutoLogOffTime) +
                         "," + SBase.Utils.SQLBoolean(mFloatControl) +
-                        "," + (mFloatAmount == -1 ? "null" : mFloatAmount.ToString()) + "," + mWebHomePageID.ToString() +
+                        "," + (mFloatAmount == -1 ? "null" : mFloatAmount.ToString(System.Globalization.CultureInfo.InvariantCulture)) + "," + mWebHomePageID.ToString() +
                         "," + Convert.ToInt32(mCalendarTheme).ToString() +
                         "," + SBase.Utils.SQLSetIdStr(mRoomsVisibleSimultaneously) + ")";
                 }
@@ -1123,15 +1123,15 @@ namespace BelraBex
                     SQLStr = SQLStr + ",RecentCMSFolios=@RecentCMSFolios";
 
                     SQLStr = SQLStr + ",CommCalculateExclTaxes=" + SBase.Utils.SQLBoolean(mCommCalculateExclTaxes) +
-                        ",CommDeductCCPerc=" + mCommDeductCCPerc.ToString() +
-                        ",CommPercOnPosSales=" + mCommPercOnPosSales.ToString() +
-                        ",CommPercOnAccomSales=" + mCommPercOnAccomSales.ToString() +
-                        ",CommPercOnConfSales=" + mCommPercOnConfSales.ToString() +
+                        ",CommDeductCCPerc=" + mCommDeductCCPerc.ToString(System.Globalization.CultureInfo.InvariantCulture) +
+                        ",CommPercOnPosSales=" + mCommPercOnPosSales.ToString(System.Globalization.CultureInfo.InvariantCulture) +
+                        ",CommPercOnAccomSales=" + mCommPercOnAccomSales.ToString(System.Globalization.CultureInfo.InvariantCulture) +
+                        ",CommPercOnConfSales=" + mCommPercOnConfSales.ToString(System.Globalization.CultureInfo.InvariantCulture) +
                         ",CommInclResExtras=" + SBase.Utils.SQLBoolean(mCommInclResExtras) +
                         ",CommInclConfExtras=" + SBase.Utils.SQLBoolean(mCommInclConfExtras) +
                         ",AutoLogOffTime=" + SBase.Utils.SQLSetIdStr(mAutoLogOffTime) +
                         ",FloatControl=" + SBase.Utils.SQLBoolean(mFloatControl) +
-                        ",FloatAmount=" + (mFloatAmount == -1 ? "null" : mFloatAmount.ToString()) +
+                        ",FloatAmount=" + (mFloatAmount == -1 ? "null" : mFloatAmount.ToString(System.Globalization.CultureInfo.InvariantCulture)) +
                         ",WebHomePageID=" + mWebHomePageID.ToString() +
                         ",PrefTheme=" + Convert.ToInt32(mCalendarTheme).ToString() +
                         ",PrefRoomsVisibleSimultaneously=" + SBase.Utils.SQLSetIdStr(mRoomsVisibleSimultaneously);
@@ -1411,7 +1411,7 @@ namespace BelraBex
                 {
                     using (System.Data.SqlClient.SqlCommand aCommand = new SqlCommand(
                         "UPDATE SdUsers " +
-                        "SET FloatAmount = " + pFloatAmount.ToString() +
+                        "SET FloatAmount = " + pFloatAmount.ToString(System.Globalization.CultureInfo.InvariantCulture) +
                         " where UserID = " + pUserID.ToString(), aConnection))
                     {
                         aConnection.Open();
