@@ -631,7 +631,7 @@ namespace BelraBex
 
                     if (success)
                     {
-                        break;
+                        continue;
                     }
                 }
             }
