@@ -142,7 +142,7 @@ namespace BelraBex
                                                 "AND NoShow = " + SBase.Utils.SQLBoolean(false) + " AND IsActive = " + SBase.Utils.SQLBoolean(true) +
                                                 " AND IsConference = " + SBase.Utils.SQLBoolean(false) + ") AND " +
                                                 "ProductTypeID IN (SELECT ProductTypeID FROM SdlProductTypes WHERE SdlProductTypes.ProductTypeType = " + ((int)Enums.ProductTypeTypes.IsAccommodation).ToString() +
-                                                " AND VenueID = " + VenueID.ToString() + " AND Is24Hours=" + SBase.Utils.SQLBoolean(true) + " AND IsActive = " + SBase.Utils.SQLBoolean(true) + ") ORDER BY Description", cn);
+                                                " AND VenueID = " + VenueID.ToString() + " AND Is24Hours=" + SBase.Utils.SQLBoolean(true) + " AND IsActive = " + SBase.Utils.SQLBoolean(true) + ") ORDER BY ProductTypeID, Description", cn);
                 // Only the date part is compared, so times of day on the arguments are ignored.
                 cmd.Parameters.Add("@DateDepart", System.Data.SqlDbType.DateTime).Value = pStartDate.Date;
                 // The end date is a departure date, so the last occupied night is the day before
@@ -158,8 +158,7 @@ namespace BelraBex
                     room = SBase.Utils.SQLGetString(dr, 2);
 
                     // Grouping relies on consecutive rows sharing a product type. The query orders
-                    // by Description, so two types with rows interleaved by description produce
-                    // more than one entry for the same type.
+                    // by ProductTypeID first, so all rows of a type arrive together.
                     if (artx.ProductTypeID > 0 && artx.ProductTypeID != productTypeID)
                     {
                         ret.Add(artx);
