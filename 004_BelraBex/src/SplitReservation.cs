@@ -186,9 +186,20 @@ namespace BelraBex
                         if (res.Save(pActiveUserID))
                         {
                             // Transactions move only after the shortened original has saved.
-                            // Otherwise the message stays empty while Result may still be true.
+                            // Otherwise Result is false and the message says why.
+                            SdhReservation.ChangeRateTotal(res.ReservationID, tg.GetReservationRateAmount(res));
                             errorMsg = doTrans(res, newRes, pActiveUserID, pActiveTerminalNo, pApplyTargetRate);
                         }
+                        else
+                        {
+                            Save = false;
+                            errorMsg = "The original reservation could not be saved.";
+                        }
+                    }
+                    else
+                    {
+                        Save = false;
+                        errorMsg = "The split group could not be created.";
                     }
                 }
             }
@@ -222,10 +233,10 @@ namespace BelraBex
                         {
                             foreach (NewResSplitDetails newSplit in pNewResers)
                             {
-                                // With ||, any date passes this test, so every accommodation
-                                // charge goes to the first split entry. The date range check below
-                                // decides only whether its room and product change.
-                                if ((newT.DateEffective.Date >= newSplit.DateArrival.Date) ||
+                                // Only charges dated within the split entry's stay move to it.
+                                // The date range check below decides only whether its room and
+                                // product change.
+                                if ((newT.DateEffective.Date >= newSplit.DateArrival.Date) &&
                                     (newT.DateEffective.Date < newSplit.DateDeparture.Date))
                                 {
                                     // Only nights now outside the shortened original's dates take
