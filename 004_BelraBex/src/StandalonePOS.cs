@@ -34,7 +34,7 @@ namespace BelraBex
                                     if (cat.StorageAreaID > 0)
                                         pos.StorageAreaID = cat.StorageAreaID;
 
-                                    if (!list.Contains(pos))
+                                    if (!list.Any(a => a.ProductTypeID == pos.ProductTypeID && a.StorageAreaID == pos.StorageAreaID))
                                         list.Add(pos);
                                 }                            
                             }
