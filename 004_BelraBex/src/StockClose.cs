@@ -117,7 +117,8 @@ namespace BelraBex
                             // gets -1 for DayEndID.
                             cmd.Parameters.Add("@DayEndID", System.Data.SqlDbType.Int).Value = -1;
                             cmd.Parameters.Add("@DateClosed", System.Data.SqlDbType.DateTime).Value = dtDateClosed;
-                            cmd.ExecuteNonQuery();
+                            if (!String.IsNullOrEmpty(sSql))
+                                cmd.ExecuteNonQuery();
                         }
 
                         tn.Commit();
