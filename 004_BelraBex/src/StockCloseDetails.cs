@@ -268,10 +268,10 @@ namespace BelraBex
 
                         if (lIsFoundDataRowCollection == false && newItemStruct.ProductID > 0)
                         {
-                            // newItemStruct is only set from a matching master, and
-                            // materProductRow holds the last row scanned. This condition holds
-                            // only when that last scanned row is the matched master.
-                            if (newItemStruct.ProductID == materProductRow.ProductID)
+                            // newItemStruct is only set from a matching master, so this condition
+                            // holds whenever a master with the other flag was found, wherever it
+                            // was in the scan.
+                            if (newItemStruct.ProductID == productRow.MaterProductID)
                             {
                                 // 0.0001 survives four-place rounding, so the copied master counts
                                 // as "Sales > 0" and sorts ahead of rows with no sales.
@@ -421,7 +421,7 @@ namespace BelraBex
                    " (SELECT AVG(CS.CostPrice) " +
                    " FROM SdClosingStock CS" +
                    " WHERE CS.ProductID = (CAST(CASE WHEN P.IsSmallProduct = " + SQLBoolean(true) + " THEN P.MasterProductID ELSE P.ProductID END AS INT)) AND CS.StorageAreaID = SA.AreaID AND (CS.ClosingStockListID >= (CASE WHEN @PreviousStockCloseID = -1 THEN 0 ELSE @PreviousStockCloseID END)) AND (CS.ClosingStockListID <= @CurrentStockCloseID)) AS CostPrice," +
-                   " (SUM(T.Amount) / SUM(T.Quantity)) AS AverageSellingPrice, " +
+                   " (SUM(T.Amount) / NULLIF(SUM(T.Quantity), 0)) AS AverageSellingPrice, " +
                    " SA.AreaID AS StorageAreaID" + (pUpdatedStock ? "," + SQLBoolean(true) : "," + SQLBoolean(false)) + " AS StockUpdated," +
                    " P.IsSmallProduct AS SmallerUnit,P.MasterProductID AS MaterProductID,P.SmallUnitProductID AS SmallUnitProductID,P.IsRecipe,COUNT(T.CostPrice) AS CountTrans,P.Name AS ProductName," +
                    " (SELECT CAST(SUM(SLT.Quantity) AS DECIMAL) FROM SdTransactions SLT WHERE SLT.DateEffective > @StartDate AND SLT.DateEffective <= @EndDate AND SLT.PosTabID IS NOT NULL AND SLT.Cancel_TransactionID IS NOT NULL AND SLT.ProductID = P.ProductID AND SLT.StorageAreaID = SA.AreaID AND SLT.TransactionID IN(SELECT SL.TransactionID FROM SdlStockLoss SL WHERE SLT.ProductID= SL.ProductID AND SLT.StorageAreaID= SL.StorageAreaID AND SLT.PosTabID= SL.PosTabID))  AS StockLoss " +
@@ -481,7 +481,7 @@ namespace BelraBex
                         if (product.IsRecipe)
                         {
                             var nestedRecipe = Recipes.Load((product.ProductId), Convert.ToDateTime(temp[8]));
-                            for (var j = 0; j < nestedRecipe.Products.Count; j++)
+                            for (var j = 0; nestedRecipe.Products != null && j < nestedRecipe.Products.Count; j++)
                             {
                                 var nestedProduct = nestedRecipe.Products[j]; 
                                 // This changes the loaded ingredient object itself. Whether
