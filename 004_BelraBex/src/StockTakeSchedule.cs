@@ -446,7 +446,7 @@ namespace BelraBex
                             decimal BalanceAvailable = SdhProducts.GetCurrentBalanceInStorageArea(Prd.ProductID, pStorageAreaID);
                             sql = sql + " SELECT " + SBase.Utils.SQLSetIdStr(StockTakeID) + "," + SBase.Utils.SQLSetIdStr(pScheduleID) + "," + SBase.Utils.SQLSetIdStr(pStorageAreaID)
                                 + ",@ScheduleDate," + SBase.Utils.SQLSetIdStr(Prd.ProductTypeID) + "," + Prd.SubCategoryID.ToString() + "," + SBase.Utils.SQLSetIdStr(Prd.ProductID) + ","
-                                + BalanceAvailable.ToString() + " UNION ALL ";
+                                + BalanceAvailable.ToString(System.Globalization.CultureInfo.InvariantCulture) + " UNION ALL ";
                             HadProducts = true;
                         }
                     }
@@ -495,8 +495,8 @@ namespace BelraBex
             // The balance stored with the count is read now, not when the list was built, so the
             // difference is measured at recording time.
             decimal BalanceAvailable = SdhProducts.GetCurrentBalanceInStorageArea(pProductID, pStorageAreaID);
-            sql = "UPDATE SdlStockTake SET StockTakeDateTime=@Date,UserID=" + SBase.Utils.SQLSetIdStr(pUserID) + ",UnitsRecorded=" + pUnitsRecorded.ToString()
-                + ",BalanceAvailable=" + BalanceAvailable.ToString() + " WHERE ScheduleID=" + SBase.Utils.SQLSetIdStr(pScheduleID) + " AND ProductID=" + SBase.Utils.SQLSetIdStr(pProductID);
+            sql = "UPDATE SdlStockTake SET StockTakeDateTime=@Date,UserID=" + SBase.Utils.SQLSetIdStr(pUserID) + ",UnitsRecorded=" + pUnitsRecorded.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                + ",BalanceAvailable=" + BalanceAvailable.ToString(System.Globalization.CultureInfo.InvariantCulture) + " WHERE ScheduleID=" + SBase.Utils.SQLSetIdStr(pScheduleID) + " AND ProductID=" + SBase.Utils.SQLSetIdStr(pProductID);
             try
             {
                 myConn.Open();
