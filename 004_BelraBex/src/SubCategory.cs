@@ -61,8 +61,9 @@ namespace BelraBex
             SqlConnection conn = Utils.newConnection();
 
             // A new record takes its ID from the sequence before the insert, so after Save the
-            // object carries the stored ID even if the insert fails.
-            if (mSubCategoryID <= 0)
+            // object carries the stored ID; if the insert fails the object is marked new again.
+            bool isNew = mSubCategoryID <= 0;
+            if (isNew)
             {
                 mSubCategoryID = SdlSequence.GetNextValue("GarletorSubCategories");
 
@@ -101,7 +102,10 @@ namespace BelraBex
                 // The connection is closed before rethrowing so a failed statement does not leave
                 // it open.
                 conn.Close();
-                throw new Exception("Error saving SubCategoryID" + mSubCategoryID.ToString(), ex);
+                Exception err = new Exception("Error saving SubCategoryID" + mSubCategoryID.ToString(), ex);
+                if (isNew)
+                    mSubCategoryID = -1;
+                throw err;
             }
             
 			// The shared cache is reloaded after every save, including one that changed no row, so
