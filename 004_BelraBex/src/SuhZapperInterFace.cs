@@ -9,6 +9,7 @@ using System.Data.SqlClient;
 using System.Data.SqlTypes;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Reflection;
 
 using Newtonsoft.Json.Linq;
 
@@ -186,9 +187,11 @@ namespace BelraBex
 
                                                 // The gratuity and the voucher are added only after
                                                 // the payment itself has saved, because both attach
-                                                // to the saved transaction.
+                                                // to the saved transaction. AddGratuity changes the
+                                                // object it is given, so it gets a shallow copy and
+                                                // rPayment keeps the payment values.
                                                 if(vPayment.TipAmount > 0)
-                                                    SdhTransaction.AddGratuity(rPayment, vPayment.TipAmount);
+                                                    SdhTransaction.AddGratuity((SdhTransaction)typeof(Object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(rPayment, null), vPayment.TipAmount);
 
                                                 if(vPayment.TotalVoucherAmount > 0)
                                                     addZapperVoucher(rPayment, vPayment.TotalVoucherAmount);
@@ -250,10 +253,10 @@ namespace BelraBex
 
         private static Boolean addZapperVoucher(SdhTransaction pTran, Decimal pAmount)
         {
-            // This is the same object as the caller's rPayment, not a copy. After this call,
-            // rPayment holds the voucher values. Setting TransactionID to -1 makes SaveNew write a
-            // second row rather than update the payment.
-            SdhTransaction vPayment = pTran;
+            // This is a shallow copy of the caller's rPayment, so rPayment keeps the payment
+            // values. Setting TransactionID to -1 makes SaveNew write a second row rather than
+            // update the payment.
+            SdhTransaction vPayment = (SdhTransaction)typeof(Object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(pTran, null);
             vPayment.TransactionType = Enums.TransactionTypes.Expense;
             vPayment.Comments = "Zapper Voucher";
             vPayment.TransactionID = -1;
@@ -437,7 +440,7 @@ namespace BelraBex
             String vUrl = SdlCache.ActiveVenue.ZapperIP;
 
             if (SdlCache.ActiveVenue.ZapperPort > 0)
-                vUrl = vUrl + SdlCache.ActiveVenue.ZapperPort.ToString();
+                vUrl = vUrl + ":" + SdlCache.ActiveVenue.ZapperPort.ToString();
 
             JObject vRequest = new JObject();
             vRequest["MerchantOrderId"] = pPayment.MerchantOrderID;
@@ -452,7 +455,7 @@ namespace BelraBex
             String vUrl = SdlCache.ActiveVenue.ZapperIP;
 
             if (SdlCache.ActiveVenue.ZapperPort > 0)
-                vUrl = vUrl + SdlCache.ActiveVenue.ZapperPort.ToString();
+                vUrl = vUrl + ":" + SdlCache.ActiveVenue.ZapperPort.ToString();
 
             Payment rPayment = new Payment() { PaymentStatus = String.Empty };
 
@@ -543,7 +546,7 @@ namespace BelraBex
                 String vUrl = SdlCache.ActiveVenue.ZapperIP;
 
                 if (SdlCache.ActiveVenue.ZapperPort > 0)
-                    vUrl = vUrl + SdlCache.ActiveVenue.ZapperPort.ToString();
+                    vUrl = vUrl + ":" + SdlCache.ActiveVenue.ZapperPort.ToString();
 
                 // The invoice is reset first, then lines are added, then the total is posted.
                 // Skipping the reset would let lines from an earlier invoice remain on the
