@@ -875,6 +875,7 @@ namespace BelraBex
             {
                 tableData.mTableName = SdlCache.GetSharedTableName("SdAccounts");
                 tableData.mFieldNameID = "AccountID";
+                tableData.mDisplay1FieldName = "Name";
                 tableData.mDataName = "Account";
             }
             else if (pTableType == Enums.TableType.Contacts)
@@ -1010,11 +1011,13 @@ namespace BelraBex
                     case 1:
                         tableData.mTableName = "SdlProductTypes";
                         tableData.mFieldNameID = "ProductTypeID";
+                        tableData.mDisplay1FieldName = "Name";
                         tableData.mDataName = "Room Type";
                         break;
                     case 2:
                         tableData.mTableName = "SdlProducts";
                         tableData.mFieldNameID = "ProductID";
+                        tableData.mDisplay1FieldName = "Name";
                         tableData.mDataName = "Room";
                         break;
                     default:
