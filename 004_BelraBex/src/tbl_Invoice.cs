@@ -175,7 +175,7 @@ namespace BelraBex
     
         private string selectInvStr(int pInvID)
         {
-            return "SELECT ReservationID,AccountID,UserID,VenueID,Comments,IssueDate,DateCreated FROM SdInvoices WHERE InvoiceID=" + pInvID.ToString();
+            return "SELECT InvoiceID,ReservationID,AccountID,UserID,VenueID,Comments,IssueDate,DateCreated FROM SdInvoices WHERE InvoiceID=" + pInvID.ToString();
         }
 
         private string selectTranStr(int pInvID)
