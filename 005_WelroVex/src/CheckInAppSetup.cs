@@ -263,8 +263,8 @@ namespace WelroVex
         }
         private void guestRegFormDataGridView_CellContentDoubleClick(object sender, DataGridViewCellEventArgs e)
         {
-            // Row 2 is skipped here. Un-tick All also treats row 2 as the row that stays ticked.
-            if (e.RowIndex == 2 || e.RowIndex < 0)
+            // The field 3 row is skipped here. Un-tick All also keeps that row ticked.
+            if (e.RowIndex < 0 || mFieldDataList[e.RowIndex].CheckInFieldID == 3)
             {
                 return;
             }
@@ -291,10 +291,16 @@ namespace WelroVex
                 guestRegFormDataGridView.Rows[i].Cells[1].Value = false;
             }
 
-            // After clearing everything, row 2 is ticked again in both columns, so that one field
-            // keeps Display and Enforce on.
-            guestRegFormDataGridView.Rows[2].Cells[0].Value = true;
-            guestRegFormDataGridView.Rows[2].Cells[1].Value = true;
+            // After clearing everything, the field 3 row is ticked again in both columns, so that
+            // field keeps Display and Enforce on.
+            for (var i = 0; i < guestRegFormDataGridView.RowCount && i < mFieldDataList.Count; i++)
+            {
+                if (mFieldDataList[i].CheckInFieldID == 3)
+                {
+                    guestRegFormDataGridView.Rows[i].Cells[0].Value = true;
+                    guestRegFormDataGridView.Rows[i].Cells[1].Value = true;
+                }
+            }
 
             guestRegFormDataGridView.RefreshEdit();
         }
