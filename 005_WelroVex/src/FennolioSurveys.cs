@@ -24,6 +24,7 @@ namespace WelroVex
 		private System.ComponentModel.Container components = null;
 		private DateTime mStartDate;
 		private DateTime mEndDate;
+		private int mContactID;
 		private System.Windows.Forms.ColumnHeader SourceColumnHeader;
 
 		public FennolioSurveys()
@@ -170,6 +171,7 @@ namespace WelroVex
 
             mStartDate = pFrom;
             mEndDate = pTo;
+            mContactID = pContactID;
 
 			if (JalvaVel.SdlDB.Active)
 			{
@@ -325,18 +327,17 @@ namespace WelroVex
 		{
 			if((SurveysListView.SelectedItems.Count == 1) && (SurveysListView.SelectedItems[0] != null))
 			{
-				// The sub-item is found by the source column's display position, which shifts if
+				// The sub-item is found by the source column's index, which does not shift if
 				// the user reorders columns since AllowColumnReorder is on.
-				String aSource = SurveysListView.SelectedItems[0].SubItems[SourceColumnHeader.DisplayIndex].Text;
+				String aSource = SurveysListView.SelectedItems[0].SubItems[SourceColumnHeader.Index].Text;
 				if ((SurveysListView.SelectedItems[0].Tag != null) && (!String.IsNullOrEmpty(SurveysListView.SelectedItems[0].Tag.ToString())))
 				{
                     if (aSource == "Booking.com")
                     {
                         DorveDex aForm = new DorveDex(SurveysListView.SelectedItems[0].Tag.ToString());
                         aForm.ShowDialog();
-                        // The reload uses -1, so the list comes back unfiltered by contact,
-                        // keeping only the last date range.
-                        refreshList(-1, mStartDate, mEndDate);
+                        // The reload reuses the last contact filter and date range.
+                        refreshList(mContactID, mStartDate, mEndDate);
                     }
                     else
                     {
@@ -351,11 +352,11 @@ namespace WelroVex
             SharedUtils.FennolioListViewSorterClass.dataType aDataType = SharedUtils.FennolioListViewSorterClass.dataType.otAutoDetect;
             // These indices follow the order of columns added in InitializeComponent, so they must
             // change if that order does.
-            if ((e.Column == 2) || (e.Column == 4) || (e.Column == 5) || (e.Column == 6))
+            if ((e.Column == 2) || (e.Column == 3) || (e.Column == 4) || (e.Column == 5))
             {
                 aDataType = SharedUtils.FennolioListViewSorterClass.dataType.otInt;
             }
-            else if (e.Column == 3)
+            else if (e.Column == 1)
             {
                 aDataType = SharedUtils.FennolioListViewSorterClass.dataType.otDate;
             }
