@@ -118,6 +118,45 @@ namespace Program.Tests
             Assert.False(r.getNextRecurrence(next, out next));
         }
 
+        [Fact]
+        public void Weekly_NextRunAfterASaturday_KeepsTheInterval()
+        {
+            SdlRecurrence r = recurrence(Enums.RecurrenceType.Weekly);
+            r.SaturdayChecked = true;
+            r.Interval = 2;
+
+            DateTime next;
+            Assert.True(r.getNextRecurrence(new DateTime(2025, 1, 4), out next));   // a Saturday
+            Assert.Equal(new DateTime(2025, 1, 18), next);
+        }
+
+        [Fact]
+        public void Monthly_FixedDay31_ComesBackAfterAShortMonth()
+        {
+            SdlRecurrence r = recurrence(Enums.RecurrenceType.Monthly);
+            r.Fixed = true;
+            r.Offset = 31;
+
+            DateTime next;
+            Assert.True(r.getNextRecurrence(new DateTime(2025, 1, 31), out next));
+            Assert.Equal(new DateTime(2025, 2, 28), next);
+            Assert.True(r.getNextRecurrence(next, out next));
+            Assert.Equal(new DateTime(2025, 3, 31), next);
+        }
+
+        [Fact]
+        public void Yearly_FixedDay_AlreadyPassedInItsMonth_IsNextYear()
+        {
+            SdlRecurrence r = recurrence(Enums.RecurrenceType.Yearly);
+            r.Fixed = true;
+            r.Month = 2;    // March
+            r.Offset = 10;
+
+            DateTime first;
+            Assert.True(r.findFirstRecurrence(new DateTime(2025, 3, 20), out first));
+            Assert.Equal(new DateTime(2026, 3, 10), first);
+        }
+
         #endregion
 
         #region LinkedRateRule: a child rate worked out from its parent
