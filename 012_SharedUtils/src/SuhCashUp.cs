@@ -1428,8 +1428,8 @@ namespace SharedUtils
                 }
 
                 CashUpButton.Enabled = false;
-                // The number is MAX+1 of existing cash-up numbers, read before the update. Two
-                // cash-ups started at once could get the same number.
+                // The number is MAX+1 of existing cash-up numbers, read again under an update lock
+                // inside the batch below, so a cash-up started at once waits until this one commits.
                 pCashUpID = getNewID();
                 List<LordaliaWCF.Structs.DBParam> parms = new List<LordaliaWCF.Structs.DBParam>
                 {
@@ -1438,7 +1438,8 @@ namespace SharedUtils
                 };
                 // Both updates and the float insert are sent as one batch, so the rows and the
                 // SXCashUps record share @CashUpNumber and one timestamp.
-                lastDate = "UPDATE SdTransactions SET CashUpNumber=@CashUpNumber,DateCashedUp=@DateCashedUp" + getNewCashupString("WHERE", "", user.UserID, TranType.Active) + ";";
+                lastDate = "SET XACT_ABORT ON; BEGIN TRAN; SELECT @CashUpNumber = ISNULL(MAX(CashUpNumber), 0) + 1 FROM SdTransactions WITH (UPDLOCK, HOLDLOCK); IF @CashUpNumber <= 0 SET @CashUpNumber = 1;";
+                lastDate += " UPDATE SdTransactions SET CashUpNumber=@CashUpNumber,DateCashedUp=@DateCashedUp" + getNewCashupString("WHERE", "", user.UserID, TranType.Active) + ";";
                 lastDate += " UPDATE SdTransactions SET Reversed_CashUpNumber=@CashUpNumber" + getNewCashupString("WHERE", "", user.UserID, TranType.Reversals) + ";";
                 if (user.FloatControl)
                 {
@@ -1450,7 +1451,10 @@ namespace SharedUtils
                                 tCashOnHand.ToString(CultureInfo.InvariantCulture) +
                                 ");";
                 }
+                lastDate += " COMMIT TRAN;";
                 int tRtnVal = SdlDB.DBServer.SetDataSet2(lastDate, parms);
+                // The number taken in the batch is read back from the rows it stamped.
+                if (tRtnVal > 0) pCashUpID = SdlDB.SQLGetId(SdlDB.GetDataSetTable(SdlDB.DBServer.GetDataSet2("SELECT ISNULL(MAX(CashUpNumber), @CashUpNumber) FROM SdTransactions WHERE DateCashedUp=@DateCashedUp AND UserID=" + user.UserID.ToString(), parms)).Rows[0].ItemArray[0]);
 
                 // After the cash-up the user's float is reset to -1, which later reads as no
                 // float.
