@@ -6,7 +6,7 @@ namespace Program.Tests
 {
     /// <summary>
     /// Rules of the BelraBex files A* to R* that run without a database: task recurrences
-    /// (GarletorRecurrence.cs), the HTML tag reader and the end-of-day date.
+    /// (GarletorRecurrence.cs), the HTML tag reader, the remote POS guest list and the end-of-day date.
     /// </summary>
     public class BelraBexARTests
     {
@@ -215,6 +215,37 @@ namespace Program.Tests
             Assert.Equal('\0', p.Parse());
             Assert.Equal("!-- note --", p.GetTag().Name);
             Assert.Equal('x', p.Parse());
+        }
+
+        [Fact]
+        public void ParseHtml_LessThanBeforeASpaceStaysInTheText()
+        {
+            ParseHTML p = new ParseHTML { Source = "a < b" };
+
+            Assert.Equal("a < b", new string(new[] { p.Parse(), p.Parse(), p.Parse(), p.Parse(), p.Parse() }));
+        }
+
+        [Fact]
+        public void ParseHtml_TagThatTheInputEndsInStopsAtTheEnd()
+        {
+            ParseHTML p = new ParseHTML { Source = "<a href=x" };
+
+            var lParse = System.Threading.Tasks.Task.Run(() => p.Parse());
+            Assert.True(lParse.Wait(5000));
+            Assert.Equal("x", p.GetTag()[0].Value);
+        }
+
+        #endregion
+
+        #region PosSocketAPI: the remote reservation system's guest list
+
+        [Fact]
+        public void PosSocket_GuestWithoutProductsIsReadWithNoProducts()
+        {
+            var lGuests = PosSocketAPI.SocketDataConverter.FormatStringToGuests("<G>101,5,0,Smith,500,In House,01/03/2025,04/03/2025<GEOF>");
+
+            Assert.Equal("Smith", Assert.Single(lGuests).Lastname);
+            Assert.Empty(lGuests[0].Products);
         }
 
         #endregion

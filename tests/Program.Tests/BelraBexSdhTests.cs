@@ -126,5 +126,14 @@ namespace Program.Tests
             Assert.Equal(0m, rate.GetExtraProductRate(8));
             Assert.Equal(0m, new SdhCustomRate().GetExtraProductRate(7));
         }
+
+        [Fact]
+        public void RemovingARateKeepsTheAccountsOnlyRateOfAnotherName()
+        {
+            var rates = new SdhAccountRates { AgentRates = new List<Structs.AccountRatesInfo> { new Structs.AccountRatesInfo { mAccountID = 9, mRateNameID = 5 } } };
+
+            Assert.False(rates.RemoveRate(7));
+            Assert.Equal(5, rates.AgentRates.Single().mRateNameID);
+        }
     }
 }

@@ -51,6 +51,12 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void GeneralSearch_TakesAPhoneNumberBeyondTheIntRangeAsItsKey()
+        {
+            Assert.Null(new WEBHOST.WEBController().GeneralSearch(0, "27821234567", 0, 0));
+        }
+
+        [Fact]
         public void SelfHost_AnswersAnActionWithJson()
         {
             string lUrl = "http://127.0.0.1:" + freePort();
