@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Serialization;
 using BelraBex;
 using Xunit;
 
@@ -134,6 +135,21 @@ namespace Program.Tests
 
             Assert.False(rates.RemoveRate(7));
             Assert.Equal(5, rates.AgentRates.Single().mRateNameID);
+        }
+
+        // Reservations: taking a contact off the booking's contact list.
+        [Fact]
+        public void RemovingAnotherContactKeepsTheOnlyContact()
+        {
+            // Both constructors read the active venue from the database; the list needs none.
+            SdhReservation res = (SdhReservation)FormatterServices.GetUninitializedObject(typeof(SdhReservation));
+            SdlContact contact = (SdlContact)FormatterServices.GetUninitializedObject(typeof(SdlContact));
+            contact.ContactID = 5;
+            res.Contacts = new List<SdlContact> { contact };
+
+            res.RemoveContact(7);
+
+            Assert.Equal(new[] { 5 }, res.Contacts.Select(c => c.ContactID));
         }
     }
 }
