@@ -151,5 +151,37 @@ namespace Program.Tests
 
             Assert.Equal(new[] { 5 }, res.Contacts.Select(c => c.ContactID));
         }
+
+        // Folio layout: rows of one payment type and unit price share a line.
+        [Fact]
+        public void APaymentAndItsReversalShareOneLineAtTheirUnitPrice()
+        {
+            SdlCache.Venues = new List<SdlVenueInfo> { new SdlVenueInfo() };
+            SdlCache.Products = new List<SdhProduct>();
+            SdlCache.Users = new List<SdlUser>();
+            SdlCache.PaymentTypes = new List<SdlPaymentType>();
+            try
+            {
+                SdhReservation res = (SdhReservation)FormatterServices.GetUninitializedObject(typeof(SdhReservation));
+                SdlContact guest = (SdlContact)FormatterServices.GetUninitializedObject(typeof(SdlContact));
+                guest.ContactID = 5;
+                res.Contacts = new List<SdlContact> { guest };
+                SdhTransaction payment = new SdhTransaction(Enums.TransactionTypes.Income) { TransactionID = 1, ContactID = 5, PaymentTypeID = 3, Quantity = 1, Amount = -100m, UnitPrice = -100m };
+                SdhTransaction reversal = new SdhTransaction(Enums.TransactionTypes.Income) { TransactionID = 2, ContactID = 5, PaymentTypeID = 3, Quantity = -1, Amount = 100m, UnitPrice = -100m };
+
+                SdhTransactionLayout layout = new SdhTransactionLayout(Enums.TransactionViewConsts.Summary, res, new List<SdhTransaction> { payment, reversal }, Enums.HTMLDocType.TaxInvoice, false);
+
+                SdhTransaction.sTransDispInfo line = Assert.Single(layout.Transactions);
+                Assert.Equal(0m, line.mAmount);
+                Assert.Equal(-100m, line.mUnitPrice);
+            }
+            finally
+            {
+                SdlCache.Venues = null;
+                SdlCache.Products = null;
+                SdlCache.Users = null;
+                SdlCache.PaymentTypes = null;
+            }
+        }
     }
 }
