@@ -183,5 +183,35 @@ namespace Program.Tests
                 SdlCache.PaymentTypes = null;
             }
         }
+
+        // Levies: an inclusive levy list that also holds an exclusive one.
+        [Fact]
+        public void AnInclusiveLevyListRaisesTheExclusiveLevyOnce()
+        {
+            SdlCache.Venues = new List<SdlVenueInfo> { new SdlVenueInfo() };
+            SdlCache.Products = new List<SdhProduct>();
+            SdlCache.ProductTypes = new List<SdhProductType>();
+            try
+            {
+                List<Structs.RateLevyInfo> levies = new List<Structs.RateLevyInfo>
+                {
+                    new Structs.RateLevyInfo { mLevyRateType = 2, mLevyInfo = new Structs.LevyInfo { mLevyID = 1, mIsActive = true, mAmountType = Enums.LevyAmountTypes.Percentage, mAmount = 10 } },
+                    new Structs.RateLevyInfo { mLevyRateType = 3, mLevyInfo = new Structs.LevyInfo { mLevyID = 2, mIsActive = true, mAmountType = Enums.LevyAmountTypes.perUnit, mAmount = 5 } }
+                };
+                decimal amount = 110m;
+
+                List<SdhTransaction> levyTrans = SdhTransactionGenerate.GenerateLevyTran(ref amount, 1, 0, 7, new DateTime(2024, 3, 5), levies, "");
+
+                Assert.Equal(100m, amount);
+                Assert.Equal(new[] { 2, 1 }, levyTrans.Select(t => t.LevyID));
+                Assert.Equal(new[] { 5m, 10m }, levyTrans.Select(t => t.Amount));
+            }
+            finally
+            {
+                SdlCache.Venues = null;
+                SdlCache.Products = null;
+                SdlCache.ProductTypes = null;
+            }
+        }
     }
 }
