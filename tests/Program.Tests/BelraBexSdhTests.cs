@@ -213,5 +213,41 @@ namespace Program.Tests
                 SdlCache.ProductTypes = null;
             }
         }
+
+        // Levies: a fixed levy already raised for the product and date is not raised again.
+        [Fact]
+        public void AFixedLevyAlreadyRaisedKeepsTheLeviesBeforeIt()
+        {
+            SdlCache.Venues = new List<SdlVenueInfo> { new SdlVenueInfo() };
+            SdlCache.Products = new List<SdhProduct>();
+            SdlCache.ProductTypes = new List<SdhProductType>();
+            try
+            {
+                DateTime day = new DateTime(2024, 3, 5);
+                List<Structs.RateLevyInfo> levies = new List<Structs.RateLevyInfo>
+                {
+                    new Structs.RateLevyInfo { mLevyRateType = 1, mLevyInfo = new Structs.LevyInfo { mLevyID = 1, mIsActive = true, mAmountType = Enums.LevyAmountTypes.Percentage, mAmount = 10 } },
+                    new Structs.RateLevyInfo { mLevyRateType = 1, mLevyInfo = new Structs.LevyInfo { mLevyID = 2, mIsActive = true, mAmountType = Enums.LevyAmountTypes.perUnit, mAmount = 20 } }
+                };
+                List<SdhTransactionGenerate.checkLevyGenerated> raised = new List<SdhTransactionGenerate.checkLevyGenerated>
+                {
+                    new SdhTransactionGenerate.checkLevyGenerated { ProdID = 7, DateTime = day }
+                };
+                decimal amount = 200m;
+
+                List<SdhTransaction> levyTrans = SdhTransactionGenerate.GenerateLevyTran(ref amount, 1, 0, 7, day, levies, "", raised);
+
+                Assert.Equal(180m, amount);
+                SdhTransaction levy = Assert.Single(levyTrans);
+                Assert.Equal(1, levy.LevyID);
+                Assert.Equal(20m, levy.Amount);
+            }
+            finally
+            {
+                SdlCache.Venues = null;
+                SdlCache.Products = null;
+                SdlCache.ProductTypes = null;
+            }
+        }
     }
 }
