@@ -184,6 +184,19 @@ namespace Program.Tests
             }
         }
 
+        // Balances: the debtor allocations are read on a thread of their own.
+        [Fact]
+        public void ABalanceThatCannotBeReadFailsOnlyTheCall()
+        {
+            decimal guest = 0, account = 0;
+
+            // Without a database both reads fail: the balance query on the caller's thread and the
+            // debtor allocations on theirs, which must not end the process. The wait lets that
+            // thread end within this case.
+            Assert.Throws<Exception>(() => SdhTransaction.CalcReservationBalance(12, ref guest, ref account));
+            System.Threading.Thread.Sleep(500);
+        }
+
         // Levies: an inclusive levy list that also holds an exclusive one.
         [Fact]
         public void AnInclusiveLevyListRaisesTheExclusiveLevyOnce()
