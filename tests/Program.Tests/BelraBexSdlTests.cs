@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Runtime.Serialization;
 using BelraBex;
 using Xunit;
@@ -126,6 +127,36 @@ namespace Program.Tests
         public void ConvertJsonToString_WritesCompactJsonWithoutNulls()
         {
             Assert.Equal("{\"amount\":25.5}", SdlCache.ConvertJsonToString(new { amount = 25.5m, reference = (string)null }));
+        }
+
+        [Fact]
+        public void AccountingSummarySalesExport_WritesEachTaxRateOfAGLCode()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "SalesExport" + Guid.NewGuid().ToString("N"));
+            SdlVenueInfo venue = new SdlVenueInfo();
+            venue.ExportPath = folder + "\\";
+            venue.PastelDebtorControlAccount = "8400";
+            SdlCache.Venues = new List<SdlVenueInfo> { venue };
+            try
+            {
+                List<Structs.AccountingTransStruct> sales = new List<Structs.AccountingTransStruct>
+                {
+                    new Structs.AccountingTransStruct { GLCode = "1000", GLDescription = "Sales", Amount = 115m, TaxAmount = 15m, TaxPercentage = 15 },
+                    new Structs.AccountingTransStruct { GLCode = "1000", GLDescription = "Sales", Amount = 40m, TaxAmount = 0m, TaxPercentage = 0 }
+                };
+
+                Assert.True(new SdlPastelExport().AccountingSummarySalesExport(sales, new DateTime(2026, 3, 1)));
+
+                string[] lines = File.ReadAllLines(Assert.Single(Directory.GetFiles(folder)));
+                Assert.Equal(3, lines.Length);
+                Assert.EndsWith("\"115.00\"", lines[1]);
+                Assert.EndsWith("\"40.00\"", lines[2]);
+            }
+            finally
+            {
+                SdlCache.Venues = null;
+                if (Directory.Exists(folder)) Directory.Delete(folder, true);
+            }
         }
     }
 }
