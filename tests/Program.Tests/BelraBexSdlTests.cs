@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization;
 using BelraBex;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Program.Tests
@@ -157,6 +158,16 @@ namespace Program.Tests
                 SdlCache.Venues = null;
                 if (Directory.Exists(folder)) Directory.Delete(folder, true);
             }
+        }
+
+        [Fact]
+        public void UpdateAccountingData_KeepsAnEscapedQuoteInAWrappedValue()
+        {
+            JObject data = JObject.Parse("{\"pAccountingData\":{\"Reference\":\"The \\\"Oak\\\" Room\"}}");
+            string message;
+
+            Assert.True(SdlAccountingExports.UpdateAccountingData(data, out message));
+            Assert.Equal(string.Empty, message);
         }
     }
 }
