@@ -356,6 +356,28 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void CheckInAppSetup_UnTickAllKeepsField3ShownAndEnforced()
+        {
+            mServer.Venue = venue();
+            mServer.Fields = new List<SdlVenueInfo.CheckInAppFieldsData>
+            {
+                checkInField(7, "Email", 3, true, true),
+                checkInField(3, "Surname", 1, true, true),
+                checkInField(5, "Passport", 2, true, true)
+            };
+            mServer.Venues = new List<SdlVenueInfo>();
+
+            CheckInAppSetup form = new CheckInAppSetup();
+            form.Show();
+            find<Button>(form, "unTickAllGuestRegistrationFormButton").PerformClick();
+            find<Button>(form, "OKButton").PerformClick();
+
+            Assert.Equal(new[] { 3, 5, 7 }, mServer.SavedFields.Select(f => f.CheckInFieldID));
+            Assert.Equal(new[] { true, false, false }, mServer.SavedFields.Select(f => f.Visible));
+            Assert.Equal(new[] { true, false, false }, mServer.SavedFields.Select(f => f.Enforced));
+        }
+
+        [Fact]
         public void DorveDex_ShowsTheReviewAndLocksAReplyAlreadySent()
         {
             mServer.Survey = new Structs.Survey
