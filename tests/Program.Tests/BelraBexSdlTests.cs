@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Reflection;
 using System.Runtime.Serialization;
+using System.Text;
+using System.Threading;
 using BelraBex;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -122,6 +126,53 @@ namespace Program.Tests
             Assert.Equal(4, Assert.Single(back.BedSetups).BedSetupID);
             Assert.Equal(11, Assert.Single(back.Facilities).BookingComFacilityID);
             Assert.Equal("DBL", back.BookingComRoomCode);
+        }
+
+        [Fact]
+        public void ZapperQRCode_ReachesTheGatewayOnItsPort()
+        {
+            int lPort = new Random().Next(20000, 40000);
+            List<string> lPaths = new List<string>();
+            FieldInfo lVenues = typeof(SdlCache).GetField("mVenues", BindingFlags.NonPublic | BindingFlags.Static);
+            object lOldVenues = lVenues.GetValue(null);
+            SdlCache.Venues = new List<SdlVenueInfo> { new SdlVenueInfo { ZapperIP = "127.0.0.1", ZapperPort = lPort } };
+            try
+            {
+                using (HttpListener lListener = new HttpListener())
+                {
+                    lListener.Prefixes.Add("http://127.0.0.1:" + lPort + "/");
+                    lListener.Start();
+                    Thread lServer = new Thread(() =>
+                    {
+                        try
+                        {
+                            while (true)
+                            {
+                                HttpListenerContext lContext = lListener.GetContext();
+                                lPaths.Add(lContext.Request.Url.AbsolutePath);
+                                byte[] lReply = Encoding.UTF8.GetBytes("{\"base64Code\":\"" + Convert.ToBase64String(Encoding.UTF8.GetBytes("RES_5")) + "\"}");
+                                lContext.Response.OutputStream.Write(lReply, 0, lReply.Length);
+                                lContext.Response.Close();
+                            }
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    });
+                    lServer.IsBackground = true;
+                    lServer.Start();
+
+                    SdhTransaction lTran = new SdhTransaction { ReservationID = 5, Comments = "Dinner", Quantity = 1, UnitPrice = 10m };
+                    System.Drawing.Image lCode = SuhZapperInterFace.GetZapperQRCode(new List<SdhTransaction> { lTran }, 10m, 7);
+
+                    Assert.Equal(new[] { "/v1/sites/7/invoice/reset", "/v1/sites/7/invoice/line", "/v1/sites/7/invoice/total" }, lPaths);
+                    Assert.NotNull(lCode);
+                }
+            }
+            finally
+            {
+                lVenues.SetValue(null, lOldVenues);
+            }
         }
 
         [Fact]
