@@ -888,11 +888,11 @@ namespace WelroVex
             // 
             // hdrExclVat
             // 
-            this.hdrExclVat.FalseValue = "";
+            this.hdrExclVat.FalseValue = false;
             this.hdrExclVat.HeaderText = "Ex Vat";
             this.hdrExclVat.IndeterminateValue = "";
             this.hdrExclVat.Name = "hdrExclVat";
-            this.hdrExclVat.TrueValue = "";
+            this.hdrExclVat.TrueValue = true;
             this.hdrExclVat.Width = 60;
             // 
             // hdrGoodsID
