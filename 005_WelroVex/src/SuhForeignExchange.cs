@@ -423,11 +423,19 @@ namespace WelroVex
                     else
                         curr.ExchangeRate = Convert.ToDecimal(mCurrenciesDataTable.Rows[i].ItemArray[3]);
 
-                    // After each successful save the cache is reloaded, so later rows are saved
-                    // against current data.
+                    // After each successful save the row takes the stored ID, so a retry after a
+                    // failed row does not add it again, and the cache is reloaded, so later rows
+                    // are saved against current data.
                     if (SdlDB.DBServer.SaveCurrency(ref curr))
                     {
+                        mCurrenciesDataTable.Rows[i][0] = curr.CurrencyID;
                         SdlCache.Currencies = SdlDB.DBServer.LoadAllCurrencies();
+                    }
+                    else
+                    {
+                        Cursor.Current = cur;
+                        MessageBox.Show("Could not save currency '" + curr.Name + "' !", "Lordalia", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        return;
                     }
                 }
 
