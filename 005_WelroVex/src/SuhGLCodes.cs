@@ -1023,7 +1023,7 @@ namespace WelroVex
 
         /// <summary>
         /// Records the current row for CopyDown. Moving into the reversal column flips that row's
-        /// reversal value and sets whether its reverse account cell is read-only. Because of this,
+        /// reversal value and makes its reverse account cell editable. Because of this,
         /// just tabbing into the column changes the value.
         /// </summary>
         private void CodesDataGrid_CurrentCellChanged(object sender, System.EventArgs e)
@@ -1052,7 +1052,7 @@ namespace WelroVex
                 else if (this.CodesDataGrid.Rows[rowIndex].Cells[GenerateReversal.DisplayIndex].Value.ToString().Trim() == "False")
                 {
                     this.CodesDataGrid.Rows[rowIndex].Cells[GenerateReversal.DisplayIndex].Value = true;
-                    this.CodesDataGrid.Rows[rowIndex].Cells[ReverseAccount.DisplayIndex].ReadOnly = true;
+                    this.CodesDataGrid.Rows[rowIndex].Cells[ReverseAccount.DisplayIndex].ReadOnly = false;
                 }
             }
         }
