@@ -541,6 +541,10 @@ namespace WelroVex
                         {
                             lvRateIDUploadedList.Add(lvRateID);
                             lvCompRateSuccess = uploadRate(lvRateID, lrChannelID);
+                            if (!lvCompRateSuccess)
+                            {
+                                break;
+                            }
                         }
                         else
                         {
@@ -549,8 +553,8 @@ namespace WelroVex
                     }
 
                     
-                    // Company rates are uploaded only after the public rates. Their upload results
-                    // are not checked, and a rate already sent as a public rate is skipped.
+                    // Company rates are uploaded only after the public rates. The first failed upload
+                    // stops the loop, and a rate already sent as a public rate is skipped.
                     if (lvCompRateSuccess)
                     {
                         for (int j = 0; j < dataGridViewOwnWebsiteChannel.RowCount; j++) //comp rates iteration
@@ -560,7 +564,11 @@ namespace WelroVex
                             if (!lvRateIDUploadedList.Contains(lvRateID))
                             {
                                 lvRateIDUploadedList.Add(lvRateID);
-                                uploadRate(lvRateID, lrChannelID);
+                                if (!uploadRate(lvRateID, lrChannelID))
+                                {
+                                    lvCompRateSuccess = false;
+                                    break;
+                                }
                             }
                         }
                     }
