@@ -594,9 +594,9 @@ namespace WelroVex
             if (DateTimePickerStartDate.Value.Year != DateTime.Now.Year)
             {
 
-                // A 29 February picked in another year throws here when the current year is not a
-                // leap year.
-                DateTime dt = new DateTime(DateTime.Now.Year, DateTimePickerStartDate.Value.Month, DateTimePickerStartDate.Value.Day);
+                // A 29 February picked in another year becomes 28 February when the current year is
+                // not a leap year.
+                DateTime dt = new DateTime(DateTime.Now.Year, DateTimePickerStartDate.Value.Month, Math.Min(DateTimePickerStartDate.Value.Day, DateTime.DaysInMonth(DateTime.Now.Year, DateTimePickerStartDate.Value.Month)));
                 DateTimePickerStartDate.Value = dt;
             }
             // The end is pushed forward so the range is never reversed; this can also fire the end
@@ -648,7 +648,7 @@ namespace WelroVex
             if (DateTimePickerEndDate.Value.Year != DateTime.Now.Year)
             {
 
-                DateTime dt = new DateTime(DateTime.Now.Year, DateTimePickerEndDate.Value.Month, DateTimePickerEndDate.Value.Day);
+                DateTime dt = new DateTime(DateTime.Now.Year, DateTimePickerEndDate.Value.Month, Math.Min(DateTimePickerEndDate.Value.Day, DateTime.DaysInMonth(DateTime.Now.Year, DateTimePickerEndDate.Value.Month)));
                 DateTimePickerEndDate.Value = dt;
             }
             // The start is pulled back so it never lies after the end.
