@@ -4,6 +4,7 @@ using static JalvaVel.LordaliaWCF.Structs;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Windows.Forms;
 
 namespace WelroVex
@@ -21,7 +22,7 @@ namespace WelroVex
                 return;
             }
 
-            // Each box takes at most 6 characters of digits, comma and point, e.g. "15.125".
+            // Each box takes at most 6 characters of digits and point, e.g. "15.125".
             FennolioValidateText.initialise(textBoxOldTaxPercentage, 6, "0-9,.", true);
             FennolioValidateText.initialise(textBoxNewTaxPercentage, 6, "0-9,.", true);
             FennolioValidateText.initialise(textBoxOldLongTaxPercentage, 6, "0-9,.", true);
@@ -61,11 +62,16 @@ namespace WelroVex
 
             // Only the date part is sent, so the change applies from midnight of the chosen day.
             DateTime effectiveDate = datePickerEffectiveDate.Value.Date;
-            double oldVat = Convert.ToDouble(textBoxOldTaxPercentage.Text);
-            double newVat = Convert.ToDouble(textBoxNewTaxPercentage.Text);
-            double oldLongVat = Convert.ToDouble(textBoxOldLongTaxPercentage.Text);
-            double newLongVat = Convert.ToDouble(textBoxNewLongTaxPercentage.Text);
-            // The values are parsed before confirmation, so a bad entry raises an error before the
+            double oldVat, newVat, oldLongVat, newLongVat;
+            if (!double.TryParse(textBoxOldTaxPercentage.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out oldVat) ||
+                !double.TryParse(textBoxNewTaxPercentage.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out newVat) ||
+                !double.TryParse(textBoxOldLongTaxPercentage.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out oldLongVat) ||
+                !double.TryParse(textBoxNewLongTaxPercentage.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out newLongVat))
+            {
+                MessageBox.Show("Please enter valid tax percentages", "Lordalia", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
+            // The values are parsed before confirmation, so a bad entry is reported before the
             // user is asked.
             if (MessageBox.Show("This will update all tax (VAT) percentages effective from " + effectiveDate.ToLongDateString(),
                                 "Lordalia",
