@@ -78,7 +78,7 @@ namespace WelroVex
 
             Reference += "-" + DateTime.Now.ToString("yyyy:MM:dd-HH:mm:ss");
 
-            payURL += "venueid=" + SdlCache.ActiveVenueID.ToString() + "&total=" + pAmount.ToString() + "&desc=" + pDesc + "&resid=" + pResID.ToString() + "&cntid=" + (pAccID > 0 ? -1 : pContactID).ToString() + "&accid=" + pAccID.ToString() + "&reference=" + Reference + "&download=true";
+            payURL += "venueid=" + SdlCache.ActiveVenueID.ToString() + "&total=" + pAmount.ToString() + "&desc=" + HttpUtility.UrlEncode(pDesc) + "&resid=" + pResID.ToString() + "&cntid=" + (pAccID > 0 ? -1 : pContactID).ToString() + "&accid=" + pAccID.ToString() + "&reference=" + Reference + "&download=true";
 
             WebBrowser.Navigate(payURL);
 
