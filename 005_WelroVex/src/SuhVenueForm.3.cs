@@ -257,8 +257,8 @@ namespace WelroVex
             mActiveVenue.ManageByInvoiceControl = ManageByInvoiceControlCheckBox.Checked;
 
             //Payment days
-            mActiveVenue.DepositDue = Convert.ToInt32(DaysTextBox.Text);
-            mActiveVenue.ConfDepositDue = Convert.ToInt32(ConfDaysTextBox.Text);
+            mActiveVenue.DepositDue = string.IsNullOrEmpty(DaysTextBox.Text) ? 0 : Convert.ToInt32(DaysTextBox.Text);
+            mActiveVenue.ConfDepositDue = string.IsNullOrEmpty(ConfDaysTextBox.Text) ? 0 : Convert.ToInt32(ConfDaysTextBox.Text);
 
             //eGuestSurvey
             mActiveVenue.EstID = (eGuestEstIDtextBox.Text == "" || eGuestEstIDtextBox.Text == "0") ? -1 : Convert.ToInt32(eGuestEstIDtextBox.Text);
@@ -431,7 +431,7 @@ namespace WelroVex
 
             // Convert.ToInt32 throws on text that is not numeric. Empty text gives 0, which is
             // left unchanged.
-            ln = Convert.ToInt32(DaysTextBox.Text);
+            ln = string.IsNullOrEmpty(DaysTextBox.Text) ? 0 : Convert.ToInt32(DaysTextBox.Text);
 
             if (DepositArrivalRadioButton.Checked == true)
             {
@@ -449,7 +449,7 @@ namespace WelroVex
         {
             Int32 ln, lm = 0;
 
-            ln = Convert.ToInt32(DaysTextBox.Text);
+            ln = string.IsNullOrEmpty(DaysTextBox.Text) ? 0 : Convert.ToInt32(DaysTextBox.Text);
 
             if (DepositCreateRadioButton.Checked == true)
             {
@@ -467,7 +467,7 @@ namespace WelroVex
         {
             Int32 ln, lm = 0;
 
-            ln = Convert.ToInt32(DaysTextBox.Text);
+            ln = string.IsNullOrEmpty(DaysTextBox.Text) ? 0 : Convert.ToInt32(DaysTextBox.Text);
 
             if (rdoFirstTransCap.Checked)
             {
@@ -491,7 +491,7 @@ namespace WelroVex
         {
             Int32 ln, lm = 0;
 
-            ln = Convert.ToInt32(ConfDaysTextBox.Text);
+            ln = string.IsNullOrEmpty(ConfDaysTextBox.Text) ? 0 : Convert.ToInt32(ConfDaysTextBox.Text);
 
             if (ConfDepositArrivalRadioButton.Checked == true)
             {
@@ -508,7 +508,7 @@ namespace WelroVex
         {
             Int32 ln, lm = 0;
 
-            ln = Convert.ToInt32(ConfDaysTextBox.Text);
+            ln = string.IsNullOrEmpty(ConfDaysTextBox.Text) ? 0 : Convert.ToInt32(ConfDaysTextBox.Text);
 
             if (ConfDepositCreateRadioButton.Checked == true)
             {
