@@ -146,11 +146,15 @@ namespace WelroVex
 
         private void buttonWebServerChange_Click(object sender, EventArgs e)
         {
-            // Assumes an item is selected. loadCRSTimerInfo selects nothing when the stored speed
-            // is outside 1 to 10.
-            TimerSpeedStruct mCurrentSpeedSetting = (TimerSpeedStruct)CRSTimerSpeedComboBox.SelectedItem;
+            // The timer is only updated when an item is selected. loadCRSTimerInfo selects nothing
+            // when the stored speed is outside 1 to 10.
+            object mSelectedSpeed = CRSTimerSpeedComboBox.SelectedItem;
             DBServer.UpdateCRSAddress(ref mActiveVenue, textBoxCRSWebServer.Text);
-            DBServer.UpdateCRSTimer(ref mActiveVenue, mCurrentSpeedSetting.mInterval);
+            if (mSelectedSpeed != null)
+            {
+                TimerSpeedStruct mCurrentSpeedSetting = (TimerSpeedStruct)mSelectedSpeed;
+                DBServer.UpdateCRSTimer(ref mActiveVenue, mCurrentSpeedSetting.mInterval);
+            }
             DBServer.SaveVenueInfo(ref mActiveVenue);
             // The web service proxy is pointed at the new address straight away, so polling does
             // not need a restart to use it.
