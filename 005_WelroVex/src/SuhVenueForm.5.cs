@@ -94,10 +94,12 @@ namespace WelroVex
                         MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     POSRemoteResIPAddrTextBox.Focus();
                     POSRemoteResIPAddrTextBox.Select();
+                    return;
                 }
 
-                // Any non-empty address turns on casual-sale posting, even when it has just failed
-                // to parse; the check warns and refocuses but does not cancel validation.
+                // A non-empty address that parses turns on casual-sale posting. One that fails to
+                // parse only warns and refocuses: validation is not cancelled, so the form can still
+                // be closed, and OK refuses the address.
                 POSRemoteResPostCasualSalesCbx.Checked = true;
             }
         }
