@@ -56,9 +56,9 @@ namespace ZenviDex
                 Text = "Deposits Applied";
             }
 
-            // With no transactions the list stays empty and no total row is built, even for report
-            // types that read their rows from the database.
-            if (mReportData.Transactions != null && mReportData.Transactions.Count > 0)
+            // For OnHand, with no transactions the list stays empty and no total row is built;
+            // report types that read their rows from the database are always loaded.
+            if (mReportType != ReportType.OnHand || (mReportData.Transactions != null && mReportData.Transactions.Count > 0))
             {
                 printReport();
             }
