@@ -212,15 +212,20 @@ namespace ZenviDex
                 List<DBParam> mParams = new List<DBParam>();
                 mParams.Add(new DBParam { Name = "@Date", DBType = System.Data.SqlDbType.DateTime, Value = mStartDate.Date });
                 
-                // Column order read here: 0 = month total for the filtered reservations, 1 = grand
-                // total for the twelve months, 2 = group ID, 3 = month, 4 = year, 5 = group's
+                // Column order read here: 0 = month total for the filtered reservations, 1 = total
+                // for the row's month, 2 = group ID, 3 = month, 4 = year, 5 = group's
                 // month amount, 6 = group name. Changing the SELECT list shifts all of these.
-                foreach (DataRow rowItem in SdlDB.GetDataSetTable(SdlDB.DBServer.GetDataSet2(strSubReport, mParams)).Rows)
+                DataTable reportRows = SdlDB.GetDataSetTable(SdlDB.DBServer.GetDataSet2(strSubReport, mParams));
+                Dictionary<DateTime, decimal> monthTotals = new Dictionary<DateTime, decimal>();
+                foreach (DataRow monthRow in reportRows.Rows)
+                    monthTotals[new DateTime(Convert.ToInt32(monthRow[4]), Convert.ToInt32(monthRow[3]), 1)] = SdlDB.SQLGetDecimal(monthRow[1]);
+                total_romm_month_percent_region = monthTotals.Values.Sum();
+                HashSet<DateTime> addedMonths = new HashSet<DateTime>();
+                foreach (DataRow rowItem in reportRows.Rows)
                 {
                     //define column start reset on new entry of cell per year
                     mCol = 1;
                     totalreservationrooms =  SdlDB.SQLGetDecimal(rowItem[0]);
-                    total_romm_month_percent_region = SdlDB.SQLGetDecimal(rowItem[1]);
                     int idSourceIDField = SdlDB.SQLGetId(rowItem[2]);
                     int month = Convert.ToInt32(rowItem[3]);
                     int year = Convert.ToInt32(rowItem[4]);
@@ -238,6 +243,7 @@ namespace ZenviDex
                         }
                         //reset variables
                         total_romm_month = 0;
+                        addedMonths.Clear();
                         mRow++;//row print increment
                         arrayIDsColumn = idSourceIDField;
                         //set Agent name column
@@ -257,8 +263,9 @@ namespace ZenviDex
                         mCol = 2 + (12 - mStartDate.Month + tdt.Month) * 2;
                     }
                     // Running total across the group's months; repeated rows for the same month
-                    // overwrite the cell but still add here.
-                    total_romm_month += total_romm_month_region;
+                    // overwrite the cell and are added only once here.
+                    if (addedMonths.Add(tdt))
+                        total_romm_month += total_romm_month_region;
                     mExcelView.setCellValue(mRow, mCol++, total_romm_month_region); //mCol is displayed here not for the overall print
                     // Share of the month's total; the divisor falls back to 1 when that total is
                     // zero or negative.
