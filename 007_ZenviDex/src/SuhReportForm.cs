@@ -3090,8 +3090,7 @@ namespace ZenviDex
         }
 
         /// <summary>
-        /// Removes the selected report from the first group, in stored order, whose list contains
-        /// its ID. That is not necessarily the group shown as its parent. Then it saves and
+        /// Removes the selected report from the group shown as its parent. Then it saves and
         /// rebuilds.
         /// </summary>
         private void RemoveButton_Click(object sender, EventArgs e)
@@ -3111,7 +3110,7 @@ namespace ZenviDex
             {
                 for (int i = 0; i < mReportFavorites.ReportFavorites.Count; i++)
                 {
-                    if (mReportFavorites.ReportFavorites[i].mReports != null)
+                    if (mReportFavorites.ReportFavorites[i].mReports != null && mReportFavorites.ReportFavorites[i].mReportFavoriteID == Convert.ToInt32(CustomTreeView.SelectedNode.Parent.Tag))
                     {
 
                         if (mReportFavorites.ReportFavorites[i].mReports.Count > 0)
