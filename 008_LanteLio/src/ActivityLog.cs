@@ -58,7 +58,7 @@ namespace LanteLio
         public ActivityLog(DateTime pStart, DateTime pEnd, bool pCheckDates,int ClientID)
         {
             if (ClientID >= 0) GetActivities(pStart, pEnd, pCheckDates, ClientID);
-            else initialise();
+            initialise();
         }
 
 
