@@ -240,7 +240,8 @@ namespace LanteLio
                         {
                             mSql = "SELECT FileData FROM Files WHERE FileID=" + mRecords[i].mFileID.ToString();
                             Cmd = new OleDbCommand(mSql, mDataConnection);
-                            Cmd.ExecuteScalar();
+                            object data = Cmd.ExecuteScalar();
+                            mRecords[i].mFileData = (data != DBNull.Value && data != null) ? (Byte[])data : null;
                         }
                     }
                     mDataConnection.Close();
