@@ -48,7 +48,7 @@ namespace WEBHOST.Attributes
                         }
 
 
-                        string lOrigin0 = pRequest.RequestUri.AbsoluteUri;
+                        string lOrigin0 = pRequest.Headers.GetValues("Origin").FirstOrDefault();
 
                         if(string.IsNullOrEmpty(lOrigin0))
                         {
@@ -62,10 +62,10 @@ namespace WEBHOST.Attributes
                         List<string> lConvert = new List<string>();
                         foreach(string lTrusted in lTrustedEndpoints)
                         {
-                            lConvert.Add(lTrusted.ToLower());
+                            lConvert.Add(lTrusted.Split('/')[0].ToLower());
                         }
 
-                        return lConvert.Contains(lOrigin0.ToLower());
+                        return lConvert.Contains(new Uri(lOrigin0).Authority.ToLower());
                     }
                     else
                     {
