@@ -189,11 +189,15 @@ namespace WEBHOST
         {
             try
             {
+                SdhTransactionGenerate stg;
                 if (string.IsNullOrEmpty(pActiveTerminalID))
                 {
-                    new SdhTransactionGenerate();
+                    stg = new SdhTransactionGenerate();
                 }
-                SdhTransactionGenerate stg = new SdhTransactionGenerate(pActiveTerminalID);
+                else
+                {
+                    stg = new SdhTransactionGenerate(pActiveTerminalID);
+                }
 				return stg.ChargeReservation(pRes, pDoSave, pRes.RateNameID, pActiveUserID, true, pNoLongStay);
             }
             catch (ApplicationException _ex)
