@@ -216,11 +216,12 @@ namespace LANREVO.BookingEngine
 
 
         /// <summary>
-        /// This reads from TempReservation, while Save writes to BookingTemp. Exceptions are
-        /// swallowed and it always returns true.
+        /// This reads from BookingTemp, the table Save writes to. It returns false when the query
+        /// fails or no row is found.
         /// </summary>
         public bool Load(int pBookingID)
         {
+            bool loaded = false;
             try
             {
                 String vSql = "SELECT VenueID" +
@@ -236,7 +237,7 @@ namespace LANREVO.BookingEngine
                                       ",DateCreated" +
                                       ",ReferenceNumber" +
                                       ",VCSTerminal" +
-                               " FROM TempReservation WHERE BookingID=" + pBookingID.ToString();
+                               " FROM BookingTemp WHERE BookingID=" + pBookingID.ToString();
 
                 using (SqlConnection con = SdlDB.newConnection())
                 {
@@ -263,6 +264,7 @@ namespace LANREVO.BookingEngine
                                 DateCreated = reader.GetDateTime(10);
                                 ReferenceNumber = SdlDB.SQLGetString(reader, 11);
                                 VCSTerminal = SdlDB.SQLGetString(reader, 12);
+                                loaded = true;
                             }
                         }
                     }
@@ -270,10 +272,10 @@ namespace LANREVO.BookingEngine
             }
             catch (Exception ex)
             {
-
+                return false;
             }
 
-            return true;
+            return loaded;
         }
 
         
