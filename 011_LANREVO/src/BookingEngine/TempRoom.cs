@@ -211,11 +211,12 @@ namespace LANREVO.BookingEngine
         }
 
         /// <summary>
-        /// Loads one room by id. It always returns true, and any exception is swallowed, so a
-        /// missing row or a database failure both leave the fields unchanged.
+        /// Loads one room by id. It returns false when the row is missing or the database
+        /// fails, and the caller should not rely on the fields in that case.
         /// </summary>
         public bool Load(int pRoomID)
         {
+            bool loaded = false;
             try
             {
                 // The id is concatenated into the SQL text, but it is an int, so the text holds
@@ -247,6 +248,7 @@ namespace LANREVO.BookingEngine
                             if (reader.Read())
                             {
                                 RoomID = pRoomID;
+                                loaded = true;
                                 BookingID = SdlDB.SQLGetId(reader, 0);
                                 ProductID = SdlDB.SQLGetId(reader, 1);
                                 VenueID = SdlDB.SQLGetId(reader, 2);
@@ -272,18 +274,17 @@ namespace LANREVO.BookingEngine
 
                 if (BookingID > 0)
                 {
-                    // Guests and extras are fetched by BookingID, so they cover the whole booking
-                    // and not just this room.
-                    Guests = TempGuest.LoadGuests(BookingID);
-                    Extras = TempExtra.LoadExtras(BookingID);
+                    // Guests and extras are fetched by BookingID and then narrowed to this room.
+                    Guests = TempGuest.LoadGuests(BookingID)?.Where(g => g.RoomID == RoomID).ToList();
+                    Extras = TempExtra.LoadExtras(BookingID)?.Where(e => e.RoomID == RoomID).ToList();
                 }
             }
             catch (Exception ex)
             {
-
+                return false;
             }
 
-            return true;
+            return loaded;
         }
     }
 }
