@@ -1006,9 +1006,9 @@ namespace LANREVO
                 }
 
                 // The totals of the previous venue are printed before any channel break, so a
-                // channel change always closes the venue block first. This assumes a new channel
-                // also starts a new venue name, which is not always true.
-                if (data1.VenueName != venueName)
+                // channel change always closes the venue block first, even when the venue name
+                // stays the same.
+                if (data1.VenueName != venueName || data1.ChannelName != channelName)
                 {
                     // print returning venue totals
                     table += "<tr><td colspan='" + numColsHalf.ToString() + "'>" + counter.ToString() + " reservations recorded</td><td align='right'><b>Venue Total :</b></td><td><b>" + depositVenueTotal.ToString("#,##0.00") + "</b></td><td><b>" + accomVenueTotal.ToString("#,##0.00") + "</b></td><td><b>" + commVenueTotal.ToString("#,##0.00") + "</b></td><td><b>" + invoiceVenueTotal.ToString("#,##0.00") + "</b></td><td><b>" + payVenueTotal.ToString("#,##0.00") + "</b></td><td><b>" + commvatVenueTotal.ToString("#,##0.00") + "</b></td><td><b>" + commbankVenueTotal.ToString("#,##0.00") + "</b></td><td><b>" + commgrossVenueTotal.ToString("#,##0.00") + "</b></td></tr>";
@@ -1031,9 +1031,9 @@ namespace LANREVO
                     table += "<tr class='tableheader'><td align='center' colspan='" + numCols.ToString() + "'><b>" + WebUtility.HtmlEncode(data1.IntegratorName) + " - " + WebUtility.HtmlEncode(data1.ChannelName) + "</b></td></tr>";
                 }
 
-                // The venue counters reset only on a name change. Two consecutive channels with
-                // the same venue name keep accumulating into one venue total.
-                if (data1.VenueName != venueName)
+                // The venue counters reset on a name change or after a channel break, so each
+                // channel starts its own venue total.
+                if (data1.VenueName != venueName || !noTotals)
                 {
                     // reset venue variables
                     counter = 0;
@@ -1490,9 +1490,8 @@ namespace LANREVO
                 foreach (int pid in ProdID)
                 {
                     passed = false;
-                    // The update is retried with no limit or delay until it succeeds, and every
-                    // exception is swallowed. If a product keeps failing, this loop never ends and
-                    // the call never returns.
+                    // A failed update is passed on to the outer handler, which reports the error
+                    // instead of retrying.
                     while (!passed)
                     {
                         try
@@ -1500,7 +1499,7 @@ namespace LANREVO
                             SdlReservation.UpdateAvail(start, end, pid, venueID, pSyncType);
                             passed = true;
                         }
-                        catch { }
+                        catch { throw; }
                     }
                 }
                 return res = "Reset Completed !";
