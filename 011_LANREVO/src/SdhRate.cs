@@ -2328,13 +2328,13 @@ namespace LANREVO
                 switch (pSyncType)
                 {
                     case SdlReservation.SyncType.In1:
-                        pSqlStr.Append(" AND (In1RoomCode IS NOT NULL AND In1RoomCode <> '?' AND (In1HotelCode IS NOT NULL AND In1HotelCode <> '?'))");
+                        pSqlStr.Append(" AND (In1RoomCode IS NOT NULL AND In1RoomCode <> '?' AND (In1HotelCode IS NOT NULL AND In1HotelCode <> '?')))");
                         break;
                     case SdlReservation.SyncType.NBridge:
-                        pSqlStr.Append(" AND (NBridgeRoomCode IS NOT NULL AND NBridgeRoomCode <> '?' AND (NBridgeHotelCode IS NOT NULL AND NBridgeHotelCode <> '?'))");
+                        pSqlStr.Append(" AND (NBridgeRoomCode IS NOT NULL AND NBridgeRoomCode <> '?' AND (NBridgeHotelCode IS NOT NULL AND NBridgeHotelCode <> '?')))");
                         break;
                     case SdlReservation.SyncType.Staah:
-                        pSqlStr.Append(" AND (StaahRoomCode IS NOT NULL AND StaahRoomCode <> '?' AND (StaahHotelCode IS NOT NULL AND StaahHotelCode <> '?'))");
+                        pSqlStr.Append(" AND (StaahRoomCode IS NOT NULL AND StaahRoomCode <> '?' AND (StaahHotelCode IS NOT NULL AND StaahHotelCode <> '?')))");
                         break;
                     case SdlReservation.SyncType.BookingCom:
                         pSqlStr.Append(" AND (BookingComRoomCode IS NOT NULL AND BookingComRoomCode <> '?') AND (BookingComHotelCode IS NOT NULL AND BookingComHotelCode <> '?'))");
@@ -2582,7 +2582,7 @@ namespace LANREVO
                                     int Day_Of_Month = (pRate.StartDate.AddDays(_dayIndex) - new DateTime(pRate.StartDate.AddDays(_dayIndex).Year, pRate.StartDate.AddDays(_dayIndex).Month, 1)).Days;
                                     if (Day_Of_Month >= 0)
                                     {
-                                        switch (pRate.RateType)
+                                        switch (pRateMessage.RateType)
                                         {
                                             case (int)SdlDB.RateTypeConsts.Adultpp:
                                                 switch (_extra.mRateType)
@@ -2592,9 +2592,10 @@ namespace LANREVO
                                                         break;
                                                     case (int)SdlDB.RateTypeConsts.Sliding:
                                                         // The Adultpp main rate turns into Sliding, with
-                                                        // each adult slot seeded from Adultpp. This runs on
-                                                        // every matching day and reallocates the arrays,
-                                                        // which discards extras added on earlier days.
+                                                        // each adult slot seeded from Adultpp. This runs once:
+                                                        // the switch follows the converted rate, so later days
+                                                        // and extras go to the Sliding case below and extras
+                                                        // added on earlier days are kept.
                                                         convertPPRateToSliding(ref pRateMessage, MonthDays);//Convert main rate
                                                         pRateMessage.mSingle[_dayIndex] += _extra.mSingle[Day_Of_Month];
                                                         pRateMessage.mSharing[_dayIndex] += _extra.mSharing[Day_Of_Month];
