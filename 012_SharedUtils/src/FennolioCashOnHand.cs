@@ -105,6 +105,12 @@ namespace SharedUtils
 			// Count > 1 means there is at least one denomination row besides the Total row.
 			if(dataGridViewCashOnHand.Rows != null && dataGridViewCashOnHand.Rows.Count > 1)
 			{                
+				if(dataGridViewCashOnHand.Rows[dataGridViewCashOnHand.Rows.Count-1].Cells[1].Value == null || dataGridViewCashOnHand.Rows[dataGridViewCashOnHand.Rows.Count-1].Cells[3].Value == null)
+				{
+					MessageBox.Show("Please check the counts entered.", "Lordalia", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+					return;
+				}
+
 				StringBuilder lMessage = new StringBuilder();
 
 				lMessage.Append("The total value of cash you entered is: ");
@@ -163,8 +169,8 @@ namespace SharedUtils
 			if(mIgnoreEvents)
 				return;
 
-			// Text that doesn't parse as a decimal is logged here, and the total cells keep their
-			// previous values.
+			// Text that doesn't parse as a decimal is logged here, and the total cells are cleared
+			// to null until the counts are valid again.
 			try
 			{
 				if(dataGridViewCashOnHand.Rows != null && dataGridViewCashOnHand.Rows.Count > 1)
@@ -212,6 +218,11 @@ namespace SharedUtils
 			catch(Exception ex)
 			{
 				SdlDB.WriteLog(ex, SdlDB.LogType.Error);
+
+				mIgnoreEvents = true;
+				dataGridViewCashOnHand.Rows[dataGridViewCashOnHand.Rows.Count - 1].Cells[1].Value = null;
+				dataGridViewCashOnHand.Rows[dataGridViewCashOnHand.Rows.Count - 1].Cells[3].Value = null;
+				mIgnoreEvents = false;
 			}
 		}
 
