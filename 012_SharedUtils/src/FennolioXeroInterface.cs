@@ -115,15 +115,15 @@ namespace SharedUtils
         }
 
         /// <summary>
-        /// Builds the start URL from venue, user, organisation, status and invoice; values are
-        /// concatenated without URL encoding.
+        /// Builds the start URL from venue, user, organisation, status and invoice; only the
+        /// organisation is URL-encoded, the other values are concatenated as they are.
         /// </summary>
         private string getAuthorizeUrl()
         {
             Boolean isTest = System.Environment.MachineName.ToUpper() == "DEVSTATION";
             string lParameters = "LO=" + SdlCache.ActiveVenueID.ToString() + "&AccountingType=" + mAccountingType.ToString() +
                 "&ID=" + mReconID.ToString() + "&UserID=" + SdlCache.ActiveUserID.ToString();
-            lParameters += "&Organisation=" + SdlCache.XeroOrganisation;
+            lParameters += "&Organisation=" + Uri.EscapeDataString(SdlCache.XeroOrganisation ?? string.Empty);
             lParameters += "&status=" + mStatus;
             lParameters += "&invoice=" + mInvoice;
 
@@ -359,9 +359,9 @@ namespace SharedUtils
                 }
                 else if (e.Url.ToString().Contains("Loading.aspx"))
                 {
-                    // If "Action=" is absent, IndexOf returns -1 and +7 slices from index 6,
-                    // giving a wrong action. AccountButton's URL has no Action.
-                    string lAction = mURL.Substring(mURL.IndexOf("Action=") + 7);
+                    // If "Action=" is absent, the action is left empty. AccountButton's URL has
+                    // no Action.
+                    string lAction = mURL.IndexOf("Action=") >= 0 ? mURL.Substring(mURL.IndexOf("Action=") + 7) : string.Empty;
                     if (lAction.IndexOf("&") > 0)
                         lAction = lAction.Substring(0, lAction.IndexOf("&"));
                     string lWaitFor = mURL.Substring(mURL.IndexOf("WaitFor=") + 8);
