@@ -113,9 +113,9 @@ namespace SharedUtils
                 CashupListView.Visible = UsersListView.Visible = HistoryCheckBox.Visible = false;
                 TransactionListView.Visible = ExcludeCheckBox.Visible = true;
                 BackButton.Visible = false;
-                // All includes pending reversals, so a user with only reversals can still be
-                // cashed up.
-                CashUpButton.Enabled = SdlDB.DBServer.CountRows("SdTransactions", getNewCashupString("WHERE", "", mUserID, TranType.All)) > 0;
+                // Only active rows enable the button, as doCashUp needs them. Pending reversals
+                // are taken into the user's next cash-up that has active rows.
+                CashUpButton.Enabled = SdlDB.DBServer.CountRows("SdTransactions", getNewCashupString("WHERE", "", mUserID, TranType.Active)) > 0;
             }
             else
             {
@@ -541,10 +541,11 @@ namespace SharedUtils
 
             try
             {
-                // Older cash-ups stored only a date. Each distinct date gets the next number from
-                // 1 in date order. The update matches on the exact DateCashedUp, so rows sharing a
-                // timestamp share a number.
+                // Older cash-ups stored only a date. Each distinct date gets the next number after
+                // the highest existing one, in date order. The update matches on the exact
+                // DateCashedUp, so rows sharing a timestamp share a number.
                 lastDate = "SELECT DISTINCT(DateCashedUp) FROM SdTransactions WHERE DateCashedUp IS NOT NULL AND CashUpNumber IS NULL ORDER BY DateCashedUp";
+                pCashUpNumber = getNewID();
                 foreach (DataRow row in SdlDB.GetDataSetTable(SdlDB.DBServer.GetDataSet1(lastDate)).Rows)
                 {
                     pDateCashedUp = SdlDB.SQLGetDateTime(row[0]);
@@ -1464,8 +1465,10 @@ namespace SharedUtils
                 // Commission is booked only after the main update reports changed rows.
                 if (result) saveEmpCommTrans(pCashUpID, user);
             }
-            catch
+            catch (Exception ex)
             {
+                SdlDB.WriteLog(ex, SdlDB.LogType.Debug);
+                MessageBox.Show(this, "Could not complete the cash-up.\n" + ex.Message, "Lordalia", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
 
             return result;
@@ -2219,13 +2222,14 @@ namespace SharedUtils
 
             for (int i = 0; i < UsersListView.CheckedItems.Count; i++)
             {
-                pCashUpID = -1;
+                int tNewCashUpID = -1;
                 pUserID = (int)UsersListView.CheckedItems[i].Tag;
                 // Users without outstanding rows or whose cash-up fails are skipped. The
                 // consolidated number is made only at the first success, so a run with none adds
                 // no records.
-                if (doCashUp(pUserID, out pCashUpID))
+                if (doCashUp(pUserID, out tNewCashUpID))
                 {
+                    pCashUpID = tNewCashUpID;
                     if (pConsCashUpID <= 0)
                     {
                         pConsCashUpID = getNewConsID();
