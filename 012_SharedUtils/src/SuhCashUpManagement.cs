@@ -513,15 +513,15 @@ namespace SharedUtils {
 					lClosedXML.setCellFormula1(lRow, i, "=Sum(" + lClosedXML.getCellName(lStartRow, i) + ":" + lClosedXML.getCellName(lRow - 1, i) + ")");
 
 				}
-				// Without right 1000, columns 5, 12 and 15 are hidden. Those are Posting,
+				// Without right 1000, columns 5, 13 and 15 are hidden. Those are Posting,
 				// Gratuities and Commissions in the header order above.
 				if (SdlCache.ActiveUserMayExecute(1000)) {
 					lClosedXML.setColWidth(5, 15);
-					lClosedXML.setColWidth(12, 15);
+					lClosedXML.setColWidth(13, 15);
 					lClosedXML.setColWidth(15, 15);
 				}else{
 					lClosedXML.setColHidden(5);
-					lClosedXML.setColHidden(12);
+					lClosedXML.setColHidden(13);
 					lClosedXML.setColHidden(15);
 				}
 
