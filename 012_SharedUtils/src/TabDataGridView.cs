@@ -45,9 +45,14 @@ namespace SharedUtils
         /// </summary>
         protected void processTabKey()
         {       
-            ProcessTabKey(Keys.Tab);
+            bool lMoved = ProcessTabKey(Keys.Tab);
             // The first move can disable the grid through handlers; the loop then stops.
             if (!Enabled) return;
+            if (!lMoved)
+            {
+                setCurrentCellToStart();
+                return;
+            }
             
             int lMinRowIndex = -1, lMaxRowIndex = 0, lMinColIndex = -1, lMaxColIndex = 0;
 
@@ -66,8 +71,11 @@ namespace SharedUtils
                             setCurrentCellToStart();
                             break;
                         }
-                        else
-                            ProcessTabKey(Keys.Tab);
+                        else if (!ProcessTabKey(Keys.Tab))
+                        {
+                            setCurrentCellToStart();
+                            break;
+                        }
                     }
                 }
             }
