@@ -535,7 +535,7 @@ namespace ShCRSInterface
                     aID = SdlDB.SQLGetId(dt.Rows[0].ItemArray[0]);
                     if (aID > 0)
                     {
-                        if (SdlDB.DBServer.LoadTransaction1(ref Tran[1], aID) == false)
+                        if (SdlDB.DBServer.LoadTransaction1(ref Tran[0], aID) == false)
                         {
                             SdlDB.DBServer.InitialiseTransaction(ref Tran[0], TransactionTypes.Account);
                         }
@@ -1197,11 +1197,11 @@ namespace ShCRSInterface
                                 }
                                 if (child2pp > 0 || CRSRes.NoChargeChild2)
                                 {
-                                    cr.Child1pp = CRSRes.NoChargeChild2 ? 0 : child2pp; // Child 1
+                                    cr.Child2pp = CRSRes.NoChargeChild2 ? 0 : child2pp; // Child 2
                                 }
                                 if (child3pp > 0 || CRSRes.NoChargeChild3)
                                 {
-                                    cr.Child1pp = CRSRes.NoChargeChild3 ? 0 : child3pp; // Child 1
+                                    cr.Child3pp = CRSRes.NoChargeChild3 ? 0 : child3pp; // Child 3
                                 }
 
                                 cr.RateType = (short)1;

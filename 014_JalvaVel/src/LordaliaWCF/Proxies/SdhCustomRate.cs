@@ -14,6 +14,12 @@ namespace JalvaVel.LordaliaWCF {
         
         [System.Runtime.Serialization.OptionalFieldAttribute()]
         private decimal Child1ppField;
+
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private decimal Child2ppField;
+
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private decimal Child3ppField;
         
         [System.Runtime.Serialization.OptionalFieldAttribute()]
         private decimal AdultppField;
@@ -70,6 +76,26 @@ namespace JalvaVel.LordaliaWCF {
             }
             set {
                 this.Child1ppField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public decimal Child2pp {
+            get {
+                return this.Child2ppField;
+            }
+            set {
+                this.Child2ppField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public decimal Child3pp {
+            get {
+                return this.Child3ppField;
+            }
+            set {
+                this.Child3ppField = value;
             }
         }
         
