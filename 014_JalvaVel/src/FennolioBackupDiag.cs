@@ -216,29 +216,35 @@ namespace JalvaVel
 		/// </summary>
 		private void getWebFiles()
 		{
-			// Disables the dialog and shows the wait cursor for the blocking server call; there is
-			// no try/finally, so an exception leaves it disabled.
+			// Disables the dialog and shows the wait cursor for the blocking server call; the
+			// dialog is enabled again even when the call fails.
 			setState(false);
-            String aRetStr = SdlDB.DBServer.GetWebBackups(mVenueID);
-
-			BackupListView.BeginUpdate();
-			BackupListView.Items.Clear();
-			
-			
-			String[] lTemp = aRetStr.Split('|');
-			if (lTemp != null)
+			try
 			{
-				for (int x = 0; x < lTemp.Length; x++)
+				String aRetStr = SdlDB.DBServer.GetWebBackups(mVenueID);
+
+				BackupListView.BeginUpdate();
+				BackupListView.Items.Clear();
+			
+			
+				String[] lTemp = (aRetStr ?? "").Split('|');
+				if (lTemp != null)
 				{
-					if (lTemp[x].Length > 3)
+					for (int x = 0; x < lTemp.Length; x++)
 					{
-						ListViewItem Item	= new ListViewItem(lTemp[x].Substring(0, lTemp[x].Length - 4));
-						BackupListView.Items.Add(Item);
+						if (lTemp[x].Length > 3)
+						{
+							ListViewItem Item	= new ListViewItem(lTemp[x].Substring(0, lTemp[x].Length - 4));
+							BackupListView.Items.Add(Item);
+						}
 					}
 				}
+				BackupListView.EndUpdate();
 			}
-			BackupListView.EndUpdate();
-			setState(true);
+			finally
+			{
+				setState(true);
+			}
 		}
 
 		private void setState(bool done)
