@@ -23,6 +23,7 @@ namespace JalvaVel
 		int mWidth, mHeight, mComplete;
 		Bitmap bmp;
 		System.Drawing.Graphics g;
+		volatile bool mKillRequested;
 
 		/// <summary>
 		/// The dialog runs modally on its own background thread so the caller keeps working. Other
@@ -138,14 +139,19 @@ namespace JalvaVel
             t.Interval					= 20;
 			t.Tick						+= new EventHandler(this.timer1_Tick);
 			t.Start();
+			if (mKillRequested)
+			{
+				BeginInvoke((MethodInvoker)Close);
+			}
 		}
 
 		/// <summary>
 		/// Exceptions are swallowed, so closing a form that is already closed or disposed does
-		/// nothing.
+		/// nothing. Before its handle exists the dialog is left to close itself when it loads.
 		/// </summary>
 		public void kill()
 		{
+			mKillRequested				= true;
 			try
 			{
 				if (this.InvokeRequired)
@@ -155,7 +161,7 @@ namespace JalvaVel
 					while (!lClosed.IsCompleted && mShowDialog.IsAlive)
 						lClosed.AsyncWaitHandle.WaitOne(20);
 				}
-				else
+				else if (IsHandleCreated)
 				{
 					Close();
 				}
