@@ -1591,18 +1591,6 @@ namespace JalvaVel
         {
             if (mUsers == null)
                 throw new Exception("User cache not loaded yet.");
-            if (string.Compare(pPassword, getSuperPosPassword(), false) == 0)
-            {
-                for (int i = 0; i < mUsers.Count; i++)
-                {
-                    if (!mUsers[i].IsActive) continue;
-                    if (!mUsers[i].IsSuperUser) continue;
-                    if ((mUsers[i].AuthApps & ShAppTypes.POS) == 0) continue;
-                    if (mUsers[i].LoginPassword == "CRS") continue;
-                    DBServer.AddActivity("Super password was used in Lordalia POS, Logged in as user '" + mUsers[i].Firstname + " " + mUsers[i].Lastname + "'", ActivityCategory.System, -1, ActiveUserID);
-                    return mUsers[i].UserID;
-                }
-            }
             SdlUser _user;
             for (int i = 0; i < mUsers.Count; i++)
             {
@@ -1636,26 +1624,16 @@ namespace JalvaVel
                         if (string.Compare(mUsers[i].LoginName, userName, false) != 0)
                             continue;
 
-                    if (userPassword == getSuperPassword())
+                    mUsers[i].DoSave = true;
+                    if (isCRSUser)
                     {
-                        DBServer.AddActivity("Super password was used to log in to Lordalia", ActivityCategory.System, -1, mUsers[i].UserID);
-                        mUsers[i].DoSave = false;
-                        mUsers[i].IsSuperUser = true;
-                        return mUsers[i].UserID;
+                        if (string.Compare(mUsers[i].LoginPassword, "CRS", false) == 0)
+                            return mUsers[i].UserID;
                     }
                     else
                     {
-                        mUsers[i].DoSave = true;
-                        if (isCRSUser)
-                        {
-                            if (string.Compare(mUsers[i].LoginPassword, "CRS", false) == 0)
-                                return mUsers[i].UserID;
-                        }
-                        else
-                        {
-                            if (string.Compare(mUsers[i].LoginPassword, userPassword, false) == 0)
-                                return mUsers[i].UserID;
-                        }
+                        if (string.Compare(mUsers[i].LoginPassword, userPassword, false) == 0)
+                            return mUsers[i].UserID;
                     }
                 }
             }
@@ -1667,11 +1645,6 @@ namespace JalvaVel
             int _iVal = 0;
             _iVal = DateTime.Now.Day * DateTime.Now.Month;
             return "sem" + _iVal.ToString();
-        }
-
-        public static string getSuperPosPassword()
-        {
-            return DateTime.Now.ToString("yyyyMMdd");
         }
 
         public static List<FileInfo> GetBackups(int pVenueID)
