@@ -80,9 +80,9 @@ namespace JalvaVel
 				if (!string.IsNullOrEmpty(pRequestStruct.Data))
 				{
 					SdlDB.WriteLog("RequestData: " + pRequestStruct.Data, pRequestStruct.LogType);
-					// Bodies are ASCII-encoded, so characters outside ASCII are sent as '?'.
+					// Bodies are UTF-8-encoded, so characters outside ASCII are sent intact.
 					// ContentLength must equal the byte count.
-					byte[] lByteArray		= Encoding.ASCII.GetBytes(pRequestStruct.Data);
+					byte[] lByteArray		= Encoding.UTF8.GetBytes(pRequestStruct.Data);
 					request.ContentLength	= lByteArray.Length;
 
 					using (Stream dataStream = request.GetRequestStream())
