@@ -383,6 +383,21 @@ namespace Program.Tests
             form.Close();
         }
 
+        /// <summary>29 February of a leap year, picked in a year without one, becomes the last day of February.</summary>
+        [Fact]
+        public void Reminders_Takes29FebruaryOfALeapYear()
+        {
+            mServer.Contacts = contacts();
+            SuhReminders form = new SuhReminders();
+            form.Show();
+            DateTimePicker start = find<DateTimePicker>(form, "DateTimePickerStartDate");
+
+            start.Value = new DateTime(2024, 2, 29);
+
+            Assert.Equal(new DateTime(DateTime.Now.Year, 2, DateTime.DaysInMonth(DateTime.Now.Year, 2)), start.Value);
+            form.Close();
+        }
+
         /// <summary>Opening a birthday's contact and changing the email saves the contact with it.</summary>
         [Fact]
         public void Reminders_SavesTheOpenedContact()

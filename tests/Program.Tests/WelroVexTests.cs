@@ -117,6 +117,7 @@ namespace Program.Tests
         public List<WebRoomType> WebRoomTypes = new List<WebRoomType>();
         public WebRoomType UploadedRoomType;
         public readonly List<string> Uploads = new List<string>();
+        public int FailingRateID;
         public LANREVO.SdlVenueChannel OwnWebsiteChannel;
 
         public List<WebRoomType> GetWebRoomTypes(int pVenueID) { return WebRoomTypes; }
@@ -131,7 +132,7 @@ namespace Program.Tests
         public bool UploadRateInfo(int pRateNameID, int pChannelID, bool pOwnWebsiteChannel, int pActiveUserID)
         {
             Uploads.Add("rate " + pRateNameID + " channel " + pChannelID + (pOwnWebsiteChannel ? " own website" : ""));
-            return true;
+            return pRateNameID != FailingRateID;
         }
 
         public bool DownloadVenueChannels(int pVenueID, ref byte[] pData)
@@ -623,6 +624,35 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>A company rate the service refuses fails the upload: the channel is not sent and no success is logged.</summary>
+        [Fact]
+        public void InternetForm_StopsAtACompanyRateThatFailsToUpload()
+        {
+            mServer.Venue = venue();
+            mServer.Venue.CRSActive = true;
+            mServer.Venue.CRSAddress = mCrsAddress;
+            mServer.Uploads.Clear();
+            mServer.FailingRateID = 21;
+            mServer.Channels = new[] { channel(5, "Website", true, new LANREVO.SdlVenueChannel { RateNameID = 20, RateNameID2 = 20, RateNameID3 = 20, RateNameID4 = 20, CompanyRateNameID = 21, CompanyRateNameID2 = 21, CompanyRateNameID3 = 21, CompanyRateNameID4 = 21, CurrencySymbol = "R" }) };
+            SdlCache.RateNames = new List<SdhRateName> { new SdhRateName { RateNameID = 20, Name = "Rack" }, new SdhRateName { RateNameID = 21, Name = "Corporate" } };
+            try
+            {
+                SuhInternetForm form = new SuhInternetForm();
+                form.Show();
+
+                Assert.Equal(1, answerMessageBoxes(DialogResult.OK, () => find<Button>(form, "buttonRate").PerformClick()));
+
+                Assert.Equal(new[] { "delete", "rate 20 channel 5 own website", "rate 21 channel 5 own website" }, mServer.Uploads);
+                Assert.Empty(mServer.Activities);
+                form.Close();
+            }
+            finally
+            {
+                mServer.FailingRateID = 0;
+                SdlCache.RateNames = null;
+            }
+        }
+
         [Fact]
         public void InternetForm_UploadsARoomTypesWebSetup()
         {
@@ -690,6 +720,20 @@ namespace Program.Tests
             Assert.Equal(8.4d, values["@OldLongTaxPerc"]);
             Assert.Equal(0d, values["@LongTaxPerc"]);
             Assert.Single(mServer.Activities);
+            form.Close();
+        }
+
+        /// <summary>A lone point passes the box's validator but is no number: the user is told and nothing is changed.</summary>
+        [Fact]
+        public void UpdateVat_RefusesALonePoint()
+        {
+            mServer.ProcedureName = null;
+            SuhUpdateVat form = new SuhUpdateVat();
+            form.Show();
+            find<TextBox>(form, "textBoxNewTaxPercentage").Text = ".";
+
+            Assert.Equal(1, answerMessageBoxes(DialogResult.OK, () => find<Button>(form, "buttonUpdateTaxPercentages").PerformClick()));
+            Assert.Null(mServer.ProcedureName);
             form.Close();
         }
     }
