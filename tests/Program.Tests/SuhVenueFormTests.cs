@@ -59,5 +59,19 @@ namespace Program.Tests
                 form.Close();
             }
         }
+
+        [Fact]
+        public void DepositDate_EmptyDaysBoxCountsAsZero()
+        {
+            using (SuhVenueForm form = new SuhVenueForm())
+            {
+                form.Show();
+                find<TextBox>(form, "DaysTextBox").Text = "";
+
+                find<RadioButton>(form, "DepositCreateRadioButton").Checked = true;
+                Assert.Equal(1, venue(form).DepositDateType);
+                form.Close();
+            }
+        }
     }
 }
