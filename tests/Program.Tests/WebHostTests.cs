@@ -95,14 +95,15 @@ namespace Program.Tests
             HttpRequestMessage lNoOrigin = new HttpRequestMessage(HttpMethod.Get, "http://services.example/LordaliaWEB/SelreDor/WEB/GetServerVersion");
             HttpRequestMessage lUntrusted = new HttpRequestMessage(HttpMethod.Get, "http://127.0.0.1:8085/SelreDor/WEB/GetServerVersion");
             lUntrusted.Headers.Add("Origin", "http://127.0.0.1:8085");
-            // The trusted endpoints are matched exactly: an address that only contains one is refused.
-            HttpRequestMessage lContains = new HttpRequestMessage(HttpMethod.Get, "http://services.example/LordaliaWEB/SelreDor/WEB/GetServerVersion");
-            lContains.Headers.Add("Origin", "http://services.example");
-            foreach (HttpRequestMessage lRequest in new[] { lNoOrigin, lUntrusted, lContains })
+            // A page served from a trusted endpoint sends only its scheme and host as the Origin; that is let through.
+            HttpRequestMessage lTrusted = new HttpRequestMessage(HttpMethod.Get, "http://services.example/LordaliaWEB/SelreDor/WEB/GetServerVersion");
+            lTrusted.Headers.Add("Origin", "http://services.example");
+            foreach (HttpRequestMessage lRequest in new[] { lNoOrigin, lUntrusted, lTrusted })
             {
                 HttpActionContext lContext = actionContext(lRequest);
                 new TrustRequestActionFilter().OnActionExecuting(lContext);
-                Assert.Equal(HttpStatusCode.Unauthorized, lContext.Response.StatusCode);
+                if (lRequest == lTrusted) Assert.Null(lContext.Response);
+                else Assert.Equal(HttpStatusCode.Unauthorized, lContext.Response.StatusCode);
             }
         }
 
