@@ -184,7 +184,7 @@ namespace WEBHOST
             try
             {
                 if (String.IsNullOrEmpty(pActiveTerminalID))
-                    new SdhTransactionGenerate();
+                    return new SdhTransactionGenerate().ChargeReservation(pChargeInfo, pActiveUserID, pCheckTranExist, pNoLongStay);
 
                 return new SdhTransactionGenerate(pActiveTerminalID).ChargeReservation(pChargeInfo, pActiveUserID, pCheckTranExist, pNoLongStay);
             }
