@@ -141,6 +141,41 @@ namespace Program.Tests
             }
         }
 
+        [Fact]
+        public void ReportCentre_RemoveTakesTheReportOutOfTheGroupItIsSelectedIn()
+        {
+            using (SuhReportForm form = ReportCentre(ReportFilter.None))
+            {
+                ReportInfo known = (ReportInfo)Field<TreeView>(form, "ReportTreeView").Nodes[0].Nodes[0].Tag;
+                TreeView tree = Field<TreeView>(form, "CustomTreeView");
+                int removedFrom = 0;
+                WithDataService((op, args) =>
+                {
+                    if (op == "RemoveReport")
+                        removedFrom = ((ReportStruct)args["pReportStruct"]).mReportFavoriteID;
+                    return null;
+                }, () =>
+                {
+                    object user = Activator.CreateInstance(typeof(SuhReportForm).GetNestedType("ComboStruct", BindingFlags.NonPublic));
+                    Field<ComboBox>(form, "UsersComboBox").Items.Add(user);
+                    Field<ComboBox>(form, "UsersComboBox").SelectedIndex = 0;
+                    // The same report stands in both groups; it is removed under the second.
+                    SetField(form, "mReportFavorites", new SdlReportFavorites
+                    {
+                        ReportFavorites = new List<ReportStruct>
+                        {
+                            new ReportStruct { mReportFavoriteID = 5, mName = "Alpha", mReports = new List<int> { known.mReportID } },
+                            new ReportStruct { mReportFavoriteID = 6, mName = "Zulu", mReports = new List<int> { known.mReportID } },
+                        }
+                    });
+                    Call(form, "loadFavorites");
+                    tree.SelectedNode = tree.Nodes[1].Nodes[0];
+                    Call(form, "RemoveButton_Click", null, EventArgs.Empty);
+                });
+                Assert.Equal(6, removedFrom);
+            }
+        }
+
         private static AccountingTransStruct Payment(int pResID, DateTime pEffective, DateTime pBank, string pGuest, string pCompany, decimal pAmount)
         {
             return new AccountingTransStruct
