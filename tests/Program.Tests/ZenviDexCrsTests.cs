@@ -234,6 +234,29 @@ namespace Program.Tests
             Assert.EndsWith("\"400.50\"", lines[3]);
         }
 
+        [Fact]
+        public void DepositsApplied_ListsTheDepositsTheDataServiceReturnsWhenTheCloseHasNoTransactions()
+        {
+            System.Data.DataTable table = new System.Data.DataTable("Deposits");
+            foreach (string column in new[] { "ReservationID", "TransactionID", "DateEffective", "BankDate", "DateCreated", "Comments", "Company", "Guest", "Amount" })
+                table.Columns.Add(column);
+            table.Rows.Add("21", "210", "2026-03-30", "2026-03-01", "2026-03-01", "Deposit 21", "", "Ann Smith", "150");
+            AccountingExportStruct data = new AccountingExportStruct
+            {
+                Balances = new AccountingExportBalances { CloseDate = new DateTime(2026, 3, 31) },
+                Transactions = new List<AccountingTransStruct>()
+            };
+
+            WithDataService((op, args) => op == "GetDataSet2" ? new System.Data.DataSet { Tables = { table } } : null, () =>
+            {
+                using (AccountingSummaryDeposits form = new AccountingSummaryDeposits(data, AccountingSummaryDeposits.ReportType.Applied, ReportAccountingType.Sales, 4))
+                {
+                    ListView list = Field<ListView>(form, "DepositsListView");
+                    Assert.Equal(new[] { "21", "Total" }, list.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray());
+                }
+            });
+        }
+
         #region A data service that answers every operation of the client contract
         /// <summary>
         /// Stands in for the server in these tests: every operation of the client contract is
