@@ -475,5 +475,35 @@ namespace Program.Tests
             // Without a creator the venue's interface user made it.
             Assert.Equal(33, reservation.UserID);
         }
+
+        [Fact]
+        public void CRSDownload_GivesEachChildCategoryItsOwnPriceInTheCustomRate()
+        {
+            DateTime arrival = DateTime.Today.AddDays(10);
+            LANREVO.SdlReservation booking = new LANREVO.SdlReservation
+            {
+                ReservationID = 500, ProductID = 12, DateArrival = arrival, DateDeparture = arrival.AddDays(3), Adults = 2, Child2 = 1, Child3 = 1,
+                PricePerDaySharing = 200m, PricePerDayChild2 = 40m, PricePerDayChild3 = 30m, FromOwnWebsite = false,
+                CreatedBy = "", CancelUser = "", PayByName = "", BookedByName = ""
+            };
+            SdhCustomRate saved = null;
+            bool ok = false;
+            WithDataService((op, args) =>
+            {
+                if (op != "SaveCustomRates")
+                    return null;
+                saved = (SdhCustomRate)args["pCustomRate"];
+                return true;
+            }, () =>
+            {
+                ok = (bool)Call(new ShCRSInterface.ShCRSInterface(), "assignValues", false, booking, new SdhReservation(), new SdlVenueInfo { VenueID = 1 }, 5);
+            });
+
+            Assert.True(ok);
+            Assert.Equal(200m, saved.Adultpp);
+            Assert.Equal(0m, saved.Child1pp);
+            Assert.Equal(40m, saved.Child2pp);
+            Assert.Equal(30m, saved.Child3pp);
+        }
     }
 }
