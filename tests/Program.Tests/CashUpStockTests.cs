@@ -54,6 +54,10 @@ namespace Program.Tests
         public CashupManagement.CashUpManagementData ManagementFilter;
         public List<int> ManagementUsers;
         public DateTime ManagementDate;
+        /// <summary>The highest cash-up number, the dates of older cash-ups stored without a number, and the updates sent.</summary>
+        public int MaxCashUpNumber;
+        public List<DateTime> UnnumberedDates = new List<DateTime>();
+        public readonly List<string> Updates = new List<string>();
 
         public SdlVenueInfo GetActiveVenue() { return new SdlVenueInfo { SkinType = Enums.SkinTypes.Skin1, AccountingSystem = 1, PostSummary = true }; }
 
@@ -80,6 +84,10 @@ namespace Program.Tests
                 return table(Transactions.Where(t => t.Item1 > 0).GroupBy(t => t.Item1).Select(g => new object[] { g.Key, g.First().Item2, g.First().Item2 }).ToArray());
             if (pSQLstr.Contains("LEFT JOIN SdlPaymentTypes"))
                 return table(Transactions.Where(t => t.Item1 < 0).GroupBy(t => t.Item1).Select(g => new object[] { -g.Key, DBNull.Value, g.First().Item2, g.First().Item2 }).ToArray());
+            if (pSQLstr == "SELECT MAX(CashUpNumber) FROM SdTransactions")
+                return table(new object[] { MaxCashUpNumber });
+            if (pSQLstr.StartsWith("SELECT DISTINCT(DateCashedUp) FROM SdTransactions WHERE DateCashedUp IS NOT NULL AND CashUpNumber IS NULL"))
+                return table(UnnumberedDates.Select(d => new object[] { d }).ToArray());
             if (pSQLstr.StartsWith("SELECT ProductID,StockTakeDateTime,BalanceAvailable,UnitsRecorded"))
                 return table(new object[] { 10, DateTime.Today, StockBalance, StockRecorded, false, "", 0m, DBNull.Value });
             return table();
@@ -94,7 +102,11 @@ namespace Program.Tests
             return table();
         }
 
-        public int SetDataSet2(string pSQLstr, List<Structs.DBParam> pParameters) { return 0; }
+        public int SetDataSet2(string pSQLstr, List<Structs.DBParam> pParameters)
+        {
+            Updates.Add(pSQLstr + " " + string.Join(",", pParameters.Select(p => p.Value)));
+            return 0;
+        }
         public int CountRows(string pTableName, string pWhereStr) { return Transactions.Count; }
         public SdlGLCode LoadGLCode1() { return new SdlGLCode { GLCodeID = -1, GLPastelID = -1, GLAccount = "", GLAccountDescription = "", DefaultAccount = "", ReverseAccount = "", AccountingSystem = "" }; }
         public List<SdlGLCode> LoadGLCodes() { return StoredCodes; }
@@ -252,6 +264,30 @@ namespace Program.Tests
             Assert.Equal("-920.00", lines["Total Payments Received/Payments"]);
             Assert.True(find<Button>(form, "CashUpButton").Enabled);
             form.Close();
+        }
+
+        /// <summary>
+        /// Older cash-ups of 1 and 2 March stored only their date, beside numbered cash-ups up to
+        /// 40: opening the cash-up numbers them 41 and 42, not again from 1.
+        /// </summary>
+        [Fact]
+        public void CashUp_NumbersOlderCashUpsAfterTheHighestNumber()
+        {
+            mServer.Transactions.Clear();
+            mServer.Updates.Clear();
+            mServer.MaxCashUpNumber = 40;
+            mServer.UnnumberedDates = new List<DateTime> { new DateTime(2026, 3, 1, 18, 0, 0), new DateTime(2026, 3, 2, 18, 0, 0) };
+            try
+            {
+                new SuhCashUp(5).Dispose();
+            }
+            finally
+            {
+                mServer.UnnumberedDates = new List<DateTime>();
+            }
+
+            Assert.Equal(new[] { "UPDATE SdTransactions SET CashUpNumber=41 WHERE DateCashedUp=@DateCashedUp " + new DateTime(2026, 3, 1, 18, 0, 0),
+                "UPDATE SdTransactions SET CashUpNumber=42 WHERE DateCashedUp=@DateCashedUp " + new DateTime(2026, 3, 2, 18, 0, 0) }, mServer.Updates);
         }
 
         /// <summary>

@@ -304,6 +304,30 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void CashOnHand_RefusesATotalWhoseCountsDoNotAddUp()
+        {
+            mServer.Denominations = new List<SdlCashDenominations>
+            {
+                denomination(SdlCashDemoninationType.Note, 20), denomination(SdlCashDemoninationType.Note, 50), denomination(SdlCashDemoninationType.Coin, 1)
+            };
+
+            using (FennolioCashOnHand form = new FennolioCashOnHand("Anna"))
+            {
+                form.Show();
+                DataGridView grid = find<DataGridView>(form, "dataGridViewCashOnHand");
+
+                // A coin count on the padded row, which has no coin denomination, cannot be valued.
+                grid.Rows[0].Cells[1].Value = "3";
+                grid.Rows[1].Cells[3].Value = "5";
+
+                Assert.Equal(1, answerMessageBoxes(form, DialogResult.OK, find<Button>(form, "OKButton").PerformClick));
+
+                Assert.NotEqual(DialogResult.OK, form.Result);
+                Assert.Equal(0m, form.TotalCashOnHand);
+            }
+        }
+
+        [Fact]
         public void CashOnHand_KeypadTypesIntoTheSelectedCountOnly()
         {
             mServer.Denominations = new List<SdlCashDenominations> { denomination(SdlCashDemoninationType.Note, 20) };
