@@ -16,7 +16,7 @@ namespace SBase
             if (string.IsNullOrEmpty(pEmail))
                 return "";
 
-            const string expression = @"^([0-9a-zA-Z]([-\.\w]*[0-9a-zA-Z])*@([0-9a-zA-Z][-\w]*[0-9a-zA-Z]\.)+[a-zA-Z]{2,9})$";
+            const string expression = @"^([0-9a-zA-Z]([-\.\w]*[0-9a-zA-Z])?@([0-9a-zA-Z][-\w]*[0-9a-zA-Z]\.)+[a-zA-Z]{2,9})$";
             return Regex.IsMatch(pEmail, expression) ? pEmail : "";
         }
     }
