@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Threading;
 using JalvaVel;
 using JalvaVel.LordaliaWCF;
 using Xunit;
@@ -96,6 +98,36 @@ namespace Program.Tests
             Assert.Equal("guest@hotel.example", FennolioValidateText.VerifyEmail("guest@hotel.example"));
             Assert.Equal("", FennolioValidateText.VerifyEmail("guest@hotel"));
             Assert.Equal("", FennolioValidateText.VerifyEmail(null));
+        }
+
+        [Fact]
+        public void VerifyEmail_AnswersAtOnceForALongAddressTypedWithoutItsAtSign()
+        {
+            string lClient = null, lServer = null;
+            Thread lCheck = new Thread(() =>
+            {
+                lClient = FennolioValidateText.VerifyEmail("reservations.grandhotel.co.za");
+                lServer = SBase.ValidateText.VerifyEmail("reservations.grandhotel.co.za");
+            }) { IsBackground = true };
+            lCheck.Start();
+
+            Assert.True(lCheck.Join(5000));
+            Assert.Equal("", lClient);
+            Assert.Equal("", lServer);
+        }
+
+        [Fact]
+        public void WaitDiag_KilledStraightAfterItIsMadeCloses()
+        {
+            // The first dialog of the process takes longest to start; the later ones meet kill sooner.
+            for (int i = 0; i < 3; i++)
+            {
+                FennolioWaitDiag lWait = new FennolioWaitDiag("Saving entry...", "Saving");
+                lWait.kill();
+
+                Thread lDialogThread = (Thread)typeof(FennolioWaitDiag).GetField("mShowDialog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lWait);
+                Assert.True(lDialogThread.Join(10000));
+            }
         }
 
         [Fact]
