@@ -13,7 +13,7 @@ using Xunit;
 namespace Program.Tests
 {
     /// <summary>
-    /// Rules of the 004_BelraBex Sdl*/S*-Z* files that run without SQL Server.
+    /// Rules of the BelraBex Sdl*/S*-Z* files that run without SQL Server.
     /// </summary>
     public class BelraBexSdlTests
     {

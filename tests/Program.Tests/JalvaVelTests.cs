@@ -10,7 +10,7 @@ using static JalvaVel.LordaliaWCF.Enums;
 namespace Program.Tests
 {
     /// <summary>
-    /// Client-side rules of 014_JalvaVel that run without the server: the user cache log-in
+    /// Client-side rules of JalvaVel that run without the server: the user cache log-in
     /// checks, look-ups over loaded lists, text validation, and the date and money helpers.
     /// </summary>
     public class JalvaVelTests

@@ -11,7 +11,7 @@ using Xunit;
 namespace Program.Tests
 {
     /// <summary>
-    /// The SelreDor data service hosted on 127.0.0.1 and called through the client of 014_JalvaVel.
+    /// The SelreDor data service hosted on 127.0.0.1 and called through the client of JalvaVel.
     /// </summary>
     public class SelreDorTests
     {

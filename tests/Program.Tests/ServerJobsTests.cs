@@ -40,7 +40,7 @@ namespace Program.Tests
     }
 
     /// <summary>
-    /// Jobs of the server's data service (010_SelreDor over BelraBex) that run up to the database:
+    /// Jobs of the server's data service (SelreDor over BelraBex) that run up to the database:
     /// card payments, CRS users, the venue's interface switches, backups and the support FTP list.
     /// </summary>
     public class ServerJobsTests : IClassFixture<ServerJobsWindow>

@@ -9,7 +9,7 @@ using Xunit;
 namespace Program.Tests
 {
     /// <summary>
-    /// The server program (001_ShSERVER) started as the README starts it: its window comes up
+    /// The server program (ShSERVER) started as the README starts it: its window comes up
     /// under Xvfb and hosts the SelreDor data service at the address of its App.config.
     /// </summary>
     public class ShServerTests
@@ -17,7 +17,7 @@ namespace Program.Tests
         [Fact]
         public void Start_HostsTheDataServiceThatAnswersWithoutADatabase()
         {
-            string exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../001_ShSERVER/bin/Debug/net48/ShSERVER.exe"));
+            string exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../ShSERVER/bin/Debug/net48/ShSERVER.exe"));
             ServiceModelSectionGroup model = ServiceModelSectionGroup.GetSectionGroup(ConfigurationManager.OpenExeConfiguration(exe));
             EndpointAddress address = new EndpointAddress(model.Client.Endpoints[0].Address);
 

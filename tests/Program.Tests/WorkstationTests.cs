@@ -40,7 +40,7 @@ namespace Program.Tests
             mChannel = new TcpChannel(new Hashtable { { "name", "ConnectionService" + port }, { "port", port }, { "bindTo", "127.0.0.1" } }, null, null);
             ChannelServices.RegisterChannel(mChannel, false);
             RemotingServices.Marshal(Events, "ConnectionService" + port);
-            // The client's settings (006_ShCMS App.config), which the test runner does not read.
+            // The client's settings (ShCMS App.config), which the test runner does not read.
             cWsConnection.ServiceUrl = "tcp://127.0.0.1:" + port + "/ConnectionService" + port;
             typeof(SuhMainForm).GetField("mIdleInterval", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 900000);
 

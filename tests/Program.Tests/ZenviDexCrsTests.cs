@@ -27,7 +27,7 @@ namespace Program.Tests
     }
 
     /// <summary>
-    /// Jobs of 007_ZenviDex and 013_ShCRSInterface that run without the data server (the CRS tests
+    /// Jobs of ZenviDex and ShCRSInterface that run without the data server (the CRS tests
     /// answer its calls in-process): the report centre's
     /// tree and favourites built from given data, the deposits export to a sheet, and a downloaded
     /// central reservation turned into the property's reservation and transactions.

@@ -1,9 +1,0 @@
-// Operations of the client contract that 013_ShCRSInterface (the central reservation sync) calls.
-namespace JalvaVel.LordaliaWCF {
-    
-    public partial interface ISelreDor {
-        
-        [System.ServiceModel.OperationContractAttribute()]
-        bool SaveMonthRates(ref SdhMonthRates pMonthRates, bool pIsAccom, int pProductID, bool pIsLinkedRateExtras, bool pDeleteAll);
-    }
-}

@@ -1,9 +1,0 @@
-// Operations of the client contract that the goods-received form of 005_WelroVex calls.
-namespace JalvaVel.LordaliaWCF {
-    
-    public partial interface ISelreDor {
-        
-        [System.ServiceModel.OperationContractAttribute()]
-        bool SaveGoodsOnHand(GoodsOnHand pGoodsOnHand, int pOldNumUnits);
-    }
-}
