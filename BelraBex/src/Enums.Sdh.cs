@@ -131,17 +131,20 @@ namespace BelraBex
             Checkedout = 3
         }
 
-        /// <summary>SxRateNameLevy.LevyRateType codes.</summary>
+        /// <summary>
+        /// SxRateNameLevy.LevyRateType codes: 1 Normal, 2 Inclusive and 3 Advance Charge, as
+        /// SdhTransactionGenerate's levy switch reads them; no file gives the others.
+        /// </summary>
         public enum LevyRateTypes
         {
-            Normal = 0,
-            AdvanceCharge = 1,
-            Rebate = 2,
-            PerPerson = 3,
-            SingleRateNoCount = 4,
-            NotActive = 5,
-            RateValueCommission = 6,
-            CustomRateCommission = 7
+            Normal = 1,
+            AdvanceCharge = 3,
+            Rebate = 4,
+            PerPerson = 5,
+            SingleRateNoCount = 6,
+            NotActive = 7,
+            RateValueCommission = 8,
+            CustomRateCommission = 9
         }
 
         /// <summary>
