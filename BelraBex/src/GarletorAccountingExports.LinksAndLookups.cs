@@ -296,7 +296,7 @@ namespace BelraBex
         {
             pUserName = "";
             pPassword = "";
-            if (GarletorCache.ActiveVenue.AccountingSystem == 1)
+            if (GarletorCache.ActiveVenue.AccountingSystem == (int)Enums.AccountingSystem.SageOneAccounting)
             {
                 pUserName = GarletorCache.ActiveVenue.Pastel_UseLiveSystem ? mSageLiveUserName : mSageTestUserName;
                 pPassword = mSagePassword;
@@ -308,7 +308,7 @@ namespace BelraBex
 
             }
             else
-                if (GarletorCache.ActiveVenue.AccountingSystem == 3)
+                if (GarletorCache.ActiveVenue.AccountingSystem == (int)Enums.AccountingSystem.Evolution)
             {
                 pUserName = mEvolutionUserName;
                 pPassword = mEvolutionPassword;

@@ -242,7 +242,7 @@ namespace BelraBex
 
                         jsonClass["CreditNotes"] = jsonArray;
 
-                        if (GarletorCache.ActiveVenue.AccountingSystem == 2)
+                        if (GarletorCache.ActiveVenue.AccountingSystem == (int)Enums.AccountingSystem.Xero)
                         {
                             // linkData is reused here without being cleared, so it still holds the
                             // credit notes built just above when ExpenseAllocations is called.
@@ -263,7 +263,7 @@ namespace BelraBex
 
                     // For accounting system 2 the posting date is not saved here, and the taxes
                     // are rebuilt, replacing the "Taxes" array set at the start.
-                    if (GarletorCache.ActiveVenue.AccountingSystem != 2)
+                    if (GarletorCache.ActiveVenue.AccountingSystem != (int)Enums.AccountingSystem.Xero)
                     {
                         SavePostingDate(pData.ExportID, pData.ReportAccountingType);
                     }
@@ -344,7 +344,7 @@ namespace BelraBex
                 for (int i = 0; i < garletorInvLines.Count; ++i)
                 {
                     // Allocation lines are left out for accounting system 2 only.
-                    if (GarletorCache.ActiveVenue.AccountingSystem == 2 && garletorInvLines[i].IsAllocation)
+                    if (GarletorCache.ActiveVenue.AccountingSystem == (int)Enums.AccountingSystem.Xero && garletorInvLines[i].IsAllocation)
                         continue;
                     //Find the mapping for this item
                     List<PastelMapping> subset = pMappings.Where(M=> M.GLAccount == garletorInvLines[i].GLCode.ToString()).ToList();
@@ -378,7 +378,7 @@ namespace BelraBex
                     jsonClass["TaxPercentage"] = garletorInvLines[i].TaxPerc / 100d;
                     jsonClass["TaxTypeId"] = getTaxTypeID(garletorInvLines[i].TaxTypeID, Convert.ToDouble(jsonClass["TaxPercentageNonDivided"]));
                     bool isZeroTax = false;
-                    if (GarletorCache.ActiveVenue.AccountingSystem == 2)
+                    if (GarletorCache.ActiveVenue.AccountingSystem == (int)Enums.AccountingSystem.Xero)
                     {
                         isZeroTax = garletorInvLines[i].TaxTypeCode == "NONE";
                     }
@@ -433,7 +433,7 @@ namespace BelraBex
                 // For accounting system 2 the invoice is only returned in the payload; for any
                 // other system it is saved through the web call here, and the returned ID is
                 // linked to the export.
-                if (GarletorCache.ActiveVenue.AccountingSystem != 2)
+                if (GarletorCache.ActiveVenue.AccountingSystem != (int)Enums.AccountingSystem.Xero)
                 {
                     if (!getWebResponse("TaxInvoice/Save", fixSageQTYBug(pObjClass), ref outStr, Convert.ToInt32(pObjClass["InvoiceID"]), false))
                     {

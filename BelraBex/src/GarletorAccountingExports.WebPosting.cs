@@ -35,7 +35,7 @@ namespace BelraBex
                 pResponse = "";
                 string lUsername = "";
                 string lPassword = "";
-                if (GarletorCache.ActiveVenue.AccountingSystem == 1) //Pastel
+                if (GarletorCache.ActiveVenue.AccountingSystem == (int)Enums.AccountingSystem.SageOneAccounting)
                 {
                     // This is the caller's own object, not a copy, so the trimming and the ID set
                     // below also change pOriginalData.
@@ -52,7 +52,7 @@ namespace BelraBex
                         return true;
                     }
                 }
-                else if (GarletorCache.ActiveVenue.AccountingSystem == 3) //Evolution
+                else if (GarletorCache.ActiveVenue.AccountingSystem == (int)Enums.AccountingSystem.Evolution)
                 {
                     JObject lData = new JObject();
                     switch (pRequestUrl)
@@ -457,7 +457,7 @@ namespace BelraBex
                 lRequest.Timeout = 100000;
                 lRequest.Method = "POST";
                 string lDataToSend = "";
-                if (GarletorCache.ActiveVenue.AccountingSystem == 3) //Evolution
+                if (GarletorCache.ActiveVenue.AccountingSystem == (int)Enums.AccountingSystem.Evolution)
                 {
                     if (lRequestDataArray != null)
                     {
@@ -564,7 +564,7 @@ namespace BelraBex
                 pResponse = lExceptionString;
             }
             lResult = !lResult;
-            if (GarletorCache.ActiveVenue.AccountingSystem == 3) //Evolution
+            if (GarletorCache.ActiveVenue.AccountingSystem == (int)Enums.AccountingSystem.Evolution)
             {
                 // Only this exact text, with one space after the colon, is taken as a rejection.
                 // Any other reply must be a JSON array, or JArray.Parse throws to the caller.

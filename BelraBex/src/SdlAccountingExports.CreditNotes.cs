@@ -422,7 +422,7 @@ namespace BelraBex
 
                 // Nothing is posted when AccountingSystem is 2. The built lists are still returned
                 // for reporting in that case.
-                if (pDoPost && SdlCache.ActiveVenue.AccountingSystem != 2)
+                if (pDoPost && SdlCache.ActiveVenue.AccountingSystem != (int)Enums.AccountingSystem.Xero)
                 {
                     foreach (var obj in pObjList)
                     {

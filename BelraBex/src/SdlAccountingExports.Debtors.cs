@@ -34,7 +34,7 @@ namespace BelraBex
                 // Categories are created only when posting and only for accounting systems other
                 // than 2 and 3. For 2 and 3 the category IDs stay as configured, even if they are
                 // zero or negative.
-                if (pDoPost && SdlCache.ActiveVenue.AccountingSystem != 3 && SdlCache.ActiveVenue.AccountingSystem != 2)
+                if (pDoPost && SdlCache.ActiveVenue.AccountingSystem != (int)Enums.AccountingSystem.Evolution && SdlCache.ActiveVenue.AccountingSystem != (int)Enums.AccountingSystem.Xero)
                 {
                     // A category ID of zero or less means it does not exist yet. It is created
                     // here so that the customers below can reference its ID in their Category
@@ -104,7 +104,7 @@ namespace BelraBex
                 // accounting system 2 it is added every time. With an ID of zero or less the save
                 // creates the customer, and the CashSale flag later routes the new ID back into
                 // the venue detail.
-                if (SdlCache.ActiveVenue.PastelCashSaleID <= 0 || SdlCache.ActiveVenue.AccountingSystem == 2)
+                if (SdlCache.ActiveVenue.PastelCashSaleID <= 0 || SdlCache.ActiveVenue.AccountingSystem == (int)Enums.AccountingSystem.Xero)
                 {
                     objClass = new JObject();
                     objClass["CashSale"] = true;
@@ -204,7 +204,7 @@ namespace BelraBex
                 lReaderA.Close();
 
                 //Guest Control & Reservations
-                if (SdlCache.ActiveVenue.PostSummary && SdlCache.ActiveVenue.AccountingSystem != 3)
+                if (SdlCache.ActiveVenue.PostSummary && SdlCache.ActiveVenue.AccountingSystem != (int)Enums.AccountingSystem.Evolution)
                 {
                     objClass = new JObject();
                     objClass["CashSale"] = false;
@@ -301,7 +301,7 @@ namespace BelraBex
 
                 // Nothing is posted for accounting system 2. The objects are still built and
                 // returned in pObjList to the caller.
-                if (pDoPost && SdlCache.ActiveVenue.AccountingSystem != 2)
+                if (pDoPost && SdlCache.ActiveVenue.AccountingSystem != (int)Enums.AccountingSystem.Xero)
                 {
                     // Customers are saved one at a time, and the first failure stops the loop.
                     // Entries saved before the failure keep their IDs and links, so a rerun
@@ -414,7 +414,7 @@ namespace BelraBex
                     objClass["CommunicationMethod"] = 3;
                 }
 
-                if (pDoPost && SdlCache.ActiveVenue.AccountingSystem != 2)
+                if (pDoPost && SdlCache.ActiveVenue.AccountingSystem != (int)Enums.AccountingSystem.Xero)
                 {
                     string lRawResult = "";
                     if(!getWebResponse("Supplier/Save", objClass, ref lRawResult, pExportID, true))

@@ -398,7 +398,7 @@ namespace BelraBex
                     }
                 }
 
-                if (SdlCache.ActiveVenue.AccountingSystem != 2)
+                if (SdlCache.ActiveVenue.AccountingSystem != (int)Enums.AccountingSystem.Xero)
                 {
                     // Posting stops at the first failure, so records earlier in pObjList are
                     // already saved at the service and later ones are not. Calling this method

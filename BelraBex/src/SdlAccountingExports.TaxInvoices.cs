@@ -326,7 +326,7 @@ namespace BelraBex
                 lConn.Close();
                 // Posting is skipped entirely when AccountingSystem is 2. The built list is still
                 // returned through pObjList.
-                if (pDoPost && SdlCache.ActiveVenue.AccountingSystem != 2)
+                if (pDoPost && SdlCache.ActiveVenue.AccountingSystem != (int)Enums.AccountingSystem.Xero)
                 {
                     foreach (JObject tax in pObjList)
                     {
