@@ -48,15 +48,15 @@ namespace BelraBex
                 // Expense types 17, 18, 19 and 6 are left out here so tip and commission lines are
                 // built only by their own loops below. Types 24 and 14 are left out as well. Of
                 // the rest, only mappings that SdlCache.IsRefund accepts count.
-                List<AccountingLineItem> refunds = pData.LineItems.Where(L => pMappings.Any(M => (M.GLAccount == L.GLCode && M.ExpenseTypeID > 0) && (M.ExpenseTypeID != 24 && M.ExpenseTypeID != 17 && M.ExpenseTypeID != 19 && M.ExpenseTypeID != 18 && M.ExpenseTypeID != 14 && M.ExpenseTypeID != 6) && (SdlCache.IsRefund(M.ExpenseTypeID)))).ToList();
-                List<AccountingLineItem> gratuities = pData.LineItems.Where(L => pMappings.Any(M => (M.GLAccount == L.GLCode && M.ExpenseTypeID > 0) && (M.ExpenseTypeID == 17 || M.ExpenseTypeID == 19 || M.ExpenseTypeID == 18))).ToList();
-                List<AccountingLineItem> commissions = pData.LineItems.Where(L => pMappings.Any(M => (M.GLAccount == L.GLCode && M.ExpenseTypeID > 0) && M.ExpenseTypeID == 6)).ToList();
+                List<AccountingLineItem> refunds = pData.LineItems.Where(L => pMappings.Any(M => (M.GLAccount == L.GLCode && M.ExpenseTypeID > 0) && (M.ExpenseTypeID != (int)Enums.ExpenseTypeConsts.CreditNoteSales && M.ExpenseTypeID != (int)Enums.ExpenseTypeConsts.GratuityPaidCash && M.ExpenseTypeID != (int)Enums.ExpenseTypeConsts.GratuityPaidBankTransfer && M.ExpenseTypeID != (int)Enums.ExpenseTypeConsts.GratuityPaidCreditCard && M.ExpenseTypeID != (int)Enums.ExpenseTypeConsts.WriteOff && M.ExpenseTypeID != (int)Enums.ExpenseTypeConsts.CommissionsPaid) && (SdlCache.IsRefund(M.ExpenseTypeID)))).ToList();
+                List<AccountingLineItem> gratuities = pData.LineItems.Where(L => pMappings.Any(M => (M.GLAccount == L.GLCode && M.ExpenseTypeID > 0) && (M.ExpenseTypeID == (int)Enums.ExpenseTypeConsts.GratuityPaidCash || M.ExpenseTypeID == (int)Enums.ExpenseTypeConsts.GratuityPaidBankTransfer || M.ExpenseTypeID == (int)Enums.ExpenseTypeConsts.GratuityPaidCreditCard))).ToList();
+                List<AccountingLineItem> commissions = pData.LineItems.Where(L => pMappings.Any(M => (M.GLAccount == L.GLCode && M.ExpenseTypeID > 0) && M.ExpenseTypeID == (int)Enums.ExpenseTypeConsts.CommissionsPaid)).ToList();
                 // Only the first entry of each of these lists is used below. When a list is empty,
                 // the records that depend on it get -1 and Guid.Empty as their bank account.
                 List<PastelMapping> CashMappings = pMappings.Where(M => M.PaymentTypeID == (int)Enums.PaymentTypeConsts.Cash).ToList(); 
                 List<PastelMapping> CardMappings = pMappings.Where(M => M.PaymentTypeID == (int)Enums.PaymentTypeConsts.CreditCard).ToList(); 
                 List<PastelMapping> EFTMappings = pMappings.Where(M => M.PaymentTypeID == (int)Enums.PaymentTypeConsts.BankTransfer).ToList(); 
-                List<PastelMapping> CommissionMappings = pMappings.Where(M => M.ExpenseTypeID == 6).ToList(); 
+                List<PastelMapping> CommissionMappings = pMappings.Where(M => M.ExpenseTypeID == (int)Enums.ExpenseTypeConsts.CommissionsPaid).ToList(); 
 
                 
 
@@ -113,29 +113,29 @@ namespace BelraBex
                             PaymentMethod = PaymentMethods.Cheque;
                         else if (paymentType == (int)Enums.PaymentTypeConsts.CreditCard)
                             PaymentMethod = PaymentMethods.CreditCard;
-                        else if (paymentType == 7)
+                        else if (paymentType == (int)Enums.PaymentTypeConsts.DebitCard)
                             PaymentMethod = PaymentMethods.CreditCard;
-                        else if (paymentType == 18)
+                        else if (paymentType == (int)Enums.PaymentTypeConsts.ePay)
                             PaymentMethod = PaymentMethods.CreditCard;
-                        else if (paymentType == 14)
+                        else if (paymentType == (int)Enums.PaymentTypeConsts.ForexCash)
                             PaymentMethod = PaymentMethods.Cash;
-                        else if (paymentType == 15)
+                        else if (paymentType == (int)Enums.PaymentTypeConsts.ForexTravellersCheques)
                             PaymentMethod = PaymentMethods.Cheque;
-                        else if (paymentType == 12)
+                        else if (paymentType == (int)Enums.PaymentTypeConsts.InternetCC)
                             PaymentMethod = PaymentMethods.CreditCard;
-                        else if (paymentType == 8)
+                        else if (paymentType == (int)Enums.PaymentTypeConsts.InternetTransfer)
                             PaymentMethod = PaymentMethods.EFT;
-                        else if (paymentType == 17)
+                        else if (paymentType == (int)Enums.PaymentTypeConsts.mPay)
                             PaymentMethod = PaymentMethods.CreditCard;
-                        else if (paymentType == 13)
+                        else if (paymentType == (int)Enums.PaymentTypeConsts.Payment)
                             PaymentMethod = PaymentMethods.EFT;
-                        else if (paymentType == 5)
+                        else if (paymentType == (int)Enums.PaymentTypeConsts.PostalOrder)
                             PaymentMethod = PaymentMethods.Cheque;
-                        else if (paymentType == 9)
+                        else if (paymentType == (int)Enums.PaymentTypeConsts.Transfer)
                             PaymentMethod = PaymentMethods.EFT;
-                        else if (paymentType == 11)
+                        else if (paymentType == (int)Enums.PaymentTypeConsts.VCSPayment)
                             PaymentMethod = PaymentMethods.CreditCard;
-                        else if (paymentType == 20)
+                        else if (paymentType == (int)Enums.PaymentTypeConsts.PayOut)
                             PaymentMethod = PaymentMethods.Cash;
 
                         oPayment["PaymentMethod"] = (int)PaymentMethod;
@@ -266,13 +266,13 @@ namespace BelraBex
                         
                         // Expense type 11 moves the refund to the first card mapping and 12 moves
                         // it to the first EFT mapping. Any other refund type stays on cash.
-                        if (ExpenseType == 11)
+                        if (ExpenseType == (int)Enums.ExpenseTypeConsts.RefundCreditCard)
                         {
                             oPayment["BankAccountId"] = (CardMappings != null && CardMappings.Count > 0) ? CardMappings[0].Pastel_InternalID : -1;
                             oPayment["BankAccountGuid"] = (CardMappings != null && CardMappings.Count > 0) ? CardMappings[0].InternalGuid : Guid.Empty;
                             PaymentMethod = PaymentMethods.CreditCard;
                         }
-                        else if (ExpenseType == 12)
+                        else if (ExpenseType == (int)Enums.ExpenseTypeConsts.RefundBankTransfer)
                         {
                             oPayment["BankAccountId"] = (EFTMappings != null && EFTMappings.Count > 0) ? EFTMappings[0].Pastel_InternalID : -1;
                             oPayment["BankAccountGuid"] = (EFTMappings != null && EFTMappings.Count > 0) ? EFTMappings[0].InternalGuid : Guid.Empty;
@@ -327,13 +327,13 @@ namespace BelraBex
                         var PaymentMethod = PaymentMethods.Cash;
                         // Tip type 18 moves to the card account and 19 to the EFT account. Type 17
                         // stays on the cash account set above.
-                        if (ExpenseType == 18)
+                        if (ExpenseType == (int)Enums.ExpenseTypeConsts.GratuityPaidCreditCard)
                         {
                             oPayment["BankAccountId"] = (CardMappings != null && CardMappings.Count > 0) ? CardMappings[0].Pastel_InternalID : -1;
                             oPayment["BankAccountGuid"] = (CardMappings != null && CardMappings.Count > 0) ? CardMappings[0].InternalGuid : Guid.Empty;
                             PaymentMethod = PaymentMethods.CreditCard;
                         }
-                        else if (ExpenseType == 19)
+                        else if (ExpenseType == (int)Enums.ExpenseTypeConsts.GratuityPaidBankTransfer)
                         {
                             oPayment["BankAccountId"] = (EFTMappings != null && EFTMappings.Count > 0) ? EFTMappings[0].Pastel_InternalID : -1;
                             oPayment["BankAccountGuid"] = (EFTMappings != null && EFTMappings.Count > 0) ? EFTMappings[0].InternalGuid : Guid.Empty;
@@ -388,7 +388,7 @@ namespace BelraBex
 
                         // Commissions are sent with a fixed method value, whatever the mapping
                         // says.
-                        oPayment["PaymentMethod"] = 4;
+                        oPayment["PaymentMethod"] = (int)PaymentMethods.EFT;
                        
                         oPayment["CustomerId"] = SdlCache.ActiveVenue.PastelGuestControlID;
                         oPayment["Debtor"] = SdlCache.ActiveVenue.PastelDebtorControlAccount;
