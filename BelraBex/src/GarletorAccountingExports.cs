@@ -499,7 +499,7 @@ namespace BelraBex
             tmpObj["Active"] = true;
             tmpObj["EnableCustomerZone"] = false;
             tmpObj["AutoAllocateToOldestInvoice"] = false;
-            tmpObj["CommunicationMethod"] = 1;
+            tmpObj["CommunicationMethod"] = (int)CommunicationMethod.Print;
             tmpObj["Name"] = GarletorCache.ActiveVenue.PastelDebtorControlAccount;
             tmpObj["AccountNumber"] = "";
             tmpObj["TaxReference"] = "";

@@ -117,7 +117,7 @@ namespace BelraBex
                     objClass["Name"] = "Cash Sales";
                     objClass["ID"] = SdlCache.ActiveVenue.PastelCashSaleID;
                     objClass["InternalGuid"] = SdlCache.ActiveVenue.PastelCashSaleGuid;
-                    objClass["CommunicationMethod"] = 0;
+                    objClass["CommunicationMethod"] = (int)CommunicationMethod.None;
                     objClass["EnableCustomerZone"] = false;
                     objClass["AutoAllocateToOldestInvoice"] = false;
                     objClass["AccountNumber"] = "";
@@ -192,11 +192,11 @@ namespace BelraBex
                     // it.
                     if(string.IsNullOrEmpty(objClass["Email"].ToString()))
                     {
-                        objClass["CommunicationMethod"] = 1;
+                        objClass["CommunicationMethod"] = (int)CommunicationMethod.Print;
                     }
                     else
                     {
-                        objClass["CommunicationMethod"] = 3;
+                        objClass["CommunicationMethod"] = (int)CommunicationMethod.Both;
                     }
 
                     pObjList.Add(objClass);
@@ -222,7 +222,7 @@ namespace BelraBex
                     objClass["Active"] = true;
                     objClass["EnableCustomerZone"] = false;
                     objClass["AutoAllocateToOldestInvoice"] = false;
-                    objClass["CommunicationMethod"] = 1;
+                    objClass["CommunicationMethod"] = (int)CommunicationMethod.Print;
                     objClass["Name"] = SdlCache.ActiveVenue.PastelGuestControlAccount;
                     objClass["AccountNumber"] = "";
                     objClass["TaxReference"] = "";
@@ -280,11 +280,11 @@ namespace BelraBex
 
                         if (string.IsNullOrEmpty(objClass["Email"].ToString()))
                         {
-                            objClass["CommunicationMethod"] = 1;
+                            objClass["CommunicationMethod"] = (int)CommunicationMethod.Print;
                         }
                         else
                         {
-                            objClass["CommunicationMethod"] = 3;
+                            objClass["CommunicationMethod"] = (int)CommunicationMethod.Both;
                         }
 
                         // The name combines reservation and contact, for example "1234/John
@@ -407,11 +407,11 @@ namespace BelraBex
                 // Email was just set to empty, so this always results in CommunicationMethod 1.
                 if (string.IsNullOrEmpty(objClass["Email"].ToString()))
                 {
-                    objClass["CommunicationMethod"] = 1;
+                    objClass["CommunicationMethod"] = (int)CommunicationMethod.Print;
                 }
                 else
                 {
-                    objClass["CommunicationMethod"] = 3;
+                    objClass["CommunicationMethod"] = (int)CommunicationMethod.Both;
                 }
 
                 if (pDoPost && SdlCache.ActiveVenue.AccountingSystem != (int)Enums.AccountingSystem.Xero)

@@ -114,11 +114,11 @@ namespace BelraBex
                     // validation: 1 when it is empty, 3 when it is present.
                     if (string.IsNullOrEmpty(lObj["Email"].ToString()))
                     {
-                        lObj["CommunicationMethod"] = 1;
+                        lObj["CommunicationMethod"] = (int)CommunicationMethod.Print;
                     }
                     else
                     {
-                        lObj["CommunicationMethod"] = 3;
+                        lObj["CommunicationMethod"] = (int)CommunicationMethod.Both;
                     }
 
                     //ADD
