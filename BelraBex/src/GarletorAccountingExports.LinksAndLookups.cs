@@ -202,21 +202,21 @@ namespace BelraBex
                     }
                 }
                 lConn.Open();
-                var login = 0;
+                var lMappingID = 0;
                 // The new MappingID is MAX+1, or 1 when the table is empty. For example, a maximum
                 // of 41 gives 42.
-                var org = new SqlCommand("SELECT MAX(MappingID) FROM GarletorPastelMappings",
+                var lMaxCmd = new SqlCommand("SELECT MAX(MappingID) FROM GarletorPastelMappings",
                     lConn);
-                var dr = org.ExecuteReader();
+                var dr = lMaxCmd.ExecuteReader();
 
                 if (dr.Read())
 
-                    login = Utils.SQLGetId(dr, 0);
+                    lMappingID = Utils.SQLGetId(dr, 0);
                 dr.Close();
-                if (login <= 0)
-                    login = 1;
+                if (lMappingID <= 0)
+                    lMappingID = 1;
                 else
-                    login += 1;
+                    lMappingID += 1;
 
                 var lPastelIDStr = string.Empty;
 
@@ -236,7 +236,7 @@ namespace BelraBex
                 }
 
                 lResult = (new SqlCommand("INSERT INTO GarletorPastelMappings (MappingID," + pUpdateFieldName + ",TaxID,InvoiceID,AccountID,ContactID,ReservationID,TransactionID,GLAccount,OrderNumber,Link_TransactionID,Post_InvoiceID) VALUES (" +
-                                           Utils.SQLSetIdStr(login) + "," + lPastelIDStr +
+                                           Utils.SQLSetIdStr(lMappingID) + "," + lPastelIDStr +
                                            "," + (pIsTax ? pTaxID.ToString() : Utils.SQLSetIdStr(pTaxID)) +
                                            "," + Utils.SQLSetIdStr(pInvoiceID) + "," +
                                            Utils.SQLSetIdStr(pAccountID) + "," + Utils.SQLSetIdStr(pContactID) +

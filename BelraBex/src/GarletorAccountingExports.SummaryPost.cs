@@ -98,7 +98,7 @@ namespace BelraBex
             }
             JArray jsonArray = new JArray();
             JObject jsonClass = new JObject();
-            bool btnEnabled = true;
+            bool result = true;
 
             try
             {
@@ -290,7 +290,7 @@ namespace BelraBex
             pAccData["SetExportDate"] = false;
             pAccData["ExportID"] = pData.ExportID;
             pAccData["AccountingType"] = (int)pData.ReportAccountingType;
-            return btnEnabled;
+            return result;
         }
 
         /// <summary>

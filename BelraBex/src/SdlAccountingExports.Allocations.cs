@@ -26,13 +26,13 @@ namespace BelraBex
             JObject jAllocation = new JObject();
             pObjList = new List<JObject>();
 
-            SqlConnection lDBReader = SBase.Utils.newConnection();
+            SqlConnection lDBConnection = SBase.Utils.newConnection();
             try
             {
-                lDBReader.Open();
+                lDBConnection.Open();
                 SqlCommand cmdDBReader =
                 new SqlCommand(
-                    "SELECT TransactionID,InvoiceID,Amount,(SELECT TOP 1 SdlPastelMappings.Pastel_InternalID FROM SdlPastelMappings WHERE SdlPastelMappings.TransactionID=SxInvoiceTransaction.TransactionID),(SELECT TOP 1 SdlPastelMappings.Pastel_InternalID FROM SdlPastelMappings WHERE SdlPastelMappings.InvoiceID=SxInvoiceTransaction.invoiceid),(SELECT TOP 1 SdlPastelMappings.Pastel_InternalID FROM SdlPastelMappings WHERE SdlPastelMappings.Link_TransactionID=SxInvoiceTransaction.TransactionID),(SELECT DateCreated FROM SdTransactions WHERE SdTransactions.TransactionID = SxInvoiceTransaction.TransactionID),(SELECT DateEffective FROM SdTransactions WHERE SdTransactions.TransactionID = SxInvoiceTransaction.TransactionID),(SELECT Comments FROM SdTransactions WHERE SdTransactions.TransactionID = SxInvoiceTransaction.TransactionID),(SELECT ReservationID FROM SdTransactions WHERE SdTransactions.TransactionID = SxInvoiceTransaction.TransactionID),(SELECT Quantity FROM SdTransactions WHERE SdTransactions.TransactionID = SxInvoiceTransaction.TransactionID),ISNULL((SELECT Name FROM " + SdlCache.GetSharedTableName("SdAccounts") + " WHERE " + SdlCache.GetSharedTableName("SdAccounts") + ".AccountID=(SELECT AccountID FROM SdTransactions WHERE SdTransactions.TransactionID=SxInvoiceTransaction.TransactionID)),(SELECT (ISNULL(FirstName,'') + ' ' + ISNULL(LastName, '')) FROM " + SdlCache.GetSharedTableName("SdContacts") + " WHERE " + SdlCache.GetSharedTableName("SdContacts") + ".ContactID=(SELECT ContactID FROM SdTransactions WHERE SdTransactions.TransactionID=SxInvoiceTransaction.TransactionID))),(SELECT TOP 1 SdlPastelMappings.InternalGuid FROM SdlPastelMappings WHERE SdlPastelMappings.GLAccount=(SELECT GLAccount FROM SdlGLCodes (NOLOCK) WHERE PaymentTypeID=(SELECT PaymentTypeID FROM SdTransactions (NOLOCK) WHERE SdTransactions.TransactionID=SxInvoiceTransaction.TransactionID))),(SELECT TOP 1 SdlPastelMappings.InternalGuid FROM SdlPastelMappings WHERE SdlPastelMappings.InvoiceID=SxInvoiceTransaction.invoiceid),(SELECT TOP 1 SdlPastelMappings.InternalGuid FROM SdlPastelMappings WHERE SdlPastelMappings.Link_TransactionID=SxInvoiceTransaction.TransactionID),(SELECT TOP 1 SdlPastelMappings.InternalGuid FROM SdlPastelMappings WHERE SdlPastelMappings.TransactionID=SxInvoiceTransaction.TransactionID) FROM SxInvoiceTransaction WHERE " + SdlAccountingExports.getIDString(pStartExportID, pExportID) + " AND IsPayment=" + SBase.Utils.SQLBoolean(true) + " AND SxInvoiceTransaction.TransactionID IN (SELECT SdTransactions.TransactionID FROM SdTransactions WHERE SdTransactions.PaymentTypeID IS NOT NULL AND SdTransactions.Pastel_ExportID>0) AND SxInvoiceTransaction.InvoiceID IN (SELECT SdInvoices.InvoiceID FROM SdInvoices WHERE SdInvoices.Pastel_ExportID>0) AND SxInvoiceTransaction.InvoiceID IN (SELECT SdlPastelMappings.InvoiceID FROM SdlPastelMappings WHERE SdlPastelMappings.InvoiceID=SxInvoiceTransaction.InvoiceID)" + exludeUploaded("Link_TransactionID", "SxInvoiceTransaction.TransactionID"), lDBReader);
+                    "SELECT TransactionID,InvoiceID,Amount,(SELECT TOP 1 SdlPastelMappings.Pastel_InternalID FROM SdlPastelMappings WHERE SdlPastelMappings.TransactionID=SxInvoiceTransaction.TransactionID),(SELECT TOP 1 SdlPastelMappings.Pastel_InternalID FROM SdlPastelMappings WHERE SdlPastelMappings.InvoiceID=SxInvoiceTransaction.invoiceid),(SELECT TOP 1 SdlPastelMappings.Pastel_InternalID FROM SdlPastelMappings WHERE SdlPastelMappings.Link_TransactionID=SxInvoiceTransaction.TransactionID),(SELECT DateCreated FROM SdTransactions WHERE SdTransactions.TransactionID = SxInvoiceTransaction.TransactionID),(SELECT DateEffective FROM SdTransactions WHERE SdTransactions.TransactionID = SxInvoiceTransaction.TransactionID),(SELECT Comments FROM SdTransactions WHERE SdTransactions.TransactionID = SxInvoiceTransaction.TransactionID),(SELECT ReservationID FROM SdTransactions WHERE SdTransactions.TransactionID = SxInvoiceTransaction.TransactionID),(SELECT Quantity FROM SdTransactions WHERE SdTransactions.TransactionID = SxInvoiceTransaction.TransactionID),ISNULL((SELECT Name FROM " + SdlCache.GetSharedTableName("SdAccounts") + " WHERE " + SdlCache.GetSharedTableName("SdAccounts") + ".AccountID=(SELECT AccountID FROM SdTransactions WHERE SdTransactions.TransactionID=SxInvoiceTransaction.TransactionID)),(SELECT (ISNULL(FirstName,'') + ' ' + ISNULL(LastName, '')) FROM " + SdlCache.GetSharedTableName("SdContacts") + " WHERE " + SdlCache.GetSharedTableName("SdContacts") + ".ContactID=(SELECT ContactID FROM SdTransactions WHERE SdTransactions.TransactionID=SxInvoiceTransaction.TransactionID))),(SELECT TOP 1 SdlPastelMappings.InternalGuid FROM SdlPastelMappings WHERE SdlPastelMappings.GLAccount=(SELECT GLAccount FROM SdlGLCodes (NOLOCK) WHERE PaymentTypeID=(SELECT PaymentTypeID FROM SdTransactions (NOLOCK) WHERE SdTransactions.TransactionID=SxInvoiceTransaction.TransactionID))),(SELECT TOP 1 SdlPastelMappings.InternalGuid FROM SdlPastelMappings WHERE SdlPastelMappings.InvoiceID=SxInvoiceTransaction.invoiceid),(SELECT TOP 1 SdlPastelMappings.InternalGuid FROM SdlPastelMappings WHERE SdlPastelMappings.Link_TransactionID=SxInvoiceTransaction.TransactionID),(SELECT TOP 1 SdlPastelMappings.InternalGuid FROM SdlPastelMappings WHERE SdlPastelMappings.TransactionID=SxInvoiceTransaction.TransactionID) FROM SxInvoiceTransaction WHERE " + SdlAccountingExports.getIDString(pStartExportID, pExportID) + " AND IsPayment=" + SBase.Utils.SQLBoolean(true) + " AND SxInvoiceTransaction.TransactionID IN (SELECT SdTransactions.TransactionID FROM SdTransactions WHERE SdTransactions.PaymentTypeID IS NOT NULL AND SdTransactions.Pastel_ExportID>0) AND SxInvoiceTransaction.InvoiceID IN (SELECT SdInvoices.InvoiceID FROM SdInvoices WHERE SdInvoices.Pastel_ExportID>0) AND SxInvoiceTransaction.InvoiceID IN (SELECT SdlPastelMappings.InvoiceID FROM SdlPastelMappings WHERE SdlPastelMappings.InvoiceID=SxInvoiceTransaction.InvoiceID)" + exludeUploaded("Link_TransactionID", "SxInvoiceTransaction.TransactionID"), lDBConnection);
                 cmdDBReader.CommandTimeout = 0;
                 SqlDataReader daDBReader = cmdDBReader.ExecuteReader();
                 while (daDBReader.Read())
@@ -72,7 +72,7 @@ namespace BelraBex
                     pObjList.Add(jAllocation);
                 }
                 daDBReader.Close();
-                lDBReader.Close();
+                lDBConnection.Close();
 
                 // PastelXML only builds the object list for a file export, so nothing is posted
                 // and no mappings are written for it.
@@ -107,7 +107,7 @@ namespace BelraBex
             {
                 SBase.Utils.WriteLog(e, SBase.Utils.LogType.Exception);
                 // The reader is not closed explicitly here; closing the connection ends it.
-                lDBReader.Close();
+                lDBConnection.Close();
                 return false;
             }
             return true;
@@ -119,7 +119,7 @@ namespace BelraBex
             pMessage = "";
             JObject jObj = new JObject();
             pObjList = new List<JObject>();
-            SqlConnection lDBReader = SBase.Utils.newConnection();
+            SqlConnection lDBConnection = SBase.Utils.newConnection();
             try
             {
                 // Only cancelled-free, allocated expense transactions are selected whose invoice
@@ -166,8 +166,8 @@ namespace BelraBex
                 // The closed accounting date is read before the connection opens. It bounds
                 // DateCreated through @Date and is copied into every object as CloseDate.
                 DateTime lClosedDate = GetClosedAccountingDate(pExportID);
-                lDBReader.Open();
-                SqlCommand cmdDBReader = new SqlCommand(lSql, lDBReader);
+                lDBConnection.Open();
+                SqlCommand cmdDBReader = new SqlCommand(lSql, lDBConnection);
                 cmdDBReader.CommandTimeout = 0;
                 cmdDBReader.Parameters.Add("@Date", SqlDbType.DateTime).Value = lClosedDate;
                 SqlDataReader daDBReader = cmdDBReader.ExecuteReader();
@@ -243,7 +243,7 @@ namespace BelraBex
                     pObjList.Add(jObj);
                 }
                 daDBReader.Close();
-                lDBReader.Close();
+                lDBConnection.Close();
 
                 // PastelXML exports only build the list; nothing is posted and no mappings are
                 // written.
@@ -279,7 +279,7 @@ namespace BelraBex
             catch (Exception e)
             {
                 SBase.Utils.WriteLog(e, SBase.Utils.LogType.Exception);
-                lDBReader.Close();
+                lDBConnection.Close();
                 return false;
             }
             return true;

@@ -502,17 +502,17 @@ namespace BelraBex
                         lSQLCmd = "SELECT GLAccount,GLAccountDescription,(SELECT TOP 1 SdlPastelMappings.Pastel_InternalID FROM SdlPastelMappings WHERE SdlPastelMappings.GLAccount=SdlGLCodes.GLAccount) FROM SdlGLCodes WHERE ProductID IS NOT NULL OR LevyID IS NOT NULL GROUP BY GLAccount,GLAccountDescription";
                     else
                         lSQLCmd = "SELECT GLAccount,GLAccountDescription,(SELECT TOP 1 SdlPastelMappings.Pastel_InternalID FROM SdlPastelMappings WHERE SdlPastelMappings.GLAccount=SdlGLCodes.GLAccount) FROM SdlGLCodes WHERE Purchase_ProductID IS NOT NULL GROUP BY GLAccount,GLAccountDescription";
-                    using (SqlCommand lSQLCmdtaxes = new SqlCommand(lSQLCmd, cnn))
+                    using (SqlCommand lSQLCmdAccounts = new SqlCommand(lSQLCmd, cnn))
                     {
-                        lSQLCmdtaxes.CommandTimeout = 0;
+                        lSQLCmdAccounts.CommandTimeout = 0;
                         cnn.Open();
-                        using (SqlDataReader lTaxesReader = lSQLCmdtaxes.ExecuteReader())
+                        using (SqlDataReader lAccountsReader = lSQLCmdAccounts.ExecuteReader())
                         {
-                            while (lTaxesReader.Read())
+                            while (lAccountsReader.Read())
                             {
                                 lObj = new JObject();
-                                lObj["Name"] = Utils.SQLGetString(lTaxesReader, 0);
-                                lObj["Description"] = Utils.SQLGetString(lTaxesReader, 1);
+                                lObj["Name"] = Utils.SQLGetString(lAccountsReader, 0);
+                                lObj["Description"] = Utils.SQLGetString(lAccountsReader, 1);
                                 lObj["Active"] = true;
                                 lObj["SupplierItem"] = false;
 
@@ -533,7 +533,7 @@ namespace BelraBex
                                     lObj["Category"] = lResponseObj;
                                 }
 
-                                int lID = Utils.SQLGetId(lTaxesReader, 2);
+                                int lID = Utils.SQLGetId(lAccountsReader, 2);
                                 // An account with no stored mapping, or a non-positive one, is
                                 // sent with ID 0.
                                 lObj["ID"] = lID > 0 ? lID : 0;
