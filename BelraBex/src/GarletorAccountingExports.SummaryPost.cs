@@ -372,7 +372,7 @@ namespace BelraBex
                     jsonClass["UnitPriceExclusive"] = Math.Round(garletorInvLines[i].AmountExl, 2, MidpointRounding.AwayFromZero);
                     jsonClass["Exclusive"] = jsonClass["UnitPriceExclusive"];
                     jsonClass["Tax"] = Math.Round(garletorInvLines[i].TaxAmount, 2, MidpointRounding.AwayFromZero);
-                    jsonClass["TaxPercentageNonDivided"] = Convert.ToDouble(garletorInvLines[i].TaxPerc);
+                    jsonClass["TaxPercentageNonDivided"] = garletorInvLines[i].TaxPerc;
                     // TaxPercentage is a fraction, so 15 becomes 0.15; the undivided value is kept
                     // for the tax type lookup.
                     jsonClass["TaxPercentage"] = garletorInvLines[i].TaxPerc / 100d;

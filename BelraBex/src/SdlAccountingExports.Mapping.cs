@@ -173,15 +173,11 @@ namespace BelraBex
         /// </summary>
         public static string ConvertJsonToString(object pValue)
         {
-            string lJson;
-
             var serializerSettings = new JsonSerializerSettings();
             serializerSettings.Formatting = Newtonsoft.Json.Formatting.None;
             serializerSettings.NullValueHandling = NullValueHandling.Ignore;
             serializerSettings.MissingMemberHandling = MissingMemberHandling.Ignore;
-            lJson = JsonConvert.SerializeObject(pValue, serializerSettings);
-
-            return lJson;
+            return JsonConvert.SerializeObject(pValue, serializerSettings);
         }
 
         /// <summary>

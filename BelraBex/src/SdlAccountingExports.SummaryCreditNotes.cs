@@ -333,7 +333,7 @@ namespace BelraBex
                         tempObj["Tax"] = linesTax[i].TaxAmount;
                         // TaxPerc is stored as a fraction; for example 0.15 gives 15 here, and
                         // dividing by 100 below gives back 0.15.
-                        tempObj["TaxPercentageNonDivided"] = Convert.ToDouble(linesTax[i].TaxPerc) * 100;
+                        tempObj["TaxPercentageNonDivided"] = linesTax[i].TaxPerc * 100;
                         tempObj["TaxPercentage"] = Convert.ToDouble(tempObj["TaxPercentageNonDivided"]) / 100;
                         tempObj["TaxTypeId"] = getTaxTypeID(taxID, Convert.ToDouble(tempObj["TaxPercentageNonDivided"]));
                         tempObj["TaxTypeCode"] = linesTax[i].TaxTypeCode;
