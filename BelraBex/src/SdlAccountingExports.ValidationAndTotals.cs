@@ -20,7 +20,7 @@ namespace BelraBex
 
                 con.Open();
 
-                // This must run before the duplicate-name query at line 35, so that names
+                // This must run before the duplicate-name query below, so that names
                 // differing only by doubled spaces are counted as duplicates. One pass does not
                 // fully collapse longer runs: three spaces become two, which a later run reduces
                 // to one.
@@ -122,7 +122,7 @@ namespace BelraBex
                 {
                     lines = new System.Collections.Generic.List<string>();
                     // This opens an IN subquery that is left unclosed. The switch appends the date
-                    // filter, and line 122 adds the closing parenthesis.
+                    // filter, and the line after the switch adds the closing parenthesis.
                     status = "SELECT Name FROM " + SdlCache.GetSharedTableName("SdAccounts") + " "
                     + "WHERE AccountID > 0 AND AccountNumber IS NULL AND AccountID IN "
                     + "(SELECT SupplierID FROM SdlGoodsReceivedHeader "
@@ -149,7 +149,7 @@ namespace BelraBex
                             status += " AND (SdlGoodsReceivedHeader.DateTimeReceived <= (SELECT MonthEndDate FROM SdlMonthEnds WHERE MonthEndID = " + intLast.ToString() + "))";
                             break;
                     }
-                    // This closes the subquery opened at line 104. The ordering applies to the
+                    // This closes the subquery opened above. The ordering applies to the
                     // outer account list.
                     status += ") ORDER BY Name";
 
@@ -195,8 +195,7 @@ namespace BelraBex
                             status += " AND (SdlGoodsReceivedHeader.DateTimeReceived <= (SELECT MonthEndDate FROM SdlMonthEnds WHERE MonthEndID = " + intLast.ToString() + "))";
                             break;
                     }
-                    // This closes both the supplier subquery and the grouping subquery opened at
-                    // lines 145 to 147.
+                    // This closes both the supplier subquery and the grouping subquery opened above.
                     status += ") GROUP BY AccountNumber HAVING COUNT(*) > 1) ORDER BY Name";
                     sqldata = new System.Data.SqlClient.SqlCommand(status, con) { CommandTimeout = 0 }.ExecuteReader();
                     while (sqldata.Read())
