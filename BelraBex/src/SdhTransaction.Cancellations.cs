@@ -54,7 +54,7 @@ namespace BelraBex
                         }
                         // Expense type 2 always goes to the reservation's other account, whatever
                         // the old and new payers are, unless it is already there.
-                        if (pTransList[i].ExpenseTypeID == 2)
+                        if (pTransList[i].ExpenseTypeID == Enums.ExpenseTypes.Commission)
                         {
                             //if this is the account we are switching off do not change it
                             {
@@ -174,13 +174,13 @@ namespace BelraBex
                             if (tListTran.IsInvoiced() == false)
                             {
                                 //expense and payment transactions
-                                if (tListTran.ExpenseTypeID > 0 && tListTran.ExpenseTypeID != 26 && tListTran.ExpenseTypeID != 5 && !SdlCache.IsRefund(tListTran.ExpenseTypeID) || tListTran.PaymentTypeID > 0)
+                                if (tListTran.ExpenseTypeID > 0 && tListTran.ExpenseTypeID != Enums.ExpenseTypes.Gratuity && tListTran.ExpenseTypeID != Enums.ExpenseTypes.Discount && !SdlCache.IsRefund(tListTran.ExpenseTypeID) || tListTran.PaymentTypeID > 0)
                                 {
                                     //check to see if it is not wihtin the dates
                                     if (tListTran.DateEffective < pDateArrival || tListTran.DateEffective > pDateDeparture)
                                     {
                                         //change the dates
-                                        if (tListTran.ExpenseTypeID == 2)
+                                        if (tListTran.ExpenseTypeID == Enums.ExpenseTypes.Commission)
                                         {
                                             tListTran.DateEffective = pDateDeparture;
                                         }
@@ -370,7 +370,7 @@ namespace BelraBex
                 {
                     if (tListTran.CancelTransactionID <= 0)
                     {
-                        if ((tListTran.ExpenseTypeID > 0 && tListTran.ExpenseTypeID == 2)
+                        if ((tListTran.ExpenseTypeID > 0 && tListTran.ExpenseTypeID == Enums.ExpenseTypes.Commission)
                             || (tListTran.PackageID > 0 && tListTran.PaymentTypeID <= 0 && tListTran.ExpenseTypeID <= 0)
                             || (tListTran.ProductID > 0 && !SdhProducts.IsNonAccommodation(tListTran.ProductID)))
                         {
@@ -527,7 +527,7 @@ namespace BelraBex
             {
                 // Product 2 carries tips through TipPaid_TransactionID; expense type 26 below does
                 // the same for expense rows.
-                if (this.mProductID == 2)
+                if (this.mProductID == (int)Enums.ProductConsts.GratuityDebit)
                 {
                     SdhTransaction.CancelExtraTransactions(pReason, "SELECT TransactionID FROM SdTransactions WHERE TipPaid_TransactionID=" + TransactionID.ToString() + " AND TransactionID<>" + TransactionID.ToString(), pActiveUserID);
                 }
@@ -535,7 +535,7 @@ namespace BelraBex
                 //check for levy transactions which should be cancelled as well
                 SdhTransaction.CancelExtraTransactions(pReason, "SELECT TransactionID FROM SdTransactions WHERE LevySource_TransactionID=" + TransactionID.ToString() + " AND TransactionID<>" + TransactionID.ToString(), pActiveUserID);
             }
-            else if (this.mExpenseTypeID > 0 && this.mExpenseTypeID == 26 && !mIsInvoiced)
+            else if (this.mExpenseTypeID > 0 && this.mExpenseTypeID == Enums.ExpenseTypes.Gratuity && !mIsInvoiced)
             {
                 SdhTransaction.CancelExtraTransactions(pReason, "SELECT TransactionID FROM SdTransactions WHERE TipPaid_TransactionID=" + TransactionID.ToString() + " AND TransactionID<>" + TransactionID.ToString(), pActiveUserID);
             }
@@ -771,7 +771,7 @@ namespace BelraBex
                     else
                     {
                         //Special handling for credit notes
-                        bool discountViaCreditNote = trans.ExpenseTypeID == 24 && trans.CreditNote_InvoiceID > 0;
+                        bool discountViaCreditNote = trans.ExpenseTypeID == Enums.ExpenseTypes.CreditNoteSales && trans.CreditNote_InvoiceID > 0;
 
                         //Only reverse credit note transaction allocations if ESD is active & if the user has permission to do so
                         if ((discountViaCreditNote && SdlCache.ActiveVenue.ESDActive && canReverseCreditNote) || !SdhTransaction.IsInvoiced(trans.TransactionID))

@@ -60,7 +60,7 @@ namespace BelraBex
                     {
 
                         lTransaction2.Comments = "Unallocated";
-                        lTransaction2.ProductID = 1;
+                        lTransaction2.ProductID = (int)Enums.ProductConsts.Unallocated;
                         // Example: a charge of 1000 with a 50 percentage levy becomes 1050, so the
                         // unallocated line carries the levy too. With no levy the column is NULL
                         // and Amount is left as it was.
