@@ -46,7 +46,7 @@ namespace BelraBex
 
 
                 conn.Open();
-                valObj = (Object)(new SqlCommand(strInfo, conn)).ExecuteScalar();
+                valObj = (new SqlCommand(strInfo, conn)).ExecuteScalar();
                 if (valObj != null && valObj != DBNull.Value)
                     val = (Decimal)valObj;
 
@@ -86,7 +86,7 @@ namespace BelraBex
                 }
 
                 conn.Open();
-                valObj = (Object)(new SqlCommand(strInfo, conn)).ExecuteScalar();
+                valObj = (new SqlCommand(strInfo, conn)).ExecuteScalar();
                 if (valObj != null && valObj != DBNull.Value)
                     val = (Decimal)valObj;
 
@@ -199,7 +199,7 @@ namespace BelraBex
                     strInfo += " AND AccountID IS NULL";
 
                 conn.Open();
-                valObj = (Object)(new SqlCommand(strInfo, conn)).ExecuteScalar();
+                valObj = (new SqlCommand(strInfo, conn)).ExecuteScalar();
                 if (valObj != null && valObj != DBNull.Value)
                     val = (Decimal)valObj;
 
@@ -379,7 +379,7 @@ namespace BelraBex
 
                 String strQuery = "SELECT SdInvoices.InvoiceID FROM SdInvoices " + strInfo;
                 conn.Open();
-                valObj = (Object)(new SqlCommand(strQuery, conn)).ExecuteScalar();
+                valObj = (new SqlCommand(strQuery, conn)).ExecuteScalar();
                 if (valObj != null && valObj != DBNull.Value)
                     pInvoiceID = (Int32)valObj;
 
