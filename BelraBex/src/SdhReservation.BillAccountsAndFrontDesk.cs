@@ -243,7 +243,7 @@ namespace BelraBex
                                 // balances are kept.
                                 if ((pByBalance == false) || (decBalance != 0))
                                 {
-                                    intReservationID = Convert.ToInt32(Utils.SQLGetId(reader, 0));
+                                    intReservationID = Utils.SQLGetId(reader, 0);
                                     intProductID = Utils.SQLGetId(reader, 1);
                                     noShowReservations.ReservationID = intReservationID;
                                     // Product name and description come from separate lookups for
@@ -253,7 +253,7 @@ namespace BelraBex
                                     noShowReservations.GroupName = Utils.SQLGetString(reader, 3);
                                     noShowReservations.Arrival = Utils.SQLGetDateTime(reader, 4);
                                     noShowReservations.Departure = Utils.SQLGetDateTime(reader, 5);
-                                    intReservationStatusID = Convert.ToInt32(Utils.SQLGetId(reader, 6));
+                                    intReservationStatusID = Utils.SQLGetId(reader, 6);
                                     noShowReservations.ReservationStatusID = intReservationStatusID;
                                     // Assumes every ReservationStatusID found in the table has an
                                     // entry in SdlCache.

@@ -27,12 +27,12 @@ namespace BelraBex {
             decimal depositAmount = 0;
             if (lFullTransactions != null) {
                 for (int i = 0; i < lFullTransactions.Count; i++) {
-                    SdhTransaction lTran = ((SdhTransaction)lFullTransactions[i]);
+                    SdhTransaction lTran = lFullTransactions[i];
                     if ((lCurr.AgentID <= 0 || lCurr.AgentID == lTran.AccountID)
                     && ((lCurr.AgentID > 0 || ((lTran.AccountID <= 0) && lCurr.ContactID == lTran.ContactID))
                     && (lCurr.ReservationID == lTran.ReservationID
                     && (lTran.PaymentTypeID <= 0
-                    && (lTran.ExpenseTypeID <= 0 || (pIncludeCommission && lTran.ExpenseTypeID == Convert.ToInt32(Enums.ExpenseTypes.Commission))))))) {
+                    && (lTran.ExpenseTypeID <= 0 || (pIncludeCommission && lTran.ExpenseTypeID == Enums.ExpenseTypes.Commission)))))) {
                         if (pAccomOnly) {
                             if (lCurr.IsConference == true) {
                                 if (lTran.ProductID <= 0) continue; // if dealing with a conference and it there is a normal transaction, then do not add it
