@@ -34,10 +34,8 @@ namespace BelraBex
 
             try
             {
-                string lSQL = pSQLstr;
-
                 lCN.Open();
-                var lCmd = new SqlCommand(lSQL, lCN);
+                var lCmd = new SqlCommand(pSQLstr, lCN);
                 lRdr = lCmd.ExecuteReader();
 
                 while (lRdr.Read())
