@@ -489,9 +489,9 @@ namespace BelraBex
                     sql += " AND (R.DateArrival<=@EndDate AND R.DateDepart>=@StartDate)";
                 }
 
-                // Channel 156 also pulls in rows whose web number contains "NB ", whatever channel
+                // NBridge also pulls in rows whose web number contains "NB ", whatever channel
                 // they are on.
-                if (pChannelID == 156)
+                if (pChannelID == (int)Enums.ChannelID.NBridge)
                 {
                     sql += " AND ((R.ChannelID = " + pChannelID.ToString() + ") OR (R.WebResNumber LIKE '%NB %'))";
                 }

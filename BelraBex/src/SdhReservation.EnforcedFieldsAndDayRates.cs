@@ -17,11 +17,11 @@ namespace BelraBex
             result.Result = true;
             result.CaptionText = string.Empty;
             result.MessageText = string.Empty;
-            // Statuses 3 and 4 skip every check and always pass.
-            if((ReservationStatusID == 3) || (ReservationStatusID == 4)) { result.Result = true; return result; }
+            // Checked-out and active-out bookings skip every check and always pass.
+            if((ReservationStatusID == (int)Enums.ReservationStatus.CheckedOut) || (ReservationStatusID == (int)Enums.ReservationStatus.ActiveOut)) { result.Result = true; return result; }
             // When the venue enforces the fields only at check-in, a booking whose status is below
-            // 2 passes without being checked.
-            if((SdlCache.ActiveVenue.EnforceOnCheckIn) && (ReservationStatusID < 2)) { result.Result = true; return result; }
+            // checked-in passes without being checked.
+            if((SdlCache.ActiveVenue.EnforceOnCheckIn) && (ReservationStatusID < (int)Enums.ReservationStatus.CheckedIn)) { result.Result = true; return result; }
             if(!string.IsNullOrEmpty(mVoucher)) { mVoucher = mVoucher.Trim(); }
             if(Contacts != null)
             {
@@ -615,8 +615,8 @@ namespace BelraBex
                             // When a charge has an amount of zero, it means no rate was found for
                             // that date and room. These charges are gathered into one message that
                             // is shown to the user. They are not treated as a failure, so the
-                            // result stays true. Reservation type 1 is left out of this check.
-                            if(res.ResTypeID != 1)
+                            // result stays true. Complimentary reservations are left out of this check.
+                            if(res.ResTypeID != (int)Enums.ReservationTypes.Complimentary)
                             {
                                 if(TransGenerated != null)
                                 {

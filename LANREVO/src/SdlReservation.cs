@@ -454,9 +454,9 @@ namespace LANREVO
                         // sources, which read a float directly.
                         mCommissionPerc = lSqlRead.IsDBNull(0) ? 0f : (float)lSqlRead.GetDouble(0);
                         mCommissionDeducted = !lSqlRead.IsDBNull(1) && lSqlRead.GetBoolean(1);
-                        // This channel ID always has commission marked as deducted whenever a
+                        // Booking.com always has commission marked as deducted whenever a
                         // matching row was found.
-                        if (mChannelID == 84)
+                        if (mChannelID == (int)ChID.BookingCom)
                             mCommissionDeducted = true;
                     }
                     lSqlRead.Close();
@@ -673,7 +673,7 @@ namespace LANREVO
                     case SyncType.In1:
                         lSql += " AND SdRoomTypes.In1RoomCode is not null AND SdRoomTypes.In1RoomCode <> '' AND SdRoomTypes.In1RoomCode <> '?' " +
                             "AND SdRoomTypes.In1HotelCode is not null AND SdRoomTypes.In1HotelCode <> '' AND SdRoomTypes.In1HotelCode <> '?')";
-                        lChannelID = 11;
+                        lChannelID = (int)ChID.In1;
                         break;
                     case SyncType.eRes:
                         lSql += " AND SdRoomTypes.eResRoomCode is not null AND SdRoomTypes.eResRoomCode <> '' AND SdRoomTypes.eResRoomCode <> '?' " +
