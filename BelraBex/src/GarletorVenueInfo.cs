@@ -41,18 +41,11 @@ namespace BelraBex
         private bool mCommOnInvoice;
         private bool mWlistAsQuotes;
         private bool mUseDebtors;
-        /// <summary>
-        /// List fields start as null and no constructor here creates them, so code reading these
-        /// lists must check for null first.
-        /// </summary>
 
         /// <summary>
         /// A String field inside the settings class. It is not exposed by any property here.
         /// </summary>
         String tmpStr;
-        /// <summary>
-        /// Renovation range values. They default to DateTime.MinValue until assigned.
-        /// </summary>
         private bool mRecordInternetPayments;
         private bool mDepositAccomOnly;
         private bool mConfDepositAccomConfOnly;
