@@ -3,7 +3,7 @@ using System.Data;
 using System.Data.SqlClient;
 using SBase;
 
-// Work that operations of the SelreDor data service ask of BelraBex and that no other file holds.
+// Work that operations of the SelreDor data service ask of BelraBex.
 namespace BelraBex
 {
     public partial class SdlVenueInfo

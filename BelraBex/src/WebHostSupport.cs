@@ -5,7 +5,7 @@ using System.Web.Services.Description;
 using System.Web.Services.Protocols;
 using SBase;
 
-// Members the Web API (WEBHOST) calls that no other file holds.
+// Members the Web API (WEBHOST) calls.
 namespace BelraBex
 {
     public partial class SdhTerminals
