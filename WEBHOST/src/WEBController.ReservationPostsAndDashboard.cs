@@ -213,8 +213,7 @@ namespace WEBHOST
             try
             {
                 bool _result = SdhTransaction.CheckTransactionDates(pReservation, out _messages, pActiveUserID, pOriginalArrivalDate);
-                MessagesResponseStruct _retval = new MessagesResponseStruct { Result = _result, Messages = _messages};
-                return _retval;
+                return new MessagesResponseStruct { Result = _result, Messages = _messages};
             }
             catch (ApplicationException _ex)
             {
@@ -257,8 +256,7 @@ namespace WEBHOST
                         _result += SdlResources.getValue(_data);
                     }
                 }
-                ChangeResStatusResponse _retval = new ChangeResStatusResponse{ Reservation = pReservation, Result = _succeed, ErrMessage = _result };
-                return _retval;
+                return new ChangeResStatusResponse{ Reservation = pReservation, Result = _succeed, ErrMessage = _result };
             }
             catch (ApplicationException _ex)
             {
