@@ -1088,7 +1088,7 @@ namespace WEBHOST
             JSon = JSon.Replace("[null]", "[]");
             var serializer = new JavaScriptSerializer() { MaxJsonLength = 50000000 };
 
-            return (T)serializer.Deserialize<T>(JSon);
+            return serializer.Deserialize<T>(JSon);
 
         }
     }
