@@ -330,7 +330,7 @@ namespace WEBHOST
         {
             try
             {
-                string lWhere = " WHERE ExpenseTypeID=" + 2.ToString() + " AND Cancel_TransactionID IS NULL AND TransferedFrom_ReservationID=" + pResID.ToString();
+                string lWhere = " WHERE ExpenseTypeID=" + ((int)BelraBex.Enums.ExpenseTypeConsts.Commissions).ToString() + " AND Cancel_TransactionID IS NULL AND TransferedFrom_ReservationID=" + pResID.ToString();
                 return Utils.CountRows("SdTransactions", lWhere) > 0;
 
             }

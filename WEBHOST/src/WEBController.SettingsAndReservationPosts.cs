@@ -341,7 +341,7 @@ namespace WEBHOST
             {
                 if (pPaymentDevice.Save())
                 {
-                    if (pPaymentDevice.ModelID != 2)
+                    if (pPaymentDevice.ModelID != (int)BelraBex.Enums.PaymentDeviceModel.S300)
                         new SuhPayBayInterface(pPaymentDevice.PaymentDeviceID, pPaymentDevice.PortNumber);
                     return true;
                 }

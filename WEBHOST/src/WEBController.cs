@@ -786,8 +786,8 @@ namespace WEBHOST
                         tran.DateCreated = pBTran.DateCreated;
                         tran.DateEffective = res.DateArrival;
                         tran.Comments = "Deposit " + pBTran.Comments;
-                        tran.PaymentTypeID = 23;
-                        if (tran.SaveNew(tran.AccountID, tran.ReservationID, -1, 23, false, BelraBex.SdlCache.ActiveVenue.InterfaceUserID))
+                        tran.PaymentTypeID = (int)BelraBex.Enums.PaymentTypeConsts.Bidvest;
+                        if (tran.SaveNew(tran.AccountID, tran.ReservationID, -1, (int)BelraBex.Enums.PaymentTypeConsts.Bidvest, false, BelraBex.SdlCache.ActiveVenue.InterfaceUserID))
                         {
                             SBase.Utils.WriteLog("BPay Payment Saved", SBase.Utils.LogType.Status);
                             try
@@ -812,7 +812,7 @@ namespace WEBHOST
                                     nt.Description = nt.Description + ", Folio: " + res.ReservationID.ToString() + ", Arrive: " + res.DateArrival.ToString("dd/MM/yyyy") + ", Depart: " + res.DateDeparture.ToString("dd/MM/yyyy");
                                     string msg = "";
                                     bool isMasterReservation = (res.ReservationID == res.GroupReservationFolio);
-                                    if (res.ReservationStatusID == 0 && BelraBex.SdhReservation.ChangeReservationStatus(ref res, 1, isMasterReservation, true, out msg, isMasterReservation, Enums.StatusChangeAllowed.Yes, BelraBex.SdlCache.ActiveVenue.InterfaceUserID))
+                                    if (res.ReservationStatusID == (int)BelraBex.Enums.ReservationStatusConsts.Provisional && BelraBex.SdhReservation.ChangeReservationStatus(ref res, (int)BelraBex.Enums.ReservationStatusConsts.Confirmed, isMasterReservation, true, out msg, isMasterReservation, Enums.StatusChangeAllowed.Yes, BelraBex.SdlCache.ActiveVenue.InterfaceUserID))
                                     {
                                         SBase.Utils.WriteLog("Status changed to confirmed", SBase.Utils.LogType.Status);
                                         if (BelraBex.SdlCache.ActiveVenue.DoAutoSendDocs)

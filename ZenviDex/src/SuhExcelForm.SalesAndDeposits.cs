@@ -62,7 +62,7 @@ namespace ZenviDex
                 {
                     // Expense types 27, 28 and 29 are left out of the casual sales listing. Any
                     // change to which types they are must also be made here.
-                    if (expense.ExpenseTypeID != 27 && expense.ExpenseTypeID != 28 && expense.ExpenseTypeID != 29)
+                    if (expense.ExpenseTypeID != (int)JalvaVel.LordaliaWCF.Enums.ExpenseTypeConsts.EmployeeCommissionPos && expense.ExpenseTypeID != (int)JalvaVel.LordaliaWCF.Enums.ExpenseTypeConsts.EmployeeCommissionRes && expense.ExpenseTypeID != (int)JalvaVel.LordaliaWCF.Enums.ExpenseTypeConsts.EmployeeCommissionConf)
                     {
                         mWhereStr = " AND T.ExpenseTypeID = " + expense.ExpenseTypeID + " AND T.IsCashSale = " + SdlDB.SQLBoolean(true)
                                     + " AND T.ReservationID IS NULL "
