@@ -241,9 +241,9 @@ namespace WEBHOST
             {
                 List<int> lGroupReservations = SdhGroupReservation.GetGroupResIDs(pGroupReservationFolio);
 
-                foreach (int pResID in lGroupReservations)
+                foreach (int lResID in lGroupReservations)
                 {
-                    BelraBex.ReservationRates.DeleteReservationRates(pResID);
+                    BelraBex.ReservationRates.DeleteReservationRates(lResID);
                 }
                 return true; 
             }

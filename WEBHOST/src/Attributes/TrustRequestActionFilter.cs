@@ -59,13 +59,13 @@ namespace WEBHOST.Attributes
 
                         
 
-                        List<string> lConvert = new List<string>();
+                        List<string> lTrustedHosts = new List<string>();
                         foreach(string lTrusted in lTrustedEndpoints)
                         {
-                            lConvert.Add(lTrusted.Split('/')[0].ToLower());
+                            lTrustedHosts.Add(lTrusted.Split('/')[0].ToLower());
                         }
 
-                        return lConvert.Contains(new Uri(lOrigin0).Authority.ToLower());
+                        return lTrustedHosts.Contains(new Uri(lOrigin0).Authority.ToLower());
                     }
                     else
                     {
