@@ -70,11 +70,8 @@ namespace ZenviDex
             mExcelView.setCellValue(mRow, mCol++, "% C.");
         }
         private void printIncomeComparisonByMonthsHeaders(string pSourceHeader) {
-            int STORE_mCol = mCol;
-            mCol = STORE_mCol;
             mExcelView.setCellAlignment(8, mCol, HorizontalAlignment.Center);
             mExcelView.setCellValue(mRow, mCol++, pSourceHeader.ToString());
-            STORE_mCol = mCol;
         }
         //no parameters, the form set the parameters
         private void KeyStatsYearlyPerMonth()
