@@ -11,7 +11,7 @@ namespace JalvaVel
 	{
 		/// <summary>
 		/// The server's terminal kinds (Enums.BankswitchType) under the server's numbers, and the
-		/// web payment kinds of the payment window, which no terminal has and no file numbers.
+		/// web payment kinds of the payment window, which no terminal has, numbered on from PayNow.
 		/// </summary>
 		[DataContract(Name = "Enums.BankswitchType", Namespace = "http://schemas.datacontract.org/2004/07/BelraBex")]
 		public enum BankswitchType

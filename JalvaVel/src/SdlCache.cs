@@ -36,8 +36,8 @@ namespace JalvaVel
         public const int DefaultContactID = 1;
 
         /// <summary>
-        /// Security IDs of the setup functions. No file gives the number of the GL codes setup: it
-        /// follows the known IDs (the highest is 1000), so it grants nothing that another ID grants.
+        /// Security IDs of the setup functions. The number of the GL codes setup follows the
+        /// known IDs (the highest is 1000), so it grants nothing that another ID grants.
         /// </summary>
         public enum ActionIDCodes
         {

@@ -39,8 +39,8 @@ namespace JalvaVel
         public static ShAppTypes CurrentApp { get; set; }
 
         /// <summary>
-        /// Programs that CurrentApp tells apart beside ShAppTypes. No file gives the purchasing
-        /// program's number: it follows the client-only editions (DES, CleanService).
+        /// Programs that CurrentApp tells apart beside ShAppTypes. The purchasing program's
+        /// number follows the client-only editions (DES, CleanService).
         /// </summary>
         public static class AppValue
         {

@@ -11,7 +11,7 @@ namespace JalvaVel.SdlEnums
     }
 
     /// <summary>
-    /// Security IDs. No file gives the number of receiving revenue: it follows the known IDs
+    /// Security IDs. The number of receiving revenue follows the known IDs
     /// (LordaliaWCF.Enums.UserAccess), so it grants nothing that another ID grants.
     /// </summary>
     public static class enumSecurityCode

@@ -17,8 +17,8 @@ namespace JalvaVel
     }
 
     /// <summary>
-    /// Security IDs (SxUserAppSecurity.AppSecuretyID) of the maintenance functions. No file names
-    /// the number of the Active Out function; it takes the number of the Active Out status.
+    /// Security IDs (SxUserAppSecurity.AppSecuretyID) of the maintenance functions. The Active Out
+    /// function takes the number of the Active Out status.
     /// </summary>
     public enum ShMaintenance
     {

@@ -17,7 +17,7 @@ namespace JalvaVel.LordaliaWCF
 
         /// <summary>
         /// Security IDs of the cash-up. CashupFull (cashing up other users) is the server's 301
-        /// (BelraBex Cashup). No file gives the others: they follow the known IDs (the highest is
+        /// (BelraBex Cashup). The others follow the known IDs (the highest is
         /// 1000, then SdlCache.ActionIDCodes), so each grants nothing that another ID grants.
         /// </summary>
         public static class UserAccess

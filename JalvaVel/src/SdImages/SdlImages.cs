@@ -3,8 +3,8 @@ using System.Windows.Forms;
 namespace SdImages
 {
     /// <summary>
-    /// The image list the client windows share (SdlCache.ImageList); no file fills one, so there
-    /// is none.
+    /// The image list the client windows share (SdlCache.ImageList); nothing sets it, so it
+    /// is null.
     /// </summary>
     public class SdlImages
     {

@@ -37,8 +37,8 @@ namespace ZenviDex
     }
 
     /// <summary>
-    /// SdlExpenseTypes.ExpenseTypeID codes. No file gives the code of accommodation (Enums.ExpenseTypeConsts
-    /// has none); 0 matches no expense type, so amounts keep their VAT until one is given.
+    /// SdlExpenseTypes.ExpenseTypeID codes. Enums.ExpenseTypeConsts has no code of accommodation;
+    /// 0 matches no expense type, so amounts keep their VAT until one is given.
     /// </summary>
     public enum eExpenseType
     {

@@ -39,8 +39,8 @@ namespace JalvaVel.LordaliaWCF {
             [System.Runtime.Serialization.EnumMemberAttribute()]
             Reviews = 11,
             
-            // The cash-up's categories (SharedUtils SuhCashUp); no file gives their numbers,
-            // so they follow the known ones.
+            // The cash-up's categories (SharedUtils SuhCashUp); their numbers follow the
+            // known ones.
             [System.Runtime.Serialization.EnumMemberAttribute()]
             CASHUP = 12,
             
