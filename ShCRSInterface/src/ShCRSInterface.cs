@@ -938,12 +938,12 @@ namespace ShCRSInterface
 
                         if (igh <= 0)
                         {
-                            SdlAccount ababcompanies = SdlDB.DBServer.LoadAccount(-1);
-                            ababcompanies.name = ighName.Trim();
-                            ababcompanies.CompanyName = ighName.Trim();
-                            ababcompanies.accountTypeID = 10;
-                            SdlDB.DBServer.SaveAccount(ref ababcompanies, SdlCache.ActiveVenueInterfaceUserID);
-                            igh = ababcompanies.accountID;
+                            SdlAccount newAccount = SdlDB.DBServer.LoadAccount(-1);
+                            newAccount.name = ighName.Trim();
+                            newAccount.CompanyName = ighName.Trim();
+                            newAccount.accountTypeID = 10;
+                            SdlDB.DBServer.SaveAccount(ref newAccount, SdlCache.ActiveVenueInterfaceUserID);
+                            igh = newAccount.accountID;
                             SdlCache.Accounts = SdlDB.DBServer.LoadAllAccounts();
                         }
                     }
@@ -982,7 +982,7 @@ namespace ShCRSInterface
                 }
                 else PMSRes.CRS_GroupID = CRSRes.CRS_GroupID;
 
-                int eRAbabID = -1;
+                int updatedBookedByAccountID = -1;
 
                 if (pIsUpload) CRSRes.BookedByName = SdlDB.DBServer.GetAccountName(PMSRes.OtherAccID);
                 else
@@ -1070,7 +1070,7 @@ namespace ShCRSInterface
 
                                             if (SdlDB.DBServer.SaveAccount(ref accountInfo, SdlCache.ActiveVenueInterfaceUserID) == true)
                                             {
-                                                eRAbabID = a.mAccountID;
+                                                updatedBookedByAccountID = a.mAccountID;
                                             }
 
                                             SdlCache.Accounts = SdlDB.DBServer.LoadAllAccounts();
@@ -1085,41 +1085,41 @@ namespace ShCRSInterface
 
                         if (aID <= 0)
                         {
-                            SdlAccount ababcompanies = SdlDB.DBServer.LoadAccount(-1);
+                            SdlAccount newAccount = SdlDB.DBServer.LoadAccount(-1);
                             if (CRSRes.AccountInfos != null && CRSRes.AccountInfos.Count > 0)
                             {
                                 foreach (LANREVO.SdlAccount.AccountInfo account in CRSRes.AccountInfos)
                                 {
                                     if (account.CompanyName == bbN)
                                     {
-                                        ababcompanies.name = account.CompanyName;
-                                        ababcompanies.CompanyName = account.CompanyName;
-                                        ababcompanies.cellNo = account.CellNo;
-                                        ababcompanies.telNo = account.TelNo;
-                                        ababcompanies.faxNo = account.FaxNo;
-                                        ababcompanies.emailAddress = account.EmailAddress;
-                                        ababcompanies.DepositPercentage = account.DepositPercentage;
-                                        ababcompanies.AddressPostalAddress = account.AddressAddress;
-                                        ababcompanies.AddressPostalCity = account.AddressCity;
-                                        ababcompanies.AddressPostalCode = account.AddressCode;
-                                        ababcompanies.AddressPostalProv = account.AddressProv;
-                                        ababcompanies.AddressPostalCntryID = account.AddressCntryID;
-                                        ababcompanies.companyRegNumber = account.EresCompanyNum;
-                                        ababcompanies.accountTypeID = 3;
+                                        newAccount.name = account.CompanyName;
+                                        newAccount.CompanyName = account.CompanyName;
+                                        newAccount.cellNo = account.CellNo;
+                                        newAccount.telNo = account.TelNo;
+                                        newAccount.faxNo = account.FaxNo;
+                                        newAccount.emailAddress = account.EmailAddress;
+                                        newAccount.DepositPercentage = account.DepositPercentage;
+                                        newAccount.AddressPostalAddress = account.AddressAddress;
+                                        newAccount.AddressPostalCity = account.AddressCity;
+                                        newAccount.AddressPostalCode = account.AddressCode;
+                                        newAccount.AddressPostalProv = account.AddressProv;
+                                        newAccount.AddressPostalCntryID = account.AddressCntryID;
+                                        newAccount.companyRegNumber = account.EresCompanyNum;
+                                        newAccount.accountTypeID = 3;
                                         break;
                                     }
                                 }
                             }
 
-                            if(string.IsNullOrEmpty(ababcompanies.name) || string.IsNullOrEmpty(ababcompanies.CompanyName))
+                            if(string.IsNullOrEmpty(newAccount.name) || string.IsNullOrEmpty(newAccount.CompanyName))
                             {
-                                ababcompanies.name = bbN;
-                                ababcompanies.CompanyName = bbN;
-                                ababcompanies.accountTypeID = 3;
+                                newAccount.name = bbN;
+                                newAccount.CompanyName = bbN;
+                                newAccount.accountTypeID = 3;
                             }
 
-                            SdlDB.DBServer.SaveAccount(ref ababcompanies, SdlCache.ActiveVenueInterfaceUserID);
-                            aID = ababcompanies.accountID;
+                            SdlDB.DBServer.SaveAccount(ref newAccount, SdlCache.ActiveVenueInterfaceUserID);
+                            aID = newAccount.accountID;
                             SdlCache.Accounts = SdlDB.DBServer.LoadAllAccounts();
                         }
                     }
@@ -1251,7 +1251,7 @@ namespace ShCRSInterface
                             {
                                 aID = a.mAccountID;
 
-                                if (CRSRes.DateArrival >= DateTime.Today && eRAbabID != a.mAccountID && CRSRes.AccountInfos != null && CRSRes.AccountInfos.Count > 0)
+                                if (CRSRes.DateArrival >= DateTime.Today && updatedBookedByAccountID != a.mAccountID && CRSRes.AccountInfos != null && CRSRes.AccountInfos.Count > 0)
                                 {
                                     foreach (LANREVO.SdlAccount.AccountInfo account in CRSRes.AccountInfos)
                                     {
@@ -1332,41 +1332,41 @@ namespace ShCRSInterface
 
                         if (aID <= 0)
                         {
-                            SdlAccount ababcompanies = SdlDB.DBServer.LoadAccount(-1);
+                            SdlAccount newAccount = SdlDB.DBServer.LoadAccount(-1);
                             if (CRSRes.AccountInfos != null && CRSRes.AccountInfos.Count > 0)
                             {
                                 foreach (LANREVO.SdlAccount.AccountInfo account in CRSRes.AccountInfos)
                                 {
                                     if (account.CompanyName == pbn)
                                     {
-                                        ababcompanies.name = account.CompanyName;
-                                        ababcompanies.CompanyName = account.CompanyName;
-                                        ababcompanies.VATRegNumber = account.TaxNumber;
-                                        ababcompanies.cellNo = account.CellNo;
-                                        ababcompanies.telNo = account.TelNo;
-                                        ababcompanies.faxNo = account.FaxNo;
-                                        ababcompanies.emailAddress = account.EmailAddress;
-                                        ababcompanies.DepositPercentage = account.DepositPercentage;
-                                        ababcompanies.AddressPostalAddress = account.AddressAddress;
-                                        ababcompanies.AddressPostalCity = account.AddressCity;
-                                        ababcompanies.AddressPostalCode = account.AddressCode;
-                                        ababcompanies.AddressPostalProv = account.AddressProv;
-                                        ababcompanies.AddressPostalCntryID = account.AddressCntryID;
-                                        ababcompanies.accountTypeID = 3;
+                                        newAccount.name = account.CompanyName;
+                                        newAccount.CompanyName = account.CompanyName;
+                                        newAccount.VATRegNumber = account.TaxNumber;
+                                        newAccount.cellNo = account.CellNo;
+                                        newAccount.telNo = account.TelNo;
+                                        newAccount.faxNo = account.FaxNo;
+                                        newAccount.emailAddress = account.EmailAddress;
+                                        newAccount.DepositPercentage = account.DepositPercentage;
+                                        newAccount.AddressPostalAddress = account.AddressAddress;
+                                        newAccount.AddressPostalCity = account.AddressCity;
+                                        newAccount.AddressPostalCode = account.AddressCode;
+                                        newAccount.AddressPostalProv = account.AddressProv;
+                                        newAccount.AddressPostalCntryID = account.AddressCntryID;
+                                        newAccount.accountTypeID = 3;
                                         break;
                                     }
                                 }
                             }
 
-                            if (string.IsNullOrEmpty(ababcompanies.name) || string.IsNullOrEmpty(ababcompanies.CompanyName))
+                            if (string.IsNullOrEmpty(newAccount.name) || string.IsNullOrEmpty(newAccount.CompanyName))
                             {
-                                ababcompanies.name = pbn;
-                                ababcompanies.CompanyName = pbn;
-                                ababcompanies.accountTypeID = 3;
+                                newAccount.name = pbn;
+                                newAccount.CompanyName = pbn;
+                                newAccount.accountTypeID = 3;
                             }
 
-                            SdlDB.DBServer.SaveAccount(ref ababcompanies, SdlCache.ActiveVenueInterfaceUserID);
-                            aID = ababcompanies.accountID;
+                            SdlDB.DBServer.SaveAccount(ref newAccount, SdlCache.ActiveVenueInterfaceUserID);
+                            aID = newAccount.accountID;
                             SdlCache.Accounts = SdlDB.DBServer.LoadAllAccounts();
                         }
                     }
