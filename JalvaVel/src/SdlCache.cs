@@ -3148,7 +3148,7 @@ namespace JalvaVel
                     case 3: return !MayExecuteOption(mActiveVenueReplicateOptionsSlave2, ReplicateOptions.Reservations); //// Slave 2
                 }
             }
-            else if (pRes.ReservationStatusID == 3 || pRes.ReservationStatusID == 4)
+            else if (pRes.ReservationStatusID == (int)ReservationStatusConsts.CheckedOut || pRes.ReservationStatusID == (int)ReservationStatusConsts.ActiveOut)
             {
                 switch (mActiveVenueIDPrefix)
                 {
@@ -3157,7 +3157,7 @@ namespace JalvaVel
                     case 3: return !MayExecuteOption(mActiveVenueReplicateOptionsSlave2, ReplicateOptions.Accounting); //// Slave 2
                 }
             }
-            else if (pRes.DateArrival.Date <= DateTime.Today.Date || pRes.ReservationStatusID == 2)
+            else if (pRes.DateArrival.Date <= DateTime.Today.Date || pRes.ReservationStatusID == (int)ReservationStatusConsts.InHouse)
             {
                 switch (mActiveVenueIDPrefix)
                 {

@@ -398,7 +398,7 @@ namespace ShMSOffice
                 isEMail = false;
             }
 
-            if (pRes.ReservationStatusID == 3)
+            if (pRes.ReservationStatusID == (int)ReservationStatusConsts.CheckedOut)
             {
                 isEMail = false;
             }
