@@ -401,9 +401,9 @@ namespace ShCMS
                         if (fileContents != null && upgradeFileName.Length > 0)
                         {
                             FileStream fs = new FileStream(upgradeFileName, FileMode.OpenOrCreate, FileAccess.Write);
-                            BinaryWriter mVatsFileWriter = new BinaryWriter(fs);
-                            mVatsFileWriter.Write(fileContents);
-                            mVatsFileWriter.Close();
+                            BinaryWriter upgradeFileWriter = new BinaryWriter(fs);
+                            upgradeFileWriter.Write(fileContents);
+                            upgradeFileWriter.Close();
                             fs.Close();
 
                             if (File.Exists(upgradeFileName))
