@@ -1,9 +1,9 @@
 namespace BelraBex
 {
     /// <summary>
-    /// Enums that the Sdh* files read and that no file declared. Where a name matches a code that
+    /// Enums that the Sdh* classes read. Where a name matches a code that
     /// Enums.cs or SBase already fixes (ExpenseTypeConsts, ReservationStatusConsts,
-    /// SBase.enumReservationStatus) it takes that code; the codes that no given file fixes follow
+    /// SBase.enumReservationStatus) it takes that code; the other codes follow
     /// after the known ones.
     /// </summary>
     public partial class Enums

@@ -678,7 +678,7 @@ namespace BelraBex
             Rates = 9,
             Account = 10,
             Reviews = 11,
-            // The cash-up's categories (SharedUtils SuhCashUp); no file gives their numbers
+            // The cash-up's categories (SharedUtils SuhCashUp)
             CASHUP = 12,
             CASHUP_POSTINGS = 13,
             // The Web API's names (WEBHOST)

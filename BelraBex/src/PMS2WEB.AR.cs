@@ -6,7 +6,8 @@ using System.Web.Services.Protocols;
 namespace BelraBex.PMS2WEB
 {
     /// <summary>
-    /// The web service operations that the files A* to R* call.
+    /// The web service operations of a venue's channel setup: its venue, rooms, room types, rates,
+    /// rate rules, images, specials and products, and its Booking.com property.
     /// </summary>
     public partial class PMS2WEB
     {

@@ -7,7 +7,7 @@ namespace LANREVO
     /// <summary>
     /// A Booking.com promotion of a channel property, as the central reservation web service
     /// stores it. BelraBex.BDCPromotion maps to and from it; it is sent binary-serialized, so it stays
-    /// [Serializable]. No file names the service's fields of a promotion, so they are kept as the
+    /// [Serializable]. The service's fields of a promotion are kept as the
     /// service sends them (name and value) and written back unchanged.
     /// </summary>
     [Serializable()]
