@@ -17,8 +17,7 @@ namespace BelraBex {
         /// R; the caller appends the account filter and wraps it in parentheses.
         /// </summary>
         private static string getResTranStr(string pFieldName) {
-            string result = "SELECT " + pFieldName + " FROM SdTransactions T WHERE T.ReservationID = R.ReservationID AND T.Cancel_TransactionID IS NULL";
-            return result;
+            return "SELECT " + pFieldName + " FROM SdTransactions T WHERE T.ReservationID = R.ReservationID AND T.Cancel_TransactionID IS NULL";
         }
 
         /// <summary>

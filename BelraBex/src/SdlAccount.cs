@@ -1307,8 +1307,7 @@ namespace BelraBex
 
         public static List<SdlContact> GetContacts(int pAccountID)
         {
-            var vResult = new SdlContact().Load("WHERE " + SdlCache.GetSharedTableName("SdContacts") + ".AccountID=" + pAccountID.ToString());
-            return vResult;
+            return new SdlContact().Load("WHERE " + SdlCache.GetSharedTableName("SdContacts") + ".AccountID=" + pAccountID.ToString());
         }
 
         public static List<SdlContact> GetContacts(int pAccountID, string pBookedByContactPerson)
