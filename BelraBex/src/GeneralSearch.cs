@@ -299,7 +299,7 @@ namespace BelraBex
                                     DateArrival = Utils.SQLGetDateTime(lReader, ++lCountSQLFields),
                                     DateDeparture = Utils.SQLGetDateTime(lReader, ++lCountSQLFields),
                                     IsCancelled = !Utils.SQLGetBoolean(lReader, ++lCountSQLFields),
-                                    Pax = (lReader.IsDBNull(++lCountSQLFields) ? (-1) : (Int16)lReader.GetInt16(lCountSQLFields)),
+                                    Pax = (lReader.IsDBNull(++lCountSQLFields) ? (-1) : lReader.GetInt16(lCountSQLFields)),
                                     Balance = Utils.SQLGetDecimal(lReader, ++lCountSQLFields),
                                     IsConference = Utils.SQLGetBoolean(lReader, ++lCountSQLFields),
                                     MainContact = new GeneralSearchPerson()

@@ -2880,9 +2880,9 @@ namespace BelraBex
                                                 // expenses -20 give 170. With a total of 500 and no
                                                 // write-off the balance is 330. A negative total
                                                 // adds instead: -100 gives -100 + 170 = 70.
-                                                lPayment = (inv.Payments * -1) + (inv.Expenses < (decimal)0 ? inv.Expenses * -1 : inv.Expenses);
+                                                lPayment = (inv.Payments * -1) + (inv.Expenses < 0 ? inv.Expenses * -1 : inv.Expenses);
 
-                                                lTotal = inv.Total < (decimal)0 ? inv.Total + lPayment + lInvoice.WriteOff : inv.Total - lPayment + lInvoice.WriteOff;
+                                                lTotal = inv.Total < 0 ? inv.Total + lPayment + lInvoice.WriteOff : inv.Total - lPayment + lInvoice.WriteOff;
                                             }
                                         }
                                         lInvoice.Allocations = lPayment;

@@ -189,7 +189,7 @@ namespace BelraBex
             try
             {
                 Categories Cat = new Categories();
-                Cat.CategoryID = (int)-1;
+                Cat.CategoryID = -1;
                 Cat.CategoryName = "All";
                 lstCategories.Add(Cat);
 

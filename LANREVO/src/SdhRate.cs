@@ -1438,7 +1438,7 @@ namespace LANREVO
             int pRateType = (int)SdlDB.RateTypeConsts.Sliding;
             int pMonth = 0;
             int pYear = 0;
-            char[] p = new Char[] { (Char)',' };
+            char[] p = new Char[] { ',' };
             string[] ratelist = null;
             string tmp = "";
             string RateList = "";
@@ -1691,7 +1691,7 @@ namespace LANREVO
             int pMonth = 0;
             int pYear = 0;
             string pRateType = SdlDB.RateTypeConsts.Sliding.ToString();
-            char[] p = new Char[] { (Char)',' };
+            char[] p = new Char[] { ',' };
             string[] ratelist = null;
             string tmp = "";
             string RateList = "";
