@@ -545,7 +545,7 @@ namespace BelraBex
                         {
                             // Payment type 20 is totalled as payouts and kept out of InvPay and
                             // the per-type breakdown.
-                            if (t.PaymentTypeID == 20)
+                            if (t.PaymentTypeID == (int)Enums.PaymentTypeConsts.PayOut)
                                 invPayOuts += total;
                             else
                             {

@@ -1343,7 +1343,7 @@ namespace BelraBex
                                                    && rdr.ExpenseTypeID != (int)Enums.ExpenseType.Levy)))
                     {
                         // Payment type 20 is totalled as a payout instead of a payment.
-                        if (rdr.PaymentTypeID == 20)
+                        if (rdr.PaymentTypeID == (int)Enums.PaymentTypeConsts.PayOut)
                         {
                             totalPayouts += totalAmount;
                         }

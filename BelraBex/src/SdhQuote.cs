@@ -1427,7 +1427,7 @@ namespace BelraBex
                         // worked out again below, so an earlier commission entry is not copied
                         // twice. The counter steps back after each Remove so the next entry is not
                         // skipped.
-                        if (trans[i].ExpenseTypeID == 2)
+                        if (trans[i].ExpenseTypeID == (int)Enums.ExpenseTypeConsts.Commissions)
                         {
                             DeleteTransaction(trans[i].TransactionID);
                             trans.Remove(trans[i]);
