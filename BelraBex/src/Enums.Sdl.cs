@@ -21,8 +21,8 @@ namespace BelraBex
         /// </summary>
         public enum PaymentType
         {
-            Online_CC = (int)PaymentTypeConsts.InternetCC,
-            CashOut = (int)PaymentTypeConsts.PayOut,
+            Online_CC = PaymentTypeConsts.InternetCC,
+            CashOut = PaymentTypeConsts.PayOut,
             Expenses = 40
         }
     }
