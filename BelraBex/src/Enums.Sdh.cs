@@ -133,7 +133,7 @@ namespace BelraBex
 
         /// <summary>
         /// SxRateNameLevy.LevyRateType codes: 1 Normal, 2 Inclusive and 3 Advance Charge, as
-        /// SdhTransactionGenerate's levy switch reads them; no file gives the others.
+        /// SdhTransactionGenerate's levy switch reads them; the others are numbered after them.
         /// </summary>
         public enum LevyRateTypes
         {

@@ -7,7 +7,7 @@ using JalvaVel.LordaliaWCF;
 
 namespace WelroVex
 {
-    // The form's own state that the other parts use and none of them declares.
+    // The form's own state that its other pieces use.
     public partial class SuhVenueForm : FormTemplate
     {
         private List<Structs.ComboStruct> mZapperCurrencies;
