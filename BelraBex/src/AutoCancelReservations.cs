@@ -388,7 +388,7 @@ namespace BelraBex
       List<LANREVO.SMSService.SMSRecipient> mRecipients = new List<LANREVO.SMSService.SMSRecipient>();
 
       SdhReservation mReservation = new SdhReservation();
-      mReservation.Load((int)pResID);
+      mReservation.Load(pResID);
 
       //--> Reservation Contacts
       if (mReservation.Contacts != null && mReservation.Contacts.Count > 0)
@@ -472,7 +472,7 @@ namespace BelraBex
       List<string> mRecipients = new List<string>();
 
       SdhReservation mReservation = new SdhReservation();
-      mReservation.Load((int)pResID);
+      mReservation.Load(pResID);
 
       //--> Contacts
       if (mReservation.Contacts != null && mReservation.Contacts.Count > 0)

@@ -207,7 +207,7 @@ namespace BelraBex
 				{
 					for (int i = 0; i < pDebtor.DebtorInvoices.Count; i++)
 					{
-						Structs.DebtorInvoice inv = (Structs.DebtorInvoice)pDebtor.DebtorInvoices[i];
+						Structs.DebtorInvoice inv = pDebtor.DebtorInvoices[i];
 						// For an account-level statement (account set, no reservation), the
 						// Current statement hides invoices whose balance rounds to zero.
 						// Reservation statements and other statement types always pass this check.
@@ -304,15 +304,15 @@ namespace BelraBex
 						Structs.DebtorTrans invPayment;
 						for (int i = 0; i < pDebtor.DebtorPayments.Count; i++)
 						{
-							invPayment = (Structs.DebtorTrans)pDebtor.DebtorPayments[i];
+							invPayment = pDebtor.DebtorPayments[i];
 							ph_Payment_Allocated_Amount = 0;
 							if (pDebtor.PaymentAllocations != null)
 							{
 								for (int j = 0; j < pDebtor.PaymentAllocations.Count; j++)
 								{
-									if (((Structs.DebtorTrans)pDebtor.PaymentAllocations[j]).mTransactionID == invPayment.mTransactionID)
+									if (pDebtor.PaymentAllocations[j].mTransactionID == invPayment.mTransactionID)
 									{
-										ph_Payment_Allocated_Amount += ((Structs.DebtorTrans)pDebtor.PaymentAllocations[j]).mAmount;
+										ph_Payment_Allocated_Amount += pDebtor.PaymentAllocations[j].mAmount;
 									}
 								}
 							}
@@ -379,15 +379,15 @@ namespace BelraBex
 						html += "</tr>";
 						for (int i = 0; i < pDebtor.DebtorExpenses.Count; i++)
 						{
-							invExpense = (Structs.DebtorTrans)pDebtor.DebtorExpenses[i];
+							invExpense = pDebtor.DebtorExpenses[i];
 							ph_Payment_Allocated_Amount = 0;
 							if (pDebtor.PaymentAllocations != null)
 							{
 								for (int j = 0; j < pDebtor.PaymentAllocations.Count; j++)
 								{
-									if (((Structs.DebtorTrans)pDebtor.PaymentAllocations[j]).mTransactionID == invExpense.mTransactionID)
+									if (pDebtor.PaymentAllocations[j].mTransactionID == invExpense.mTransactionID)
 									{
-										ph_Payment_Allocated_Amount += ((Structs.DebtorTrans)pDebtor.PaymentAllocations[j]).mAmount;
+										ph_Payment_Allocated_Amount += pDebtor.PaymentAllocations[j].mAmount;
 									}
 								}
 							}
@@ -441,13 +441,13 @@ namespace BelraBex
 					{
 						for (int i = 0; i < pDebtor.DebtorInvoices.Count; i++)
 						{
-							Structs.DebtorInvoice inv = (Structs.DebtorInvoice)pDebtor.DebtorInvoices[i];
+							Structs.DebtorInvoice inv = pDebtor.DebtorInvoices[i];
 							bool InvoiceRowFound = false;
 							if (pDebtor.DebtorPayments != null)
 							{
 								for (int k = 0; k < pDebtor.DebtorPayments.Count; k++)
 								{
-									Structs.DebtorTrans tra = (Structs.DebtorTrans)pDebtor.DebtorPayments[k];
+									Structs.DebtorTrans tra = pDebtor.DebtorPayments[k];
 									ph_Payment_Allocated_Amount = 0;
 									if (pDebtor.PaymentAllocations != null)
 									{
@@ -457,10 +457,10 @@ namespace BelraBex
 											// invoice, so one payment split over several invoices
 											// shows up under each invoice with only that invoice's
 											// share.
-											if (((Structs.DebtorTrans)pDebtor.PaymentAllocations[j]).mTransactionID == tra.mTransactionID
-												&& inv.mInvoiceID == ((Structs.DebtorTrans)pDebtor.PaymentAllocations[j]).mInvoiceID)
+											if (pDebtor.PaymentAllocations[j].mTransactionID == tra.mTransactionID
+												&& inv.mInvoiceID == pDebtor.PaymentAllocations[j].mInvoiceID)
 											{
-												ph_Payment_Allocated_Amount += ((Structs.DebtorTrans)pDebtor.PaymentAllocations[j]).mAmount;
+												ph_Payment_Allocated_Amount += pDebtor.PaymentAllocations[j].mAmount;
 											}
 										}
 									}
@@ -539,7 +539,7 @@ namespace BelraBex
                             {
                                 for (int k = 0; k < pDebtor.DebtorExpenses.Count; k++)
                                 {
-                                    Structs.DebtorTrans tra = (Structs.DebtorTrans)pDebtor.DebtorExpenses[k];
+                                    Structs.DebtorTrans tra = pDebtor.DebtorExpenses[k];
                                     ph_Payment_Allocated_Amount = 0;
                                     if (pDebtor.PaymentAllocations != null)
                                     {
@@ -547,10 +547,10 @@ namespace BelraBex
                                         {
                                             // Expenses are matched on both transaction and
                                             // invoice, the same way as payments.
-                                            if (((Structs.DebtorTrans)pDebtor.PaymentAllocations[j]).mTransactionID == tra.mTransactionID
-                                                && inv.mInvoiceID == ((Structs.DebtorTrans)pDebtor.PaymentAllocations[j]).mInvoiceID)
+                                            if (pDebtor.PaymentAllocations[j].mTransactionID == tra.mTransactionID
+                                                && inv.mInvoiceID == pDebtor.PaymentAllocations[j].mInvoiceID)
                                             {
-                                                ph_Payment_Allocated_Amount += ((Structs.DebtorTrans)pDebtor.PaymentAllocations[j]).mAmount;
+                                                ph_Payment_Allocated_Amount += pDebtor.PaymentAllocations[j].mAmount;
                                             }
                                         }
                                     }
@@ -624,7 +624,7 @@ namespace BelraBex
                         Structs.DebtorCommTrans tr;
                         for (int i = 0; i < pDebtor.DebtorCommisionsPaid.Count; i++)
                         {
-                            tr = (Structs.DebtorCommTrans)pDebtor.DebtorCommisionsPaid[i];
+                            tr = pDebtor.DebtorCommisionsPaid[i];
                             // Unpaid commissions are never listed.
                             if (!tr.mIsPaid)
                             {

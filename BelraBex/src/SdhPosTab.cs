@@ -1900,7 +1900,7 @@ namespace BelraBex
                     Structs.PosTransactionListViewDetails listViewTran;
                     for (int i = 0; i < pPrintDetails.TransactionListViewDetails.Count; i++)
                     {
-                        listViewTran = (Structs.PosTransactionListViewDetails)pPrintDetails.TransactionListViewDetails[i];
+                        listViewTran = pPrintDetails.TransactionListViewDetails[i];
                         // Already-processed rows are skipped only until the first printable row.
                         // Every row after that is included.
                         if (listViewTran.IsProcessed && !showSeparator)
@@ -1927,7 +1927,7 @@ namespace BelraBex
                         // characters are cut to 38 in the caller's list as well.
                         for (int j = i + 1; j < pPrintDetails.TransactionListViewDetails.Count; j++)
                         {
-                            Structs.PosTransactionListViewDetails tmpListViewTran = (Structs.PosTransactionListViewDetails)pPrintDetails.TransactionListViewDetails[j];
+                            Structs.PosTransactionListViewDetails tmpListViewTran = pPrintDetails.TransactionListViewDetails[j];
                             if (!tmpListViewTran.Text.StartsWith("*"))
                             {
                                 break;
@@ -2316,7 +2316,7 @@ namespace BelraBex
             Structs.POSProductsPerPrinter productsPerPrinterDetails;
             for (int i = 0; i < pPosProductsPerPrinterList.Count; i++)
             {
-                productsPerPrinterDetails = (Structs.POSProductsPerPrinter)pPosProductsPerPrinterList[i];
+                productsPerPrinterDetails = pPosProductsPerPrinterList[i];
                 // Returns the message of the first products-per-printer entry whose printer is
                 // configured and matches this pass. Otherwise it returns "".
                 if (pCategoryStoragePrinterList.Count(x => x.Printer == productsPerPrinterDetails.mPrinter) > 0)

@@ -936,10 +936,10 @@ namespace BelraBex
                         // A nested recipe gets its quantity rounded to whole units by
                         // Convert.ToInt32, which uses banker's rounding: 2.5 becomes 2. It also
                         // keeps the outer storage area rather than the one picked above.
-                        _cost += UpdateRecipeStockOnHand(pRecipeStorageAreaID, Convert.ToInt32((decimal)pQty * recipeProdTrans), recipeProduct.ProductID, pIsDeductStock, pTerminal, pUserId, pTransactionID, pRecipeExclusions);
+                        _cost += UpdateRecipeStockOnHand(pRecipeStorageAreaID, Convert.ToInt32(pQty * recipeProdTrans), recipeProduct.ProductID, pIsDeductStock, pTerminal, pUserId, pTransactionID, pRecipeExclusions);
                     }
                     else
-                        _cost += UpdateStockOnHand(recipeProduct.ProductID, storageAreaID, (decimal)pQty * recipeProdTrans * (pIsDeductStock ? -1 : 1), false, pUserId, 0, "", "", pTransactionID);
+                        _cost += UpdateStockOnHand(recipeProduct.ProductID, storageAreaID, pQty * recipeProdTrans * (pIsDeductStock ? -1 : 1), false, pUserId, 0, "", "", pTransactionID);
 
                     // When stock gave no cost, the latest goods-received price is used instead.
                     if (_cost <= 0)
@@ -1619,7 +1619,7 @@ namespace BelraBex
             {
                 System.Text.StringBuilder sql = new System.Text.StringBuilder();
                 sql.Append("UPDATE SdlProducts SET");
-                sql.Append(" ProductStatusID=" + MelvaDex.Utils.SQLSetIdStr((int)pProductStatusID));
+                sql.Append(" ProductStatusID=" + MelvaDex.Utils.SQLSetIdStr(pProductStatusID));
                 sql.Append(" WHERE ProductID=" + MelvaDex.Utils.SQLSetIdStr(pProductID));
                 using (SqlConnection conn = MelvaDex.Utils.newConnection())
                 {

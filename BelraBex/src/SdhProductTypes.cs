@@ -489,8 +489,8 @@ namespace BelraBex
                     newvProductType.WebGUID = vReader.IsDBNull(13) ? Guid.Empty : vReader.GetGuid(13);
                     // MaxPax and Grading are smallint columns, so they are read as Int16. NULL
                     // becomes 2 and 0 respectively.
-                    newvProductType.MaxPax = vReader.IsDBNull(14) ? 2 : (int)(vReader.GetInt16(14));
-                    newvProductType.Grading = vReader.IsDBNull(15) ? 0 : (int)(vReader.GetInt16(15)); ;
+                    newvProductType.MaxPax = vReader.IsDBNull(14) ? 2 : vReader.GetInt16(14);
+                    newvProductType.Grading = vReader.IsDBNull(15) ? 0 : vReader.GetInt16(15); ;
                     newvProductType.eResRoomCode = vReader.IsDBNull(16) ? "" : vReader.GetString(16).Trim();
                     newvProductType.In1RoomCode = vReader.IsDBNull(17) ? "" : vReader.GetString(17).Trim();
                     newvProductType.UseCustomReport = vReader.GetBoolean(18);

@@ -622,7 +622,7 @@ namespace BelraBex
             {
                 // Hidden accommodation products do not count. A product type that cannot be found
                 // reads as IsAccommodation in GetProductTypesType.
-                if (((int)GetProductTypesType(res1.ProductTypeID) == (int)Enums.ProductTypeTypes.IsAccommodation) && (!res1.IsHidden))
+                if ((GetProductTypesType(res1.ProductTypeID) == (int)Enums.ProductTypeTypes.IsAccommodation) && (!res1.IsHidden))
                 {
                     return true;
                 }

@@ -1387,8 +1387,8 @@ namespace BelraBex
 
             // The online commission and deposit values start at zero and unflagged, so a booking
             // not from the web carries no online commission.
-            mOnlineCommissionPerc = (float)0;
-            mOnlineCommissionAmount = (decimal)0;
+            mOnlineCommissionPerc = 0;
+            mOnlineCommissionAmount = 0;
             mOnlineDepositTotal = decimal.Zero;
             mOnlineCommissionDeducted = false;
             mFromOwnWebsite = false;

@@ -365,8 +365,8 @@ namespace BelraBex {
                 SqlCn.Open();
                 var dboCommand = new SqlCommand(sqlCmd, SqlCn);
                 dboCommand.Parameters.Add("@ReservationID", SqlDbType.Int).Value = SBase.Utils.SQLSetIdParm(mySearchStruct.FolioNumber);
-                dboCommand.Parameters.Add("@ProductID", SqlDbType.VarChar).Value = (object)mySearchStruct.RoomNumber;
-                dboCommand.Parameters.Add("@WebResNumber", SqlDbType.VarChar).Value = (object)mySearchStruct.WebReference;
+                dboCommand.Parameters.Add("@ProductID", SqlDbType.VarChar).Value = mySearchStruct.RoomNumber;
+                dboCommand.Parameters.Add("@WebResNumber", SqlDbType.VarChar).Value = mySearchStruct.WebReference;
                 dboCommand.Parameters.Add("@IsActive", SqlDbType.VarChar).Value = SBase.Utils.SQLBoolean(true);
                 dboCommand.Parameters.Add("@NoShow", SqlDbType.VarChar).Value = SBase.Utils.SQLBoolean(false);
                 dboCommand.Parameters.Add("@StatusInHouse", SqlDbType.Int).Value = (Int32)Enums.ReservationStatus.Arrived;

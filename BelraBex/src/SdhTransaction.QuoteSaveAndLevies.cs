@@ -221,7 +221,7 @@ namespace BelraBex
 
 					    // Quantity was forced to at least 1 above, so this never divides by zero;
 					    // e.g. amount 90 over quantity 3 gives a unit price of 30.
-					    mUnitPrice = mAmount/(decimal) mQuantity;
+					    mUnitPrice = mAmount/mQuantity;
 					    mTax1Perc = calcTaxPercentage(mTax1, mAmount);
 
 					    str = str + "PosTabID,VenueID,ProductID,UserID,AccountID,ContactID,TransferedFrom_ReservationID,Original_AccountID,BankDate";

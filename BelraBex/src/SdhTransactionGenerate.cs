@@ -2294,22 +2294,22 @@ namespace BelraBex
             {
                 if (SdlCache.ActiveVenue.ConfDepositDue <= 0)
                 {
-                    tmp = pRes.DateArrival.AddDays((double)SdlCache.ActiveVenue.ConfDepositDue);
+                    tmp = pRes.DateArrival.AddDays(SdlCache.ActiveVenue.ConfDepositDue);
                 }
                 else
                 {
-                    tmp = pRes.DateCreated.AddDays((double)SdlCache.ActiveVenue.ConfDepositDue);
+                    tmp = pRes.DateCreated.AddDays(SdlCache.ActiveVenue.ConfDepositDue);
                 }
             }
             else
             {
                 if (SdlCache.ActiveVenue.DepositDateType == 0)
                 {
-                    tmp = pRes.DateArrival.AddDays((double)SdlCache.ActiveVenue.DepositDue);
+                    tmp = pRes.DateArrival.AddDays(SdlCache.ActiveVenue.DepositDue);
                 }
                 else if (SdlCache.ActiveVenue.DepositDateType == 1)
                 {
-                    tmp = pRes.DateCreated.AddDays((double)SdlCache.ActiveVenue.DepositDue);
+                    tmp = pRes.DateCreated.AddDays(SdlCache.ActiveVenue.DepositDue);
                 }
                 else if (SdlCache.ActiveVenue.DepositDateType == 2)
                 {
@@ -2317,7 +2317,7 @@ namespace BelraBex
                     // When GetFirstAccomTranDate returns today, the offset is not added.
                     if (tmp != DateTime.Today)
                     {
-                        tmp = tmp.AddDays((double)SdlCache.ActiveVenue.DepositDue);
+                        tmp = tmp.AddDays(SdlCache.ActiveVenue.DepositDue);
                     }
                 }
             }

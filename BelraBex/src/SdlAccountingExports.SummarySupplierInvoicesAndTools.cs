@@ -196,7 +196,7 @@ namespace BelraBex {
                                         jo2["AccountNumber"] = Utils.SQLGetString(dr, 9);
                                         // When the supplier has an account number, it replaces the
                                         // name sent as SupplierName.
-                                        if (!string.IsNullOrEmpty(((object)jo2["AccountNumber"]).ToString()))
+                                        if (!string.IsNullOrEmpty(jo2["AccountNumber"].ToString()))
                                             jo2["SupplierName"] = jo2["AccountNumber"];
 
                                         jo2["DeliveryFee"] = Utils.SQLGetDecimal(dr, 11);
@@ -280,7 +280,7 @@ namespace BelraBex {
                         jo2 = JObject.Parse(sID);
                         // The returned ID is linked to the order number so that this order is
                         // recorded as uploaded.
-                        if (!addLink((int)jo2["ID"], -1, -1, -1, -1, -1, -1, "", ((object)jO["OrderNumber"]).ToString(), -1, Guid.Empty, -1)) {
+                        if (!addLink((int)jo2["ID"], -1, -1, -1, -1, -1, -1, "", jO["OrderNumber"].ToString(), -1, Guid.Empty, -1)) {
                             pMessage = "Could not map object";
                             return false;
                         }

@@ -3016,7 +3016,7 @@ namespace BelraBex
                         // For normal products the quantity is matched exactly against the
                         // predefined weight names. When nothing matches, control breaks out to the
                         // plain number at the end.
-                        foreach (ProductWeight pw in ProductWeights.Where(a => (decimal)a.AmountInMG == pProduct.SalesQuantity))
+                        foreach (ProductWeight pw in ProductWeights.Where(a => a.AmountInMG == pProduct.SalesQuantity))
                         {
                             return pw.Name;
                         }
@@ -3044,7 +3044,7 @@ namespace BelraBex
                     {
                         // Normal volume products are matched exactly against the predefined volume
                         // names, again falling back to the plain number.
-                        foreach (ProductVolume pv in ProductVolumes.Where(a => (decimal)a.AmountInML == pProduct.SalesQuantity))
+                        foreach (ProductVolume pv in ProductVolumes.Where(a => a.AmountInML == pProduct.SalesQuantity))
                         {
                             return pv.Name;
                         }
@@ -3085,7 +3085,7 @@ namespace BelraBex
                     // divided by the small product's size. For example, 2.5 units of a product
                     // with SalesQuantity 750 and a small product of 250 gives 0.5 × 750 / 250 =
                     // 1.5 small units, leaving 2 whole units.
-                    pSmallProdUnits = (decimal)Math.Round((pProdUnits - (int)pProdUnits) * ((pProduct.SalesQuantity > 0 ? pProduct.SalesQuantity : (pProduct.MeasurementTypeID == (int)Enums.MeasurementTypes.Weight ? 1000000 : pProduct.MeasurementTypeID == (int)Enums.MeasurementTypes.Volume ? 1000 : 1))), 15) / pSmallProduct.SalesQuantity;
+                    pSmallProdUnits = Math.Round((pProdUnits - (int)pProdUnits) * ((pProduct.SalesQuantity > 0 ? pProduct.SalesQuantity : (pProduct.MeasurementTypeID == (int)Enums.MeasurementTypes.Weight ? 1000000 : pProduct.MeasurementTypeID == (int)Enums.MeasurementTypes.Volume ? 1000 : 1))), 15) / pSmallProduct.SalesQuantity;
                     // pProdUnits is truncated only after the fraction has been moved into
                     // pSmallProdUnits. Swapping these two lines would always produce zero small
                     // units.

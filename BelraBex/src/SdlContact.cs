@@ -1246,7 +1246,7 @@ namespace BelraBex
                 {
                     if (oCon != null)
                     {
-                        ((IDisposable)oCon).Dispose();
+                        oCon.Dispose();
                     }
                 }
                 if (!added && pblnReturn)

@@ -673,7 +673,7 @@ namespace BelraBex
                                 // size, minus those booked. For example, 7 charged units, a group
                                 // size of 3 and 1 booked discount give 2 - 1 = 1 new discount. A
                                 // group size of zero throws and returns false.
-                                int rNoOfDiscounts6 = (int)((rPosRulesTabDetails.CountChargedProducts / rNoProductsPerDiscount6) - rPosRulesTabDetails.CountDiscounts);
+                                int rNoOfDiscounts6 = (rPosRulesTabDetails.CountChargedProducts / rNoProductsPerDiscount6) - rPosRulesTabDetails.CountDiscounts;
                                 if (rNoOfDiscounts6 > 0)
                                 {
                                     for (int rDiscountCounter = 0; rDiscountCounter < rNoOfDiscounts6; rDiscountCounter++)
@@ -970,7 +970,7 @@ namespace BelraBex
                         case 6://Value based on category (P) discounted (Q2) for every (Q1) products bought
                             // Counts the excess of booked discounts over those due, e.g. 3 booked
                             // and 7 / 3 = 2 due gives 1 excess.
-                            int rNoOfDiscounts6 = (int)(rPosRulesTabDetails.CountDiscounts - (rPosRulesTabDetails.CountChargedProducts / Convert.ToInt32(pPOSRateRule.ReplaceValue1)));
+                            int rNoOfDiscounts6 = rPosRulesTabDetails.CountDiscounts - (rPosRulesTabDetails.CountChargedProducts / Convert.ToInt32(pPOSRateRule.ReplaceValue1));
                             if (rNoOfDiscounts6 > 0)
                             {
                                 SdhTransaction rTransactionDiscount = new SdhTransaction(Enums.TransactionTypes.Income);

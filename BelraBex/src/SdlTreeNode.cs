@@ -157,7 +157,7 @@ namespace BelraBex {
 					   + "," + Utils.SQLSetIdStr(mProductTypeID)
 					   + "," + Utils.SQLSetIdStr(mProductID)
 					   + "," + Utils.SQLSetIdStr(mPackageRateNameID)
-					   + "," + (short)mImageIndex
+					   + "," + mImageIndex
 					   + "," + (short)mAppsNotAllowed
 					   + "," + Tables.SQLString("SdTreeNodes", "Name", mName, false)
 					   + "," + Tables.SQLString("SdTreeNodes", "Description", mDescription, true) + ")";

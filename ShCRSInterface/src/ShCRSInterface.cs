@@ -384,13 +384,13 @@ namespace ShCRSInterface
 
                         if (crsTran.IsAccommodation)
                         {
-                            if (crsTran.LevyRule == 2) Tran.Amount = (crsTran.Amount - crsTran.LevyTotal) / (decimal)crsTran.Nights;
-                            else Tran.Amount = crsTran.Amount / (decimal)crsTran.Nights;
+                            if (crsTran.LevyRule == 2) Tran.Amount = (crsTran.Amount - crsTran.LevyTotal) / crsTran.Nights;
+                            else Tran.Amount = crsTran.Amount / crsTran.Nights;
                             Tran.Quantity = (short)(crsTran.Adults + crsTran.Child1 + crsTran.Child2 + crsTran.Child3);
                         }
                         else
                         {
-                            if (crsTran.LevyRule == 2) Tran.Amount = (crsTran.Amount - crsTran.LevyTotal) / (decimal)crsTran.Nights;
+                            if (crsTran.LevyRule == 2) Tran.Amount = (crsTran.Amount - crsTran.LevyTotal) / crsTran.Nights;
                             else Tran.Amount = crsTran.Amount;
                             Tran.Quantity = crsTran.Quantity;
                         }
@@ -415,7 +415,7 @@ namespace ShCRSInterface
                             // New person, we calculte our own tax for now...
                             Tran.Tax1ID = SdlDB.DBServer.GetProductTaxID(Tran.ProductID);
                             TaxInfo ti = SdlCache.GetTaxInfo(Tran.Tax1ID);
-                            Tran.Tax1 = Tran.Amount == 0 ? 0 : Tran.Amount / ((decimal)100 + (decimal)ti.mPercentage) * (decimal)ti.mPercentage;
+                            Tran.Tax1 = Tran.Amount == 0 ? 0 : Tran.Amount / (100 + (decimal)ti.mPercentage) * (decimal)ti.mPercentage;
                             Tran.Tax1Perc = ti.mPercentage;
                         }
                         else
@@ -1182,7 +1182,7 @@ namespace ShCRSInterface
                             if (unit > 0 || CRSRes.NoChargeUnitPrice)
                             {
                                 cr.Unit = CRSRes.NoChargeUnitPrice ? 0 : unit;
-                                cr.RateType = (short)0;
+                                cr.RateType = 0;
                             }
                             else
                             {
@@ -1204,7 +1204,7 @@ namespace ShCRSInterface
                                     cr.Child3pp = CRSRes.NoChargeChild3 ? 0 : child3pp; // Child 3
                                 }
 
-                                cr.RateType = (short)1;
+                                cr.RateType = 1;
                             }
 
                             if (SdlDB.DBServer.SaveCustomRates(ref cr))
