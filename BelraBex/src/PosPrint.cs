@@ -447,10 +447,10 @@ namespace BelraBex
 
                     switch (i)
                     {
-                        case 0: { if ((x.ProductID > 0 && x.ProductID != 2) || x.PackageID > 0) tmp.Add(x); break; }
+                        case 0: { if ((x.ProductID > 0 && x.ProductID != (int)Enums.ProductConsts.GratuityDebit) || x.PackageID > 0) tmp.Add(x); break; }
                         case 1: { if (lvyTransLogged) { foreach (var lvy in lvyTrans) { tmp.Add(lvy); } lvyTransLogged = false; } break; }
                         case 2: { if (x.ExpenseTypeID > 0) tmp.Add(x); break; }
-                        case 3: { if (x.ProductID == 2) tmp.Add(x); break; }
+                        case 3: { if (x.ProductID == (int)Enums.ProductConsts.GratuityDebit) tmp.Add(x); break; }
                         case 4: { if (x.PaymentTypeID > 0) tmp.Add(x); break; }
                     }
                 }
@@ -509,8 +509,8 @@ namespace BelraBex
                             comments = comments.Substring(0, comments.LastIndexOf('('));
 
                         // Ledger Transactions are not to show on the items list of the docket. These are displayed in the totals section of the docket
-                        if (!(t.ExpenseTypeID > 0 && (t.ExpenseTypeID == 5
-                                                            || t.ExpenseTypeID == 26)
+                        if (!(t.ExpenseTypeID > 0 && (t.ExpenseTypeID == (int)Enums.ExpenseTypeConsts.Discount
+                                                            || t.ExpenseTypeID == (int)Enums.ExpenseTypeConsts.GratuityDebit)
                                                             || t.PaymentTypeID > 0))
                         {
                             posTrans.Add(new PosTrans
@@ -525,7 +525,7 @@ namespace BelraBex
                         // InvChg counts products other than 2, levies, packages and rows with no type ID.
                         // Expenses and payments are left out, so Total Charges excludes discounts,
                         // gratuity expenses and payments.
-                        if ((t.ProductID > 0 && t.ProductID != 2) || t.LevyID > 0 || t.PackageID > 0)
+                        if ((t.ProductID > 0 && t.ProductID != (int)Enums.ProductConsts.GratuityDebit) || t.LevyID > 0 || t.PackageID > 0)
                             invChg += total;
                         else if (t.ProductID <= 0 && t.LevyID <= 0 && t.ExpenseTypeID <= 0 && t.PaymentTypeID <= 0)
                         {
@@ -539,9 +539,9 @@ namespace BelraBex
                         // is not positive.
                         if (t.PaymentTypeID > 0
                             || (t.ExpenseTypeID > 0
-                                && t.ProductID != 2
-                                && t.ExpenseTypeID != 26
-                                && t.ExpenseTypeID != 5))
+                                && t.ProductID != (int)Enums.ProductConsts.GratuityDebit
+                                && t.ExpenseTypeID != (int)Enums.ExpenseTypeConsts.GratuityDebit
+                                && t.ExpenseTypeID != (int)Enums.ExpenseTypeConsts.Discount))
                         {
                             // Payment type 20 is totalled as payouts and kept out of InvPay and
                             // the per-type breakdown.
@@ -557,13 +557,13 @@ namespace BelraBex
                             }
                         }
 
-                        if (t.ExpenseTypeID == 5)
+                        if (t.ExpenseTypeID == (int)Enums.ExpenseTypeConsts.Discount)
                         {
                             discount += total;
                         }
 
                         // Gratuity combines product 2 rows and expense 26 rows.
-                        if (t.ProductID == 2 || t.ExpenseTypeID == 26)
+                        if (t.ProductID == (int)Enums.ProductConsts.GratuityDebit || t.ExpenseTypeID == (int)Enums.ExpenseTypeConsts.GratuityDebit)
                         {
                             gratuity += total;
                         }

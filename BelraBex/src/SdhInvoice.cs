@@ -1436,7 +1436,7 @@ namespace BelraBex
                         // must match it as well.
                         bool canAdd =
                             linkedToRes ||
-                            (Tran.ExpenseTypeID > 0 && Tran.ExpenseTypeID == 2) ||
+                            (Tran.ExpenseTypeID > 0 && Tran.ExpenseTypeID == (int)Enums.ExpenseTypeConsts.Commissions) ||
                             ((mContactID <= 0 || Tran.ContactID == mContactID));
 
                         canAdd = canAdd && (mAccountID <= 0 || Tran.AccountID == mAccountID || Tran.AccountID == mAccountID);

@@ -1177,7 +1177,7 @@ namespace BelraBex
                                             {
                                                 // Expense type 2 with an amount of zero is never
                                                 // shown. This rule holds in every mode.
-                                                if (pTranArr[i].ExpenseTypeID != 2 || (pTranArr[i].ExpenseTypeID == 2 && pTranArr[i].Amount != 0))
+                                                if (pTranArr[i].ExpenseTypeID != (int)Enums.ExpenseTypeConsts.Commissions || (pTranArr[i].ExpenseTypeID == (int)Enums.ExpenseTypeConsts.Commissions && pTranArr[i].Amount != 0))
                                                 {
                                                     TInfo.mTransacts = new List<SdhTransaction>();
 
@@ -1242,7 +1242,7 @@ namespace BelraBex
 
                                             if (pTranArr[i].ExpenseTypeID > 0 && !expenseExist(pTranArr[i].ExpenseTypeID, pTranArr[i].PackageID, pTranArr[i].ReservationID, pTranArr[i].AccountID, pTranArr[i].ContactID, pTranArr[i].UnitPrice))
                                             {
-                                                if (pTranArr[i].ExpenseTypeID != 2 || (pTranArr[i].ExpenseTypeID == 2 && pTranArr[i].Amount != 0))
+                                                if (pTranArr[i].ExpenseTypeID != (int)Enums.ExpenseTypeConsts.Commissions || (pTranArr[i].ExpenseTypeID == (int)Enums.ExpenseTypeConsts.Commissions && pTranArr[i].Amount != 0))
                                                 {
                                                     TInfo.mTransacts = new List<SdhTransaction>();
 
@@ -1305,7 +1305,7 @@ namespace BelraBex
 
                                             if (pTranArr[i].ExpenseTypeID > 0 && !expenseExist(pTranArr[i].ExpenseTypeID, pTranArr[i].PackageID, pTranArr[i].ReservationID, pTranArr[i].AccountID, pTranArr[i].ContactID))
                                             {
-                                                if (pTranArr[i].ExpenseTypeID != 2 || (pTranArr[i].ExpenseTypeID == 2 && pTranArr[i].Amount != 0))
+                                                if (pTranArr[i].ExpenseTypeID != (int)Enums.ExpenseTypeConsts.Commissions || (pTranArr[i].ExpenseTypeID == (int)Enums.ExpenseTypeConsts.Commissions && pTranArr[i].Amount != 0))
                                                 {
                                                     TInfo.mTransacts = new List<SdhTransaction>();
 
@@ -1347,7 +1347,7 @@ namespace BelraBex
                                             // a levy on its own.
                                             if (pTranArr[i].ProductID <= 0 && pTranArr[i].LevyID <= 0)
                                             {
-                                                if (pTranArr[i].ExpenseTypeID != 2 || (pTranArr[i].ExpenseTypeID == 2 && pTranArr[i].Amount != 0))
+                                                if (pTranArr[i].ExpenseTypeID != (int)Enums.ExpenseTypeConsts.Commissions || (pTranArr[i].ExpenseTypeID == (int)Enums.ExpenseTypeConsts.Commissions && pTranArr[i].Amount != 0))
                                                 {
                                                     TInfo.mTransacts = new List<SdhTransaction>(1);
                                                     TInfo.mTransacts.Add(pTranArr[i]);
