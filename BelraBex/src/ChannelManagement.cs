@@ -141,7 +141,7 @@ namespace BelraBex
                     {
                         using (xStream = new MemoryStream(xGetData))
                         {
-                            var xBinaryFormatter = new BinaryFormatter();
+                            var xBinaryFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                             xVenue = (LANREVO.SdlVenue)xBinaryFormatter.Deserialize(xStream);
                         }
                     }
@@ -721,7 +721,7 @@ namespace BelraBex
                     {
                         using (var xStream = new MemoryStream(xGetData))
                         {
-                            var xBinaryFormatter = new BinaryFormatter();
+                            var xBinaryFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                             xWebRooms = (LANREVO.SdlRoom[])xBinaryFormatter.Deserialize(xStream);
                         }
                     }
@@ -750,7 +750,7 @@ namespace BelraBex
                         {
                             using (var xStream = new MemoryStream(xGetData))
                             {
-                                var xBinaryFormatter = new BinaryFormatter();
+                                var xBinaryFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                                 xWebRoomTypes = (LANREVO.SdlRoomType[])xBinaryFormatter.Deserialize(xStream);
                             }
                         }
@@ -864,7 +864,7 @@ namespace BelraBex
                     if (GarletorCache.PMS2WEB.GetAllRoomTypeFacilities(out xGetData))
                     {
                         var xStream = new MemoryStream(xGetData);
-                        var xBinaryFormatter = new BinaryFormatter();
+                        var xBinaryFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
 
                         xRetVal = (List<LANREVO.SdlRoomType.RoomTypeFacility>)xBinaryFormatter.Deserialize(xStream);
                         xStream.Close();
@@ -949,7 +949,7 @@ namespace BelraBex
                     {
                         using (var xStream = new MemoryStream(xGetData))
                         {
-                            var xBinaryFormatter = new BinaryFormatter();
+                            var xBinaryFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                             xRetVal = (List<int>)xBinaryFormatter.Deserialize(xStream);
                         }
                     }
@@ -1620,7 +1620,7 @@ namespace BelraBex
                     {
                         using (var xStream = new MemoryStream(xGetData))
                         {
-                            var xBinaryFormatter = new BinaryFormatter();
+                            var xBinaryFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                             xRules = (LANREVO.RateRule.Rule[])xBinaryFormatter.Deserialize(xStream);
                         }
                     }
@@ -1672,7 +1672,7 @@ namespace BelraBex
                     {
                         using (var xStream = new MemoryStream(xGetData))
                         {
-                            var xBinaryFormatter = new BinaryFormatter();
+                            var xBinaryFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                             xRules = (LANREVO.RateRule.Rule[])xBinaryFormatter.Deserialize(xStream);
                         }
                     }
@@ -1947,7 +1947,7 @@ namespace BelraBex
                     {
                         using (var xStream = new MemoryStream(xGetData))
                         {
-                            var xBinaryFormatter = new BinaryFormatter();
+                            var xBinaryFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                             xRetVal = (LANREVO.SdlProduct[])xBinaryFormatter.Deserialize(xStream);
                         }
                     }
@@ -2171,7 +2171,7 @@ namespace BelraBex
                 {
                     using (var xStream = new MemoryStream(xGetData))
                     {
-                        var xBinaryFormatter = new BinaryFormatter();
+                        var xBinaryFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                         xRetVal = ((LANREVO.VenueChannelInfo[])xBinaryFormatter.Deserialize(xStream)).ToList();
                     }
                 }
@@ -2267,7 +2267,7 @@ namespace BelraBex
                         var xTempRetVal = new LANREVO.ChannelProperty[] { };
                         using (var xStream = new MemoryStream(xGetData))
                         {
-                            var xBinaryFormatter = new BinaryFormatter();
+                            var xBinaryFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                             xTempRetVal = (LANREVO.ChannelProperty[])xBinaryFormatter.Deserialize(xStream);
                         }
 
@@ -2497,7 +2497,7 @@ namespace BelraBex
                     var xTemp = new LANREVO.SdlDB.PropertyInfoStruct();
                     using (var xStream = new MemoryStream(xSerializedObject))
                     {
-                        var xBinaryFormatter = new BinaryFormatter();
+                        var xBinaryFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                         xTemp = (LANREVO.SdlDB.PropertyInfoStruct)xBinaryFormatter.Deserialize(xStream);
                     }
 
@@ -2596,7 +2596,7 @@ namespace BelraBex
                 GarletorActivityLog.AddActivity("User successfully uploaded Booking.Com details.", Enums.ActivityCategory.System, -1, pActiveUserID);
                 using (var xStream = new MemoryStream(xSerializedObject))
                 {
-                    var xBinaryFormatter = new BinaryFormatter();
+                    var xBinaryFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                     xStruct = (LANREVO.SdlDB.BDCUploadStruct)xBinaryFormatter.Deserialize(xStream);
                 }
 
@@ -2681,7 +2681,7 @@ namespace BelraBex
             {
                 using (var xStram = new MemoryStream(xSerializedObject))
                 {
-                    var xBinaryFormatter = new BinaryFormatter();
+                    var xBinaryFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                     xList = ((LANREVO.SdlImage.ImageStruct[])xBinaryFormatter.Deserialize(xStram)).ToList();
                 }
 
@@ -3734,7 +3734,7 @@ namespace BelraBex
                     {
                         using (var xStream = new MemoryStream(xGetData))
                         {
-                            var xBinaryFormatter = new BinaryFormatter();
+                            var xBinaryFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                             xVenue = (LANREVO.SdlVenue)xBinaryFormatter.Deserialize(xStream);
                         }
                     }
@@ -3885,7 +3885,7 @@ namespace BelraBex
                     {
                         using (var xStream = new MemoryStream(xGetData))
                         {
-                            var xBinaryFormatter = new BinaryFormatter();
+                            var xBinaryFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                             xRetVal = ((LANREVO.SdlProduct[])xBinaryFormatter.Deserialize(xStream)).ToList();
                         }
                     }
@@ -3942,7 +3942,7 @@ namespace BelraBex
                     {
                         using (var xStream = new MemoryStream(xGetData))
                         {
-                            var xBinaryFormatter = new BinaryFormatter();
+                            var xBinaryFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                             xWebSpecials = ((LANREVO.SdlSpecial[])xBinaryFormatter.Deserialize(xStream)).ToList();
                         }
 
@@ -3974,7 +3974,7 @@ namespace BelraBex
                     {
                         using (var xStream = new MemoryStream(xGetData))
                         {
-                            var xBinaryFormatter = new BinaryFormatter();
+                            var xBinaryFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                             xRetVal = ((LANREVO.SdlChannelVenueSpecial[])xBinaryFormatter.Deserialize(xStream)).OrderByDescending(S => S.SpecialID).ToList();
                         }
                     }
@@ -4010,7 +4010,7 @@ namespace BelraBex
                     {
                         using (var xStream = new MemoryStream(xGetData))
                         {
-                            var xBinaryFormatter = new BinaryFormatter();
+                            var xBinaryFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                             xTemp = (List<LANREVO.SdlRoomType.RoomTypeFacility>)xBinaryFormatter.Deserialize(xStream);
                         }
                     }
@@ -4081,7 +4081,7 @@ namespace BelraBex
                         List<LANREVO.SdlRoomType.PolicySetup> xTemp = null;
                         using (var xStream = new MemoryStream(xSerializedObject))
                         {
-                            var xBinaryFormatter = new BinaryFormatter();
+                            var xBinaryFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                             xTemp = (List<LANREVO.SdlRoomType.PolicySetup>)xBinaryFormatter.Deserialize(xStream);
                         }
 
@@ -4112,7 +4112,7 @@ namespace BelraBex
                         List<LANREVO.BDCPromotion> xTemp = null;
                         using (var xStream = new MemoryStream(xSerializedObject))
                         {
-                            var xBinaryFormatter = new BinaryFormatter();
+                            var xBinaryFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                             xTemp = (List<LANREVO.BDCPromotion>)xBinaryFormatter.Deserialize(xStream);
                         }
 
@@ -4178,7 +4178,7 @@ namespace BelraBex
                         List<LANREVO.BDCOpportunity> xTemp = null;
                         using (var xStream = new MemoryStream(xSerializedObject))
                         {
-                            var xBinaryFormatter = new BinaryFormatter();
+                            var xBinaryFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                             xTemp = (List<LANREVO.BDCOpportunity>)xBinaryFormatter.Deserialize(xStream);
                         }
 

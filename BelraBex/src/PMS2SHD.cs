@@ -31,7 +31,7 @@ namespace BelraBex.SHD
             if (lData == null || lData.Length == 0)
                 return null;
             using (MemoryStream lStream = new MemoryStream(lData))
-                return new BinaryFormatter().Deserialize(lStream);
+                return new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() }.Deserialize(lStream);
         }
 
         public static string GetePayID(int pVenueID)

@@ -1867,7 +1867,7 @@ namespace BelraBex
                     List<BDCGuestReviews> guestReviews = null;
                     using (MemoryStream stream = new MemoryStream(reviews))
                     {
-                        BinaryFormatter binaryFormatter = new BinaryFormatter();
+                        BinaryFormatter binaryFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                         guestReviews = (List<BDCGuestReviews>)binaryFormatter.Deserialize(stream);
                     }
                     int count = 0;
@@ -2009,7 +2009,7 @@ namespace BelraBex
                     BDCGuestReviews.BDCOvarallScore oScores = new BDCGuestReviews.BDCOvarallScore();
                     using (MemoryStream stream = new MemoryStream(propertyScores))
                     {
-                        BinaryFormatter binaryFormatter = new BinaryFormatter();
+                        BinaryFormatter binaryFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                         oScores = (BDCGuestReviews.BDCOvarallScore)binaryFormatter.Deserialize(stream);
                     }
                     SdlVenueInfo venue = SdlCache.ActiveVenueFromDB;

@@ -27,7 +27,7 @@ namespace ShCRSInterface
                 this.writeLog("Downloading Rates" + this.getDataUsed(data.Length), null);
 
                 this.memStream = new MemoryStream(data);
-                this.binFormatter = new BinaryFormatter();
+                this.binFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                 SdhRate crsRates = (SdhRate)this.binFormatter.Deserialize(this.memStream);
                 this.memStream.Close();
 

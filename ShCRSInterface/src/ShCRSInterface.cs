@@ -1548,7 +1548,7 @@ namespace ShCRSInterface
                 {
                     // DeSerialize
                     this.memStream = new MemoryStream(firstArray);
-                    this.binFormatter = new BinaryFormatter();
+                    this.binFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                     neDItem = (DownloadInfo)this.binFormatter.Deserialize(this.memStream);
                     this.memStream.Close();
 

@@ -53,7 +53,7 @@ namespace WelroVex
                 return;
 
             memStream = new MemoryStream(lvData);
-            binFormatter = new BinaryFormatter();
+            binFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
             VenueChannelInfo[] lvChannels = (VenueChannelInfo[])binFormatter.Deserialize(memStream);
             memStream.Close();
 
@@ -99,7 +99,7 @@ namespace WelroVex
             if (SdlDB.PMS2WEB.DownloadVenueProducts(SdlCache.ActiveVenueID, ref lvData) && lvData != null && lvData.Length > 0)
             {
                 memStream = new MemoryStream(lvData);
-                binFormatter = new BinaryFormatter();
+                binFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                 mWebProducts.AddRange((SdlProduct[])binFormatter.Deserialize(memStream));
                 memStream.Close();
             }

@@ -80,7 +80,7 @@ namespace WelroVex
                 if (JalvaVel.SdlDB.PMS2WEB.GetVenueChannelRateRules(mVenueID, mChannelID, mPublicRateID, mCompanyRateID, ref DataFromDB))
                 {
                     MemoryStream BinaryStream = new MemoryStream(DataFromDB);
-                    BinaryFormatter Deserializer = new BinaryFormatter();
+                    BinaryFormatter Deserializer = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
                     mRateRules = (Rule[])Deserializer.Deserialize(BinaryStream);
                     BinaryStream.Close();
                 }
