@@ -423,7 +423,8 @@ namespace BelraBex {
                 + "," + Utils.SQLSetIdStr(mCCardTypeID)
                 + "," + Tables.SQLString("SdVenues", "CCardNumber", mCCardNumber, true)
                 + "," + Tables.SQLString("SdVenues", "CCardHolderName", mCCardHolderName, true)
-                + "," + Tables.SQLString("SdVenues", "CCardCVVCode", mCCardCVVCode, true)
+                // The card's security code is never stored: the column is written NULL.
+                + "," + Tables.SQLString("SdVenues", "CCardCVVCode", string.Empty, true)
                 + "," + Utils.SQLSetIdStr(mCCardExpMonth)
                 + "," + Utils.SQLSetIdStr(mCCardExpYear)
 
@@ -910,7 +911,7 @@ namespace BelraBex {
                 ",CCardTypeID=" + Utils.SQLSetIdStr(mCCardTypeID) +
                 ",CCardNumber=" + Tables.SQLString("SdVenues", "CCardNumber", mCCardNumber, true) +
                 ",CCardHolderName=" + Tables.SQLString("SdVenues", "CCardHolderName", mCCardHolderName, true) +
-                ",CCardCVVCode=" + Tables.SQLString("SdVenues", "CCardCVVCode", mCCardCVVCode, true) +
+                ",CCardCVVCode=" + Tables.SQLString("SdVenues", "CCardCVVCode", string.Empty, true) +
                 ",CCardExpMonth=" + Utils.SQLSetIdStr(mCCardExpMonth) +
                 ",CCardExpYear=" + Utils.SQLSetIdStr(mCCardExpYear) +
                 ",BankAccountTypeID=" + Utils.SQLSetIdStr(mBankAccountTypeID) +

@@ -981,7 +981,8 @@ namespace BelraBex
                         vSQLCommand.Parameters.Add("@CCardTypeID", System.Data.SqlDbType.Int).Value = Utils.SQLSetIdParm(this.mCCardTypeID);
                         vSQLCommand.Parameters.Add("@CCardNumber", System.Data.SqlDbType.VarChar).Value = Tables.SQLStringParm("SdAccounts", "CCardNumber", this.mCCardNumber, true);
                         vSQLCommand.Parameters.Add("@CCardHolderName", System.Data.SqlDbType.VarChar).Value = Tables.SQLStringParm("SdAccounts", "CCardHolderName", this.mCCardHolderName, true);
-                        vSQLCommand.Parameters.Add("@CCardCVVCode", System.Data.SqlDbType.VarChar).Value = Tables.SQLStringParm("SdAccounts", "CCardCVVCode", this.mCCardCVVCode, true);
+                        // The card's security code is never stored: the column is written empty.
+                        vSQLCommand.Parameters.Add("@CCardCVVCode", System.Data.SqlDbType.VarChar).Value = Tables.SQLStringParm("SdAccounts", "CCardCVVCode", string.Empty, true);
                         vSQLCommand.Parameters.Add("@CCardExpMonth", System.Data.SqlDbType.Int).Value = Utils.SQLSetIdParm(this.mCCardExpMonth);
                         vSQLCommand.Parameters.Add("@CCardExpYear", System.Data.SqlDbType.Int).Value = Utils.SQLSetIdParm(this.mCCardExpYear);
                         vSQLCommand.Parameters.Add("@BankAccountTypeID", System.Data.SqlDbType.Int).Value = Utils.SQLSetIdParm(this.mBankAccountTypeID);

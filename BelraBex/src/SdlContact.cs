@@ -1217,7 +1217,8 @@ namespace BelraBex
                         oCmd.Parameters.Add("@CCardTypeID", SqlDbType.Int).Value = Utils.SQLSetIdParm(this.mCCardTypeID);
                         oCmd.Parameters.Add("@CCardNumber", SqlDbType.VarChar).Value = Tables.SQLStringParm("SdContacts", "CCardNumber", this.mCCardNumber, true);
                         oCmd.Parameters.Add("@CCardHolderName", SqlDbType.VarChar).Value = Tables.SQLStringParm("SdContacts", "CCardHolderName", this.mCCardHolderName, true);
-                        oCmd.Parameters.Add("@CCardCVVCode", SqlDbType.VarChar).Value = Tables.SQLStringParm("SdContacts", "CCardCVVCode", this.mCCardCVVCode,true);
+                        // The card's security code is never stored: the column is written empty.
+                        oCmd.Parameters.Add("@CCardCVVCode", SqlDbType.VarChar).Value = Tables.SQLStringParm("SdContacts", "CCardCVVCode", string.Empty,true);
                         oCmd.Parameters.Add("@CCardExpMonth", SqlDbType.Int).Value = Utils.SQLSetIdParm(this.mCCardExpMonth);
                         oCmd.Parameters.Add("@CCardExpYear", SqlDbType.Int).Value = Utils.SQLSetIdParm(this.mCCardExpYear);
                         oCmd.Parameters.Add("@BankAccountTypeID", SqlDbType.Int).Value = Utils.SQLSetIdParm(this.mBankAccountTypeID);
