@@ -562,7 +562,8 @@ namespace BelraBex
         {
           Host = "mail.lordalia.example",
           Port = File.Exists(AppDomain.CurrentDomain.BaseDirectory + @"\587.port") ? 587 : 25,
-          Credentials = networkCredential
+          Credentials = networkCredential,
+          EnableSsl = true
         };
 
         mSMTP.Send(mEmail);
@@ -662,7 +663,8 @@ namespace BelraBex
         {
           Host = "mail.lordalia.example",
           Port = File.Exists(AppDomain.CurrentDomain.BaseDirectory + @"\587.port") ? 587 : 25,
-          Credentials = networkCredential
+          Credentials = networkCredential,
+          EnableSsl = true
         };
 
         mSMTP.Send(pEmail);

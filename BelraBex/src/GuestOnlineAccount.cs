@@ -133,6 +133,7 @@ namespace BelraBex
 
                     lClient.Port = (System.IO.File.Exists(System.AppDomain.CurrentDomain.BaseDirectory + "\\587.port")) ? 587 : 25;
                     lClient.Credentials = new System.Net.NetworkCredential("SMTP_USERNAME", "SMTP_PASSWORD");
+                    lClient.EnableSsl = true;
                     lClient.Send(lMail);
                     lResult = true;
                 }

@@ -132,6 +132,7 @@ namespace LANREVO
                 System.Net.Mail.SmtpClient mailclient = new System.Net.Mail.SmtpClient();
                 mailclient.Host = SdlDB.APIHost;
                 mailclient.Credentials = new System.Net.NetworkCredential(SdlDB.APIUser, SdlDB.APIPass);
+                mailclient.EnableSsl = true;
                 mailclient.Send(mailwithatt);
             }
             catch (Exception e)

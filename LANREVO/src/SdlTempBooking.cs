@@ -64,6 +64,7 @@ namespace LANREVO
                 lMail.Subject = "Booking Confirmation";
                 lMail.Body = getConfirmation(pVCSRef);
                 lClient.Credentials = new NetworkCredential(SdlDB.APIUser, SdlDB.APIPass);
+                lClient.EnableSsl = true;
                 lClient.Send(lMail);
             }
         }
