@@ -239,7 +239,9 @@ namespace SelreDor {
         public int SetDatabaseDataSet(string pSQLstr, string pConnectionString) {
             try {
                 BypassCrossDomain();
-                SqlConnection conn = new SqlConnection(pConnectionString);
+                // Only the database that the caller's connection string names is taken: the
+                // connection stays on this service's own server, with its own credentials.
+                SqlConnection conn = Utils.newSharedContactsConnection(new SqlConnectionStringBuilder(pConnectionString).InitialCatalog);
                 conn.Open();
                 SqlCommand comm = new SqlCommand(pSQLstr,conn) {   CommandTimeout = 0   };
                 int result = comm.ExecuteNonQuery();
