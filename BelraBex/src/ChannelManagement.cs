@@ -523,6 +523,8 @@ namespace BelraBex
                         {
                             if (GarletorCache.IsAccommodation(xProduct.ProductID))
                             {
+                                // Each product starts with no web room, so no other product's room ID is reused.
+                                xRoomID = -1;
                                 //Remove PMS product if set to inactive
                                 if (xProduct.IsActive == false)
                                 {
@@ -630,6 +632,7 @@ namespace BelraBex
                         xRoomTypesUploaded = new List<int>();
                         foreach (var xItem in pData)
                         {
+                            xRoomID = -1;
                             if (xItem.Uploaded)
                             {
                                 var xTempRoom = mWebRooms.FirstOrDefault(R => R.ProductID == xItem.ProductID);
