@@ -788,6 +788,7 @@ namespace BelraBex
                                             // derived from the parent do not overwrite the child's
                                             // values, because UpdateValues skips them.
                                             var tempRateVal = ApplyRuleToRate(pRateName, mIsPackage, rv, LinkedRule);
+                                            if (tempRateVal.mAdult1 == null) break;
                                             childVal.mRateType = tempRateVal.mRateType;
                                             UpdateValues(childVal, tempRateVal);
                                             break;
@@ -876,8 +877,8 @@ namespace BelraBex
         /// Derives one child entry from a parent room type entry by passing each day value through
         /// the rule. It returns an empty kRateVals, with null lists, when the rate name is invalid,
         /// when the parent entry is a product row, or when the rate has no linked rule ID. Callers
-        /// pass that entry to UpdateValues, so the parent entry must carry all 31 days in every
-        /// list.
+        /// skip that entry and leave the child row as it is. The parent entry must carry all 31
+        /// days in every list.
         /// </summary>
         public static SdhMonthRates.kRateVals ApplyRuleToRate(SdhRateName pRateName, bool pIsPackage, SdhMonthRates.kRateVals pParentRateVal, LinkedRateRule pLinkedRule)
         {
@@ -1021,6 +1022,7 @@ namespace BelraBex
                                             if (childVal.mMonth == rv.mMonth && childVal.mYear == rv.mYear)
                                             {
                                                 var tempRateVal = ApplyRuleToRate(childRate, childRate.IsPackage, rv, childRateRule);
+                                                if (tempRateVal.mAdult1 == null) break;
                                                 childVal.mRateType = tempRateVal.mRateType;
                                                 UpdateValues(childVal, tempRateVal);
                                                 break;
