@@ -500,16 +500,6 @@ namespace BelraBex
                     sql += " AND R.ChannelID = " + pChannelID.ToString();
                 }
 
-                if (!string.IsNullOrEmpty(pSearchVal))
-                {
-                    // This opens the search group. The status filter below is appended inside the
-                    // same group, so it binds only to the web-number match and not to the OR
-                    // branches that follow. For example, status 2 with a text search returns
-                    // confirmed rows matching the web number, plus rows of any status matching a
-                    // contact or account name.
-                    sql += " AND ((R.WebResNumber LIKE '%' + @SearchVal + '%')";
-                }
-
                 // Codes 0 to 5 select a single status. Any other value, including the default of
                 // -1, applies no status filter.
                 if (pStatusID == 0)
@@ -535,6 +525,13 @@ namespace BelraBex
                 else if (pStatusID == 5)
                 {
                     sql += " AND R.ReservationStatusID=" + ((int)ReservationStatus.Canceled).ToString();
+                }
+
+                if (!string.IsNullOrEmpty(pSearchVal))
+                {
+                    // This opens the search group after the status filter above, so that filter
+                    // binds to every match: the web number and the OR branches that follow.
+                    sql += " AND ((R.WebResNumber LIKE '%' + @SearchVal + '%')";
                 }
 
                 // This branch is only taken for non-numeric text. It depends on #Temp, which was
