@@ -888,7 +888,7 @@ namespace BelraBex
         }
 
         /// <summary>
-        /// Counts the group's notes that have Reminded set.
+        /// Counts the group's open notes: MarkCompleted sets Reminded, so open notes have it unset.
         /// </summary>
         public static bool ActiveNotesOnGroup(int pEmployeeGroupID)
         {
@@ -896,7 +896,7 @@ namespace BelraBex
             try
             {
                 // COUNT always yields one row, so the read below succeeds whenever the query runs.
-                string lSql = "SELECT COUNT(NoteID) FROM SdNotes WHERE Reminded=" + SBase.Utils.SQLBoolean(true) + " AND EmployeeGroupID=" + pEmployeeGroupID.ToString();
+                string lSql = "SELECT COUNT(NoteID) FROM SdNotes WHERE Reminded=" + SBase.Utils.SQLBoolean(false) + " AND EmployeeGroupID=" + pEmployeeGroupID.ToString();
                 using (SqlConnection lConnection = SBase.Utils.newConnection())
                 {
                     lConnection.Open();
