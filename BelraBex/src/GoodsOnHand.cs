@@ -182,10 +182,9 @@ namespace BelraBex
             else if (lNumRows >= 1)
             {
                 SdhProduct lProduct = SdhProducts.GetProduct(pProductID);
-                // Unlike Save, both conversions can apply here. The SalesQuantity multiply runs
-                // first and the bulk multiply runs after it. For a bulk type 1 product with
-                // SalesQuantity 2, a quantity of 3 becomes 3 × 2 × 1000 = 6000.
-                if (lProduct.SalesQuantity > 0)
+                // As in Save, a bulk product takes only the bulk multiply. For a bulk type 1
+                // product with SalesQuantity 2, a quantity of 3 becomes 3 × 1000 = 3000.
+                if (!lProduct.IsBulkProduct && lProduct.SalesQuantity > 0)
                 {
                     pQuantity *= lProduct.SalesQuantity;
                 }
