@@ -32,7 +32,7 @@ namespace BelraBex
                     "," + pDetails[i].UnitsReturned.ToString() +
                     "," + pDetails[i].UnitPrice.ToString() +
                     "," + pDetails[i].TaxPercentage.ToString() +
-                    "," + pDetails[i].TotalGoodsOnHand.ToString() +
+                    "," + pDetails[i].UnitsReturned.ToString() +
                     "," + pDetails[i].MeasurementID.ToString() +
                     "," + pDetails[i].TotalGoodsOnHand.ToString() +
                     ",@Date," + 
