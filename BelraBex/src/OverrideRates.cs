@@ -108,7 +108,8 @@ namespace BelraBex
             if (mIsQuote)
             {
                 // Every night from arrival to departure gets its own set of transactions, so a
-                // three-night quote with two products makes 3 × 2 passes over the grid.
+                // three-night quote with two products makes 3 × 2 passes over the grid, each
+                // charging only that product's rows.
                 lDates = SdlCache.GetDates(mQuote.DateArrival, mQuote.DateDeparture, false);
                 if (lDates != null && mQuote.AccProducts != null)
                 {
@@ -119,7 +120,7 @@ namespace BelraBex
                         {
                             // In quote mode the QuoteID is passed where a reservation ID goes, so
                             // grid rows must carry the QuoteID in ReservationID to match.
-                            generateTransactions(mQuote.QuoteID, -1, mQuote.OtherAccID, mQuote.AccProducts[i].Adults, mQuote.AccProducts[i].Child1, mQuote.AccProducts[i].Child2, mQuote.AccProducts[i].Child3, lDates[j]);
+                            generateTransactions(mQuote.QuoteID, -1, mQuote.OtherAccID, mQuote.AccProducts[i].Adults, mQuote.AccProducts[i].Child1, mQuote.AccProducts[i].Child2, mQuote.AccProducts[i].Child3, lDates[j], mQuote.AccProducts[i].ProductID);
                             j++;
                         }
                     }
@@ -137,7 +138,7 @@ namespace BelraBex
                             j = 0;
                             while (j < lDates.Count)
                             {
-                                generateTransactions(lRes.ReservationID, lRes.GroupReservationFolio, lRes.AgentID, lRes.Adults, lRes.Child1, lRes.Child2, lRes.Child3, lDates[j]);
+                                generateTransactions(lRes.ReservationID, lRes.GroupReservationFolio, lRes.AgentID, lRes.Adults, lRes.Child1, lRes.Child2, lRes.Child3, lDates[j], -1);
                                 j++;
                             }
 
@@ -156,7 +157,7 @@ namespace BelraBex
                     j = 0;
                     while (j < lDates.Count)
                     {
-                        generateTransactions(mRes.ReservationID, -1, mRes.AgentID, mRes.Adults, mRes.Child1, mRes.Child2, mRes.Child3, lDates[j]);
+                        generateTransactions(mRes.ReservationID, -1, mRes.AgentID, mRes.Adults, mRes.Child1, mRes.Child2, mRes.Child3, lDates[j], -1);
                         j++;
                     }
                     SdlActivityLog.AddActivity("User overrode rates", Enums.ActivityCategory.Reservation, mRes.ReservationID, mActiveUserID);
@@ -166,15 +167,16 @@ namespace BelraBex
         }
         /// <summary>
         /// Only grid rows whose ReservationID equals resID and whose ProductID is positive are
-        /// charged. Guest types with a count of zero are skipped.
+        /// charged, and with a positive prodID (a quote's product) only that product's rows.
+        /// Guest types with a count of zero are skipped.
         /// </summary>
-        private void generateTransactions(Int32 resID, Int32 groupFolio, Int32 accID, Int32 adults, Int16 child1, Int16 child2, Int16 child3, DateTime curDate)
+        private void generateTransactions(Int32 resID, Int32 groupFolio, Int32 accID, Int32 adults, Int16 child1, Int16 child2, Int16 child3, DateTime curDate, Int32 prodID)
         {
             if (mDataTableItems != null && mDataTableItems.Count > 0)
             {
                 foreach (var lItem in mDataTableItems)
                 {
-                    if (lItem.ReservationID == resID)
+                    if (lItem.ReservationID == resID && (prodID <= 0 || lItem.ProductID == prodID))
                     {
                         if (lItem.ProductID > 0)
                         {
