@@ -1583,7 +1583,7 @@ namespace BelraBex
                             xRule.CompanyRateID = xRuleValue.CompanyRateID;
                             xRule.Type = (LANREVO.SdlDB.RateRuleType)xRuleValue.RuleType;
                             xRule.OffsetType = xRuleValue.Advance;
-                            xRule.Value = xRuleValue.Value != 0;
+                            xRule.Value = xRuleValue.Value;
                             xRule.FromDate = xRuleValue.FromDate;
                             xRule.ToDate = xRuleValue.ToDate;
                             xRules.Add(xRule);
