@@ -3860,10 +3860,10 @@ namespace BelraBex
                                     Description = xWebProd.Description,
                                     UnitPrice = xWebProd.Price,
                                     MaxQuantity = xWebProd.MaxQuantity,
-                                    Image1 = GarletorImage.GetBitmap(xPMSProd.Image1ID).ToBase64String(),
-                                    Image2 = GarletorImage.GetBitmap(xPMSProd.Image2ID).ToBase64String(),
-                                    Image3 = GarletorImage.GetBitmap(xPMSProd.Image3ID).ToBase64String(),
-                                    Image4 = GarletorImage.GetBitmap(xPMSProd.Image4ID).ToBase64String()
+                                    Image1 = GarletorImage.GetBitmap(xPMSProd.Image1ID)?.ToBase64String(),
+                                    Image2 = GarletorImage.GetBitmap(xPMSProd.Image2ID)?.ToBase64String(),
+                                    Image3 = GarletorImage.GetBitmap(xPMSProd.Image3ID)?.ToBase64String(),
+                                    Image4 = GarletorImage.GetBitmap(xPMSProd.Image4ID)?.ToBase64String()
                                 });
                             }
                         }
@@ -3908,7 +3908,7 @@ namespace BelraBex
                 xRetVal.GalleryImages = new List<ImageStruct>();
                 try
                 {
-                    xRetVal.LogoImage = new ImageStruct { ImageID = GarletorCache.ActiveVenueFromDB.MainImageID, Base64Image = new GarletorImage(GarletorCache.ActiveVenueFromDB.MainImageID).Image.ToBase64String() };
+                    xRetVal.LogoImage = new ImageStruct { ImageID = GarletorCache.ActiveVenueFromDB.MainImageID, Base64Image = new GarletorImage(GarletorCache.ActiveVenueFromDB.MainImageID).Image?.ToBase64String() };
 
                     foreach (var pImage in GarletorImage.LoadGalleryImages())
                     {
