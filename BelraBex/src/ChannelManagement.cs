@@ -416,7 +416,7 @@ namespace BelraBex
 
             public ResponseStruct DeleteVenueInfoFromInternet(int pActiveUserID)
             {
-                var xRetVal = new ResponseStruct { Result = true, CaptionText = GarletorResources.getValue("strResult"), MessageText = GarletorResources.getValue("strNotRemVen") };
+                var xRetVal = new ResponseStruct { Result = false, CaptionText = GarletorResources.getValue("strResult"), MessageText = GarletorResources.getValue("strNotRemVen") };
                 try
                 {
                     if (GarletorCache.PMS2WEB.DeleteVenueInfo(mVenueID))
@@ -2369,7 +2369,7 @@ namespace BelraBex
             if (GarletorCache.PMS2WEB.SaveContractAgreement(pContractDetails.VenueID, pContractDetails.ChannelID, DateTime.Now, string.Empty))
             {
                 GarletorActivityLog.AddActivity(string.Format("User accepted contract for channel ID: {0}", pContractDetails.ChannelID), Enums.ActivityCategory.System, -1, pActiveUserID);
-                xRetVal = new ResponseStruct { Result = false, MessageText = "Saved Contract Agreement !" };
+                xRetVal = new ResponseStruct { Result = true, MessageText = "Saved Contract Agreement !" };
             }
 
             return xRetVal;
