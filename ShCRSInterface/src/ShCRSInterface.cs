@@ -446,9 +446,9 @@ namespace ShCRSInterface
             if (pCRS_T.ExpenseTypeID <= 0) return;
             if (pCRS_T.ExpenseTypeID < 1000)
             {
-                if (pCRS_T.ExpenseTypeID == 1) pCRS_T.ExpenseTypeID = 7;
-                else if (pCRS_T.ExpenseTypeID == 7) pCRS_T.ExpenseTypeID = 1;
-                pTran.ExpenseTypeID = pCRS_T.ExpenseTypeID;
+                if (pCRS_T.ExpenseTypeID == 1) pTran.ExpenseTypeID = 7;
+                else if (pCRS_T.ExpenseTypeID == 7) pTran.ExpenseTypeID = 1;
+                else pTran.ExpenseTypeID = pCRS_T.ExpenseTypeID;
                 return;
             }
 
@@ -1504,7 +1504,7 @@ namespace ShCRSInterface
             tmp.mCommDeducted = commDeducted;
             tmp.mIsDefaultRate = false;
 
-            if (ars.AgentRates == null)
+            if (ars.AgentRates == null || !ars.AgentRates.Exists(r => r.mRateNameID == rateNameID))
             {
                 if (SdlDB.DBServer.InsertAccountRates(ref ars, tmp)) SdlDB.DBServer.SaveAccountRates(ref ars);
             }

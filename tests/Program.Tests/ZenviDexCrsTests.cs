@@ -387,6 +387,9 @@ namespace Program.Tests
                 // A deposit paid on the agent's account.
                 new LANREVO.SdlTransaction { TransactionID = 72, PaymentTypeID = 2, Nights = 1, Amount = -100m, Quantity = 1, OnAccount = true, DateEffective = arrival,
                     BankDate = arrival.AddDays(-20), CreditCardReference = "REF1", Row_ReservationID = 1, Original_Row_ReservationID = 1 },
+                // Two nights of an expense of the central system's type 1, the property's type 7.
+                new LANREVO.SdlTransaction { TransactionID = 73, ExpenseTypeID = 1, Nights = 2, Amount = 20m, Quantity = 1, DateEffective = arrival,
+                    Row_ReservationID = 1, Original_Row_ReservationID = 1 },
             };
 
             List<SdhTransaction> saved = new List<SdhTransaction>();
@@ -406,7 +409,8 @@ namespace Program.Tests
             });
 
             Assert.True(ok);
-            Assert.Equal(3, saved.Count);
+            Assert.Equal(5, saved.Count);
+            Assert.All(saved.Skip(3), t => Assert.Equal(7, t.ExpenseTypeID));
 
             Assert.All(saved.Take(2), t =>
             {
@@ -429,6 +433,24 @@ namespace Program.Tests
             Assert.Equal(-1, payment.RateNameID);
             Assert.Equal(arrival.AddDays(-20), payment.BankDate);
             Assert.Equal("REF1", payment.CreditCardReference);
+        }
+
+        [Fact]
+        public void CRSDownload_RecordsTheAgentsCommissionOnARateTheAgentHasNoRowFor()
+        {
+            AccountRatesInfo inserted = new AccountRatesInfo();
+            WithDataService((op, args) =>
+            {
+                if (op == "LoadAllAccountRates")
+                    return new SdhAccountRates { AgentRates = new List<AccountRatesInfo>() };
+                if (op == "InsertAccountRates")
+                    inserted = (AccountRatesInfo)args["pRateInfo"];
+                return null;
+            }, () => Call(new ShCRSInterface.ShCRSInterface(), "addCommToRate", 44, 12.5f, 3, true));
+
+            Assert.Equal(44, inserted.mAccountID);
+            Assert.Equal(3, inserted.mRateNameID);
+            Assert.Equal(12.5, inserted.mCommission);
         }
 
         [Fact]
