@@ -357,12 +357,10 @@ namespace BelraBex
                                 {
                                     // kRateVals holds its day values in lists, so the merge writes
                                     // into the lists of the entry that stays, and those lists are
-                                    // what gets saved. After one match the inner loop breaks, so
-                                    // each pass absorbs at most one later duplicate into this
-                                    // entry.
+                                    // what gets saved. The inner loop goes on, so this entry
+                                    // absorbs every later duplicate.
                                     UpdateValues(firstRateVal, secondRateVal);
                                     removeIndexes.Add(j);
-                                    break;
                                 }
                             }
                         }
