@@ -746,7 +746,7 @@ namespace BelraBex
             {
                 string strsql = "SELECT ReviewScore,ValueScore,CleanScore,FacilitiesScore,LocationScore,ServiceScore,StaffScore,ComfortScore," +
                     "(CASE WHEN (SdSurveys.ContactID IS NULL) THEN Reviewer ELSE (SELECT ISNULL(Firstname,'') + ' ' + Lastname FROM " + SdlCache.GetSharedTableName("SdContacts") + " WHERE ContactID=SdSurveys.ContactID) END)," +
-                    "ReviewHeader,Positive,Negative,ReviewerIsGenius,Source,Reply,RepliedUserID,DateReplied,CompletedDate,HotelCode,VenueID,SurveyID,ContactID FROM SdSurveys WITH (NOLOCK) WHERE ";
+                    "ReviewHeader,Positive,Negative,ReviewerIsGenius,Source,Reply,RepliedUserID,DateReplied,CompletedDate,HotelCode,VenueID,SurveyID,ContactID,BDCReviewID FROM SdSurveys WITH (NOLOCK) WHERE ";
                 if (!string.IsNullOrEmpty(pBDCReviewID))
                     strsql += "BDCReviewID = @BDCReviewID";
                 else
@@ -786,7 +786,7 @@ namespace BelraBex
                                 survey.VenueID = SBase.Utils.SQLGetId(myReader, 19);
                                 survey.SurveyID = SBase.Utils.SQLGetId(myReader, 20);
                                 survey.ContactID = SBase.Utils.SQLGetId(myReader, 21);
-                                survey.BDCReviewID = pBDCReviewID;
+                                survey.BDCReviewID = SBase.Utils.SQLGetString(myReader, 22);
                             }
                         }
                     }
