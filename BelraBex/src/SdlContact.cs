@@ -1836,11 +1836,10 @@ namespace BelraBex
                     else if (!string.IsNullOrEmpty(APIInfo.Email))
                         orerString = "WHERE EmailAddress='" + APIInfo.Email.Replace("'", "''") + "'";
                     if (!string.IsNullOrEmpty(orerString)) orerString += " ORDER BY ContactID DESC";
-                    if (!string.IsNullOrEmpty(orerString))
-                        contact.Load(orerString);
-
                     if (APIInfo.ContactID > 0)
-                        contact.ContactID = APIInfo.ContactID;
+                        contact.Load(APIInfo.ContactID);
+                    else if (!string.IsNullOrEmpty(orerString))
+                        contact.Load(orerString);
                     contact.TitleID = SdlContact.GetTitleID(APIInfo.Title);
                     contact.Firstname = APIInfo.FirstName;
                     contact.Lastname = APIInfo.LastName;
