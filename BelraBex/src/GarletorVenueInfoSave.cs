@@ -614,11 +614,11 @@ namespace BelraBex {
                 + "," + Utils.SQLBoolean(AutoMoveTempBookings)
                 + "," + Utils.SQLBoolean(mAllocateSupervisorPaymentsToWaiter)
                 + "," + Utils.SQLSetIdStr(BDCReviewUserID)
-                + "," + ReviewTotalScore
-                + "," + ReviewCleanScore
-                + "," + ReviewLocationScore
-                + "," + ReviewComfortScore
-                + "," + ReviewValueScore
+                + "," + ReviewTotalScore.ToString(CultureInfo.InvariantCulture)
+                + "," + ReviewCleanScore.ToString(CultureInfo.InvariantCulture)
+                + "," + ReviewLocationScore.ToString(CultureInfo.InvariantCulture)
+                + "," + ReviewComfortScore.ToString(CultureInfo.InvariantCulture)
+                + "," + ReviewValueScore.ToString(CultureInfo.InvariantCulture)
                 + "," + Utils.SQLBoolean(PreventNonZeroCutCard)
                 + "," + Utils.SQLBoolean(mEmployeeDoNotify)
                 + "," + Utils.SQLSetIdStr(mEmployeeNotifyID)
@@ -1085,11 +1085,11 @@ namespace BelraBex {
                 ",AllocateSupervisorPaymentsToWaiter=" + Utils.SQLBoolean(mAllocateSupervisorPaymentsToWaiter) +
 
                 ",BDCReviewUserID=" + Utils.SQLSetIdStr(BDCReviewUserID) +
-                ",ReviewTotalScore=" + ReviewTotalScore +
-                ",ReviewCleanScore=" + ReviewCleanScore +
-                ",ReviewLocationScore=" + ReviewLocationScore +
-                ",ReviewComfortScore=" + ReviewComfortScore +
-                ",ReviewValueScore=" + ReviewValueScore +
+                ",ReviewTotalScore=" + ReviewTotalScore.ToString(CultureInfo.InvariantCulture) +
+                ",ReviewCleanScore=" + ReviewCleanScore.ToString(CultureInfo.InvariantCulture) +
+                ",ReviewLocationScore=" + ReviewLocationScore.ToString(CultureInfo.InvariantCulture) +
+                ",ReviewComfortScore=" + ReviewComfortScore.ToString(CultureInfo.InvariantCulture) +
+                ",ReviewValueScore=" + ReviewValueScore.ToString(CultureInfo.InvariantCulture) +
                 ",PreventNonZeroCutCard=" + Utils.SQLBoolean(PreventNonZeroCutCard) +
 
                 ",EmployeeDoNotify=" + Utils.SQLBoolean(mEmployeeDoNotify) +
