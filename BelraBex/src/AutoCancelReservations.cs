@@ -142,7 +142,7 @@ namespace BelraBex
           // CancelReservation reports success, so a failed cancel leaves no half-done trail.
           if (SdhReservation.CancelReservation(mRes.ReservationID, mNotes, SdlCache.ActiveVenue.InterfaceUserID))
           {
-            SdhTransaction.CancelAllTransactions(mRes.ReservationID, mRes.GroupReservationID > 0, "Reservation was " + mNotes, SdlCache.ActiveVenue.InterfaceUserID, true);
+            SdhTransaction.CancelAllTransactions(mRes.ReservationID, false, "Reservation was " + mNotes, SdlCache.ActiveVenue.InterfaceUserID, true);
             SdlActivityLog.AddActivity("Provisional reservation #" + mRes.ReservationID + " (folio) automatically cancelled due to auto cancel functionality", Enums.ActivityCategory.Reservation, mRes.ReservationID,SdlCache.ActiveVenue.InterfaceUserID);
             sendCancelationMessage(mRes, mSettings);
           }
