@@ -63,7 +63,7 @@ namespace BelraBex.PMS2WEB
 
         [SoapHeader("AuthenticationHeaderValue")]
         [WebMethod(MessageName = "DeleteImageInfo1")]
-        [SoapDocumentMethod(ServiceNamespace + "DeleteImageInfo", RequestElementName = "DeleteImageInfo", RequestNamespace = ServiceNamespace, ResponseElementName = "DeleteImageInfoResponse", ResponseNamespace = ServiceNamespace, Use = SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]
+        [SoapDocumentMethod(ServiceNamespace + "DeleteImageInfo1", RequestElementName = "DeleteImageInfo1", RequestNamespace = ServiceNamespace, ResponseElementName = "DeleteImageInfo1Response", ResponseNamespace = ServiceNamespace, Use = SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]
         public bool DeleteImageInfo(string pTableName, string pFieldName, int pVenueID, int pTagID, string pTagFieldName)
         {
             object[] results = Invoke("DeleteImageInfo1", new object[] { pTableName, pFieldName, pVenueID, pTagID, pTagFieldName });
@@ -459,7 +459,7 @@ namespace BelraBex.PMS2WEB
 
         [SoapHeader("AuthenticationHeaderValue")]
         [WebMethod(MessageName = "UploadImageInfo1")]
-        [SoapDocumentMethod(ServiceNamespace + "UploadImageInfo", RequestElementName = "UploadImageInfo", RequestNamespace = ServiceNamespace, ResponseElementName = "UploadImageInfoResponse", ResponseNamespace = ServiceNamespace, Use = SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]
+        [SoapDocumentMethod(ServiceNamespace + "UploadImageInfo1", RequestElementName = "UploadImageInfo1", RequestNamespace = ServiceNamespace, ResponseElementName = "UploadImageInfo1Response", ResponseNamespace = ServiceNamespace, Use = SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]
         public bool UploadImageInfo(byte[] pData, string pTableName, string pFieldName, int pVenueID, int pTagID, string pTagFieldName)
         {
             object[] results = Invoke("UploadImageInfo1", new object[] { pData, pTableName, pFieldName, pVenueID, pTagID, pTagFieldName });
