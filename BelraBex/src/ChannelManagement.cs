@@ -1733,6 +1733,8 @@ namespace BelraBex
                                 return GarletorCache.PMS2WEB.UploadRateRules(xSerializedObject);
                             }
                         }
+                        else
+                            return false;
                     }
                 }
                 catch (Exception ex)
