@@ -3417,6 +3417,8 @@ namespace BelraBex
                                         break;
 
                                     var xWebRoomType = xWebRoomTypes.Find(RT => RT.ProductTypeID == xPMSProduct.ProductTypeID);
+                                    if (xWebRoomType == null)
+                                        xWebRoomType = new LANREVO.SdlRoomType();
 
                                     xWebRoomType.DisplaySequence = 0;
                                     xWebRoomType.ProductTypeID = xRT.ProductTypeID;
