@@ -294,13 +294,8 @@ namespace BelraBex
                     tCommand.Parameters.Add ( "@HoldExpire", SqlDbType.DateTime ).Value = mHoldExpire;
                 }
 
-                tCommand.Parameters.Add ( "@CancelDate", SqlDbType.DateTime ).Value = mCancelDate.Date;
-                tCommand.Parameters.Add ( "@DepositDate", SqlDbType.DateTime ).Value = mDepositDate.Date;
-                tCommand.Parameters.Add ( "@ConfDepositDate", SqlDbType.DateTime ).Value = mConfDepositDate.Date;
-                tCommand.Parameters.Add ( "@ConfPaymentDate", SqlDbType.DateTime ).Value = mConfPaymentDate.Date;
-
-                // These clamps run after the parameters were added, so the values already sent
-                // stay unchanged and only the in-memory copy is capped at arrival.
+                // A deposit date after arrival is capped at arrival before it is written, so the
+                // stored row, the in-memory copy and the snapshot agree.
                 if ( mConfDepositDate.Date > mDateArrival )
                 {
                     mConfDepositDate = mDateArrival;
@@ -310,6 +305,11 @@ namespace BelraBex
                 {
                     mDepositDate = mDateArrival;
                 }
+
+                tCommand.Parameters.Add ( "@CancelDate", SqlDbType.DateTime ).Value = mCancelDate.Date;
+                tCommand.Parameters.Add ( "@DepositDate", SqlDbType.DateTime ).Value = mDepositDate.Date;
+                tCommand.Parameters.Add ( "@ConfDepositDate", SqlDbType.DateTime ).Value = mConfDepositDate.Date;
+                tCommand.Parameters.Add ( "@ConfPaymentDate", SqlDbType.DateTime ).Value = mConfPaymentDate.Date;
 
                 tCommand.Parameters.Add ( "@CurrencyRate", SqlDbType.Decimal ).Value = mCurrencyRate;
                 tCommand.Parameters.Add ( "@CurrencyDateTime", SqlDbType.DateTime ).Value = mCurrencyDateTime;
