@@ -423,7 +423,11 @@ namespace BelraBex
 
 							// The status query's columns start at index 1. A reservation count of
 							// -1 is reported as 0.
-							if (pTransVerify.pVerifyZeroValueAccom)
+							if (pDoCount)
+							{
+								returnStruct.ReservationID = Utils.SQLGetId(myReader, 0);
+							}
+							else if (pTransVerify.pVerifyZeroValueAccom)
 							{
 								returnStruct.StatusID = Utils.SQLGetId(myReader, 1);
 								returnStruct.Status = Utils.SQLGetString(myReader, 2);
