@@ -1183,8 +1183,7 @@ namespace BelraBex
         {
             // One SdhReservation instance is reused for every reservation this method saves.
             // Before each save, ReservationID is set back to -1 so that Save creates a new row.
-            // ResList.Add therefore adds the same object each time, so every entry in ResList
-            // shows whatever values were set last.
+            // ResList therefore keeps a copy of each saved reservation, with its own values.
             SdhReservation res = new SdhReservation();
             List<SdhReservation> ResList = new List<SdhReservation>();
             SdhTransaction comm;
@@ -1305,7 +1304,7 @@ namespace BelraBex
                                 res.ReservationID = -1;
                                 if (res.Save(pActiveUserID))
                                 {
-                                    ResList.Add(res);
+                                    ResList.Add(res.Clone());
                                 }
                             }
                         }
@@ -1386,7 +1385,7 @@ namespace BelraBex
                         res.ReservationRates = Res.ReservationRates;
                         if (res.Save(pActiveUserID))
                         {
-                            ResList.Add(res);
+                            ResList.Add(res.Clone());
                             // The rate total is worked out from the reservation's own rates and
                             // written back by reservation ID after it has been saved.
                             SdhReservation.ChangeRateTotal(res.ReservationID, tranGen.GetReservationRateAmount(res));
@@ -1514,8 +1513,7 @@ namespace BelraBex
                             if (ResID <= 0)
                             {
                                 // A reservation whose product matches the transaction's product is
-                                // used first. Because ResList may hold the same object several
-                                // times, the match is made against its latest ProductID.
+                                // used first.
                                 foreach (SdhReservation RS in ResList)
                                 {
                                     if (RS.ProductID == t.ProductID)
