@@ -299,8 +299,7 @@ namespace BelraBex
             using(SqlConnection conn = Utils.newConnection())
             {
                 StringBuilder qry = new StringBuilder();
-                // This returns how many rows match, either 0 or 1, not the ContactID. Contact 1 is
-                // left out, so a reservation held on contact 1 gives 0.
+                // Contact 1 is left out, so a reservation held on contact 1 gives 0.
                 qry.Append("(SELECT ContactID FROM SdReservations WHERE ContactID <> 1 AND ReservationID = " + pReservationID.ToString() + ")");
                 conn.Open();
                 using(SqlCommand cmd = new SqlCommand(qry.ToString(), conn))
@@ -317,7 +316,7 @@ namespace BelraBex
             {
                 dtContactID = dsContactID.Tables[0];
             }
-            return dtContactID.Rows.Count;
+            return (dtContactID.Rows.Count > 0) ? Convert.ToInt32(dtContactID.Rows[0][0]) : 0;
         }
 
 
