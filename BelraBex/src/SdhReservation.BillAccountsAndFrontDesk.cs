@@ -444,9 +444,12 @@ namespace BelraBex
 
                                         int intAgentID = Utils.SQLGetId(reader, 8);
                                         // An Agent account equal to the Other account is skipped,
-                                        // so the same account is not taken twice.
+                                        // so the same account is not taken twice. Each further
+                                        // account or bill link adds the entry before it to the
+                                        // list; the last one is added below.
                                         if ((intAgentID > 0) && (intOtherID != intAgentID))
                                         {
+                                            listReadyForCheckOutReservations.Add(tmpRFCOR);
                                             tmpRFCOR.ReservationID = int_ReservationID;
                                             tmpRFCOR.ContactID = Utils.SQLGetId(reader, 6);
                                             tmpRFCOR.Room = "Conference";
@@ -474,6 +477,7 @@ namespace BelraBex
                                                 {
                                                     while (reader2.Read())
                                                     {
+                                                        listReadyForCheckOutReservations.Add(tmpRFCOR);
                                                         // A link carries either an account or a contact.
                                                         // When both are set, the account wins, matching
                                                         // RemoveConfBillAccount.
@@ -512,6 +516,7 @@ namespace BelraBex
                                             tmpRFCOR.ArrivalDate = ArrivalDate;
                                             tmpRFCOR.DepartureDate = DepartureDate;
                                             tmpRFCOR.Balance = decOtherBalance;
+                                            listReadyForCheckOutReservations.Add(tmpRFCOR);
                                         }
 
                                         int intAgentID = Utils.SQLGetId(reader, 8);
@@ -525,6 +530,7 @@ namespace BelraBex
                                             tmpRFCOR.ArrivalDate = ArrivalDate;
                                             tmpRFCOR.DepartureDate = DepartureDate;
                                             tmpRFCOR.Balance = decAgentBalance;
+                                            listReadyForCheckOutReservations.Add(tmpRFCOR);
                                         }
 
                                         int intAgent2ID = Utils.SQLGetId(reader, 9);
@@ -540,6 +546,7 @@ namespace BelraBex
                                             tmpRFCOR.ArrivalDate = ArrivalDate;
                                             tmpRFCOR.DepartureDate = DepartureDate;
                                             tmpRFCOR.Balance = decAgent2Balance;
+                                            listReadyForCheckOutReservations.Add(tmpRFCOR);
                                         }
 
                                         tmpRFCOR.ReservationID = int_ReservationID;
