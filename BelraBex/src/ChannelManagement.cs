@@ -1733,6 +1733,8 @@ namespace BelraBex
                                 return GarletorCache.PMS2WEB.UploadRateRules(xSerializedObject);
                             }
                         }
+                        else
+                            return false;
                     }
                 }
                 catch (Exception ex)
@@ -3415,6 +3417,8 @@ namespace BelraBex
                                         break;
 
                                     var xWebRoomType = xWebRoomTypes.Find(RT => RT.ProductTypeID == xPMSProduct.ProductTypeID);
+                                    if (xWebRoomType == null)
+                                        xWebRoomType = new LANREVO.SdlRoomType();
 
                                     xWebRoomType.DisplaySequence = 0;
                                     xWebRoomType.ProductTypeID = xRT.ProductTypeID;
