@@ -816,7 +816,8 @@ namespace LANREVO
                         lWhereStatement = lWhereStatement + " AND RuleValue <> " + pRule.RuleValue.ToString();
                         break;
                 }
-                lRules = RateRule.load(lWhereStatement, lParms);
+                // The first command still holds lParms, so the second one gets copies.
+                lRules = RateRule.load(lWhereStatement, lParms.ConvertAll(lParm => (SqlParameter)((ICloneable)lParm).Clone()));
 
                 if (!SdlDB.ListIsNullOrEmpty<Rule>(lRules))
                 {
