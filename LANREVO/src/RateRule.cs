@@ -879,7 +879,8 @@ namespace LANREVO
         /// <summary>
         /// Resolves overlaps between closed-type rules before bundling. Where an older rule and a
         /// newer rule of the other value overlap for the same product and public rate, the newer
-        /// one wins. pRateRules is changed in place, so the caller's list sees the trimmed dates.
+        /// one wins. pRateRules is changed in place, so the caller's list sees the trimmed dates,
+        /// without the older rules that the newer ones cover whole.
         /// </summary>
         public static List<SdhRate.BundleMessage> bundleClosedRateRules(List<Rule> pRateRules, DateTime pStartDate, DateTime pEndDate, int pProductTypeID)
         {
@@ -934,6 +935,7 @@ namespace LANREVO
                     }
                 }
             }
+            pRateRules.RemoveAll(lRemoved => lToRemove.Contains(lRemoved.RateRuleID));
 
             return RateRule.bundleRateRules(pRateRules, lRate);
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.IO;
@@ -274,6 +275,26 @@ namespace Program.Tests
             {
                 Thread.CurrentThread.CurrentCulture = lCulture;
             }
+        }
+
+        private static RateRule.Rule ClosedRule(int pRateRuleID, int pValue, int pFromDay, int pToDay, int pCreatedDaysAgo)
+        {
+            return new RateRule.Rule
+            {
+                RateRuleID = pRateRuleID, ProductTypeID = 4, VenueID = 1, ChannelID = 2, RuleType = (int)SdlDB.RateRuleType.Closed, RuleValue = pValue,
+                FromDate = DateTime.Today.AddDays(pFromDay), ToDate = DateTime.Today.AddDays(pToDay), DateCreated = DateTime.Today.AddDays(-pCreatedDaysAgo)
+            };
+        }
+
+        [Fact]
+        public void ClosedRules_AnOlderRuleOverTheSameDatesAsANewerOpposite_IsDropped()
+        {
+            List<RateRule.Rule> lRules = new List<RateRule.Rule> { ClosedRule(2, 0, 10, 15, 1), ClosedRule(1, 1, 10, 15, 5) };
+
+            List<SdhRate.BundleMessage> lBlocks = RateRule.bundleClosedRateRules(lRules, DateTime.Today.AddDays(10), DateTime.Today.AddDays(15), 4);
+
+            Assert.Equal(2, Assert.Single(lRules).RateRuleID);
+            Assert.False(Assert.Single(lBlocks).Closed);
         }
 
         #endregion
