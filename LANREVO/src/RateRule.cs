@@ -923,7 +923,7 @@ namespace LANREVO
                         {
                             lRule.FromDate = lRates[j].ToDate.AddDays(1);
                         }
-                        if (lRule.ToDate > lRates[j].FromDate && lRule.ToDate < lRates[j].FromDate)
+                        if (lRule.ToDate >= lRates[j].FromDate && lRule.ToDate <= lRates[j].ToDate)
                         {
                             lRule.ToDate = lRates[j].FromDate.AddDays(-1);
                         }

@@ -297,6 +297,18 @@ namespace Program.Tests
             Assert.False(Assert.Single(lBlocks).Closed);
         }
 
+        [Fact]
+        public void ClosedRules_AnOlderRuleEndingInsideANewerOpposite_EndsTheDayBeforeIt()
+        {
+            List<RateRule.Rule> lRules = new List<RateRule.Rule> { ClosedRule(2, 0, 13, 20, 1), ClosedRule(1, 1, 10, 15, 5) };
+
+            List<SdhRate.BundleMessage> lBlocks = RateRule.bundleClosedRateRules(lRules, DateTime.Today.AddDays(10), DateTime.Today.AddDays(20), 4);
+
+            Assert.Equal(DateTime.Today.AddDays(12), lRules[1].ToDate);
+            Assert.Equal(new[] { true, false }, lBlocks.ConvertAll(lBlock => lBlock.Closed).ToArray());
+            Assert.Equal(DateTime.Today.AddDays(13), lBlocks[1].StartDate);
+        }
+
         #endregion
     }
 }
