@@ -277,6 +277,15 @@ namespace Program.Tests
             }
         }
 
+        [Fact]
+        public void TimeStamp_EndsWithTheMachinesWholeHourOffset()
+        {
+            string lStamp = RateRule.getTimeStamp();
+
+            Assert.Matches(@"^\d{4}-\d\d-\d\dT\d\d:\d\d:00[+-]\d\d:00$", lStamp);
+            Assert.Equal(Math.Abs(TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).Hours), int.Parse(lStamp.Substring(20, 2)));
+        }
+
         private static RateRule.Rule ClosedRule(int pRateRuleID, int pValue, int pFromDay, int pToDay, int pCreatedDaysAgo)
         {
             return new RateRule.Rule
