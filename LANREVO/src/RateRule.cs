@@ -1241,13 +1241,14 @@ namespace LANREVO
         {
             String lTimeStamp = "";
             String lHoursSinceGMT = "";
-            if (DateTime.Now > DateTime.UtcNow)
+            TimeSpan lOffset = TimeZoneInfo.Local.GetUtcOffset(DateTime.Now);
+            if (lOffset >= TimeSpan.Zero)
             {
-                lHoursSinceGMT = "+" + ((DateTime.Now - DateTime.UtcNow).Hours > 9 ? (DateTime.Now - DateTime.UtcNow).Hours.ToString() : "0" + (DateTime.Now - DateTime.UtcNow).Hours.ToString());
+                lHoursSinceGMT = "+" + (lOffset.Hours > 9 ? lOffset.Hours.ToString() : "0" + lOffset.Hours.ToString());
             }
             else
             {
-                lHoursSinceGMT = (DateTime.Now - DateTime.UtcNow).Hours < -9 ? (DateTime.Now - DateTime.UtcNow).Hours.ToString() : "-0" + (-(DateTime.Now - DateTime.UtcNow).Hours).ToString();
+                lHoursSinceGMT = lOffset.Hours < -9 ? lOffset.Hours.ToString() : "-0" + (-lOffset.Hours).ToString();
             }
             lTimeStamp = lTimeStamp + (DateTime.Now.Date.Year <= 9 ? "0" + DateTime.Now.Date.Year.ToString() : DateTime.Now.Date.Year.ToString()) + "-" + (DateTime.Now.Date.Month <= 9 ? "0" + DateTime.Now.Date.Month.ToString() : DateTime.Now.Date.Month.ToString()) + "-" + (DateTime.Now.Day <= 9 ? "0" + DateTime.Now.Date.Day.ToString() : DateTime.Now.Date.Day.ToString()) + "T" + (DateTime.Now.Hour <= 9 ? "0" + DateTime.Now.Hour.ToString() : DateTime.Now.Hour.ToString())+ ":" + (DateTime.Now.Minute <= 9 ? "0" + DateTime.Now.Minute.ToString() : DateTime.Now.Minute.ToString()) + ":00"   //TIme Stamp Without seconds  
             + lHoursSinceGMT + ":00";  // Time stamp + Offset time

@@ -283,6 +283,7 @@ namespace Program.Tests
             string lStamp = RateRule.getTimeStamp();
 
             Assert.Matches(@"^\d{4}-\d\d-\d\dT\d\d:\d\d:00[+-]\d\d:00$", lStamp);
+            Assert.Equal(TimeZoneInfo.Local.GetUtcOffset(DateTime.Now) < TimeSpan.Zero ? '-' : '+', lStamp[19]);
             Assert.Equal(Math.Abs(TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).Hours), int.Parse(lStamp.Substring(20, 2)));
         }
 
