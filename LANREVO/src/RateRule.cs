@@ -828,9 +828,10 @@ namespace LANREVO
                         lExistingRule.IsActive = false;
                         DateTime lFromDate = lExistingRule.FromDate;
                         DateTime lToDate = lExistingRule.ToDate;
-                        // The part of the old rule after the new range is kept as a new row.
-                        // Example: old 1–20 against new 5–10 gives a row 11–20.
-                        if (lExistingRule.FromDate <= pRule.ToDate)
+                        // The part of the old rule after the new range is kept as a new row,
+                        // or the part before it when the old rule ends inside the new range.
+                        // Example: old 1–20 against new 5–10 gives a row 11–20; old 1–7 gives 1–4.
+                        if (lExistingRule.ToDate > pRule.ToDate)
                         {
                             lFromDate = pRule.ToDate.AddDays(1);
                         }
