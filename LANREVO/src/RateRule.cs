@@ -839,9 +839,8 @@ namespace LANREVO
                         {
                             lToDate = pRule.FromDate.AddDays(-1);
                         }
-                        // A remainder is saved only when its start is strictly before its end, so
-                        // a one-day remainder is not stored.
-                        if (lFromDate < lToDate)
+                        // A remainder is saved only when its start is not after its end.
+                        if (lFromDate <= lToDate)
                         {
                             RateRule lNewRule = RateRule.ConvertRule(lRules[i]);
                             lNewRule.FromDate = lFromDate;
