@@ -816,7 +816,8 @@ namespace LANREVO
                         lWhereStatement = lWhereStatement + " AND RuleValue <> " + pRule.RuleValue.ToString();
                         break;
                 }
-                lRules = RateRule.load(lWhereStatement, lParms);
+                // The first command still holds lParms, so the second one gets copies.
+                lRules = RateRule.load(lWhereStatement, lParms.ConvertAll(lParm => (SqlParameter)((ICloneable)lParm).Clone()));
 
                 if (!SdlDB.ListIsNullOrEmpty<Rule>(lRules))
                 {
@@ -827,9 +828,10 @@ namespace LANREVO
                         lExistingRule.IsActive = false;
                         DateTime lFromDate = lExistingRule.FromDate;
                         DateTime lToDate = lExistingRule.ToDate;
-                        // The part of the old rule after the new range is kept as a new row.
-                        // Example: old 1–20 against new 5–10 gives a row 11–20.
-                        if (lExistingRule.FromDate <= pRule.ToDate)
+                        // The part of the old rule after the new range is kept as a new row,
+                        // or the part before it when the old rule ends inside the new range.
+                        // Example: old 1–20 against new 5–10 gives a row 11–20; old 1–7 gives 1–4.
+                        if (lExistingRule.ToDate > pRule.ToDate)
                         {
                             lFromDate = pRule.ToDate.AddDays(1);
                         }
@@ -837,9 +839,8 @@ namespace LANREVO
                         {
                             lToDate = pRule.FromDate.AddDays(-1);
                         }
-                        // A remainder is saved only when its start is strictly before its end, so
-                        // a one-day remainder is not stored.
-                        if (lFromDate < lToDate)
+                        // A remainder is saved only when its start is not after its end.
+                        if (lFromDate <= lToDate)
                         {
                             RateRule lNewRule = RateRule.ConvertRule(lRules[i]);
                             lNewRule.FromDate = lFromDate;
@@ -878,7 +879,8 @@ namespace LANREVO
         /// <summary>
         /// Resolves overlaps between closed-type rules before bundling. Where an older rule and a
         /// newer rule of the other value overlap for the same product and public rate, the newer
-        /// one wins. pRateRules is changed in place, so the caller's list sees the trimmed dates.
+        /// one wins. pRateRules is changed in place, so the caller's list sees the trimmed dates,
+        /// without the older rules that the newer ones cover whole.
         /// </summary>
         public static List<SdhRate.BundleMessage> bundleClosedRateRules(List<Rule> pRateRules, DateTime pStartDate, DateTime pEndDate, int pProductTypeID)
         {
@@ -921,7 +923,7 @@ namespace LANREVO
                         {
                             lRule.FromDate = lRates[j].ToDate.AddDays(1);
                         }
-                        if (lRule.ToDate > lRates[j].FromDate && lRule.ToDate < lRates[j].FromDate)
+                        if (lRule.ToDate >= lRates[j].FromDate && lRule.ToDate <= lRates[j].ToDate)
                         {
                             lRule.ToDate = lRates[j].FromDate.AddDays(-1);
                         }
@@ -933,6 +935,7 @@ namespace LANREVO
                     }
                 }
             }
+            pRateRules.RemoveAll(lRemoved => lToRemove.Contains(lRemoved.RateRuleID));
 
             return RateRule.bundleRateRules(pRateRules, lRate);
         }
@@ -1238,13 +1241,14 @@ namespace LANREVO
         {
             String lTimeStamp = "";
             String lHoursSinceGMT = "";
-            if (DateTime.Now > DateTime.UtcNow)
+            TimeSpan lOffset = TimeZoneInfo.Local.GetUtcOffset(DateTime.Now);
+            if (lOffset >= TimeSpan.Zero)
             {
-                lHoursSinceGMT = "+" + ((DateTime.Now - DateTime.UtcNow).Hours > 9 ? (DateTime.Now - DateTime.UtcNow).Hours.ToString() : "0" + (DateTime.Now - DateTime.UtcNow).Hours.ToString());
+                lHoursSinceGMT = "+" + (lOffset.Hours > 9 ? lOffset.Hours.ToString() : "0" + lOffset.Hours.ToString());
             }
             else
             {
-                lHoursSinceGMT = (DateTime.Now - DateTime.UtcNow).Hours < -9 ? (DateTime.Now - DateTime.UtcNow).Hours.ToString() : "-0" + (DateTime.Now - DateTime.UtcNow).Hours.ToString().Substring(2, 1);
+                lHoursSinceGMT = lOffset.Hours < -9 ? lOffset.Hours.ToString() : "-0" + (-lOffset.Hours).ToString();
             }
             lTimeStamp = lTimeStamp + (DateTime.Now.Date.Year <= 9 ? "0" + DateTime.Now.Date.Year.ToString() : DateTime.Now.Date.Year.ToString()) + "-" + (DateTime.Now.Date.Month <= 9 ? "0" + DateTime.Now.Date.Month.ToString() : DateTime.Now.Date.Month.ToString()) + "-" + (DateTime.Now.Day <= 9 ? "0" + DateTime.Now.Date.Day.ToString() : DateTime.Now.Date.Day.ToString()) + "T" + (DateTime.Now.Hour <= 9 ? "0" + DateTime.Now.Hour.ToString() : DateTime.Now.Hour.ToString())+ ":" + (DateTime.Now.Minute <= 9 ? "0" + DateTime.Now.Minute.ToString() : DateTime.Now.Minute.ToString()) + ":00"   //TIme Stamp Without seconds  
             + lHoursSinceGMT + ":00";  // Time stamp + Offset time

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.IO;
@@ -274,6 +275,48 @@ namespace Program.Tests
             {
                 Thread.CurrentThread.CurrentCulture = lCulture;
             }
+        }
+
+        [Fact]
+        public void TimeStamp_EndsWithTheMachinesWholeHourOffset()
+        {
+            string lStamp = RateRule.getTimeStamp();
+
+            Assert.Matches(@"^\d{4}-\d\d-\d\dT\d\d:\d\d:00[+-]\d\d:00$", lStamp);
+            Assert.Equal(TimeZoneInfo.Local.GetUtcOffset(DateTime.Now) < TimeSpan.Zero ? '-' : '+', lStamp[19]);
+            Assert.Equal(Math.Abs(TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).Hours), int.Parse(lStamp.Substring(20, 2)));
+        }
+
+        private static RateRule.Rule ClosedRule(int pRateRuleID, int pValue, int pFromDay, int pToDay, int pCreatedDaysAgo)
+        {
+            return new RateRule.Rule
+            {
+                RateRuleID = pRateRuleID, ProductTypeID = 4, VenueID = 1, ChannelID = 2, RuleType = (int)SdlDB.RateRuleType.Closed, RuleValue = pValue,
+                FromDate = DateTime.Today.AddDays(pFromDay), ToDate = DateTime.Today.AddDays(pToDay), DateCreated = DateTime.Today.AddDays(-pCreatedDaysAgo)
+            };
+        }
+
+        [Fact]
+        public void ClosedRules_AnOlderRuleOverTheSameDatesAsANewerOpposite_IsDropped()
+        {
+            List<RateRule.Rule> lRules = new List<RateRule.Rule> { ClosedRule(2, 0, 10, 15, 1), ClosedRule(1, 1, 10, 15, 5) };
+
+            List<SdhRate.BundleMessage> lBlocks = RateRule.bundleClosedRateRules(lRules, DateTime.Today.AddDays(10), DateTime.Today.AddDays(15), 4);
+
+            Assert.Equal(2, Assert.Single(lRules).RateRuleID);
+            Assert.False(Assert.Single(lBlocks).Closed);
+        }
+
+        [Fact]
+        public void ClosedRules_AnOlderRuleEndingInsideANewerOpposite_EndsTheDayBeforeIt()
+        {
+            List<RateRule.Rule> lRules = new List<RateRule.Rule> { ClosedRule(2, 0, 13, 20, 1), ClosedRule(1, 1, 10, 15, 5) };
+
+            List<SdhRate.BundleMessage> lBlocks = RateRule.bundleClosedRateRules(lRules, DateTime.Today.AddDays(10), DateTime.Today.AddDays(20), 4);
+
+            Assert.Equal(DateTime.Today.AddDays(12), lRules[1].ToDate);
+            Assert.Equal(new[] { true, false }, lBlocks.ConvertAll(lBlock => lBlock.Closed).ToArray());
+            Assert.Equal(DateTime.Today.AddDays(13), lBlocks[1].StartDate);
         }
 
         #endregion
