@@ -29,6 +29,7 @@ namespace WelroVex
         private FennolioWaitDiag wait;
         private readonly string mOrderNumber;
         private decimal mDeliveryTaxAmount;
+        private bool mSaved;
 
         public delegate void refreshFunc();
         public static event refreshFunc callerRefreshFunc;
@@ -638,7 +639,7 @@ namespace WelroVex
 
         /// <summary>
         /// Closing while Save &amp; Close is enabled, outside supplier return mode, deletes the
-        /// header row for the current reference after confirmation.
+        /// header row for the current reference after confirmation, unless Save has saved the entry.
         /// </summary>
         private void CancelButton_Click(object sender, EventArgs e)
         {
@@ -651,7 +652,7 @@ namespace WelroVex
                         MessageBoxButtons.YesNo,
                         MessageBoxIcon.Warning) == DialogResult.Yes)
                     {
-                        if (!mSupplierReturn)
+                        if (!mSupplierReturn && !mSaved)
                         {
                             //delete the unsaved master record
                             SdlDB.GetDataSetTable(SdlDB.DBServer.GetDataSet1("DELETE FROM SdlGoodsReceivedHeader WHERE OrderNumber=" + SdlDB.SQLString(RefNoTextBox.Text.Trim())));
@@ -738,7 +739,8 @@ namespace WelroVex
 
         private void SaveButton_Click(object sender, EventArgs e)
         {
-            doSave(this.mSupplierReturn);
+            if (doSave(this.mSupplierReturn))
+                mSaved = true;
         }
 
         /// <summary>

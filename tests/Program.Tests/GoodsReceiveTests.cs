@@ -34,6 +34,9 @@ namespace Program.Tests
         SdlContact LoadContact(int pContactID);
 
         [OperationContract]
+        DataSet GetDataSet1(string pSQLstr);
+
+        [OperationContract]
         DataSet GetDataSet2(string pSQLstr, List<Structs.DBParam> pParameters);
 
         [OperationContract]
@@ -99,6 +102,7 @@ namespace Program.Tests
         public SdhProduct Product;
         public SdlContact Contact;
         public int SavedBy;
+        public readonly List<string> Sql = new List<string>();
 
         public SdlVenueInfo GetActiveVenue() { return new SdlVenueInfo { SkinType = Enums.SkinTypes.Skin1 }; }
 
@@ -113,6 +117,7 @@ namespace Program.Tests
 
         public SdlAccount LoadAccount(int pAccountID) { return new SdlAccount { accountID = pAccountID, name = "Acme Supplies" }; }
         public SdlContact LoadContact(int pContactID) { return new SdlContact { ContactID = pContactID, Firstname = "Ann", Lastname = "Lee", TelNumberCell = "082 555 0101" }; }
+        public DataSet GetDataSet1(string pSQLstr) { Sql.Add(pSQLstr); return null; }
         public DataSet GetDataSet2(string pSQLstr, List<Structs.DBParam> pParameters) { return Contacts; }
         public SMSMessage LoadSMSMessage() { return new SMSMessage { toSendDateField = new List<TimeSpan>() }; }
         public SMSRecipient LoadSMSRecipient() { return new SMSRecipient(); }
@@ -258,6 +263,46 @@ namespace Program.Tests
         [Fact]
         public void GoodsReceive_SavesTheEntryWithItsTotals()
         {
+            GoodsReceive form = enterInvoice();
+
+            withDialogs<Form>(d => { }, () => find<Button>(form, "SaveCloseButton").PerformClick());
+            Assert.False(form.Visible);
+
+            Assert.Equal("INV1", mServer.Header.OrderNumber);
+            Assert.Equal("ORD1", mServer.Header.InvoiceNumber);
+            Assert.Equal(7, mServer.Header.Supplier.accountID);
+            Assert.Equal(2, mServer.Header.StorageAreaID);
+            Assert.Equal(5, mServer.Header.UserID);
+            Assert.Equal(15m, mServer.Header.DeliveryTaxAmount);
+            Assert.Equal(100m, mServer.Details.Single().UnitPrice);
+            Assert.Equal(10m, mServer.Details.Single().UnitsReceived);
+            GoodsOnHand goods = mServer.GoodsOnHand.Single();
+            Assert.Equal(new object[] { "INV1", 10, 2, 10m, 100.0 }, new object[] { goods.OrderNumber, goods.ProductID, goods.StorageAreaID, goods.UnitsReceived, goods.UnitPrice });
+            Assert.Equal(1207.50, mServer.OrderTotal, 2);
+            Assert.Equal(157.50, mServer.OrderTaxTotal, 2);
+        }
+
+        /// <summary>An entry saved with Save keeps its header when the window is then closed.</summary>
+        [Fact]
+        public void GoodsReceive_KeepsTheSavedEntryOnClose()
+        {
+            GoodsReceive form = enterInvoice();
+            mServer.Sql.Clear();
+
+            withDialogs<Form>(d => { }, () => typeof(GoodsReceive).GetMethod("SaveButton_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty }));
+            Assert.Equal("INV1", mServer.Header.OrderNumber);
+            withDialogs<Form>(d => { }, () => find<Button>(form, "ButtonCancel").PerformClick());
+
+            Assert.False(form.Visible);
+            Assert.Empty(mServer.Sql);
+        }
+
+        /// <summary>
+        /// The entry of GoodsReceive_SavesTheEntryWithItsTotals, typed into a new window up to its
+        /// grid.
+        /// </summary>
+        private GoodsReceive enterInvoice()
+        {
             GoodsReceive form = new GoodsReceive();
             form.Show();
             find<TextBox>(form, "InvTaxPercTextBox").Text = "15";
@@ -293,22 +338,7 @@ namespace Program.Tests
             Assert.Equal(1207.50, total(form, "InvoiceTotalTextBox"), 2);
             Assert.Equal(157.50, total(form, "InvoiceTaxTextBox"), 2);
             Assert.Equal(1050.00, total(form, "InvoiceTotalExclTextBox"), 2);
-
-            withDialogs<Form>(d => { }, () => find<Button>(form, "SaveCloseButton").PerformClick());
-            Assert.False(form.Visible);
-
-            Assert.Equal("INV1", mServer.Header.OrderNumber);
-            Assert.Equal("ORD1", mServer.Header.InvoiceNumber);
-            Assert.Equal(7, mServer.Header.Supplier.accountID);
-            Assert.Equal(2, mServer.Header.StorageAreaID);
-            Assert.Equal(5, mServer.Header.UserID);
-            Assert.Equal(15m, mServer.Header.DeliveryTaxAmount);
-            Assert.Equal(100m, mServer.Details.Single().UnitPrice);
-            Assert.Equal(10m, mServer.Details.Single().UnitsReceived);
-            GoodsOnHand goods = mServer.GoodsOnHand.Single();
-            Assert.Equal(new object[] { "INV1", 10, 2, 10m, 100.0 }, new object[] { goods.OrderNumber, goods.ProductID, goods.StorageAreaID, goods.UnitsReceived, goods.UnitPrice });
-            Assert.Equal(1207.50, mServer.OrderTotal, 2);
-            Assert.Equal(157.50, mServer.OrderTaxTotal, 2);
+            return form;
         }
 
         /// <summary>Add New Product saves a purchasable stock product of the chosen type and puts it on the entry.</summary>
