@@ -145,7 +145,8 @@ namespace WelroVex
             // text must parse, otherwise this throws before any check.
             mDeliveryTaxAmount = DeliveryIncludeTaxCheckBox.Checked ? Convert.ToDecimal(DeliveryTextBox.Text) * Convert.ToDecimal(InvTaxPercTextBox.Text.Trim()) / (100 + Convert.ToDecimal(InvTaxPercTextBox.Text.Trim())) : Convert.ToDecimal(DeliveryTextBox.Text) * (Convert.ToDecimal(InvTaxPercTextBox.Text.Trim()) / 100);
             // When viewing an existing entry, a changed reference is renamed in the header, detail
-            // and goods-on-hand tables, provided no other header already uses it.
+            // and goods-on-hand tables in one transaction, provided no other header already uses
+            // it. A failed rename changes none of them and keeps the header open.
             if (mViewPrevEntry)
             {
                 try
@@ -161,15 +162,20 @@ namespace WelroVex
                         }
                         wait = new FennolioWaitDiag("Updating Reference Number...", "Updating");
                         this.Cursor = Cursors.WaitCursor;
-                        SdlDB.DBServer.SetDataSet1("UPDATE SdlGoodsReceivedHeader SET OrderNumber=" + SdlDB.SQLString(RefNoTextBox.Text) + " WHERE OrderNumber=" + SdlDB.SQLString(mOrderNumber));
-                        SdlDB.DBServer.SetDataSet1("UPDATE SdlGoodsReceivedDetail SET OrderNumber=" + SdlDB.SQLString(RefNoTextBox.Text) + " WHERE OrderNumber=" + SdlDB.SQLString(mOrderNumber));
-                        SdlDB.DBServer.SetDataSet1("UPDATE SdlGoodsOnHand SET OrderNumber=" + SdlDB.SQLString(RefNoTextBox.Text) + " WHERE OrderNumber=" + SdlDB.SQLString(mOrderNumber));
+                        SdlDB.DBServer.SetDataSet1("SET XACT_ABORT ON; BEGIN TRAN; UPDATE SdlGoodsReceivedHeader SET OrderNumber=" + SdlDB.SQLString(RefNoTextBox.Text) + " WHERE OrderNumber=" + SdlDB.SQLString(mOrderNumber)
+                            + "; UPDATE SdlGoodsReceivedDetail SET OrderNumber=" + SdlDB.SQLString(RefNoTextBox.Text) + " WHERE OrderNumber=" + SdlDB.SQLString(mOrderNumber)
+                            + "; UPDATE SdlGoodsOnHand SET OrderNumber=" + SdlDB.SQLString(RefNoTextBox.Text) + " WHERE OrderNumber=" + SdlDB.SQLString(mOrderNumber) + "; COMMIT TRAN;");
                         wait.kill();
                         this.Cursor = Cursors.Default;
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    if (wait != null)
+                        wait.kill();
+                    this.Cursor = Cursors.Default;
+                    MessageBox.Show(this, "The Reference Number could not be updated !\n" + ex.Message, "Lordalia", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                    return;
                 }
                 updateOrderTotal();
                 changeFormSize(false);

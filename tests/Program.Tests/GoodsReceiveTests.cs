@@ -40,6 +40,9 @@ namespace Program.Tests
         DataSet GetDataSet2(string pSQLstr, List<Structs.DBParam> pParameters);
 
         [OperationContract]
+        int SetDataSet1(string pSQLstr);
+
+        [OperationContract]
         SMSMessage LoadSMSMessage();
 
         [OperationContract]
@@ -119,6 +122,14 @@ namespace Program.Tests
         public SdlContact LoadContact(int pContactID) { return new SdlContact { ContactID = pContactID, Firstname = "Ann", Lastname = "Lee", TelNumberCell = "082 555 0101" }; }
         public DataSet GetDataSet1(string pSQLstr) { Sql.Add(pSQLstr); return null; }
         public DataSet GetDataSet2(string pSQLstr, List<Structs.DBParam> pParameters) { return Contacts; }
+
+        /// <summary>Every statement fails, as on a lost connection or a locked table.</summary>
+        public int SetDataSet1(string pSQLstr)
+        {
+            Sql.Add(pSQLstr);
+            throw new InvalidOperationException("Timeout expired");
+        }
+
         public SMSMessage LoadSMSMessage() { return new SMSMessage { toSendDateField = new List<TimeSpan>() }; }
         public SMSRecipient LoadSMSRecipient() { return new SMSRecipient(); }
 
@@ -295,6 +306,31 @@ namespace Program.Tests
 
             Assert.False(form.Visible);
             Assert.Empty(mServer.Sql);
+        }
+
+        /// <summary>
+        /// Renaming a viewed entry's reference that the database refuses tells the user, closes the
+        /// wait dialog and keeps the header open.
+        /// </summary>
+        [Fact]
+        public void GoodsReceive_ReportsAFailedReferenceRename()
+        {
+            GoodsReceive form = new GoodsReceive();
+            typeof(GoodsReceive).GetField("mViewPrevEntry", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, true);
+            typeof(GoodsReceive).GetField("mOrderNumber", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, "INV1");
+            typeof(GoodsReceive).GetField("mAccount", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, new SdlAccount { accountID = 7, name = "Acme Supplies" });
+            form.Show();
+            find<TextBox>(form, "RefNoTextBox").Text = "INV2";
+            mServer.Sql.Clear();
+
+            withDialogs<GoodsRecieveProductSelect>(d => d.Close(), () => find<Button>(form, "SaveHeaderButton").PerformClick());
+
+            Assert.Single(mServer.Sql);
+            Assert.True(find<GroupBox>(form, "HeaderGroupBox").Visible);
+            Assert.False(find<Panel>(form, "DetailsPanel").Visible);
+            Assert.False(((Form)typeof(GoodsReceive).GetField("wait", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Visible);
+            Assert.Equal(Cursors.Default, form.Cursor);
+            form.Close();
         }
 
         /// <summary>
