@@ -141,9 +141,18 @@ namespace WelroVex
         private void SaveHeaderButton_Click(object sender, EventArgs e)
         {
             // Stores the delivery tax that is shown in the confirmation and totals. Inclusive
-            // example: 115 at 15% gives 115 × 15 / 115 = 15; exclusive: 100 × 0.15 = 15. The tax
-            // text must parse, otherwise this throws before any check.
-            mDeliveryTaxAmount = DeliveryIncludeTaxCheckBox.Checked ? Convert.ToDecimal(DeliveryTextBox.Text) * Convert.ToDecimal(InvTaxPercTextBox.Text.Trim()) / (100 + Convert.ToDecimal(InvTaxPercTextBox.Text.Trim())) : Convert.ToDecimal(DeliveryTextBox.Text) * (Convert.ToDecimal(InvTaxPercTextBox.Text.Trim()) / 100);
+            // example: 115 at 15% gives 115 × 15 / 115 = 15; exclusive: 100 × 0.15 = 15. Delivery
+            // or tax text that does not parse gets the delivery message before any check.
+            try
+            {
+                mDeliveryTaxAmount = DeliveryIncludeTaxCheckBox.Checked ? Convert.ToDecimal(DeliveryTextBox.Text) * Convert.ToDecimal(InvTaxPercTextBox.Text.Trim()) / (100 + Convert.ToDecimal(InvTaxPercTextBox.Text.Trim())) : Convert.ToDecimal(DeliveryTextBox.Text) * (Convert.ToDecimal(InvTaxPercTextBox.Text.Trim()) / 100);
+            }
+            catch
+            {
+                MessageBox.Show(this, "Please enter a valid delivery cost amount!", "Lordalia", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                DeliveryTextBox.Focus();
+                return;
+            }
             // When viewing an existing entry, a changed reference is renamed in the header, detail
             // and goods-on-hand tables in one transaction, provided no other header already uses
             // it. A failed rename changes none of them and keeps the header open.

@@ -333,6 +333,22 @@ namespace Program.Tests
             form.Close();
         }
 
+        /// <summary>A cleared delivery cost is refused with a message and the header stays open.</summary>
+        [Fact]
+        public void GoodsReceive_RefusesAnEmptyDeliveryCost()
+        {
+            GoodsReceive form = new GoodsReceive();
+            form.Show();
+            find<TextBox>(form, "RefNoTextBox").Text = "INV3";
+            find<TextBox>(form, "DeliveryTextBox").Text = "";
+
+            withDialogs<Form>(d => { }, () => find<Button>(form, "SaveHeaderButton").PerformClick());
+
+            Assert.True(find<GroupBox>(form, "HeaderGroupBox").Visible);
+            Assert.False(find<Panel>(form, "DetailsPanel").Visible);
+            form.Close();
+        }
+
         /// <summary>
         /// The entry of GoodsReceive_SavesTheEntryWithItsTotals, typed into a new window up to its
         /// grid.
