@@ -609,12 +609,12 @@ namespace WelroVex
         }
 
         /// <summary>
-        /// Only values above 100 are capped. Non-numeric text makes Convert.ToSingle throw, and
-        /// values at or below 100 are not written to the venue here.
+        /// Only values above 100 are capped; an empty box counts as 0. Non-numeric text makes
+        /// Convert.ToSingle throw, and values at or below 100 are not written to the venue here.
         /// </summary>
         private void ConfPercTextBox_Leave(object sender, EventArgs e)
         {
-            if (Convert.ToSingle(ConfPercTextBox.Text) > 100)
+            if ((string.IsNullOrEmpty(ConfPercTextBox.Text) ? 0 : Convert.ToSingle(ConfPercTextBox.Text)) > 100)
             {
                 ConfPercTextBox.Text = "100";
                 mActiveVenue.ConfDepositPercentage = 100;
@@ -623,7 +623,7 @@ namespace WelroVex
 
         private void PercTextBox_Leave(object sender, EventArgs e)
         {
-            if (Convert.ToSingle(PercTextBox.Text) > 100)
+            if ((string.IsNullOrEmpty(PercTextBox.Text) ? 0 : Convert.ToSingle(PercTextBox.Text)) > 100)
             {
                 PercTextBox.Text = "100";
                 mActiveVenue.DepositPercentage = 100;

@@ -73,5 +73,27 @@ namespace Program.Tests
                 form.Close();
             }
         }
+
+        /// <summary>Leaving a cleared deposit percentage box takes it as 0; above 100 is capped.</summary>
+        [Fact]
+        public void DepositPercentage_EmptyBoxCountsAsZero()
+        {
+            using (SuhVenueForm form = new SuhVenueForm())
+            {
+                form.Show();
+                foreach (string box in new[] { "PercTextBox", "ConfPercTextBox" })
+                {
+                    MethodInfo leave = typeof(SuhVenueForm).GetMethod(box + "_Leave", BindingFlags.Instance | BindingFlags.NonPublic);
+                    find<TextBox>(form, box).Text = "";
+                    leave.Invoke(form, new object[] { null, EventArgs.Empty });
+                    Assert.Equal("", find<TextBox>(form, box).Text);
+
+                    find<TextBox>(form, box).Text = "150";
+                    leave.Invoke(form, new object[] { null, EventArgs.Empty });
+                    Assert.Equal("100", find<TextBox>(form, box).Text);
+                }
+                form.Close();
+            }
+        }
     }
 }
