@@ -29,6 +29,7 @@ namespace WelroVex
         private FennolioWaitDiag wait;
         private readonly string mOrderNumber;
         private decimal mDeliveryTaxAmount;
+        private bool mSaved;
 
         public delegate void refreshFunc();
         public static event refreshFunc callerRefreshFunc;
@@ -140,11 +141,21 @@ namespace WelroVex
         private void SaveHeaderButton_Click(object sender, EventArgs e)
         {
             // Stores the delivery tax that is shown in the confirmation and totals. Inclusive
-            // example: 115 at 15% gives 115 × 15 / 115 = 15; exclusive: 100 × 0.15 = 15. The tax
-            // text must parse, otherwise this throws before any check.
-            mDeliveryTaxAmount = DeliveryIncludeTaxCheckBox.Checked ? Convert.ToDecimal(DeliveryTextBox.Text) * Convert.ToDecimal(InvTaxPercTextBox.Text.Trim()) / (100 + Convert.ToDecimal(InvTaxPercTextBox.Text.Trim())) : Convert.ToDecimal(DeliveryTextBox.Text) * (Convert.ToDecimal(InvTaxPercTextBox.Text.Trim()) / 100);
+            // example: 115 at 15% gives 115 × 15 / 115 = 15; exclusive: 100 × 0.15 = 15. Delivery
+            // or tax text that does not parse gets the delivery message before any check.
+            try
+            {
+                mDeliveryTaxAmount = DeliveryIncludeTaxCheckBox.Checked ? Convert.ToDecimal(DeliveryTextBox.Text) * Convert.ToDecimal(InvTaxPercTextBox.Text.Trim()) / (100 + Convert.ToDecimal(InvTaxPercTextBox.Text.Trim())) : Convert.ToDecimal(DeliveryTextBox.Text) * (Convert.ToDecimal(InvTaxPercTextBox.Text.Trim()) / 100);
+            }
+            catch
+            {
+                MessageBox.Show(this, "Please enter a valid delivery cost amount!", "Lordalia", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                DeliveryTextBox.Focus();
+                return;
+            }
             // When viewing an existing entry, a changed reference is renamed in the header, detail
-            // and goods-on-hand tables, provided no other header already uses it.
+            // and goods-on-hand tables in one transaction, provided no other header already uses
+            // it. A failed rename changes none of them and keeps the header open.
             if (mViewPrevEntry)
             {
                 try
@@ -160,15 +171,20 @@ namespace WelroVex
                         }
                         wait = new FennolioWaitDiag("Updating Reference Number...", "Updating");
                         this.Cursor = Cursors.WaitCursor;
-                        SdlDB.DBServer.SetDataSet1("UPDATE SdlGoodsReceivedHeader SET OrderNumber=" + SdlDB.SQLString(RefNoTextBox.Text) + " WHERE OrderNumber=" + SdlDB.SQLString(mOrderNumber));
-                        SdlDB.DBServer.SetDataSet1("UPDATE SdlGoodsReceivedDetail SET OrderNumber=" + SdlDB.SQLString(RefNoTextBox.Text) + " WHERE OrderNumber=" + SdlDB.SQLString(mOrderNumber));
-                        SdlDB.DBServer.SetDataSet1("UPDATE SdlGoodsOnHand SET OrderNumber=" + SdlDB.SQLString(RefNoTextBox.Text) + " WHERE OrderNumber=" + SdlDB.SQLString(mOrderNumber));
+                        SdlDB.DBServer.SetDataSet1("SET XACT_ABORT ON; BEGIN TRAN; UPDATE SdlGoodsReceivedHeader SET OrderNumber=" + SdlDB.SQLString(RefNoTextBox.Text) + " WHERE OrderNumber=" + SdlDB.SQLString(mOrderNumber)
+                            + "; UPDATE SdlGoodsReceivedDetail SET OrderNumber=" + SdlDB.SQLString(RefNoTextBox.Text) + " WHERE OrderNumber=" + SdlDB.SQLString(mOrderNumber)
+                            + "; UPDATE SdlGoodsOnHand SET OrderNumber=" + SdlDB.SQLString(RefNoTextBox.Text) + " WHERE OrderNumber=" + SdlDB.SQLString(mOrderNumber) + "; COMMIT TRAN;");
                         wait.kill();
                         this.Cursor = Cursors.Default;
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    if (wait != null)
+                        wait.kill();
+                    this.Cursor = Cursors.Default;
+                    MessageBox.Show(this, "The Reference Number could not be updated !\n" + ex.Message, "Lordalia", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                    return;
                 }
                 updateOrderTotal();
                 changeFormSize(false);
@@ -638,7 +654,7 @@ namespace WelroVex
 
         /// <summary>
         /// Closing while Save &amp; Close is enabled, outside supplier return mode, deletes the
-        /// header row for the current reference after confirmation.
+        /// header row for the current reference after confirmation, unless Save has saved the entry.
         /// </summary>
         private void CancelButton_Click(object sender, EventArgs e)
         {
@@ -651,7 +667,7 @@ namespace WelroVex
                         MessageBoxButtons.YesNo,
                         MessageBoxIcon.Warning) == DialogResult.Yes)
                     {
-                        if (!mSupplierReturn)
+                        if (!mSupplierReturn && !mSaved)
                         {
                             //delete the unsaved master record
                             SdlDB.GetDataSetTable(SdlDB.DBServer.GetDataSet1("DELETE FROM SdlGoodsReceivedHeader WHERE OrderNumber=" + SdlDB.SQLString(RefNoTextBox.Text.Trim())));
@@ -738,7 +754,8 @@ namespace WelroVex
 
         private void SaveButton_Click(object sender, EventArgs e)
         {
-            doSave(this.mSupplierReturn);
+            if (doSave(this.mSupplierReturn))
+                mSaved = true;
         }
 
         /// <summary>
