@@ -340,27 +340,27 @@ namespace LANREVO
             {
                 case (int)SdlDB.ChannelID.SiteMinder: return 445;
                 case (int)SdlDB.ChannelID.BookingCom:
-                    return (DateTime.Now.AddMonths(16).AddDays(-5) - DateTime.Now).Days;
+                    return (DateTime.Today.AddMonths(16).AddDays(-5) - DateTime.Today).Days;
                 case (int)SdlDB.ChannelID.Expedia:
-                    return (DateTime.Now.AddYears(2).AddDays(-5) - DateTime.Now).Days;
+                    return (DateTime.Today.AddYears(2).AddDays(-5) - DateTime.Today).Days;
                 case (int)SdlDB.ChannelID.eRes:
-                    return (DateTime.Now.AddYears(1).AddDays(-5) - DateTime.Now).Days;
+                    return (DateTime.Today.AddYears(1).AddDays(-5) - DateTime.Today).Days;
                 case (int)SdlDB.ChannelID.Agoda:
-                    return (DateTime.Now.AddYears(3).AddDays(-5) - DateTime.Now).Days;
+                    return (DateTime.Today.AddYears(3).AddDays(-5) - DateTime.Today).Days;
                 case (int)SdlDB.ChannelID.NBridge:
-                    return (DateTime.Now.AddYears(1).AddDays(-5) - DateTime.Now).Days;
+                    return (DateTime.Today.AddYears(1).AddDays(-5) - DateTime.Today).Days;
                 case (int)SdlDB.ChannelID.TravelClick:
-                    return (DateTime.Now.AddYears(5).AddDays(-5) - DateTime.Now).Days;
+                    return (DateTime.Today.AddYears(5).AddDays(-5) - DateTime.Today).Days;
                 case (int)SdlDB.ChannelID.HBooking:
-                    return (DateTime.Now.AddYears(2).AddDays(-5) - DateTime.Now).Days;
+                    return (DateTime.Today.AddYears(2).AddDays(-5) - DateTime.Today).Days;
                 case (int)SdlDB.ChannelID.HostelWorld:
                     return 745;
                 case (int)SdlDB.ChannelID.MyAllocator:
-                    return (DateTime.Now.AddYears(2).AddDays(-5) - DateTime.Now).Days;
+                    return (DateTime.Today.AddYears(2).AddDays(-5) - DateTime.Today).Days;
                 case (int)SdlDB.ChannelID.TripConnect:
-                    return (DateTime.Now.AddYears(3).AddDays(-5) - DateTime.Now).Days;
+                    return (DateTime.Today.AddYears(3).AddDays(-5) - DateTime.Today).Days;
                 default:
-                    return (DateTime.Now.AddYears(1).AddDays(-5) - DateTime.Now).Days;
+                    return (DateTime.Today.AddYears(1).AddDays(-5) - DateTime.Today).Days;
             }
         }
         public bool SaveRateRule()

@@ -255,8 +255,8 @@ namespace Program.Tests
         {
             Assert.Equal(445, RateRule.getMaxDays((int)SdlDB.ChannelID.SiteMinder));
             Assert.Equal(745, RateRule.getMaxDays((int)SdlDB.ChannelID.HostelWorld));
-            Assert.Equal((DateTime.Now.AddMonths(16).AddDays(-5) - DateTime.Now).Days, RateRule.getMaxDays((int)SdlDB.ChannelID.BookingCom));
-            Assert.Equal((DateTime.Now.AddYears(1).AddDays(-5) - DateTime.Now).Days, RateRule.getMaxDays(-1));
+            Assert.Equal((DateTime.Today.AddMonths(16).AddDays(-5) - DateTime.Today).Days, RateRule.getMaxDays((int)SdlDB.ChannelID.BookingCom));
+            Assert.Equal((DateTime.Today.AddYears(1).AddDays(-5) - DateTime.Today).Days, RateRule.getMaxDays(-1));
         }
 
         [Fact]
