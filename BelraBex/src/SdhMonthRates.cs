@@ -1684,11 +1684,18 @@ namespace BelraBex
 
             DateTime zDate = pStartDate;
             SdhMonthRates zExistingMonthRate = new SdhMonthRates(pFromDate.Month, pFromDate.Year, pRateNameID);
+            // An empty source is reported with a not-found message, as CopyFromOtherMonth does.
+            if (zExistingMonthRate.mRateVals == null)
+            {
+                if (zExistingMonthRate.IsPackage)
+                    zResult.MessageText = SBase.SdlResources.getValue("strPackNotFound");
+                else
+                    zResult.MessageText = SBase.SdlResources.getValue("strRateNotFound");
+                return zResult;
+            }
             SdhMonthRates zMonthRate = new SdhMonthRates(pFromDate.Month, pFromDate.Year, pRateNameID);
             for (int i = 0; i < pMonths; i++)
             {
-                // Assumes the source month loaded. If it has no rows, its list is null and this
-                // loop throws.
                 for (int j = 0; j < zExistingMonthRate.mRateVals.Count; j++)
                 {
                     // kRateVals is a class, so these edits change the loaded entries in place.
@@ -1858,8 +1865,8 @@ namespace BelraBex
             int zFromIndex = 0;
             int zToIndex = 0;
 
-            // Works like CopyToOtherMonths for a single target month. Here an empty source is
-            // reported with a not-found message instead of throwing.
+            // Works like CopyToOtherMonths for a single target month, and an empty source is
+            // likewise reported with a not-found message.
             SdhMonthRates zExistingMonthRate = new SdhMonthRates(pFromDate.Month, pFromDate.Year, pRateNameID);
             if (zExistingMonthRate.mRateVals != null)
             {

@@ -262,5 +262,15 @@ namespace Program.Tests
                 SdlCache.ProductTypes = null;
             }
         }
+
+        // Month rates: copying a month that holds no rates to the months after it.
+        [Fact]
+        public void CopyingAMonthWithoutRatesReportsTheRateNotFound()
+        {
+            Structs.ResponseStruct result = SdhMonthRates.CopyToOtherMonths(new DateTime(2024, 2, 1), new DateTime(2024, 3, 1), 2, false, 0, 1);
+
+            Assert.False(result.Result);
+            Assert.Equal("The rate was not found.", result.MessageText);
+        }
     }
 }
