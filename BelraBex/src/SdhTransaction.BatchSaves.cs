@@ -581,7 +581,7 @@ namespace BelraBex
                                     {
                                         amt *= qty;
                                         newTran.Amount = amt;
-                                        newTran.AmountInclLevies = prodInfo.AmountInclLevies;
+                                        newTran.AmountInclLevies = prodInfo.AmountInclLevies * qty;
                                         List<Structs.TaxInfo> infos = null;
                                         if (newTran.ProductID > 0)
                                         {
@@ -687,8 +687,8 @@ namespace BelraBex
                             if (qty > 0)
                             {
                                 amt *= qty;
-                                // On this path AmountInclLevies is a per-unit value and is scaled
-                                // to the line total. The repeat path stores it as it was given.
+                                // AmountInclLevies is a per-unit value and is scaled to the line
+                                // total, as on the repeat path.
                                 newTran.AmountInclLevies *= qty;
                                 newTran.Amount = amt;
                                 List<Structs.TaxInfo> infos = null;
