@@ -1192,7 +1192,11 @@ namespace BelraBex
                                 }
                             }
 
-                            SavePeriod(monthRate, mIsPackage);
+                            if (!SavePeriod(monthRate, mIsPackage))
+                            {
+                                response.MessageText = "Could not save Rate Periods !";
+                                response.Result = false;
+                            }
                         }
                         else
                         {
@@ -1202,7 +1206,11 @@ namespace BelraBex
                             var rateVals = getRateForMonth(RatePeriods[0], tmpDate.Month, tmpDate.Year, pRateNameID);
                             monthRate.mRateVals.AddRange(rateVals);
 
-                            SavePeriod(monthRate, mIsPackage);
+                            if (!SavePeriod(monthRate, mIsPackage))
+                            {
+                                response.MessageText = "Could not save Rate Periods !";
+                                response.Result = false;
+                            }
                         }
 
                         tmpDate = tmpDate.AddMonths(1);
