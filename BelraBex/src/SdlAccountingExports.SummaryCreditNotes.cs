@@ -269,6 +269,7 @@ namespace BelraBex
                                             lineTemp.TaxTypeID = lines[j].TaxTypeID;
                                             lineTemp.GLCode = tmp[0].GLAccount;
                                             lineTemp.Pastel_InternalID = tmp[0].Pastel_InternalID;
+                                            lineTemp.InternalGuid = tmp[0].InternalGuid;
                                             lineTemp.TaxPerc = allTrans[i].Tax1Perc;
                                             lineTemp.ExpenseTypeID = tmp[0].ExpenseTypeID;
                                             for (int t = 0; t < tempAllTrans.Count; t++)
@@ -321,10 +322,8 @@ namespace BelraBex
                         tempObj["Quantity"] = 1;
                         int taxID = linesTax[i].TaxTypeID;
 
-                        // The guid takes the first line's value, not line i's, so every line carries
-                        // the same selection guid.
                         tempObj["SelectionId"] = linesTax[i].Pastel_InternalID;
-                        tempObj["SelectionGuid"] = linesTax[0].InternalGuid;
+                        tempObj["SelectionGuid"] = linesTax[i].InternalGuid;
 
                         tempObj["UnitPriceInclusive"] = linesTax[i].Amount;
                         tempObj["Total"] = tempObj["UnitPriceInclusive"];
