@@ -912,17 +912,17 @@ namespace BelraBex
         }
 
         /// <summary>
-        /// Filters by date only for Custom statements. Dates outside the inclusive mStartDate to
-        /// mEndDate range are hidden, compared by calendar day. For All and Current statements this
-        /// always returns false.
+        /// Filters by date only for Custom and Current statements. For Custom, dates outside the
+        /// inclusive mStartDate to mEndDate range are hidden, compared by calendar day; for Current,
+        /// dates after today are hidden. For All statements this always returns false.
         /// </summary>
         private bool mayNotShow(DateTime pDate)
         {
             if (mStatementType == StatementType.Custom)
             {
                 if (pDate.Date > mEndDate.Date || pDate.Date < mStartDate.Date) { return true; }
-                if (mStatementType == StatementType.Current && pDate.Date > DateTime.Now) { return true; }
             }
+            if (mStatementType == StatementType.Current && pDate.Date > DateTime.Now) { return true; }
 
             return false;
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
 using BelraBex;
 using Xunit;
@@ -271,6 +272,18 @@ namespace Program.Tests
 
             Assert.False(result.Result);
             Assert.Equal("The rate was not found.", result.MessageText);
+        }
+
+        // Documents: a Current statement leaves out what is dated after today, in its totals too.
+        [Fact]
+        public void ACurrentStatementLeavesOutItemsDatedAfterToday()
+        {
+            var doc = new SdhHTMLDoc();
+            typeof(SdhHTMLDoc).GetField("mStatementType", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(doc, SdhHTMLDoc.StatementType.Current);
+            MethodInfo mayNotShow = typeof(SdhHTMLDoc).GetMethod("mayNotShow", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(DateTime) }, null);
+
+            Assert.True((bool)mayNotShow.Invoke(doc, new object[] { DateTime.Today.AddDays(3) }));
+            Assert.False((bool)mayNotShow.Invoke(doc, new object[] { DateTime.Today }));
         }
     }
 }
