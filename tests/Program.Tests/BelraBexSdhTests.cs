@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
 using BelraBex;
 using Xunit;
@@ -261,6 +262,28 @@ namespace Program.Tests
                 SdlCache.Products = null;
                 SdlCache.ProductTypes = null;
             }
+        }
+
+        // Month rates: copying a month that holds no rates to the months after it.
+        [Fact]
+        public void CopyingAMonthWithoutRatesReportsTheRateNotFound()
+        {
+            Structs.ResponseStruct result = SdhMonthRates.CopyToOtherMonths(new DateTime(2024, 2, 1), new DateTime(2024, 3, 1), 2, false, 0, 1);
+
+            Assert.False(result.Result);
+            Assert.Equal("The rate was not found.", result.MessageText);
+        }
+
+        // Documents: a Current statement leaves out what is dated after today, in its totals too.
+        [Fact]
+        public void ACurrentStatementLeavesOutItemsDatedAfterToday()
+        {
+            var doc = new SdhHTMLDoc();
+            typeof(SdhHTMLDoc).GetField("mStatementType", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(doc, SdhHTMLDoc.StatementType.Current);
+            MethodInfo mayNotShow = typeof(SdhHTMLDoc).GetMethod("mayNotShow", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(DateTime) }, null);
+
+            Assert.True((bool)mayNotShow.Invoke(doc, new object[] { DateTime.Today.AddDays(3) }));
+            Assert.False((bool)mayNotShow.Invoke(doc, new object[] { DateTime.Today }));
         }
     }
 }
