@@ -111,19 +111,18 @@ namespace BelraBex
             rateName.ConfOnlyRate = false;
             rateName.ProductTypeIDs = new List<int>();
             rateName.ProductIDs = new List<int>();
-            // Collects the IDs of every item across all periods. Repeated IDs are added each time
-            // they appear.
+            // Collects the IDs of every item across all periods, each ID once.
             foreach (RoomRatePeriodItem periodItem in RatePeriods)
             {
                 if (periodItem.RateItems.Count > 0)
                 {
                     foreach (RoomRateItem item in periodItem.RateItems)
                     {
-                        if (item.ProductID > 0)
+                        if (item.ProductID > 0 && !rateName.ProductIDs.Contains(item.ProductID))
                         {
                             rateName.ProductIDs.Add(item.ProductID);
                         }
-                        if (item.ProductTypeID > 0)
+                        if (item.ProductTypeID > 0 && !rateName.ProductTypeIDs.Contains(item.ProductTypeID))
                         {
                             rateName.ProductTypeIDs.Add(item.ProductTypeID);
                         }
@@ -1074,7 +1073,8 @@ namespace BelraBex
 
         /// <summary>
         /// Writes the first period of pRateData onto an existing rate, month by month. Existing
-        /// rows get only the ticked weekdays overwritten. Months with no rows are built fresh.
+        /// rows get only the ticked weekdays overwritten. Items with no row in a month, and months
+        /// with no rows, are built fresh.
         /// Linked rates are refused. Only RatePeriods[0] is used, and it is read from this
         /// instance, not from pRateData.
         /// </summary>
@@ -1191,6 +1191,11 @@ namespace BelraBex
                                     }
                                 }
                             }
+
+                            // Items of the new period with no stored row in this month get their
+                            // row built from the period, as in a month with no rows.
+                            monthRate.mRateVals.AddRange(getRateForMonth(RatePeriods[0], tmpDate.Month, tmpDate.Year, pRateNameID)
+                                .Where(n => !monthRate.mRateVals.Any(r => n.mProductID > 0 ? r.mProductID == n.mProductID : r.mProductID <= 0 && r.mProductTypeID == n.mProductTypeID)).ToList());
 
                             if (!SavePeriod(monthRate, mIsPackage))
                             {
