@@ -1256,9 +1256,8 @@ namespace BelraBex
         #region --------------- Private Helper Functions -------
         /// <summary>
         /// Builds one summary transaction per LevyID, with quantity, amount and tax summed over
-        /// every row carrying that levy. The name is the comment text before its first "(". A levy
-        /// comment with no "(" makes Substring throw, which aborts the whole docket through the
-        /// catch in PrintDocket.
+        /// every row carrying that levy. The name is the comment text before its first "(", or the
+        /// whole comment when it has none.
         /// </summary>
         private List<SdhTransaction> summariseLevyTrans(List<SdhTransaction> pTrans, ref List<SdhTransaction> summarisedLevyList)
         {
@@ -1283,7 +1282,7 @@ namespace BelraBex
 
                     amt += t.Amount;
                     cTax += t.Tax1;
-                    lName = t.Comments.Substring(0, t.Comments.IndexOf("(")).Trim(); ;
+                    lName = t.Comments.Split('(')[0].Trim(); ;
 
                     drawnlevyIDs.Add(t.LevyID);
                     cQty++;

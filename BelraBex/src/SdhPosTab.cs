@@ -1633,9 +1633,9 @@ namespace BelraBex
                     levyId = levyTrans.LevyID;
                     total += levyTrans.Amount;
                     tax1 += levyTrans.Tax1;
-                    // A levy comment must contain "(". The text before it becomes the summary
-                    // label.
-                    comment = levyTrans.Comments.Substring(0, levyTrans.Comments.IndexOf("(")).Trim();
+                    // The comment's text before its first "(", or the whole comment when it has
+                    // none, becomes the summary label.
+                    comment = levyTrans.Comments.Split('(')[0].Trim();
                     processedLevyIds.Add(levyTrans.LevyID);
                     quantity++;
 

@@ -89,6 +89,29 @@ namespace Program.Tests
             Assert.Equal(string.Empty, SdhPosTab.CleanString(null));
         }
 
+        // POS slips: each levy prints as one line, named by its comment's text before any "(".
+        [Fact]
+        public void SlipLeviesAreSummedUnderTheirCommentsName()
+        {
+            SdlCache.Venues = new List<SdlVenueInfo> { new SdlVenueInfo() };
+            try
+            {
+                List<SdhTransaction> lSummary = new List<SdhTransaction>();
+                SdhPosTab.SummariseLevyTrans(new List<SdhTransaction>
+                {
+                    new SdhTransaction { TransactionID = 1, LevyID = 4, Amount = 10m, Comments = "Tourism levy (1%)" },
+                    new SdhTransaction { TransactionID = 2, LevyID = 4, Amount = 5m, Comments = "Tourism levy (1%)" },
+                    new SdhTransaction { TransactionID = 3, LevyID = 7, Amount = 2m, Comments = "City levy" }
+                }, ref lSummary);
+                Assert.Equal(new[] { "Tourism levy", "City levy" }, lSummary.Select(T => T.Comments));
+                Assert.Equal(new[] { 15m, 2m }, lSummary.Select(T => T.Amount));
+            }
+            finally
+            {
+                SdlCache.Venues = null;
+            }
+        }
+
         // Documents: the viewer link depends on the environment the document is made for.
         [Fact]
         public void DocumentViewerAddressFollowsTheEnvironment()
