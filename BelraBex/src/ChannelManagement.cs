@@ -746,22 +746,15 @@ namespace BelraBex
                 LANREVO.SdlRoomType[] xWebRoomTypes = null;
                 try
                 {
-                    try
+                    var xGetData = new byte[] { };
+                    if (GarletorCache.PMS2WEB.DownloadRoomTypes(pVenueID, out xGetData))
                     {
-                        var xGetData = new byte[] { };
-                        if (GarletorCache.PMS2WEB.DownloadRoomTypes(pVenueID, out xGetData))
+                        using (var xStream = new MemoryStream(xGetData))
                         {
-                            using (var xStream = new MemoryStream(xGetData))
-                            {
-                                var xBinaryFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
-                                xWebRoomTypes = (LANREVO.SdlRoomType[])xBinaryFormatter.Deserialize(xStream);
-                            }
+                            var xBinaryFormatter = new BinaryFormatter { Binder = new LANREVO.ServiceDataBinder() };
+                            xWebRoomTypes = (LANREVO.SdlRoomType[])xBinaryFormatter.Deserialize(xStream);
                         }
                     }
-                    catch
-                    {
-                    }
-
                 }
                 catch (Exception ex)
                 {
@@ -3128,19 +3121,18 @@ namespace BelraBex
                                 }
                                 else
                                 {
-                                    if (xPackageProducts.Count > 0)
-                                    {
-                                        if (xHelper.UploadPackageProducts(xPackageProducts, xChannelVenueSpecial.ChannelID, pChannelID).Result)
-                                            if (xHelper.UploadRate(xChannelVenueSpecial.RateNameID))
-                                                xTempList.Add(xChannelVenueSpecial);
-                                    }
-
+                                    if (xPackageProducts.Count > 0 && xHelper.UploadPackageProducts(xPackageProducts, xChannelVenueSpecial.ChannelID, pChannelID).Result && xHelper.UploadRate(xChannelVenueSpecial.RateNameID))
+                                        xTempList.Add(xChannelVenueSpecial);
+                                    else
+                                        xNotUploadedDescription += "'" + xChannelVenueSpecial.Description + "' could not be uploaded" + "\n";
                                 }
                             }
                             else
                             {
                                 if (xHelper.UploadRate(xChannelVenueSpecial.RateNameID))
                                     xTempList.Add(xChannelVenueSpecial);
+                                else
+                                    xNotUploadedDescription += "'" + xChannelVenueSpecial.Description + "' could not be uploaded" + "\n";
                             }
                         }
                         else
@@ -3381,6 +3373,10 @@ namespace BelraBex
                             }
 
                         }
+                    }
+                    else
+                    {
+                        xRetVal = new ResponseStruct { Result = false, MessageText = "Could not upload extra products, please try again !" };
                     }
 
                     if (xRetVal.Result)

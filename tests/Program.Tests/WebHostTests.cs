@@ -56,6 +56,9 @@ namespace Program.Tests
 
         [OperationContract(Action = "http://tempuri.org/DeleteImageInfo1")]
         bool DeleteImageInfo1(string pTableName, string pFieldName, int pVenueID, int pTagID, string pTagFieldName);
+
+        [OperationContract(Action = "http://tempuri.org/DeleteVenueProducts")]
+        bool DeleteVenueProducts(int pVenueID);
     }
 
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, UseSynchronizationContext = false)]
@@ -64,6 +67,7 @@ namespace Program.Tests
         public List<LANREVO.RateRule.Rule> Rules = new List<LANREVO.RateRule.Rule>();
         public int InUseRuleID;
         public List<LANREVO.SdlRoomType> RoomTypes = new List<LANREVO.SdlRoomType>();
+        public bool RoomTypesUnreadable;
 
         private static byte[] serialize(object pValue)
         {
@@ -90,7 +94,7 @@ namespace Program.Tests
 
         public bool DownloadRoomTypes(int pVenueID, ref byte[] pData)
         {
-            pData = serialize(RoomTypes.Where(RT => RT.VenueID == pVenueID).ToArray());
+            pData = RoomTypesUnreadable ? new byte[] { 1, 2, 3 } : serialize(RoomTypes.Where(RT => RT.VenueID == pVenueID).ToArray());
             return true;
         }
 
@@ -104,6 +108,9 @@ namespace Program.Tests
 
         // No images are held here, so there is none to delete.
         public bool DeleteImageInfo1(string pTableName, string pFieldName, int pVenueID, int pTagID, string pTagFieldName) { return true; }
+
+        // No products are held here, so their delete is refused, as by a web service that fails.
+        public bool DeleteVenueProducts(int pVenueID) { return false; }
     }
 
     public class WebHostTests
@@ -265,6 +272,11 @@ namespace Program.Tests
                 withCrs(lCrs, () =>
                 {
                     var lSuite = new BelraBex.ChannelManagement.ChannelManagementLordalia.RoomTypeDetails { ProductTypeID = 2, RoomCount = 1, MaxGuests = 3 };
+                    // A web list that cannot be read uploads nothing, not every room type as new.
+                    lCrs.RoomTypesUnreadable = true;
+                    Assert.ThrowsAny<Exception>(() => new WEBHOST.WEBController().UploadLordaliaChannelRoomTypes(new List<BelraBex.ChannelManagement.ChannelManagementLordalia.RoomTypeDetails> { lSuite }, 1001, 1));
+                    Assert.Equal(new[] { "Double" }, lCrs.RoomTypes.Select(RT => RT.ProductTypeName));
+                    lCrs.RoomTypesUnreadable = false;
                     // The room type's own record is saved after the upload, and that needs the database.
                     Exception lError = Assert.ThrowsAny<Exception>(() => new WEBHOST.WEBController().UploadLordaliaChannelRoomTypes(new List<BelraBex.ChannelManagement.ChannelManagementLordalia.RoomTypeDetails> { lSuite }, 1001, 1));
                     Assert.IsType<ApplicationException>(lError.InnerException);
@@ -278,6 +290,16 @@ namespace Program.Tests
                 BelraBex.SdlCache.Products = null;
                 BelraBex.SdlCache.ProductTypes = null;
             }
+        }
+
+        [Fact]
+        public void UploadLordaliaChannelExtraProducts_ReportsAFailedDeleteOfTheWebsProducts()
+        {
+            withCrs(new WebHostCrs(), () =>
+            {
+                var lExtra = new BelraBex.ChannelManagement.ChannelManagementLordalia.ExtraProductDetails { ProductID = 2 };
+                Assert.False(new WEBHOST.WEBController().UploadLordaliaChannelExtraProducts(new List<BelraBex.ChannelManagement.ChannelManagementLordalia.ExtraProductDetails> { lExtra }, 1001, 1).Result);
+            });
         }
     }
 }
